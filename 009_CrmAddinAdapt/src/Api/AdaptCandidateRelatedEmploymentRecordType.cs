@@ -1,0 +1,32 @@
+using IXRIRIX.Common.CrmAddin;
+
+namespace CrmAddin.Adapt.Api
+{
+    /// <summary>
+    /// Related-record type listing a candidate's previous employments, with the ASSIG_GEN group
+    /// requested inline.
+    /// </summary>
+    internal class AdaptCandidateRelatedEmploymentRecordType : AdaptRelatedDataType
+    {
+        /// <summary>
+        /// ASSIG_GEN paths depend on INCLUDE=ASSIG_GEN in the fetch path; change both together.
+        /// </summary>
+        protected override CrmRelatedRecordFieldDescriptor[] Fields { get; } = new CrmRelatedRecordFieldDescriptor[]
+        {
+            new CrmRelatedRecordFieldDescriptor(RelatedFieldWellKnownName.RecordId, "Id", "id"),
+            new CrmRelatedRecordFieldDescriptor(RelatedFieldWellKnownName.Placeholder, "Placeholder", "Placeholder"),
+            new CrmRelatedRecordFieldDescriptor(RelatedFieldWellKnownName.Title, "Job Title", "ASSIG_GEN.JOB_TITLE"),
+            new CrmRelatedRecordFieldDescriptor(RelatedFieldWellKnownName.Description, "Notes", "ASSIG_GEN.NOTES"),
+            new CrmRelatedRecordFieldDescriptor(RelatedFieldWellKnownName.Date, "End Date", "ASSIG_GEN.END_DT")
+        };
+
+        /// <summary>
+        /// Uses the CandidateSummary kind like the education type, so both appear with candidate
+        /// records.
+        /// </summary>
+        internal AdaptCandidateRelatedEmploymentRecordType(AdaptAddin addin)
+            : base(addin, "v1/candidates/:id/prev-employments?INCLUDE=ASSIG_GEN", "Previous Employment", RelatedDataKind.CandidateSummary)
+        {
+        }
+    }
+}

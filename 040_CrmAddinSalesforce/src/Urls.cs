@@ -1,0 +1,7 @@
+namespace CrmAddin.Salesforce
+{
+    public class Urls
+    {
+        public string Layout { get; set; }
+    }
+}

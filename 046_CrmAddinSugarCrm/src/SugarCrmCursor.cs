@@ -1,0 +1,89 @@
+using System;
+using System.Collections.Concurrent;
+using System.Collections.Generic;
+using System.Linq;
+using System.Threading;
+using System.Threading.Tasks;
+using IXRIRIX.Common;
+using IXRIRIX.Common.CrmAddin;
+
+namespace CrmAddin.SugarCrm {
+    /// <summary>
+    /// Each enabled module loads on its own task into one shared queue, so records from different
+    /// modules arrive interleaved, not grouped by module.
+    /// </summary>
+    class SugarCrmCursor : ICursor {
+        private readonly CursorParameters _parameters;
+        private BlockingCollection<CursorOperation> _operations; // FIFO operations ready
+        private CancellationTokenSource _canceller;
+        private readonly SugarCrmAddin _addin;
+
+        public SugarCrmCursor(SugarCrmAddin addin, CursorParameters parameters) {
+            this._parameters = parameters;
+
+            _operations = new BlockingCollection<CursorOperation>();
+            _canceller = new CancellationTokenSource();
+            _addin = addin;
+
+            StartCacheTasks();
+        }
+
+        private void StartCacheTasks() {
+            List<Task> tasks = new List<Task>();
+            foreach (var module in _addin.Settings.Modules.Where(m => m.Enabled)) {
+                tasks.Add(Task.Run(async () => {
+                    var records = await _addin.GetRecordsAsync(module, _canceller.Token).ConfigureAwait(false);
+                    foreach (var record in records) {
+                        _operations.Add(new CursorOperation(CursorOperationType.Cache, record));
+                    }
+                }));
+            }
+
+            // Completing the queue once every load task ends is what lets MoveNext see IsCompleted
+            // and return an empty page.
+            Task.WhenAll(tasks).ContinueWith(t => {
+                _operations.CompleteAdding();
+            }, TaskScheduler.Current);
+        }
+
+        public Task<CursorOperation[]> MoveNext(CancellationToken cancel) {
+            // Cancelling a page also cancels the module loads, so later pages only drain records
+            // already queued.
+            cancel.Register(() => {
+                _canceller.Cancel();
+            });
+
+            if (_operations.IsCompleted)
+                return Task.FromResult(new CursorOperation[0]);
+
+            // Return next PageSize operations from the cursor
+            List<CursorOperation> list = new List<CursorOperation>();
+            // A negative MaxPageSize still yields pages of one record.
+            while (list.Count < (_parameters.MaxPageSize < 0 ? 1 : _parameters.MaxPageSize)) {
+                try {
+                    if (cancel.IsCancellationRequested)
+                        break;
+
+                    // Take blocks until a record arrives, so a page may wait on slow loads before
+                    // it fills.
+                    list.Add(_operations.Take(cancel));
+                } catch (OperationCanceledException) {
+                    break;
+                } catch (InvalidOperationException) {
+                    // Take throws this once the queue is completed and empty, which ends a short
+                    // final page.
+                    break;
+                }
+            }
+
+            return Task.FromResult(list.ToArray());
+        }
+
+        public void Dispose() {
+            _operations?.Dispose();
+            _operations = null;
+            _canceller?.Dispose();
+            _canceller = null;
+        }
+    }
+}

@@ -1,0 +1,21 @@
+using System.Xml.Serialization;
+
+namespace Device.Xsi.Client {
+
+    [System.CodeDom.Compiler.GeneratedCodeAttribute("xsd", "4.6.1055.0")]
+    [System.Diagnostics.DebuggerStepThroughAttribute()]
+    [System.Xml.Serialization.XmlTypeAttribute(Namespace="http://schema.broadsoft.com/xsi")]
+    public class CallRecordingStoppedEvent : CallEvent {
+        
+        private RecordingStoppedReason reasonField;
+        
+        public RecordingStoppedReason reason {
+            get {
+                return this.reasonField;
+            }
+            set {
+                this.reasonField = value;
+            }
+        }
+    }
+}

@@ -1,0 +1,22 @@
+using System.Xml.Serialization;
+
+namespace Device.Xsi.Client {
+
+    [System.CodeDom.Compiler.GeneratedCodeAttribute("xsd", "4.6.1055.0")]
+    [System.Diagnostics.DebuggerStepThroughAttribute()]
+    [System.Xml.Serialization.XmlTypeAttribute(Namespace="http://schema.broadsoft.com/xsi")]
+    public class RoutePointCallAddedEvent : RoutePointEvent {
+        
+        private Redirection[] redirectionsField;
+        
+        [System.Xml.Serialization.XmlArrayItemAttribute("redirection", IsNullable=false)]
+        public Redirection[] redirections {
+            get {
+                return this.redirectionsField;
+            }
+            set {
+                this.redirectionsField = value;
+            }
+        }
+    }
+}

@@ -1,0 +1,101 @@
+using System.Xml.Serialization;
+
+namespace Device.Xsi.Client {
+
+    [System.CodeDom.Compiler.GeneratedCodeAttribute("xsd", "4.6.1055.0")]
+    [System.Diagnostics.DebuggerStepThroughAttribute()]
+    [System.Xml.Serialization.XmlTypeAttribute(Namespace="http://schema.broadsoft.com/xsi")]
+    public class RoutePointCallForwardedEvent : EventData {
+        
+        private string callIdField;
+        
+        private string extTrackingIdField;
+        
+        private string routePointNameField;
+        
+        private Address routePointNumberField;
+        
+        private PartyInformation remotePartyField;
+        
+        private Redirect redirectField;
+        
+        private EmptyContent treatmentStartedField;
+        
+        private Redirection[] redirectionsField;
+        
+        [System.Xml.Serialization.XmlElementAttribute(DataType="token")]
+        public string callId {
+            get {
+                return this.callIdField;
+            }
+            set {
+                this.callIdField = value;
+            }
+        }
+        
+        [System.Xml.Serialization.XmlElementAttribute(DataType="token")]
+        public string extTrackingId {
+            get {
+                return this.extTrackingIdField;
+            }
+            set {
+                this.extTrackingIdField = value;
+            }
+        }
+        
+        public string routePointName {
+            get {
+                return this.routePointNameField;
+            }
+            set {
+                this.routePointNameField = value;
+            }
+        }
+        
+        public Address routePointNumber {
+            get {
+                return this.routePointNumberField;
+            }
+            set {
+                this.routePointNumberField = value;
+            }
+        }
+        
+        public PartyInformation remoteParty {
+            get {
+                return this.remotePartyField;
+            }
+            set {
+                this.remotePartyField = value;
+            }
+        }
+        
+        public Redirect redirect {
+            get {
+                return this.redirectField;
+            }
+            set {
+                this.redirectField = value;
+            }
+        }
+        
+        public EmptyContent treatmentStarted {
+            get {
+                return this.treatmentStartedField;
+            }
+            set {
+                this.treatmentStartedField = value;
+            }
+        }
+        
+        [System.Xml.Serialization.XmlArrayItemAttribute("redirection", IsNullable=false)]
+        public Redirection[] redirections {
+            get {
+                return this.redirectionsField;
+            }
+            set {
+                this.redirectionsField = value;
+            }
+        }
+    }
+}

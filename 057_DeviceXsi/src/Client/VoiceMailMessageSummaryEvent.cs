@@ -1,0 +1,21 @@
+using System.Xml.Serialization;
+
+namespace Device.Xsi.Client {
+
+    [System.CodeDom.Compiler.GeneratedCodeAttribute("xsd", "4.6.1055.0")]
+    [System.Diagnostics.DebuggerStepThroughAttribute()]
+    [System.Xml.Serialization.XmlTypeAttribute(Namespace="http://schema.broadsoft.com/xsi")]
+    public class VoiceMailMessageSummaryEvent : EventData {
+        
+        private MessageSummary messageSummaryField;
+        
+        public MessageSummary messageSummary {
+            get {
+                return this.messageSummaryField;
+            }
+            set {
+                this.messageSummaryField = value;
+            }
+        }
+    }
+}

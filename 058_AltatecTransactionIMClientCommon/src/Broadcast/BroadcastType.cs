@@ -1,0 +1,10 @@
+namespace Altatec.TransactionIM.Client.Common.Broadcast
+{
+    public enum BroadcastType
+    {
+        PatientChanged,
+        ModuleChanged,
+        SessionStatusChanged,
+        SubscriberRemoved
+    }
+}

@@ -1,0 +1,9 @@
+using System;
+namespace Altatec.TransactionIM.Client.Common
+{
+    [Serializable]
+    public enum EntityType
+    {
+        Attachment
+    }
+}

@@ -1,0 +1,11 @@
+using System;
+
+namespace Altatec.TransactionIM.Client.Common
+{
+    [Serializable]
+    public enum PatientIdentificationType
+    {
+        InternalGuid,
+        NhsNumber
+    }
+}

@@ -1,0 +1,15 @@
+using System;
+
+namespace Altatec.TransactionIM.Client.Common
+{
+    [Serializable]
+    public enum SubscriptionItem
+    {
+        NotifyOnPatientChanged,
+        NotifyOnModuleChanged,
+        NotifyOnSessionStatusChanged,
+        SwapPatient,
+        SwapModule,
+        Delete
+    }
+}

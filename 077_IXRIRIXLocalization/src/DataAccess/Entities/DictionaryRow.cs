@@ -1,0 +1,20 @@
+namespace IXRIRIX.Localization.DataAccess.Entities
+{
+    class DictionaryRow
+    {
+        /// <summary>
+        /// Holds the English text that serves as the lookup key.
+        /// </summary>
+        public string Id
+        {
+            get;
+            set;
+        }
+
+        public string Translation
+        {
+            get;
+            set;
+        }
+    }
+}

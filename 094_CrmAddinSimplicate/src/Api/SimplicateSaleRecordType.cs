@@ -1,0 +1,46 @@
+using System.Collections.Generic;
+using IXRIRIX.Common.CrmAddin;
+
+namespace CrmAddin.Simplicate.Api
+{
+  /// <summary>
+  /// Lists the sales of an organization, a contact person or an employee.
+  /// </summary>
+  internal class SimplicateSaleRecordType : SimplicateRelatedRecordType
+  {
+    public SimplicateSaleRecordType(SimplicateAddin addin)
+        : base(addin, "sales", "sales", "Sale", RelatedDataKind.List)
+    {
+    }
+
+    protected override CrmRelatedRecordFieldDescriptor[] Fields => new[]
+      {
+        new CrmRelatedRecordFieldDescriptor(RelatedFieldWellKnownName.Id,          "Id",  "id"),
+        new CrmRelatedRecordFieldDescriptor(RelatedFieldWellKnownName.Date,        "Start", "start_date"),
+        new CrmRelatedRecordFieldDescriptor(RelatedFieldWellKnownName.Notes,       "Note", "note"),
+        new CrmRelatedRecordFieldDescriptor(RelatedFieldWellKnownName.Name,        "Subject", "subject"),
+        new CrmRelatedRecordFieldDescriptor(RelatedFieldWellKnownName.File,        "Progress", "progress.label"),
+        new CrmRelatedRecordFieldDescriptor(RelatedFieldWellKnownName.File,        "Status", "status.label"),
+        new CrmRelatedRecordFieldDescriptor(RelatedFieldWellKnownName.SymbolUrl,   "Icon", "Sale"),
+      };
+
+    internal override KeyValuePair<string, string>[] GetFilters(SimplicateId id)
+    {
+      if (id.Type == "organization")
+      {
+        return new KeyValuePair<string, string>[] { new KeyValuePair<string, string>("q[organization_id]", id.Id) };
+      }
+      else if (id.Type == "person")
+      {
+        // The person filter path here is contact.person_id, which differs from the
+        // contact.person.id used for projects.
+        return new KeyValuePair<string, string>[] { new KeyValuePair<string, string>("q[contact.person_id]", id.Id) };
+      }
+      else if (id.Type == "employee")
+      {
+        return new KeyValuePair<string, string>[] { new KeyValuePair<string, string>("q[responsible_employee.id]", id.Id) };
+      }
+      return null;
+    }
+  }
+}

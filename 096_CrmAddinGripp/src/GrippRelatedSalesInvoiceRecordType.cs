@@ -1,0 +1,52 @@
+using System.Collections.Generic;
+using Newtonsoft.Json.Linq;
+using CrmAddin.Common;
+using IXRIRIX.Common.CrmAddin;
+
+namespace CrmAddin.Gripp
+{
+    /// <summary>
+    /// Sales invoices have no employee link, so they are never listed for an employee.
+    /// </summary>
+    internal class GrippRelatedSalesInvoiceRecordType : GrippRelatedRecordType
+    {
+        internal override Dictionary<string, string> LinkFields => new Dictionary<string, string>
+        {
+            {"company", "company"},
+            {"contact", "contact"},
+            {"employee", null},
+        };
+
+        public GrippRelatedSalesInvoiceRecordType(GrippAddin addin) : base(addin, "invoice", "Sales Invoice", RelatedDataKind.Person)
+        {
+        }
+
+        protected override CrmRelatedRecordFieldDescriptor[] Fields
+        {
+            get
+            {
+                return new[]{
+                    new CrmRelatedRecordFieldDescriptor(RelatedFieldWellKnownName.Id, nameof(Id), "id"),
+                    new CrmRelatedRecordFieldDescriptor(RelatedFieldWellKnownName.Icon, "Icon", "Invoice"),
+                    new CrmRelatedRecordFieldDescriptor(RelatedFieldWellKnownName.Start, "Date", "date"),
+                    new CrmRelatedRecordFieldDescriptor(RelatedFieldWellKnownName.Name, "Subject", "subject"),
+                    new CrmRelatedRecordFieldDescriptor(RelatedFieldWellKnownName.Description, "Description", "description"),
+                };
+            }
+        }
+
+        public override object GetFieldValue(CrmRelatedRecordFieldDescriptor descriptor, JObject json)
+        {
+            if (descriptor.WellKnownName == RelatedFieldWellKnownName.Name)
+                return $"{json["number"]} {json["subject"]}".Trim();
+            else if (descriptor.WellKnownName == RelatedFieldWellKnownName.Description)
+            {
+                // The result of the conversion is ignored, so the returned text is whatever the
+                // helper leaves in the out value when extraction fails.
+                HtmlHelper.TryGetTextFromHtml((string)json.SelectToken(descriptor.Property), out string text);
+                return text;
+            }
+            return base.GetFieldValue(descriptor, json);
+        }
+    }
+}

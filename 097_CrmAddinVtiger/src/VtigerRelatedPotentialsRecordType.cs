@@ -1,0 +1,30 @@
+using IXRIRIX.Common.CrmAddin;
+
+namespace CrmAddin.Vtiger
+{
+    internal class VtigerRelatedPotentialsRecordType : VtigerRelatedDataType
+    {
+        internal VtigerRelatedPotentialsRecordType(VtigerAddin addin) : base(addin, "Potentials", "Potentials", RelatedDataKind.Data)
+        {
+        }
+
+        /// <summary>
+        /// The id is "Potentials" for both id and name, so the icon lookup and the id prefix both
+        /// use "Potentials".
+        /// </summary>
+        public override bool SupportsShow => true;
+
+        /// <summary>
+        /// The Image entry's JSON key is a placeholder, since GetFieldValue supplies the icon
+        /// itself; the subject comes from "potentialname" and the date from "createdtime".
+        /// </summary>
+        protected override CrmRelatedRecordFieldDescriptor[] Fields { get; } = new[]
+          {
+                                   new CrmRelatedRecordFieldDescriptor(RelatedFieldWellKnownName.Id, "Id", "id"),
+                                   new CrmRelatedRecordFieldDescriptor(RelatedFieldWellKnownName.Image, "Placeholder", "Placeholder"),
+                                   new CrmRelatedRecordFieldDescriptor(RelatedFieldWellKnownName.Subject, "Subject", "potentialname"),
+                                   new CrmRelatedRecordFieldDescriptor(RelatedFieldWellKnownName.Text, "Description", "description"),
+                                   new CrmRelatedRecordFieldDescriptor(RelatedFieldWellKnownName.Date, "Date", "createdtime")
+                               };
+    }
+}

@@ -1,0 +1,15 @@
+using System;
+using System.Net.WebSockets;
+using SocketIOClient;
+using SocketIOClient.Transport.WebSockets;
+
+namespace IXRIRIX.Common.Networking.SocketIo
+{
+	public class DefaultSocketIoFactory : ISocketIoFactory
+	{
+		public ISocketIoClient CreateClient(Uri uri, SocketIoParams options)
+		{
+			return new DefaultSocketIoClient(uri, options);
+		}
+	}
+}

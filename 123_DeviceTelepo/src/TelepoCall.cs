@@ -1,0 +1,29 @@
+using IXRIRIX.Common;
+using IXRIRIX.Common.Device;
+using IXRIRIX.Common.Device.Features;
+
+namespace Device.Telepo
+{
+	public class TelepoCall : Call
+	{
+		protected internal TelepoCall(ITelephonyFeature parent, CallUpdateInfo info) : base(parent, info) { }
+
+		public override CallAction Actions
+		{
+			get
+			{
+				// Clears the deflect, transfer, conference, hold and unhold actions from whatever
+				// the base call offers, so the UI never offers them; the matching feature methods
+				// throw NotImplementedException.
+				return base.Actions &
+					~CallAction.Deflect &
+					~CallAction.TransferComplete &
+					~CallAction.Conference &
+					~CallAction.HoldWithConsult &
+					~CallAction.Redirect &
+					~CallAction.Hold &
+					~CallAction.Unhold;
+			}
+		}
+	}
+}

@@ -1,0 +1,30 @@
+using IXRIRIX.Common.CrmAddin;
+
+
+namespace CrmAddin.JobAdder.Api
+{
+  class JobAdderRelatedJobApplicationRecordType : JobAdderRelatedDataType
+  {
+    /// <summary>
+    /// The Placeholder row is filled by GetImage. The status comes from the nested "status.name"
+    /// and falls back to null when absent.
+    /// </summary>
+    protected override CrmRelatedRecordFieldDescriptor[] Fields { get; } = {
+      new CrmRelatedRecordFieldDescriptor(RelatedFieldWellKnownName.RelatedRecordId,    "Id",            "applicationId"),
+      new CrmRelatedRecordFieldDescriptor(RelatedFieldWellKnownName.RelatedRecordImage, "Placeholder",   "Placeholder"),
+      new CrmRelatedRecordFieldDescriptor(RelatedFieldWellKnownName.RelatedRecordTitle, "Job Title",     "jobTitle"),
+      new CrmRelatedRecordFieldDescriptor(RelatedFieldWellKnownName.Moniker,            "Job Reference", "jobReference"),
+      new CrmRelatedRecordFieldDescriptor(RelatedFieldWellKnownName.Moniker,            "Status",        "status.name"),
+      new CrmRelatedRecordFieldDescriptor(RelatedFieldWellKnownName.CreatedAt,          "Created At",    "createdAt")
+    };
+
+
+    /// <summary>
+    /// Name "Job Applications" gives ids like "Job Applications/&lt;applicationId&gt;" and the
+    /// image name "JobApplications".
+    /// </summary>
+    internal JobAdderRelatedJobApplicationRecordType(JobAdderAddin addin) :
+      base(addin, ":id/applications", "Job Applications", RelatedDataKind.OneToMany)
+    { }
+  }
+}

@@ -1,0 +1,31 @@
+using IXRIRIX.Common.CrmAddin;
+
+
+namespace CrmAddin.JobAdder.Api
+{
+  class JobAdderRelatedJobRecordType : JobAdderRelatedDataType
+  {
+    /// <summary>
+    /// The dotted paths read nested objects, for example "company.name". If one is missing, the
+    /// base type returns null for that field.
+    /// </summary>
+    protected override CrmRelatedRecordFieldDescriptor[] Fields { get; } = {
+      new CrmRelatedRecordFieldDescriptor(RelatedFieldWellKnownName.RelatedRecordId,    "Id",            "jobId"),
+      new CrmRelatedRecordFieldDescriptor(RelatedFieldWellKnownName.RelatedRecordImage, "Placeholder",   "Placeholder"),
+      new CrmRelatedRecordFieldDescriptor(RelatedFieldWellKnownName.RelatedRecordTitle, "Job Title",     "jobTitle"),
+      new CrmRelatedRecordFieldDescriptor(RelatedFieldWellKnownName.Moniker,            "Location",      "location.name"),
+      new CrmRelatedRecordFieldDescriptor(RelatedFieldWellKnownName.Moniker,            "Company",       "company.name"),
+      new CrmRelatedRecordFieldDescriptor(RelatedFieldWellKnownName.Moniker,            "Status",        "status.name"),
+      new CrmRelatedRecordFieldDescriptor(RelatedFieldWellKnownName.CreatedAt,          "Created At",    "createdAt")
+    };
+
+
+    /// <summary>
+    /// Unlike the other related types, this one is declared OneToOne. Name "Jobs" becomes the id
+    /// prefix and image name.
+    /// </summary>
+    internal JobAdderRelatedJobRecordType(JobAdderAddin addin) :
+      base(addin, ":id/jobs", "Jobs", RelatedDataKind.OneToOne)
+    { }
+  }
+}

@@ -1,0 +1,127 @@
+namespace CrmAddin.NetSuite.SuiteTalkReference.SuiteTalk_2020_1 {
+    using System.Xml.Serialization;
+
+    /// <remarks/>
+    [System.CodeDom.Compiler.GeneratedCodeAttribute("Microsoft.Tools.ServiceModel.Svcutil", "2.0.2")]
+    [System.Diagnostics.DebuggerStepThroughAttribute()]
+    [System.Xml.Serialization.XmlTypeAttribute(Namespace="urn:common_2020_1.platform.webservices.netsuite.com")]
+    public class CustomerStatusSearchBasic : SearchRecordBasic {
+        
+        private SearchStringField descriptionField;
+
+        private SearchMultiSelectField externalIdField;
+
+        private SearchStringField externalIdStringField;
+
+        private SearchBooleanField includeInLeadReportsField;
+
+        private SearchMultiSelectField internalIdField;
+
+        private SearchLongField internalIdNumberField;
+
+        private SearchBooleanField isInactiveField;
+
+        private SearchStringField nameField;
+
+        private SearchDoubleField probabilityField;
+
+        /// <remarks/>
+        [System.Xml.Serialization.XmlElementAttribute()]
+        public SearchStringField description {
+            get {
+                return this.descriptionField;
+            }
+            set {
+                this.descriptionField = value;
+            }
+        }
+        
+        /// <remarks/>
+        [System.Xml.Serialization.XmlElementAttribute()]
+        public SearchMultiSelectField externalId {
+            get {
+                return this.externalIdField;
+            }
+            set {
+                this.externalIdField = value;
+            }
+        }
+        
+        /// <remarks/>
+        [System.Xml.Serialization.XmlElementAttribute()]
+        public SearchStringField externalIdString {
+            get {
+                return this.externalIdStringField;
+            }
+            set {
+                this.externalIdStringField = value;
+            }
+        }
+        
+        /// <remarks/>
+        [System.Xml.Serialization.XmlElementAttribute()]
+        public SearchBooleanField includeInLeadReports {
+            get {
+                return this.includeInLeadReportsField;
+            }
+            set {
+                this.includeInLeadReportsField = value;
+            }
+        }
+        
+        /// <remarks/>
+        [System.Xml.Serialization.XmlElementAttribute()]
+        public SearchMultiSelectField internalId {
+            get {
+                return this.internalIdField;
+            }
+            set {
+                this.internalIdField = value;
+            }
+        }
+        
+        /// <remarks/>
+        [System.Xml.Serialization.XmlElementAttribute()]
+        public SearchLongField internalIdNumber {
+            get {
+                return this.internalIdNumberField;
+            }
+            set {
+                this.internalIdNumberField = value;
+            }
+        }
+        
+        /// <remarks/>
+        [System.Xml.Serialization.XmlElementAttribute()]
+        public SearchBooleanField isInactive {
+            get {
+                return this.isInactiveField;
+            }
+            set {
+                this.isInactiveField = value;
+            }
+        }
+        
+        /// <remarks/>
+        [System.Xml.Serialization.XmlElementAttribute()]
+        public SearchStringField name {
+            get {
+                return this.nameField;
+            }
+            set {
+                this.nameField = value;
+            }
+        }
+        
+        /// <remarks/>
+        [System.Xml.Serialization.XmlElementAttribute()]
+        public SearchDoubleField probability {
+            get {
+                return this.probabilityField;
+            }
+            set {
+                this.probabilityField = value;
+            }
+        }
+    }
+}

@@ -1,0 +1,154 @@
+namespace CrmAddin.NetSuite.SuiteTalkReference.SuiteTalk_2020_1 {
+    using System.Xml.Serialization;
+
+    /// <remarks/>
+    [System.CodeDom.Compiler.GeneratedCodeAttribute("Microsoft.Tools.ServiceModel.Svcutil", "2.0.2")]
+    [System.Diagnostics.DebuggerStepThroughAttribute()]
+    [System.Xml.Serialization.XmlTypeAttribute(Namespace="urn:common_2020_1.platform.webservices.netsuite.com")]
+    public class ExpenseCategorySearchBasic : SearchRecordBasic {
+        
+        private SearchMultiSelectField accountField;
+
+        private SearchStringField descriptionField;
+
+        private SearchMultiSelectField externalIdField;
+
+        private SearchStringField externalIdStringField;
+
+        private SearchMultiSelectField internalIdField;
+
+        private SearchLongField internalIdNumberField;
+
+        private SearchBooleanField isInactiveField;
+
+        private SearchStringField nameField;
+
+        private SearchBooleanField rateRequiredField;
+
+        private SearchMultiSelectField subsidiaryField;
+
+        private SearchCustomField[] customFieldListField;
+
+        /// <remarks/>
+        [System.Xml.Serialization.XmlElementAttribute()]
+        public SearchMultiSelectField account {
+            get {
+                return this.accountField;
+            }
+            set {
+                this.accountField = value;
+            }
+        }
+        
+        /// <remarks/>
+        [System.Xml.Serialization.XmlElementAttribute()]
+        public SearchStringField description {
+            get {
+                return this.descriptionField;
+            }
+            set {
+                this.descriptionField = value;
+            }
+        }
+        
+        /// <remarks/>
+        [System.Xml.Serialization.XmlElementAttribute()]
+        public SearchMultiSelectField externalId {
+            get {
+                return this.externalIdField;
+            }
+            set {
+                this.externalIdField = value;
+            }
+        }
+        
+        /// <remarks/>
+        [System.Xml.Serialization.XmlElementAttribute()]
+        public SearchStringField externalIdString {
+            get {
+                return this.externalIdStringField;
+            }
+            set {
+                this.externalIdStringField = value;
+            }
+        }
+        
+        /// <remarks/>
+        [System.Xml.Serialization.XmlElementAttribute()]
+        public SearchMultiSelectField internalId {
+            get {
+                return this.internalIdField;
+            }
+            set {
+                this.internalIdField = value;
+            }
+        }
+        
+        /// <remarks/>
+        [System.Xml.Serialization.XmlElementAttribute()]
+        public SearchLongField internalIdNumber {
+            get {
+                return this.internalIdNumberField;
+            }
+            set {
+                this.internalIdNumberField = value;
+            }
+        }
+        
+        /// <remarks/>
+        [System.Xml.Serialization.XmlElementAttribute()]
+        public SearchBooleanField isInactive {
+            get {
+                return this.isInactiveField;
+            }
+            set {
+                this.isInactiveField = value;
+            }
+        }
+        
+        /// <remarks/>
+        [System.Xml.Serialization.XmlElementAttribute()]
+        public SearchStringField name {
+            get {
+                return this.nameField;
+            }
+            set {
+                this.nameField = value;
+            }
+        }
+        
+        /// <remarks/>
+        [System.Xml.Serialization.XmlElementAttribute()]
+        public SearchBooleanField rateRequired {
+            get {
+                return this.rateRequiredField;
+            }
+            set {
+                this.rateRequiredField = value;
+            }
+        }
+        
+        /// <remarks/>
+        [System.Xml.Serialization.XmlElementAttribute()]
+        public SearchMultiSelectField subsidiary {
+            get {
+                return this.subsidiaryField;
+            }
+            set {
+                this.subsidiaryField = value;
+            }
+        }
+        
+        /// <remarks/>
+        [System.Xml.Serialization.XmlArrayAttribute()]
+        [System.Xml.Serialization.XmlArrayItemAttribute("customField", Namespace="urn:core_2020_1.platform.webservices.netsuite.com", IsNullable=false)]
+        public SearchCustomField[] customFieldList {
+            get {
+                return this.customFieldListField;
+            }
+            set {
+                this.customFieldListField = value;
+            }
+        }
+    }
+}

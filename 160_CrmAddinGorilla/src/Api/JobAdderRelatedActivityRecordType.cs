@@ -1,0 +1,31 @@
+using IXRIRIX.Common.CrmAddin;
+
+#pragma warning disable 1591 //  Missing XML comment for publicly visible type or member 'Type_or_Member'
+
+namespace CrmAddin.Gorilla.Api
+{
+    internal class JobAdderRelatedActivityRecordType : GorillaRelatedDataType
+    {
+        public override bool SupportsShow => false;
+
+        /// <summary>
+        /// Every Image descriptor is answered by the override in the base type; the JSON properties
+        /// named here are never read for it.
+        /// </summary>
+        protected override CrmRelatedRecordFieldDescriptor[] Fields { get; } =
+        {
+            new CrmRelatedRecordFieldDescriptor(RelatedFieldWellKnownName.RelationId, "Id", "callId"),
+            new CrmRelatedRecordFieldDescriptor(RelatedFieldWellKnownName.Image, "Placeholder", "Placeholder"),
+            new CrmRelatedRecordFieldDescriptor(RelatedFieldWellKnownName.CreatedDate, "Title", "notes"),
+            new CrmRelatedRecordFieldDescriptor(RelatedFieldWellKnownName.StartDate, "Date Time", "dateTime"),
+        };
+
+        /// <summary>
+        /// The id "call-activity" and the name "Call Activity" feed the image lookup through the
+        /// name, so renaming it changes which image is found.
+        /// </summary>
+        internal JobAdderRelatedActivityRecordType(GorillaAddin addin) : base(addin, "call-activity", "Call Activity", RelatedDataKind.OneToMany)
+        {
+        }
+    }
+}

@@ -1,0 +1,31 @@
+using System.Web;
+using Newtonsoft.Json.Linq;
+using IXRIRIX.Common.CrmAddin;
+
+namespace CrmAddin.ZohoRecruit
+{
+	/// <summary>
+	/// Notes for a record, shown as documents; they can't be shown or edited from here.
+	/// </summary>
+	class ZohoRecruitRelatedNotesType : ZohoRecruitRelatedDataRecordType
+	{
+		protected override CrmRelatedRecordFieldDescriptor[] Fields { get; } =
+		{
+			new CrmRelatedRecordFieldDescriptor(RelatedFieldWellKnownName.ItemId, "Id", "id"),
+			new CrmRelatedRecordFieldDescriptor(RelatedFieldWellKnownName.Time,"Modified", "Modified_Time"),
+			new CrmRelatedRecordFieldDescriptor(RelatedFieldWellKnownName.ItemContents, "Content", "Note_Content"),
+			new CrmRelatedRecordFieldDescriptor(RelatedFieldWellKnownName.ItemName,"Title", "Note_Title"),
+			new CrmRelatedRecordFieldDescriptor(RelatedFieldWellKnownName.Icon, "Icon", "Note")
+		};
+
+		public ZohoRecruitRelatedNotesType(ZohoRecruitAddin addin) : base(addin, "Notes", "Note", RelatedDataKind.Documents)
+        {
+        }
+
+        public override bool SupportsShow => false;
+        /// <summary>
+        /// Overrides the base, which allows editing.
+        /// </summary>
+        public override bool SupportsEdit => false;
+	}
+}

@@ -1,0 +1,106 @@
+using System.Collections.Generic;
+using IXRIRIX.Common.CrmAddin;
+
+namespace CrmAddin.Sage50Accounts.Api
+{
+    /// <summary>
+    /// Shared mapping between ledger account columns and address-book fields for both ledgers.
+    /// Records are keyed by ACCOUNT_REF.
+    /// </summary>
+    internal abstract class Sage50AccountsRecordType : CrmRecordType
+    {
+        /// <summary>
+        /// These are clones of the standard descriptors under new names, so they stay distinct from
+        /// Street and Phone as dictionary keys.
+        /// </summary>
+        public static AddressBookFieldDescriptor Street2 = AddressBookFieldDescriptor.Street.CloneWithNewName("Street 2");
+        public static AddressBookFieldDescriptor PhoneOther = AddressBookFieldDescriptor.Phone.CloneWithNewName("Other");
+        public static AddressBookFieldDescriptor PhoneDelivery = AddressBookFieldDescriptor.Phone.CloneWithNewName("Delivery");
+
+        /// <summary>
+        /// The ACCOUNT_REF value fills {0}. For example, a sales account "A001" gets the id
+        /// "SalesLedger/A001".
+        /// </summary>
+        protected override string IdFormat => base.Id + "/{0}";
+        protected override string IdProperty => "ACCOUNT_REF";
+
+        /// <summary>
+        /// The main and delivery address columns both map onto the same Street, City, State and
+        /// PostalCode descriptors. Only the delivery phone has a field of its own.
+        /// </summary>
+        protected override Dictionary<string, AddressBookFieldDescriptor> PropertyToDescriptorMap { get; } = new Dictionary<string, AddressBookFieldDescriptor>()
+        {
+            // Contact card > General:
+            { "NAME", AddressBookFieldDescriptor.CompanyName },
+            { "ADDRESS_1", AddressBookFieldDescriptor.Street },
+            { "ADDRESS_2", Street2 },
+            { "ADDRESS_3", AddressBookFieldDescriptor.City },
+            { "ADDRESS_4", AddressBookFieldDescriptor.State },
+            { "ADDRESS_5", AddressBookFieldDescriptor.PostalCode },
+
+            // Contact card > More Info:
+            { "CONTACT_NAME", AddressBookFieldDescriptor.ContactName },
+            { "DEPT_NAME", AddressBookFieldDescriptor.Department },
+
+            // Contact card > Phone:
+            { "TELEPHONE", AddressBookFieldDescriptor.Phone },
+            { "TELEPHONE_2", PhoneOther },
+
+            // Contact card > Delivery:
+            { "DEL_ADDRESS_1", AddressBookFieldDescriptor.Street },
+            { "DEL_ADDRESS_2", Street2 },
+            { "DEL_ADDRESS_3", AddressBookFieldDescriptor.City },
+            { "DEL_ADDRESS_4", AddressBookFieldDescriptor.State },
+            { "DEL_ADDRESS_5", AddressBookFieldDescriptor.PostalCode },
+            { "DEL_TELEPHONE", PhoneDelivery },
+
+            // Contact card > General:
+            { "E_MAIL", AddressBookFieldDescriptor.Email },
+            { "WEB_ADDRESS", AddressBookFieldDescriptor.Website },
+        };
+
+        /// <summary>
+        /// Indexer assignment replaces duplicate keys instead of throwing. When a descriptor
+        /// appears twice, the later column is the one that is kept.
+        /// </summary>
+        protected override Dictionary<AddressBookFieldDescriptor, string> DescriptorToPropertyMap { get; } =
+            new Dictionary<AddressBookFieldDescriptor, string>()
+            {
+                [AddressBookFieldDescriptor.CompanyName] = "NAME",
+                [AddressBookFieldDescriptor.Street] = "ADDRESS_1",
+                [Street2] = "ADDRESS_2",
+                [AddressBookFieldDescriptor.City] = "ADDRESS_3",
+                [AddressBookFieldDescriptor.State] = "ADDRESS_4",
+                [AddressBookFieldDescriptor.PostalCode] = "ADDRESS_5",
+
+                [AddressBookFieldDescriptor.ContactName] = "CONTACT_NAME",
+                [AddressBookFieldDescriptor.Department] = "DEPT_NAME",
+
+                [AddressBookFieldDescriptor.Phone] = "TELEPHONE",
+                [PhoneOther] = "TELEPHONE_2",
+
+                [AddressBookFieldDescriptor.Street] = "DEL_ADDRESS_1",
+                [Street2] = "DEL_ADDRESS_2",
+                [AddressBookFieldDescriptor.City] = "DEL_ADDRESS_3",
+                [AddressBookFieldDescriptor.State] = "DEL_ADDRESS_4",
+                [AddressBookFieldDescriptor.PostalCode] = "DEL_ADDRESS_5",
+                [PhoneDelivery] = "DEL_TELEPHONE",
+
+                [AddressBookFieldDescriptor.Email] = "E_MAIL",
+                [AddressBookFieldDescriptor.Website] = "WEB_ADDRESS",
+            };
+
+        /// <summary>
+        /// A record must have a contact name. The company name alone does not meet this rule.
+        /// </summary>
+        protected override AddressBookFieldDescriptor[] RequiredDescriptors { get; } =
+            new AddressBookFieldDescriptor[]
+            {
+                AddressBookFieldDescriptor.ContactName,
+            };
+
+        public Sage50AccountsRecordType(ICrmAddin addin, string id, string name, bool canCreate) : base(addin, id, name, canCreate, false, null, false)
+        {
+        }
+    }
+}

@@ -1,0 +1,28 @@
+using System.Collections.Generic;
+using IXRIRIX.Common;
+using IXRIRIX.Common.CrmAddin;
+using IXRIRIX.Common.Core;
+
+namespace CrmAddin.Opendental.Api
+{
+    /// <summary>
+    /// Past appointments come from a separate endpoint, keyed by HistApptNum.
+    /// </summary>
+    internal class OpendentalRelatedHistAppointmentsRecordType : OpendentalRelatedDataType
+    {
+        protected override CrmRelatedRecordFieldDescriptor[] Fields { get; } =
+            new[]
+            {
+                new CrmRelatedRecordFieldDescriptor(RelatedFieldWellKnownName.Name, "Id", "HistApptNum"),
+                new CrmRelatedRecordFieldDescriptor(RelatedFieldWellKnownName.Image, "Placeholder", "Placeholder"),
+                new CrmRelatedRecordFieldDescriptor(RelatedFieldWellKnownName.Subtitle,"AptStatus","AptStatus"),
+                new CrmRelatedRecordFieldDescriptor(RelatedFieldWellKnownName.Description,"Note","Note"),
+                new CrmRelatedRecordFieldDescriptor(RelatedFieldWellKnownName.RelatedDate,"AptDateTime","AptDateTime")
+            };
+
+        /// <summary>
+        /// Listed per patient via the ":id" placeholder in the PatNum filter.
+        /// </summary>
+        internal OpendentalRelatedHistAppointmentsRecordType(OpendentalAddin addin) : base(addin, "histappointments?PatNum=:id", "Historical Appointment", RelatedDataKind.List) { }
+    }
+}

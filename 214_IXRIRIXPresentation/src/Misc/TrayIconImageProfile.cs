@@ -1,0 +1,10 @@
+using IXRIRIX.Common.Graphics.Primitives;
+
+
+namespace IXRIRIX.Presentation.Misc
+{
+    public class TrayIconImageProfile
+    {
+        public UcSizeF Size { get; set; }
+    }
+}

@@ -1,0 +1,56 @@
+using System.ComponentModel;
+using IXRIRIX.Common.Localization;
+using IXRIRIX.Common.Presentation;
+using IXRIRIX.Domain.Models;
+using IXRIRIX.Presentation.Services;
+
+namespace IXRIRIX.Presentation.ViewModels
+{
+    /// <summary>
+    /// Notification that shows a MissedCallsViewModel payload. The payload's lifecycle is tied to
+    /// this notification's activation.
+    /// </summary>
+    public class MissedCallsNotificationViewModel : NotificationViewModel<MissedCallsViewModel>, ViewModelWithLifecycle.IOwner
+    {
+        public MissedCallsNotificationViewModel(NotificationModel notification, MissedCallsViewModel payload) : base(notification, payload, true)
+        {
+            Icon = ImageService.Default.GetExactImageFromBranding(nameof(IXRIRIX.Common.Branding.PreviewCallStateMissedImage));
+            UpdateTitle();
+        }
+
+        /// <summary>
+        /// If every missed call came from one number, the translated description ("Missed calls: N.
+        /// Last at ...") is used as the title. Otherwise the generic "Missed calls" text is used.
+        /// </summary>
+        private void UpdateTitle()
+        {
+            if (Payload.IsAllOfTheSameNumber)
+            {
+                TranslatedTitle = Payload.TranslatedDescription;
+            }
+            else
+            {
+                Title = "Missed calls";
+            }
+        }
+
+        protected override void InnerActivate()
+        {
+            base.InnerActivate();
+            Payload.Activate(this);
+        }
+
+        protected override void OnPayloadOnPropertyChanged(object sender, PropertyChangedEventArgs e)
+        {
+            base.OnPayloadOnPropertyChanged(sender, e);
+            // The title is refreshed only when the description text changes.
+            if (e.PropertyName == nameof(Payload.TranslatedDescription)) UpdateTitle();
+        }
+
+        protected override void InnerDeactivate()
+        {
+            base.InnerDeactivate();
+            Payload.Deactivate(this);
+        }
+    }
+}

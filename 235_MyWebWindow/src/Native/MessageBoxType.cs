@@ -1,0 +1,11 @@
+namespace MyWebWindow.Native
+{
+    /// <summary>
+    /// The message box styles available.
+    /// </summary>
+    public enum MessageBoxType
+    {
+        Information,
+        Error
+    }
+}

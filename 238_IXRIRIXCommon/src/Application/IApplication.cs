@@ -1,0 +1,7 @@
+namespace IXRIRIX.Common.Application;
+
+public interface IApplication
+{
+	void SoftRestart();
+	void End();
+}

@@ -1,0 +1,12 @@
+using System.Threading.Tasks;
+using IXRIRIX.Common.Device.Attributes;
+
+namespace IXRIRIX.Common.Device.Features {
+    public interface IAudioFeature : IFeature {
+
+        /// <summary>
+        /// Applies audio settings to the device.
+        /// </summary>
+        Task Setup(AudioInfo info);
+    }
+}

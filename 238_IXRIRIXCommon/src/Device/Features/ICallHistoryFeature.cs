@@ -1,0 +1,13 @@
+using System.Threading.Tasks;
+using IXRIRIX.Common.Core;
+using IXRIRIX.Common.Device.Attributes;
+using IXRIRIX.Common.Oaep;
+
+namespace IXRIRIX.Common.Device.Features {
+    public interface ICallHistoryFeature : IFeature {
+        /// <summary>
+        /// Returns the whole history in one array with no paging.
+        /// </summary>
+        Task<CallHistoryItem[]> FetchCallHistory();
+    }
+}

@@ -1,0 +1,7 @@
+namespace IXRIRIX.Common.Networking
+{
+    public static class SocketIoFactory
+    {
+        public static ISocketIoFactory Default { get; set; } = null;
+    }
+}

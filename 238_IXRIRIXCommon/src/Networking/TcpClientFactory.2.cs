@@ -1,0 +1,7 @@
+namespace IXRIRIX.Common.Networking
+{
+    public static class TcpClientFactory
+    {
+        public static ITcpClientFactory Default { get; set; } = new DefaultTcpClientFactory();
+    }
+}

@@ -1,0 +1,57 @@
+using System;
+using System.Diagnostics;
+using System.Text;
+
+namespace IXRIRIX.Common.Utils
+{
+    public static class ProcessUtils
+    {
+        public static int Execute(string filename, string args, out string stdout, out string stderr)
+        {
+            var stdOutSb = new StringBuilder();
+            var stdErrSb = new StringBuilder();
+
+            var process = new Process()
+            {
+                StartInfo = new ProcessStartInfo
+                {
+                    FileName = filename,
+                    Arguments = args,
+                    UseShellExecute = false,
+                    RedirectStandardOutput = true,
+                    RedirectStandardError = true,
+                    CreateNoWindow = true,
+                }
+            };
+
+            // e.Data holds one line without its newline, so lines are joined with no separator. It
+            // is null at end of stream, and appending null adds nothing.
+            process.OutputDataReceived += (sender, e) => { stdOutSb.Append(e.Data); };
+            process.ErrorDataReceived += (sender, e) => { stdErrSb.Append(e.Data); };
+
+            process.Start();
+
+            // Both streams are drained asynchronously so that a full pipe on either one cannot
+            // stall the child while we wait.
+            process.BeginOutputReadLine();
+            process.BeginErrorReadLine();
+
+            // The parameterless overload also waits for the asynchronous output readers to finish,
+            // so both builders are complete afterwards.
+            process.WaitForExit();
+
+            stdout = stdOutSb.ToString();
+            stderr = stdErrSb.ToString();
+
+            return process.ExitCode;
+        }
+
+        public static int ExecuteBashCommand(string command, out string stdout, out string stderr)
+        {
+            //wrap the cmd in double-quotes, escape the inner cmd's double-quotes (because we're always wrapping cmd in double-quotes)
+            command = command.Replace("\"", "\"\"");
+            // bash -c interprets the whole string as shell syntax.
+            return Execute("/bin/bash", "-c \"" + command + "\"", out stdout, out stderr);
+        }
+    }
+}

@@ -1,0 +1,20 @@
+using System.CodeDom.Compiler;
+using System.Runtime.CompilerServices;
+using System.Runtime.InteropServices;
+using Windows.Win32.Foundation;
+using Windows.Win32.System.Variant;
+
+namespace Windows.Win32.System.Com;
+
+[StructLayout(LayoutKind.Sequential)]
+[GeneratedCode("Microsoft.Windows.CsWin32", "0.3.264+4d6898735f.RR")]
+internal unsafe partial struct DISPPARAMS
+{
+    public VARIANT* rgvarg;
+
+    public int* rgdispidNamedArgs;
+
+    public uint cArgs;
+
+    public uint cNamedArgs;
+}

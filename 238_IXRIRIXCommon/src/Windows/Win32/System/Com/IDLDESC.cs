@@ -1,0 +1,16 @@
+using System;
+using System.CodeDom.Compiler;
+using System.Runtime.CompilerServices;
+using System.Runtime.InteropServices;
+using Windows.Win32.Foundation;
+
+namespace Windows.Win32.System.Com;
+
+[StructLayout(LayoutKind.Sequential)]
+[GeneratedCode("Microsoft.Windows.CsWin32", "0.3.264+4d6898735f.RR")]
+internal unsafe partial struct IDLDESC
+{
+    public nuint dwReserved;
+
+    public IDLFLAGS wIDLFlags;
+}

@@ -1,0 +1,9 @@
+namespace IXRIRIX.Common.Windows
+{
+	public enum ScrollbarMode
+	{
+		Auto,
+		AlwaysVisible,
+		AlwaysInvisible
+	}
+}
