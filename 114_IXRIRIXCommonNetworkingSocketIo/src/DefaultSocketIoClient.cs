@@ -12,10 +12,6 @@ using System.Threading.Channels;
 using System.Threading.Tasks;
 using SocketIOClient;
 using SocketIOClient.Transport;
-using SocketIOClient.Transport.Http;
-using SocketIOClient.Transport.WebSockets;
-using SocketIO.Core;
-using SocketIO.Serializer.NewtonsoftJson;
 using WebSocket4Net;
 using WebSocketState = System.Net.WebSockets.WebSocketState;
 
@@ -31,7 +27,7 @@ namespace IXRIRIX.Common.Networking.SocketIo
 
 			if (p.EIO.HasValue)
 			{
-				options.EIO = (EngineIO)p.EIO.Value;
+				options.EIO = p.EIO.Value;
 			}
 
 			if (p.IsWebsocketTransport.HasValue)
@@ -52,8 +48,7 @@ namespace IXRIRIX.Common.Networking.SocketIo
 			}
 
 			_socket = new SocketIOClient.SocketIO(uri, options);
-			_socket.Serializer = new NewtonsoftJsonSerializer();
-			_socket.HttpClient = new PatchedHttpClient(HttpClientFactory.Default.CreateHttpClient());
+			_socket.HttpClient = HttpClientFactory.Default.CreateHttpClient();
 
 			if (customWebSocketFactory != null)
 			{
@@ -120,7 +115,7 @@ namespace IXRIRIX.Common.Networking.SocketIo
 			_socket?.Dispose();
 		}
 
-		private class PatchedHttpClient : IHttpClient
+		private class PatchedHttpClient
 		{
 			private readonly HttpClient _httpClient;
 
@@ -190,11 +185,16 @@ namespace IXRIRIX.Common.Networking.SocketIo
 				_ws = ws;
 			}
 
-			public SocketIOClient.Transport.WebSockets.WebSocketState State => (SocketIOClient.Transport.WebSockets.WebSocketState)_ws.State;
+			public WebSocketState State => _ws.State;
+
+			private readonly ReceiveObservables _rx = new ReceiveObservables();
+			public IObservable<string> TextObservable => _rx.Text;
+			public IObservable<byte[]> BytesObservable => _rx.Bytes;
 
 			public async Task ConnectAsync(Uri uri, CancellationToken cancellationToken)
 			{
 				await _ws.ConnectAsync(uri, cancellationToken).ConfigureAwait(false);
+				_rx.Start(ReceiveAsync);
 			}
 
 			public async Task DisconnectAsync(CancellationToken cancellationToken)
@@ -213,11 +213,11 @@ namespace IXRIRIX.Common.Networking.SocketIo
 				await _ws.SendAsync(new ArraySegment<byte>(bytes), messageType, endOfMessage, cancellationToken).ConfigureAwait(false);
 			}
 
-			public async Task<SocketIOClient.Transport.WebSockets.WebSocketReceiveResult> ReceiveAsync(int bufferSize, CancellationToken cancellationToken)
+			public async Task<WebSocketReceiveResult> ReceiveAsync(int bufferSize, CancellationToken cancellationToken)
 			{
 				var buffer = new byte[bufferSize];
 				var result = await _ws.ReceiveAsync(new ArraySegment<byte>(buffer), cancellationToken).ConfigureAwait(false);
-				return new SocketIOClient.Transport.WebSockets.WebSocketReceiveResult
+				return new WebSocketReceiveResult
 				{
 					Count = result.Count,
 					MessageType = (TransportMessageType)result.MessageType,
@@ -238,6 +238,7 @@ namespace IXRIRIX.Common.Networking.SocketIo
 
 			public void Dispose()
 			{
+				_rx.Dispose();
 				_ws.Dispose();
 			}
 		}

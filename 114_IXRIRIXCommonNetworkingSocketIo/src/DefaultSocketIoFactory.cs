@@ -1,7 +1,6 @@
 using System;
 using System.Net.WebSockets;
 using SocketIOClient;
-using SocketIOClient.Transport.WebSockets;
 
 namespace IXRIRIX.Common.Networking.SocketIo
 {

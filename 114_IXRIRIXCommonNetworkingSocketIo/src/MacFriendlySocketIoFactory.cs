@@ -6,9 +6,8 @@ using System.Threading.Channels;
 using System.Threading.Tasks;
 using SocketIOClient;
 using SocketIOClient.Transport;
-using SocketIOClient.Transport.WebSockets;
 using WebSocket4Net;
-using WebSocketState = SocketIOClient.Transport.WebSockets.WebSocketState;
+using WebSocketState = System.Net.WebSockets.WebSocketState;
 
 namespace IXRIRIX.Common.Networking.SocketIo
 {
@@ -25,6 +24,10 @@ namespace IXRIRIX.Common.Networking.SocketIo
 			private WebSocket? _client;
 			private readonly Channel<object?> _channel = Channel.CreateUnbounded<object?>(new UnboundedChannelOptions{ SingleReader = false, SingleWriter = false});
 
+			private readonly ReceiveObservables _rx = new ReceiveObservables();
+			public IObservable<string> TextObservable => _rx.Text;
+			public IObservable<byte[]> BytesObservable => _rx.Bytes;
+
 			public Websocket4NetClient(bool ignoreSsl)
 			{
 				_ignoreSsl = ignoreSsl;
@@ -32,6 +35,7 @@ namespace IXRIRIX.Common.Networking.SocketIo
 
 			public void Dispose()
 			{
+				_rx.Dispose();
 				_client!.Dispose();
 			}
 
@@ -69,6 +73,7 @@ namespace IXRIRIX.Common.Networking.SocketIo
 				State = WebSocketState.Connecting;
 				await _client.OpenAsync();
 				State = WebSocketState.Open;
+				_rx.Start(ReceiveAsync);
 			}
 
 			public async Task DisconnectAsync(CancellationToken cancellationToken)

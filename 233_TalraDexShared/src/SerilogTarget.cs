@@ -16,11 +16,11 @@ public class SerilogTarget : ILoggerTarget, IDisposable
         { LogLevel.Debug, LogEventLevel.Debug },
         { LogLevel.Info, LogEventLevel.Information },
         { LogLevel.Error, LogEventLevel.Error },
-        { LogLevel.Verbose, LogEventLevel.Verbose },
+        { LogLevel.Trace, LogEventLevel.Verbose },
         { LogLevel.Warning, LogEventLevel.Warning }
     };
 
-    private readonly Logger _logger;
+    private readonly Serilog.Core.Logger _logger;
 
     public SerilogTarget(string fileName) {
         // Rolling is off, so the file grows until it hits the 1 GiB cap, after which Serilog stops

@@ -18,5 +18,10 @@ public enum HookState
 	[Description("No calls")] NoCalls = 7,
 	[Description("No license")] NoLicense = 8,
 	[Description("No monitor")] NoMonitor =9,
-	[Description("Do not disturb")] DoNotDisturb = 10
+	[Description("Do not disturb")] DoNotDisturb = 10,
+	[Description("Busy")] Busy = 11,
+	[Description("In call")] InCall = 12,
+	[Description("Conference")] Conference = 13,
+	[Description("Voice mail")] VoiceMail = 14,
+	[Description("Failed call")] FailedCall = 15
 }

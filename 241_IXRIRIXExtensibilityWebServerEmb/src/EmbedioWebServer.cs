@@ -16,6 +16,7 @@ using IXRIRIX.Common.Extensions;
 using IXRIRIX.Common.Platform;
 using ILogger = Swan.Logging.ILogger;
 using LogLevel = Swan.Logging.LogLevel;
+using Logging = IXRIRIX.Common.Logging;
 
 namespace  IXRIRIX.Extensibility.WebServer.Embedio
 {

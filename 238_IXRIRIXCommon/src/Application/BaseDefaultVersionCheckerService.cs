@@ -213,7 +213,7 @@ namespace IXRIRIX.Common.Application
 
         protected virtual VersionResult Evaluate(Version newVersion)
         {
-            var localVersion = Misc.UcEnvironment.Version.Revision;
+            var localVersion = UcEnvironment.Version.Revision;
             string updateUrl = "";
             var action = VersionUpdateAction.None;
 

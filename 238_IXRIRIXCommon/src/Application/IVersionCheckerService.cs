@@ -6,6 +6,15 @@ using IXRIRIX.Common.CrmAddin;
 
 namespace IXRIRIX.Common.Application {
 
+    public interface IVersionCheckerService {
+        Task<VersionResult> CheckNewVersion(VersionCheckInfo info);
+        Task<VersionResult> CheckCrmAddinVersion(CrmVersionCheckInfo info, CrmAddinType crmAddinType);
+        Task<KeyValuePair<string, string>[]> FetchCrmAddinInfo(CrmVersionCheckInfo info);
+        Task<bool> ApplyVersion(VersionResult version);
+        string GetInstallerFileName(VersionResult v);
+        Task DownloadWithProgress(string outputFile, VersionResult version, CancellationToken ctToken, Action<double> onProgress = null);
+    }
+
     /// <summary>
     /// Default checker that never reports an update: every check returns VersionResult.Invalid,
     /// whose action is None, and ApplyVersion returns false.

@@ -1,6 +1,7 @@
 using System;
 using System.Linq;
 using IXRIRIX.Common.Extensions;
+using IXRIRIX.Common.Presentation;
 
 namespace IXRIRIX.Common.Branding
 {
@@ -725,7 +726,7 @@ namespace IXRIRIX.Common.Branding
 			/// Gets the user agent.
 			/// </summary>
 			/// <value>The user agent.</value>
-			public static string UserAgent => UserAgentString.Value.IfNull(() => null, f => "{0} {1}".Format(f, UcEnvironment.Version));
+			public static string UserAgent => UserAgentString.Value.IfNull(() => null, f => "{0} {1}".FormatWith(f, UcEnvironment.Version));
 
 			/// <summary>
 			/// Gets the user agent.
@@ -891,7 +892,7 @@ namespace IXRIRIX.Common.Branding
 			/// Gets the user agent with version.
 			/// </summary>
 			/// <value>The user agent with version.</value>
-			public static string UserAgentWithVersion => UserAgentString.Value.IfNull(() => null, f => "{0} {1}".Format(f, UcEnvironment.Version));
+			public static string UserAgentWithVersion => UserAgentString.Value.IfNull(() => null, f => "{0} {1}".FormatWith(f, UcEnvironment.Version));
 
 			/// <summary>
 			/// Gets the user agent string.
@@ -923,7 +924,7 @@ namespace IXRIRIX.Common.Branding
 			/// Gets the user agent.
 			/// </summary>
 			/// <value>The user agent.</value>
-			public static string UserAgent => UserAgentString.Value.IfNull(() => null, f => "{0} / {1}".Format(f, UcEnvironment.Version));
+			public static string UserAgent => UserAgentString.Value.IfNull(() => null, f => "{0} / {1}".FormatWith(f, UcEnvironment.Version));
 
 			/// <summary>
 			/// Gets the XSI events URL.

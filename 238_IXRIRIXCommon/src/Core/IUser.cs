@@ -1,5 +1,4 @@
 using System;
-using IXRIRIX.Common.Console;
 using IXRIRIX.Common.Core;
 using IXRIRIX.Common.Device;
 using IXRIRIX.Common.Extensibility.WebServer;

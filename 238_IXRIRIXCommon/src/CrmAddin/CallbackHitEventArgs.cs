@@ -2,7 +2,7 @@ using System;
 
 namespace IXRIRIX.Common.CrmAddin;
 
-public class CallbackHitEventArgs : EventArgs
+public class CallbackHitEventArgs : System.EventArgs
 {
     /// <summary>
     /// The setter lets a handler replace the Uri after the event is raised.

@@ -34,7 +34,7 @@ namespace IXRIRIX.Common.CrmAddin
             // Null JSON gives an empty record of this type.
             if (json == null)
             {
-                return new RelatedDataRecord(this);
+                return new RelatedDataRecord(this, null);
             }
 
             string id = null;

@@ -166,7 +166,7 @@ namespace IXRIRIX.Common.CrmAddin
         /// <summary>
         /// Contains the Addin and Error (if any) for events triggered by <see cref="CursorKeeper">CursorKeeper</see>
         /// </summary>
-        public class AddinEventArgs : EventArgs
+        public class AddinEventArgs : System.EventArgs
         {
             /// <summary>The Addin that was processed</summary>
             public ICrmAddin Addin { get; }

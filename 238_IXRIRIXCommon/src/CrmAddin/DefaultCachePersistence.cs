@@ -20,7 +20,7 @@ namespace IXRIRIX.Common.CrmAddin
             public DateTime LastWriteTimeUtc { get; set; } = DateTime.UtcNow;
         }
 
-        protected async Task<CacheStorage> GetCacheStorage(string addinId, bool addIfDoesntExist)
+        protected async Task<CacheStorage> GetCacheStorage(string addinId, bool addIfDoesntExist = false)
         {
             if (addIfDoesntExist)
             {

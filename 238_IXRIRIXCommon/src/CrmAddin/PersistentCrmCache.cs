@@ -11,7 +11,7 @@ namespace IXRIRIX.Common.CrmAddin
     /// Keeps each addin's cached records in that addin's key-value storage as one compressed,
     /// serialized blob, so they survive restarts.
     /// </summary>
-    public class PersistentCrmCache : CrmCache
+    public class PersistentCrmCache : DefaultCachePersistence
     {
         private readonly IKeyValueStorageFactory _keyValueStorageFactory;
         public PersistentCrmCache(IKeyValueStorageFactory keyValueStorageFactory)

@@ -1,9 +1,7 @@
 using System;
 using System.Threading.Tasks;
 using IXRIRIX.Common.Contacts;
-using IXRIRIX.Common.Device.Attributes;
 using IXRIRIX.Common.Device.Features;
-using IXRIRIX.Common.Device.Hardware;
 using IXRIRIX.Common.EventArgs;
 using IXRIRIX.Common.Localization;
 

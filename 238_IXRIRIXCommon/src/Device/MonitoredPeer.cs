@@ -86,7 +86,7 @@ namespace IXRIRIX.Common.Device
 
         public void RaiseProfileChanged()
         {
-            ProfileChanged?.Invoke(this, EventArgs.Empty);
+            ProfileChanged?.Invoke(this, System.EventArgs.Empty);
         }
 
         /// <summary>

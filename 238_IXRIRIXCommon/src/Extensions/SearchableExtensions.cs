@@ -22,7 +22,7 @@ namespace IXRIRIX.Common.Extensions
             {
                 // Each stored number is read in the search number's formatting area, so both sides
                 // compare digits under the same area rules.
-                return item.TelephonesIndex.Any(a => AreaProvider.Default.CreateNumber(a, p.TelephoneNumber.FormattingArea).SearchDigits == p.TelephoneNumber.SearchDigits);
+                return p.TelephoneNumber.MatchesAny(item.TelephonesIndex);
             }
             
             if (!string.IsNullOrEmpty(p.EmailAddress))
@@ -64,6 +64,11 @@ namespace IXRIRIX.Common.Extensions
 
             // With no filter set, every item matches.
             return true;
+        }
+
+        public static bool MatchesAny(this PhoneNumber number, IEnumerable<string> telephones)
+        {
+            return telephones.Any(a => AreaProvider.Default.CreateNumber(a, number.FormattingArea).SearchDigits == number.SearchDigits);
         }
 
         public static T[] Search<T>(this IEnumerable<T> dataSource, SearchParameters p) where T : ISearchable

@@ -46,7 +46,7 @@ namespace IXRIRIX.Common.Logging
 
         }
 
-        public class EntryEventArgs : EventArgs
+        public class EntryEventArgs : System.EventArgs
         {
             public EntryEventArgs(LogEntry entry)
             {

@@ -99,7 +99,7 @@ namespace IXRIRIX.Common.Preferences
         }
     }
 
-    public class StringSetEventArgs : EventArgs
+    public class StringSetEventArgs : System.EventArgs
     {
         public string Key { get; }
 

@@ -5,7 +5,7 @@ namespace IXRIRIX.Common.Presentation
     /// <summary>
     /// Carries the fragment an event refers to and optional state, which is null when not given.
     /// </summary>
-    public class FragmentEventArgs : EventArgs
+    public class FragmentEventArgs : System.EventArgs
     {
         public IFragment Fragment { get; }
 

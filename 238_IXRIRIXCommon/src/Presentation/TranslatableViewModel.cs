@@ -19,7 +19,7 @@ namespace IXRIRIX.Common.Presentation
             TranslateStatics();
         }
 
-        private static void StaticOnLanguageChanged(object sender, EventArgs e)
+        private static void StaticOnLanguageChanged(object sender, System.EventArgs e)
         {
             // Translation updates static properties read by bound views, so it is marshalled onto
             // the UI context.
@@ -87,7 +87,7 @@ namespace IXRIRIX.Common.Presentation
             Translator.Default.LanguageChanged += OnLanguageChanged;
         }
 
-        protected virtual void OnLanguageChanged(object sender, EventArgs e)
+        protected virtual void OnLanguageChanged(object sender, System.EventArgs e)
         {
             Translate();
         }

@@ -21,7 +21,7 @@ using IXRIRIX.Presentation.X.Views;
 
 namespace IXRIRIX.Presentation.X.Fragments.Configuration
 {
-    [ConfigFragment(ConfigFragmentType.CrmConfig)]
+    [ConfigFragment(ConfigFragmentType.Crms)]
     public class CrmCfgFragment :
             BaseCfgFragment,
             IEditCrmAddinCfgFragment
@@ -46,7 +46,7 @@ namespace IXRIRIX.Presentation.X.Fragments.Configuration
         private const string EnableString = "Enable";
         private Dictionary<AppCap, bool> _caps = new Dictionary<AppCap, bool>();
 
-        public CrmCfgFragment(BaseView parent) : base(parent, ConfigFragmentType.CrmConfig)
+        public CrmCfgFragment(BaseView parent) : base(parent, ConfigFragmentType.Crms)
         {
             _nameTextBox = ContentElement.CreateWithNewId("TextBox")
                                 .WithTitle("Name")

@@ -12,13 +12,13 @@ using IXRIRIX.Presentation.X.Views;
 
 namespace IXRIRIX.Presentation.X.Fragments.Configuration
 {
-    [ConfigFragment(ConfigFragmentType.PermanentContactsCfg)]
+    [ConfigFragment(ConfigFragmentType.PermanentContacts)]
     public class PermanentContactsCfgFragment : BaseCfgFragment, IPemanentContactsCfgFragment
     {
         private readonly ContentElementWrapper _comboBox;
 
         public PermanentContactsCfgFragment(BaseView parent)
-            : base(parent, ConfigFragmentType.PermanentContactsCfg)
+            : base(parent, ConfigFragmentType.PermanentContacts)
         {
             // The element is built with its own id here but gets its window only in SetLoaded, so
             // values set before loading go through the wrapper rather than a live control.

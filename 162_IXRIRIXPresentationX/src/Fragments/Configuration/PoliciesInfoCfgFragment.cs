@@ -11,13 +11,13 @@ using IXRIRIX.Presentation.X.Views;
 
 namespace IXRIRIX.Presentation.X.Fragments.Configuration
 {
-    [ConfigFragment(ConfigFragmentType.PoliciesInfoCfg)]
+    [ConfigFragment(ConfigFragmentType.PoliciesInfo)]
     public class PoliciesInfoCfgFragment : BaseCfgFragment, IPoliciesInfoCfgFragment
     {
         private readonly ContentElementWrapper _detailsLabel;
 
         public PoliciesInfoCfgFragment(BaseView parent)
-            : base(parent, ConfigFragmentType.PoliciesInfoCfg)
+            : base(parent, ConfigFragmentType.PoliciesInfo)
         {
             // The label has no text until PolicyDetails is set.
             _detailsLabel = ContentElement.CreateWithNewId("Label")

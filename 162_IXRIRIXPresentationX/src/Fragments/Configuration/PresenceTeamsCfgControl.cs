@@ -15,13 +15,13 @@ using IXRIRIX.Common.Extensions;
 namespace IXRIRIX.Presentation.X.Fragments.Configuration
 {
 
-    [ConfigFragment(ConfigFragmentType.PresenceTeamsCfg)]
+    [ConfigFragment(ConfigFragmentType.Teams)]
     public class PresenceTeamsCfgControl: BaseCfgFragment, IPresenceTeamsCfgFragment, IAppCapsFragment
     {
         private readonly ContentElementWrapper _checkBox;
 
         public PresenceTeamsCfgControl(BaseView parent)
-            : base(parent, ConfigFragmentType.PresenceTeamsCfg)
+            : base(parent, ConfigFragmentType.Teams)
         {
             // The checkbox reflects the stored setting; whether it can be changed depends on
             // ApplyCaps.

@@ -15,13 +15,13 @@ using IXRIRIX.Common.Extensions;
 namespace IXRIRIX.Presentation.X.Fragments.Configuration
 {
 
-    [ConfigFragment(ConfigFragmentType.PresenceWebexCfg)]
+    [ConfigFragment(ConfigFragmentType.Webex)]
     public class PresenceWebexCfgControl : BaseCfgFragment, IPresenceTeamsCfgFragment, IAppCapsFragment
     {
         private readonly ContentElementWrapper _checkBox;
 
         public PresenceWebexCfgControl(BaseView parent)
-            : base(parent, ConfigFragmentType.PresenceWebexCfg)
+            : base(parent, ConfigFragmentType.Webex)
         {
             // This mirrors the Teams fragment, including the ChatThroughTeams property name and
             // the TEAMS_ENABLED check.

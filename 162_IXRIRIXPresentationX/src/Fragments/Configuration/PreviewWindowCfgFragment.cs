@@ -14,7 +14,7 @@ using IXRIRIX.Common.Extensions;
 
 namespace IXRIRIX.Presentation.X.Fragments.Configuration
 {
-    [ConfigFragment(ConfigFragmentType.PreviewWindowCfg)]
+    [ConfigFragment(ConfigFragmentType.PreviewBar)]
     public class PreviewWindowCfgFragment : BaseCfgFragment, IPreviewCfgFragment
     {
         private readonly ContentElementWrapper _showPreviewForCallCheckBox;
@@ -23,7 +23,7 @@ namespace IXRIRIX.Presentation.X.Fragments.Configuration
         private readonly ContentElementWrapper _alwaysOnTopCheckBox;
 
         public PreviewWindowCfgFragment(BaseView parent)
-            : base(parent, ConfigFragmentType.PreviewWindowCfg)
+            : base(parent, ConfigFragmentType.PreviewBar)
         {
             _showPreviewForCallCheckBox = ContentElement.CreateWithNewId("CheckBox")
                 .WithTitle("Show preview for call notifications")

@@ -16,7 +16,7 @@ using IXRIRIX.Presentation.X.Views;
 
 namespace IXRIRIX.Presentation.X.Fragments.Configuration
 {
-    [ConfigFragment(ConfigFragmentType.UpdateCfg)]
+    [ConfigFragment(ConfigFragmentType.Update)]
     public class UpdateCfgFragment : BaseCfgFragment, IUpdateCfgFragment
     {
         private readonly ContentElementWrapper _button;
@@ -24,7 +24,7 @@ namespace IXRIRIX.Presentation.X.Fragments.Configuration
         private CancellationTokenSource _cancelToken;
 
         public UpdateCfgFragment(BaseView parent)
-            : base(parent, ConfigFragmentType.UpdateCfg)
+            : base(parent, ConfigFragmentType.Update)
         {
             _button = ContentElement.CreateWithNewId("Button")
                 .WithTitle("N/A")

@@ -18,7 +18,7 @@ using IXRIRIX.Presentation.X.Views;
 
 namespace IXRIRIX.Presentation.X.Fragments.Configuration
 {
-    [ConfigFragment(ConfigFragmentType.VersionsCfg)]
+    [ConfigFragment(ConfigFragmentType.Versions)]
     public class VersionsCfgFragment : BaseCfgFragment, IVersionsCfgFragment
     {
         private readonly ContentElementWrapper _grid;
@@ -30,7 +30,7 @@ namespace IXRIRIX.Presentation.X.Fragments.Configuration
         private RawImage VersionsImage { get; set; }
 
         public VersionsCfgFragment(BaseView parent)
-            : base(parent, ConfigFragmentType.VersionsCfg)
+            : base(parent, ConfigFragmentType.Versions)
         {
             // Branding is applied first so VersionsImage is filled before it is used; being
             // optional, it may stay unset.

@@ -1,8 +1,6 @@
 using System.Threading.Tasks;
 using IXRIRIX.Common.Core;
-using IXRIRIX.Common.Device.Attributes;
 using IXRIRIX.Common.EventArgs;
-using IXRIRIX.Common.Oaep;
 
 
 namespace IXRIRIX.Common.Device.Features {

@@ -1,5 +1,4 @@
 using System.Threading.Tasks;
-using IXRIRIX.Common.Device.Attributes;
 
 namespace IXRIRIX.Common.Device.Features {
     public interface IAudioFeature : IFeature {

@@ -1,7 +1,5 @@
 using System.Threading.Tasks;
 using IXRIRIX.Common.Core;
-using IXRIRIX.Common.Device.Attributes;
-using IXRIRIX.Common.Oaep;
 
 namespace IXRIRIX.Common.Device.Features {
     public interface ICallHistoryFeature : IFeature {

@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.Threading.Tasks;
 using IXRIRIX.Common.Core;
-using IXRIRIX.Common.Device.Attributes;
 using IXRIRIX.Common.EventArgs;
 
 namespace IXRIRIX.Common.Device.Features {

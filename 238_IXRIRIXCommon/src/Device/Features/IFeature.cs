@@ -1,4 +1,3 @@
-using IXRIRIX.Common.Device.Attributes;
 
 namespace IXRIRIX.Common.Device.Features {
     /// <summary>

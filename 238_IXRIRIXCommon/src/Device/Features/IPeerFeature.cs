@@ -1,7 +1,6 @@
 using System;
 using System.Threading.Tasks;
 using IXRIRIX.Common.Core;
-using IXRIRIX.Common.Device.Attributes;
 using IXRIRIX.Common.EventArgs;
 
 

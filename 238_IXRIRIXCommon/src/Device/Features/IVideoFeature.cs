@@ -1,5 +1,3 @@
-using IXRIRIX.Common.Device.Attributes;
-using IXRIRIX.Common.Device.Hardware;
 using IXRIRIX.Common.Graphics.Primitives;
 
 namespace IXRIRIX.Common.Device.Features

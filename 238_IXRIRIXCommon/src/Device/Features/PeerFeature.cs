@@ -9,7 +9,6 @@ using IXRIRIX.Common.Branding;
 using IXRIRIX.Common.Core;
 using IXRIRIX.Common.EventArgs;
 using IXRIRIX.Common.Extensions;
-using IXRIRIX.Common.Serializers;
 using IXRIRIX.Common.Utils;
 
 namespace IXRIRIX.Common.Device.Features

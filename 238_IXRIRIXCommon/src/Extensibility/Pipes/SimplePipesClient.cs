@@ -40,7 +40,7 @@ namespace IXRIRIX.Common.Extensibility.Pipes
         /// </summary>
         public event EventHandler<EventEventArgs> Event;
 
-        public class EventEventArgs : EventArgs
+        public class EventEventArgs : System.EventArgs
         {
             public EventEventArgs(CommandDto command) => Command = command;
             public CommandDto Command { get; }

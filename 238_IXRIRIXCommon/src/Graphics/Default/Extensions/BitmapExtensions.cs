@@ -6,6 +6,8 @@ using IXRIRIX.Common.Graphics.Default.Utils;
 
 namespace IXRIRIX.Common.Graphics.Default.Extensions
 {
+    using Graphics = System.Drawing.Graphics;
+
     public static class BitmapExtensions
     {
         /// <summary>

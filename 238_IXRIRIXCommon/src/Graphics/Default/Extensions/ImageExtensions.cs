@@ -4,10 +4,11 @@ using System.Drawing.Drawing2D;
 using System.Drawing.Imaging;
 using System.IO;
 using System.Linq;
-using IXRIRIX.Common.Graphics.Enums;
 
 namespace IXRIRIX.Common.Graphics.Default.Extensions
 {
+    using Graphics = System.Drawing.Graphics;
+
     public static class ImageExtensions
     {
         /// <summary>

@@ -1,0 +1,7 @@
+namespace IXRIRIX.Common
+{
+    public enum AndroidHandleSystemRequests
+    {
+        Always
+    }
+}

@@ -1,0 +1,9 @@
+namespace IXRIRIX.Common
+{
+    public enum AudioConfigurationChangeKind
+    {
+        Unknown,
+        Enumeration,
+        DeviceAdded
+    }
+}

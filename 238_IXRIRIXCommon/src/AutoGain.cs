@@ -1,0 +1,11 @@
+namespace IXRIRIX.Common
+{
+    public enum AutoGain
+    {
+        None,
+        Low,
+        Medium,
+        High,
+        Default = Medium
+    }
+}

@@ -1,0 +1,9 @@
+namespace IXRIRIX.Common
+{
+    // How automatic number presentation picks the outgoing number.
+    public enum AutoNumberMatching
+    {
+        SameAreaCode,
+        FirstInLine
+    }
+}

@@ -1,0 +1,8 @@
+namespace IXRIRIX.Common
+{
+    public enum CallCenterLevel
+    {
+        Basic,
+        Premium
+    }
+}

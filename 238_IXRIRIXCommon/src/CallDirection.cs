@@ -1,0 +1,11 @@
+namespace IXRIRIX.Common
+{
+    public enum CallDirection
+    {
+        None = 0,
+        Unknown,
+        Incoming,
+        Outgoing,
+        Internal
+    }
+}

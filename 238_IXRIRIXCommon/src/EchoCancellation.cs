@@ -1,0 +1,11 @@
+namespace IXRIRIX.Common
+{
+    public enum EchoCancellation
+    {
+        None,
+        Low,
+        Medium,
+        High,
+        Default = Medium
+    }
+}

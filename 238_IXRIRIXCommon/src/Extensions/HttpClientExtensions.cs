@@ -1,0 +1,45 @@
+using System.Collections.Generic;
+using System.Net.Http;
+using System.Text;
+using System.Threading.Tasks;
+using IXRIRIX.Common.Exceptions;
+using Newtonsoft.Json;
+
+namespace IXRIRIX.Common.Extensions
+{
+    // Sends a request and reads its JSON answer as T; a non-success status throws HttpResponseException.
+    public static class HttpClientExtensions
+    {
+        public static Task<T> GetForResultAs<T>(this HttpClient client, string uri, IEnumerable<KeyValuePair<string, string>> headers = null, JsonSerializerSettings settings = null) =>
+            client.SendContentForResultAs<T>(HttpMethod.Get, uri, null, headers, settings);
+
+        public static Task<T> DeleteForResultAs<T>(this HttpClient client, string uri, IEnumerable<KeyValuePair<string, string>> headers = null, JsonSerializerSettings settings = null) =>
+            client.SendContentForResultAs<T>(HttpMethod.Delete, uri, null, headers, settings);
+
+        public static Task<T> PostJsonForResultAs<T>(this HttpClient client, string uri, object body, IEnumerable<KeyValuePair<string, string>> headers = null, JsonSerializerSettings settings = null) =>
+            client.SendJsonForResultAs<T>(HttpMethod.Post, uri, body, headers, settings);
+
+        public static Task<T> PostContentForResultAs<T>(this HttpClient client, string uri, HttpContent content, IEnumerable<KeyValuePair<string, string>> headers = null, JsonSerializerSettings settings = null) =>
+            client.SendContentForResultAs<T>(HttpMethod.Post, uri, content, headers, settings);
+
+        public static Task<T> SendJsonForResultAs<T>(this HttpClient client, HttpMethod method, string uri, object body, IEnumerable<KeyValuePair<string, string>> headers = null, JsonSerializerSettings settings = null) =>
+            client.SendContentForResultAs<T>(method, uri, new StringContent(JsonConvert.SerializeObject(body, settings), Encoding.UTF8, "application/json"), headers, settings);
+
+        public static async Task<T> SendContentForResultAs<T>(this HttpClient client, HttpMethod method, string uri, HttpContent content, IEnumerable<KeyValuePair<string, string>> headers = null, JsonSerializerSettings settings = null)
+        {
+            using (var request = new HttpRequestMessage(method, uri) { Content = content })
+            {
+                if (headers != null)
+                    foreach (var header in headers)
+                        request.Headers.TryAddWithoutValidation(header.Key, header.Value);
+                using (var response = await client.SendAsync(request).ConfigureAwait(false))
+                {
+                    var text = response.Content == null ? null : await response.Content.ReadAsStringAsync().ConfigureAwait(false);
+                    if (!response.IsSuccessStatusCode)
+                        throw new HttpResponseException(response.StatusCode, text);
+                    return string.IsNullOrEmpty(text) ? default : JsonConvert.DeserializeObject<T>(text, settings);
+                }
+            }
+        }
+    }
+}

@@ -1,0 +1,8 @@
+using System;
+
+namespace IXRIRIX.Common.Graphics
+{
+    public interface IPen : IDisposable
+    {
+    }
+}

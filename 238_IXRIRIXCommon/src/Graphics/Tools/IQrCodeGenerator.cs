@@ -1,0 +1,7 @@
+namespace IXRIRIX.Common.Graphics.Tools
+{
+    public interface IQrCodeGenerator
+    {
+        RawImage GenerateQrCode(string text);
+    }
+}

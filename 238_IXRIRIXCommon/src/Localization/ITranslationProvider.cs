@@ -1,0 +1,7 @@
+namespace IXRIRIX.Common.Localization
+{
+    public interface ITranslationProvider
+    {
+        ITranslation GetTranslator(Language lang, TranslatorKind translatorKind);
+    }
+}

@@ -1,0 +1,8 @@
+namespace IXRIRIX.Common.Localization
+{
+    public enum TranslatorKind
+    {
+        Default = 0,
+        Location = 1
+    }
+}

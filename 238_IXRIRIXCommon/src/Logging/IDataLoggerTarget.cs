@@ -1,0 +1,7 @@
+namespace IXRIRIX.Common.Logging
+{
+    public interface IDataLoggerTarget
+    {
+        void ProcessDataLogEntry(DataLogEntry e);
+    }
+}

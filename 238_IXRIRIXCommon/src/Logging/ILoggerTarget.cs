@@ -1,0 +1,8 @@
+namespace IXRIRIX.Common.Logging
+{
+    public interface ILoggerTarget
+    {
+        void ProcessLogEntry(LogEntry e);
+        void Flush();
+    }
+}

@@ -1,0 +1,9 @@
+using System;
+
+namespace IXRIRIX.Common.Networking
+{
+    public interface ISocketIoFactory
+    {
+        ISocketIoClient CreateClient(Uri uri, SocketIoParams options);
+    }
+}

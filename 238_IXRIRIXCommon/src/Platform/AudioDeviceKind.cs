@@ -1,0 +1,8 @@
+namespace IXRIRIX.Common.Platform
+{
+    public enum AudioDeviceKind
+    {
+        Input,
+        Output
+    }
+}

@@ -1,0 +1,9 @@
+using System.Collections.Generic;
+
+namespace IXRIRIX.Common.Platform
+{
+    public interface INetworkCapability : ICapability
+    {
+        IEnumerable<NetworkInterface> EnumerateNetworkInterfaces();
+    }
+}

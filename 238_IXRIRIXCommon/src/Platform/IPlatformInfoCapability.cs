@@ -1,0 +1,11 @@
+using System.Threading.Tasks;
+
+namespace IXRIRIX.Common.Platform
+{
+    public interface IPlatformInfoCapability : ICapability
+    {
+        Task<string> GetMyPhoneNumber();
+
+        ScreenInfo GetScreenInfo();
+    }
+}

@@ -1,0 +1,9 @@
+namespace IXRIRIX.Common.Platform
+{
+    public interface ISound
+    {
+        void Play(bool loop);
+
+        void Stop();
+    }
+}

@@ -1,0 +1,40 @@
+namespace IXRIRIX.Common.Presentation
+{
+    // Pages of the configuration view; menu items name them by string, so None marks an unknown name.
+    public enum ConfigFragmentType
+    {
+        None,
+        Separator,
+        Language,
+        CallToolbar,
+        Analytics,
+        Update,
+        Logging,
+        NewIntegration,
+        Addin,
+        Logo,
+        Crms,
+        CrmAddin,
+        Actions,
+        AppBar,
+        AssistedDialing,
+        AudioCodecs,
+        AudioDevices,
+        AudioProcessing,
+        Anp,
+        AutoNumberPresentation,
+        LicensingInfo,
+        PoliciesInfo,
+        Teams,
+        Webex,
+        DeviceSelector,
+        DeviceStatus,
+        Versions,
+        Owner,
+        PermanentContacts,
+        PreviewBar,
+        OffhookDialing,
+        Api,
+        Security
+    }
+}
