@@ -33,7 +33,7 @@ namespace CrmAddin.Mock
             var @return = new System.Collections.Generic.List<CursorOperation>();
             foreach (var r in batch)
             {
-                @return.Add(new CursorOperation(IXRIRIX.Common.CursorOperationType.AddOrUpdate, r));
+                @return.Add(new CursorOperation(IXRIRIX.Common.CursorOperationType.Added, r));
                 // Advances only per record actually taken, so a short last page ends exactly at
                 // Length.
                 _cursor++;

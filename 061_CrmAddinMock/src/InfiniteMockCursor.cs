@@ -22,7 +22,7 @@ namespace CrmAddin.Mock
             // Paces the stream at one record per 100 ms. Cancelling ct makes the delay throw
             // instead of returning a record.
             await Task.Delay(100, ct);
-            return new[] { new CursorOperation(IXRIRIX.Common.CursorOperationType.AddOrUpdate, CreateRecord()) };
+            return new[] { new CursorOperation(IXRIRIX.Common.CursorOperationType.Added, CreateRecord()) };
         }
 
         /// <summary>

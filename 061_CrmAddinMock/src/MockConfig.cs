@@ -3,7 +3,7 @@ using System;
 using System.Linq;
 using System.Threading.Tasks;
 using IXRIRIX.Common.CrmAddin;
-using IXRIRIX.Common.Log;
+using IXRIRIX.Common.Logging;
 
 namespace CrmAddin.Mock
 {

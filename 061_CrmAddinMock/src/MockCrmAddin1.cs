@@ -36,9 +36,9 @@ namespace CrmAddin.Mock
 
         public MockCrmAddin1(string id) : base(id)
         {
-            _relatedEmails  = new RelatedDataRecordType(this, "#Mock_Emails", "Emails", RelatedDataKind.Website);
-            _relatedOrders  = new RelatedDataRecordType(this, "#Mock_Orders", "Orders", RelatedDataKind.Website);
-            _relatedTickets = new RelatedDataRecordType(this, "#Mock_Tickets", "Tickets", RelatedDataKind.Website);
+            _relatedEmails  = new RelatedDataRecordType(this, "#Mock_Emails", "Emails", RelatedDataKind.Child);
+            _relatedOrders  = new RelatedDataRecordType(this, "#Mock_Orders", "Orders", RelatedDataKind.Child);
+            _relatedTickets = new RelatedDataRecordType(this, "#Mock_Tickets", "Tickets", RelatedDataKind.Child);
 
             // The first record type is the contact type that every fixed record and related list
             // uses. The "MockCase" type takes no related types.
@@ -49,7 +49,7 @@ namespace CrmAddin.Mock
                     _relatedEmails,
                     _relatedTickets,
                     _relatedOrders,
-                    new RelatedDataRecordType(this, "#Mock_Id1", "Mock 1 Contacts", RelatedDataKind.Appointment)
+                    new RelatedDataRecordType(this, "#Mock_Id1", "Mock 1 Contacts", RelatedDataKind.Activity)
                 }, true),
                 new AddressBookRecordType(this, "MockCase", "Case", true, true, null, false)
             };
@@ -250,7 +250,7 @@ namespace CrmAddin.Mock
             _appointments = new[]
             {
                 new AppointmentRecord(this, "201") { Start = now, End = now.AddHours(8),          Subject = "Eight hours long",         Availability = AvailabilityState.Busy },
-                new AppointmentRecord(this, "202") { Start = now.AddDays(1).Date, End = now.AddDays(2).Date, Subject = "Tomorrow's appointment", Availability = AvailabilityState.OutOfOffice },
+                new AppointmentRecord(this, "202") { Start = now.AddDays(1).Date, End = now.AddDays(2).Date, Subject = "Tomorrow's appointment", Availability = AvailabilityState.Away },
                 new AppointmentRecord(this, "203") { Start = now.AddDays(7),      End = now.AddDays(7).AddHours(1),  Subject = "Short meeting next week", Availability = AvailabilityState.WorkingElsewhere },
             };
         }
@@ -334,7 +334,7 @@ namespace CrmAddin.Mock
             if (addinRecord == null)
                 return new []
                 {
-                    new AddinAction(null, "CreateTicketOrSomething", AddinActionKind.Deceleration) { DisplayText = "Create a ticket", ImageSet = ImageSet.FromResourcesOfCallingAssembly("MockCrmAddinAction2")}
+                    new AddinAction(null, "CreateTicketOrSomething", AddinActionKind.Default) { DisplayText = "Create a ticket", ImageSet = ImageSet.FromResourcesOfCallingAssembly("MockCrmAddinAction2")}
                 };
 
             // Any record that is not an address-book or related-data record, such as an
@@ -342,13 +342,13 @@ namespace CrmAddin.Mock
             if (addinRecord is AddressBookRecord)
                 return new[]
                 {
-                    new AddinAction(addinRecord, "ShowRecord", AddinActionKind.View, "http://httpbin.org/anything/" + (addinRecord.Id ?? "X")) { DisplayText = "Show Contact", ImageSet = ImageSet.FromResourcesOfCallingAssembly("MockCrmAddin1") }
+                    new AddinAction(addinRecord, "ShowRecord", AddinActionKind.Default, "http://httpbin.org/anything/" + (addinRecord.Id ?? "X")) { DisplayText = "Show Contact", ImageSet = ImageSet.FromResourcesOfCallingAssembly("MockCrmAddin1") }
                 };
 
             if (addinRecord is RelatedDataRecord r)
                 return new[]
                 {
-                    new AddinAction(addinRecord, "ShowRecord", AddinActionKind.View, "http://httpbin.org/anything/" + (addinRecord.Id ?? "X")) { DisplayText = $"Show {r.Type.Name}", ImageSet = r.Icon }
+                    new AddinAction(addinRecord, "ShowRecord", AddinActionKind.Default, "http://httpbin.org/anything/" + (addinRecord.Id ?? "X")) { DisplayText = $"Show {r.Type.Name}", ImageSet = r.Icon }
                 };
 
             return Array.Empty<AddinAction>();
@@ -392,7 +392,7 @@ namespace CrmAddin.Mock
                     new AddressBookField(AddressBookFieldDescriptor.Notes.ButWithName("Description"), null),
                     new AddressBookField(AddressBookFieldDescriptor.Phone, null),
                     new AddressBookField(AddressBookFieldDescriptor.Email, null),
-                    new AddressBookField(new AddressBookFieldDescriptor("Priority", FieldType.Picklist, FieldWellKnownName.None, "Priority", int.MaxValue), null),
+                    new AddressBookField(new AddressBookFieldDescriptor("Priority", FieldType.Text, FieldWellKnownName.Custom, "Priority", int.MaxValue), null),
                     new AddressBookField(AddressBookFieldDescriptor.ContactType.ButWithName("Problem Type"), null),
                 });
 

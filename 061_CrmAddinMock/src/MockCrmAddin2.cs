@@ -163,7 +163,7 @@ namespace CrmAddin.Mock
             Logger.Trace($"{nameof(addinRecord)}: {addinRecord}");
             return new[]
                        {
-                           new AddinAction(addinRecord, "ShowRecord", AddinActionKind.Info)
+                           new AddinAction(addinRecord, "ShowRecord", AddinActionKind.Default)
                                {
                                    // Only one action is offered, whatever record is passed in.
                                    DisplayText = $"Show Contact",

@@ -129,11 +129,11 @@ namespace IXRIRIX.Common.CrmAddin.Persistence
 
                     foreach (var item in items)
                     {
-                        if (item.Key == CursorOperationType.UpdateCache || item.Key == CursorOperationType.AddToCache)
+                        if (item.Key == CursorOperationType.Changed || item.Key == CursorOperationType.Added)
                         {
                             db.Update(CacheEntity.FromCacheItem(item.Value));
                         }
-                        else if (item.Key == CursorOperationType.RemoveFromCache)
+                        else if (item.Key == CursorOperationType.Deleted)
                         {
                             db.Delete(item.Value.Id);
                         }else

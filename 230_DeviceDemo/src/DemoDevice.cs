@@ -46,7 +46,7 @@ namespace Device.Demo
         /// </summary>
         private static readonly HookState[] PossiblePeersHookStates =
         {
-            HookState.Idle,
+            HookState.OnHook,
             HookState.Busy,
             HookState.DoNotDisturb
         };
@@ -57,7 +57,7 @@ namespace Device.Demo
             set
             {
                 // Going offline also drops every call, so no call outlives the offline state.
-                _telephonyFeature.HookState = value ? HookState.Idle : HookState.Offline;
+                _telephonyFeature.HookState = value ? HookState.OnHook : HookState.Offline;
                 
                 if (!value)
                     _telephonyFeature.CallHub.ClearCalls();
@@ -113,7 +113,7 @@ namespace Device.Demo
             // back empty.
             await _peerFeature.PopulatePeers();
 
-            ReadyState(true, HookState.Idle);
+            ReadyState(true, HookState.OnHook);
 
             _timer.Enabled = true;
 

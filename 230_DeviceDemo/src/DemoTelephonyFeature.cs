@@ -30,9 +30,9 @@ namespace Device.Demo
             });
 
             var id = DemoDevice.NewId();
-            var call = CallHub.UpdateCall(new CallUpdateInfo(id, CallState.Setup)
+            var call = CallHub.UpdateCall(new CallUpdateInfo(id, CallState.Dialtone)
             {
-                Direction = CallDirection.Outbound,
+                Direction = CallDirection.Outgoing,
                 IsCallerOwner = true
             });
 
@@ -42,10 +42,10 @@ namespace Device.Demo
             {
                 await Task.Delay(1000);
                 
-                CallHub.UpdateCall(new CallUpdateInfo(id, CallState.Calling)
+                CallHub.UpdateCall(new CallUpdateInfo(id, CallState.Dialing)
                 {
                     Called = _parent.CreateContact(new ContactInfo(destination.DialString))
-                }, UpdateCallAction.RemoveNonPersistant);
+                }, UpdateCallAction.IgnoreIfNotExists);
                 
                 
                 await Task.Delay(2000);
@@ -53,12 +53,12 @@ namespace Device.Demo
                 // Dialling the owner's own internal number is shown as Alerting with the normal
                 // sound; any other number rings back.
                 var intSimCall = destination.DialString == Device.OwnerContactInt?.DialString;
-                var cs = intSimCall ? CallState.Alerting : CallState.Ringing;
+                var cs = intSimCall ? CallState.Ringback : CallState.Ringing;
                 
                 CallHub.UpdateCall(new CallUpdateInfo(id, cs)
                 {
-                    Sound = intSimCall ? Sounds.Normal : Sounds.RingBack
-                }, UpdateCallAction.RemoveNonPersistant);
+                    Sound = intSimCall ? Sounds.None : Sounds.Ringback
+                }, UpdateCallAction.IgnoreIfNotExists);
             }
 
             // Not awaited, so the Setup call is returned at once and any exception inside Proc is
@@ -74,9 +74,9 @@ namespace Device.Demo
             
             // The feature call is created, connected and removed at once, so it lands straight in
             // history.
-            var call = CallHub.UpdateCall(new CallUpdateInfo(id, CallState.Calling)
+            var call = CallHub.UpdateCall(new CallUpdateInfo(id, CallState.Dialing)
             {
-                Direction = CallDirection.Outbound,
+                Direction = CallDirection.Outgoing,
                 IsCallerOwner = true,
                 Called = _parent.CreateContact(new ContactInfo(destination.DialString)),
             });
@@ -105,18 +105,18 @@ namespace Device.Demo
             };
             
             // Set to Calling first, then to Conference, so the hub sees a change of state.
-            CallHub.UpdateCall(new CallUpdateInfo(callId, CallState.Calling)
+            CallHub.UpdateCall(new CallUpdateInfo(callId, CallState.Dialing)
             {
                 Participants = participants.ToArray(),
                 Called = called,
-                Direction = CallDirection.Conference,
+                Direction = CallDirection.Meeting,
             });
 
-            return CallHub.UpdateCall(new CallUpdateInfo(callId, CallState.Conference)
+            return CallHub.UpdateCall(new CallUpdateInfo(callId, CallState.Conferenced)
             {
                 Participants = participants.ToArray(),
                 Called = called,
-                Direction = CallDirection.Conference,
+                Direction = CallDirection.Meeting,
             });
         }
 
@@ -131,31 +131,31 @@ namespace Device.Demo
             
             // Three updates on the same id add three endpoints one after another, so the call ends
             // up with all of them.
-            CallHub.UpdateCall(new CallUpdateInfo(id, CallState.Legacy)
+            CallHub.UpdateCall(new CallUpdateInfo(id, CallState.Ringing)
             {
-                Direction = CallDirection.Inbound,
+                Direction = CallDirection.Incoming,
                 Caller = caller,
                 Called = called,
                 EndpointAdd = $"sip:1007@galnotec",
-                Sound = withInComingCalls ? Sounds.CallWaiting : Sounds.Ring
+                Sound = withInComingCalls ? Sounds.Waiting : Sounds.Ringing
             });
             
-            CallHub.UpdateCall(new CallUpdateInfo(id, CallState.Legacy)
+            CallHub.UpdateCall(new CallUpdateInfo(id, CallState.Ringing)
             {
-                Direction = CallDirection.Inbound,
+                Direction = CallDirection.Incoming,
                 Caller = caller,
                 Called = called,
                 EndpointAdd = $"sip:1023n@galnotec",
-                Sound = withInComingCalls ? Sounds.CallWaiting : Sounds.Ring
+                Sound = withInComingCalls ? Sounds.Waiting : Sounds.Ringing
             });
             
-            return CallHub.UpdateCall(new CallUpdateInfo(id, CallState.Legacy)
+            return CallHub.UpdateCall(new CallUpdateInfo(id, CallState.Ringing)
             {
-                Direction = CallDirection.Inbound,
+                Direction = CallDirection.Incoming,
                 Caller = caller,
                 Called = called,
                 EndpointAdd = $"sip:1007n@galnotec",
-                Sound = withInComingCalls ? Sounds.CallWaiting : Sounds.Ring
+                Sound = withInComingCalls ? Sounds.Waiting : Sounds.Ringing
             });
         }
 
@@ -253,7 +253,7 @@ namespace Device.Demo
         {
             // The active leg is removed and the held one becomes the conference.
             CallHub.RemoveCallByHostId(call.HostId, true);
-            CallHub.UpdateCall(new CallUpdateInfo(heldcall.HostId, CallState.Conference));
+            CallHub.UpdateCall(new CallUpdateInfo(heldcall.HostId, CallState.Conferenced));
             
             return Task.CompletedTask;
         }
@@ -263,7 +263,7 @@ namespace Device.Demo
         {
             // The current call is marked Consulting before the consult call is dialled, and the
             // dial holds any Connected calls.
-            CallHub.UpdateCall(new CallUpdateInfo(call.HostId, CallState.Consulting));
+            CallHub.UpdateCall(new CallUpdateInfo(call.HostId, CallState.HeldXfer));
             
             return InnerMakeCallAsync(destination, null);
         }

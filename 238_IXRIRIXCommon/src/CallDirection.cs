@@ -6,6 +6,7 @@ namespace IXRIRIX.Common
         Unknown,
         Incoming,
         Outgoing,
-        Internal
+        Internal,
+        Meeting
     }
 }

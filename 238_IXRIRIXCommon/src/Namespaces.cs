@@ -9,6 +9,7 @@ namespace IXRIRIX.Common.Collections { }
 namespace IXRIRIX.Common.Communication { }
 namespace IXRIRIX.Common.Composition { }
 namespace IXRIRIX.Common.Conference { }
+namespace IXRIRIX.Common.Config { }
 namespace IXRIRIX.Common.Consts { }
 namespace IXRIRIX.Common.Contracts { }
 namespace IXRIRIX.Common.Convenience { }
@@ -32,6 +33,7 @@ namespace IXRIRIX.Common.Graphics.Enums { }
 namespace IXRIRIX.Common.Graphics.Extensions { }
 namespace IXRIRIX.Common.Graphics.ImageProcessing.ImageProviders.UCresource { }
 namespace IXRIRIX.Common.Graphics.UcBranding { }
+namespace IXRIRIX.Common.Graphics.Utils { }
 namespace IXRIRIX.Common.HTTPServer { }
 namespace IXRIRIX.Common.Http { }
 namespace IXRIRIX.Common.Infrastructure { }

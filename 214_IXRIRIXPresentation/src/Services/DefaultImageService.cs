@@ -433,10 +433,10 @@ namespace IXRIRIX.Presentation.Services
 
         private readonly Dictionary<CallHistoryDirection, String> _chDirectionImages = new Dictionary<CallHistoryDirection, String>()
         {
-            { CallHistoryDirection.In, "CallHistoryDirectionInImage" },
+            { CallHistoryDirection.Inbound, "CallHistoryDirectionInImage" },
             { CallHistoryDirection.Missed, "CallHistoryDirectionMissedImage" },
             { CallHistoryDirection.NoAnsAnyDevice, "CallHistoryDirectionNoAnsImage" },
-            { CallHistoryDirection.Out, "CallHistoryDirectionOutImage" }
+            { CallHistoryDirection.Outbound, "CallHistoryDirectionOutImage" }
         };
     }
 }

@@ -167,11 +167,11 @@ namespace Device.Demo.ViewModels
 				// marker between the two numbers.
 				var arrow = "?";
 
-				if (this.Call.Direction == WC.CallDirection.In)
+				if (this.Call.Direction == WC.CallDirection.Incoming)
 				{
 					arrow = "<-";
 				}
-				else if (this.Call.Direction == WC.CallDirection.Out)
+				else if (this.Call.Direction == WC.CallDirection.Outgoing)
 				{
 					arrow = "->";
 				}

@@ -100,7 +100,8 @@ namespace IXRIRIX.Common.CrmAddin {
         Busy,
         Available,
         Away,
-        Tentative
+        Tentative,
+        WorkingElsewhere
     }
 
     /// <summary>

@@ -63,7 +63,7 @@ namespace IXRIRIX.Common.CrmAddin
         public event EventHandler<TreeNodeEventArgs> NodeRemoved;
         public event EventHandler NodesCleared;
 
-        public TreeNode AddOrReplaceNode(string path, object value, bool selected = false)
+        public TreeNode AddOrReplaceNode(string path, object value = null, bool selected = false)
         {
             var node = new TreeNode(path, value, selected);
             lock (_nodes)

@@ -5,6 +5,15 @@ namespace IXRIRIX.Common.Extensions
 {
     public static class StreamExtensions
     {
+        public static byte[] ReadFully(this Stream stream)
+        {
+            using (var memoryStream = new MemoryStream())
+            {
+                stream.CopyTo(memoryStream);
+                return memoryStream.ToArray();
+            }
+        }
+
         // Reads the stream to its end, chunk bytes at a time (a request body, a downloaded photo).
         public static async Task<byte[]> ReadFullyAsync(this Stream stream, int chunk = 1024)
         {

@@ -33,7 +33,7 @@ namespace IXRIRIX.Common.Graphics
 
         public IImage CreateImage() => GraphicsEngine.Default.CreateImage(this);
 
-        private static string DetectMimeType(byte[] b)
+        internal static string DetectMimeType(byte[] b)
         {
             bool StartsWith(params byte[] sig)
             {

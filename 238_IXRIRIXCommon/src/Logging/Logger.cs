@@ -54,7 +54,7 @@ namespace IXRIRIX.Common.Logging
         public static void Debug(string message, [CallerMemberName] string memberName = "", [CallerFilePath] string source = "", [CallerLineNumber] int lineNumber = 0)
             => Write(message, LogLevel.Debug, memberName, source, lineNumber);
 
-        public static void Info(string message, [CallerMemberName] string memberName = "", [CallerFilePath] string source = "", [CallerLineNumber] int lineNumber = 0)
+        public static void Info(string message = "", [CallerMemberName] string memberName = "", [CallerFilePath] string source = "", [CallerLineNumber] int lineNumber = 0)
             => Write(message, LogLevel.Info, memberName, source, lineNumber);
 
         public static void Warning(string message, [CallerMemberName] string memberName = "", [CallerFilePath] string source = "", [CallerLineNumber] int lineNumber = 0)

@@ -1,6 +1,7 @@
 using System.Collections.Generic;
 using System.ComponentModel;
 using System.Runtime.CompilerServices;
+using IXRIRIX.Common.Extensions;
 
 namespace IXRIRIX.Common.Presentation
 {
@@ -8,8 +9,23 @@ namespace IXRIRIX.Common.Presentation
     {
         public event PropertyChangedEventHandler PropertyChanged;
 
+        public string Id { get; set; }
+
+        // Short numeric key of Id, used where views address items by number.
+        public uint QuickId => (Id ?? string.Empty).ToQuickId();
+
+        public object Tag { get; set; }
+
+        // While false, changes are stored without raising PropertyChanged.
+        public bool RaisePropertyChanged { get; set; } = true;
+
         protected virtual void OnPropertyChanged([CallerMemberName] string propertyName = null)
         {
+            if (!RaisePropertyChanged)
+            {
+                return;
+            }
+
             PropertyChanged?.Invoke(this, new PropertyChangedEventArgs(propertyName));
         }
 

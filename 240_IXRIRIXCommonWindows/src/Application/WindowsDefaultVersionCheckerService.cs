@@ -31,7 +31,7 @@ namespace IXRIRIX.Common.Windows.Application
 
 					using( UpdateForm f = new UpdateForm( version ) )
 					{
-						f.Install += delegate (object sender, EventArgs args)
+						f.Install += delegate (object sender, System.EventArgs args)
 							{
 								try
 								{
@@ -46,7 +46,7 @@ namespace IXRIRIX.Common.Windows.Application
 
 						f.CancelDownload += delegate { downloadCt?.Cancel(); };
 
-						f.Download += async delegate (object sender, EventArgs args)
+						f.Download += async delegate (object sender, System.EventArgs args)
 							{
 								Exception ex = null;
 
@@ -83,7 +83,7 @@ namespace IXRIRIX.Common.Windows.Application
 								}
 							};
 
-						if( f.ShowDialog() == DialogResult.Cancel )
+						if( f.ShowDialog() == System.Windows.Forms.DialogResult.Cancel )
 						{
 							downloadCt?.Cancel();
 							return false;
@@ -131,7 +131,7 @@ namespace IXRIRIX.Common.Windows.Application
 
 					if( f != null )
 					{
-						f.DialogResult = DialogResult.OK;
+						f.DialogResult = System.Windows.Forms.DialogResult.OK;
 						f.ForceClose();
 					}
 

@@ -50,7 +50,7 @@ namespace IXRIRIX.Common.Windows.Components
 		{
 			_unhoverImages[control] = value;
 			if (!control.ClientRectangle.Contains(control.PointToClient(Control.MousePosition)))
-				ControlOnMouseLeave(control, EventArgs.Empty);
+				ControlOnMouseLeave(control, System.EventArgs.Empty);
 		}
 
 		public void SetHoverImage(Control control, Image value)
@@ -70,16 +70,16 @@ namespace IXRIRIX.Common.Windows.Components
 			control.MouseEnter += ControlOnMouseEnter;
 			control.MouseLeave += ControlOnMouseLeave;
 			if (control.ClientRectangle.Contains(control.PointToClient(Control.MousePosition)))
-				ControlOnMouseEnter(control, EventArgs.Empty);
+				ControlOnMouseEnter(control, System.EventArgs.Empty);
 		}
 
-		private void ControlOnMouseLeave(object sender, EventArgs e)
+		private void ControlOnMouseLeave(object sender, System.EventArgs e)
 		{
 			var control = (Control)sender;
 			SetImage(control, GetUnhoverImage(control));
 		}
 
-		private void ControlOnMouseEnter(object sender, EventArgs e)
+		private void ControlOnMouseEnter(object sender, System.EventArgs e)
 		{
 			var control = (Control)sender;
 			SetImage(control, GetHoverImage(control));

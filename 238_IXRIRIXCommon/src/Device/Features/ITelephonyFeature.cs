@@ -25,7 +25,7 @@ namespace IXRIRIX.Common.Device.Features
 
         Call CreateCall(CallUpdateInfo info);
         Call GetCallById(string id);
-        Task<Call> MakeCall(PreparedNumber destination, DialingEndpoint dialingEndpoint, string origin = null);
+        Task<Call> MakeCall(PreparedNumber destination, DialingEndpoint dialingEndpoint = null, string origin = null);
         Task<Call> FeatureCall(PreparedNumber destination, DialingEndpoint dialingEndpoint);
         Task<Call> PickupCall(PreparedNumber destination, DialingEndpoint dialingEndpoint);
         Task Answer(Call call, DialingEndpoint dialingEndpoint);

@@ -77,7 +77,7 @@ namespace IXRIRIX.Common.Device.Features
         /// While a call is connected, a new call becomes a consult call instead: the first
         /// connected call is held and marked HeldXfer before dialing.
         /// </summary>
-        public Task<Call> MakeCall(PreparedNumber destination, DialingEndpoint dialingEndpoint, string origin = null)
+        public Task<Call> MakeCall(PreparedNumber destination, DialingEndpoint dialingEndpoint = null, string origin = null)
         {
             var call = Calls.FirstOrDefault(f => f.CallState == CallState.Connected);
 
