@@ -312,7 +312,7 @@ namespace IXRIRIX.Domain
         public HashSet<DeviceType> AvailabilityDevices => UcEnvironment.GetDevices("PeersAvailabilityDevicesStringArray").ToSet();
         public HashSet<DeviceType> ProfilePeerDevices => UcEnvironment.GetDevices("PeersProfileDevicesStringArray").ToSet();
         public HashSet<DeviceType> FetchPeerDevices => UcEnvironment.GetDevices("PeersFetchPeerDevicesStringArray").ToSet();
-        public HashSet<DeviceType> MonitorPeerDevices => UcEnvironment.GetDevices(IXRIRIX.Common.Consts.Branding.Peers.MonitorPeerDevices).ToSet();
+        public HashSet<DeviceType> MonitorPeerDevices => UcEnvironment.GetDevices("PeersMonitorPeerDevicesStringArray").ToSet();
 
         public bool IsLargeMode
         {
@@ -592,7 +592,7 @@ namespace IXRIRIX.Domain
             return Task.CompletedTask;
         }
 
-        public Task UnmonitorAll(UnmonitorKind unmonitorKind = UnmonitorKind.Implicit)
+        public Task UnmonitorAll(UnmonitorKind unmonitorKind = UnmonitorKind.Soft)
         {
             return Task.WhenAll(MonitorPeerFeatures.Select(s => TaskUtils.WaitSilent(() => s.Device.IsReady
                                                                                          ? s.UnmonitorAll(unmonitorKind)
@@ -605,7 +605,7 @@ namespace IXRIRIX.Domain
         /// <param name="p">The p.</param>
         /// <param name="unmonitorKind"></param>
         /// <returns>Task.</returns>
-        public Task Unmonitor(PeerHubPeerModel p, UnmonitorKind unmonitorKind = UnmonitorKind.Implicit)
+        public Task Unmonitor(PeerHubPeerModel p, UnmonitorKind unmonitorKind = UnmonitorKind.Soft)
         {
             return Task.WhenAll(MonitorPeerFeatures.Select(async s =>
                                                        {

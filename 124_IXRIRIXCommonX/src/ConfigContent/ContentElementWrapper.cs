@@ -49,7 +49,7 @@ namespace IXRIRIX.Common.X.ConfigContent
             Element = e;
         }
 
-        public class FieldMapChangedEventArgs : EventArgs
+        public class FieldMapChangedEventArgs : System.EventArgs
         {
             public FieldMapItem[] Items { get; }
             public FieldMapChangedEventArgs (FieldMapItem[] items)
@@ -57,7 +57,7 @@ namespace IXRIRIX.Common.X.ConfigContent
                 Items = items;
             }
         }
-        public class GridSelectionEventArgs : EventArgs
+        public class GridSelectionEventArgs : System.EventArgs
         {
             public GridSelectionEventArgs (string[] selectedRows) => SelectedRows = selectedRows;
             public string[] SelectedRows { get; }
@@ -75,7 +75,7 @@ namespace IXRIRIX.Common.X.ConfigContent
             public RowEditEventArgs (string value) : base (value) { }
         }
 
-        public class StringValueEventArgs : EventArgs
+        public class StringValueEventArgs : System.EventArgs
         {
             public StringValueEventArgs (string value) => Value = value;
             public string Value { get; }
@@ -83,7 +83,7 @@ namespace IXRIRIX.Common.X.ConfigContent
             public string DataId { get; set; }
         }
 
-        public class BoolValueEventArgs : EventArgs
+        public class BoolValueEventArgs : System.EventArgs
         {
             public BoolValueEventArgs (bool value) => Value = value;
             public static BoolValueEventArgs FromPayload(JToken p) =>  new ContentElementWrapper.BoolValueEventArgs (p.Value<bool> ("value")) { DataId = p.Value<string> ("dataId") };
@@ -146,7 +146,7 @@ namespace IXRIRIX.Common.X.ConfigContent
                 switch (evt.ToLower())
                 {
                 case "guessbuttonclicked":
-                    GuessButtonClick?.Invoke (this, EventArgs.Empty);
+                    GuessButtonClick?.Invoke (this, System.EventArgs.Empty);
                     return true;
                 case "treeviewnodetoggle":
                     TreeNodeExpanded?.Invoke(this, BoolValueEventArgs.FromPayload(e.Payload));
@@ -165,7 +165,7 @@ namespace IXRIRIX.Common.X.ConfigContent
                     Toggle?.Invoke (this, ev);
                     return true;
                 case "button":
-                    ButtonClick?.Invoke (this, EventArgs.Empty);
+                    ButtonClick?.Invoke (this, System.EventArgs.Empty);
                     return true;
                 case "combobox":
                 case "selectbox":

@@ -14,8 +14,8 @@ namespace IXRIRIX.Common.X.Extensions
         public static Size AdjustToWorkingArea(this Size sz, float k = 0.8f)
         {
             // Falls back to the first screen when none is marked primary.
-            var platform = Platform.Current.Screens.FirstOrDefault(f => f.IsPrimary) ??
-                           Platform.Current.Screens.FirstOrDefault();
+            var platform = MyWebWindow.Native.Platform.Current.Screens.FirstOrDefault(f => f.IsPrimary) ??
+                           MyWebWindow.Native.Platform.Current.Screens.FirstOrDefault();
 
             var sizeF = sz.ScalingAware();
             

@@ -85,7 +85,7 @@ namespace IXRIRIX.Common.X.Misc
 		[Callback("cancel")]
 		private void OnCancel()
 		{
-			CancelDownload?.Invoke(this, EventArgs.Empty);
+			CancelDownload?.Invoke(this, System.EventArgs.Empty);
 		}
 
 		[Callback("ignore")]
@@ -99,14 +99,14 @@ namespace IXRIRIX.Common.X.Misc
 		private void OnInstall()
 		{
 			Analyst.Current.TrackEvent("Pun.Install");
-			Install?.Invoke(this, EventArgs.Empty);
+			Install?.Invoke(this, System.EventArgs.Empty);
 		}
 
 		[Callback("download")]
 		private void OnDownload()
 		{
 			Analyst.Current.TrackEvent("Pun.Download");
-			Download?.Invoke(this, EventArgs.Empty);
+			Download?.Invoke(this, System.EventArgs.Empty);
 		}
 
 		protected override void OnLoaded(JavaScriptEventEventArgs e)
@@ -123,21 +123,21 @@ namespace IXRIRIX.Common.X.Misc
 			string prompt = _version.PromptPhrase;
 			switch (_version.UpdateAction)
 			{
-				case VersionUpdateAction.Suggest:
+				case VersionUpdateAction.Optional:
 					srcImg = "green_update.png";
 					criticality = "optional";
 					break;
-				case VersionUpdateAction.Recommend:
+				case VersionUpdateAction.Recommended:
 					srcImg = "orange_update.png";
 					criticality = "recommended";
 					break;
-				case VersionUpdateAction.Force:
+				case VersionUpdateAction.Mandatory:
 					srcImg = "red_update.png"; 
 					criticality = "mandatory";
 					break;
 				// AutoUpdate looks like an optional update, but it shows the add-in description as
 				// the title, has no header, and installs automatically after the download.
-				case VersionUpdateAction.AutoUpdate:
+				case VersionUpdateAction.CrmDownload:
 					srcImg = "green_update.png";
 					criticality = "optional";
 					title = _version.CrmAddinDescription;

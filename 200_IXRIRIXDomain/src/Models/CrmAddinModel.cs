@@ -103,10 +103,10 @@ namespace IXRIRIX.Domain.Models
         public static CrmAddinModel Create(CrmAddinInfo info, string id = null, bool enabled = true, int priority = 0, string name = null,
         CrmAddinPersistence persitence = CrmAddinPersistence.NotPersistent,
         bool isCached = false, int cacheFreq = 60, CacheFrequencyUnit cacheFrequencyUnit = CacheFrequencyUnit.MinutesHourly,
-            bool createActivityOnCallEnd = false, bool showActivityOnCall = false, bool enableActivitiesOnInternalNumber = false, CrmActivityAutoPopOption autoPop = CrmActivityAutoPopOption.DoNotShow,
+            bool createActivityOnCallEnd = false, bool showActivityOnCall = false, bool enableActivitiesOnInternalNumber = false, CrmActivityAutoPopOption autoPop = CrmActivityAutoPopOption.Never,
             bool relatedDataEnabled = false,
             Exception error = null,
-            OsabKind osabKind = OsabKind.None
+            OsabKind osabKind = OsabKind.NotAnOsab
             )
         {
             // Cached is true only when the connector supports cursors; a connector that also

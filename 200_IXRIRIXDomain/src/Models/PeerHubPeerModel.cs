@@ -3,7 +3,7 @@ using System.Collections.Generic;
 using System.Linq;
 using Newtonsoft.Json;
 using IXRIRIX.Common.Contacts;
-using IXRIRIX.Common.CrmAddin;
+using IXRIRIX.Common.Core;
 using IXRIRIX.Common.Device;
 using IXRIRIX.Common.Device.Features;
 using IXRIRIX.Common.Extensions;

@@ -55,6 +55,9 @@ namespace IXRIRIX.Domain.Models
         /// Rebuilds a PhoneNumber by resolving the stored ids through AreaProvider.Default, so the
         /// result depends on what that provider currently knows.
         /// </summary>
+        [Newtonsoft.Json.JsonIgnore]
+        public string DialString => ToPhoneNumber().DialString;
+
         public PhoneNumber ToPhoneNumber()
         {
             var a = AreaId.HasValue ? AreaProvider.Default.FindAreaById(AreaId.Value) : null;

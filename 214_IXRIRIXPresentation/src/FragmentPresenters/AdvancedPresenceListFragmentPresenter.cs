@@ -82,7 +82,7 @@ namespace IXRIRIX.Presentation.FragmentPresenters
             Session.DeviceHub.ReadyChanged -= DeviceHub_ReadyChanged;
         }
 
-        private void FragmentOnCallCenterViewChanged(object sender, EventArgs e)
+        private void FragmentOnCallCenterViewChanged(object sender, System.EventArgs e)
         {
             Preferences.Default.SetString("Presence.IsCallCenterView",
                 Fragment.IsCallCenterView.ToString());
@@ -167,7 +167,7 @@ namespace IXRIRIX.Presentation.FragmentPresenters
 
         private bool IsGroupingEnabledInBranding => AvailableGroupByFromBranding.Any();
 
-        private void PeerManagerOnLargeModeChanged(object sender, EventArgs e)
+        private void PeerManagerOnLargeModeChanged(object sender, System.EventArgs e)
         {
             OnFragment(f =>
             {
@@ -191,7 +191,7 @@ namespace IXRIRIX.Presentation.FragmentPresenters
             });
         }
 
-        private void FavouritesManagerOnFavouritesChanged(object sender, EventArgs e)
+        private void FavouritesManagerOnFavouritesChanged(object sender, System.EventArgs e)
         {
             OnFragment(fragment => OnPeersChanged(fragment));
         }
@@ -240,24 +240,24 @@ namespace IXRIRIX.Presentation.FragmentPresenters
             }
         }
 
-        private void FragmentOnExpandedGroupsChanged(object sender, EventArgs e)
+        private void FragmentOnExpandedGroupsChanged(object sender, System.EventArgs e)
         {
             Preferences.Default.SetString("Presence.ExpandedGroups",
                 Fragment.ExpandedGroups.ToStringArray());
         }
 
-        private void FragmentOnSearchTextChanged(object sender, EventArgs e)
+        private void FragmentOnSearchTextChanged(object sender, System.EventArgs e)
         {
             OnPeersChanged((IAdvancedPresenceListFragment)sender);
         }
 
-        private void FragmentOnSortByChanged(object sender, EventArgs e)
+        private void FragmentOnSortByChanged(object sender, System.EventArgs e)
         {
             Preferences.Default.SetString("Presence.SortBy",
                 Fragment.SortBy.ToString());
         }
 
-        private void FragmentOnGroupByChanged(object sender, EventArgs e)
+        private void FragmentOnGroupByChanged(object sender, System.EventArgs e)
         {
             Preferences.Default.SetString("Presence.GroupBy",
                 Fragment.GroupBy.ToString());
@@ -268,7 +268,7 @@ namespace IXRIRIX.Presentation.FragmentPresenters
             Fragment.ExpandedGroups = null;
         }
 
-        private void PeerManagerOnPeersChanged(object sender, EventArgs e)
+        private void PeerManagerOnPeersChanged(object sender, System.EventArgs e)
         {
             OnFragment(fragment => OnPeersChanged(fragment));
         }

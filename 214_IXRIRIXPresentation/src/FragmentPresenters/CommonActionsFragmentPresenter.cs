@@ -135,7 +135,7 @@ namespace IXRIRIX.Presentation.FragmentPresenters
 
 		private Task OnHelp(Presentation.EventArgs.FragmentActionEventArgs e)
 		{
-			if (!MiscUtils.TryOpenVelnoRelCallSettings(_session.UserProfile.VelnoRelPortalFqdn))
+			if (!Utils.MiscUtils.TryOpenVelnoRelCallSettings(_session.UserProfile.VelnoRelPortalFqdn))
 				throw new NotSupportedException();
 
 			return Task.CompletedTask;

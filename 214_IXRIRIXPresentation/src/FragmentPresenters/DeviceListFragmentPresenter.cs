@@ -13,7 +13,7 @@ using IXRIRIX.Common.Extensions;
 using IXRIRIX.Common.Logging;
 using IXRIRIX.Common.Misc;
 using IXRIRIX.Common.Presentation;
-using IXRIRIX.Common.Presentation.ViewModelWithLifecycle;
+using static IXRIRIX.Common.Presentation.ViewModelWithLifecycle;
 using IXRIRIX.Domain;
 using IXRIRIX.Domain.Managers;
 using IXRIRIX.Domain.Models;

@@ -39,7 +39,7 @@ namespace IXRIRIX.Presentation.FragmentPresenters
 			}
 		}
 
-		private void TelephonyCapabilityOnLastCallRequestChanged(object sender, EventArgs e)
+		private void TelephonyCapabilityOnLastCallRequestChanged(object sender, System.EventArgs e)
 		{
 			DoLastCallRequestAction();
 		}

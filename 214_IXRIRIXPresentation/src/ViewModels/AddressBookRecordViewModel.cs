@@ -76,7 +76,7 @@ namespace IXRIRIX.Presentation.ViewModels
             RecordType.Deactivate(this);
         }
 
-        private void ConfigManagerOnConfigUpdated(object sender, EventArgs e)
+        private void ConfigManagerOnConfigUpdated(object sender, System.EventArgs e)
         {
             // Config events may arrive off the UI thread, so the action update is marshalled onto
             // it.

@@ -242,7 +242,7 @@ namespace IXRIRIX.Presentation.ViewModels
         /// Group name is rebuilt before the base translation runs so it translates the new
         /// language's text.
         /// </summary>
-        protected override void OnLanguageChanged(object sender, EventArgs e)
+        protected override void OnLanguageChanged(object sender, System.EventArgs e)
         {
             UpdateGroupName();
             base.OnLanguageChanged(sender, e);

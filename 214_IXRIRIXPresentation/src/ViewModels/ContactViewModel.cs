@@ -11,7 +11,7 @@ using IXRIRIX.Common.Localization;
 using IXRIRIX.Common.Misc;
 using IXRIRIX.Common.Platform;
 using IXRIRIX.Common.Presentation;
-using IXRIRIX.Common.Presentation.ViewModelWithLifecycle;
+using static IXRIRIX.Common.Presentation.ViewModelWithLifecycle;
 using IXRIRIX.Common.Utils;
 using IXRIRIX.Domain;
 using IXRIRIX.Domain.Managers;
@@ -584,7 +584,7 @@ namespace IXRIRIX.Presentation.ViewModels
 			_services.ConfigManager.ConfigUpdated += ConfigManagerOnConfigUpdated;
 		}
 
-		private void ConfigManagerOnConfigUpdated(object sender, EventArgs e)
+		private void ConfigManagerOnConfigUpdated(object sender, System.EventArgs e)
 		{
 			UiContext.Execute(UpdateActions);
 		}

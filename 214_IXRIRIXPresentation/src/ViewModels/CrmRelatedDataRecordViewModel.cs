@@ -175,7 +175,7 @@ namespace IXRIRIX.Presentation.ViewModels
         /// The date group text depends on the culture, so it is rebuilt before base translation
         /// runs.
         /// </summary>
-        protected override void OnLanguageChanged(object sender, EventArgs e)
+        protected override void OnLanguageChanged(object sender, System.EventArgs e)
         {
             UpdateGroupName();
             base.OnLanguageChanged(sender, e);

@@ -80,14 +80,14 @@ namespace IXRIRIX.Presentation.ViewModels
             _services.MergedCallHubManager.CustomCallActionsChanged += MergedCallHubManagerCustomCallActionsChanged;
         }
 
-        private void MergedCallHubManagerCustomCallActionsChanged(object sender, EventArgs e)
+        private void MergedCallHubManagerCustomCallActionsChanged(object sender, System.EventArgs e)
         {
             // Events from the hub manager may be raised on any thread. The view-model properties
             // are changed only on the UI context.
             UiContext.Execute(UpdateCrmContact);
         }
 
-        private void OnSessionConfigurationUpdated(object sender, EventArgs e)
+        private void OnSessionConfigurationUpdated(object sender, System.EventArgs e)
         {
             UpdateEndpointName();
         }
@@ -103,7 +103,7 @@ namespace IXRIRIX.Presentation.ViewModels
             });
         }
 
-        private void CrmAddinManagerOnCrmContactInfoUpdated(object sender, EventArgs e)
+        private void CrmAddinManagerOnCrmContactInfoUpdated(object sender, System.EventArgs e)
         {
             UiContext.Execute(UpdateCrmContact);
         }

@@ -53,7 +53,7 @@ namespace IXRIRIX.Presentation.ViewModels
             protected set => SetField(ref _title, value, nameof(Title));
         }
 
-        protected override void OnLanguageChanged(object sender, EventArgs e)
+        protected override void OnLanguageChanged(object sender, System.EventArgs e)
         {
             base.OnLanguageChanged(sender, e);
         }

@@ -1,4 +1,4 @@
-using IXRIRIX.Common.Device.GroupChat;
+using static IXRIRIX.Common.Device.GroupChat;
 
 namespace IXRIRIX.Presentation.ViewModels
 {

@@ -323,7 +323,7 @@ namespace IXRIRIX.Presentation.ViewModels
             _services.Session.ConfigurationUpdated += SessionOnConfigurationUpdated;
         }
 
-        private void SessionOnConfigurationUpdated(object sender, EventArgs e)
+        private void SessionOnConfigurationUpdated(object sender, System.EventArgs e)
         {
             // Configuration events may arrive off the UI thread; the update is marshalled so the
             // property changes run on the UI context.

@@ -107,7 +107,7 @@ namespace IXRIRIX.Presentation.ViewModels
 		{
 			ViewModelUtils.UpdateActions(Actions.ToArray(), _services.ConfigManager, CrmActionUtils.IncludeActivitesKind.ExcludeThoseRequiringExplicitOrigin);
 		}
-		private void ConfigManagerOnConfigUpdated(object sender, EventArgs e)
+		private void ConfigManagerOnConfigUpdated(object sender, System.EventArgs e)
 		{
 			// ConfigUpdated may be raised off the UI thread, so visibility changes are marshalled
 			// onto the UI context.

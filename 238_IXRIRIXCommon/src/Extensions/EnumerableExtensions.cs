@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
+using IXRIRIX.Common.Misc;
 
 namespace IXRIRIX.Common.Extensions
 {
@@ -27,7 +28,58 @@ namespace IXRIRIX.Common.Extensions
 
         public static void RemoveWhere<T>(this List<T> list, Func<T, bool> predicate) => list.RemoveAll(i => predicate(i));
 
-        public static HashSet<T> ToSet<T>(this IEnumerable<T> source) => new HashSet<T>(source.ToEnumerableWithNullCheck());
+        public static HashSet<T> ToSet<T>(this IEnumerable<T> source, IEqualityComparer<T> comparer = null) => new HashSet<T>(source.ToEnumerableWithNullCheck(), comparer);
+
+        public static ObservableCollectionEx<T> ToObservableCollectionEx<T>(this IEnumerable<T> source) => new ObservableCollectionEx<T>(source.ToEnumerableWithNullCheck());
+
+        // Makes target mirror source by key: missing items are created, gone ones removed (onRemove), kept ones updated when updateExisting.
+        public static void Synchronize2<TVm, TM, TKey>(this IList<TVm> target, IEnumerable<TM> source, Func<TVm, TKey> vmKey, Func<TM, TKey> modelKey,
+            Func<TM, TVm> create, bool updateExisting = false, Action<TVm> onRemove = null, Action<TVm, TM> update = null) =>
+            Synchronize(target, source.ToEnumerableWithNullCheck().Select(m => new KeyValuePair<TKey, TM>(modelKey(m), m)), vmKey, (k, m) => create(m), updateExisting, onRemove, update);
+
+        // As Synchronize2, where one source item can stand for several target items, one per key.
+        public static void SafeSynchronize2Many<TVm, TM, TKey>(this IList<TVm> target, IEnumerable<TM> source, Func<TVm, TKey> vmKey, Func<TM, IEnumerable<TKey>> modelKeys,
+            Func<TKey, TM, TVm> create, bool updateExisting = false, Action<TVm> onRemove = null, Action<TVm, TM> update = null) =>
+            Synchronize(target, source.ToEnumerableWithNullCheck().SelectMany(m => modelKeys(m).ToEnumerableWithNullCheck().Select(k => new KeyValuePair<TKey, TM>(k, m))), vmKey, create, updateExisting, onRemove, update);
+
+        private static void Synchronize<TVm, TM, TKey>(IList<TVm> target, IEnumerable<KeyValuePair<TKey, TM>> source, Func<TVm, TKey> vmKey,
+            Func<TKey, TM, TVm> create, bool updateExisting, Action<TVm> onRemove, Action<TVm, TM> update)
+        {
+            var wanted = new Dictionary<TKey, TM>();
+            var order = new List<TKey>();
+            foreach (var pair in source.Where(p => p.Key != null && !wanted.ContainsKey(p.Key)))
+            {
+                wanted[pair.Key] = pair.Value;
+                order.Add(pair.Key);
+            }
+
+            var kept = new Dictionary<TKey, TVm>();
+            for (var i = target.Count - 1; i >= 0; i--)
+            {
+                var vm = target[i];
+                var key = vmKey(vm);
+                if (key != null && wanted.ContainsKey(key) && !kept.ContainsKey(key))
+                {
+                    kept[key] = vm;
+                    continue;
+                }
+
+                target.RemoveAt(i);
+                onRemove?.Invoke(vm);
+            }
+
+            foreach (var key in order)
+            {
+                if (!kept.TryGetValue(key, out var vm))
+                {
+                    target.Add(create(key, wanted[key]));
+                }
+                else if (updateExisting)
+                {
+                    update?.Invoke(vm, wanted[key]);
+                }
+            }
+        }
 
         // Like ToDictionary, but items sharing a key are grouped and the value is picked from the group.
         public static Dictionary<TKey, TValue> ToSafeDictionary<T, TKey, TValue>(this IEnumerable<T> source, Func<T, TKey> keySelector, Func<IEnumerable<T>, TValue> valueSelector) =>

@@ -5,7 +5,7 @@ namespace IXRIRIX.Common.X.ConfigContent.Wrappers
     /// <summary>
     /// Raised for a list item. CheckedState defaults to false when not given.
     /// </summary>
-    public class ListItemEventArgs : EventArgs
+    public class ListItemEventArgs : System.EventArgs
     {
         public ListItemEventArgs(string itemId, bool checkedState = false)
         {
@@ -20,7 +20,7 @@ namespace IXRIRIX.Common.X.ConfigContent.Wrappers
     /// <summary>
     /// Carries the new value as a string, whatever the control's native type.
     /// </summary>
-    public class ValueChangedEventArgs : EventArgs
+    public class ValueChangedEventArgs : System.EventArgs
     {
         public ValueChangedEventArgs(string value)
         {

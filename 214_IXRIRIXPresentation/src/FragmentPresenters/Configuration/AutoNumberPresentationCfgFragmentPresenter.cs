@@ -42,7 +42,7 @@ namespace IXRIRIX.Presentation.FragmentPresenters.Configuration
             ReloadNumbers(Fragment);
         }
 
-        private void AgentManagerOnCallCentersChanged(object sender, EventArgs e)
+        private void AgentManagerOnCallCentersChanged(object sender, System.EventArgs e)
         {
             // Runs only while a fragment is attached, since the event can arrive at any time.
             OnFragment(ReloadNumbers);

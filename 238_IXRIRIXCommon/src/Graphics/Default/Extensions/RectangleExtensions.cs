@@ -38,7 +38,7 @@ namespace IXRIRIX.Common.Graphics.Default.Extensions
         /// Splits the area at its centre. With isInfinite the outer edges extend to the float
         /// limits and only the centre lines remain as bounds.
         /// </summary>
-        public static UcRectX GetQuadrantBounds(this Rectangle area, int quadrant, bool isYFlipped, bool isInfinite)
+        public static UcRectX GetQuadrantBounds(this Rectangle area, int quadrant, bool isYFlipped, bool isInfinite = false)
         {
             var rect = area;
             var ty = (rect.Top + rect.Bottom) / 2f;

@@ -1,0 +1,8 @@
+namespace IXRIRIX.Domain.Managers
+{
+    public enum AddinEnabledState
+    {
+        Disabled,
+        Enabled
+    }
+}

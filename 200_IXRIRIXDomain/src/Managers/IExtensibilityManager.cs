@@ -1,0 +1,8 @@
+using System;
+
+namespace IXRIRIX.Domain.Managers
+{
+    public interface IExtensibilityManager : IDisposable
+    {
+    }
+}
