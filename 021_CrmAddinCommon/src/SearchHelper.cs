@@ -15,7 +15,7 @@ namespace CrmAddin.Common
 		/// </summary>
 		public static async Task AwaitPhotosAsync(AddressBookRecord abr)
 		{
-			foreach (var field in abr.Fields.Where(f => f.Descriptor.FieldType == FieldType.Picture))
+			foreach (var field in abr.Fields.Where(f => f.Descriptor.FieldType == FieldType.Image))
 			{
 				// If we already have the final cached RawImage value, move to next field.
 				if (field.Value is Task<IXRIRIX.Common.Graphics.RawImage> photoTask)

@@ -334,13 +334,13 @@ namespace IXRIRIX.AddinHost
 
         public Task RecordSuspend()
         {
-            var call = DeviceHub.TelephonyFeature().Calls.FirstOrDefault(w => w.CallState == CallState.Conversation);
+            var call = DeviceHub.TelephonyFeature().Calls.FirstOrDefault(w => w.CallState == CallState.Connected);
             return call == null ? Task.CompletedTask : call.RecordSuspend();
         }
 
         public Task RecordResume()
         {
-            var call = DeviceHub.TelephonyFeature().Calls.FirstOrDefault(w => w.CallState == CallState.Conversation);
+            var call = DeviceHub.TelephonyFeature().Calls.FirstOrDefault(w => w.CallState == CallState.Connected);
             return call == null ? Task.CompletedTask : call.RecordResume();
         }
 
@@ -362,13 +362,13 @@ namespace IXRIRIX.AddinHost
 
         private static readonly HashSet<CallState> _hangupCallStates = new HashSet<CallState>
         {
-            CallState.Conversation,
+            CallState.Connected,
             CallState.Ringing,
-            CallState.EarlyConversation,
+            CallState.Ringback,
             CallState.None,
-            CallState.Initiated,
-            CallState.OnHold,
-            CallState.RecordSuspend
+            CallState.Dialing,
+            CallState.Held,
+            CallState.Connected
         };
 
         public async Task<Availability> ChangeAvailability(Availability availability)
@@ -376,7 +376,7 @@ namespace IXRIRIX.AddinHost
             var currentAvailability = _peerHubManager.Availability;
             try
             {
-                if (availability==Availability.NoExternalCalls || currentAvailability.Availability == Availability.NoExternalCalls)
+                if (availability==Common.Availability.NoExternalCalls || currentAvailability.Availability == Common.Availability.NoExternalCalls)
                 {       //Cancel previously set call forwarding after leaving "Do not disturb - external callers only" presence state
                         //or setting "Do not disturb - external callers only" presence state
                     await _peerHubManager.SetMyAvailability(new AvailabilityPair(availability));
@@ -446,13 +446,13 @@ namespace IXRIRIX.AddinHost
                     return _mergedCallHubManager.Hold(mergedCall);
                 case CallAction.Unhold:
                     return _mergedCallHubManager.Unhold(mergedCall);
-                case CallAction.TransferDeflect:
+                case CallAction.Deflect:
                     return _mergedCallHubManager.Deflect(mergedCall, destination);
                 case CallAction.TransferBlind:
                     return _mergedCallHubManager.TransferBlind(mergedCall, destination);
                 case CallAction.TransferConsult:
                     return _mergedCallHubManager.TransferConsult(mergedCall, destination);
-                case CallAction.TransferToVm:
+                case CallAction.TransferToVoiceMail:
                     return _mergedCallHubManager.TransferVm(mergedCall, destination);
                 case CallAction.SendDigits:
                     return _mergedCallHubManager.SendDigits(mergedCall, destination);
@@ -504,7 +504,7 @@ namespace IXRIRIX.AddinHost
 
             CrmAddressBookRecordModel result = null;
 
-            if (action.SpecialKind == AddinActionKind.CreateNew)
+            if (action.SpecialKind == AddinActionKind.ApplicationToPerform)
             {
                 _eventBusService.Post(new CrmActionEventBusMessage(action, callSourceModel));
             }

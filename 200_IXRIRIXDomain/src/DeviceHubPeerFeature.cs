@@ -84,7 +84,7 @@ namespace IXRIRIX.Domain
 
         public async Task<PeerProfile> FetchMyProfile() => (await Task.WhenAll(Ready.Select(s => s.FetchMyProfile()))).FirstOrDefault(f => f != null);
 
-        public async Task<AvailabilityPair> FetchMyAvailability() => (await Task.WhenAll(Ready.Select(s => s.FetchMyAvailability()))).FirstOrDefault(f => f != null);
+        public async Task<AvailabilityPair> FetchMyAvailability() => (await Task.WhenAll(Ready.Select(s => s.FetchMyAvailability()))).FirstOrDefault(f => f.Availability != Availability.None);
 
         public Task UpdateMyAvailability(AvailabilityPair availability) => Task.WhenAll(Ready.Select(s => s.UpdateMyAvailability(availability)));
 

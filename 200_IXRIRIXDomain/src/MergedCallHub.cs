@@ -200,6 +200,12 @@ namespace IXRIRIX.Domain
             return GetCall(call)?.TransferBlind(tel, endpoint) ?? Task.CompletedTask;
         }
 
+        // The telephony features have no voicemail verb: the call goes blind to the voicemail number.
+        public Task TransferVm(MergedCallModel call, string tel)
+        {
+            return TransferBlind(call, tel);
+        }
+
         public Task TransferConsult(MergedCallModel call, string tel)
         {
             var endpoint = GetEndpoint(call);
@@ -238,7 +244,7 @@ namespace IXRIRIX.Domain
             Call call2 = null;
             Call held;
 
-            if (call.CallState == CallState.Held || call.CallState == CallState.Alerting)
+            if (call.CallState == CallState.Held || call.CallState == CallState.HeldXfer)
             {
                 held = GetCall(call);
             }
@@ -294,7 +300,7 @@ namespace IXRIRIX.Domain
             held = call1.Parent.Calls.FirstOrDefault(w => w.CallState == CallState.Held);
             if (held == null)
             {
-                held = call1.Parent.Calls.First(w => w.CallState == CallState.Alerting);
+                held = call1.Parent.Calls.First(w => w.CallState == CallState.HeldXfer);
             }
            
             return call1;
@@ -358,7 +364,7 @@ namespace IXRIRIX.Domain
                 {
                     var callerR = c.CallerContact?.DisplayTel ?? "";
                     var calleeR = c.CalledContact?.DisplayTel ?? "";
-                    var other = c.Direction == CallDirection.In ? callerR : calleeR;
+                    var other = c.Direction == CallDirection.Incoming ? callerR : calleeR;
                     return new
                     {
                         Call = c,

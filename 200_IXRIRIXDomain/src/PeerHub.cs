@@ -99,12 +99,12 @@ namespace IXRIRIX.Domain
             IEnumerable<IPeerFeature> peerFeatures;
             switch (capability)
             {
-                case PeerFeatureCap.MyAvailability:
-                case PeerFeatureCap.MonitoredPeerAvailability:
+                case PeerFeatureCap.ReadMyAvailability:
+                case PeerFeatureCap.WriteMyAvailability:
                     peerFeatures = AvailabilityPeerFeatures;
                     break;
-                case PeerFeatureCap.MyProfile:
-                case PeerFeatureCap.MyAvatar:
+                case PeerFeatureCap.ReadMyProfile:
+                case PeerFeatureCap.WriteMyProfile:
                     peerFeatures = OrderedProfilePeerFeatures;
                     break;
                 default:
@@ -174,12 +174,12 @@ namespace IXRIRIX.Domain
 
             // When no availability device reports monitored availability, every peer is shown as
             // Online, so the UI still has an availability value.
-            if (!Caps.Contains(PeerFeatureCap.MonitoredPeerAvailability))
+            if (!Caps.Contains(PeerFeatureCap.WriteMyAvailability))
             {
                 strings["Availability"] = new AvailabilityPair(Availability.Online);
             }
 
-            bool isOffline = e.Change is ChangeType.Offline;
+            bool isOffline = e.Change is ChangeType.Removed;
 
             if (isOffline)
             {
@@ -199,12 +199,12 @@ namespace IXRIRIX.Domain
             // Handlers are attached only on Online and detached only on Offline. Other change
             // types leave the subscriptions as they are, so a repeated Online event would
             // subscribe twice.
-            if (e.Change is ChangeType.Online)
+            if (e.Change is ChangeType.Added)
             {
                 e.MonitoredPeer.Info.Updated += MonitorPeerInfoOnUpdated;
                 e.MonitoredPeer.ProfileChanged += MonitoredPeerOnProfileChanged;
             }
-            else if (e.Change is ChangeType.Offline)
+            else if (e.Change is ChangeType.Removed)
             {
                 e.MonitoredPeer.ProfileChanged -= MonitoredPeerOnProfileChanged;
                 e.MonitoredPeer.Info.Updated -= MonitorPeerInfoOnUpdated;
@@ -230,7 +230,7 @@ namespace IXRIRIX.Domain
 
             Dictionary<string, object> strings = info.Items.ToDictionary(d => d.Key, d => d.Value);
 
-            if (!Caps.Contains(PeerFeatureCap.MonitoredPeerAvailability))
+            if (!Caps.Contains(PeerFeatureCap.WriteMyAvailability))
             {
                 strings["Availability"] = new AvailabilityPair(Availability.Online);
             }
@@ -580,7 +580,7 @@ namespace IXRIRIX.Domain
                                             new Dictionary<string, object>
                                             {
                                                 ["Availability"] = new AvailabilityPair(Availability.Online),
-                                                ["HookState"] = HookState.ApplicationHandling
+                                                ["HookState"] = HookState.NoMonitor
                                             });
 
             PeerInfoUpdated?.Invoke(this,
@@ -632,12 +632,12 @@ namespace IXRIRIX.Domain
             return tasks.FirstOrDefault(f => f is not null);
         }
 
-        public async Task<AvailabilityPair?> FetchMyAvailability()
+        public async Task<AvailabilityPair> FetchMyAvailability()
         {
             // Unlike the other availability methods, this reads from the monitor devices and not
             // the availability devices. The results, which may be null, are merged by
             // ChooseAvailability.
-            AvailabilityPair?[] tasks = await Task.WhenAll(MonitorPeerFeatures
+            var tasks = await Task.WhenAll(MonitorPeerFeatures
                                                                .Where(w => w.Device.IsReady)
                                                                .Select(s => s.FetchMyAvailability()));
 

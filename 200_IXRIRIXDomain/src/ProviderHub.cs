@@ -37,7 +37,7 @@ namespace IXRIRIX.Domain {
         }
 
         public async Task<DeviceProfile[]> GetDeviceProfilesMerged(LoginCredentials creds) {
-            var result = await ExecuteOnProviders("ProviderProfileStringArray",
+            var result = await ExecuteOnProviders<IProfileProvider, DeviceProfile[], Dictionary<string, DeviceProfile>>("ProviderProfileStringArray",
                 (IProfileProvider provider) => provider.GetDeviceProfiles(creds),
                 (dst, src) => dst.AddRange(src.ToSafeDictionary(d => d.Id, profiles => profiles.First())), true);
             return result.Values.ToArray();
@@ -58,7 +58,7 @@ namespace IXRIRIX.Domain {
             // With NoAutoAddChecked set, the branding list is ignored and only the provider for
             // the current connection method is asked, falling back to "HttpXsiProvider" for
             // unmapped methods.
-            if (checkLoginAdvancedOptions && UcEnvironment.LoginAdvancedOptions.HasFlag(LoginAdvancedOptions.NoAutoAddChecked)) {
+            if (checkLoginAdvancedOptions && UcEnvironment.LoginAdvancedOptions.HasFlag(LoginAdvancedOptions.XsiConnectionMethod)) {
                 providerIds = new[] { ProviderMap.GetValueOrDefault(UcEnvironment.ConnectionMethod, "HttpXsiProvider") };
             }
 
@@ -153,7 +153,7 @@ namespace IXRIRIX.Domain {
         }
 
         public async Task<Policy[]> GetPoliciesMerged(LoginCredentials creds, string partnerId) {
-            var result = await ExecuteOnProviders("ProviderPolicyString",
+            var result = await ExecuteOnProviders<IPolicyProvider, Policy[], List<Policy>>("ProviderPolicyString",
                 (IPolicyProvider provider) => provider.GetPolicies(creds, partnerId),
                 (dst, src) => dst.AddRange(src), true);
             // Per PolicyFeature, an inactive entry wins over any active one, so one provider
@@ -174,7 +174,7 @@ namespace IXRIRIX.Domain {
         }
 
         public async Task<License[]> GetLicensesMerged(LoginCredentials creds, string partnerId) {
-            var result = await ExecuteOnProviders("ProviderLicenseString",
+            var result = await ExecuteOnProviders<ILicenseProvider, License[], Dictionary<string, License>>("ProviderLicenseString",
                 (ILicenseProvider provider) => provider.GetLicences(creds, partnerId),
                 (dst, src) => dst.AddRange(src.ToSafeDictionary(d => d.Key, e => e.OrderBy(o => o.Value).Last())));
             return result.Values.ToArray();

@@ -32,6 +32,18 @@ namespace IXRIRIX.Domain
 
         private const string NoResponseMessage = "There was no response from the server";
 
+        public UcSession(IEnumerable<IProvider> providers, IKeyValueStorageFactory storageFactory = null)
+        {
+            SessionId = Guid.NewGuid().ToString("N");
+            ProviderHub = new ProviderHub(providers, OnConfigurationChanged, OnPolicyChanged);
+            UcSessionCache = new Cache("UcSession", storageFactory);
+            PeerCache = new Cache("Peers", storageFactory);
+            PeerProfileCache = new Cache("PeerProfiles", storageFactory);
+            DeviceHub = new DeviceHub();
+            PeerHub = new PeerHub(DeviceHub);
+            MergedCallHub = new MergedCallHub(this);
+        }
+
         public ProviderHub ProviderHub { get; }
 
         private Cache UcSessionCache { get; }

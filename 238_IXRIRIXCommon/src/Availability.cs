@@ -45,6 +45,7 @@ namespace IXRIRIX.Common
         Traveling,
         UrgentInterruptionsOnly,
         NotAvailable,
-        Offline
+        Offline,
+        InteractionState
     }
 }

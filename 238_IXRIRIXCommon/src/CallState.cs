@@ -19,6 +19,8 @@ namespace IXRIRIX.Common
         Disconnected,
         Transfering,
         // Not a state: an update that leaves the current state as it is.
-        Update
+        Update,
+        // The call was handed on by a completed transfer.
+        Transferred
     }
 }

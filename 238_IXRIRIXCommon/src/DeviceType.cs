@@ -36,5 +36,8 @@ public enum DeviceType
     T2600Hz = 22,
     Goto = 23,
     DaldevanTeams = 24,
-    Custom = 25
+    Custom = 25,
+    VirtualAddinHost = 26,
+    DeskphoneCisco = 27,
+    DeskphoneJabra = 28
 }

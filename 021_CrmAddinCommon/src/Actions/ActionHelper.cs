@@ -25,31 +25,31 @@ namespace CrmAddin.Common.Actions {
 					if (recordType.SupportsShowRecord) {
 						// The label and image use the record type's name, so GetImage must handle
 						// any type name.
-						actions.Add(new AddinAction(record, "ShowRecord", AddinActionKind.Action, GetPopUrl(record, false)) {
+						actions.Add(new AddinAction(record, "ShowRecord", AddinActionKind.Default, GetPopUrl(record, false)) {
 							DisplayText = "Show " + ((AddressBookRecordType)recordType).Name,
 							ImageSet = GetImage(((AddressBookRecordType)recordType).Name)
 						});
 					}
 					if (recordType.SupportsShowRecordInEditMode) {
-						actions.Add(new AddinAction(record, "ShowRecordInEditMode", AddinActionKind.Action, GetPopUrl(record, true)) {
+						actions.Add(new AddinAction(record, "ShowRecordInEditMode", AddinActionKind.Default, GetPopUrl(record, true)) {
 							DisplayText = "Edit " + ((AddressBookRecordType)recordType).Name,
 							ImageSet = GetImage(((AddressBookRecordType)recordType).Name)
 						});
 					}
 					if (recordType.SupportsCreatePhoneActivity) {
-						actions.Add(new AddinAction(record, "CreatePhoneActivity", AddinActionKind.SpecialAction, null) {
+						actions.Add(new AddinAction(record, "CreatePhoneActivity", AddinActionKind.CallAction, null) {
 							DisplayText = "Create call activity",
 							ImageSet = GetImage("Activity")
 						});
 					}
 					if (recordType.SupportsCreatePhoneActivityAndShow) {
-						actions.Add(new AddinAction(record, "CreatePhoneActivityAndShow", AddinActionKind.SpecialAction, null) {
+						actions.Add(new AddinAction(record, "CreatePhoneActivityAndShow", AddinActionKind.CallAction, null) {
 							DisplayText = "Create and show call activity",
 							ImageSet = GetImage("Activity")
 						});
 					}
 					if (recordType.SupportsCreatePhoneActivityAndEdit) {
-						actions.Add(new AddinAction(record, "CreatePhoneActivityAndEdit", AddinActionKind.SpecialAction, null) {
+						actions.Add(new AddinAction(record, "CreatePhoneActivityAndEdit", AddinActionKind.CallAction, null) {
 							DisplayText = "Create and edit call activity",
 							ImageSet = GetImage("Activity")
 						});
@@ -60,13 +60,13 @@ namespace CrmAddin.Common.Actions {
 			ActivityRecord activityRecord = record as ActivityRecord;
 			if (activityRecord != null) {
 				if (activityRecord.SupportsShowRecord) {
-					actions.Add(new AddinAction(record, "ShowRecord", AddinActionKind.Action, GetPopUrl(record, false)) {
+					actions.Add(new AddinAction(record, "ShowRecord", AddinActionKind.Default, GetPopUrl(record, false)) {
 						DisplayText = "Show call activity",
 						ImageSet = GetImage("Activity")
 					});
 				}
 				if (activityRecord.SupportsShowRecordInEditMode) {
-					actions.Add(new AddinAction(record, "ShowRecordInEditMode", AddinActionKind.Action, GetPopUrl(record, true)) {
+					actions.Add(new AddinAction(record, "ShowRecordInEditMode", AddinActionKind.Default, GetPopUrl(record, true)) {
 						DisplayText = "Show call activity in edit mode",
 						ImageSet = GetImage("Activity")
 					});
@@ -79,7 +79,7 @@ namespace CrmAddin.Common.Actions {
 		public static bool DoAction(AddinAction action, Func<AddinRecord, bool /*edit*/, string> getPopUrl) {
 			// Platform actions are left to the platform. Returning false tells the caller nothing
 			// was done here.
-			if (action.SpecialKind == AddinActionKind.PlatformAction) {
+			if (action.SpecialKind == AddinActionKind.ApplicationToPerform) {
 				return false;
 			}
 			// Action names must match the strings used in GetActions exactly. The comparison is
@@ -102,7 +102,7 @@ namespace CrmAddin.Common.Actions {
 		/// <param name="addinAction">
 		/// The action to perform.
 		/// This needs to have this property:
-		/// SpecialKind = AddinActionKind.SpecialAction (otherwise a NotSupportedException is thrown, because this will happen only if you have a bug)
+		/// SpecialKind = AddinActionKind.CallAction (otherwise a NotSupportedException is thrown, because this will happen only if you have a bug)
 		/// This needs to have one of these actions:
 		/// 1. CreatePhoneActivity
 		/// 2. CreatePhoneActivityAndShow
@@ -120,9 +120,9 @@ namespace CrmAddin.Common.Actions {
 			if (createActivityAsync == null) {
 				throw new ArgumentNullException("createActivityAsync");
 			}
-			if (addinAction.SpecialKind != AddinActionKind.SpecialAction) {
+			if (addinAction.SpecialKind != AddinActionKind.CallAction) {
 				// The message says CallAction, but the only kind accepted is
-				// AddinActionKind.SpecialAction, which is what GetActions gives the
+				// AddinActionKind.CallAction, which is what GetActions gives the
 				// create-activity actions.
 				throw new NotSupportedException(string.Format("The only SpecialKind supported is CallAction. {0} is not supported.", addinAction.SpecialKind));
 			}

@@ -133,7 +133,7 @@ namespace CrmAddin.Common.Events
 					{
 						DndChanged?.Invoke(this, d.IsDnd);
 					}
-					else if (evt.Event.EventType == EventType.Unloading)
+					else if (evt.Event.EventType == EventType.Unload)
 					{
 						Unloading?.Invoke(this, EventArgs.Empty);
 					}

@@ -20,21 +20,21 @@ namespace CrmAddin.Common.Events
 			switch (call.CallState)
 			{
 				// These statuses all imply the call is still ringing, whether actively or not.
-				case CallState.Incoming:
-				case CallState.Routing:
-				case CallState.SimRing:
-				case CallState.Queued:
+				case CallState.Ringing:
+				case CallState.Network:
+				case CallState.Ringback:
+				case CallState.Dialback:
 					{
 						return wantedStates.Contains("Ringing");
 					}
-				case CallState.Answered:
+				case CallState.Connected:
 					{
 						return wantedStates.Contains("Connected");
 					}
 				// Hanged-up can be either completed or missed -- if any individual call model has
 				// reported an 'answered' status, we assume the call was completed.
-				case CallState.HungUp:
-				case CallState.Failed:
+				case CallState.Disconnected:
+				case CallState.Busy:
 					{
 						return wantedStates.Contains(
 							call.Calls.Any(c => c.IsAnswered) ? "Completed" : "Missed");
@@ -61,11 +61,11 @@ namespace CrmAddin.Common.Events
 					}
 				case "Inbound":
 					{
-						return callDirection == CallDirection.External_Inbound;
+						return callDirection == CallDirection.Incoming;
 					}
 				case "Outbound":
 					{
-						return callDirection == CallDirection.External_Outbound;
+						return callDirection == CallDirection.Outgoing;
 					}
 				case "All":
 					{
@@ -129,7 +129,7 @@ namespace CrmAddin.Common.Events
 			string target = "";
 			switch (direction)
 			{
-				case CallDirection.Unspecified:
+				case CallDirection.None:
 					{
 						target = "No direction";
 						break;
@@ -139,17 +139,17 @@ namespace CrmAddin.Common.Events
 						target = "Internal (any direction)";
 						break;
 					}
-				case CallDirection.External_Inbound:
+				case CallDirection.Incoming:
 					{
 						target = "External inbound";
 						break;
 					}
-				case CallDirection.External_Outbound:
+				case CallDirection.Outgoing:
 					{
 						target = "External outbound";
 						break;
 					}
-				case CallDirection.Conference:
+				case CallDirection.Meeting:
 					{
 						target = "Meeting";
 						break;

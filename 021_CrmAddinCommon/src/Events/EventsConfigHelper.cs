@@ -15,62 +15,62 @@ namespace CrmAddin.Common.Events
 			// filtering.
 			this._direction = new OptionList(Enumerable.Empty<string>()) {
 				Label = "Call direction",
-				ListType = OptionList.OptionListType.Radio
+				ListType = OptionList.OptionListType.SelectionBox
 			};
 
 			this._direction.Items.Add(
 				new OptionList.ListItem(
 					value: "None",
-					displayName: "None",
-					defaultSelected: true,
-					parent: this._direction));
+					label: "None",
+					selected: true,
+					owner: this._direction));
 
 			this._direction.Items.Add(
 				new OptionList.ListItem(
 					value: "Inbound",
-					displayName: "Inbound",
-					defaultSelected: false,
-					parent: this._direction));
+					label: "Inbound",
+					selected: false,
+					owner: this._direction));
 
 			this._direction.Items.Add(
 				new OptionList.ListItem(
 					value: "Outbound",
-					displayName: "Outbound",
-					defaultSelected: false,
-					parent: this._direction));
+					label: "Outbound",
+					selected: false,
+					owner: this._direction));
 
 			this._direction.Items.Add(
 				new OptionList.ListItem(
 					value: "All",
-					displayName: "All",
-					defaultSelected: false,
-					parent: this._direction));
+					label: "All",
+					selected: false,
+					owner: this._direction));
 
 			this._scope = new OptionList(Enumerable.Empty<string>()) {
 				Label = "Call scope",
-				ListType = OptionList.OptionListType.Radio
+				ListType = OptionList.OptionListType.SelectionBox
 			};
 
 			this._scope.Items.Add(
 				new OptionList.ListItem(
 					value: "All",
-					displayName: "All",
-					defaultSelected: true,
-					parent: this._scope));
+					label: "All",
+					selected: true,
+					owner: this._scope));
 
 			this._scope.Items.Add(
 				new OptionList.ListItem(
 					value: "Internal",
-					displayName: "Internal",
-					defaultSelected: false,
-					parent: this._scope));
+					label: "Internal",
+					selected: false,
+					owner: this._scope));
 
 			this._scope.Items.Add(
 				new OptionList.ListItem(
 					value: "External",
-					displayName: "External",
-					defaultSelected: false,
-					parent: this._scope));
+					label: "External",
+					selected: false,
+					owner: this._scope));
 
 			// Choosing Internal scope forces direction to All and locks it, since DirectionWanted
 			// only accepts internal calls with All.
@@ -91,36 +91,36 @@ namespace CrmAddin.Common.Events
 
 			this._callTypes = new OptionList(Enumerable.Empty<string>()) {
 				Label = "Calls to pop automatically",
-				ListType = OptionList.OptionListType.Check
+				ListType = OptionList.OptionListType.Grid
 			};
 
 			this._callTypes.Items.Add(
 				new OptionList.ListItem(
 					value: "Ringing",
-					displayName: "Ringing",
-					defaultSelected: true,
-					parent: this._callTypes));
+					label: "Ringing",
+					selected: true,
+					owner: this._callTypes));
 
 			this._callTypes.Items.Add(
 				new OptionList.ListItem(
 					value: "Connected",
-					displayName: "Connected",
-					defaultSelected: false,
-					parent: this._callTypes));
+					label: "Connected",
+					selected: false,
+					owner: this._callTypes));
 
 			this._callTypes.Items.Add(
 				new OptionList.ListItem(
 					value: "Completed",
-					displayName: "Completed",
-					defaultSelected: false,
-					parent: this._callTypes));
+					label: "Completed",
+					selected: false,
+					owner: this._callTypes));
 
 			this._callTypes.Items.Add(
 				new OptionList.ListItem(
 					value: "Missed",
-					displayName: "Missed",
-					defaultSelected: false,
-					parent: this._callTypes));
+					label: "Missed",
+					selected: false,
+					owner: this._callTypes));
 		}
 
 		/// <summary>

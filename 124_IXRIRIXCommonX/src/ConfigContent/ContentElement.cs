@@ -24,6 +24,10 @@ namespace IXRIRIX.Common.X.ConfigContent
             Elements = elements.ToList ();
         }
 
+        public Content (string title, params ContentElement[] elements) : this (title, (IEnumerable<ContentElement>)elements)
+        {
+        }
+
         [JsonProperty ("title")]
         public string Title { get; set; }
 

@@ -8,6 +8,19 @@ namespace IXRIRIX.Common.X.Extensions
 {
     public static class GraphicsExtensions
     {
+        // Image sizes and offsets follow the screen scaling like the windows that show them.
+        public static Size ApplyImageScaling(this Size s) => s.ScalingAware();
+
+        public static Point ApplyImageScaling(this Point p) => p.ScalingAware();
+
+        public static IXRIRIX.Common.Graphics.Primitives.UcSizeF ToUcSizeF(this Size s) => new IXRIRIX.Common.Graphics.Primitives.UcSizeF(s.Width, s.Height);
+
+        // CSS colour: #rrggbb when opaque, rgba(...) otherwise.
+        public static string ToHex(this IXRIRIX.Common.Graphics.Primitives.UcColor c)
+        {
+            return c.A == 255 ? $"#{c.R:x2}{c.G:x2}{c.B:x2}" : $"rgba({c.R},{c.G},{c.B},{(c.A / 255.0).ToString(System.Globalization.CultureInfo.InvariantCulture)})";
+        }
+
         /// <summary>
         /// Fits a size into k times the primary screen's working area, keeping the aspect ratio.
         /// </summary>

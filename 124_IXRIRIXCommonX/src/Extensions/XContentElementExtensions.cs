@@ -103,7 +103,7 @@ namespace IXRIRIX.Common.X.Extensions
         public static void SetGridRows(this ContentElement e, GridRow[] rows) => e.WithGridRows(rows);
         public static ContentElement WithGridRows(this ContentElement e, GridRow[] rows) => e.With("rows", rows);
         public static void SetGridCols(this ContentElement e, GridColumn[] cols) => e.WithGridCols(cols);
-        public static ContentElement WithGridCols(this ContentElement e, GridColumn[] cols) => e.With("cols", cols.ToArray());
+        public static ContentElement WithGridCols(this ContentElement e, params GridColumn[] cols) => e.With("cols", cols.ToArray());
         /// <summary>
         /// Children are stored as their raw config dictionaries, not as ContentElement objects, so
         /// the element type of each child is not kept.

@@ -54,7 +54,7 @@ namespace IXRIRIX.Presentation.X.Fragments
         {
             // Only a call-state change can alter which call is connected, so other item property
             // changes are ignored.
-            if (e.PropertyName == nameof(CallViewModel.CallState))
+            if (e.PropertyName == nameof(MergedCallViewModel.CallState))
             {
                 this.UpdateConnectedCall();
             }

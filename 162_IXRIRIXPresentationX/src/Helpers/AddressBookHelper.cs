@@ -140,7 +140,7 @@ namespace IXRIRIX.Presentation.X.Helpers
                 HookStateIcon =
                 {
                     ImageSize = new Size(16, 16).ApplyImageScaling().ToUcSize(),
-                    DrawBorder = HookStateImageProfile.DrawBorderMode.OnlyInFreeArea,
+                    DrawBorder = HookStateImageProfile.DrawBorderMode.OnlyWhenEmpty,
                     BorderColor = UcColor.Gray,
                 },
                 DrawBorder = false,

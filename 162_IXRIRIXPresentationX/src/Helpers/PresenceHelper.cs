@@ -32,7 +32,7 @@ namespace IXRIRIX.Presentation.X.Helpers
                         res["hookState"] = new
                         {
                             color = vm.HookStateColor?.ToHex(),
-                            showHook = vm.Availability == Availability.OnThePhone || vm.HookState == HookState.InConsultationCall
+                            showHook = vm.Availability == Availability.OnThePhone || vm.HookState == HookState.InCall
                         };
                         return true;
                     }

@@ -17,9 +17,9 @@ namespace IXRIRIX.Presentation.X.Misc
         private const int Width = 500;
         private const int Height = 434;
 
-        protected override void OnContentLoaded(JavaScriptEventEventArgs e)
+        protected override void OnLoaded(JavaScriptEventEventArgs e)
         {
-            base.OnContentLoaded(e);
+            base.OnLoaded(e);
             // Items and locale are pushed 200 ms after load, so the page is ready to receive them.
             this.Post(() =>
             {

@@ -317,7 +317,7 @@ namespace IXRIRIX.Presentation.X.Misc
                 this._scheduler.ScheduleAction("ReloadNodes", TimeSpan.FromMilliseconds(10), tv_Refresh, true);
             }
 
-            void tree_NodesCleared(object sender, EventArgs args)
+            void tree_NodesCleared(object sender, System.EventArgs args)
             {
                 this._scheduler.ScheduleAction("ReloadNodes", TimeSpan.FromMilliseconds(10), tv_Refresh, true);
             }

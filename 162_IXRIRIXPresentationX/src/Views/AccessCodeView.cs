@@ -9,6 +9,7 @@ using IXRIRIX.Common;
 using IXRIRIX.Common.Branding;
 using IXRIRIX.Common.Extensions;
 using IXRIRIX.Common.Platform;
+using Platform = IXRIRIX.Common.Platform.Platform;
 using IXRIRIX.Common.Presentation;
 using IXRIRIX.Common.X.Extensions;
 using IXRIRIX.Common.X.Utils;
@@ -22,7 +23,7 @@ namespace IXRIRIX.Presentation.X.Views
     /// Cached and not shown on navigation; the window shows itself only once translation is done
     /// and a layout height has been reported.
     /// </summary>
-    [ViewBehaviour(ViewCreationMethod.CacheInstanceInFragmentManager, ShowOnNavigate = false)]
+    [ViewBehaviour(ViewCreationMethod.SingleOfAType, ShowOnNavigate = false)]
     public class AccessCodeView : BaseTranslatableView, IDiscoveryFragment2
     {
         private readonly IViewPresenter _presenter;
@@ -119,7 +120,7 @@ namespace IXRIRIX.Presentation.X.Views
             {
                 Completed = (res, exception) =>
                 {
-                    if(exception == null && res == DiscoveryEventArgs.DiscoveryResult.CodeKnownAlready)
+                    if(exception == null && res == DiscoveryEventArgs.DiscoveryResult.ReadyToLogin)
                     {
                         // On a first start outside a code change, the flow goes to the splash
                         // screen; after a restart or a code change it goes straight to login.

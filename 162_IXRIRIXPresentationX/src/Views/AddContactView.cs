@@ -21,7 +21,7 @@ using IXRIRIX.Presentation.ViewModels;
 
 namespace IXRIRIX.Presentation.X.Views
 {
-    [ViewBehaviour(ViewCreationMethod.CacheInstanceInFragmentManager, ShowOnNavigate = false)]
+    [ViewBehaviour(ViewCreationMethod.SingleOfAType, ShowOnNavigate = false)]
     public class AddContactView : BaseTranslatableView, IAddRecordFragment, IAddressBookRecordTypeListFragment
     {
         /// <summary>
@@ -255,7 +255,7 @@ namespace IXRIRIX.Presentation.X.Views
             {
                 // Number types are the record's phone number fields in ordinal order. The first
                 // one is preselected.
-                var list = type.CreateEmptyRecord().Fields.Where(w => w.WellKnownName == FieldWellKnownName.PhoneNumber).OrderBy(o => o.Ordinal)
+                var list = type.CreateEmptyRecord().Fields.Where(w => w.WellKnownName == FieldWellKnownName.Phone).OrderBy(o => o.Ordinal)
                     .Select(s => new { id = s.DescriptorId, name = s.Name }).ToArray();
                 this.SetFieldValue("numberTypes", list);
                 if(list.Any())

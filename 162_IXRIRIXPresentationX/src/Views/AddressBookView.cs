@@ -4,6 +4,7 @@ using System.Drawing;
 using MyWebWindow;
 using MyWebWindow.Extensions;
 using MyWebWindow.Native;
+using IXRIRIX.Common;
 using IXRIRIX.Common.Branding;
 using IXRIRIX.Common.Extensions;
 using IXRIRIX.Common.Graphics;
@@ -14,7 +15,7 @@ using IXRIRIX.Domain.Models;
 using IXRIRIX.Presentation.X.Extensions;
 namespace IXRIRIX.Presentation.X.Views
 {
-    [ViewBehaviour(ViewCreationMethod.CacheInstanceInFragmentManager, Restorable = true)]
+    [ViewBehaviour(ViewCreationMethod.SingleOfAType, Restorable = true)]
     public class AddressBookView : BaseTranslatableView
     {
         private readonly IViewPresenter _presenter;
@@ -51,7 +52,7 @@ namespace IXRIRIX.Presentation.X.Views
             // Posted so the presenter attaches after the loaded handler and branding finish.
             Post(() => _presenter.View = this);
         }
-        protected override void OnLanguageChanged(object sender, EventArgs e)
+        protected override void OnLanguageChanged(object sender, System.EventArgs e)
         {
             base.OnLanguageChanged(sender, e);
             // After a language change the fragment content is reloaded on a later pass, after the

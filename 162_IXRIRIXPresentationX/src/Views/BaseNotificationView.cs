@@ -29,11 +29,11 @@ using IXRIRIX.Common.Graphics.Default;
 using IXRIRIX.Common.Graphics.Platform;
 using IXRIRIX.Common.Localization;
 using IXRIRIX.Common.Platform;
+using Platform = IXRIRIX.Common.Platform.Platform;
 using IXRIRIX.Common.Preferences;
 using IXRIRIX.Common.Text.Formatters;
 using IXRIRIX.Presentation.Audio;
 using IXRIRIX.Presentation.API;
-using IXRIRIX.Presentation.Branding;
 using IXRIRIX.Presentation.Extensions;
 using IXRIRIX.Presentation.Utils;
 using IXRIRIX.Common.Graphics.Primitives;
@@ -152,9 +152,9 @@ namespace IXRIRIX.Presentation.X.Views
         /// script to receive them, so icons, colours, config and the locale are all pushed here
         /// rather than in the constructor.
         /// </summary>
-        protected override void OnContentLoaded(JavaScriptEventEventArgs e)
+        protected override void OnLoaded(JavaScriptEventEventArgs e)
         {
-            base.OnContentLoaded(e);
+            base.OnLoaded(e);
             SetOs();
             LoadIcons();
             LoadColors();

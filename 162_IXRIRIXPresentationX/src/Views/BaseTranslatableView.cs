@@ -90,7 +90,7 @@ namespace IXRIRIX.Presentation.X.Views
             Translator.Default.LanguageChanged += this.OnLanguageChanged;
         }
 
-        protected virtual void OnLanguageChanged(object sender, EventArgs e)
+        protected virtual void OnLanguageChanged(object sender, System.EventArgs e)
         {
             // Views that leave OriginalTitle null keep whatever title the window already has.
             if (this.OriginalTitle != null)

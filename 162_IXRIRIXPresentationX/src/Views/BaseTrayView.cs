@@ -13,6 +13,7 @@ using IXRIRIX.Common.Graphics;
 using IXRIRIX.Common.Graphics.Primitives;
 using IXRIRIX.Common.Misc;
 using IXRIRIX.Common.Platform;
+using Platform = IXRIRIX.Common.Platform.Platform;
 using IXRIRIX.Common.Presentation;
 using IXRIRIX.Common.Presentation.ViewModels.Search;
 using IXRIRIX.Common.Services;
@@ -230,29 +231,29 @@ namespace IXRIRIX.Presentation.X.Views
         /// </summary>
         [BrandableMethod]
         protected void OnBranding(
-            [Brandable(nameof(GeneralResources.TrayMenuSideBackColor))] UcColor backColor,
-            [Brandable(nameof(GeneralResources.TrayMenuHeaderBottomColor))] UcColor bottomColor,
-            [Brandable(nameof(GeneralResources.TrayMenuSideHoverColor))] UcColor hoverColor,
-            [Brandable(nameof(GeneralResources.TrayMenuSideBackColor))] UcColor unselectedColor,
-            [Brandable(nameof(GeneralResources.GeneralHighlightDarkColor))] UcColor selectedColor,
-            [Brandable(nameof(GeneralResources.GeneralHoverColor))] UcColor itemHoverColor,
-            [Brandable(nameof(GeneralResources.TrayMenuExitImage), Modifier = BrandingModifiers.Information)] RawImage exitImage,
-            [Brandable(nameof(GeneralResources.TrayMenuAvailabilityImage), Modifier = BrandingModifiers.Information)] RawImage avImage,
-            [Brandable(nameof(GeneralResources.TrayMenuRecentImage), Modifier = BrandingModifiers.Information)] RawImage recentImage,
-            [Brandable(nameof(GeneralResources.TrayMenuHelpImage), Modifier = BrandingModifiers.Information)] RawImage helpImage,
-            [Brandable(nameof(GeneralResources.TrayMenuHomeImage), Modifier = BrandingModifiers.Information)] RawImage homeImage,
-            [Brandable(nameof(GeneralResources.TrayMenuDevicesImage), Modifier = BrandingModifiers.Information)] RawImage devImage,
-            [Brandable(nameof(GeneralResources.TrayMenuAcdImage), Modifier = BrandingModifiers.Information)] RawImage acdImage,
-            [Brandable(nameof(GeneralResources.TrayMenuPresenceImage), Modifier = BrandingModifiers.Information)] RawImage presImage,
-            [Brandable(nameof(GeneralResources.TrayMenuPhoneImage), Modifier = BrandingModifiers.Information)] RawImage phoneImage,
-            [Brandable(nameof(GeneralResources.TrayMenuCallSettingsImage), Modifier = BrandingModifiers.Information)] RawImage callsetImage,
-            [Brandable(nameof(GeneralResources.TrayMenuAddressBookImage), Modifier = BrandingModifiers.Information)] RawImage abImage,
-            [Brandable(nameof(GeneralResources.TrayMenuCallHistoryImage), Modifier = BrandingModifiers.Information)] RawImage calHistImage,
-            [Brandable(nameof(GeneralResources.TrayMenuChangePasswordImage), Modifier = BrandingModifiers.Information)] RawImage pwdImage,
-            [Brandable(nameof(GeneralResources.TrayMenuLogoutImage), Modifier = BrandingModifiers.Information)] RawImage logoutImage,
-            [Brandable(nameof(GeneralResources.TrayMenuUnloadImage), Modifier = BrandingModifiers.Information)] RawImage unloadImage,
-            [Brandable(nameof(GeneralResources.TrayMenuSettingsImage), Modifier = BrandingModifiers.Information)] RawImage settingsImage,
-            [Brandable(nameof(GeneralResources.TrayMenuLogoImage), Modifier = BrandingModifiers.Information)] RawImage logoImage)
+            [Brandable("TrayMenuSideBackColor")] UcColor backColor,
+            [Brandable("TrayMenuHeaderBottomColor")] UcColor bottomColor,
+            [Brandable("TrayMenuSideHoverColor")] UcColor hoverColor,
+            [Brandable("TrayMenuSideBackColor")] UcColor unselectedColor,
+            [Brandable("GeneralHighlightDarkColor")] UcColor selectedColor,
+            [Brandable("GeneralHoverColor")] UcColor itemHoverColor,
+            [Brandable("TrayMenuExitImage", Modifier = BrandingModifiers.Information)] RawImage exitImage,
+            [Brandable("TrayMenuAvailabilityImage", Modifier = BrandingModifiers.Information)] RawImage avImage,
+            [Brandable("TrayMenuRecentImage", Modifier = BrandingModifiers.Information)] RawImage recentImage,
+            [Brandable("TrayMenuHelpImage", Modifier = BrandingModifiers.Information)] RawImage helpImage,
+            [Brandable("TrayMenuHomeImage", Modifier = BrandingModifiers.Information)] RawImage homeImage,
+            [Brandable("TrayMenuDevicesImage", Modifier = BrandingModifiers.Information)] RawImage devImage,
+            [Brandable("TrayMenuAcdImage", Modifier = BrandingModifiers.Information)] RawImage acdImage,
+            [Brandable("TrayMenuPresenceImage", Modifier = BrandingModifiers.Information)] RawImage presImage,
+            [Brandable("TrayMenuPhoneImage", Modifier = BrandingModifiers.Information)] RawImage phoneImage,
+            [Brandable("TrayMenuCallSettingsImage", Modifier = BrandingModifiers.Information)] RawImage callsetImage,
+            [Brandable("TrayMenuAddressBookImage", Modifier = BrandingModifiers.Information)] RawImage abImage,
+            [Brandable("TrayMenuCallHistoryImage", Modifier = BrandingModifiers.Information)] RawImage calHistImage,
+            [Brandable("TrayMenuChangePasswordImage", Modifier = BrandingModifiers.Information)] RawImage pwdImage,
+            [Brandable("TrayMenuLogoutImage", Modifier = BrandingModifiers.Information)] RawImage logoutImage,
+            [Brandable("TrayMenuUnloadImage", Modifier = BrandingModifiers.Information)] RawImage unloadImage,
+            [Brandable("TrayMenuSettingsImage", Modifier = BrandingModifiers.Information)] RawImage settingsImage,
+            [Brandable("TrayMenuLogoImage", Modifier = BrandingModifiers.Information)] RawImage logoImage)
         {
             this.SendFromCSharp("load_colors", new
             {

@@ -231,6 +231,11 @@ namespace IXRIRIX.Presentation.X.Views
         {
         }
 
+        protected void Post(Action action, TimeSpan? when = null)
+        {
+            IXRIRIX.Common.X.Extensions.WebWindowExtensions.Post(this, action, when);
+        }
+
         protected bool CenterApplied { get; set; }
 
         /// <summary>

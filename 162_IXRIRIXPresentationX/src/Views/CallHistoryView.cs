@@ -15,7 +15,7 @@ using MyWebWindow.Native;
 
 namespace IXRIRIX.Presentation.X.Views
 {
-    [ViewBehaviour( ViewCreationMethod.Instance, Restorable = true )]
+    [ViewBehaviour( ViewCreationMethod.SingleOfAType, Restorable = true )]
     public class CallHistoryView : BaseTranslatableView
     {
         private readonly IViewPresenter _presenter;

@@ -32,7 +32,7 @@ using MyWebWindow;
 
 namespace IXRIRIX.Presentation.X.Views
 {
-    [ViewBehaviour(ViewCreationMethod.AlwaysNew, ShowOnNavigate = false)]
+    [ViewBehaviour(ViewCreationMethod.Default, ShowOnNavigate = false)]
     public partial class ConfigView : BaseTranslatableView, IConfigMenuFragment, IConfigFragmentProvider, IEventBusFragment
     {
         public event EventHandler<FragmentsConfigMenuItemViewModelEventArgs> ContentWanted;
@@ -64,9 +64,9 @@ namespace IXRIRIX.Presentation.X.Views
 
         ConfigMenuItemViewModel SelectedItem => _menuItems.SelectMany(f => f.Items).FirstOrDefault(f => f.IsSelected);
 
-        protected override void OnContentLoaded(JavaScriptEventEventArgs e)
+        protected override void OnLoaded(JavaScriptEventEventArgs e)
         {
-            base.OnContentLoaded(e);
+            base.OnLoaded(e);
             this.ApplyBranding(null);
             Translate();
             // The presenter gets the view only after the web content has loaded, so messages sent

@@ -26,7 +26,7 @@ using IXRIRIX.Presentation.ViewModels;
 
 namespace IXRIRIX.Presentation.X.Views
 {
-    [ViewBehaviour(ViewCreationMethod.Explicitly, ShowOnNavigate = false)]
+    [ViewBehaviour(ViewCreationMethod.SingleOfAState, ShowOnNavigate = false)]
     public partial class ContactView : BaseTranslatableView, IAddressBookRecordEditFragment, IThumbnailImageProfileProvider
     {
         [BrandableMethod]
@@ -84,9 +84,9 @@ namespace IXRIRIX.Presentation.X.Views
             });
         }
 
-        protected override void OnContentLoaded(JavaScriptEventEventArgs e)
+        protected override void OnLoaded(JavaScriptEventEventArgs e)
         {
-            base.OnContentLoaded(e);
+            base.OnLoaded(e);
 
             // apply branding
             this.ApplyBranding();
@@ -98,7 +98,7 @@ namespace IXRIRIX.Presentation.X.Views
             _presenter.View = this;
         }
 
-        private void NativeWebWindow_SizeChanged(object sender, EventArgs e)
+        private void NativeWebWindow_SizeChanged(object sender, System.EventArgs e)
         {
 
         }
@@ -159,7 +159,7 @@ namespace IXRIRIX.Presentation.X.Views
             };
 
             // if it is a picture, we do not have a title and the formatter does not work:
-            if (fvm.Field.WellKnownName != FieldWellKnownName.IMAGE)
+            if (fvm.Field.WellKnownName != FieldWellKnownName.Picture)
             {
                 // Picture fields get no title attribute because the page cannot format one for
                 // them.
@@ -168,28 +168,28 @@ namespace IXRIRIX.Presentation.X.Views
 
             switch (fvm.Field.WellKnownName)
             {
-                case FieldWellKnownName.IMAGE:
+                case FieldWellKnownName.Picture:
                     editorType = "Picture";
                     // A picture's displayed value is its data URI rather than the ToString text
                     // set above; a null image gives a null value.
                     attr["value"] = ((RawImage)fvm.DisplayValue)?.ToDataUri();
                     break;
-                case FieldWellKnownName.DIAL:
-                case FieldWellKnownName.EMAIL:
-                case FieldWellKnownName.WEBSITE:
+                case FieldWellKnownName.Phone:
+                case FieldWellKnownName.Email:
+                case FieldWellKnownName.Website:
                     // custom action button:
                     editorType = "ActionTextBox";
                     string icon = null;
 
-                    if (fvm.Field.WellKnownName == FieldWellKnownName.EMAIL)
+                    if (fvm.Field.WellKnownName == FieldWellKnownName.Email)
                     {
                         icon = "EmailActionImage";
                     }
-                    else if (fvm.Field.WellKnownName == FieldWellKnownName.DIAL)
+                    else if (fvm.Field.WellKnownName == FieldWellKnownName.Phone)
                     {
                         icon = "DialActionImage";
                     }
-                    else if (fvm.Field.WellKnownName == FieldWellKnownName.WEBSITE)
+                    else if (fvm.Field.WellKnownName == FieldWellKnownName.Website)
                     {
                         icon = "ActionWebsiteImage";
                     }
@@ -197,13 +197,13 @@ namespace IXRIRIX.Presentation.X.Views
                     attr["icon"] = icon;
                     attr["maxLength"] = 255;
                     break;
-                case FieldWellKnownName.ACCOUNT_NUMBER:
+                case FieldWellKnownName.AccountNumber:
                     // half text box:
                     editorType = "HalfTextBox";
                     attr["maxLength"] = 255;
                     break;
-                case FieldWellKnownName.TITLE_DESC:
-                case FieldWellKnownName.NOTES:
+                case FieldWellKnownName.Title:
+                case FieldWellKnownName.Notes:
                     editorType = "TextArea";
                     // Free-text fields allow 32768 characters; all other text inputs are capped at
                     // 255.
@@ -257,12 +257,12 @@ namespace IXRIRIX.Presentation.X.Views
                 if (map.TryGetValue(p.Name, out AddressBookFieldViewModel fvm))
                 {
                     // convert the Value to underlying type
-                    if (fvm.EditorType == FieldType.Picture)
+                    if (fvm.EditorType == FieldType.Image)
                     {
                         // contentType and fileName are shared by reference across the loop, so a
                         // value parsed for one picture field stays in place for any later picture
                         // field in the same payload.
-                        var bytes = HtmlUtils.FromDataUri(p.Value.ToString(), ref contentType, ref fileName);
+                        var bytes = HtmlUtils.FromDataUri(p.Value.ToString(), out contentType, out fileName);
                         fvm.EditValue = new RawImage(bytes, contentType);
                     }
                     else
@@ -290,17 +290,17 @@ namespace IXRIRIX.Presentation.X.Views
             // Unlike OnUserInteraction, an unknown id is not checked for, so fvm can be null here.
             var fvm = GetFieldByDummyId(did);
 
-            if (fvm.Field.WellKnownName == FieldWellKnownName.DIAL)
+            if (fvm.Field.WellKnownName == FieldWellKnownName.Phone)
             {
                 // Only the dial action gets an exception handler in this callback; email and
                 // website pass default, while OnUserInteraction passes a generic handler for them.
                 Action?.Raise(this, FragmentActionEventArgs.MakeCall(value, default, MessageBoxUtils.MakeCallExceptionHandler));
             }
-            else if (fvm.Field.WellKnownName == FieldWellKnownName.EMAIL)
+            else if (fvm.Field.WellKnownName == FieldWellKnownName.Email)
             {
                 Action?.Raise(this, FragmentActionEventArgs.Email(value, default, default));
             }
-            else if (fvm.Field.WellKnownName == FieldWellKnownName.WEBSITE)
+            else if (fvm.Field.WellKnownName == FieldWellKnownName.Website)
             {
                 Action?.Raise(this, FragmentActionEventArgs.Website(value, default, default));
             }
@@ -331,7 +331,7 @@ namespace IXRIRIX.Presentation.X.Views
                 var image = new RawImage(File.ReadAllBytes(imagePath));
 
                 // find target
-                var fvm = this.RecordViewModel.Fields.Single(s => s.EditorType == FieldType.Picture);
+                var fvm = this.RecordViewModel.Fields.Single(s => s.EditorType == FieldType.Image);
 
                 // Only the picture control in the page is updated; the view model receives the new
                 // image later, when the page posts it back through save.
@@ -363,15 +363,15 @@ namespace IXRIRIX.Presentation.X.Views
                 return;
             }
 
-            if (field.Field.WellKnownName == FieldWellKnownName.DIAL)
+            if (field.Field.WellKnownName == FieldWellKnownName.Phone)
             {
                 Action?.Raise(this, FragmentActionEventArgs.MakeCall(value, default, MessageBoxUtils.MakeCallExceptionHandler));
             }
-            else if (field.Field.WellKnownName == FieldWellKnownName.EMAIL)
+            else if (field.Field.WellKnownName == FieldWellKnownName.Email)
             {
-                Action?.Raise(this, FragmentActionEventArgs.Email(value, default, MessageBoxUtils.GenericExceptionHandler));
+                Action?.Raise(this, FragmentActionEventArgs.Email(value, default, default, completed: MessageBoxUtils.GenericExceptionHandler));
             }
-            else if (field.Field.WellKnownName == FieldWellKnownName.WEBSITE)
+            else if (field.Field.WellKnownName == FieldWellKnownName.Website)
             {
                 Action?.Raise(this, FragmentActionEventArgs.Website(value, default, MessageBoxUtils.GenericExceptionHandler));
             }

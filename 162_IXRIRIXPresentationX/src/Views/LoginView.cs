@@ -23,7 +23,7 @@ using static IXRIRIX.Common.Presentation.ViewPresenter;
 
 namespace IXRIRIX.Presentation.X.Views
 {
-	[ViewBehaviour(ViewCreationMethod.OnlyOne, ShowOnNavigate = false)]
+	[ViewBehaviour(ViewCreationMethod.SingleOfAType, ShowOnNavigate = false)]
 	public partial class LoginView : BaseTranslatableView, ILoginFragment
 	{
 		private EnumViewModel[] _modes;
@@ -90,9 +90,9 @@ namespace IXRIRIX.Presentation.X.Views
 		/// </summary>
 		private bool DoNotShowTheForm => AutoLogin || UcEnvironment.IsPartnerMode;
 
-		protected override void OnContentLoaded(JavaScriptEventEventArgs e)
+		protected override void OnLoaded(JavaScriptEventEventArgs e)
 		{
-			base.OnContentLoaded(e);
+			base.OnLoaded(e);
 
 			this.ApplyBranding();
 
@@ -273,7 +273,7 @@ namespace IXRIRIX.Presentation.X.Views
 			{
 				// Each advanced option is shown only when its flag is set; a value of zero hides
 				// all three.
-				this.SetVisible("method", value.HasFlag(LoginAdvancedOptions.ConnectionMethod));
+				this.SetVisible("method", value.HasFlag(LoginAdvancedOptions.XsiConnectionMethod));
 				this.SetVisible("use_proxy", value.HasFlag(LoginAdvancedOptions.UseProxy));
 				this.SetVisible("ignore_ssl", value.HasFlag(LoginAdvancedOptions.IgnoreInvalidCertificates));
 			}

@@ -8,6 +8,7 @@ using MyWebWindow.Extensions;
 using MyWebWindow.Native;
 using IXRIRIX.Common;
 using IXRIRIX.Common.Annotations;
+using JetBrains.Annotations;
 using IXRIRIX.Common.Branding;
 using IXRIRIX.Common.Extensions;
 using IXRIRIX.Common.Graphics;
@@ -32,7 +33,7 @@ namespace IXRIRIX.Presentation.X.Views {
 	/// <summary>
 	/// Restorable window whose instances are created manually rather than by the framework.
 	/// </summary>
-	[ViewBehaviour(ViewCreationMethod.Manual, Restorable = true)]
+	[ViewBehaviour(ViewCreationMethod.SingleOfAState, Restorable = true)]
 	public class PeerInfoView : BaseView, IPeerInfoFragment, IHookStateThumbnailImageProfileProvider, ViewModelWithLifecycle.IOwner {
 		/// <summary>
 		/// Shared by all instances so that a newly opened window can avoid landing exactly where
@@ -168,7 +169,7 @@ namespace IXRIRIX.Presentation.X.Views {
 		}
 
 		private void SetOs() {
-			var value = Platform.Current.Kind == RuntimePlatformKind.MacOS ? "mac" : "windows";
+			var value = Platform.Current.Kind == RuntimePlatformKind.Mac ? "mac" : "windows";
 			this.SendFromCSharp("set_os", value);
 		}
 
@@ -235,13 +236,13 @@ namespace IXRIRIX.Presentation.X.Views {
 			}
 
 			switch (info.Action) {
-				case PeerInfoViewModel.PeerAction.Phone:
-				case PeerInfoViewModel.PeerAction.Other:
+				case PeerInfoViewModel.PeerAction.Dial:
+				case PeerInfoViewModel.PeerAction.DialNoPrefix:
 					var fragmentActionEventArgs = FragmentActionEventArgs.MakeCall(info.Value, null,
 						MessageBoxUtils.MakeCallExceptionHandler);
 					// The Other action dials the value as entered, with no prefix applied; Phone
 					// keeps the prefix.
-					fragmentActionEventArgs.NoPrefix = info.Action == PeerInfoViewModel.PeerAction.Other;
+					fragmentActionEventArgs.NoPrefix = info.Action == PeerInfoViewModel.PeerAction.DialNoPrefix;
 					Action.Raise(this, fragmentActionEventArgs);
 					break;
 				case PeerInfoViewModel.PeerAction.Email:

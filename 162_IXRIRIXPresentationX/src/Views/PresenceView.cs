@@ -8,6 +8,7 @@ using MyWebWindow.Extensions;
 using MyWebWindow.Native;
 using IXRIRIX.Common;
 using IXRIRIX.Common.Annotations;
+using JetBrains.Annotations;
 using IXRIRIX.Common.Branding;
 using IXRIRIX.Common.Extensions;
 using IXRIRIX.Common.Graphics;
@@ -30,7 +31,7 @@ namespace IXRIRIX.Presentation.X.Views {
 	/// <summary>
 	/// Created automatically by the framework and restorable.
 	/// </summary>
-	[ViewBehaviour(ViewCreationMethod.Automatic, Restorable = true)]
+	[ViewBehaviour(ViewCreationMethod.SingleOfAType, Restorable = true)]
 	public class PresenceView : BaseTranslatableView, IOwnerContactFragment {
 		private readonly IViewPresenter _presenter;
 

@@ -30,9 +30,9 @@ namespace IXRIRIX.Presentation.X.Views
         [Brandable("GeneralWarningImage", Modifier = BrandingModifiers.None)]
         private RawImage WarningImage { get; set; }
 
-        protected override void OnContentLoaded(JavaScriptEventEventArgs e)
+        protected override void OnLoaded(JavaScriptEventEventArgs e)
         {
-            base.OnContentLoaded(e);
+            base.OnLoaded(e);
             NativeWebWindow.CenterScreen();
         }
 
@@ -108,9 +108,9 @@ namespace IXRIRIX.Presentation.X.Views
                     from o in s.Fields
                     select new
                     {
-                        id = o.Name.MakeValidHtmlId(),
+                        id = o.Name.ToHtmlId(),
                         title = o.Name,
-                        isImage = o.WellKnownType == FieldWellKnownName.PhotoUrl1,
+                        isImage = o.WellKnownType == FieldWellKnownName.Picture,
                         order = o.Field.Ordinal
                     }
                     into g
@@ -136,7 +136,7 @@ namespace IXRIRIX.Presentation.X.Views
                         .ToEnumerableWithNullCheck()
                         .Select(z => new { a = z, payload = z.Payload as CrmAddinActionModel })
                         .Where(w => w.payload?.Record != null).Where(a =>
-                            a.payload.SpecialKind != AddinActionKind.HideActionInLists &&
+                            a.payload.SpecialKind != AddinActionKind.CallAction &&
                             (a.payload.ActionId == "ShowRecord" || a.payload.ActionId == "ShowRecordInEditMode"));
                     var row = new Row
                     {
@@ -149,12 +149,12 @@ namespace IXRIRIX.Presentation.X.Views
                         // Photo fields are sent as data URIs; every other field goes as its text.
                         // A missing value becomes an empty string so each cell key is always
                         // present.
-                        var v = ss.WellKnownType == FieldWellKnownName.PhotoUrl1
+                        var v = ss.WellKnownType == FieldWellKnownName.Picture
                             ? (ss.EditValue as RawImage)?.ToDataUri()
                             : ss.EditValue?.ToString();
                         // The key must match the column DataIndex built above, so both use
                         // MakeValidHtmlId on the same name.
-                        row.CustomData[ss.Name.MakeValidHtmlId()] = v ?? string.Empty;
+                        row.CustomData[ss.Name.ToHtmlId()] = v ?? string.Empty;
                     }
 
                     return row;
@@ -204,7 +204,7 @@ namespace IXRIRIX.Presentation.X.Views
             PerformTestAction?.Invoke(this, new TestSearchActionEventArgs(_recordsTel) { RecordId = recordId });
         }
 
-        public class TestSearchActionEventArgs : EventArgs
+        public class TestSearchActionEventArgs : System.EventArgs
         {
             public TestSearchActionEventArgs(string tel)
             {

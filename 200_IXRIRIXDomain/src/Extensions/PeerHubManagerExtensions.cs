@@ -11,7 +11,7 @@ namespace IXRIRIX.Domain.Extensions
         /// </summary>
         public static bool HasAvailability(this IPeerHubManager peerHubManager)
         {
-            return peerHubManager.AvailableCaps.Contains(Common.PeerFeatureCap.Availability);
+            return peerHubManager.AvailableCaps.Contains(Common.PeerFeatureCap.WriteMyAvailability);
         }
     }
 }

@@ -163,7 +163,7 @@ namespace IXRIRIX.Domain.Managers
         private void DoPostDiscovery(string newProductCode, bool saveProductCode = true)
         {
             // we only restrict macos - not iOS
-            if (Platform.Current.Kind == RuntimePlatformKind.macOS && !Branding.Behaviour.AllowMac.Value)
+            if (Platform.Current.Kind == RuntimePlatformKind.Mac && !Branding.Behaviour.AllowMac.Value)
             {
                 throw new UserFriendlyException(new TranslatedString("This software is not supported with the Access Code: <1>", newProductCode));
             }

@@ -422,9 +422,9 @@ namespace IXRIRIX.Domain.Managers
 					case "call":
 						trigger = new CallTrigger
 						{
-							CallState = V3CallStateMap.GetValueOrDefault(v3.Id ?? string.Empty, CallStateMatch.Any),
-							CallDirection = V3CallDirectionMap.GetValueOrDefault(v3.Direction ?? string.Empty, CallDirectionMatch.Any),
-							CallScope = V3CallScopeMap.GetValueOrDefault(v3.External ?? string.Empty, CallScopeMatch.Any),
+							CallState = V3CallStateMap.GetValueOrDefault(v3.Id ?? string.Empty, CallStateMatch.All),
+							CallDirection = V3CallDirectionMap.GetValueOrDefault(v3.Direction ?? string.Empty, CallDirectionMatch.All),
+							CallScope = V3CallScopeMap.GetValueOrDefault(v3.External ?? string.Empty, CallScopeMatch.All),
 						};
 						break;
 				}
@@ -434,7 +434,7 @@ namespace IXRIRIX.Domain.Managers
 					continue;
 				}
 				ActionInfo action = null;
-				var parameters = MapParameters(v3.Parameters, (trigger as CallTrigger)?.CallDirection ?? CallDirectionMatch.Any);
+				var parameters = MapParameters(v3.Parameters, (trigger as CallTrigger)?.CallDirection ?? CallDirectionMatch.All);
 				if (v3.Application != null)
 				{
 					if (v3.Application.Equals("msgbox", StringComparison.OrdinalIgnoreCase))
@@ -548,7 +548,7 @@ namespace IXRIRIX.Domain.Managers
 							{
 								ClassName = z.Textbox,
 								ProcessName = z.Application,
-								InfoType = IXRIRIX.Common.Addin.Dialing.Configuration.InfoType.FormWithText,
+								InfoType = IXRIRIX.Common.Addin.Dialing.Configuration.InfoType.StandardWindowsApp,
 								FormName = z.Form,
 							}).ToList(),
 					}.Save()

@@ -75,8 +75,8 @@ namespace IXRIRIX.Domain.Managers
         {
             // Every terminated call still listed is tracked again on each change, so one call can
             // be counted more than once.
-            foreach (var terminatedCall in MergedCallHub.MergedCalls.Where(w => w.CallState == CallState.Terminated))
-                Analyst.Current.TrackEvent(terminatedCall.Direction == CallDirection.Inbound ? "Call.Inbound" : "Call.Outbound");
+            foreach (var terminatedCall in MergedCallHub.MergedCalls.Where(w => w.CallState == CallState.Disconnected))
+                Analyst.Current.TrackEvent(terminatedCall.Direction == CallDirection.Incoming ? "Call.Inbound" : "Call.Outbound");
             // Runs after tracking on every hub change, so actions of calls that have left the hub
             // are dropped.
             ClearCustomCallActions();

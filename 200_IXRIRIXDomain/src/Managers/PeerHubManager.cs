@@ -238,15 +238,15 @@ namespace IXRIRIX.Domain.Managers
             {
                 // With no profile devices, the result is None regardless of the features.
                 if(!_peerHub.ProfilePeerDevices.Any())
-                    return MyState.None;
+                    return MyState.NotAvailable;
 
-                var state = MyState.None;
+                var state = MyState.NotAvailable;
                 foreach (var peerFeature in _peerHub.OrderedProfilePeerFeatures)
                 {
-                    if (peerFeature.Caps.Contains(PeerFeatureCap.CanPublish))
-                        state |= MyState.Profile;
-                    if (peerFeature.Caps.Contains(PeerFeatureCap.CanPublishAvailability))
-                        state |= MyState.AvailabilityPublish;
+                    if (peerFeature.Caps.Contains(PeerFeatureCap.WriteMyProfile))
+                        state |= MyState.Read;
+                    if (peerFeature.Caps.Contains(PeerFeatureCap.WriteMyAvailability))
+                        state |= MyState.Write;
                 }
 
                 return state;
@@ -260,24 +260,24 @@ namespace IXRIRIX.Domain.Managers
         {
             get
             {
-                var state = MyState.None;
+                var state = MyState.NotAvailable;
                 foreach (var peerFeature in _peerHub.MonitorPeerFeatures)
                 {
                     // Only one monitoring peer feature with the cap is required.
-                    if (peerFeature.Caps.Contains(PeerFeatureCap.CanSubscribeAvailability))
+                    if (peerFeature.Caps.Contains(PeerFeatureCap.ReadMyAvailability))
                     {
-                        // The subscribe cap maps to MyState.Profile, and the summarize cap on the
+                        // The subscribe cap maps to MyState.Read, and the summarize cap on the
                         // next loop maps to AvailabilityPublish. The property reuses these flags,
                         // so their names do not match the availability meaning here.
-                        state |= MyState.Profile;
+                        state |= MyState.Read;
                         break;
                     }
                 }
                 foreach (var peerFeature in _peerHub.AvailabilityPeerFeatures)
                 {
-                    if (peerFeature.Caps.Contains(PeerFeatureCap.CanSummarizeAvailability))
+                    if (peerFeature.Caps.Contains(PeerFeatureCap.WriteMyAvailability))
                     {
-                        state |= MyState.AvailabilityPublish;
+                        state |= MyState.Write;
                         break;
                     }
                 }

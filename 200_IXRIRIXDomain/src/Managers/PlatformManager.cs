@@ -113,14 +113,14 @@ namespace IXRIRIX.Domain.Managers
                     // A failed cleanup is only logged, so the sync below still runs.
                     try
                     {
-                        await DeleteContactsFromPreviousSession(sync == SyncContactMethod.Off);
+                        await DeleteContactsFromPreviousSession(sync == SyncContactMethod.None);
                     }
                     catch (Exception e)
                     {
                         Logger.Exception(e);
                     }
 
-                    if (sync != SyncContactMethod.Off)
+                    if (sync != SyncContactMethod.None)
                     {
                         // Removing the handler before adding it keeps one subscription per
                         // manager, however many times this runs.

@@ -41,7 +41,7 @@ namespace IXRIRIX.Domain.Managers
             {
                 case "Misc.Language":
                     // An unknown or missing language value falls back to EN.
-                    Translator.Default.Language = value.ToSafeEnum(Language.EN);
+                    Translator.Default.Language = value.ToSafeEnum(Language.English);
                     break;
             }
         }

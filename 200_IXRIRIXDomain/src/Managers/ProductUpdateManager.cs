@@ -153,7 +153,7 @@ namespace IXRIRIX.Domain.Managers
             }
             var res = await VersionCheckerService.Default.ApplyVersion(LastVersion);
             // When a downloadable update is declined, it is remembered as ignored.
-            if (!res && LastVersion.UpdateAction == VersionUpdateAction.CanDownload)
+            if (!res && LastVersion.UpdateAction == VersionUpdateAction.Optional)
                 IgnoredVersion        = LastVersion.NewVersion;
         }
 

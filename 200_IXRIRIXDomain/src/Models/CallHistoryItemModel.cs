@@ -44,7 +44,7 @@ namespace IXRIRIX.Domain.Models
     /// <summary>
     /// History entries always report EndedRemote regardless of who hung up.
     /// </summary>
-    public CallState CallState => CallState.EndedRemote;
+    public CallState CallState => CallState.Disconnected;
 
     public TimeSpan Duration { get; set; }
 

@@ -32,7 +32,7 @@ namespace IXRIRIX.Domain.Models
     private CallModel(Call call)
     {
       // True if the call was answered at any point in its history, including remotely.
-      this.IsAnswered = call.CallStateHistory.Any(s => s.State == CallState.Answered || s.State == CallState.AnsweredRemotely);
+      this.IsAnswered = call.CallStateHistory.Any(s => s.State == CallState.Connected || s.State == CallState.Conferenced);
       this.HostId = call.HostId;
       this.DeviceId = call.Parent.Device.Id;
       this.DeviceType = call.Parent.Device.DeviceType;

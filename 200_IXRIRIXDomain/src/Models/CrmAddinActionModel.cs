@@ -111,7 +111,7 @@ namespace IXRIRIX.Domain.Models
       if (this.Email != null)
         b.Add("Email", this.Email);
       this.UniqueId = b.Serialize();
-      this.SpecialKind = AddinActionKind.Multiple;
+      this.SpecialKind = AddinActionKind.Default;
     }
 
     private CrmAddinActionModel(CrmAddinModel addin, AddinAction action, string uniqueId)

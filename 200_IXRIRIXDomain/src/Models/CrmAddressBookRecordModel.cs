@@ -161,6 +161,6 @@ namespace IXRIRIX.Domain.Models
         /// yields a number.
         /// </summary>
         [JsonIgnore]
-        public IEnumerable<string> PhoneNumbers => Fields.Where(w => w.WellKnownName == FieldWellKnownName.PhoneNumber).Select(s => s.Value.ToSafeString()).WhereIsNotNullOrEmpty();
+        public IEnumerable<string> PhoneNumbers => Fields.Where(w => w.WellKnownName == FieldWellKnownName.Phone).Select(s => s.Value.ToSafeString()).WhereIsNotNullOrEmpty();
     }
 }

@@ -112,7 +112,7 @@ namespace IXRIRIX.Domain.Models
 
                 return res.Any()
                     ? res.First()
-                    : CallDirection.UnknownDirection;
+                    : CallDirection.Unknown;
             }
         }
 

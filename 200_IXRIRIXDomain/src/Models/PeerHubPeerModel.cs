@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
+using System.Threading.Tasks;
 using Newtonsoft.Json;
 using IXRIRIX.Common.Contacts;
 using IXRIRIX.Common.Core;
@@ -52,6 +53,10 @@ namespace IXRIRIX.Domain.Models
             };
             return new Peer(feature, Id, IXRIRIX.Common.Contacts.Contact.Create(info), ImAddress, EmailAddress, IsStatic, ExtraFields);
         }
+
+        public Task Monitor(PeerHub hub) => hub.Monitor(this);
+
+        public Task Unmonitor(PeerHub hub) => hub.Unmonitor(this);
 
         [JsonIgnore]
         public IEnumerable<string> EmailsIndex => new[] { Contact?.Email, EmailAddress }.WhereIsNotNullOrEmpty();

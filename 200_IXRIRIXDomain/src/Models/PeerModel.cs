@@ -22,6 +22,16 @@ namespace IXRIRIX.Domain.Models
             ExtraFields = peer.ExtraFields;
         }
 
+        public PeerModel(PeerHubPeerModel peer)
+        {
+            Id = peer.Id;
+            Contact = peer.Contact;
+            ImAddress = peer.ImAddress;
+            EmailAddress = peer.EmailAddress;
+            IsStatic = peer.IsStatic;
+            ExtraFields = peer.ExtraFields;
+        }
+
         public string Id { get; set; }
         public ContactModel Contact { get; set; }
         public string ImAddress { get; set; }

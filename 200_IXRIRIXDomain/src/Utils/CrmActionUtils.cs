@@ -75,7 +75,7 @@ namespace IXRIRIX.Domain.Utils
         var condition = action.ActionId == "CreatePhoneActivity" || action.ActionId == "CreatePhoneActivityAndEdit" || action.ActionId == "CreatePhoneActivityAndShow";
         // Only CreateActivityFromCall actions with one of the three phone-activity ids are hidden;
         // other kinds stay as set above.
-        if (action.SpecialKind == AddinActionKind.CreateActivityFromCall && condition && !crmActivity)
+        if (action.SpecialKind == AddinActionKind.CallAction && condition && !crmActivity)
         {
           dict[action] = false;
         }

@@ -1,4 +1,5 @@
 using System;
+using System.Threading;
 using System.Threading.Tasks;
 
 namespace IXRIRIX.Presentation.EventArgs
@@ -19,6 +20,9 @@ namespace IXRIRIX.Presentation.EventArgs
         /// exception is not null in case of error.
         /// </summary>
         public Action<Exception> Completed { get; set; }
+
+        // Cancels the async work; none unless the raiser sets one.
+        public CancellationToken Token { get; set; }
 
         public static AsyncEventArgs Empty()
         {

@@ -15,6 +15,7 @@ namespace IXRIRIX.Presentation.EventArgs
             Unknown,
             ReadyToLogin,
             NeedsInput,
+            NeedsToCheckAccessCode
         }
 
         /// <summary>

@@ -150,7 +150,7 @@ namespace IXRIRIX.Presentation.FragmentPresenters
         {
             // Only updates that touch AgentState rebuild the list. Other peer info changes are
             // ignored here.
-            if (e.UpdateResult != null && e.UpdateResult.Contains(nameof(PeerHubPeerModel.AgentState)))
+            if (e.UpdateResult != null && e.UpdateResult.Contains(nameof(PeerHubPeerInfoModel.AgentState)))
                 OnFragment(f => OnPeersChanged(f));
         }
 
@@ -163,7 +163,7 @@ namespace IXRIRIX.Presentation.FragmentPresenters
                 .Select(s => s.ToEnum<PresenceGroupBy>()).ToArray());
 
         private PresenceSortBy[] AvailableSortBy => new[]
-            {PresenceSortBy.DnName, PresenceSortBy.DialString};
+            {PresenceSortBy.Name, PresenceSortBy.Telephone};
 
         private bool IsGroupingEnabledInBranding => AvailableGroupByFromBranding.Any();
 
@@ -203,7 +203,7 @@ namespace IXRIRIX.Presentation.FragmentPresenters
             var groupBy = Preferences.Default.GetStringOrDefault("Presence.GroupBy", null,
                 null, 0).ToSafeEnum<PresenceGroupBy>(PresenceGroupBy.Department);
             var sortBy = Preferences.Default.GetStringOrDefault("Presence.SortBy",
-                PresenceSortBy.DnName.ToString(), null, 0).ToSafeEnum<PresenceSortBy>(PresenceSortBy.DnName);
+                PresenceSortBy.Name.ToString(), null, 0).ToSafeEnum<PresenceSortBy>(PresenceSortBy.Name);
             var expandedGroups = Preferences.Default.GetStringOrDefault("Presence.ExpandedGroups",
                 null, null, 0)?.ToStringArray()?.ToSet();
             // A missing or unparsable call-center view setting means false.
@@ -282,7 +282,7 @@ namespace IXRIRIX.Presentation.FragmentPresenters
             isAsc = true;
             switch (presenceSortBy)
             {
-                case PresenceSortBy.DnName:
+                case PresenceSortBy.Name:
                     return nameof(PeerHubModelViewModel.Name);
             }
 

@@ -74,10 +74,10 @@ namespace IXRIRIX.Presentation.FragmentPresenters {
 		/// this map directly and throw on an unknown cap.
 		/// </summary>
 		private static readonly Dictionary<PeerFeatureCap, AppCap> PeerFeatureCapToAppCapMap = new() {
-			{PeerFeatureCap.Availability, AppCap.Peervoice},
-			{PeerFeatureCap.Profile, AppCap.PeerProfile },
-			{PeerFeatureCap.MyAvailability, AppCap.MyAvailability },
-			{PeerFeatureCap.MyProfile, AppCap.ProfileEditor },
+			{PeerFeatureCap.ReadMyAvailability, AppCap.Peervoice},
+			{PeerFeatureCap.ReadMyProfile, AppCap.PeerProfile },
+			{PeerFeatureCap.WriteMyAvailability, AppCap.MyAvailability },
+			{PeerFeatureCap.WriteMyProfile, AppCap.ProfileEditor },
 		};
 		private static readonly AppCap[] XForbiddenCaps = new[] { AppCap.PhoneContacts, AppCap.Toolbar };
 		private readonly HashSet<AppCap> _forbiddenBrandingCaps;
@@ -90,7 +90,7 @@ namespace IXRIRIX.Presentation.FragmentPresenters {
 		/// <summary>
 		/// Reverse of the map above. Its keys are distinct, so reversing loses nothing.
 		/// </summary>
-		private static readonly Dictionary<AppCap, PeerFeatureCap> AppCapToPeerFeatureCapsMap = PeerFeatureCapToAppCapMap.Reverse();
+		private static readonly Dictionary<AppCap, PeerFeatureCap> AppCapToPeerFeatureCapsMap = PeerFeatureCapToAppCapMap.InvertDictionary();
 
 		public AppCapsFragmentPresenter(IPeerHubManager peerHubManager, IAgentManager agentManager, IDeviceHubManager deviceHubManager, UcSession session, IViewPresenter parent) : base(parent) {
 			_session = session;
@@ -172,13 +172,13 @@ namespace IXRIRIX.Presentation.FragmentPresenters {
 			_dynamicForbiddenCaps.ForEach(f => caps.Remove(f));
 			// MyAvailability is kept only while the state has the Syncing flag, and Peervoice only
 			// while both the availability and profile states have the Disabled flag.
-			if (!_peerHubManager.MyAvailabilityState.HasFlag(MyState.Syncing))
+			if (!_peerHubManager.MyAvailabilityState.HasFlag(MyState.Write))
 				caps.Remove(AppCap.MyAvailability);
-			if (!_peerHubManager.MyAvailabilityState.HasFlag(MyState.Disabled))
+			if (!_peerHubManager.MyAvailabilityState.HasFlag(MyState.Read))
 				caps.Remove(AppCap.Peervoice);
-			if (!_peerHubManager.MyProfileState.HasFlag(MyState.Syncing))
+			if (!_peerHubManager.MyProfileState.HasFlag(MyState.Write))
 				caps.Remove(AppCap.ProfileEditor);
-			if (!_peerHubManager.MyProfileState.HasFlag(MyState.Disabled))
+			if (!_peerHubManager.MyProfileState.HasFlag(MyState.Read))
 				caps.Remove(AppCap.Peervoice);
 			// Caps are applied first, then readiness is pushed for each remaining cap that has a
 			// peer feature.

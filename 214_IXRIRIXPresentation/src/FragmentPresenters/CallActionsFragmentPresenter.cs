@@ -75,7 +75,7 @@ namespace IXRIRIX.Presentation.FragmentPresenters
                         // Transfer and conference actions arrive in phases: only the in-action
                         // phase does the work. The before phase holds all calls and any other
                         // phase unholds them.
-                        if (e.Kind == EventArgs.CallActionEventArgs.ActionKind.InAction)
+                        if (e.Kind == EventArgs.CallActionEventArgs.ActionKind.Default)
                         {
                             await _callHubManager.TransferBlind(e.Call.MergedCall, e.Tel);
                             return;
@@ -85,7 +85,7 @@ namespace IXRIRIX.Presentation.FragmentPresenters
                     }),
                     CallAction.TransferConsult => Task.Run(async () =>
                     {
-                        if (e.Kind == EventArgs.CallActionEventArgs.ActionKind.InAction)
+                        if (e.Kind == EventArgs.CallActionEventArgs.ActionKind.Default)
                         {
                             await _callHubManager.TransferConsult(e.Call.MergedCall, e.Tel);
                             return;
@@ -95,7 +95,7 @@ namespace IXRIRIX.Presentation.FragmentPresenters
                     }),
                     CallAction.ConferenceStart => Task.Run(async () =>
                     {
-                        if (e.Kind == EventArgs.CallActionEventArgs.ActionKind.InAction)
+                        if (e.Kind == EventArgs.CallActionEventArgs.ActionKind.Default)
                         {
                             await _callHubManager.ConferenceStart(e.Call.MergedCall, e.Tel);
                             return;

@@ -101,9 +101,9 @@ namespace IXRIRIX.Presentation.FragmentPresenters
                         if (isAutoPopup)
                         {
                             return w.Addin.AutoPopOption ==
-                                   CrmActivityAutoPopOption.Start &&
+                                   CrmActivityAutoPopOption.Connected &&
                                    call.CanAutoPopup(CallState.Ringing | CallState.Connected)
-                                   || w.Addin.AutoPopOption == CrmActivityAutoPopOption.EachCall &&
+                                   || w.Addin.AutoPopOption == CrmActivityAutoPopOption.Ringing &&
                                    call.CanAutoPopup(CallState.Ringing);
                         }
 

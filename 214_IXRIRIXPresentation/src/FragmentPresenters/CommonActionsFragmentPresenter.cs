@@ -274,7 +274,7 @@ namespace IXRIRIX.Presentation.FragmentPresenters
 
 		private void ClearLoginPrefs(string newProductCode = null)
 		{
-			var preferences = Preferences.Preferences.Default;
+			var preferences = Preferences.Default;
 
 			// The product code is stored only when one is given. A null or empty value leaves any
 			// earlier pending change as it is.
@@ -428,20 +428,20 @@ namespace IXRIRIX.Presentation.FragmentPresenters
 
 			switch (remoteMode)
 			{
-				case RemoteMode.Default:
+				case RemoteMode.Automatic:
 				{
 					var r = await _profileSettingsManager.FetchSetting(typeof(RemoteOfficeProfileSetting));
 					var setting = (RemoteOfficeProfileSetting)r.Setting;
 
 					// Default is resolved from the server profile setting and then re-dispatched,
 					// so this recursion always ends in Frassyl or Local.
-					var rm = setting.Enabled ? RemoteMode.Frassyl : RemoteMode.Local;
+					var rm = setting.Enabled ? RemoteMode.Always : RemoteMode.Never;
 
 					await MakeCall(e, rm);
 				}
 				break;
 
-				case RemoteMode.Frassyl:
+				case RemoteMode.Always:
 				{
 					if (!await e.InvokeStarting())
 						return;
@@ -453,7 +453,7 @@ namespace IXRIRIX.Presentation.FragmentPresenters
 				}
 				break;
 
-				case RemoteMode.Local:
+				case RemoteMode.Never:
 				{
 					if (_telephonyCapability is null)
 						throw new UserFriendlyException("Telephony capability is missing!");
@@ -465,7 +465,7 @@ namespace IXRIRIX.Presentation.FragmentPresenters
 						// An access number is joined to the dial string with a comma, a dialer
 						// pause. For example "9" and "5551234" give "9,5551234". NoPrefix skips
 						// this step.
-						var dialThough = Preferences.Preferences.Default.GetStringOrDefault("Dialing.DialThroughAccessNumber", "");
+						var dialThough = Preferences.Default.GetStringOrDefault("Dialing.DialThroughAccessNumber", "");
 
 						if (!dialThough.IsNullOrEmpty())
 							strTel = dialThough + "," + strTel;
@@ -483,7 +483,7 @@ namespace IXRIRIX.Presentation.FragmentPresenters
 
 			// A missing or unrecognised stored mode falls back to Frassyl, not Default, so the
 			// remote-office setting is consulted only when "Default" is stored explicitly.
-			var remoteMode = Preferences.Preferences.Default.GetStringOrDefault("Dialing.RemoteMode").ToSafeEnum(RemoteMode.Frassyl);
+			var remoteMode = Preferences.Default.GetStringOrDefault("Dialing.RemoteMode").ToSafeEnum(RemoteMode.Always);
 			return MakeCall(e, remoteMode);
 		}
 
@@ -506,7 +506,7 @@ namespace IXRIRIX.Presentation.FragmentPresenters
 
 			// Preferences are flushed before logout, so pending changes persist even if logout
 			// fails. When no user is logged in, only the flush runs.
-			Preferences.Preferences.Default.Flush();
+			Preferences.Default.Flush();
 
 			if (_session.IsLoggedIn)
 				await _session.Logout(resetAll);

@@ -103,7 +103,7 @@ namespace IXRIRIX.Presentation.FragmentPresenters
 			if (menuItem.Id.Equals("#Audio", StringComparison.InvariantCultureIgnoreCase))
 			{
 				return _session.DeviceHub.AllDevices
-					.Any(a => a.DeviceType == DeviceType.Phone
+					.Any(a => a.DeviceType == DeviceType.Sip
 					&& a.IsLoaded
 					&& !a.LoadInfo.Restricted
 					&& !Branding.Other.ExcludeTelephonyDevices.Value.Contains(a.DeviceType));
@@ -447,10 +447,10 @@ namespace IXRIRIX.Presentation.FragmentPresenters
 				{
 					var info = _crmAddinManager.GetCrmAddinInfo(p.Value.CrmAddinTypeId);
 					if (info == null) continue;
-					crmAddin = CrmAddinModel.FromBlob(info, p.Value, p.Key, null, CrmAddinPersistence.Permanent);
+					crmAddin = CrmAddinModel.FromBlob(info, p.Value, p.Key, null, CrmAddinPersistence.PersistentNormal);
 				}
 				// Only Permanent and Private addins get a menu entry.
-				if (crmAddin.Persistence == CrmAddinPersistence.Permanent || crmAddin.Persistence == CrmAddinPersistence.Private)
+				if (crmAddin.Persistence == CrmAddinPersistence.PersistentNormal || crmAddin.Persistence == CrmAddinPersistence.PersistentDynamic)
 					OnCrmAddinCreated(crmAddin, false);
 			}
 
@@ -473,7 +473,7 @@ namespace IXRIRIX.Presentation.FragmentPresenters
 
 		private void OnCrmAddinCreated(CrmAddinModel addin, bool select)
 		{
-			var item = new ConfigMenuItemViewModel(Integrations, addin.AddinId, addin.Persistence != CrmAddinPersistence.Private, true)
+			var item = new ConfigMenuItemViewModel(Integrations, addin.AddinId, addin.Persistence != CrmAddinPersistence.PersistentDynamic, true)
 			{
 				DisplayText = addin.Name,
 				Payload = addin,

@@ -62,7 +62,7 @@ namespace IXRIRIX.Presentation.FragmentPresenters
                     var action = (CrmAddinActionModel)e.ViewModel.Payload;
                     // Refreshing contacts is posted to the event bus so that listeners handle it,
                     // while every other action goes straight to the add-in manager.
-                    if (action.SpecialKind == AddinActionKind.RefreshContacts)
+                    if (action.SpecialKind == AddinActionKind.ApplicationToPerform)
                     {
                         _eventBusService.Post(new CrmActionEventBusMessage(action, e.ViewModel.CallSource));
                     }

@@ -137,7 +137,7 @@ namespace IXRIRIX.Presentation.FragmentPresenters {
 			DirectoryModes.ToEnumerableWithNullCheck().ForEach( s => { if( s.TryToEnum<DirectoryMode>( out var dm ) ) directoryModes.Add( dm ); } );
 			var fMs = EnumViewModel.FromEnum<DirectoryMode>( fm => directoryModes.Contains( fm ) ).ToArray();
 			var mode = 
-				Preferences.Default.GetStringOrDefault( "Login.DirectoryMode" ).ToSafeEnum( DirectoryMode.None );
+				Preferences.Default.GetStringOrDefault( "Login.DirectoryMode" ).ToSafeEnum( DirectoryMode.AutoDetect );
 
 			f.DirectoryModes = fMs;
 			// Same rule for directory modes: an empty or unparseable branding list throws here and

@@ -104,7 +104,7 @@ namespace IXRIRIX.Presentation.FragmentPresenters
         private async Task<RawImage> TakePhoto()
         {
             var cap = IXRIRIX.Common.Platform.Platform.Current.GetCapability(
-                PlatformCapabilityKind.TakePhotoCapability) as ICameraCapability;
+                PlatformCapabilityKind.Camera) as ICameraCapability;
             if (cap == null)
                 return null;
 
@@ -119,7 +119,7 @@ namespace IXRIRIX.Presentation.FragmentPresenters
         {
             var cap =
                 IXRIRIX.Common.Platform.Platform.Current.GetCapability(
-                    PlatformCapabilityKind.ChoosePhotoCapability) as IGalleryCapability;
+                    PlatformCapabilityKind.Gallery) as IGalleryCapability;
             if (cap == null)
                 return null;
 
@@ -246,7 +246,7 @@ namespace IXRIRIX.Presentation.FragmentPresenters
                 DisplayTel = user.InternalTel,
                 DisplayName = user.Name,
                 Email = user.Email,
-                Type = ContactModel.ContactType.Contact
+                Type = ContactModel.ContactType.Internal
             };
 
             var owner = new OwnerContactViewModel(c, this)

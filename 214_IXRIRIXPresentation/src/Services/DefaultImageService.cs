@@ -28,7 +28,7 @@ namespace IXRIRIX.Presentation.Services
         {
             _qrCodeGenerator = qrCodeGenerator;
             // The platform capability is read once, when the service is constructed.
-            _platformInfoCap = Platform.Current.GetCapability(PlatformCapabilityKind.Info).Cast<IPlatformInfoCapability>();
+            _platformInfoCap = Platform.Current.GetCapability(PlatformCapabilityKind.PlatformInfo).Cast<IPlatformInfoCapability>();
         }
 
         private readonly Dictionary<AgentState, String> _agentStateImages = new Dictionary<AgentState, String>()
@@ -49,11 +49,11 @@ namespace IXRIRIX.Presentation.Services
 
         private readonly Dictionary<CallState, String> _callStateImages = new Dictionary<CallState, String>()
         {
-            { CallState.ConferenceInitiated, "PreviewCallStateConferencedImage" },
-            { CallState.ConferenceEstablished, "PreviewCallStateConnectedImage" },
+            { CallState.Conferenced, "PreviewCallStateConferencedImage" },
+            { CallState.Connected, "PreviewCallStateConnectedImage" },
             { CallState.Dialback, "PreviewCallStateDialbackImage" },
-            { CallState.Connecting, "PreviewCallStateDialingImage" },
-            { CallState.DialTone, "PreviewCallStateDialtoneImage" },
+            { CallState.Dialing, "PreviewCallStateDialingImage" },
+            { CallState.Dialtone, "PreviewCallStateDialtoneImage" },
             { CallState.Disconnected, "PreviewCallStateDisconnectedImage" },
             { CallState.Held, "PreviewCallStateHeldImage" },
             { CallState.HeldXfer, "PreviewCallStateHeldXferImage" },
@@ -61,8 +61,8 @@ namespace IXRIRIX.Presentation.Services
             { CallState.Ringing, "PreviewCallStateRingingImage" },
             { CallState.Ringback, "PreviewCallStateRingbackImage" },
             { CallState.Busy, "PreviewCallStateBusyImage" },
-            { CallState.TransferInitiated, "PreviewCallStateTransferingImage" },
-            { CallState.TransferCompleted, "PreviewCallStateTerminatedImage" }
+            { CallState.Transfering, "PreviewCallStateTransferingImage" },
+            { CallState.Transferred, "PreviewCallStateTerminatedImage" }
         };
 
         public RawImage GetResizedImage(String name, UcSizeF size)
@@ -170,14 +170,14 @@ namespace IXRIRIX.Presentation.Services
         }
 
         /// <summary>
-        /// HookState.None gives no image. OnHook is white, and every other state takes its own
+        /// HookState.Unknown gives no image. OnHook is white, and every other state takes its own
         /// colour. All of them get a gray border.
         /// </summary>
         public RawImage CreateImageForHookStateInPresence(HookState hookState, HookStateImageProfile profile)
         {
             switch (hookState)
             {
-                case HookState.None:
+                case HookState.Unknown:
                     return null;
                 case HookState.OnHook:
                     return CreateImageForHookStateInPresence(profile, UcColor.White, UcColor.Gray);
@@ -228,7 +228,7 @@ namespace IXRIRIX.Presentation.Services
 
         public RawImage CreateThumbnail(ThumbnailImageProfile profile, RawImage avatar, String initials)
         {
-            return CreateThumbnailWithHookState(new HookStateThumbnailImageProfile(profile), avatar, initials, HookState.None, Availability.Unknown, false);
+            return CreateThumbnailWithHookState(new HookStateThumbnailImageProfile(profile), avatar, initials, HookState.Unknown, Availability.Unknown, false);
         }
 
         /// <summary>
@@ -397,7 +397,7 @@ namespace IXRIRIX.Presentation.Services
                     var maskRect = hookStateImageRect.Inflate(profile.CutoutThinkness, profile.CutoutThinkness);
 
                     // True whenever there is a hook state, whatever the name says.
-                    var isInitialAndNoAvatar = hookState != HookState.None;
+                    var isInitialAndNoAvatar = hookState != HookState.Unknown;
 
                     var hookStateImageColor = ConceptualColor.Unknown;
                     using (var maskImage = GraphicsEngine.Default.CreateBlankImage(image.Width, image.Height))

@@ -8,9 +8,9 @@ namespace IXRIRIX.Presentation.Utils
         /// Without a known density the base name is returned unchanged. Otherwise the lower-cased
         /// enum name is appended, for example "icon" becomes "icon_" followed by that name.
         /// </summary>
-        public static string GetImageName(string baseName, PlatformDensity platformDensity = PlatformDensity.UnKnown)
+        public static string GetImageName(string baseName, PlatformDensity platformDensity = PlatformDensity.Unknown)
         {
-            if (platformDensity == PlatformDensity.UnKnown)
+            if (platformDensity == PlatformDensity.Unknown)
             {
                 return baseName;
             }

@@ -49,16 +49,16 @@ namespace IXRIRIX.Presentation.Utils
 		{
 			switch (hs)
 			{
-				case HookState.ActiveCall:
+				case HookState.InCall:
 					return "In a call";
-				case HookState.CallParked:
+				case HookState.Held:
 					return "Call on hold";
 				case HookState.Ringing:
 					return "Ringing call";
 				default:
 					if (canUseAvailability && ap != null)
 					{
-						return ap.Value.AbsenceText.IsNullOrEmpty() ? (ap.Value.Availability == AvailabilityType.Unspecified ? fallbackValue : ap.Value.Availability.GetDescription()) : ap.Value.AbsenceText;
+						return ap.Value.AbsenceText.IsNullOrEmpty() ? (ap.Value.Availability == Availability.None ? fallbackValue : ap.Value.Availability.GetDescription()) : ap.Value.AbsenceText;
 					}
 					else
 						return fallbackValue;

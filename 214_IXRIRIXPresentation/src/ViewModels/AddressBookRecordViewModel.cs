@@ -80,7 +80,7 @@ namespace IXRIRIX.Presentation.ViewModels
         {
             // Config events may arrive off the UI thread, so the action update is marshalled onto
             // it.
-            UiContext.Execute(() => ViewModelUtils.UpdateActions(Actions, sender.Cast<IConfigManager>(), CrmActionUtils.IncludeActivitesKind.Activities));
+            UiContext.Execute(() => ViewModelUtils.UpdateActions(Actions, sender.Cast<IConfigManager>(), CrmActionUtils.IncludeActivitesKind.IncludeButCheckConfig));
         }
 
         private AddressBookFieldViewModel CreateAddressBookFieldViewModel(CrmAddressBookFieldModel f)
@@ -96,11 +96,11 @@ namespace IXRIRIX.Presentation.ViewModels
                     if (_services?.ThumbnailImageProfileProvider?.ThumbnailImageProfile == null)
                         return null;
 
-                    var firstName = RecordModel[FieldWellKnownName.FullName].ToSafeString();
+                    var firstName = RecordModel[FieldWellKnownName.ContactName].ToSafeString();
                     if (firstName.IsNullOrEmpty())
                     {
                         var first = RecordModel[FieldWellKnownName.FirstName].ToSafeString();
-                        var last = RecordModel[FieldWellKnownName.FirstName].ToSafeString();
+                        var last = RecordModel[FieldWellKnownName.LastName].ToSafeString();
                         firstName = first + " " + last;
                     }
 

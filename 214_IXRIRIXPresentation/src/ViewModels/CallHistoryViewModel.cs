@@ -69,13 +69,13 @@ namespace IXRIRIX.Presentation.ViewModels
 
             if (item.IsAnswered)
             {
-                Direction = item.Direction == CallDirection.Inbound ? CallHistoryDirection.Inbound : CallHistoryDirection.Outbound;
+                Direction = item.Direction == CallDirection.Incoming ? CallHistoryDirection.Inbound : CallHistoryDirection.Outbound;
             }
             else
             {
                 // Unanswered inbound calls count as missed; any other unanswered call is shown
                 // under All.
-                Direction = item.Direction == CallDirection.Inbound ? CallHistoryDirection.Missed : CallHistoryDirection.All;
+                Direction = item.Direction == CallDirection.Incoming ? CallHistoryDirection.Missed : CallHistoryDirection.All;
             }
 
             UpdateGroupName();

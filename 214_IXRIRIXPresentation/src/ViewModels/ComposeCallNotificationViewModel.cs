@@ -11,7 +11,7 @@ namespace IXRIRIX.Presentation.ViewModels
         public string ComposeText { get; }
 
         public ComposeCallNotificationViewModel(NotificationModel notification, ComposeCallModel composeCallModel)
-            : base(notification, enableActions: true)
+            : base(notification, composeCallModel, dismissable: true)
         {
             ComposeText = composeCallModel.Text;
 

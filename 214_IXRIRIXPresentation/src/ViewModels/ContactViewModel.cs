@@ -52,7 +52,7 @@ namespace IXRIRIX.Presentation.ViewModels
 		private string _translatedLocation;
 		private bool _isNameFromCrm;
 		private bool _isNameAFamily;
-		private HookState _hookState = HookState.Idle;
+		private HookState _hookState = HookState.OnHook;
 		private RawImage[] _photos = Array.Empty<RawImage>();
 		private bool _isThumbnailHollow;
 		private bool _isHookStateHollow;
@@ -183,7 +183,7 @@ namespace IXRIRIX.Presentation.ViewModels
 			String akaIndent = Branding.General.AkaString.Value;
 			// Outside English the aka prefix is dropped entirely when it has no translation,
 			// rather than showing untranslated text.
-			if (Translator.Default.ResolvedLanguage != Language.English && Translator.Default.ResolvedLanguage != Language.EnglishUs)
+			if (Translator.Default.ResolvedLanguage != Language.English && Translator.Default.ResolvedLanguage != Language.AmericanEnglish)
 			{
 	            if (!Translator.Default.Translate(ref akaIndent))
 	                akaIndent = string.Empty;
@@ -477,7 +477,7 @@ namespace IXRIRIX.Presentation.ViewModels
 		}
 
 		public RawImage HookStateIcon
-			=> _services.HookStateImageProfileProvider?.HookStateImageProfile != null ? ImageService.Default.CreateImageForHookStateInPresence(_isHookStateHollow ? HookState : HookState.None, _services.HookStateImageProfileProvider.HookStateImageProfile) : null;
+			=> _services.HookStateImageProfileProvider?.HookStateImageProfile != null ? ImageService.Default.CreateImageForHookStateInPresence(_isHookStateHollow ? HookState : HookState.Unknown, _services.HookStateImageProfileProvider.HookStateImageProfile) : null;
 
 		public RawImage Thumbnail
 			=> _services.ThumbnailImageProfileProvider?.ThumbnailImageProfile != null ? ImageService.Default.CreateThumbnail(_services.ThumbnailImageProfileProvider.ThumbnailImageProfile, Photo, Initials ?? "") : null;
@@ -511,8 +511,8 @@ namespace IXRIRIX.Presentation.ViewModels
 
 		private void UpdateHookStateColor(bool isHollow = false)
 		{
-			bool isCallingHookState = HookState == HookState.Calling;
-			bool isIncomingCallHookState = HookState == HookState.Incoming;
+			bool isCallingHookState = HookState == HookState.OffHook;
+			bool isIncomingCallHookState = HookState == HookState.Ringing;
 			// Outgoing and incoming ringing use fixed red and yellow; other states take their
 			// colour from hook state and availability. The hollow phase of a flash shows white.
 			UcColor? hookStateColor = isCallingHookState ? (UcColor?)UcColor.Red : isIncomingCallHookState ? (UcColor?)UcColor.Yellow : ColorUtils.GetColorForHookStateAndAvailability(HookState, Availability?.Availability ?? IXRIRIX.Common.Availability.NotAvailable, false);
@@ -539,8 +539,8 @@ namespace IXRIRIX.Presentation.ViewModels
 
 		private void PrepareFlashing()
 		{
-			bool isCallingHookState = HookState == HookState.Calling;
-			bool isIncomingCallHookState = HookState == HookState.Incoming;
+			bool isCallingHookState = HookState == HookState.OffHook;
+			bool isIncomingCallHookState = HookState == HookState.Ringing;
 			// Outgoing calls flash every 500 ms and incoming calls every 250 ms; any other state
 			// stops the timer.
 			if (isCallingHookState || isIncomingCallHookState)
@@ -593,7 +593,7 @@ namespace IXRIRIX.Presentation.ViewModels
 		{
 			// Activities are prepared only when no call is attached; with a call they are left
 			// out.
-			ViewModelUtils.UpdateActions(Actions.ToArray(), _services.ConfigManager.Cast<IConfigManager>(), Call != null ? CrmActionUtils.IncludeActivitesKind.None : CrmActionUtils.IncludeActivitesKind.Prepare);
+			ViewModelUtils.UpdateActions(Actions.ToArray(), _services.ConfigManager.Cast<IConfigManager>(), Call != null ? CrmActionUtils.IncludeActivitesKind.DoNotInclude : CrmActionUtils.IncludeActivitesKind.IncludeButCheckConfig);
 			foreach (CrmRelatedDataRecordViewModel model in RelatedData.ToEnumerableWithNullCheck())
 			{
 				model.UpdateActions(Call);
@@ -687,8 +687,8 @@ namespace IXRIRIX.Presentation.ViewModels
 				// "CreatePhoneActivity" action is never offered from here.
 				objects.AddRange(crmContact.AddinActionsShort.Where(w =>
 				{
-					return w.SpecialKind != AddinActionKind.Activity || canActivity;
-				}).Where(w => w.ActionId != "CreatePhoneActivity" && (w.SpecialKind != AddinActionKind.Activity || Call != null)).Cast<object>());
+					return w.SpecialKind != AddinActionKind.CallAction || canActivity;
+				}).Where(w => w.ActionId != "CreatePhoneActivity" && (w.SpecialKind != AddinActionKind.CallAction || Call != null)).Cast<object>());
 				objects.AddRange(crmContact.OtherActions);
 			}
 			// The add-contact entry is offered only when the CRM result lists at least one addable

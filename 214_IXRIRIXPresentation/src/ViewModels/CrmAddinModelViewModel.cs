@@ -199,7 +199,19 @@ namespace IXRIRIX.Presentation.ViewModels
 
         public string Version => VersionInfo?.NewVersion;
 
-        public VersionResult VersionInfo => _versionInfo;
+        public VersionResult VersionInfo
+        {
+            get => _versionInfo;
+            set
+            {
+                // The update fields follow the latest check result.
+                if (!SetField(ref _versionInfo, value)) return;
+                CanUpdate = value != null && value.UpdateAction != VersionUpdateAction.None;
+                UpdatePhrase = value?.HeaderPhrase;
+                UpdateAdvisory = value?.PromptPhrase;
+                OnPropertyChanged(nameof(Version));
+            }
+        }
 
         public string UpdateAdvisory { get => _updateAdvisory; private set => SetField(ref _updateAdvisory, value); }
     }

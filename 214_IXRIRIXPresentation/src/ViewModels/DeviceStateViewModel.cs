@@ -114,7 +114,7 @@ namespace IXRIRIX.Presentation.ViewModels
             {
                 State = "Not ready";
             }
-            else if (_telephonyFeature != null && _telephonyFeature.HookState != HookState.None)
+            else if (_telephonyFeature != null && _telephonyFeature.HookState != HookState.Unknown)
             {
                 State = $"{_telephonyFeature.HookState.GetDescription()}";
             }

@@ -99,7 +99,7 @@ namespace IXRIRIX.Presentation.ViewModels
             ExecuteIfActivated(() =>
             {
                 UpdateDuration();
-                _timer?.Reset();
+                _timer?.Start();
             });
         }
 
@@ -131,8 +131,8 @@ namespace IXRIRIX.Presentation.ViewModels
         public override string ToString()
         {
             string arrow = "?";
-            if (Direction == CallDirection.Inbound) arrow = "<-";
-            if (Direction == CallDirection.Outbound) arrow = "->";
+            if (Direction == CallDirection.Incoming) arrow = "<-";
+            if (Direction == CallDirection.Outgoing) arrow = "->";
             return $"{TranslatedCallState}: {Caller} {arrow} {Called}";
         }
         
@@ -233,8 +233,8 @@ namespace IXRIRIX.Presentation.ViewModels
             CanAnswer = mergedCall.CallActions.HasFlag(CallAction.Answer);
             // The first custom name registered for the Release action replaces the default
             // "Hangup" label. If the map or the entry is missing, the default is used.
-            HangupName = mergedCall.CustomCallActionsNames?.GetValueOrDefault(CallAction.Release)?.FirstOrDefault() ?? DefaultHangupName;
-            CanHangup = mergedCall.CallActions.HasFlag(CallAction.Release);
+            HangupName = mergedCall.CustomCallActionsNames?.GetValueOrDefault(CallAction.Hangup)?.FirstOrDefault() ?? DefaultHangupName;
+            CanHangup = mergedCall.CallActions.HasFlag(CallAction.Hangup);
             CanHold = mergedCall.CallActions.HasFlag(CallAction.Hold);
             CanUnhold = mergedCall.CallActions.HasFlag(CallAction.Unhold);
             CanMute = mergedCall.CallActions.HasFlag(CallAction.Mute);
@@ -244,12 +244,12 @@ namespace IXRIRIX.Presentation.ViewModels
 
             // Merge and Join are both also gated by the session's Conference feature. The call
             // actions alone are not enough.
-            CanConference = mergedCall.CallActions.HasFlag(CallAction.Merge) && _services.Session.CheckFeature(ControlledFeature.Conference);
-            CanConferenceStart = mergedCall.CallActions.HasFlag(CallAction.Join) && _services.Session.CheckFeature(ControlledFeature.Conference);
+            CanConference = mergedCall.CallActions.HasFlag(CallAction.Conference) && _services.Session.CheckFeature(ControlledFeature.Conference);
+            CanConferenceStart = mergedCall.CallActions.HasFlag(CallAction.ConferenceStart) && _services.Session.CheckFeature(ControlledFeature.Conference);
             CanTransferConsult = mergedCall.CallActions.HasFlag(CallAction.TransferConsult);
             CanTransferBlind = mergedCall.CallActions.HasFlag(CallAction.TransferBlind);
             CanDeflect = mergedCall.CallActions.HasFlag(CallAction.Deflect);
-            CanSendDigits = mergedCall.CallActions.HasFlag(CallAction.SendDigit);
+            CanSendDigits = mergedCall.CallActions.HasFlag(CallAction.SendDigits);
             CallsCount = mergedCall.Calls.Length;
             AnswerDevices = mergedCall.Calls.Select(s => s.DeviceType.ToString()).ToArray();
             СallDetailsSectionVisible = mergedCall.HasCallDetails;

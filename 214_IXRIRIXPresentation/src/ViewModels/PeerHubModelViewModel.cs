@@ -535,16 +535,16 @@ namespace IXRIRIX.Presentation.ViewModels
             {
                 switch (GroupBy)
                 {
-                    case PresenceGroupBy.ByDepartment:
+                    case PresenceGroupBy.Department:
                         // should be synced with IHubPeerExtensions::GroupBy cases
                         groupName = string.IsNullOrEmpty(Department) ? NoDepartment : Department;
                         groupNameForSorting = string.IsNullOrEmpty(Department) ? "zzz_" + groupName : groupName;
                         break;
-                    case PresenceGroupBy.ByCallQueue:
+                    case PresenceGroupBy.Group:
                         groupName = string.IsNullOrEmpty(GroupId) ? NoGroup : GroupId;
                         groupNameForSorting = string.IsNullOrEmpty(GroupId) ? "zzz_" + groupName : groupName;
                         break;
-                    case PresenceGroupBy.ByLocation:
+                    case PresenceGroupBy.Location:
                         groupName = string.IsNullOrEmpty(Location) ? NoLocation : Location;
                         groupNameForSorting = string.IsNullOrEmpty(Location) ? "zzz_" + groupName : groupName;
                         break;
@@ -1078,7 +1078,7 @@ namespace IXRIRIX.Presentation.ViewModels
         {
             switch (HookState)
             {
-                case HookState.Offhook:
+                case HookState.OffHook:
                     Line2 = Line2Offhook;
                     break;
                 case HookState.Held:

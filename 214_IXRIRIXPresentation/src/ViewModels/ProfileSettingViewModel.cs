@@ -306,7 +306,7 @@ namespace IXRIRIX.Presentation.ViewModels
                 else if (model is ProfileSettingModel.ComplexProfileSettingPropertyModel complex)
                 {
                     IsComplex = true;
-                    EditorType = ProfileSettingPropertyEditorType.LookupListDialog;
+                    EditorType = ProfileSettingPropertyEditorType.Custom;
 
                     ComplexFormatString = complex.FormatString;
 
@@ -329,7 +329,7 @@ namespace IXRIRIX.Presentation.ViewModels
                 else if (model is ProfileSettingModel.ListProfileSettingPropertyModel list)
                 {
                     IsList = true;
-                    EditorType = ProfileSettingPropertyEditorType.LookupListDialog;
+                    EditorType = ProfileSettingPropertyEditorType.Custom;
                     ListAddString = list.AddString;
                     ListItems =
                         new ObservableCollectionEx<ListItemViewModel>(list.Items.Select(s =>
@@ -519,7 +519,7 @@ namespace IXRIRIX.Presentation.ViewModels
             private void PopulateChoiceSource()
             {
                 // Only list pickers get choices; for other editors ChoiceSource stays null.
-                if (EditorType != ProfileSettingPropertyEditorType.ListPicker)
+                if (EditorType != ProfileSettingPropertyEditorType.Choice)
                 {
                     return;
                 }

@@ -64,7 +64,7 @@ namespace IXRIRIX.Presentation.ViewModels
 			// Callback actions are left out of the per-record action list; the record itself is
 			// added after them only when related data is enabled in the environment, by session
 			// feature and by the add-in.
-			var actions = new List<object>(model.Actions.Where(w => w.SpecialKind != AddinActionKind.Callback).Cast<object>());
+			var actions = new List<object>(model.Actions.Where(w => w.SpecialKind != AddinActionKind.CallAction).Cast<object>());
 			var checkRelatedData = _services.Session.CheckFeature(ControlledFeature.ShowRelatedData);
 			if (UcEnvironment.IsRelatedDataEnabled && checkRelatedData && model.Addin.HasRelatedDataEnabledAddins)
 			{
@@ -83,7 +83,7 @@ namespace IXRIRIX.Presentation.ViewModels
 			// The avatar is built only when a thumbnail profile exists. An empty Initials value is
 			// passed as "" so the thumbnail call never gets null.
 			if (services.ThumbnailImageProfileProvider?.ThumbnailImageProfile != null)
-				Avatar = ImageService.Default.CreateThumbnail(services.ThumbnailImageProfileProvider.ThumbnailImageProfile, (RawImage)model[FieldWellKnownName.Photo], Initials ?? "");
+				Avatar = ImageService.Default.CreateThumbnail(services.ThumbnailImageProfileProvider.ThumbnailImageProfile, (RawImage)model[FieldWellKnownName.Picture], Initials ?? "");
 
 			// Visibility is applied once here; later config changes reapply it only while the view
 			// model is active.
@@ -105,7 +105,7 @@ namespace IXRIRIX.Presentation.ViewModels
 		}
 		private void UpdateFromConfig()
 		{
-			ViewModelUtils.UpdateActions(Actions.ToArray(), _services.ConfigManager, CrmActionUtils.IncludeActivitesKind.ExcludeThoseRequiringExplicitOrigin);
+			ViewModelUtils.UpdateActions(Actions.ToArray(), _services.ConfigManager, CrmActionUtils.IncludeActivitesKind.DoNotInclude);
 		}
 		private void ConfigManagerOnConfigUpdated(object sender, System.EventArgs e)
 		{

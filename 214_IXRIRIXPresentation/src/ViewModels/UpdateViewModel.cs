@@ -28,18 +28,18 @@ namespace IXRIRIX.Presentation.ViewModels
 
             switch (updateAction)
             {
-                case VersionUpdateAction.NormalUpdate:
+                case VersionUpdateAction.Optional:
                     State = Optional;
                     // Download is offered only when the result carries a non-empty download URL.
                     // The null check cannot fail here because a null result never reaches these
                     // cases.
                     CanDownload = (lastVersion != null ? !lastVersion.DownloadUrl.IsNullOrEmpty() : false);
                     break;
-                case VersionUpdateAction.RecommendedUpdate:
+                case VersionUpdateAction.Recommended:
                     State = Recommended;
                     CanDownload = (lastVersion != null ? !lastVersion.DownloadUrl.IsNullOrEmpty() : false);
                     break;
-                case VersionUpdateAction.MandatoryUpdate:
+                case VersionUpdateAction.Mandatory:
                     State = Mandatory;
                     CanDownload = (lastVersion != null ? !lastVersion.DownloadUrl.IsNullOrEmpty() : false);
                     break;

@@ -20,7 +20,7 @@ namespace IXRIRIX.Presentation.X.Windows.Views
 
 	#nullable enable
 
-	[ViewBehaviour(ViewCreationMethod.AsNamedInstance, ShowOnNavigate = false)]
+	[ViewBehaviour(ViewCreationMethod.SingleOfAType, ShowOnNavigate = false)]
 	public class WindowsNotificationView : BaseNotificationView
 	{
 		private class NotificationForm : XWindowsForm

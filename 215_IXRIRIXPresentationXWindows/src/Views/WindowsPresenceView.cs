@@ -20,7 +20,7 @@ namespace IXRIRIX.Presentation.X.Windows.Views
 
 	#nullable enable
 
-	[ViewBehaviour(ViewCreationMethod.AsNamedInstance, Restorable = true)]
+	[ViewBehaviour(ViewCreationMethod.SingleOfAType, Restorable = true)]
 	public class WindowsPresenceView : PresenceView
 	{
 		private class PresenceForm : XWindowsForm

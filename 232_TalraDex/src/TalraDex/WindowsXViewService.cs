@@ -45,14 +45,14 @@ namespace TalraDex
             var attr =
                 (ViewBehaviourAttribute)
                 Attribute.GetCustomAttribute(viewType, typeof(ViewBehaviourAttribute)) ??
-                new ViewBehaviourAttribute(ViewCreationMethod.PerNavigate) { ShowOnNavigate = true };
+                new ViewBehaviourAttribute(ViewCreationMethod.SingleOfAType) { ShowOnNavigate = true };
 
             var state = options.State;
             var isNewView = false;
             BaseView navigateToView = null;
             switch (attr.ViewCreationMethod)
             {
-                case ViewCreationMethod.PerNavigate:
+                case ViewCreationMethod.SingleOfAType:
                     // The pending type is set only while CreateView runs, so this skips re-entrant
                     // requests for the same type that arrive during construction.
                     if (_pendingViewType != null && viewType.Equals(_pendingViewType))
@@ -61,7 +61,7 @@ namespace TalraDex
                     // too, so an open derived view is reused.
                     navigateToView = _openedForms.FirstOrDefault(viewType.IsInstanceOfType);
                     break;
-                case ViewCreationMethod.PerState:
+                case ViewCreationMethod.SingleOfAState:
                     // Per-state views are keyed by their state, so the state must not be null.
                     state.ThrowIfNull("State!");
                     if (_pendingStateObject != null && state.Equals(_pendingStateObject))

@@ -70,7 +70,8 @@ namespace IXRIRIX.Common.CrmAddin {
         JobTitle,
         FirstName,
         LastName,
-        Fax
+        Fax,
+        AccountNumber
     }
 }
 namespace IXRIRIX.Common.Core {

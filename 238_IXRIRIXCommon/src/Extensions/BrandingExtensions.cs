@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Text;
 using IXRIRIX.Common.Branding;
+using IXRIRIX.Common.Presentation;
 
 namespace IXRIRIX.Common.Extensions
 {
@@ -14,6 +15,10 @@ namespace IXRIRIX.Common.Extensions
                 throw new KeyNotFoundException("Branding value not found: " + name);
             return value;
         }
+
+        // The value converted to T the way brandable properties are (ImageSet, colours, sizes, enums...).
+        public static T Get<T>(this IBranding branding, string name) =>
+            (T)BrandingValueConverter.Current.ConvertValue(branding, name, typeof(T));
 
         public static string GetString(this IBranding branding, string name) => AsString(branding.Get(name));
 
@@ -38,6 +43,10 @@ namespace IXRIRIX.Common.Extensions
             value = branding.TryGet(name, out var o) ? AsBytes(o) : null;
             return value != null;
         }
+
+        // Fills a presenter's [Brandable] members from the current branding.
+        public static void ApplyBranding(this IFragmentPresenter presenter) =>
+            BrandingHelper.ApplyBranding(presenter, Branding.Branding.Current);
 
         private static string AsString(object value) =>
             value is byte[] bytes ? Encoding.UTF8.GetString(bytes) : value == null ? null : Convert.ToString(value);

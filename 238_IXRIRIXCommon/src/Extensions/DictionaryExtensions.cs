@@ -9,6 +9,9 @@ namespace IXRIRIX.Common.Extensions
         public static TValue GetValueOrDefault<TKey, TValue>(this IDictionary<TKey, TValue> dict, TKey key, TValue defaultValue = default) =>
             key != null && dict.TryGetValue(key, out var value) ? value : defaultValue;
 
+        public static TValue GetValueOrDefaultFunc<TKey, TValue>(this IDictionary<TKey, TValue> dict, TKey key, Func<TValue> defaultValue) =>
+            dict.TryGetValue(key, out var value) ? value : defaultValue();
+
         public static TValue GetOrAdd<TKey, TValue>(this IDictionary<TKey, TValue> dict, TKey key, Func<TKey, TValue> factory)
         {
             if (!dict.TryGetValue(key, out var value))

@@ -30,6 +30,9 @@ namespace IXRIRIX.Common.Extensions
 
         public static HashSet<T> ToSet<T>(this IEnumerable<T> source, IEqualityComparer<T> comparer = null) => new HashSet<T>(source.ToEnumerableWithNullCheck(), comparer);
 
+        // The items as one comma-separated string, the inverse of string.ToStringArray.
+        public static string ToStringArray<T>(this IEnumerable<T> source) => source == null ? null : string.Join(",", source);
+
         public static ObservableCollectionEx<T> ToObservableCollectionEx<T>(this IEnumerable<T> source) => new ObservableCollectionEx<T>(source.ToEnumerableWithNullCheck());
 
         // Makes target mirror source by key: missing items are created, gone ones removed (onRemove), kept ones updated when updateExisting.
@@ -91,6 +94,23 @@ namespace IXRIRIX.Common.Extensions
             var seen = new HashSet<TKey>();
             return source.ToEnumerableWithNullCheck().Where(i => seen.Add(keySelector(i)));
         }
+
+        // Position of item in enumeration order, or -1.
+        public static int IndexOf<T>(this IEnumerable<T> source, T item) => source.FindIndex(i => EqualityComparer<T>.Default.Equals(i, item));
+
+        public static int FindIndex<T>(this IEnumerable<T> source, Func<T, bool> predicate)
+        {
+            var index = 0;
+            foreach (var i in source.ToEnumerableWithNullCheck())
+            {
+                if (predicate(i)) return index;
+                index++;
+            }
+            return -1;
+        }
+
+        // The item at index, or default when the list is shorter.
+        public static T Optional<T>(this IList<T> source, int index) => source != null && index >= 0 && index < source.Count ? source[index] : default;
 
         public static void Diff<T>(this HashSet<T> source, HashSet<T> other, out HashSet<T> sourceMinusOther, out HashSet<T> otherMinusSource)
         {

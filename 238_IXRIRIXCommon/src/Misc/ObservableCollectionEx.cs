@@ -16,6 +16,9 @@ namespace IXRIRIX.Common.Misc
         // Raised with the item as sender when an item's property changes.
         public event PropertyChangedEventHandler ItemPropertyChanged;
 
+        // BindingList-style notice of adds, removes, moves, resets and item property changes.
+        public event ListChangedEventHandler ListChanged;
+
         public ObservableCollectionEx()
         {
         }
@@ -167,7 +170,11 @@ namespace IXRIRIX.Common.Misc
             }
         }
 
-        private void OnItemPropertyChanged(object sender, PropertyChangedEventArgs e) => ItemPropertyChanged?.Invoke(sender, e);
+        private void OnItemPropertyChanged(object sender, PropertyChangedEventArgs e)
+        {
+            ItemPropertyChanged?.Invoke(sender, e);
+            ListChanged?.Invoke(this, new ListChangedEventArgs(ListChangedType.ItemChanged, IndexOf((T)sender)));
+        }
 
         protected override void OnCollectionChanged(NotifyCollectionChangedEventArgs e)
         {
@@ -178,6 +185,24 @@ namespace IXRIRIX.Common.Misc
             }
 
             base.OnCollectionChanged(e);
+            switch (e.Action)
+            {
+                case NotifyCollectionChangedAction.Add:
+                    ListChanged?.Invoke(this, new ListChangedEventArgs(ListChangedType.ItemAdded, e.NewStartingIndex));
+                    break;
+                case NotifyCollectionChangedAction.Remove:
+                    ListChanged?.Invoke(this, new ListChangedEventArgs(ListChangedType.ItemDeleted, e.OldStartingIndex));
+                    break;
+                case NotifyCollectionChangedAction.Replace:
+                    ListChanged?.Invoke(this, new ListChangedEventArgs(ListChangedType.ItemChanged, e.NewStartingIndex));
+                    break;
+                case NotifyCollectionChangedAction.Move:
+                    ListChanged?.Invoke(this, new ListChangedEventArgs(ListChangedType.ItemMoved, e.NewStartingIndex, e.OldStartingIndex));
+                    break;
+                default:
+                    ListChanged?.Invoke(this, new ListChangedEventArgs(ListChangedType.Reset, -1));
+                    break;
+            }
         }
 
         protected override void OnPropertyChanged(PropertyChangedEventArgs e)

@@ -23,12 +23,13 @@ namespace IXRIRIX.Common.Misc
             if (!_cts.IsCancellationRequested) _cts.Cancel();
         }
 
-        // Cancels and waits for the task to end; its cancellation or failure is not rethrown.
-        public void CancelAndWait()
+        // Cancels and waits for the task to end; its cancellation is not rethrown, nor its failure when silent.
+        public async Task CancelAndWait(bool silent = false)
         {
             Cancel();
-            try { Task.Wait(); }
-            catch (AggregateException) { }
+            try { await Task; }
+            catch (OperationCanceledException) { }
+            catch (Exception) when (silent) { }
         }
 
         public void Dispose()

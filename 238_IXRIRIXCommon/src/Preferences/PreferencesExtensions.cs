@@ -22,6 +22,9 @@ namespace IXRIRIX.Common.Preferences
         public static string GetStringOrDefault(this IPreferences prefs, PreferencesKey key, string defaultValue = null) =>
             prefs.GetString(key) ?? defaultValue;
 
+        public static string GetStringOrDefault(this IPreferences prefs, string key, string defaultValue, string tag, int rev) =>
+            prefs.GetString(new PreferencesKey(key, tag, rev)) ?? defaultValue;
+
         public static string[] GetStringArray(this IPreferences prefs, PreferencesKey key) =>
             prefs.GetString(key).ToStringArray();
 

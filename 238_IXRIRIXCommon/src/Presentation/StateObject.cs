@@ -34,17 +34,27 @@ namespace IXRIRIX.Common.Presentation
 
         public bool Has(string key) => Items.ContainsKey(key);
 
-        public string Save(bool persistentOnly)
+        // serializeJson: the JSON kept across runs, without the live '#' items; otherwise every item.
+        public string Save(bool serializeJson)
         {
-            var items = Items.Where(w => !persistentOnly || !w.Key.StartsWith("#")).ToDictionary(d => d.Key, d => d.Value);
+            var items = Items.Where(w => !serializeJson || !w.Key.StartsWith("#")).ToDictionary(d => d.Key, d => d.Value);
             return JsonConvert.SerializeObject(new Saved { Id = Id, Items = items }, SerializerSettings);
         }
 
-        public static StateObject Load(string saved, bool persistentOnly)
+        // addNew: a saved text that cannot be read gives a new empty state instead of an error.
+        public static StateObject Load(string saved, bool addNew)
         {
-            var s = JsonConvert.DeserializeObject<Saved>(saved, SerializerSettings);
-            var items = (s.Items ?? new Dictionary<string, object>()).Where(w => !persistentOnly || !w.Key.StartsWith("#")).ToDictionary(d => d.Key, d => d.Value);
-            return new StateObject(s.Id, items);
+            Saved s;
+            try
+            {
+                s = JsonConvert.DeserializeObject<Saved>(saved ?? string.Empty, SerializerSettings) ?? throw new JsonException("No state");
+            }
+            catch (JsonException) when (addNew)
+            {
+                return New();
+            }
+
+            return new StateObject(s.Id, s.Items ?? new Dictionary<string, object>());
         }
 
         // States with an id are the same state when their ids match; others only when they are the same object.

@@ -1,7 +1,10 @@
+using System;
 using System.Collections.Generic;
 using System.ComponentModel;
+using System.Reflection;
 using System.Runtime.CompilerServices;
 using IXRIRIX.Common.Extensions;
+using IXRIRIX.Common.Misc;
 
 namespace IXRIRIX.Common.Presentation
 {
@@ -15,6 +18,9 @@ namespace IXRIRIX.Common.Presentation
         public uint QuickId => (Id ?? string.Empty).ToQuickId();
 
         public object Tag { get; set; }
+
+        // Set by any property change (SetField) or SetDirty, cleared by ResetDirty.
+        public bool IsDirty { get; private set; }
 
         // While false, changes are stored without raising PropertyChanged.
         public bool RaisePropertyChanged { get; set; } = true;
@@ -39,7 +45,48 @@ namespace IXRIRIX.Common.Presentation
 
             field = value;
             OnPropertyChanged(propertyName);
+            SetDirty();
             return true;
+        }
+
+        public void SetDirty()
+        {
+            if (!IsDirty)
+            {
+                IsDirty = true;
+                OnPropertyChanged(nameof(IsDirty));
+            }
+        }
+
+        public void ResetDirty()
+        {
+            if (IsDirty)
+            {
+                IsDirty = false;
+                OnPropertyChanged(nameof(IsDirty));
+            }
+        }
+
+        // Sets each [FromBundle] property from its bundle key; with updated given, only the keys it names.
+        public void LoadFromBundle(Bundle bundle, UpdateResult updated)
+        {
+            if (bundle == null)
+            {
+                return;
+            }
+
+            var items = bundle.Items;
+            foreach (var property in GetType().GetProperties(BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.Instance))
+            {
+                var key = property.GetCustomAttribute<FromBundleAttribute>()?.BundleKey;
+                if (key == null || !items.TryGetValue(key, out var value) || (updated != null && !updated.Contains(key)))
+                {
+                    continue;
+                }
+
+                var type = Nullable.GetUnderlyingType(property.PropertyType) ?? property.PropertyType;
+                property.SetValue(this, value == null || type.IsInstanceOfType(value) ? value : Convert.ChangeType(value, type));
+            }
         }
     }
 }

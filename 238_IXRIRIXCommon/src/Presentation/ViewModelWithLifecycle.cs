@@ -46,6 +46,14 @@ namespace IXRIRIX.Common.Presentation
             }
         }
 
+        protected void ExecuteIfActivated(System.Action action)
+        {
+            if (IsActive)
+            {
+                action();
+            }
+        }
+
         protected virtual void InnerActivate()
         {
         }

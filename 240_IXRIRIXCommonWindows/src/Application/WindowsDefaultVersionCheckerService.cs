@@ -23,7 +23,7 @@ namespace IXRIRIX.Common.Windows.Application
 
 		public override Task<bool> ApplyVersion (VersionResult version)
 		{
-			string fileName = Path.Combine( Platform.Platform.Current.IntegratorTempFolder, Path.GetFileName( version.DownloadUrl ) );
+			string fileName = Path.Combine( Common.Platform.Platform.Current.IntegratorTempFolder, Path.GetFileName( version.DownloadUrl ) );
 
 			return UiUtils.ExecuteUiNonblocking( delegate
 				{
@@ -99,9 +99,9 @@ namespace IXRIRIX.Common.Windows.Application
 
 		#region Private Methods
 
-		private void InstallVersion (VersionResult version, UpdateForm f)
+		internal void InstallVersion (VersionResult version, UpdateForm f)
 		{
-			string setupFile = Path.Combine( Platform.Platform.Current.IntegratorTempFolder, Path.GetFileName( version.DownloadUrl ) );
+			string setupFile = Path.Combine( Common.Platform.Platform.Current.IntegratorTempFolder, Path.GetFileName( version.DownloadUrl ) );
 
 			try
 			{
@@ -109,7 +109,7 @@ namespace IXRIRIX.Common.Windows.Application
 				{
 					using( ZipArchive archive = ZipFile.OpenRead( setupFile ) )
 					{
-						string crmsRoot = Platform.Platform.Current.ExtraCrmsFolder;
+						string crmsRoot = Common.Platform.Platform.Current.ExtraCrmsFolder;
 						string crmFolderName = Path.GetFileNameWithoutExtension( setupFile );
 						string crmFolder = Path.Combine( crmsRoot, crmFolderName );
 

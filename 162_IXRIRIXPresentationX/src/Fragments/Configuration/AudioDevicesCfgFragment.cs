@@ -54,7 +54,7 @@ namespace IXRIRIX.Presentation.X.Fragments.Configuration
             : base(parent, ConfigFragmentType.AudioDevices)
         {
             _micTextBox = ContentElement.CreateWithNewId("ActionTextBox")
-                .WithTitle(MicrophoneTitle, translated: true)
+                .WithTitle(MicrophoneTitle, translate: true)
                 .WithActionButtonText("...", true)
                 .WithReadOnly(true)
                 .WithWidth("lg")

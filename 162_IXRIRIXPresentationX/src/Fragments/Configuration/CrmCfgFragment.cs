@@ -192,8 +192,8 @@ namespace IXRIRIX.Presentation.X.Fragments.Configuration
             _testSearchButton.ButtonClick += (sender, args) => OnTestSearchWithForm();
         }
 
-        private bool IsCrmActivityAllowed => Branding.Branding.Behaviour.CrmActivity.Value &&
-                                             !Branding.Branding.Behaviour.HideCrmActivityControl.Value;
+        private bool IsCrmActivityAllowed => Branding.Behaviour.CrmActivity.Value &&
+                                             !Branding.Behaviour.HideCrmActivityControl.Value;
 
         public override void SetLoaded()
         {
@@ -251,7 +251,7 @@ namespace IXRIRIX.Presentation.X.Fragments.Configuration
                                                              }));
             // Only the CrmActivity flag is checked here. When HideCrmActivityControl is set, the
             // fields are null and the section is dropped by the emptiness check below.
-            if (Branding.Branding.Behaviour.CrmActivity.Value)
+            if (Branding.Behaviour.CrmActivity.Value)
             {
                 Content activityContents = new Content("Activities".Translate(), Enumerable.Empty<ContentElement>());
                 if (_popAutomaticallySelectBox != null)
@@ -452,7 +452,7 @@ namespace IXRIRIX.Presentation.X.Fragments.Configuration
             int cacheFrequency = addin.CacheFrequency;
             // Only SoftEnabled counts as Osab for the cache and activity controls. The name and
             // enable controls use IsOsab instead, so the two can disagree.
-            bool osab = addin.OsabKind == OsabKind.SoftEnabled;
+            bool osab = addin.OsabKind == OsabKind.Osab;
             _cacheFreqNumBox.UpdateValue(cacheFrequency);
             _cacheFreqNumBox.UpdateEnabled(!osab && addin.CanCache);
             _cacheFreqUnitsSelectBox.UpdateValue(addin.CacheFrequencyUnit.ToString());

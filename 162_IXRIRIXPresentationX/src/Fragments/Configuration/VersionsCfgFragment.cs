@@ -6,6 +6,7 @@ using MyWebWindow;
 using IXRIRIX.Common;
 using IXRIRIX.Common.Branding;
 using IXRIRIX.Common.Extensions;
+using IXRIRIX.Common.Misc;
 using IXRIRIX.Common.Graphics;
 using IXRIRIX.Common.Platform;
 using IXRIRIX.Common.Presentation;

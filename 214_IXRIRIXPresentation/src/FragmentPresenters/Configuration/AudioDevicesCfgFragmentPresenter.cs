@@ -38,15 +38,15 @@ namespace IXRIRIX.Presentation.FragmentPresenters.Configuration
             var devices = c?.EnumerateDevices().ToArray() ?? Enumerable.Empty<IAudioDevice>().ToArray();
 
             AudioDeviceViewModel[] headsets = devices
-                .Where(w => w.Kind == AudioDeviceKind.Headset)
+                .Where(w => w.Kind == AudioDeviceKind.Output)
                 .Select(s => new AudioDeviceViewModel(s)).ToArray();
 
             AudioDeviceViewModel[] mics = devices
-                .Where(w => w.Kind == AudioDeviceKind.Microphone)
+                .Where(w => w.Kind == AudioDeviceKind.Input)
                 .Select(s => new AudioDeviceViewModel(s)).ToArray();
 
             AudioDeviceViewModel[] ringers = devices
-                .Where(w => w.Kind == AudioDeviceKind.Headset)
+                .Where(w => w.Kind == AudioDeviceKind.Output)
                 .Select(s => new AudioDeviceViewModel(s)).ToArray();
 
             base.Fragment.AvailableMicrophones = mics;

@@ -38,7 +38,7 @@ namespace IXRIRIX.Presentation.FragmentPresenters.Configuration
             // or unparsable, so the fragment always gets a valid name.
             base.Fragment.SelectedAutoGain = p.GetString((PreferencesKey)"Audio.AutoGain").ToSafeEnum(AutoGain.Default).ToString();
             base.Fragment.SelectedEchoCancellation = p.GetString((PreferencesKey)"Audio.EchoCancellation").ToSafeEnum(EchoCancellation.Default).ToString();
-            base.Fragment.SelectedNoiseReduction = p.GetString((PreferencesKey)"Audio.NoiseReduction").ToSafeEnum(NoiseReduction.Default).ToString();
+            base.Fragment.SelectedNoiseReduction = p.GetString((PreferencesKey)"Audio.NoiseReduction").ToSafeEnum(NoiseReduction.None).ToString();
 
             return Task.CompletedTask;
         }

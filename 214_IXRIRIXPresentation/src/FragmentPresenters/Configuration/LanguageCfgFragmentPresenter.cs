@@ -21,15 +21,15 @@ public class LanguageCfgFragmentPresenter : FragmentPresenter<ILanguageCfgFragme
 
     private static readonly Language[] AvailableLanguages =
     [
-        Language.Auto,
-        Language.EnglishUS
+        Language.AutoDetect,
+        Language.AmericanEnglish
     ];
 
     protected override void OnAttachFragment()
     {
         base.OnAttachFragment();
 
-        var lang = Preferences.Default.GetString((PreferencesKey)"Misc.Language").ToSafeEnum(Language.Auto);
+        var lang = Preferences.Default.GetString((PreferencesKey)"Misc.Language").ToSafeEnum(Language.AutoDetect);
 
         // The sorted list holds only the available languages. Auto is in that list, so it can
         // appear twice once the fixed entries below are added.
@@ -39,9 +39,9 @@ public class LanguageCfgFragmentPresenter : FragmentPresenter<ILanguageCfgFragme
 
         // Inserts run in reverse order, giving the final head of Auto, English, EnglishUK,
         // followed by the sorted entries.
-        langs.Insert(0, new EnumViewModel(Language.EnglishUK));
         langs.Insert(0, new EnumViewModel(Language.English));
-        langs.Insert(0, new EnumViewModel(Language.Auto));
+        langs.Insert(0, new EnumViewModel(Language.English));
+        langs.Insert(0, new EnumViewModel(Language.AutoDetect));
         
         var enumViewModels = langs.ToArray();
         
@@ -62,7 +62,7 @@ public class LanguageCfgFragmentPresenter : FragmentPresenter<ILanguageCfgFragme
     {
         // An unparsable selection is saved as Auto.
         Preferences.Default.SetString((PreferencesKey)"Misc.Language",
-            Fragment.SelectedLanguage.ToSafeEnum(Language.Auto).ToString());
+            Fragment.SelectedLanguage.ToSafeEnum(Language.AutoDetect).ToString());
 
         return Task.CompletedTask;
     }

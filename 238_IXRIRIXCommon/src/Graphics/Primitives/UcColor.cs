@@ -66,6 +66,13 @@ namespace IXRIRIX.Common.Graphics.Primitives
             return FromArgb(unchecked((int)uint.Parse(hex, NumberStyles.HexNumber, CultureInfo.InvariantCulture)));
         }
 
+        // Lightens (correction > 0) or darkens (< 0) by the given fraction, -1..1.
+        public UcColor ChangeBrightness(float correction)
+        {
+            byte Adjust(byte c) => (byte)(correction < 0 ? c * (1 + correction) : c + (255 - c) * correction);
+            return new UcColor(A, Adjust(R), Adjust(G), Adjust(B));
+        }
+
         public override string ToString() => $"#{A:X2}{R:X2}{G:X2}{B:X2}";
     }
 }

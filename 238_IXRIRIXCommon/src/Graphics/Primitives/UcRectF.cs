@@ -26,6 +26,8 @@ namespace IXRIRIX.Common.Graphics.Primitives
         public UcPointF Center => new UcPointF(X + Width / 2, Y + Height / 2);
         public UcSizeF Size => new UcSizeF(Width, Height);
 
+        public UcRectF Inflate(float x, float y) => new UcRectF(X - x, Y - y, Width + 2 * x, Height + 2 * y);
+
         public bool Contains(float x, float y) => x >= Left && x < Right && y >= Top && y < Bottom;
 
         public override string ToString() => string.Format(CultureInfo.InvariantCulture, "{0},{1},{2},{3}", X, Y, Width, Height);

@@ -1,0 +1,6 @@
+namespace IXRIRIX.Domain.Managers
+{
+    public interface IAnalyticsManager
+    {
+    }
+}

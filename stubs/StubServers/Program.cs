@@ -1,0 +1,29 @@
+// Starts the stand-in servers on loopback: plain HTTP on 80, TLS on 443 with the certificate stubs/setup.sh makes for stubs/hosts.txt.
+using System.Net;
+using System.Security.Cryptography.X509Certificates;
+
+namespace StubServers
+{
+    public static class Program
+    {
+        public static void Main(string[] args)
+        {
+            var builder = WebApplication.CreateBuilder(args);
+            var data = builder.Configuration["data"] ?? "stubs/data";
+            var certs = builder.Configuration["certs"] ?? "stubs/.certs";
+            var cert = X509Certificate2.CreateFromPemFile(Path.Combine(certs, "server.crt"), Path.Combine(certs, "server.key"));
+            builder.WebHost.ConfigureKestrel(k =>
+            {
+                k.Listen(IPAddress.Loopback, 80);
+                k.Listen(IPAddress.Loopback, 443, l => l.UseHttps(cert));
+                Licence.Listen(k, cert);
+            });
+
+            var app = builder.Build();
+            Discovery.Map(app, data);
+            Profile.Map(app, data);
+            Updates.Map(app);
+            app.Run();
+        }
+    }
+}

@@ -1,0 +1,32 @@
+#!/usr/bin/env bash
+# Prepares the stand-in servers (run as root, idempotent): maps stubs/hosts.txt to 127.0.0.1 in /etc/hosts,
+# makes a local CA and one server certificate for those names (stubs/.certs/), trusts the CA (system and Mono),
+# and builds stubs/StubServers.
+set -euo pipefail
+cd "$(dirname "$0")"
+names=$(grep -v '^\s*#' hosts.txt | awk 'NF {print $1}')
+
+# /etc/hosts may be a bind mount, so it is rewritten in place rather than replaced.
+hosts=$(grep -v '# stubs$' /etc/hosts || true)
+{ printf '%s\n' "$hosts"; for n in $names; do printf '127.0.0.1 %s # stubs\n' "$n"; done; } > /etc/hosts
+
+mkdir -p .certs && cd .certs
+if [ ! -f ca.key ] || [ ! -f ca.crt ]; then
+    openssl req -x509 -newkey rsa:2048 -nodes -keyout ca.key -out ca.crt -days 3650 -subj "/CN=Stub Servers Local CA" \
+        -addext "basicConstraints=critical,CA:TRUE" -addext "keyUsage=critical,keyCertSign,cRLSign" 2>/dev/null
+    rm -f server.crt
+fi
+san="DNS:localhost,IP:127.0.0.1$(for n in $names; do printf ',DNS:%s' "$n"; done)"
+if [ ! -f server.crt ] || [ "$(cat san.txt 2>/dev/null)" != "$san" ]; then
+    openssl req -newkey rsa:2048 -nodes -keyout server.key -out server.csr -subj "/CN=Stub Servers" 2>/dev/null
+    printf 'basicConstraints=CA:FALSE\nkeyUsage=critical,digitalSignature,keyEncipherment\nextendedKeyUsage=serverAuth\nsubjectAltName=%s\n' "$san" > server.ext
+    openssl x509 -req -in server.csr -CA ca.crt -CAkey ca.key -CAcreateserial -out server.crt -days 825 -sha256 -extfile server.ext 2>/dev/null
+    printf '%s' "$san" > san.txt
+fi
+cd ..
+
+cp .certs/ca.crt /usr/local/share/ca-certificates/stub-servers-ca.crt
+update-ca-certificates >/dev/null 2>&1
+cert-sync /etc/ssl/certs/ca-certificates.crt >/dev/null
+
+dotnet build StubServers/StubServers.csproj -c Release -nologo -v q
