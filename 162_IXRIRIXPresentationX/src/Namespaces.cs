@@ -13,3 +13,12 @@ namespace IXRIRIX.Presentation.API { }
 namespace IXRIRIX.Presentation.Audio { }
 namespace IXRIRIX.Presentation.Models { }
 namespace IXRIRIX.Presentation.ViewModels.ProductInfo { }
+namespace IXRIRIX.Common.API.Presentation { }
+namespace IXRIRIX.Common.Collections { }
+namespace IXRIRIX.Common.Graphics.Adapters { }
+namespace IXRIRIX.Common.Graphics.Extensions { }
+namespace IXRIRIX.Common.Graphics.ImageProcessing.ImageProviders.UCresource { }
+namespace IXRIRIX.Common.Graphics.UcBranding { }
+namespace IXRIRIX.Common.Infrastructure { }
+namespace IXRIRIX.Common.Services { }
+namespace IXRIRIX.Presentation.Managers { }

@@ -1,4 +1,18 @@
 // Namespaces that files import without using any type from them.
+namespace IXRIRIX.Common.Branding.Extensions { }
+namespace IXRIRIX.Common.Communication { }
+namespace IXRIRIX.Common.Config { }
+namespace IXRIRIX.Common.Device.Features.Telephony { }
+namespace IXRIRIX.Common.Diagnostics { }
+namespace IXRIRIX.Common.Graphics.Extensions { }
+namespace IXRIRIX.Common.Pool { }
+namespace IXRIRIX.Common.Presentation.GridView { }
+namespace IXRIRIX.Common.Presentation.LifecycleStates { }
+namespace IXRIRIX.Common.Presentation.Mvp { }
+namespace IXRIRIX.Common.Printing { }
+namespace IXRIRIX.Common.RDP { }
+namespace IXRIRIX.Common.Services { }
+namespace IXRIRIX.Common.Threading { }
 namespace IXRIRIX.Presentation.Managers { }
 namespace IXRIRIX.Presentation.Modules { }
 namespace IXRIRIX.Presentation.ViewModels.Addins { }
@@ -6,3 +20,6 @@ namespace IXRIRIX.Presentation.ViewModels.AddressBooks { }
 namespace IXRIRIX.Presentation.ViewModels.Dialpad { }
 namespace IXRIRIX.Presentation.ViewModels.Messaging { }
 namespace IXRIRIX.Presentation.ViewPresenters { }
+namespace IXRIRIX.Domain.Commands { }
+namespace IXRIRIX.Domain.Core { }
+namespace IXRIRIX.Domain.Services { }

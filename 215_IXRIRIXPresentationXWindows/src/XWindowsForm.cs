@@ -18,7 +18,7 @@ namespace IXRIRIX.Presentation.X.Windows
 		{
 		}
 
-		protected override void OnHandleCreated(EventArgs e)
+		protected override void OnHandleCreated(System.EventArgs e)
 		{
 			base.OnHandleCreated(e);
 

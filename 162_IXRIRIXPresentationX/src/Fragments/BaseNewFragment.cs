@@ -1,4 +1,5 @@
 using IXRIRIX.Presentation.X.Views;
+using MyWebWindow;
 
 namespace IXRIRIX.Presentation.X.Fragments
 {
@@ -8,6 +9,12 @@ namespace IXRIRIX.Presentation.X.Fragments
         protected BaseNewFragment(BaseView parent)
         {
             Parent = parent;
+
+            // The fragment's [Callback] methods answer the posts of the parent's page.
+            foreach (var callback in WebWindow.FindCallbacks(this))
+            {
+                parent?.RegisterCallback(callback.Key, callback.Value);
+            }
         }
 
         public BaseView Parent { get; }

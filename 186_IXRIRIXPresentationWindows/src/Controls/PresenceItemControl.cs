@@ -333,45 +333,45 @@ namespace IXRIRIX.Presentation.Windows.Controls
 
         public static readonly Size SizeInfo = new Size(411, 43);
 
-        private void PeerUserControl2_MouseEnter(object sender, EventArgs e)
+        private void PeerUserControl2_MouseEnter(object sender, System.EventArgs e)
         {
         }
 
-        private void PeerUserControl2_MouseLeave(object sender, EventArgs e)
+        private void PeerUserControl2_MouseLeave(object sender, System.EventArgs e)
         {
         }
 
-        private void PeerUserControl2_Load(object sender, EventArgs e)
+        private void PeerUserControl2_Load(object sender, System.EventArgs e)
         {
         }
 
-        private void label1_Click(object sender, EventArgs e)
+        private void label1_Click(object sender, System.EventArgs e)
         {
             // The button, the number link and the link handler below all raise the same make-call
             // event.
-            this.MakeCallClicked?.Invoke(this, EventArgs.Empty);
+            this.MakeCallClicked?.Invoke(this, System.EventArgs.Empty);
         }
 
         private void lblNumber_LinkClicked(object sender, LinkLabelLinkClickedEventArgs e)
         {
-            this.MakeCallClicked?.Invoke(this, EventArgs.Empty);
+            this.MakeCallClicked?.Invoke(this, System.EventArgs.Empty);
         }
 
-        private void Label2_Click(object sender, EventArgs e)
+        private void Label2_Click(object sender, System.EventArgs e)
         {
             this.PeerInfoClicked.Raise(this);
         }
 
         private void linkLabel1_LinkClicked(object sender, LinkLabelLinkClickedEventArgs e)
         {
-            this.MakeCallClicked?.Invoke(this, EventArgs.Empty);
+            this.MakeCallClicked?.Invoke(this, System.EventArgs.Empty);
         }
 
         private void toolTip_Popup(object sender, PopupEventArgs e)
         {
         }
 
-        private void teamsLabel_Click(object sender, EventArgs e)
+        private void teamsLabel_Click(object sender, System.EventArgs e)
         {
             Analyst.Current.TrackEvent("Presence.TeamChat.Started", null);
             // The Webex label is wired to this handler as well, so both chats log this same
@@ -380,37 +380,37 @@ namespace IXRIRIX.Presentation.Windows.Controls
             ProcessUtils.OpenUrl(new Uri(sender.Cast<Label>().Tag.ToString()));
         }
 
-        private void transLabel_Click(object sender, EventArgs e)
+        private void transLabel_Click(object sender, System.EventArgs e)
         {
             this.Transfer.Raise(this);
         }
 
-        private void consLabel_Click(object sender, EventArgs e)
+        private void consLabel_Click(object sender, System.EventArgs e)
         {
             this.Consult.Raise(this);
         }
 
-        private void pickupLabel_Click(object sender, EventArgs e)
+        private void pickupLabel_Click(object sender, System.EventArgs e)
         {
             this.Pickup.Raise(this);
         }
 
-        private void alwaysMonitorLabel_Click(object sender, EventArgs e)
+        private void alwaysMonitorLabel_Click(object sender, System.EventArgs e)
         {
             this.AddRemoveAlwaysMonitor.Raise(this);
         }
 
-        private void favouritesLabel_Click(object sender, EventArgs e)
+        private void favouritesLabel_Click(object sender, System.EventArgs e)
         {
             this.AddRemoveFavourites.Raise(this);
         }
 
-        private void confStartLabel_Click(object sender, EventArgs e)
+        private void confStartLabel_Click(object sender, System.EventArgs e)
         {
             this.ConferenceStart.Raise(this);
         }
 
-        private void callbackEmailLabel_Click(object sender, EventArgs e)
+        private void callbackEmailLabel_Click(object sender, System.EventArgs e)
         {
             this.CallbackEmail.Raise(this);
         }

@@ -58,7 +58,7 @@ namespace IXRIRIX.Presentation.Windows.Fragments
             _scheduler.Dispose();
         }
 
-        protected override void OnHandleCreated(EventArgs e)
+        protected override void OnHandleCreated(System.EventArgs e)
         {
             base.OnHandleCreated(e);
 
@@ -90,7 +90,7 @@ namespace IXRIRIX.Presentation.Windows.Fragments
             }
         }
 
-        private void dataGridView1_RowCountChanged(object sender, EventArgs e)
+        private void dataGridView1_RowCountChanged(object sender, System.EventArgs e)
         {
             // Row-count changes are coalesced into one deferred resize about a second later on the
             // captured UI context, so a burst of added or removed rows does not trigger a height
@@ -101,7 +101,7 @@ namespace IXRIRIX.Presentation.Windows.Fragments
             });
         }
 
-        private void dataGridView1_SizeChanged(object sender, EventArgs e)
+        private void dataGridView1_SizeChanged(object sender, System.EventArgs e)
         {
             // The fragment's height tracks the grid's bottom edge, so the resize chain runs rows
             // to grid height to fragment height.

@@ -110,7 +110,7 @@ namespace IXRIRIX.Presentation.Windows.Fragments
             this.localContactLabel.Size = new System.Drawing.Size(35, 13);
             this.localContactLabel.TabIndex = 0;
             this.localContactLabel.Text = "label1";
-            this.nonTranslableControlsComponent1.SetTranslatable(this.localContactLabel, TranslatableState.NonTranslatable);
+            this.nonTranslableControlsComponent1.SetTranslatable(this.localContactLabel, TranslatableState.NotTranslatable);
             // 
             // callActionsControl
             // 

@@ -47,7 +47,7 @@ namespace IXRIRIX.Presentation.Windows.Fragments
             this.callActionsControl.ApplyBrandingColors();
         }
 
-        private void ParticipantsTableLayoutPanel_SizeChanged(object sender, EventArgs e)
+        private void ParticipantsTableLayoutPanel_SizeChanged(object sender, System.EventArgs e)
         {
             // The height cap is applied again on every resize, so a branded value takes effect
             // even when it is set after construction.
@@ -268,7 +268,7 @@ namespace IXRIRIX.Presentation.Windows.Fragments
             ToggleParticipantsSeparator();
         }
 
-        private void Ctrl_SizeChanged(object sender, EventArgs e)
+        private void Ctrl_SizeChanged(object sender, System.EventArgs e)
         {
         }
 
@@ -372,7 +372,7 @@ namespace IXRIRIX.Presentation.Windows.Fragments
             this.indigoPanel.Visible = viewModel.СallDetailsSectionVisible;
         }
 
-        private void contactPreviewControl_Load(object sender, EventArgs e)
+        private void contactPreviewControl_Load(object sender, System.EventArgs e)
         {
 
         }
@@ -382,12 +382,12 @@ namespace IXRIRIX.Presentation.Windows.Fragments
 
         }
 
-        private void contactPreviewControl_SizeChanged(object sender, EventArgs e)
+        private void contactPreviewControl_SizeChanged(object sender, System.EventArgs e)
         {
 
         }
 
-        private void tableLayoutPanel1_SizeChanged(object sender, EventArgs e)
+        private void tableLayoutPanel1_SizeChanged(object sender, System.EventArgs e)
         {
 
         }

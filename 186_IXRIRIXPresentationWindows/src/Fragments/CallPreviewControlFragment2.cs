@@ -353,7 +353,7 @@ namespace IXRIRIX.Presentation.Windows.Fragments
 			this.line1Label.Size = new Size(42, 20);
 			this.line1Label.TabIndex = 1;
 			this.line1Label.Text = "line1";
-			this.nonTranslableControlsComponent1.SetTranslatable(this.line1Label, TranslatableState.NonTranslatable);
+			this.nonTranslableControlsComponent1.SetTranslatable(this.line1Label, TranslatableState.NotTranslatable);
 			// line2Label
 			this.line2Label.AutoSize = true;
 			this.line2Label.BackColor = Color.Transparent;
@@ -364,7 +364,7 @@ namespace IXRIRIX.Presentation.Windows.Fragments
 			this.line2Label.Size = new Size(42, 20);
 			this.line2Label.TabIndex = 1;
 			this.line2Label.Text = "line2";
-			this.nonTranslableControlsComponent1.SetTranslatable(this.line2Label, TranslatableState.NonTranslatable);
+			this.nonTranslableControlsComponent1.SetTranslatable(this.line2Label, TranslatableState.NotTranslatable);
 			// avatarPictureBox
 			this.avatarPictureBox.Anchor = AnchorStyles.Left;
 			this.avatarPictureBox.Image = Resources.placeholder32;
@@ -432,7 +432,7 @@ namespace IXRIRIX.Presentation.Windows.Fragments
 			this.durationLabel.Size = new Size(26, 20);
 			this.durationLabel.TabIndex = 1;
 			this.durationLabel.Text = "0s";
-			this.nonTranslableControlsComponent1.SetTranslatable(this.durationLabel, TranslatableState.NonTranslatable);
+			this.nonTranslableControlsComponent1.SetTranslatable(this.durationLabel, TranslatableState.NotTranslatable);
 			this.durationLabel.Click += this.label1_Click;
 			// notesTextBox
 			this.notesTextBox.Anchor = AnchorStyles.Left | AnchorStyles.Right;

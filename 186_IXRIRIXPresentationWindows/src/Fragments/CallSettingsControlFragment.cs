@@ -508,7 +508,7 @@ namespace IXRIRIX.Presentation.Windows.Fragments
             this.captionLabel.Size = new System.Drawing.Size(27, 13);
             this.captionLabel.TabIndex = 2;
             this.captionLabel.Text = "Title";
-            this.nonTranslableControlsComponent1.SetTranslatable(this.captionLabel, IXRIRIX.Common.Windows.TranslatableState.XNotTranslatable);
+            this.nonTranslableControlsComponent1.SetTranslatable(this.captionLabel, IXRIRIX.Common.Windows.TranslatableState.NotTranslatable);
             this.captionLabel.Visible = false;
             // 
             // loadingLabel
@@ -520,7 +520,7 @@ namespace IXRIRIX.Presentation.Windows.Fragments
             this.loadingLabel.Size = new System.Drawing.Size(545, 299);
             this.loadingLabel.TabIndex = 2;
             this.loadingLabel.Text = "Loading...";
-            this.nonTranslableControlsComponent1.SetTranslatable(this.loadingLabel, IXRIRIX.Common.Windows.TranslatableState.XUntested);
+            this.nonTranslableControlsComponent1.SetTranslatable(this.loadingLabel, IXRIRIX.Common.Windows.TranslatableState.NotSet);
             // 
             // tablessControl1
             // 

@@ -71,13 +71,13 @@ namespace IXRIRIX.Presentation.Windows.Fragments
             }
         }
 
-        private void refreshLabel_Click(object sender, EventArgs e)
+        private void refreshLabel_Click(object sender, System.EventArgs e)
         {
             // Refresh reloads only fragment 1; fragment 2 reloads after a record type change.
             relatedTimelineControlFragment1.RaiseRefreshCrmInfo();
         }
 
-        private void menuLabel_Click(object sender, EventArgs e)
+        private void menuLabel_Click(object sender, System.EventArgs e)
         {
             var ctrl = (Control) sender;
             // Opens the menu just under the clicked label, aligned to its left edge.
@@ -85,7 +85,7 @@ namespace IXRIRIX.Presentation.Windows.Fragments
         }
 
 
-        private void helloToolStripMenuItem_Click(object sender, EventArgs e)
+        private void helloToolStripMenuItem_Click(object sender, System.EventArgs e)
         {
         }
 
@@ -95,7 +95,7 @@ namespace IXRIRIX.Presentation.Windows.Fragments
             relatedTimelineControlFragment2.LoadContact(payload, call);
         }
 
-        private void selectDataTypesToolStripMenuItem_Click(object sender, EventArgs e)
+        private void selectDataTypesToolStripMenuItem_Click(object sender, System.EventArgs e)
         {
             using (var form = new RelatedDataTypePickerForm())
             {
@@ -116,7 +116,7 @@ namespace IXRIRIX.Presentation.Windows.Fragments
 
         // Only fragment 1 is wired to this handler, so the throbber follows the Activity tab's
         // load and not the Related tab's.
-        private void relatedTimelineControlFragment1_RelatedDataProgressChanged(object sender, EventArgs e)
+        private void relatedTimelineControlFragment1_RelatedDataProgressChanged(object sender, System.EventArgs e)
         {
             var progress = sender.Cast<RelatedTimelineControlFragment>().RelatedDataProgress;
             // Shows the throbber only while progress is in 0..99; a negative value or 100 and
@@ -124,7 +124,7 @@ namespace IXRIRIX.Presentation.Windows.Fragments
             loadingPictureBox.Visible = progress >= 0 && progress < 100;
         }
 
-        private void relatedTimelineControlFragment1_ContactChanged(object sender, EventArgs e)
+        private void relatedTimelineControlFragment1_ContactChanged(object sender, System.EventArgs e)
         {
 
             var contact = this.relatedTimelineControlFragment1.Contact;

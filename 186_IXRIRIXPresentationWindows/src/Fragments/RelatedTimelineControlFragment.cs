@@ -320,7 +320,7 @@ namespace IXRIRIX.Presentation.Windows.Fragments
             emptyLabel.TabIndex = 2;
             emptyLabel.Text = "No related data";
             emptyLabel.TextAlign = ContentAlignment.MiddleCenter;
-            nonTranslableControlsComponent1.SetTranslatable(emptyLabel, TranslatableState.NonTranslatable);
+            nonTranslableControlsComponent1.SetTranslatable(emptyLabel, TranslatableState.NotTranslatable);
             emptyLabel.Visible = false;
 
             AutoScaleDimensions = new SizeF(6f, 13f);

@@ -392,7 +392,7 @@ public class ExperimentalNonfocusableFormView : FormView
                     }
                 }
 
-                this.OnMaximumSizeChanged(EventArgs.Empty);
+                this.OnMaximumSizeChanged(System.EventArgs.Empty);
             }
         }
     }
@@ -474,7 +474,7 @@ public class ExperimentalNonfocusableFormView : FormView
 
                 }
 
-                this.OnMinimumSizeChanged(EventArgs.Empty);
+                this.OnMinimumSizeChanged(System.EventArgs.Empty);
             }
         }
     }

@@ -34,6 +34,7 @@ namespace IXRIRIX.Domain.Models
         public string Id { get; }
         public ContactModel Contact { get; }
         public string ImAddress { get; }
+        public string ImAddressOrThrow => string.IsNullOrEmpty(ImAddress) ? throw new InvalidOperationException("Peer " + Id + " has no IM address") : ImAddress;
         public string EmailAddress { get; }
         public bool IsStatic { get; }
         public Dictionary<string, string> ExtraFields { get; }

@@ -14,8 +14,7 @@ using IXRIRIX.Presentation.Services;
 using IXRIRIX.Presentation.Services.EventBusMessages;
 using IXRIRIX.Presentation.ViewModels;
 using IXRIRIX.Presentation.ViewModels.Addins;
-using CrmAddinActionModel = IXRIRIX.Domain.Models.Addins.CrmAddinActionModel;
-using CrmSearchAddinModel = IXRIRIX.Domain.Models.Addins.CrmSearchAddinModel;
+using CrmAddinActionModel = IXRIRIX.Domain.Models.CrmAddinActionModel;
 
 namespace IXRIRIX.Presentation.FragmentPresenters
 {
@@ -135,7 +134,7 @@ namespace IXRIRIX.Presentation.FragmentPresenters
 				{
 					var model = await this.Session
 						.ConstructSessionMethodChain()
-						.AuthorizedUserMethod((_, __) => this._callHistoryManager.RefreshCallHistoryAsync())
+						.AuthorizedUserMethod((_, __) => this._callHistoryManager.RefreshCallHistory())
 						.Build()
 						.InvokeAsync((object)null, e.Token);
 
@@ -174,7 +173,7 @@ namespace IXRIRIX.Presentation.FragmentPresenters
 
 			foreach (var r in torefresh)
 			{
-				this.PeerHubManager.EnqueuePeerProfileByTel(r);
+				this.PeerHubManager.EnqueuePeerProfileByTel(r, false);
 			}
 
             // Rows whose name already came from the CRM are skipped, as are contacts with no

@@ -72,7 +72,7 @@ namespace IXRIRIX.Presentation.FragmentPresenters
                             // before the list is saved.
                             var ph = pm.ToPeerHubPeerModel();
                             _peerHubManager.EnqueueMonitorPeer(new[] { ph }, true);
-                            _peerHubManager.EnqueuePeerProfile(ph);
+                            _peerHubManager.EnqueuePeerProfile(ph, false);
                         }
                         else
                         {

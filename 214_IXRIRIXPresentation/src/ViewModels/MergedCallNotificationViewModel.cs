@@ -46,8 +46,8 @@ namespace IXRIRIX.Presentation.ViewModels
             // "direction: state".
             var showCallState = Branding.PreviewWindow.ShowCallState.Value;
             // if title change, keep in sync with AlertRequest
-            if (propertyName is null || propertyName is nameof(CallViewModel.TranslatedDirection) or nameof(CallViewModel.TranslatedCallState)) Title = Payload.TranslatedDirection + (showCallState ? ": " + Payload.TranslatedCallState : "");
-            if (propertyName is null || propertyName is nameof(CallViewModel.CallState)) Icon = ImageService.Default.GetImageForNotification(Payload.CallState);
+            if (propertyName is null || propertyName is nameof(MergedCallViewModel.TranslatedDirection) or nameof(MergedCallViewModel.TranslatedCallState)) Title = Payload.TranslatedDirection + (showCallState ? ": " + Payload.TranslatedCallState : "");
+            if (propertyName is null || propertyName is nameof(MergedCallViewModel.CallState)) Icon = ImageService.Default.GetImageForNotification(Payload.CallState);
         }
     }
 }

@@ -14,7 +14,7 @@ namespace IXRIRIX.Presentation.ViewModels
     {
         public MissedCallsNotificationViewModel(NotificationModel notification, MissedCallsViewModel payload) : base(notification, payload, true)
         {
-            Icon = ImageService.Default.GetExactImageFromBranding(nameof(IXRIRIX.Common.Branding.PreviewCallStateMissedImage));
+            Icon = ImageService.Default.GetExactImageFromBranding("PreviewCallStateMissedImage");
             UpdateTitle();
         }
 

@@ -89,7 +89,7 @@ namespace IXRIRIX.Presentation.X.Windows.Misc
 			void h () => ClientSize = new System.Drawing.Size(ClientSize.Width, this.tableLayoutPanelControls.Top + (tableLayoutPanelControls.Height + Padding.Bottom)); 
 		}
 
-		private void WindowsCrmContentForm_Load(object sender, EventArgs e)
+		private void WindowsCrmContentForm_Load(object sender, System.EventArgs e)
 		{
 		}
 	}

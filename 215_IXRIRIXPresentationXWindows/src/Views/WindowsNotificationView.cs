@@ -41,7 +41,7 @@ namespace IXRIRIX.Presentation.X.Windows.Views
 			{
 			}
 
-			protected override void OnVisibleChanged(EventArgs e)
+			protected override void OnVisibleChanged(System.EventArgs e)
 			{
 				base.OnVisibleChanged(e);
 			}
@@ -69,13 +69,13 @@ namespace IXRIRIX.Presentation.X.Windows.Views
 
 			public bool IsUserResizing { get; private set; }
 
-			protected override void OnResizeBegin(EventArgs e)
+			protected override void OnResizeBegin(System.EventArgs e)
 			{
 				base.OnResizeBegin(e);
 				IsUserResizing = true;
 			}
 
-			protected override void OnResizeEnd(EventArgs e)
+			protected override void OnResizeEnd(System.EventArgs e)
 			{
 				base.OnResizeEnd(e);
 				IsUserResizing = false;
@@ -99,7 +99,7 @@ namespace IXRIRIX.Presentation.X.Windows.Views
 			}
 		}
 
-		public WindowsNotificationView(IViewPresenter presenter) : base(presenter, new NotificationForm())
+		public WindowsNotificationView(IViewPresenter presenter) : base(new NotificationForm())
 		{
 		}
 
@@ -168,7 +168,7 @@ namespace IXRIRIX.Presentation.X.Windows.Views
 			};
 		}
 
-		private void FormOnDeactivate(object sender, EventArgs e)
+		private void FormOnDeactivate(object sender, System.EventArgs e)
 		{
 			this.Post(() =>
 			{
@@ -176,7 +176,7 @@ namespace IXRIRIX.Presentation.X.Windows.Views
 			});
 		}
 
-		private void FormOnActivated(object sender, EventArgs e)
+		private void FormOnActivated(object sender, System.EventArgs e)
 		{
 			this.Post(() =>
 			{

@@ -16,7 +16,6 @@ namespace IXRIRIX.Presentation.X.Windows.Views
 	using IXRIRIX.Common.Windows;
 	using IXRIRIX.Common.Windows.Components;
 	using IXRIRIX.Common.Windows.Extensions;
-	using IXRIRIX.Common.X.Logging;
 
 	#nullable enable
 
@@ -64,7 +63,7 @@ namespace IXRIRIX.Presentation.X.Windows.Views
 				{
 					// Quadrants 2 and 3 dock the bar to the left edge; any other quadrant docks it
 					// right.
-					var borderDir = Screen.FromControl(this).GetQuadrant(this.DesktopLocation);
+					var borderDir = System.Windows.Forms.Screen.FromControl(this).GetQuadrant(this.DesktopLocation);
 
 					_appBarComponent.Dock((borderDir == 2 || borderDir == 3) ? AppBarComponent.AppBarEdges.Left : AppBarComponent.AppBarEdges.Right);
 				}

@@ -53,7 +53,7 @@ namespace IXRIRIX.Presentation.X.Windows.Views
 				BringToFront();
 				Focus();
 
-				var desktopWorkingArea = Screen.PrimaryScreen.WorkingArea;
+				var desktopWorkingArea = System.Windows.Forms.Screen.PrimaryScreen.WorkingArea;
 
 				// Aligns with the cursor unless the form would cross the right edge, e.g. right
 				// 1920, width 400, cursor 1700 gives Left 1520.
@@ -81,11 +81,11 @@ namespace IXRIRIX.Presentation.X.Windows.Views
 
 				// A cursor over the taskbar lies outside every working area, so no screen matches
 				// and the primary one is used.
-				var activeScreenWorkingArea = Screen.AllScreens.Where(w => w.WorkingArea.Contains(Cursor.Position)).Select(s => s.WorkingArea).FirstOrDefault();
+				var activeScreenWorkingArea = System.Windows.Forms.Screen.AllScreens.Where(w => w.WorkingArea.Contains(Cursor.Position)).Select(s => s.WorkingArea).FirstOrDefault();
 
 				if (activeScreenWorkingArea == default)
 				{
-					activeScreenWorkingArea = Screen.PrimaryScreen.WorkingArea; 
+					activeScreenWorkingArea = System.Windows.Forms.Screen.PrimaryScreen.WorkingArea; 
 				}
 
 				Left = Cursor.Position.X + Width < activeScreenWorkingArea.Right

@@ -829,6 +829,15 @@ namespace IXRIRIX.Common.Extensions
             return doc;
         }
 
+        // The document written as text with the given settings (e.g. indented).
+        public static string Print(this XmlDocument doc, XmlWriterSettings settings)
+        {
+            var sb = new StringBuilder();
+            using (var writer = XmlWriter.Create(sb, settings))
+                doc.Save(writer);
+            return sb.ToString();
+        }
+
         public static bool TryDeserialize<T>(this string value, out T result)
         {
             var r = value.TryDeserialize(typeof(T), out var o);
