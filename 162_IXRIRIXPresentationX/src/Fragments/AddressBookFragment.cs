@@ -339,7 +339,7 @@ namespace IXRIRIX.Presentation.X.Fragments
         [Callback("address_book_dedup")]
         private void OnDedup(EventData e)
         {
-            // The page is told the outcome; on success the dedup page closes itself.
+            // Once the record is linked the host may close (the dedup window does).
             Dedup?.Invoke(this, new GenericIdEventArgs(e.Payload.ToString())
             {
                 Completed = ex =>
@@ -348,8 +348,10 @@ namespace IXRIRIX.Presentation.X.Fragments
                     {
                         MessageBoxUtils.ShowException(ex, "Error");
                     }
-
-                    Parent.SendFromCSharp("address_book_dedup_completed", ex == null);
+                    else
+                    {
+                        CancelTrayMenu?.Invoke(this, System.EventArgs.Empty);
+                    }
                 }
             });
         }

@@ -152,7 +152,7 @@ namespace IXRIRIX.Presentation.Windows.Fragments
         public bool CanSelectAnotherItem
         {
             // Another item may be selected only while no call action is in progress.
-            get { return callActionsControl.SelectedAction == DefaultAction.None; }
+            get { return callActionsControl.SelectedAction == DefaultAction.Unknown; }
         }
 
         public override void Attached()
@@ -323,7 +323,7 @@ namespace IXRIRIX.Presentation.Windows.Fragments
 
             // The participant list replaces the single contact only when branding allows it and
             // the call is a conference.
-            bool showParticipants = Branding.General.ConferenceShowParticipants.Value && viewModel.CallState == CallState.Conference;
+            bool showParticipants = Branding.General.ConferenceShowParticipants.Value && viewModel.CallState == CallState.Conferenced;
             // Incoming calls show the caller, and all other calls show the called party.
             var contact = viewModel.Direction == CallDirection.Incoming ? viewModel.Caller : viewModel.Called;
 

@@ -160,7 +160,7 @@ namespace IXRIRIX.Presentation.Windows.Fragments
 			{
 				// This is the opposite party to the one chosen as Contact in UpdateCall, so line 2
 				// shows this side of the call.
-				ContactViewModel caller = Call.Direction == CallDirection.In ? Call.Called : Call.Caller;
+				ContactViewModel caller = Call.Direction == CallDirection.Incoming ? Call.Called : Call.Caller;
 
 				string _line4 = string.Join(" ", new[]
 				{
@@ -247,7 +247,7 @@ namespace IXRIRIX.Presentation.Windows.Fragments
 			// endpoint name.
 			epLabel.Visible = ShowEndpoint && !Call.EndpointName.IsNullOrEmpty();
 			epLabel.Text = Call.EndpointName;
-			var incoming = Call.Direction == CallDirection.In;
+			var incoming = Call.Direction == CallDirection.Incoming;
 
 			// A null name means a full refresh; only Caller or Called changes reassign the
 			// contact, which rewires its handlers.

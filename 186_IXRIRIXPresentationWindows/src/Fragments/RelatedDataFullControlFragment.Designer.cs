@@ -126,7 +126,7 @@ namespace IXRIRIX.Presentation.Windows.Fragments
             this.relatedTimelineControlFragment2.Location = new System.Drawing.Point(0, 0);
             this.relatedTimelineControlFragment2.Margin = new System.Windows.Forms.Padding(0);
             this.relatedTimelineControlFragment2.Name = "relatedTimelineControlFragment2";
-            this.relatedTimelineControlFragment2.RelatedDataKind = IXRIRIX.Common.CrmAddin.RelatedDataKind.Related;
+            this.relatedTimelineControlFragment2.RelatedDataKind = IXRIRIX.Common.CrmAddin.RelatedDataKind.Child;
             this.relatedTimelineControlFragment2.RelatedDataProgress = 0;
             this.relatedTimelineControlFragment2.RelatedRecordTypes = null;
             this.relatedTimelineControlFragment2.Size = new System.Drawing.Size(312, 203);

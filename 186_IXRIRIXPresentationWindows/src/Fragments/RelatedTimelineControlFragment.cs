@@ -23,7 +23,7 @@ using IXRIRIX.Presentation.Windows.Controls;
 namespace IXRIRIX.Presentation.Windows.Fragments
 {
     [NonTranslatableControl]
-    public class RelatedTimelineControlFragment : BaseControl, IContactFragment, ICrmAddinActionFragment
+    public class RelatedTimelineControlFragment : Controls.BaseControl, IContactFragment, ICrmAddinActionFragment
     {
         private static readonly PerAddinActionImageProfileProvider PerAddinActionImageProfileProvider = new (UcSizeF.Size24, UcColor.Transparent, 2f);
         private ContactViewModel _contactViewModel;
@@ -38,8 +38,8 @@ namespace IXRIRIX.Presentation.Windows.Fragments
         private Label emptyLabel;
         private NonTranslableControlsComponent nonTranslableControlsComponent1;
 
-        [DefaultValue(RelatedDataKind.Activities)]
-        public RelatedDataKind RelatedDataKind { get; set; } = RelatedDataKind.Activities;
+        [DefaultValue(RelatedDataKind.Activity)]
+        public RelatedDataKind RelatedDataKind { get; set; } = RelatedDataKind.Activity;
 
         public RelatedTimelineControlFragment()
         {
@@ -182,7 +182,7 @@ namespace IXRIRIX.Presentation.Windows.Fragments
                 return;
             }
 
-            emptyLabel.Text = RelatedDataKind == RelatedDataKind.Activities
+            emptyLabel.Text = RelatedDataKind == RelatedDataKind.Activity
                 ? NoActivitiesText
                 : NoRelatedDataText;
 
@@ -240,7 +240,7 @@ namespace IXRIRIX.Presentation.Windows.Fragments
             {
                 // Dates are shown only for activities; other related records are listed without
                 // them.
-                tcontrol.ShowDateTime = RelatedDataKind == RelatedDataKind.Activities;
+                tcontrol.ShowDateTime = RelatedDataKind == RelatedDataKind.Activity;
 
                 // Handlers are attached once when the tile control creates the item, not on each
                 // update, so a recycled item does not raise the same action twice.

@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.Linq;
 using Newtonsoft.Json;
 using IXRIRIX.Common;
+using IXRIRIX.Common.Core;
 using IXRIRIX.Common.Device;
 using IXRIRIX.Common.Logging;
 
@@ -19,7 +20,16 @@ namespace IXRIRIX.Domain.Models
         {
         }
 
-        public MergedCallModel(IEnumerable<Call> calls, UcSession session, DeviceType[] hideAnswer, string oldId)
+        // A call to the number that is asked for but not placed on a device.
+        public MergedCallModel(PreparedNumber number)
+        {
+            Id = Guid.NewGuid().ToString("N");
+            Direction = CallDirection.Outgoing;
+            CalledContact = RemoteParty = new ContactModel(number.DialString) { DialString = number.DialString, DisplayTel = number.Text };
+            StartTimeUtc = DateTime.UtcNow;
+        }
+
+        public MergedCallModel(IEnumerable<Call> calls, UcSession session, DeviceType[] hideAnswer = null, string oldId = null)
         {
             var all = calls.ToArray();
             _hideAnswer = hideAnswer ?? new DeviceType[0];

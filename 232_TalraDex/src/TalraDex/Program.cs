@@ -275,6 +275,10 @@ namespace TalraDex
             UcEnvironment.NewAccessCode = opts.NewAccessCode;
             UcEnvironment.DisableBusyLight = opts.DisableBusyLight;
             UcEnvironment.IsMemoryCache = opts.MemoryCache;
+            UcEnvironment.WithDemoDevice = opts.WithDemoDevice;
+            UcEnvironment.TapiConfiguration = opts.TapiConfiguration;
+            UcEnvironment.NoUi = opts.NoUi;
+            UcEnvironment.PipeNameOverride = opts.PipeName;
 
             // Preferences must exist before the instance check and logger setup, because the
             // preference-backed targets depend on them.

@@ -1,4 +1,5 @@
 using System;
+using System.Runtime.CompilerServices;
 
 namespace IXRIRIX.Common.Branding
 {
@@ -9,10 +10,10 @@ namespace IXRIRIX.Common.Branding
 
         public string PropertyName { get; }
 
-        public BrandableFieldAttribute(string propertyName, string brandingKey, params string[] fields)
-            : base(brandingKey)
+        public BrandableFieldAttribute(string propertyName, string branding, params string[] componentNames)
+            : base(branding)
         {
-            Fields = fields;
+            Fields = componentNames;
             PropertyName = propertyName;
         }
     }
@@ -53,8 +54,9 @@ namespace IXRIRIX.Common.Branding
     [AttributeUsage(AttributeTargets.Parameter | AttributeTargets.Property)]
     public class BrandableAttribute : BaseBrandableAttribute
     {
-        public BrandableAttribute(string brandingKey)
-            : base(brandingKey)
+        // Without a key the member's own name is the key.
+        public BrandableAttribute([CallerMemberName] string branding = null)
+            : base(branding)
         {
         }
     }
