@@ -17,7 +17,6 @@ using IXRIRIX.Common.Graphics.Primitives;
 using IXRIRIX.Common.Localization;
 using IXRIRIX.Common.Logging;
 using IXRIRIX.Domain.Models;
-using IXRIRIX.Domain.Models.Queries;
 
 namespace CrmAddin.Legacy
 {
@@ -192,15 +191,15 @@ namespace CrmAddin.Legacy
                     // transition from Invalid.
                     _knownCalls.Add(call.Id, new LegacyCallInfo {
                         Call = call,
-                        Missed = call.CallState != CallState.Active,
-                        LastState = CallState.Invalid
+                        Missed = call.CallState != CallState.Connected,
+                        LastState = CallState.None
                     });
                 }
 
                 // LastState is read from the call stored on the previous event, before Call is
                 // replaced below. So LastState ends up as the previous state and State carries the
                 // new one, which lets the plug-in see the transition.
-                CallState state = _knownCalls[call.Id].Call?.CallState ?? CallState.Invalid;
+                CallState state = _knownCalls[call.Id].Call?.CallState ?? CallState.None;
                 if (state != _knownCalls[call.Id].LastState) {
                     _knownCalls[call.Id].LastState = state;
                 }
@@ -214,7 +213,7 @@ namespace CrmAddin.Legacy
                 // OnHold and Held restart the ringing clock, and any other state stops it.
                 // Accumulation happens only between consecutive events, so a gap with no events in
                 // between is never counted.
-                if (!new[] { CallState.OnHold, CallState.Held }.Contains(call.CallState)) {
+                if (!new[] { CallState.HeldXfer, CallState.Held }.Contains(call.CallState)) {
                     _knownCalls[call.Id].LastRinging = null;
                 } else {
                     _knownCalls[call.Id].LastRinging = now;
@@ -228,7 +227,7 @@ namespace CrmAddin.Legacy
                 // A call first seen in a state other than Active starts as missed. It stops being
                 // missed once it reaches Active or Connected, and it never becomes missed again.
                 if (_knownCalls[call.Id].Missed) {
-                    if (call.CallState == CallState.Active || call.CallState == CallState.Connected) {
+                    if (call.CallState == CallState.Connected || call.CallState == CallState.Connected) {
                         _knownCalls[call.Id].Missed = false;
                     }
                 }
@@ -487,7 +486,7 @@ namespace CrmAddin.Legacy
                     Logger.Debug($"Legacy cache progress: {_cacheCount} records");
                 }
 
-                return new CursorOperation(CursorOperationType.Insert, GetAddressBookRecord(xml));
+                return new CursorOperation(CursorOperationType.Added, GetAddressBookRecord(xml));
             }
         }
 
@@ -556,7 +555,7 @@ namespace CrmAddin.Legacy
                     // skipped completely.
                     if (!descendant.HasElements) {
                         if (descriptors.TryGetValue(descendant.Name.LocalName.ToUpperInvariant(), out AddressBookFieldDescriptor fieldDescriptor)) {
-                            if (FieldWellKnownName.Delete != fieldDescriptor.WellKnownName) { //Ignore delete field from the address book record.
+                            if (FieldWellKnownName.Custom != fieldDescriptor.WellKnownName) { //Ignore delete field from the address book record.
                                 if (FieldWellKnownName.Picture == fieldDescriptor.WellKnownName) {
                                     // The element's text is passed as State so the plug-in can
                                     // return the matching photo bytes. A reply that is not a byte
@@ -573,7 +572,7 @@ namespace CrmAddin.Legacy
                         } else {
                             // Unknown leaf elements are kept as Unknown fields under their own
                             // name, so data the plug-in adds is not lost.
-                            AddressBookFieldDescriptor fieldDescriptor2 = new AddressBookFieldDescriptor(descendant.Name.LocalName, FieldType.Unknown, FieldWellKnownName.Undefined, descendant.Name.LocalName, int.MaxValue);
+                            AddressBookFieldDescriptor fieldDescriptor2 = new AddressBookFieldDescriptor(descendant.Name.LocalName, FieldType.Text, FieldWellKnownName.Custom, descendant.Name.LocalName, int.MaxValue);
                             result.Add(new AddressBookField(fieldDescriptor2, descendant.Value));
                         }
                     }
@@ -696,13 +695,13 @@ namespace CrmAddin.Legacy
             // ADDPHONEACTIVITY and CREATEPHONEACTIVITY are renamed to host-side names here.
             // DoAction maps them back, and the two mappings must stay paired.
             if ("ADDPHONEACTIVITY".Equals(action, StringComparison.OrdinalIgnoreCase)) {
-                return new AddinAction(record, "CreatePhoneActivity", AddinActionKind.OpenActivityDialog, null) { DisplayText = displayText, ImageSet = icons };
+                return new AddinAction(record, "CreatePhoneActivity", AddinActionKind.CallAction, null) { DisplayText = displayText, ImageSet = icons };
             }
 
             // Spaces are removed only for this comparison. A null action from the plug-in throws
             // here.
             if ("CREATEPHONEACTIVITY".Equals(action.RemoveSpaces(), StringComparison.OrdinalIgnoreCase)) {
-                return new AddinAction(record, "CreatePhoneActivityAndShow", AddinActionKind.OpenActivityDialog, null) { DisplayText = displayText, ImageSet = icons };
+                return new AddinAction(record, "CreatePhoneActivityAndShow", AddinActionKind.CallAction, null) { DisplayText = displayText, ImageSet = icons };
             }
 
             return new AddinAction(record, action, AddinActionKind.Default, null) { DisplayText = displayText, ImageSet = icons };

@@ -53,9 +53,9 @@ public class Factory :
 
     public Type GetViewTypeByRole(string role)
     {
-        // First throws if no registration has a keyed service whose key equals the role.
+        // Last throws if no registration has a keyed service whose key equals the role; a later (platform) registration wins, as in ResolveNamed.
         return _lifetimeScope.ComponentRegistry.Registrations
-            .First(f => f.Services.OfType<KeyedService>().Any(a => a.ServiceKey.Equals(role)))
+            .Last(f => f.Services.OfType<KeyedService>().Any(a => a.ServiceKey.Equals(role)))
             .Activator.LimitType;
     }
 

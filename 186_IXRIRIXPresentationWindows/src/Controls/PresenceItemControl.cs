@@ -9,6 +9,7 @@ using IXRIRIX.Common.Branding;
 using IXRIRIX.Common.Extensions;
 using IXRIRIX.Common.Graphics.Default.Extensions;
 using IXRIRIX.Common.Localization;
+using IXRIRIX.Common.Utils;
 using IXRIRIX.Common.Windows.Attributes;
 using IXRIRIX.Common.Windows.Extensions;
 using IXRIRIX.Common.Windows.Utils;

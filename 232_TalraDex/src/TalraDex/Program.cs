@@ -9,7 +9,6 @@ using System.Windows.Forms;
 using CommandLine;
 using TalraDex.Shared;
 using MyWebWindow;
-using MyWebWindow.ResourceStreamHandlers;
 using MyWebWindow.WinformsCef;
 using Serilog;
 using ValteRel;

@@ -9,7 +9,7 @@ using IXRIRIX.Common.Analytics;
 using IXRIRIX.Common.CrmAddin;
 using IXRIRIX.Common.Logging;
 using IXRIRIX.Extensibility.Pipes.NetFramework;
-using IXRIRIX.Extensibility.WebServer.Default;
+using IXRIRIX.Extensibility.WebServer.Embedio;
 using IXRIRIX.Common.Windows.CrmAddins;
 using IXRIRIX.Presentation.Services;
 using IXRIRIX.Presentation.X.Windows.Views;
@@ -33,7 +33,7 @@ namespace TalraDex
                 root.RegisterType<WindowsCallbackFactory>().As<IXRIRIX.Common.CrmAddin.ICallbackFactory>().SingleInstance();
 
                 // Register built-in HTTP server as a root-level singleton.
-                root.Register(ctx => DefaultWebServer.FromBranding()).AsImplementedInterfaces().SingleInstance();
+                root.Register(ctx => EmbedioWebServer.FromBranding()).AsImplementedInterfaces().SingleInstance();
                 root.Register(c => new NetFrameworkNamedPipesServer()).AsImplementedInterfaces().SingleInstance();
 
                 // Register classic/legacy (WinForms/ActiveX) addins discovered on disk as root-level singletons.

@@ -5,11 +5,9 @@ using System.Windows.Forms;
 using IXRIRIX.Common;
 using IXRIRIX.Common.Extensions;
 using IXRIRIX.Common.Presentation;
-using IXRIRIX.Common.ViewModel;
 using IXRIRIX.Common.Windows.Extensions;
 using IXRIRIX.Presentation.Misc;
 using IXRIRIX.Presentation.Services;
-using IXRIRIX.Presentation.X.Controllers;
 using IXRIRIX.Presentation.X.Views;
 
 namespace TalraDex
@@ -199,7 +197,7 @@ namespace TalraDex
             var view = FindViewBySender(sender);
             if (view != null)
             {
-                _viewPersistence.SetClosed(view);
+                _viewPersistence.SetClosed(view, false);
             }
         }
 

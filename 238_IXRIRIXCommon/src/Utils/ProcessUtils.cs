@@ -6,6 +6,12 @@ namespace IXRIRIX.Common.Utils
 {
     public static class ProcessUtils
     {
+        // Opens the address with the program the system associates with it (browser, Teams, mail...).
+        public static void OpenUrl(Uri uri)
+        {
+            Process.Start(new ProcessStartInfo(uri.AbsoluteUri) { UseShellExecute = true });
+        }
+
         public static int Execute(string filename, string args, out string stdout, out string stderr)
         {
             var stdOutSb = new StringBuilder();
@@ -44,6 +50,32 @@ namespace IXRIRIX.Common.Utils
             stderr = stdErrSb.ToString();
 
             return process.ExitCode;
+        }
+
+        // Like Execute, but gives up after the timeout (returning int.MinValue) and can kill the program then.
+        public static int Run(string filename, string args, out string stdout, out string stderr, out int processId, bool noWindow, TimeSpan timeout, bool killOnTimeout, bool errorDialog)
+        {
+            var stdOutSb = new StringBuilder();
+            var stdErrSb = new StringBuilder();
+            using (var process = new Process { StartInfo = new ProcessStartInfo(filename, args) { UseShellExecute = false, RedirectStandardOutput = true, RedirectStandardError = true, CreateNoWindow = noWindow, ErrorDialog = errorDialog } })
+            {
+                process.OutputDataReceived += (sender, e) => { if (e.Data != null) stdOutSb.AppendLine(e.Data); };
+                process.ErrorDataReceived += (sender, e) => { if (e.Data != null) stdErrSb.AppendLine(e.Data); };
+                process.Start();
+                processId = process.Id;
+                process.BeginOutputReadLine();
+                process.BeginErrorReadLine();
+
+                var exited = process.WaitForExit((int)timeout.TotalMilliseconds);
+                if (exited)
+                    process.WaitForExit();
+                else if (killOnTimeout)
+                    process.Kill();
+
+                stdout = stdOutSb.ToString();
+                stderr = stdErrSb.ToString();
+                return exited ? process.ExitCode : int.MinValue;
+            }
         }
 
         public static int ExecuteBashCommand(string command, out string stdout, out string stderr)

@@ -1,13 +1,30 @@
 using System;
 using System.Linq;
+using System.Threading.Tasks;
 using System.Windows.Forms;
 using IXRIRIX.Common.Exceptions;
 using IXRIRIX.Common.Extensions;
+using IXRIRIX.Common.Platform;
 
 namespace IXRIRIX.Common.Windows.Utils
 {
     public static class MessageBoxUtils
     {
+        // A failed make-call is shown wrapped in a friendly message, the cause kept as inner exception.
+        public static void MakeCallExceptionHandler(Exception e)
+        {
+            if (e != null)
+                ShowExceptionAsync(new UserFriendlyException("The selected device was not able to make the call", e));
+        }
+
+        // Shows the exception on the UI thread without blocking the caller.
+        public static Task ShowExceptionAsync(this Exception e, string caption = "Error") =>
+            UiContext.ExecuteUiNonblockingAsync(() =>
+            {
+                ShowException(e, caption);
+                return Task.CompletedTask;
+            });
+
         // Shows the first user-friendly message in the chain, else the innermost exception's message.
         public static void ShowException(Exception e, string caption = "Error", IWin32Window owner = null)
         {

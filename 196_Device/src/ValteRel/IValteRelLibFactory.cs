@@ -1,0 +1,7 @@
+namespace ValteRel
+{
+    public interface IValteRelLibFactory
+    {
+        IValteRelLib CreateValteRelLib(IValteRelEvents events);
+    }
+}

@@ -1,0 +1,97 @@
+using System;
+using System.Collections.Generic;
+using System.Diagnostics;
+using System.IO;
+using System.Threading;
+using Autofac;
+using IXRIRIX.Common;
+using IXRIRIX.Common.Branding;
+using IXRIRIX.Common.Core;
+using IXRIRIX.Common.Localization;
+using IXRIRIX.Common.Platform;
+using IXRIRIX.Common.Preferences;
+using IXRIRIX.Domain;
+using IXRIRIX.Localization;
+using TalraDex.Shared;
+using Xunit;
+
+namespace Domain.Tests
+{
+    // The program as WinApp joins it: Windows platform, branding, preferences, areas and phrases, the root container and the
+    // integrator scope; then a login through the code's own offline SampleProvider with the demo device added.
+    public sealed class App : IDisposable
+    {
+        public const string MockAddinId = "mock1";
+        public readonly string Home = Path.Combine(Path.GetTempPath(), "Domain.Tests." + Guid.NewGuid().ToString("N"));
+        public readonly IContainer Root;
+        public readonly ILifetimeScope Scope;
+        public readonly UcSession Session;
+
+        public App()
+        {
+            Directory.CreateDirectory(Home);
+            UcEnvironment.SystemAppDataPath = Home;
+            UcEnvironment.WithDemoDevice = true;
+            UcEnvironment.IsMemoryCache = true;
+            Platform.Initialize(IXRIRIX.Common.Windows.Platform.WindowsPlatform.Default);
+            Platform.Current.InitializeEncryptionKey(null);
+            IXRIRIX.Common.Logging.Logger.AddTarget(new IXRIRIX.Common.Logging.FileLoggerTarget(new IXRIRIX.Common.IO.FileName(Path.Combine(Home, "app.log"))));
+            Preferences.Initialize(new JsonFilePreferences(Path.Combine(Home, "settings.json")));
+            Branding.Load(new DictionaryBranding(new Dictionary<string, object>
+            {
+                { "PartnerIdString", "demo" },
+                { "ProviderProfileStringArray", SampleProviderId },
+                { "ProviderLicenseString", SampleProviderId },
+                { "ProviderPolicyString", SampleProviderId },
+                { "GeneralCallbackEmailEnabledBoolean", "false" },
+                { "GeneralHeadsetAddinEnabledBoolean", "false" },
+                { "GeneralMaxCrmAddinsInteger", "0" },
+                { "ProviderCredentialsString", "" },
+                { "ProviderNotesString", "" },
+                { "ProviderConfigurationString", "" },
+                { "LicenseValidStringArray", "SampleProvider_L1" },
+                { "LicenseToFeatureMap", "{\"LicensePacks\":{\"SampleProvider_L1\":{\"CrmAddins\":[\"CrmAddin.Mock.MockCrmAddin1\"]}}}" },
+                { "InitialConfigString", "{\"CrmAddins\":{\"" + MockAddinId + "\":{\"CrmAddinTypeId\":\"CrmAddin.Mock.MockCrmAddin1\",\"CreateActivityOnCallEnd\":true}}}" },
+            }));
+            var bin = AppDomain.CurrentDomain.BaseDirectory;
+            AreaProvider.Initialize(new SqliteAreaProvider(Path.Combine(bin, "Areas.db")));
+            Translator.Initialize(new SqliteTranslatorProvider(Path.Combine(bin, "Languages.db")));
+            BrowserStandIn();
+            TypeEnumerator2.Initialize();
+
+            Root = Bootstrapper.BuildRootContainer();
+            Scope = Root.BeginLifetimeScope(Bootstrapper.LifetimeScope, Bootstrapper.RegisterScoped);
+            Session = Scope.Resolve<UcSession>();
+        }
+
+        private const string SampleProviderId = IXRIRIX.Domain.Sample.SampleProvider.ProviderId;
+
+        public string BrowserLog => Path.Combine(Home, "browser.log");
+
+        // The desktop's URL opener (what Process.Start with shell execute runs on Linux) records each URL instead.
+        private void BrowserStandIn()
+        {
+            var bin = Directory.CreateDirectory(Path.Combine(Home, "bin")).FullName;
+            var script = Path.Combine(bin, "xdg-open");
+            File.WriteAllText(script, "#!/bin/sh\necho \"$1\" >> '" + BrowserLog + "'\n");
+            Process.Start("chmod", "+x " + script).WaitForExit();
+            Environment.SetEnvironmentVariable("PATH", bin + Path.PathSeparator + Environment.GetEnvironmentVariable("PATH"));
+        }
+
+        public static void Until(Func<bool> condition, int timeoutMs = 15000)
+        {
+            var sw = Stopwatch.StartNew();
+            while (!condition())
+            {
+                Assert.True(sw.ElapsedMilliseconds < timeoutMs, "timed out");
+                Thread.Sleep(50);
+            }
+        }
+
+        public void Dispose()
+        {
+            Scope.Dispose();
+            Root.Dispose();
+        }
+    }
+}
