@@ -1,12 +1,20 @@
+using System;
+using System.Collections.Concurrent;
+using System.Collections.Generic;
+using System.IO;
 using System.Linq;
 using Autofac;
-using IXRIRIX.Common.Core;
+using IXRIRIX.Common;
 using IXRIRIX.Common.Device;
+using IXRIRIX.Common.Presentation;
 using IXRIRIX.Domain.Managers;
+using IXRIRIX.Domain.Models;
+using IXRIRIX.Presentation.Fragments;
 using Xunit;
 
 namespace Domain.Tests
 {
+    // The jobs the program sets out to do, driven through its own container, managers and demo device.
     public class JobTests : IClassFixture<App>
     {
         private readonly App _app;
@@ -17,11 +25,106 @@ namespace Domain.Tests
         }
 
         [Fact]
-        public void DemoDeviceLogsInAndCalls()
+        public void DemoDeviceCallsOutAndIsCalled()
         {
-            var devices = _app.Scope.Resolve<IDeviceHubManager>();
-            _app.Session.Login(new LoginCredentials { Username = "alice", Password = "secret" }, false).Wait();
-            App.Until(() => devices.IsDeviceReady("Demo-Device"));
+            var hub = _app.Session.MergedCallHub;
+            var seen = new ConcurrentQueue<string>();
+            hub.MergedCallsChanged += (s, e) => hub.MergedCalls.ToList().ForEach(c => seen.Enqueue(c.Direction + " " + c.CallState));
+            Assert.Contains(_app.Scope.Resolve<IDeviceHubManager>().LoadedDevices, d => d.DeviceType == DeviceType.Demo);
+
+            var outgoing = hub.MakeCall("0800500005", null).Result;
+            App.Until(() => _app.Call("0800500005")?.CallState == CallState.Ringing);
+            hub.Hangup(_app.Call("0800500005")).Wait();
+            _app.Demo.SimulateIncomingCall("01632960123");
+            App.Until(() => _app.Call("01632960123")?.CallState == CallState.Ringing);
+            hub.Answer(_app.Call("01632960123")).Wait();
+            App.Until(() => _app.Call("01632960123")?.CallState == CallState.Connected);
+            hub.Hangup(_app.Call("01632960123")).Wait();
+
+            Assert.Equal(CallDirection.Outgoing, outgoing.Direction);
+            Assert.Contains("Outgoing Dialing", seen);
+            Assert.Contains("Incoming Connected", seen);
+            Assert.Empty(hub.MergedCalls);
+        }
+
+        [Fact]
+        public void CrmFindsTheCallerAndSearchesByName()
+        {
+            var crm = _app.Scope.Resolve<ICrmAddinManager>();
+            App.Until(() => crm.FindAddinById(App.MockAddinId)?.IsReady == true);
+            CrmContactInfoModel caller = null;
+
+            _app.Demo.SimulateIncomingCall("07700900123");
+            App.Until(() =>
+            {
+                if (_app.Call("07700900123") is MergedCallModel c)
+                    crm.GetMergedCallContactInfo(c, out caller, out _, out _);
+                return caller != null;
+            });
+            _app.Session.MergedCallHub.Hangup(_app.Call("07700900123")).Wait();
+            var found = new ConcurrentBag<CrmAddressBookRecordModel>();
+            crm.Search(new SearchParametersModel("smith"), App.MockAddinId, r => r.Records.ToList().ForEach(found.Add)).Wait();
+
+            Assert.Contains(caller.Records, r => r.RecordId == "102" && r.Addin.AddinId == App.MockAddinId);
+            Assert.Equal(new[] { "103", "104", "106" }, found.Select(r => r.RecordId).OrderBy(o => o));
+        }
+
+        [Fact]
+        public void CallHistoryRecordsFinishedCalls()
+        {
+            var history = _app.Scope.Resolve<ICallHistoryManager>();
+
+            _app.Demo.SimulateIncomingCall("01400223122");
+            App.Until(() => _app.Call("01400223122") != null);
+            _app.Session.MergedCallHub.Hangup(_app.Call("01400223122")).Wait();
+            App.Until(() => history.CallHistory.Any(h => h.Tel == "01400223122"));
+
+            var item = history.CallHistory.First(h => h.Tel == "01400223122");
+            Assert.Equal(CallDirection.Incoming, item.Direction);
+            Assert.Contains(item, history.MissedCalls);
+        }
+
+        [Fact]
+        public void PeerListFillsFromTheDemoDevice()
+        {
+            var peers = _app.Scope.Resolve<IPeerHubManager>();
+
+            App.Until(() => peers.Peers.Count() == 100);
+
+            Assert.All(peers.Peers, p => Assert.Equal("Peer Peerson", p.Contact.DisplayName));
+            Assert.Equal(100, peers.Peers.Select(p => p.Id).Distinct().Count());
+        }
+
+        [Fact]
+        public void CallActivityIsLoggedAtCallEndWhereTheAddinAsks()
+        {
+            // The tray view hosts the call-activities fragment; the view presenter attaches its presenters as in the program.
+            _app.Scope.Resolve<IViewPresenter>().View = new TrayStandIn();
+            var hub = _app.Session.MergedCallHub;
+
+            hub.MakeCall("0800500005", null).Wait();
+            App.Until(() => _app.Call("0800500005")?.CallState == CallState.Ringing);
+            hub.Hangup(_app.Call("0800500005")).Wait();
+            App.Until(() => File.Exists(_app.BrowserLog) && File.ReadAllText(_app.BrowserLog).Contains("called=0800500005"));
+            System.Threading.Thread.Sleep(1500);
+
+            // mock2 found the same record but its setting does not ask for activities.
+            var url = Assert.Single(File.ReadAllLines(_app.BrowserLog), l => l.Contains("called=0800500005"));
+            Assert.StartsWith("http://httpbin.org/get?dir=Outgoing&caller=2222&called=0800500005", url);
+        }
+
+        private class TrayStandIn : IView, ICallActivitiesFragment
+        {
+            public StateObject State { get; set; }
+            public IEnumerable<IFragment> Fragments => new IFragment[0];
+            public event EventHandler StateChanged;
+            public event EventHandler<FragmentEventArgs> FragmentAdded;
+            public event EventHandler<FragmentEventArgs> FragmentRemoved;
+            public event EventHandler Gone;
+            public void SaveVisualState(Dictionary<string, string> dict) { }
+            public void LoadVisualState(Dictionary<string, string> dict) { }
+            public void Attached() { }
+            public void Detached() { }
         }
     }
 }
