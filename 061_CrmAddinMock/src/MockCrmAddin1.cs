@@ -220,7 +220,7 @@ namespace CrmAddin.Mock
             // Times are computed in US Eastern time, not local or UTC, so relative dates like
             // "tomorrow" are the same on every test machine. FindSystemTimeZoneById uses Windows
             // zone ids and throws TimeZoneNotFoundException where that id is unknown.
-            var easternTime = TimeZoneInfo.FindSystemTimeZoneById("Eastern Standard Time");
+            var easternTime = TimeZoneInfo.FindSystemTimeZoneById(Environment.OSVersion.Platform == PlatformID.Win32NT ? "Eastern Standard Time" : "America/New_York");
             // The Eastern wall-clock value is kept without an offset, so every start time below is
             // an unzoned local time in that zone.
             var now         = TimeZoneInfo.ConvertTime(DateTimeOffset.UtcNow, easternTime).DateTime;

@@ -914,7 +914,7 @@ namespace IXRIRIX.Domain
             
             // The provider's stored configuration is merged over the branding defaults. If the
             // stored JSON cannot be read, providerCfg stays null and the defaults are kept.
-            cfg.MergeWith(providerCfg);
+            cfg.MergeWith(providerCfg ?? new ConfigurationBlob());
 
             return cfg;
         }

@@ -23,6 +23,11 @@ namespace Domain.Tests
 {
     // The program as WinApp joins it: Windows platform, branding, preferences, areas and phrases, the root container and the
     // integrator scope; then a login through the code's own offline SampleProvider with the demo device added.
+    [CollectionDefinition("App")]
+    public class AppCollection : ICollectionFixture<App>
+    {
+    }
+
     public sealed class App : IDisposable
     {
         public const string MockAddinId = "mock1";
@@ -54,6 +59,9 @@ namespace Domain.Tests
                 { "LicenseCacheSecondsInteger", "0" },
                 { "GeneralParseDialingBoolean", "false" },
                 { "GeneralAssistedDialingEnabledBoolean", "false" },
+                { "GeneralUpdateEnabledBoolean", "false" },
+                { "PeerCacheTtlMillisecondsInteger", "0" },
+                { "PeersFetchPeerDevicesStringArray", "Demo" },
                 { "ProviderCredentialsString", "" },
                 { "ProviderNotesString", "" },
                 { "ProviderConfigurationString", "" },

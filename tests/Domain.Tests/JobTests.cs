@@ -15,7 +15,8 @@ using Xunit;
 namespace Domain.Tests
 {
     // The jobs the program sets out to do, driven through its own container, managers and demo device.
-    public class JobTests : IClassFixture<App>
+    [Collection("App")]
+    public class JobTests
     {
         private readonly App _app;
 

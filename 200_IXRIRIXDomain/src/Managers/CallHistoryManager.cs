@@ -66,10 +66,10 @@ namespace IXRIRIX.Domain.Managers
             Refresh();
         }
 
-        // A merged call that left the hub or was disconnected has finished.
+        // A merged call that left the hub has finished: devices record a call in their history as it leaves.
         private void MergedCallHubOnMergedCallsChanged(object sender, System.EventArgs e)
         {
-            var active = _session.MergedCallHub.MergedCalls.Where(w => w.CallState != CallState.Disconnected).Select(s => s.UniqueId).ToSet();
+            var active = _session.MergedCallHub.MergedCalls.Select(s => s.UniqueId).ToSet();
             bool finished;
             lock (_lock)
             {

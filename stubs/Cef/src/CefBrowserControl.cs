@@ -1,22 +1,38 @@
-// Stand-in for the embedded Chromium (CEF) browser control: nothing is rendered or run. It keeps the HTML it is given
-// and shows the page's text, records the scripts sent to it, and lets a caller post the messages the page's bridge
-// (window.CefSharp.PostMessage in MyWebWindow's index.html) would post.
+// Stand-in for the embedded Chromium (CEF) browser control: nothing is rendered. The page runs in jsdom under Node.js
+// (host/page-host.js, one process per control): its scripts run, the scripts sent to it are evaluated there, and what
+// its bridge posts (window.chrome.webview.postMessage in MyWebWindow's index.html) is raised as JavaScriptEvent.
+// The control shows the page's text. Needs `node` on PATH and `npm ci --prefix stubs/Cef/host`.
 using System;
+using System.Collections.Concurrent;
 using System.Collections.Generic;
-using System.Linq;
+using System.ComponentModel;
+using System.Diagnostics;
+using System.IO;
+using System.Text;
+using System.Threading;
 using System.Windows.Forms;
-using HtmlAgilityPack;
 using MyWebWindow.Misc;
 using MyWebWindow.Native;
 using MyWebWindow.Utils;
 using Newtonsoft.Json;
-using HtmlDocument = HtmlAgilityPack.HtmlDocument;
+using Newtonsoft.Json.Linq;
 
 namespace MyWebWindow.WinformsCef
 {
     public class CefBrowserControl : TextBox, IBrowser
     {
+        private static readonly TimeSpan AnswerTimeout = TimeSpan.FromSeconds(5);
+        private static readonly JsonSerializerSettings AsciiJson = new JsonSerializerSettings { StringEscapeHandling = StringEscapeHandling.EscapeNonAscii };
+        private static readonly JsonSerializerSettings PlainJson = new JsonSerializerSettings { DateParseHandling = DateParseHandling.None };
+
         private readonly JsLogger _jsLogger;
+        private readonly SynchronizationContext _uiContext;
+        private readonly Process _node;
+        private readonly BlockingCollection<JObject> _answers = new BlockingCollection<JObject>();
+        private readonly object _requestLock = new object();
+        private readonly StringBuilder _nodeErrors = new StringBuilder();
+        private int _lastId;
+        private int _textRefreshPending;
         private string _html;
 
         public CefBrowserControl()
@@ -26,6 +42,40 @@ namespace MyWebWindow.WinformsCef
             ScrollBars = ScrollBars.Vertical;
             if (!string.IsNullOrEmpty(LogJavaScriptDir))
                 _jsLogger = new JsLogger(LogJavaScriptDir);
+            _uiContext = SynchronizationContext.Current ?? new WindowsFormsSynchronizationContext();
+            var script = Path.Combine(Path.GetDirectoryName(typeof(CefBrowserControl).Assembly.Location), "host", "page-host.js");
+            var psi = new ProcessStartInfo("node", $"\"{script}\"")
+            {
+                UseShellExecute = false,
+                RedirectStandardInput = true,
+                RedirectStandardOutput = true,
+                RedirectStandardError = true,
+                StandardOutputEncoding = Encoding.UTF8,
+                WorkingDirectory = Path.GetDirectoryName(script)
+            };
+            try
+            {
+                _node = Process.Start(psi);
+            }
+            catch (Win32Exception e)
+            {
+                throw new InvalidOperationException("The browser stand-in needs Node.js: 'node' is not on PATH.", e);
+            }
+            _node.ErrorDataReceived += (s, e) =>
+            {
+                if (e.Data == null) return;
+                lock (_nodeErrors) _nodeErrors.AppendLine(e.Data);
+                Console.Error.WriteLine("page-host: " + e.Data);
+            };
+            _node.BeginErrorReadLine();
+            new Thread(ReadNode) { IsBackground = true, Name = "page-host" }.Start();
+            if (!_answers.TryTake(out var ready, TimeSpan.FromSeconds(30)) || ready.Value<bool?>("ready") != true)
+            {
+                if (!_node.HasExited)
+                    _node.Kill();
+                throw new InvalidOperationException($"The browser stand-in's page host ({script}) did not start; " +
+                                                    $"run `npm ci --prefix stubs/Cef/host`.{Environment.NewLine}{NodeErrors()}");
+            }
         }
 
         public static bool ShowDevTools { get; set; }
@@ -43,22 +93,11 @@ namespace MyWebWindow.WinformsCef
         // Every script evaluated, in order.
         public List<string> Scripts { get; } = new List<string>();
 
-        // What a script returns; without it every script returns null.
-        public Func<string, string> ScriptResult { get; set; }
-
         public void LoadHtml(string html)
         {
             _jsLogger?.LogHtml(html);
             _html = html;
-            var doc = new HtmlDocument();
-            doc.LoadHtml(html);
-            foreach (var node in doc.DocumentNode.Descendants().Where(n => n.Name == "script" || n.Name == "style").ToArray())
-                node.Remove();
-            var body = doc.DocumentNode.SelectSingleNode("//body") ?? doc.DocumentNode;
-            var lines = body.Descendants().OfType<HtmlTextNode>().Select(t => HtmlEntity.DeEntitize(t.Text).Trim()).Where(l => l.Length > 0);
-            Text = string.Join(Environment.NewLine, lines);
-            // The page's bridge posts "load" once the page has loaded.
-            PostMessage("{\"type\":\"load\"}");
+            Send(new JObject { ["op"] = "load", ["html"] = html });
         }
 
         public string EvaluateJavaScript(string func)
@@ -67,14 +106,25 @@ namespace MyWebWindow.WinformsCef
                 func = JsUtils.WrapTryCatch(func);
             _jsLogger?.LogOut(func);
             Scripts.Add(func);
-            return ScriptResult?.Invoke(func);
+            var answer = Request(new JObject { ["op"] = "eval", ["script"] = func });
+            var error = answer.Value<string>("error");
+            if (error != null)
+            {
+                _jsLogger?.LogError(func, error);
+                Console.Error.WriteLine($"page-host: script failed: {error}");
+            }
+            RefreshTextLater();
+            return answer.Value<string>("result");
         }
 
         // One message from the page: EventData as JSON, e.g. {"type":"_callback","innerId":"ok","payload":"{}"}.
         public void PostMessage(string json)
         {
             _jsLogger?.LogIn(json);
-            JavaScriptEvent?.Invoke(this, new JavaScriptEventEventArgs(JsonConvert.DeserializeObject<EventData>(json)));
+            var e = new JavaScriptEventEventArgs(JsonConvert.DeserializeObject<EventData>(json));
+            if (e.EventData.Type == "load")
+                ShowPageText();
+            JavaScriptEvent?.Invoke(this, e);
         }
 
         // The page asks to open url in a new window; false when a handler cancelled it.
@@ -94,6 +144,79 @@ namespace MyWebWindow.WinformsCef
         {
             Url = uri;
             Text = uri;
+        }
+
+        protected override void Dispose(bool disposing)
+        {
+            if (disposing && !_node.HasExited)
+                _node.Kill();
+            base.Dispose(disposing);
+        }
+
+        // Answers go to the waiting request; the page's posts are raised later on the UI thread, never inside a wait.
+        private void ReadNode()
+        {
+            string line;
+            while ((line = _node.StandardOutput.ReadLine()) != null)
+            {
+                var msg = JsonConvert.DeserializeObject<JObject>(line, PlainJson);
+                if (msg["ev"] != null)
+                    _uiContext.Post(_ => PostMessage(msg.Value<string>("ev")), null);
+                else
+                    _answers.Add(msg);
+            }
+            _answers.Add(new JObject { ["exited"] = true });
+        }
+
+        private JObject Request(JObject cmd)
+        {
+            lock (_requestLock)
+            {
+                var id = ++_lastId;
+                cmd["id"] = id;
+                Send(cmd);
+                var until = DateTime.UtcNow + AnswerTimeout;
+                while (_answers.TryTake(out var answer, until - DateTime.UtcNow > TimeSpan.Zero ? until - DateTime.UtcNow : TimeSpan.Zero))
+                {
+                    if (answer["exited"] != null)
+                        throw new InvalidOperationException($"The browser stand-in's page host exited.{Environment.NewLine}{NodeErrors()}");
+                    // A late answer to an earlier request that timed out is dropped.
+                    if (answer.Value<int?>("id") == id)
+                        return answer;
+                }
+                throw new TimeoutException($"The page did not answer within {AnswerTimeout.TotalSeconds} s: {cmd}");
+            }
+        }
+
+        private void Send(JObject cmd)
+        {
+            lock (_requestLock)
+            {
+                _node.StandardInput.WriteLine(JsonConvert.SerializeObject(cmd, AsciiJson));
+                _node.StandardInput.Flush();
+            }
+        }
+
+        // Scripts change the page: its text is read again once the UI thread is free.
+        private void RefreshTextLater()
+        {
+            if (Interlocked.Exchange(ref _textRefreshPending, 1) == 0)
+                _uiContext.Post(_ =>
+                {
+                    _textRefreshPending = 0;
+                    if (!IsDisposed)
+                        ShowPageText();
+                }, null);
+        }
+
+        private void ShowPageText()
+        {
+            Text = Request(new JObject { ["op"] = "text" }).Value<string>("result")?.Replace("\n", Environment.NewLine);
+        }
+
+        private string NodeErrors()
+        {
+            lock (_nodeErrors) return _nodeErrors.ToString();
         }
     }
 }
