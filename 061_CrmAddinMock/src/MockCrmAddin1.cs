@@ -342,7 +342,8 @@ namespace CrmAddin.Mock
             if (addinRecord is AddressBookRecord)
                 return new[]
                 {
-                    new AddinAction(addinRecord, "ShowRecord", AddinActionKind.Default, "http://httpbin.org/anything/" + (addinRecord.Id ?? "X")) { DisplayText = "Show Contact", ImageSet = ImageSet.FromResourcesOfCallingAssembly("MockCrmAddin1") }
+                    new AddinAction(addinRecord, "ShowRecord", AddinActionKind.Default, "http://httpbin.org/anything/" + (addinRecord.Id ?? "X")) { DisplayText = "Show Contact", ImageSet = ImageSet.FromResourcesOfCallingAssembly("MockCrmAddin1") },
+                    new AddinAction(addinRecord, AddinAction.CommonActions.CreatePhoneActivity, AddinActionKind.CallAction) { DisplayText = "Create call activity" }
                 };
 
             if (addinRecord is RelatedDataRecord r)

@@ -1,10 +1,11 @@
 using System;
+using System.Collections.Concurrent;
 using System.Collections.Generic;
 using System.Diagnostics;
 using System.IO;
 using System.Linq;
-using Device.Demo;
 using System.Threading;
+using Device.Demo;
 using Autofac;
 using IXRIRIX.Common;
 using IXRIRIX.Common.Branding;
@@ -42,38 +43,15 @@ namespace Domain.Tests
             UcEnvironment.SystemAppDataPath = Home;
             UcEnvironment.WithDemoDevice = true;
             UcEnvironment.IsMemoryCache = true;
-            Platform.Initialize(IXRIRIX.Common.Windows.Platform.WindowsPlatform.Default);
+            Platform.Initialize(Desktop = new BrowserStandIn());
             Platform.Current.InitializeEncryptionKey(null);
             IXRIRIX.Common.Logging.Logger.AddTarget(new IXRIRIX.Common.Logging.FileLoggerTarget(new IXRIRIX.Common.IO.FileName(Path.Combine(Home, "app.log"))));
             System.Threading.Tasks.TaskScheduler.UnobservedTaskException += (s, e) => IXRIRIX.Common.Logging.Logger.Exception(e.Exception);
             Preferences.Initialize(new JsonFilePreferences(Path.Combine(Home, "settings.json")));
-            Branding.Load(new DictionaryBranding(new Dictionary<string, object>
-            {
-                { "PartnerIdString", "demo" },
-                { "ProviderProfileStringArray", SampleProviderId },
-                { "ProviderLicenseString", SampleProviderId },
-                { "ProviderPolicyString", SampleProviderId },
-                { "GeneralCallbackEmailEnabledBoolean", "false" },
-                { "GeneralHeadsetAddinEnabledBoolean", "false" },
-                { "GeneralMaxCrmAddinsInteger", "0" },
-                { "LicenseCacheSecondsInteger", "0" },
-                { "GeneralParseDialingBoolean", "false" },
-                { "GeneralAssistedDialingEnabledBoolean", "false" },
-                { "GeneralUpdateEnabledBoolean", "false" },
-                { "PeerCacheTtlMillisecondsInteger", "0" },
-                { "PeersFetchPeerDevicesStringArray", "Demo" },
-                { "ProviderCredentialsString", "" },
-                { "ProviderNotesString", "" },
-                { "ProviderConfigurationString", "" },
-                { "LicenseValidStringArray", "SampleProvider_L1" },
-                { "LicenseToFeatureMap", "{\"LicensePacks\":{\"SampleProvider_L1\":{\"CrmAddins\":[\"CrmAddin.Mock.MockCrmAddin1\"]}}}" },
-                { "InitialConfigString", "{\"CrmAddins\":{\"" + MockAddinId + "\":{\"CrmAddinTypeId\":\"CrmAddin.Mock.MockCrmAddin1\",\"CreateActivityOnCallEnd\":true},"
-                    + "\"mock2\":{\"CrmAddinTypeId\":\"CrmAddin.Mock.MockCrmAddin1\"}}}" },
-            }));
+            Branding.Load(new DictionaryBranding(BrandingValues));
             var bin = AppDomain.CurrentDomain.BaseDirectory;
             AreaProvider.Initialize(new SqliteAreaProvider(Path.Combine(bin, "Areas.db")));
             Translator.Initialize(new SqliteTranslatorProvider(Path.Combine(bin, "Languages.db")));
-            BrowserStandIn();
             UiThread();
             TypeEnumerator2.Initialize();
 
@@ -82,7 +60,6 @@ namespace Domain.Tests
             Session = Scope.Resolve<UcSession>();
             Session.Login(new LoginCredentials { Username = "alice", Password = "secret" }, false).Wait();
             Until(() => Demo != null && Demo.IsReady);
-            Dump = () => string.Join(",", Demo.TelephonyFeature().Calls.Select(c => c.HostId + " " + c.CallState)) + " | " + string.Join("; ", Session.MergedCallHub.MergedCalls.Select(c => $"{c.Direction} {c.CallState} {c.CallerContact?.DialString}/{c.CalledContact?.DialString}/{c.CalledContact?.DisplayTel}"));
         }
 
         public DemoDevice Demo => Session.DeviceHub.AllDevices.OfType<DemoDevice>().FirstOrDefault();
@@ -91,18 +68,41 @@ namespace Domain.Tests
         public MergedCallModel Call(string tel) => Session.MergedCallHub.MergedCalls
             .FirstOrDefault(f => (f.Direction == CallDirection.Incoming ? f.CallerContact : f.CalledContact)?.DialString == tel);
 
-        private const string SampleProviderId = IXRIRIX.Domain.Sample.SampleProvider.ProviderId;
-
-        public string BrowserLog => Path.Combine(Home, "browser.log");
-
-        // The desktop's URL opener (what Process.Start with shell execute runs on Linux) records each URL instead.
-        private void BrowserStandIn()
+        // The branding keys the login and the managers read: the code's own offline SampleProvider gives the profile and
+        // licences (the licence check stays on), the demo device serves peers, and the initial configuration adds two Mock
+        // CRM add-ins, of which only mock1 asks for call activities.
+        public static readonly Dictionary<string, object> BrandingValues = new Dictionary<string, object>
         {
-            var bin = Directory.CreateDirectory(Path.Combine(Home, "bin")).FullName;
-            var script = Path.Combine(bin, "xdg-open");
-            File.WriteAllText(script, "#!/bin/sh\necho \"$1\" >> '" + BrowserLog + "'\n");
-            Process.Start("chmod", "+x " + script).WaitForExit();
-            Environment.SetEnvironmentVariable("PATH", bin + Path.PathSeparator + Environment.GetEnvironmentVariable("PATH"));
+            { "PartnerIdString", "demo" },
+            { "ProviderProfileStringArray", IXRIRIX.Domain.Sample.SampleProvider.ProviderId },
+            { "ProviderLicenseString", IXRIRIX.Domain.Sample.SampleProvider.ProviderId },
+            { "ProviderPolicyString", IXRIRIX.Domain.Sample.SampleProvider.ProviderId },
+            { "GeneralCallbackEmailEnabledBoolean", "false" },
+            { "GeneralHeadsetAddinEnabledBoolean", "false" },
+            { "GeneralMaxCrmAddinsInteger", "0" },
+            { "LicenseCacheSecondsInteger", "0" },
+            { "GeneralParseDialingBoolean", "false" },
+            { "GeneralAssistedDialingEnabledBoolean", "false" },
+            { "GeneralUpdateEnabledBoolean", "false" },
+            { "PeerCacheTtlMillisecondsInteger", "0" },
+            { "PeersFetchPeerDevicesStringArray", "Demo" },
+            { "ProviderCredentialsString", "" },
+            { "ProviderNotesString", "" },
+            { "ProviderConfigurationString", "" },
+            { "LicenseValidStringArray", "SampleProvider_L1" },
+            { "LicenseToFeatureMap", "{\"LicensePacks\":{\"SampleProvider_L1\":{\"CrmAddins\":[\"CrmAddin.Mock.MockCrmAddin1\"]}}}" },
+            { "InitialConfigString", "{\"CrmAddins\":{\"mock1\":{\"CrmAddinTypeId\":\"CrmAddin.Mock.MockCrmAddin1\",\"CreateActivityOnCallEnd\":true},"
+                + "\"mock2\":{\"CrmAddinTypeId\":\"CrmAddin.Mock.MockCrmAddin1\"}}}" },
+        };
+
+        public readonly BrowserStandIn Desktop;
+
+        // The Windows platform with the desktop browser stood in for: the URLs it is asked to open are kept.
+        public class BrowserStandIn : IXRIRIX.Common.Windows.Platform.WindowsPlatform, IPlatform
+        {
+            public readonly ConcurrentQueue<string> Opened = new ConcurrentQueue<string>();
+
+            void IPlatform.OpenUrlInBrowser(string url) => Opened.Enqueue(url);
         }
 
         // The program's UI thread: a WinForms message loop that UiContext marshals onto (views and the demo phone form live there).
@@ -121,14 +121,13 @@ namespace Domain.Tests
             ready.Wait();
         }
 
-        public static Func<string> Dump;
         public static void Until(Func<bool> condition, int timeoutMs = 15000)
         {
             var sw = Stopwatch.StartNew();
             while (!condition())
             {
-                Assert.True(sw.ElapsedMilliseconds < timeoutMs, "timed out" + Dump?.Invoke());
-                Thread.Sleep(50); GC.Collect(); GC.WaitForPendingFinalizers();
+                Assert.True(sw.ElapsedMilliseconds < timeoutMs, "timed out");
+                Thread.Sleep(50);
             }
         }
 
@@ -136,6 +135,7 @@ namespace Domain.Tests
         {
             Scope.Dispose();
             Root.Dispose();
+            Directory.Delete(Home, true);
         }
     }
 }

@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Concurrent;
 using System.Collections.Generic;
-using System.IO;
 using System.Linq;
 using Autofac;
 using IXRIRIX.Common;
@@ -74,15 +73,24 @@ namespace Domain.Tests
         public void CallHistoryRecordsFinishedCalls()
         {
             var history = _app.Scope.Resolve<ICallHistoryManager>();
+            var hub = _app.Session.MergedCallHub;
 
             _app.Demo.SimulateIncomingCall("01400223122");
             App.Until(() => _app.Call("01400223122") != null);
-            _app.Session.MergedCallHub.Hangup(_app.Call("01400223122")).Wait();
-            App.Until(() => history.CallHistory.Any(h => h.Tel == "01400223122"));
+            hub.Hangup(_app.Call("01400223122")).Wait();
+            System.Threading.Thread.Sleep(1000);
+            _app.Demo.SimulateIncomingCall("01536200101");
+            App.Until(() => _app.Call("01536200101") != null);
+            hub.Answer(_app.Call("01536200101")).Wait();
+            hub.Hangup(_app.Call("01536200101")).Wait();
+            App.Until(() => history.CallHistory.Any(h => h.Tel == "01536200101"));
 
-            var item = history.CallHistory.First(h => h.Tel == "01400223122");
-            Assert.Equal(CallDirection.Incoming, item.Direction);
-            Assert.Contains(item, history.MissedCalls);
+            var missed = history.CallHistory.Single(h => h.Tel == "01400223122");
+            var answered = history.CallHistory.Single(h => h.Tel == "01536200101");
+            Assert.Equal(CallDirection.Incoming, missed.Direction);
+            Assert.Contains(missed, history.MissedCalls);
+            Assert.True(answered.IsAnswered);
+            Assert.DoesNotContain(answered, history.MissedCalls);
         }
 
         [Fact]
@@ -106,12 +114,12 @@ namespace Domain.Tests
             hub.MakeCall("0800500005", null).Wait();
             App.Until(() => _app.Call("0800500005")?.CallState == CallState.Ringing);
             hub.Hangup(_app.Call("0800500005")).Wait();
-            App.Until(() => File.Exists(_app.BrowserLog) && File.ReadAllText(_app.BrowserLog).Contains("called=0800500005"));
+            App.Until(() => _app.Desktop.Opened.Any(u => u.Contains("called=0800500005")));
             System.Threading.Thread.Sleep(1500);
 
-            // mock2 found the same record but its setting does not ask for activities.
-            var url = Assert.Single(File.ReadAllLines(_app.BrowserLog), l => l.Contains("called=0800500005"));
-            Assert.StartsWith("http://httpbin.org/get?dir=Outgoing&caller=2222&called=0800500005", url);
+            // mock2 found the same record, but its setting does not ask for activities.
+            var url = Assert.Single(_app.Desktop.Opened, u => u.Contains("called=0800500005"));
+            Assert.Equal("http://httpbin.org/get?dir=Outgoing&caller=2222&called=0800500005", url);
         }
 
         private class TrayStandIn : IView, ICallActivitiesFragment

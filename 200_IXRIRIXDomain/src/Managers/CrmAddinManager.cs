@@ -33,6 +33,7 @@ namespace IXRIRIX.Domain.Managers
         {
             public MergedCallModel Call;
             public Task Lookup;
+            public string Parties;
             public CrmContactInfoModel Caller, Called;
             public CrmContactInfoModel[] Participants = new CrmContactInfoModel[0];
             public bool Popped, Completed;
@@ -603,11 +604,15 @@ namespace IXRIRIX.Domain.Managers
                 foreach (var call in current)
                 {
                     if (!_calls.TryGetValue(call.Id, out var entry))
-                    {
                         entry = _calls[call.Id] = new CallEntry { Call = call };
+                    entry.Call = call;
+                    // Looked up again once a party's number is known or changes (an outgoing call learns its callee after it starts).
+                    var parties = call.CallerContact?.DialString + "|" + call.CalledContact?.DialString;
+                    if (entry.Parties != parties && (entry.Lookup?.IsCompleted ?? true))
+                    {
+                        entry.Parties = parties;
                         entry.Lookup = Task.Run(() => LookupCall(entry));
                     }
-                    entry.Call = call;
                     if (entry.Lookup.IsCompleted && !entry.Popped) toPop.Add(entry);
                 }
                 foreach (var entry in _calls.Values.Where(w => !w.Completed && current.All(a => a.Id != w.Call.Id)).ToArray())
