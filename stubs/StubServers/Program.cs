@@ -23,6 +23,9 @@ namespace StubServers
             Discovery.Map(app, data);
             Profile.Map(app, data);
             Updates.Map(app);
+            // Each CRM stand-in (namespace StubServers.Crm, one file per CRM) maps its own routes.
+            foreach (var crm in typeof(Program).Assembly.GetTypes().Where(t => t.Namespace == "StubServers.Crm"))
+                crm.GetMethod("Map", new[] { typeof(WebApplication), typeof(string) })?.Invoke(null, new object[] { app, data });
             app.Run();
         }
     }
