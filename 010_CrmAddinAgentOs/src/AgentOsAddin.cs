@@ -137,7 +137,7 @@ namespace CrmAddin.AgentOs
 
             return new AddinAction[]
             {
-                new AddinAction(addinRecord, nameof(AddinAction.ShowRecord), AddinActionKind.Url, GetPopUrl(addinRecord))
+                new AddinAction(addinRecord, nameof(AddinAction.CommonActions.ShowRecord), AddinActionKind.Default, GetPopUrl(addinRecord))
                 {
                     DisplayText = $"Show {rt.Name}",
                     ImageSet = GetImage(rt.Name)
@@ -155,7 +155,7 @@ namespace CrmAddin.AgentOs
 
         public Task DoAction(AddinAction addinAction)
         {
-            if (addinAction.Action == nameof(AddinAction.ShowRecord))
+            if (addinAction.Action == nameof(AddinAction.CommonActions.ShowRecord))
             {
                 var popUrl = GetPopUrl(addinAction.Record);
                 // Null only when the record or its id is null.

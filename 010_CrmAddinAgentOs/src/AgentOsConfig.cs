@@ -158,7 +158,7 @@ namespace CrmAddin.AgentOs
             _branches = new OptionList(Enumerable.Empty<Branch>())
             {
                 Label = "Branches",
-                ListType = OptionList.OptionListType.MultiSelectTickBoxes
+                ListType = OptionList.OptionListType.Grid
             };
 
             _listBranches = new Button()
@@ -178,7 +178,7 @@ namespace CrmAddin.AgentOs
             _enabledEntityNames = new OptionList(AgentOsAddin.SupportedRecordTypeNames)
             {
                 Label = "Entities",
-                ListType = OptionList.OptionListType.MultiSelectTickBoxes,
+                ListType = OptionList.OptionListType.Grid,
             };
             // In the constructor _currentSettings is still null, so this selects every type until
             // LoadConfig runs.

@@ -119,7 +119,7 @@ namespace CrmAddin.AgentOs
             try
             {
                 var abr = recordType.GetAddressBookRecordFromJson(record);
-                _operations.Add(new CursorOperation(CursorOperationType.InsertOrUpdate, abr));
+                _operations.Add(new CursorOperation(CursorOperationType.Changed, abr));
 
                 // Contacts are fetched one request per person, after that person's own record is
                 // queued.
@@ -165,7 +165,7 @@ namespace CrmAddin.AgentOs
                 if (string.IsNullOrWhiteSpace(abr.FirstName) && string.IsNullOrWhiteSpace(abr.LastName))
                     return;
                 abr = abr.AssignId(abrId);
-                _operations.Add(new CursorOperation(CursorOperationType.InsertOrUpdate, abr));
+                _operations.Add(new CursorOperation(CursorOperationType.Changed, abr));
             }
             catch (Exception ex)
             {

@@ -135,15 +135,15 @@ namespace CrmAddin.Apex27
                     if (!(addressRecord.Type is CrmRecordType crmRt)) { return actions.ToArray(); }
                     if (crmRt.SupportsShowRecord)
                     {
-                        actions.Add(new AddinAction(record, nameof(ShowRecord), AddinActionKind.Navigation, GetPopUrl(record)) { DisplayText = $"Show {crmRt.Name}", ImageSet = GetImage(crmRt.Name) });
+                        actions.Add(new AddinAction(record, nameof(ShowRecord), AddinActionKind.Default, GetPopUrl(record)) { DisplayText = $"Show {crmRt.Name}", ImageSet = GetImage(crmRt.Name) });
                     }
                     if (crmRt.SupportsCreatePhoneActivity)
                     {
-                        actions.Add(new AddinAction(record, nameof(CreatePhoneActivity), AddinActionKind.ActivityCreation){DisplayText = "Create phone activity", ImageSet = GetImage("Call") });
+                        actions.Add(new AddinAction(record, nameof(CreatePhoneActivity), AddinActionKind.CallAction){DisplayText = "Create phone activity", ImageSet = GetImage("Call") });
                     }
                     if (crmRt.SupportsCreatePhoneActivityAndShow)
                     {
-                        actions.Add(new AddinAction(record, nameof(CreatePhoneActivityAndShow), AddinActionKind.ActivityCreation) { DisplayText = "Create and show phone activity", ImageSet = GetImage("Call") });
+                        actions.Add(new AddinAction(record, AddinAction.CommonActions.CreatePhoneActivityAndShow, AddinActionKind.CallAction) { DisplayText = "Create and show phone activity", ImageSet = GetImage("Call") });
                     }
                 }
                 // Activity records are matched separately because they are not address book
@@ -151,7 +151,7 @@ namespace CrmAddin.Apex27
                 if (record is ActivityRecordType activityRt)
                 {
                     var url = GetPopUrl(activityRt);
-                    actions.Add(new AddinAction(record, nameof(ShowRecord), AddinActionKind.Navigation, url) { DisplayText = "Show phone activity", ImageSet = GetImage("Call") });
+                    actions.Add(new AddinAction(record, nameof(ShowRecord), AddinActionKind.Default, url) { DisplayText = "Show phone activity", ImageSet = GetImage("Call") });
                 }
             }
             return actions.ToArray();
@@ -211,7 +211,7 @@ namespace CrmAddin.Apex27
             {
                 return CreatePhoneActivity(addressRecord, activityCall);
             }
-            if (nameof(CreatePhoneActivityAndShow).Equals(addinAction?.Action, StringComparison.Ordinal))
+            if (AddinAction.CommonActions.CreatePhoneActivityAndShow.Equals(addinAction?.Action, StringComparison.Ordinal))
             {
                 return CreatePhoneActivity(addressRecord, activityCall, true);
             }

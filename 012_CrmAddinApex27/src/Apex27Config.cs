@@ -51,7 +51,7 @@ namespace CrmAddin.Apex27
         {
             _subdomain = new TextBox { Label = "Subdomain" };
             _apiKey = new TextBox { Label = "API key", IsPassword = true };
-            _enabledEntityNames = new OptionList(Apex27Addin.SupportedRecordTypeNames) { Label = "Entities", ListType = OptionList.OptionListType.CheckBoxList };
+            _enabledEntityNames = new OptionList(Apex27Addin.SupportedRecordTypeNames) { Label = "Entities", ListType = OptionList.OptionListType.Grid };
             // At construction no settings are loaded yet, so all supported record types start
             // selected until LoadConfig replaces them.
             _enabledEntityNames.SelectedValues = _currentSettings?.EnabledRecordTypeNames ?? Apex27Addin.SupportedRecordTypeNames;

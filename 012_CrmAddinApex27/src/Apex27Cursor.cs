@@ -48,7 +48,7 @@ namespace CrmAddin.Apex27
             // sees it ahead of every record.
             if (resetCache)
             {
-                _operations.Add(new CursorOperation(CursorOperationType.ResetCache, null));
+                _operations.Add(new CursorOperation(CursorOperationType.Reset, null));
                 _addin.Settings.LastCacheResetUtc = DateTime.UtcNow;
                 // Clearing LastCacheUtc makes the following load a full download rather than a
                 // delta.
@@ -110,7 +110,7 @@ namespace CrmAddin.Apex27
                     {
                         var addressBookRecord = rt.GetAddressBookRecordFromJson(obj);
                         var operationType = GetOperationType(obj, modifiedSinceUtc);
-                        if (CursorOperationType.Delete == operationType)
+                        if (CursorOperationType.Deleted == operationType)
                         {
                             // Password fields on deleted records are cleared before they are
                             // queued.
@@ -147,9 +147,9 @@ namespace CrmAddin.Apex27
         {
             var archived = Convert.ToBoolean(obj["archived"]);
             var dtsCreated = Convert.ToDateTime(obj["dtsCreated"]).ToUniversalTime();
-            return archived ? CursorOperationType.Delete
-                : dtsCreated > modifiedSinceUtc ? CursorOperationType.Add
-                : CursorOperationType.Modify;
+            return archived ? CursorOperationType.Deleted
+                : dtsCreated > modifiedSinceUtc ? CursorOperationType.Added
+                : CursorOperationType.Changed;
         }
 
         public Task<CursorOperation[]> MoveNext(CancellationToken cancel)

@@ -8,7 +8,7 @@ using System.Threading;
 using System.Threading.Tasks;
 using CrmAddin.Aptify.Api;
 using IXRIRIX.AddinHost;
-using IXRIRIX.AddinHost.Models.CallsChangedEventModel;
+using static IXRIRIX.AddinHost.Models.CallsChangedEventModel;
 using IXRIRIX.Common;
 using IXRIRIX.Common.CrmAddin;
 using IXRIRIX.Common.Extensions;
@@ -227,7 +227,7 @@ namespace CrmAddin.Aptify
                 
                 // Runs for every call, filtered or not, so an ended call's id is forgotten and a
                 // reused id can pop again.
-                if (callData.CallState == CallState.Disconnected || callData.CallState == CallState.Terminated)
+                if (callData.CallState == CallState.Disconnected || callData.CallState == CallState.Transferred)
 				{
                     lCalls.Remove(callData.Id);
                 }

@@ -128,7 +128,7 @@ namespace CrmAddin.AlveNia
 
                         if (recordType.SupportsShowRecord)
                         {
-                            actions.Add(new AddinAction(record, "ShowRecord", AddinActionKind.ShowContact, GetPopUrl(record))
+                            actions.Add(new AddinAction(record, "ShowRecord", AddinActionKind.Default, GetPopUrl(record))
                             {
                                 DisplayText = "Show " + recordType.Name,
                                 ImageSet = GetImage(recordType.Name)
@@ -137,7 +137,7 @@ namespace CrmAddin.AlveNia
 
                         if (recordType.SupportsCreatePhoneActivity)
                         {
-                            actions.Add(new AddinAction(record, "CreatePhoneActivity", AddinActionKind.CreateCallActivity)
+                            actions.Add(new AddinAction(record, "CreatePhoneActivity", AddinActionKind.CallAction)
                             {
                                 DisplayText = "Create phone activity",
                                 ImageSet = GetImage("Call")
@@ -146,7 +146,7 @@ namespace CrmAddin.AlveNia
 
                         if (recordType.SupportsCreatePhoneActivityAndShow)
                         {
-                            actions.Add(new AddinAction(record, "CreatePhoneActivityAndShow", AddinActionKind.CreateCallActivity)
+                            actions.Add(new AddinAction(record, "CreatePhoneActivityAndShow", AddinActionKind.CallAction)
                             {
                                 DisplayText = "Create and show phone activity",
                                 ImageSet = GetImage("Call")
@@ -157,7 +157,7 @@ namespace CrmAddin.AlveNia
 
                     // Activity records only offer showing, using the url held in their id.
                     case ActivityRecordType _:
-                        actions.Add(new AddinAction(record, "ShowRecord", AddinActionKind.ShowContact, GetPopUrl(record))
+                        actions.Add(new AddinAction(record, "ShowRecord", AddinActionKind.Default, GetPopUrl(record))
                         {
                             DisplayText = "Show phone activity",
                             ImageSet = GetImage("Call")
@@ -237,7 +237,7 @@ namespace CrmAddin.AlveNia
                 duration = (int)call.Duration.TotalSeconds,
                 subject = call.Subject,
                 notes = call.Description,
-                direction = call.Direction == CallDirection.CallOut ? "outbound" : "inbound",
+                direction = call.Direction == CallDirection.Outgoing ? "outbound" : "inbound",
                 caller = new
                 {
                     display_name = call.Caller.DisplayName,

@@ -79,7 +79,7 @@ namespace CrmAddin.AlveNia
                     return;
 
                 var ar = rt.GetAddressBookRecordFromJson(item);
-                _operations.Add(new CursorOperation(CursorOperationType.Add, ar));
+                _operations.Add(new CursorOperation(CursorOperationType.Added, ar));
             }
         }
 

@@ -63,7 +63,7 @@ namespace CrmAddin.Canopy
         ClientId = clientId,
         ClientSecret = secret,
         GrantType = "authorization_code",
-        ResponseMethod = OAuthResponseMethod.JsonPost,
+        ResponseMethod = OAuthResponseMethod.FormPost,
         Tokens = tokens,
         TokenEndpoint = new Uri("https://api.canopytax.com/public/v2/token")
       };
@@ -205,7 +205,7 @@ namespace CrmAddin.Canopy
         // Records whose type is not a CrmRecordType get no actions.
         if (!(abr.Type is CrmRecordType crt)) return actions.ToArray();
         if (crt.SupportsShowRecord)
-          actions.Add(new AddinAction(record, "ShowRecord", AddinActionKind.ShowRecord) { DisplayText = "Show " + abr.Type.Name, ImageSet = GetImage(abr.Type.Name) });
+          actions.Add(new AddinAction(record, "ShowRecord", AddinActionKind.Default) { DisplayText = "Show " + abr.Type.Name, ImageSet = GetImage(abr.Type.Name) });
       }
       return actions.ToArray();
     }

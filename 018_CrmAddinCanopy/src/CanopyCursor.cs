@@ -45,7 +45,7 @@ namespace CrmAddin.Canopy
       }
       if(reset)
       {
-        _operations.Add(new CursorOperation(CursorOperationType.Truncate, null));
+        _operations.Add(new CursorOperation(CursorOperationType.Reset, null));
         _addin.Settings.LastCacheUtc = default;
         _addin.Settings.LastCacheResetUtc = DateTime.UtcNow;
       }
@@ -98,7 +98,7 @@ namespace CrmAddin.Canopy
           var recordAll = await _addin.Client.GetAsync((string)record["id"]).ConfigureAwait(false);
           var rec = rt.GetAddressBookRecordFromJson(recordAll["client"] as JObject);
           var opType = GetOperationType(record, modifiedSinceUtc);
-          if(CursorOperationType.Update == opType)
+          if(CursorOperationType.Changed == opType)
           {
             // do not update any fields that may have been cahced previously
             foreach(var clearList in rec.Fields.Where(f => FieldType.List == f.Descriptor.FieldType && f.Value != null))
@@ -124,8 +124,8 @@ namespace CrmAddin.Canopy
     {
       // Records without a Modified value count as Create, because MinValue is never later than the
       // cutoff.
-      var lastModified = obj[nameof(AddressBookField.Modified)] != null ? Convert.ToDateTime(obj[nameof(AddressBookField.Modified)]).ToUniversalTime() : DateTime.MinValue;
-      return lastModified > modifiedSinceUtc ? CursorOperationType.Update : CursorOperationType.Create;
+      var lastModified = obj["Modified"] != null ? Convert.ToDateTime(obj["Modified"]).ToUniversalTime() : DateTime.MinValue;
+      return lastModified > modifiedSinceUtc ? CursorOperationType.Changed : CursorOperationType.Added;
     }
 
     public Task<CursorOperation[]> MoveNext(CancellationToken cancel)

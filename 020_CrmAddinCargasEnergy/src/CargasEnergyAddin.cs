@@ -136,7 +136,7 @@ namespace CrmAddin.CargasEnergy
 
 					if (rt.SupportsShowRecord)
 					{
-						ret.Add(new AddinAction(record, nameof(ShowRecord), AddinActionKind.ShowCustomized, GetPopUrl(record))
+						ret.Add(new AddinAction(record, nameof(ShowRecord), AddinActionKind.Default, GetPopUrl(record))
 						{
 							DisplayText = "Show " + rt.Name,
 							ImageSet = GetImage(rt.Name),
@@ -145,7 +145,7 @@ namespace CrmAddin.CargasEnergy
 
 					if (rt.SupportsCreatePhoneActivity)
 					{
-						ret.Add(new AddinAction(record, nameof(CreatePhoneActivity), AddinActionKind.Single, null)
+						ret.Add(new AddinAction(record, nameof(CreatePhoneActivity), AddinActionKind.CallAction, null)
 						{
 							DisplayText = "Create phone activity",
 							ImageSet = GetImage("Call"),
@@ -154,7 +154,7 @@ namespace CrmAddin.CargasEnergy
 
 					if (rt.SupportsCreatePhoneActivityAndShow)
 					{
-						ret.Add(new AddinAction(record, nameof(CreatePhoneActivityAndShow), AddinActionKind.Single, null)
+						ret.Add(new AddinAction(record, AddinAction.CommonActions.CreatePhoneActivityAndShow, AddinActionKind.CallAction, null)
 						{
 							DisplayText = "Create and show phone activity",
 							ImageSet = GetImage("Call"),
@@ -163,7 +163,7 @@ namespace CrmAddin.CargasEnergy
 				}
 				else if (record is CustomerNoteRecordType cnRecord)
 				{
-					ret.Add(new AddinAction(cnRecord, nameof(ShowRecord), AddinActionKind.ShowCustomized, GetPopUrl(record))
+					ret.Add(new AddinAction(cnRecord, nameof(ShowRecord), AddinActionKind.Default, GetPopUrl(record))
 					{
 						DisplayText = "Show phone activity",
 						ImageSet = GetImage("Call"),
@@ -251,7 +251,7 @@ namespace CrmAddin.CargasEnergy
 			{
 				return CreatePhoneActivity(addressBookRecord, callActivity);
 			}
-			else if (nameof(CreatePhoneActivityAndShow).Equals(addinAction?.Action, StringComparison.Ordinal))
+			else if (AddinAction.CommonActions.CreatePhoneActivityAndShow.Equals(addinAction?.Action, StringComparison.Ordinal))
 			{
 				return CreatePhoneActivity(addressBookRecord, callActivity, true);
 			}

@@ -201,12 +201,12 @@ namespace CrmAddin.CargasEnergy
 			_customerTypes = new OptionList(Enumerable.Empty<string>())
 			{
 				Label = "Type for new customers",
-				ListType = OptionList.OptionListType.DropDown
+				ListType = OptionList.OptionListType.SelectionBox
 			};
 			_divisions = new OptionList(Enumerable.Empty<string>())
 			{
 				Label = "Division for new customers",
-				ListType = OptionList.OptionListType.DropDown
+				ListType = OptionList.OptionListType.SelectionBox
 			};
 
 			_lookupCustomerDetail = new OptionButton

@@ -238,6 +238,18 @@ namespace CrmAddin.Dias
             throw new NotImplementedException();
         }
 
+        private const string ActionShowRecord = "ShowRecord";
+
+        // Pops ToeDia on the record's first phone number, the part of its id after the separator.
+        private Task ShowRecord(AddinRecord record)
+        {
+            var tel = record.Id.Split(IdSeparator, 2).Last();
+            var number = new string(tel.Where(c => char.IsLetterOrDigit(c) || c == '+' || c == '*' || c == '#').ToArray());
+            Logger.Trace($"Running '\"{Settings.ToeDiaPath}\" {number}'");
+            System.Diagnostics.Process.Start(Settings.ToeDiaPath, number);
+            return Task.CompletedTask;
+        }
+
         public bool SupportsDelta => true;
 
         /// <summary>

@@ -108,7 +108,7 @@ namespace CrmAddin.Dias
                         firstIteration = true;
 
                         // We need to always start from the beginning on first iteration, because it could have been from an old cursor
-                        _operations.Add(new CursorOperation(CursorOperationType.StartFromTheBeginning, null));
+                        _operations.Add(new CursorOperation(CursorOperationType.Reset, null));
                         _addin.Settings.LastCacheUtc = DateTime.UtcNow;
                         _addin.Settings.Save();
                     }
@@ -130,7 +130,7 @@ namespace CrmAddin.Dias
                                 // New address book record
                                 if (currentRecord != null)
                                 {
-                                    _operations.Add(new CursorOperation(CursorOperationType.AddressBookCreated, new AddressBookRecord(recordType, currentRecord, fields.ToArray())));
+                                    _operations.Add(new CursorOperation(CursorOperationType.Added, new AddressBookRecord(recordType, currentRecord, fields.ToArray())));
                                 }
 
                                 currentRecordId = row2.Id;
@@ -170,7 +170,7 @@ namespace CrmAddin.Dias
                 // the Id changes.
                 if (currentRecord != null)
                 {
-                    _operations.Add(new CursorOperation(CursorOperationType.AddressBookCreated, new AddressBookRecord(recordType, currentRecord, fields.ToArray())));
+                    _operations.Add(new CursorOperation(CursorOperationType.Added, new AddressBookRecord(recordType, currentRecord, fields.ToArray())));
                 }
 
                 

@@ -11,6 +11,7 @@ using Newtonsoft.Json.Linq;
 using IXRIRIX.Common;
 using IXRIRIX.Common.Core;
 using IXRIRIX.Common.CrmAddin;
+using IXRIRIX.Common.Extensions;
 using IXRIRIX.Common.Graphics;
 using IXRIRIX.Common.Logging;
 using IXRIRIX.Common.Networking;
@@ -193,7 +194,7 @@ namespace CrmAddin.Kommo
 			// Making additional requests to server to fetch missing properties.
 			IEnumerable<AddressBookField> fx = records
 				.Where(r => r.Type is KommoContactRecordType)
-				.SelectMany(r => r.GetFields(FieldWellKnownName.Company))
+				.SelectMany(r => r.GetFields(FieldWellKnownName.CompanyName))
 				.Where(f => f.Value is string value && !string.IsNullOrEmpty(value));
 
 			// When companies are not an enabled record type, each non-empty company value on a
@@ -212,7 +213,7 @@ namespace CrmAddin.Kommo
 			try
 			{
 				IEnumerable<AddressBookField> fields = contacts
-					.SelectMany(abr => abr.GetFields(FieldWellKnownName.Company))
+					.SelectMany(abr => abr.GetFields(FieldWellKnownName.CompanyName))
 					.Where(f => f.Value is Task<JObject>);
 
 				// WhenAll throws on the first faulted lookup and skips the loop below, so a single
@@ -251,7 +252,7 @@ namespace CrmAddin.Kommo
 			if (!(addressBookRecord.Type is CrmRecordType type))
 				return actions.ToArray();
 
-			actions.Add(new AddinAction(record, "ShowRecord", AddinActionKind.Browser, GetPopUrl(record))
+			actions.Add(new AddinAction(record, "ShowRecord", AddinActionKind.Default, GetPopUrl(record))
 			{
 				DisplayText = "Show " + type.Name,
 				ImageSet = GetImage(type.Name)

@@ -101,7 +101,7 @@ namespace CrmAddin.Kommo
 			_enabledEntityNames = new OptionList(KommoAddin.SupportedRecordTypeNames)
 			{
 				Label = "Entities",
-				ListType = OptionList.OptionListType.MultiSelection,
+				ListType = OptionList.OptionListType.Grid,
 				SelectedValues = _currentSettings?.EnabledRecordTypeNames ?? KommoAddin.SupportedRecordTypeNames
 			};
 

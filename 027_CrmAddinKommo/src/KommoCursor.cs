@@ -8,6 +8,7 @@ using System.Threading;
 using System.Threading.Tasks;
 using IXRIRIX.Common;
 using IXRIRIX.Common.CrmAddin;
+using IXRIRIX.Common.Extensions;
 using IXRIRIX.Common.Logging;
 
 namespace CrmAddin.Kommo
@@ -113,7 +114,7 @@ namespace CrmAddin.Kommo
 						field.Value = null;
 					}
 
-					_operations.Add(new CursorOperation(CursorOperationType.Add, record));
+					_operations.Add(new CursorOperation(CursorOperationType.Added, record));
 				}
 
 				var href = (string)result.SelectToken("_links.next.href", false);
@@ -143,7 +144,7 @@ namespace CrmAddin.Kommo
 					record.CompanyName = null;
 				}
 
-				_operations.Add(new CursorOperation(CursorOperationType.Add, record));
+				_operations.Add(new CursorOperation(CursorOperationType.Added, record));
 			}
 			pendingContacts.Clear();
 		}
@@ -161,7 +162,7 @@ namespace CrmAddin.Kommo
 					if (_canceller?.IsCancellationRequested ?? true)
 						break;
 					var record = companyRT.GetAddressBookRecordFromJson(j);
-					_operations.Add(new CursorOperation(CursorOperationType.Add, record));
+					_operations.Add(new CursorOperation(CursorOperationType.Added, record));
 					// Read by contact caching only after this task completes, so the dictionary
 					// gets no concurrent access.
 					_companyNames[record.Id] = record.CompanyName;

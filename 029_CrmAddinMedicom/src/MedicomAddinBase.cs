@@ -14,7 +14,6 @@ using IXRIRIX.Common.Logging;
 using IXRIRIX.Common.Misc;
 using IXRIRIX.Common.Storage;
 using IXRIRIX.Domain.Models;
-using IXRIRIX.Domain.Models.PBXModels;
 using SystemTask = global::System.Threading.Tasks.Task;
 
 namespace CrmAddin.Medicom

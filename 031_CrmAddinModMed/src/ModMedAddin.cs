@@ -174,7 +174,7 @@ namespace CrmAddin.ModMed
 						return actions.ToArray();
 					}
 					if (typ.SupportsShowRecord)
-						actions.Add(new AddinAction(record, "ShowRecord", AddinActionKind.Primary, GetPopUrl(record))
+						actions.Add(new AddinAction(record, "ShowRecord", AddinActionKind.Default, GetPopUrl(record))
 						{
 							DisplayText = $"Show {typ.Name}",
 							
@@ -189,7 +189,7 @@ namespace CrmAddin.ModMed
 					{
 						if (rec.Type is ModMedRelatedDataType typ1 && typ1.SupportsShow)
 						{
-							actions.Add(new AddinAction(record, "ShowRecord", AddinActionKind.Primary, GetPopUrl(record)) { DisplayText = $"Show {typ1.Name}",  ImageSet = rec.Icon });
+							actions.Add(new AddinAction(record, "ShowRecord", AddinActionKind.Default, GetPopUrl(record)) { DisplayText = $"Show {typ1.Name}",  ImageSet = rec.Icon });
 						}
 					}
 				}

@@ -189,9 +189,9 @@ namespace CrmAddin.ModMed
             // Records changed at or before the cut-off are reported as creates, later ones as
             // updates; with a default cut-off every record is a create.
             if (changedAt <= modifiedSinceUtc) 
-                return CursorOperationType.Create;
+                return CursorOperationType.Added;
 
-            return CursorOperationType.Update;
+            return CursorOperationType.Changed;
         }
 
         /// <summary>

@@ -8,8 +8,7 @@ using System.Net.Http;
 using System.Threading;
 using System.Threading.Tasks;
 using IXRIRIX.AddinHost;
-using IXRIRIX.AddinHost.API;
-using IXRIRIX.AddinHost.Models.CallsChangedEventModel;
+using static IXRIRIX.AddinHost.Models.CallsChangedEventModel;
 using IXRIRIX.Common;
 using IXRIRIX.Common.CrmAddin;
 using IXRIRIX.Common.Logging;
@@ -232,7 +231,7 @@ namespace CrmAddin.EvvoDex
                         // Connected is checked after the closed states, and the two tests exclude
                         // each other. Any other state keeps the connecting_in or connecting_out
                         // value.
-                        if (callData.CallState == CallState.Disconnected || callData.CallState == CallState.Finished) status = "closed";
+                        if (callData.CallState == CallState.Disconnected || callData.CallState == CallState.Transferred) status = "closed";
                         if (callData.CallState == CallState.Connected) status = "connected";
 
                         // Only status changes are sent. Repeated events with the same state for a

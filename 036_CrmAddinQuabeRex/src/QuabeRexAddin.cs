@@ -8,7 +8,7 @@ using CrmAddin.Common.Events;
 using CrmAddin.QuabeRex.Api;
 using Newtonsoft.Json.Linq;
 using IXRIRIX.AddinHost;
-using IXRIRIX.AddinHost.Models.CallsChangedEventModel;
+using static IXRIRIX.AddinHost.Models.CallsChangedEventModel;
 using IXRIRIX.Common;
 using IXRIRIX.Common.Core;
 using IXRIRIX.Common.CrmAddin;

@@ -176,7 +176,7 @@ namespace CrmAddin.RecruitNowCockpit
 
                     if (type.SupportsShowRecord)
                     {
-                        actions.Add(new AddinAction(record, nameof(AddinActionKind.ShowRecord), AddinActionKind.ShowRecord, GetPopUrl(record))
+                        actions.Add(new AddinAction(record, AddinAction.CommonActions.ShowRecord, AddinActionKind.Default, GetPopUrl(record))
                         {
                             DisplayText = $"Show {type.Name}",
                             ImageSet = GetImage(type.Name),
@@ -185,7 +185,7 @@ namespace CrmAddin.RecruitNowCockpit
 
                     if (type.SupportsShowRecordInEditMode)
                     {
-                        actions.Add(new AddinAction(record, "ShowRecordInEditMode", AddinActionKind.ShowRecord, GetPopUrl(record, true))
+                        actions.Add(new AddinAction(record, "ShowRecordInEditMode", AddinActionKind.Default, GetPopUrl(record, true))
                         {
                             DisplayText = $"Show {type.Name} in edit mode",
                             ImageSet = GetImage(type.Name),
@@ -194,7 +194,7 @@ namespace CrmAddin.RecruitNowCockpit
 
                     if (type.SupportsCreatePhoneActivity)
                     {
-                        actions.Add(new AddinAction(record, nameof(AddinActionKind.CreatePhoneActivity), AddinActionKind.CreatePhoneActivity, null)
+                        actions.Add(new AddinAction(record, AddinAction.CommonActions.CreatePhoneActivity, AddinActionKind.CallAction, null)
                         {
                             DisplayText = "Create phone activity",
                             ImageSet = GetImage("Call"),
@@ -203,12 +203,12 @@ namespace CrmAddin.RecruitNowCockpit
                 }
                 else if (record is RelatedDataRecord relDataRecord)
                 {
-                    actions.Add(new AddinAction(record, nameof(AddinActionKind.ShowRecord), AddinActionKind.ShowRecord, GetPopUrl(record))
+                    actions.Add(new AddinAction(record, AddinAction.CommonActions.ShowRecord, AddinActionKind.Default, GetPopUrl(record))
                     {
                         DisplayText = "Show " + relDataRecord.Type.Name,
                         ImageSet = relDataRecord.Icon,
                     });
-                    actions.Add(new AddinAction(record, "ShowRecordInEditMode", AddinActionKind.ShowRecord, GetPopUrl(record, true))
+                    actions.Add(new AddinAction(record, "ShowRecordInEditMode", AddinActionKind.Default, GetPopUrl(record, true))
                     {
                         DisplayText = "Show " + relDataRecord.Type.Name + " in edit mode",
                         ImageSet = relDataRecord.Icon,

@@ -121,15 +121,15 @@ namespace CrmAddin.RecruitNowCockpit
 			_getOptions.Clicked += GetOptions;
 			_apiError = new Tip {IsSubHeading = true};
             _callActivityHeader = new Tip {IsSubHeading = true, Value = "Call activity logging options"};
-			_categories = new OptionList(Enumerable.Empty<ContactMomentCategory>()) {ListType = OptionList.OptionListType.List, Label = "Category"};
+			_categories = new OptionList(Enumerable.Empty<ContactMomentCategory>()) {ListType = OptionList.OptionListType.SelectionBox, Label = "Category"};
 			_categories.ItemSelectedChanged += CategorySelected;
-            _subCategories = new OptionList(Enumerable.Empty<CockpitIdNamePair>()) {ListType = OptionList.OptionListType.List, Label = "Sub-category"};
+            _subCategories = new OptionList(Enumerable.Empty<CockpitIdNamePair>()) {ListType = OptionList.OptionListType.SelectionBox, Label = "Sub-category"};
             _subCategories.ItemSelectedChanged += SubCategorySelected;
             _newRecordsHeader = new Tip {IsSubHeading = true, Value = "Owner of created records"};
-            _owners = new OptionList(Enumerable.Empty<CockpitIdNamePair>()) {Label = "Owner", ListType = OptionList.OptionListType.List};
+            _owners = new OptionList(Enumerable.Empty<CockpitIdNamePair>()) {Label = "Owner", ListType = OptionList.OptionListType.SelectionBox};
             _owners.ItemSelectedChanged += OwnerSelected;
-            _departments = new OptionList(Enumerable.Empty<CockpitIdNamePair>()) {Label = "Department", ListType = OptionList.OptionListType.List};
-            _enabledEntityNames = new OptionList(RecruitNowCockpitAddin.SupportedRecordTypeNames) {Label = "Entities", ListType = OptionList.OptionListType.Checkbox};
+            _departments = new OptionList(Enumerable.Empty<CockpitIdNamePair>()) {Label = "Department", ListType = OptionList.OptionListType.SelectionBox};
+            _enabledEntityNames = new OptionList(RecruitNowCockpitAddin.SupportedRecordTypeNames) {Label = "Entities", ListType = OptionList.OptionListType.Grid};
 			_enabledEntityNames.PropertyChanged += (sender, e) =>
 			{
 				if (nameof(OptionList.HighlightedItem) == e.PropertyName)

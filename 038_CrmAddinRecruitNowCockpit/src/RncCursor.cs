@@ -85,7 +85,7 @@ namespace CrmAddin.RecruitNowCockpit
 				{
 					var json = await _addin.Client.GetAsync(recordType.Id, id.Id).ConfigureAwait(false);
 					var abr = recordType.GetAddressBookRecordFromJson(json);
-					_operations.Add(new CursorOperation(CursorOperationType.Create, abr));
+					_operations.Add(new CursorOperation(CursorOperationType.Added, abr));
 				})).ConfigureAwait(false);
 
 				start += page.ResultCount;

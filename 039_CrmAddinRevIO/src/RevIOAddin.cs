@@ -234,7 +234,7 @@ namespace CrmAddin.RevIO
                     }
                     if (rt.SupportsCreatePhoneActivity)
                     {
-                        list.Add(new AddinAction(record, nameof(CreatePhoneActivity), AddinActionKind.Activity, null)
+                        list.Add(new AddinAction(record, nameof(CreatePhoneActivity), AddinActionKind.CallAction, null)
                         {
                             DisplayText = "Create phone activity",
                             ImageSet = GetImage("Call"),
@@ -242,7 +242,7 @@ namespace CrmAddin.RevIO
                     }
                     if (rt.SupportsCreatePhoneActivityAndShow)
                     {
-                        list.Add(new AddinAction(record, $"{nameof(CreatePhoneActivity)}AndShow", AddinActionKind.Activity, null)
+                        list.Add(new AddinAction(record, $"{nameof(CreatePhoneActivity)}AndShow", AddinActionKind.CallAction, null)
                         {
                             DisplayText = "Create and show phone activity",
                             ImageSet = GetImage("Call"),
@@ -250,7 +250,7 @@ namespace CrmAddin.RevIO
                     }
                     if (rt.SupportsCreatePhoneActivityAndEdit)
                     {
-                        list.Add(new AddinAction(record, $"{nameof(CreatePhoneActivity)}AndEdit", AddinActionKind.Activity, null)
+                        list.Add(new AddinAction(record, $"{nameof(CreatePhoneActivity)}AndEdit", AddinActionKind.CallAction, null)
                         {
                             DisplayText = "Create and edit phone activity",
                             ImageSet = GetImage("Call"),

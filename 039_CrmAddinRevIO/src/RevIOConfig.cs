@@ -67,7 +67,7 @@ namespace CrmAddin.RevIO
             _enabledEntityNames = new OptionList(RevIOAddin.SupportedRecordTypeNames)
             {
                 Label = "Entities",
-                ListType = OptionList.OptionListType.Check,
+                ListType = OptionList.OptionListType.Grid,
             };
             _enabledEntityNames.SelectedValues = _currentSettings?.EnabledRecordTypeNames ?? RevIOAddin.SupportedRecordTypeNames;
 

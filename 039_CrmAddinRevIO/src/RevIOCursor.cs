@@ -78,7 +78,7 @@ namespace CrmAddin.RevIO
                 var page = await rt.ListAsync(++pageNum, 50).ConfigureAwait(false);
                 foreach (var record in page)
                 {
-                    _operations.Add(new CursorOperation(CursorOperationType.Create, record));
+                    _operations.Add(new CursorOperation(CursorOperationType.Added, record));
                 }
                 if (page.Length < 50)
                 {

@@ -136,7 +136,7 @@ namespace CrmAddin.ScholarPack
                 if (rt.SupportsShowRecord)
                 {
                     actions.Add(new AddinAction(record, "ShowRecord"
-                        , AddinActionKind.OpenUrl, GetPopUrl(record))
+                        , AddinActionKind.Default, GetPopUrl(record))
                     {
                         DisplayText = $"Show {((rt is ContactRecordType) ? "Student of Contact" : "Staff member")}",
                         ImageSet = GetImage(rt.Name)
@@ -247,7 +247,7 @@ namespace CrmAddin.ScholarPack
                 ClientSecret = settings.ClientSecret,
                 GrantType = "authorization_code",
                 RedirectEndpoint = new Uri("/scholarpack", UriKind.Relative),
-                ResponseMethod = OAuthResponseMethod.RelativeQuery,
+                ResponseMethod = OAuthResponseMethod.Query,
                 Scope = "student:read staff:read contacts:first-party contacts:third-party",
                 TokenEndpoint = new Uri($"https://{settings.ApiDomain}/oauth2/token/"),
                 Tokens = string.IsNullOrEmpty(settings.OAuthTokens) ? null : new OAuthResult(null, JObject.Parse(settings.OAuthTokens)),

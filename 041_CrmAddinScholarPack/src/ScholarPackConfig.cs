@@ -70,11 +70,11 @@ namespace CrmAddin.ScholarPack
 
             _authState = new Tip { Value = "Not authorized" };
 
-            _Sandbox = new OptionButton() { Type = OptionButton.OptionButtonType.Checkbox, Label = "Sandbox mode" };
+            _Sandbox = new OptionButton() { Type = OptionButton.OptionButtonType.CheckBox, Label = "Sandbox mode" };
 
             // This runs from the constructor before LoadConfig, so _currentSettings is still null
             // here and the defaults apply until LoadConfig sets the selection.
-            _enabledEntityNames = new OptionList(ScholarPackAddin.SupportedRecordTypeNames) { Label = "Entities", ListType = OptionList.OptionListType.CheckList, SelectedValues = _currentSettings?.EnabledRecordTypeNames ?? ScholarPackAddin.SupportedRecordTypeNames };
+            _enabledEntityNames = new OptionList(ScholarPackAddin.SupportedRecordTypeNames) { Label = "Entities", ListType = OptionList.OptionListType.Grid, SelectedValues = _currentSettings?.EnabledRecordTypeNames ?? ScholarPackAddin.SupportedRecordTypeNames };
 
             _controls.Clear();
             _controls.AddRange(new BaseControl[] { _authorize, _cancelAuth, _authState, _Sandbox, _enabledEntityNames });

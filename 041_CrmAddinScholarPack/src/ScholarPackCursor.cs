@@ -178,13 +178,13 @@ namespace CrmAddin.ScholarPack
                             // The same JObject is changed for each student, so each record must be
                             // built before the next student overwrites urlId and notes.
                             var rec = rt.GetAddressBookRecordFromJson(val);
-                            _operations.Add(new CursorOperation(CursorOperationType.Create, rec));
+                            _operations.Add(new CursorOperation(CursorOperationType.Added, rec));
                         }
                     }
                     else
                     {
                         var rec = rt.GetAddressBookRecordFromJson(val);
-                        _operations.Add(new CursorOperation(CursorOperationType.Create, rec));
+                        _operations.Add(new CursorOperation(CursorOperationType.Added, rec));
                     }
                 }
                 if (data.Count() < 100) break;

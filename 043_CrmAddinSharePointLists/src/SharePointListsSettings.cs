@@ -3,7 +3,7 @@ using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;
 using System;
 using System.Threading.Tasks;
-using IXRIRIX.Common.CrmAddin.FieldMap;
+using static IXRIRIX.Common.CrmAddin.FieldMap;
 using IXRIRIX.Common.Extensions;
 using IXRIRIX.Common.Storage;
 

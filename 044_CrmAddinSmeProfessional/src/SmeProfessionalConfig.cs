@@ -63,7 +63,7 @@ namespace CrmAddin.SmeProfessional
             _enabledEntityNames = new OptionList(SmeProfessionalAddin.SupportedRecordTypeNames)
             {
                 Label = "Entities",
-                ListType = OptionList.OptionListType.CheckBox,
+                ListType = OptionList.OptionListType.Grid,
                 SelectedValues = _currentSettings?.EnabledRecordTypeNames ?? SmeProfessionalAddin.SupportedRecordTypeNames
             };
 

@@ -114,7 +114,7 @@ namespace CrmAddin.SmeProfessional
                 
                 foreach (var rec in recs)
                 {
-                    _operations.Add(new CursorOperation(CursorOperationType.EntityAdded, rec));
+                    _operations.Add(new CursorOperation(CursorOperationType.Added, rec));
                 }
 
                 if (recs.Length < 50) break;

@@ -132,7 +132,7 @@ namespace CrmAddin.Surefire
 				{
 					// The pop URL is attached only when the id yields one; otherwise the action
 					// carries null and DoAction opens the page through ShowRecord instead.
-					actions.Add(new AddinAction(record, nameof(ShowRecord), AddinActionKind.None, TryGetPopUrl(record, out var url) ? url : null)
+					actions.Add(new AddinAction(record, nameof(ShowRecord), AddinActionKind.Default, TryGetPopUrl(record, out var url) ? url : null)
 					{
 						DisplayText = "Show " + abr.Type.Name,
 						ImageSet = ImageSet.FromResourcesOfCallingAssembly($"{SurefireAddin.AddinDescription}{abr.Type.Name}"),

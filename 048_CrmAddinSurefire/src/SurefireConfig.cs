@@ -79,7 +79,7 @@ namespace CrmAddin.Surefire
 			this._enabledEntityNames = new OptionList(SurefireAddin.SupportedEntityTypes.Select(et => et.PluralName))
 			{
 				Label = "Entities",
-				ListType = OptionList.OptionListType.MultipleSelection,
+				ListType = OptionList.OptionListType.Grid,
 			};
 			this._enabledEntityNames.SelectedValues = this._currentSettings?.EnabledEntityTypeNames ?? SurefireAddin.SupportedEntityTypes.Select(et => et.PluralName).ToArray();
 

@@ -102,7 +102,7 @@ namespace CrmAddin.ZohoCreator
                 ClientSecret = settings.ClientSecret,
                 GrantType = "authorization_code",
                 RedirectEndpoint = new Uri("/zohoauth", UriKind.Relative),
-                ResponseMethod = OAuthResponseMethod.Json,
+                ResponseMethod = OAuthResponseMethod.Query,
                 Scope = string.Join(" ", ZohoCreatorOAuth.Scopes),
                 TokenEndpoint = ZohoCreatorOAuth.TokenUri,
                 Tokens = string.IsNullOrEmpty(settings.OAuthTokens) ? null : new OAuthResult(null, JObject.Parse(settings.OAuthTokens!), null),

@@ -83,7 +83,7 @@ namespace CrmAddin.ZohoCreator
 					// Photos are awaited before the record is queued, so each record is handed out
 					// with its photos.
 					await ZohoCreatorAddin.AwaitPhotosAsync(abr).ConfigureAwait(false);
-					_operations!.Add(new CursorOperation(CursorOperationType.Add, abr));
+					_operations!.Add(new CursorOperation(CursorOperationType.Added, abr));
 				}
 				// An empty or missing next cursor marks the last page.
 				if (String.IsNullOrEmpty(page.NextCursor))

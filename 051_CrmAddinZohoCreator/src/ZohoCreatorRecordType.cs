@@ -280,7 +280,7 @@ namespace CrmAddin.ZohoCreator
             var value = json.SelectToken(property);
             // Picture properties hold a reference that is fetched through the client. An empty
             // reference falls through to the base mapping.
-            if (descriptor.FieldType == FieldType.Binary && !string.IsNullOrEmpty((string)value))
+            if (descriptor.FieldType == FieldType.Image && !string.IsNullOrEmpty((string)value))
             {
                 return _addin.Client.GetPictureAsync((string)value);
             }

@@ -10,6 +10,7 @@ using Newtonsoft.Json.Linq;
 using IXRIRIX.Common;
 using IXRIRIX.Common.Core;
 using IXRIRIX.Common.CrmAddin;
+using IXRIRIX.Common.Extensions;
 using IXRIRIX.Common.Extensibility.WebServer;
 using IXRIRIX.Common.Graphics;
 using IXRIRIX.Common.Logging;
@@ -158,9 +159,9 @@ namespace CrmAddin.Teamleader
             // Only telephone-type custom fields are kept. Each becomes a phone field with a
             // prefixed id and the BusinessFax well-known name.
             var contactDescriptors = definitions.Where(def => def.Context == "contact" && def.Type == "telephone")
-                .Select(def => new AddressBookFieldDescriptor("contactcustom-" + def.Id, FieldType.Phone, FieldWellKnownName.BusinessFax, def.Label, AddressBookFieldDescriptor.Phone.Ordinal));
+                .Select(def => new AddressBookFieldDescriptor("contactcustom-" + def.Id, FieldType.Phone, FieldWellKnownName.Phone, def.Label, AddressBookFieldDescriptor.Phone.Ordinal));
             var companyDescriptors = definitions.Where(def => def.Context == "company" && def.Type == "telephone")
-                .Select(def => new AddressBookFieldDescriptor("companycustom-" + def.Id, FieldType.Phone, FieldWellKnownName.BusinessFax, def.Label, AddressBookFieldDescriptor.Phone.Ordinal));
+                .Select(def => new AddressBookFieldDescriptor("companycustom-" + def.Id, FieldType.Phone, FieldWellKnownName.Phone, def.Label, AddressBookFieldDescriptor.Phone.Ordinal));
             // The descriptor lists are static and shared by every instance. They are cleared
             // before refilling, so repeated loads do not add duplicates.
             _Companies.CustomPhoneFieldDescriptors.Clear();
@@ -269,11 +270,11 @@ namespace CrmAddin.Teamleader
                     // If the id is not valid JSON, the show action is still added, but with a null
                     // URL.
                     var popUrl = TryGetPopUrl(record, out String popUrl2) ? popUrl2 : null;
-                    actions.Add(new AddinAction(record, nameof(ShowRecord), AddinActionKind.ExecuteInBrowser, popUrl) { DisplayText = $"Show {abr.Type.Name}", ImageSet = ImageSet.FromResourcesOfCallingAssembly(AddinDescription + abr.Type.Name) });
+                    actions.Add(new AddinAction(record, nameof(ShowRecord), AddinActionKind.Default, popUrl) { DisplayText = $"Show {abr.Type.Name}", ImageSet = ImageSet.FromResourcesOfCallingAssembly(AddinDescription + abr.Type.Name) });
                 }
                 if (cet.SupportsCreatePhoneActivity)
                 {
-                    actions.Add(new AddinAction(record, "CreatePhoneActivity", AddinActionKind.ResultsInActivity, null) { DisplayText = "Create phone activity", ImageSet = ImageSet.FromResourcesOfCallingAssembly("TeamleaderCall") });
+                    actions.Add(new AddinAction(record, "CreatePhoneActivity", AddinActionKind.CallAction, null) { DisplayText = "Create phone activity", ImageSet = ImageSet.FromResourcesOfCallingAssembly("TeamleaderCall") });
                 }
             }
 

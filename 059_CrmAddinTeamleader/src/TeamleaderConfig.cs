@@ -126,7 +126,7 @@ namespace CrmAddin.Teamleader
 			_enabledEntityNames = new OptionList(TeamleaderAddin.SupportedEntityTypes.Select(et => et.PluralName))
 			{
 				Label = "Entities",
-				ListType = OptionList.OptionListType.MultiSelect,
+				ListType = OptionList.OptionListType.Grid,
 				SelectedValues = _currentSettings?.EnabledEntityTypeNames ?? TeamleaderAddin.SupportedEntityTypes.Select(et => et.PluralName).ToArray()
 			};
 

@@ -121,7 +121,7 @@ namespace CrmAddin.Teamleader
 			int pageNumber = 1;
 			while (!_canceller.IsCancellationRequested)
 			{
-				var companies = await _addin.Client.ListCompanies(page: pageNumber++, pageSize: 50).ConfigureAwait(false);
+				var companies = await _addin.Client.ListCompanies(null, null, pageNumber: pageNumber++, pageSize: 50).ConfigureAwait(false);
 
 				foreach (var company in companies)
 				{
@@ -147,7 +147,7 @@ namespace CrmAddin.Teamleader
 		private void AddCompanyOp(CompanyEntity contact)
 		{
 			AddressBookRecord newAbr = _addin.GetAbrFromCrmEntity(contact);
-			_operations.Add(new CursorOperation(CursorOperationType.Update, newAbr));
+			_operations.Add(new CursorOperation(CursorOperationType.Changed, newAbr));
 		}
 
 
@@ -191,7 +191,7 @@ namespace CrmAddin.Teamleader
 			int pageNumber = 1;
 			while (_canceller?.IsCancellationRequested != true)
 			{
-				var contacts = await _addin.Client.ListContacts(page: pageNumber++, pageSize: 50).ConfigureAwait(false);
+				var contacts = await _addin.Client.ListContacts(null, null, pageNumber: pageNumber++, pageSize: 50).ConfigureAwait(false);
 
 				foreach (var contact in contacts)
 				{
@@ -216,7 +216,7 @@ namespace CrmAddin.Teamleader
 		{
 			AddressBookRecord newAbr = _addin.GetAbrFromCrmEntity(contact);
 
-			_operations.Add(new CursorOperation(CursorOperationType.Update, newAbr));
+			_operations.Add(new CursorOperation(CursorOperationType.Changed, newAbr));
 		}
 
 		// ---------------------------------------

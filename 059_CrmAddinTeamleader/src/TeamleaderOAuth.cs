@@ -30,7 +30,7 @@ namespace CrmAddin.Teamleader
 				GrantType = "authorization_code",
 				TokenEndpoint = TokenUri,
 				Tokens = (tokens == null) ? null : new OAuthResult(null, Newtonsoft.Json.Linq.JObject.Parse(tokens)),
-				ResponseMethod = OAuthResponseMethod.AuthUri,
+				ResponseMethod = OAuthResponseMethod.Query,
 				WebServer = addin.WebServer,
 				RedirectEndpoint = RedirectUri(addin.WebServer?.BaseUris),
 			};

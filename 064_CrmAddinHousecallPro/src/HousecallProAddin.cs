@@ -160,12 +160,12 @@ namespace CrmAddin.HousecallPro
 
                     if (crmRecordType.SupportsShowRecord)
                     {
-                        actions.Add(new AddinAction(record, nameof(ShowRecord), AddinActionKind.SimpleAction, GetPopUrl(record)) { DisplayText = "Show " + adrRecord.Type.Name, ImageSet = GetImage(adrRecord.Type.Name) });
+                        actions.Add(new AddinAction(record, nameof(ShowRecord), AddinActionKind.Default, GetPopUrl(record)) { DisplayText = "Show " + adrRecord.Type.Name, ImageSet = GetImage(adrRecord.Type.Name) });
                     }
 
                     if (crmRecordType.SupportsCreatePhoneActivity)
                     {
-                        actions.Add(new AddinAction(record, "CreatePhoneActivity", AddinActionKind.ActivityAction, null) { DisplayText = "Create phone activity", ImageSet = GetImage("Call") });
+                        actions.Add(new AddinAction(record, "CreatePhoneActivity", AddinActionKind.CallAction, null) { DisplayText = "Create phone activity", ImageSet = GetImage("Call") });
                     }
 
                     if (crmRecordType.SupportsCreatePhoneActivityAndShow)
@@ -181,7 +181,7 @@ namespace CrmAddin.HousecallPro
                             {
                                 // The address id travels in the action name after '#' and is read
                                 // back in DoActivityAction.
-                                actions.Add(new AddinAction(adrRecord, nameof(CreatePhoneActivityAndShow) + "#" + addresses[i], AddinActionKind.ActivityAction, null) { DisplayText = "Create and show Job for Address " + (i + 1), ImageSet = GetImage("Job") });
+                                actions.Add(new AddinAction(adrRecord, AddinAction.CommonActions.CreatePhoneActivityAndShow + "#" + addresses[i], AddinActionKind.CallAction, null) { DisplayText = "Create and show Job for Address " + (i + 1), ImageSet = GetImage("Job") });
                             }
                         }
                     }
@@ -192,12 +192,12 @@ namespace CrmAddin.HousecallPro
                     {
                         if (type.SupportsShow)
                         {
-                            actions.Add(new AddinAction(record, nameof(ShowRecord), AddinActionKind.SimpleAction, GetPopUrl(record)) { DisplayText = "Show " + type.Name, ImageSet = relDataRecord.Icon });
+                            actions.Add(new AddinAction(record, nameof(ShowRecord), AddinActionKind.Default, GetPopUrl(record)) { DisplayText = "Show " + type.Name, ImageSet = relDataRecord.Icon });
                         }
 
                         if (type is HousecallAddressRecordType)
                         {
-                            actions.Add(new AddinAction(relDataRecord, nameof(CreatePhoneActivityAndShow), AddinActionKind.ActivityAction, null) { DisplayText = "Create and show Job for Address", ImageSet = GetImage("Job") });
+                            actions.Add(new AddinAction(relDataRecord, AddinAction.CommonActions.CreatePhoneActivityAndShow, AddinActionKind.CallAction, null) { DisplayText = "Create and show Job for Address", ImageSet = GetImage("Job") });
                         }
                     }
                 }
@@ -225,7 +225,7 @@ namespace CrmAddin.HousecallPro
             {
                 // For an AddressBookRecord whose action has no "#address" suffix, both ids stay
                 // null when the job is created.
-                if (addinAction?.Action?.StartsWith(nameof(CreatePhoneActivityAndShow) + "#") == true)
+                if (addinAction?.Action?.StartsWith(AddinAction.CommonActions.CreatePhoneActivityAndShow + "#") == true)
                 {
                     // For example, Id "customers/c1&a1,a2" gives customer "c1", and action
                     // "CreatePhoneActivityAndShow#a2" gives address "a2".

@@ -46,7 +46,7 @@ public class HousecallProConfig : CrmConfiguration
         _apiKey = new TextBox { Label = "API key", IsPassword = true };
         // _currentSettings is still null when the constructor runs, so all supported types start
         // selected until LoadConfig runs.
-        _enabledEntityNames = new OptionList(HousecallProAddin.SupportedRecordTypeNames) { Label = "Entities", ListType = OptionList.OptionListType.MultiSelect, SelectedValues = _currentSettings?.EnabledRecordTypeNames ?? HousecallProAddin.SupportedRecordTypeNames };
+        _enabledEntityNames = new OptionList(HousecallProAddin.SupportedRecordTypeNames) { Label = "Entities", ListType = OptionList.OptionListType.Grid, SelectedValues = _currentSettings?.EnabledRecordTypeNames ?? HousecallProAddin.SupportedRecordTypeNames };
 
         // Clearing first keeps each control in the list only once if this method runs again.
         _controls.Clear();

@@ -75,7 +75,7 @@ namespace CrmAddin.HousecallPro
 				foreach (var json in res.GetRecords(rt.Id))
 				{
 					_operations.Add(new CursorOperation(
-						CursorOperationType.Add,
+						CursorOperationType.Added,
 						rt.GetAddressBookRecordFromJson(json)));
 				}
 

@@ -204,7 +204,7 @@ namespace CrmAddin.SmartOffice
                 {
                     // A disabled show action is still listed, with its label and image, so the
                     // entry appears but cannot be used for types without a page URL.
-                    actions.Add(new AddinAction(record, "ShowRecord", AddinActionKind.Disabled, null)
+                    actions.Add(new AddinAction(record, "ShowRecord", AddinActionKind.Default, null)
                     {
                         DisplayText = $"Show {addressBookRecord.Type.Name}",
                         ImageSet = GetImage(addressBookRecord.Type.Name),
@@ -213,7 +213,7 @@ namespace CrmAddin.SmartOffice
 
                 if (recType.SupportsCreatePhoneActivity)
                 {
-                    actions.Add(new AddinAction(record, "CreatePhoneActivity", AddinActionKind.ActivityActionFeature, null)
+                    actions.Add(new AddinAction(record, "CreatePhoneActivity", AddinActionKind.CallAction, null)
                     {
                         DisplayText = "Create phone activity",
                         ImageSet = GetImage("Call"),

@@ -70,7 +70,7 @@ namespace CrmAddin.SmartOffice
         {
             _SandboxInstance = new OptionButton
             {
-                Type = OptionButton.OptionButtonType.Checkbox,
+                Type = OptionButton.OptionButtonType.CheckBox,
                 Label = "Sandbox instance"
             };
             _ApiSiteName = new TextBox { Label = "API site name" };
@@ -82,7 +82,7 @@ namespace CrmAddin.SmartOffice
             _enabledEntityNames = new OptionList(SmartOfficeAddin.SupportedRecordTypeNames)
             {
                 Label = "Entities",
-                ListType = OptionList.OptionListType.Checkbox
+                ListType = OptionList.OptionListType.Grid
             };
             // _currentSettings is still null during construction, so this always selects every
             // supported type until LoadConfig replaces the selection.

@@ -52,7 +52,7 @@ namespace CrmAddin.SmartOffice
 			// old records before the full set arrives.
 			if( reset )
 			{
-				_operations.Add( new CursorOperation( CursorOperationType.RemoveAll ) );
+				_operations.Add( new CursorOperation( CursorOperationType.Reset ) );
 				_addin.Settings.LastCacheUtc = default;
 				_addin.Settings.LastCacheResetUtc = DateTime.UtcNow;
 			}
@@ -141,7 +141,7 @@ namespace CrmAddin.SmartOffice
 
 					++totalRecords;
 
-					var op = rt.HasModifiedOnField ? GetOperationType( r, modifiedSinceUtc ) : CursorOperationType.AddOrUpdate;
+					var op = rt.HasModifiedOnField ? GetOperationType( r, modifiedSinceUtc ) : CursorOperationType.Changed;
 
 					/// We must clear any fields which should not be returned in the
 					/// non-modified results before we return them to the caller.
@@ -149,10 +149,10 @@ namespace CrmAddin.SmartOffice
 					/// Addin.LookupName returns all values as fields in the addressbookrecord
 					/// but lookupname only expects the ID - so libraries will usually naively
 					/// use all of them, failing to find the record by id.
-					if( CursorOperationType.Remove == op )
+					if( CursorOperationType.Deleted == op )
 					{
 						foreach( var f in ( from f in abr.Fields
-											where ( FieldType.ID == f.Descriptor.FieldType && null != f.Value )
+											where ( FieldType.Text == f.Descriptor.FieldType && null != f.Value )
 											select f ) )
 						{
 							f.Value = null;
@@ -192,11 +192,11 @@ namespace CrmAddin.SmartOffice
 		{
 			if( ( ( obj.Element( "CreatedOn" ) != null ) ? Convert.ToDateTime( obj.Element( "CreatedDateTime" ).Value ).ToUniversalTime() : DateTime.MinValue ) > modifiedSinceUtc )
 			{
-				return CursorOperationType.Add;
+				return CursorOperationType.Added;
 			}
 			else
 			{
-				return CursorOperationType.AddOrUpdate;
+				return CursorOperationType.Changed;
 			}
 		}
 

@@ -7,7 +7,7 @@ using System.Text;
 using System.Threading;
 using System.Threading.Tasks;
 using IXRIRIX.AddinHost;
-using IXRIRIX.AddinHost.Models.CallsChangedEventModel;
+using static IXRIRIX.AddinHost.Models.CallsChangedEventModel;
 using IXRIRIX.Common;
 using IXRIRIX.Common.CrmAddin;
 using IXRIRIX.Common.Extensions;
@@ -177,8 +177,8 @@ namespace CrmAddin.UtilityPowerNet
                     {
                         // Inbound calls fill callingnumber and outbound calls fill collectedphone.
                         // The other element stays empty, as both do when RemoteParty is null.
-                        var CallInbound = callData.Direction == CallDirection.Inbound ? callData?.RemoteParty?.DialString : "";
-                        var CallDdentNo = callData.Direction == CallDirection.Outbound ? callData?.RemoteParty?.DialString : "";
+                        var CallInbound = callData.Direction == CallDirection.Incoming ? callData?.RemoteParty?.DialString : "";
+                        var CallDdentNo = callData.Direction == CallDirection.Outgoing ? callData?.RemoteParty?.DialString : "";
 
 
                         var sCallEvent = $@"<calldata event=""alerting"">
@@ -212,7 +212,7 @@ namespace CrmAddin.UtilityPowerNet
                 }
                 // Removing the id lets a call that rings again after a remote hold be announced
                 // again.
-                if (callData.CallState == CallState.Terminated || callData.CallState == CallState.HeldRemotely)
+                if (callData.CallState == CallState.Disconnected || callData.CallState == CallState.Held)
                 {
                     lCalls.Remove(callData.Id);
                 }

@@ -375,7 +375,7 @@ namespace CrmAddin.Autotask
             {
                 if (record is AddressBookRecord abr)
                 {
-                    actions.Add(new AddinAction(record, "ShowRecord", AddinActionKind.RunInBackground, GetPopUrl(record, false))
+                    actions.Add(new AddinAction(record, "ShowRecord", AddinActionKind.Default, GetPopUrl(record, false))
                     {
                         DisplayText = $"Show {abr.Type.Name}",
                         ImageSet = ImageSet.FromResourcesOfCallingAssembly(AddinDescription + abr.Type.Name)
@@ -384,7 +384,7 @@ namespace CrmAddin.Autotask
                     // Resources are offered only as read-only; they get no edit-mode action.
                     if (!ResourceRecordType.Id.Equals(abr.Type.Id, StringComparison.Ordinal))
                     {
-                        actions.Add(new AddinAction(record, "ShowRecordInEditMode", AddinActionKind.RunInBackground, GetPopUrl(record, true))
+                        actions.Add(new AddinAction(record, "ShowRecordInEditMode", AddinActionKind.Default, GetPopUrl(record, true))
                         {
                             DisplayText = $"Show {abr.Type.Name} in edit mode",
                             ImageSet = ImageSet.FromResourcesOfCallingAssembly(AddinDescription + abr.Type.Name)
@@ -395,12 +395,12 @@ namespace CrmAddin.Autotask
                     // create company notes, and never for resources.
                     if (ResourceRecordType != abr.Type && Client.Impersonating && Client.CanCreate("CompanyNote"))
                     {
-                        actions.Add(new AddinAction(record, "CreatePhoneActivity", AddinActionKind.GenerateActivity, null)
+                        actions.Add(new AddinAction(record, "CreatePhoneActivity", AddinActionKind.CallAction, null)
                         {
                             DisplayText = $"Create phone activity",
                             ImageSet = ImageSet.FromResourcesOfCallingAssembly("AutotaskNote")
                         });
-                        actions.Add(new AddinAction(record, "CreatePhoneActivityAndShow", AddinActionKind.GenerateActivity, null)
+                        actions.Add(new AddinAction(record, "CreatePhoneActivityAndShow", AddinActionKind.CallAction, null)
                         {
                             DisplayText = $"Create and show phone activity",
                             ImageSet = ImageSet.FromResourcesOfCallingAssembly("AutotaskNote")
@@ -409,12 +409,12 @@ namespace CrmAddin.Autotask
                 }
                 else if (record is ToDoRecord)
                 {
-                    actions.Add(new AddinAction(record, "ShowRecord", AddinActionKind.RunInBackground, GetPopUrl(record, false))
+                    actions.Add(new AddinAction(record, "ShowRecord", AddinActionKind.Default, GetPopUrl(record, false))
                     {
                         DisplayText = "Show Note",
                         ImageSet = ImageSet.FromResourcesOfCallingAssembly("AutotaskNote")
                     });
-                    actions.Add(new AddinAction(record, "ShowRecordInEditMode", AddinActionKind.RunInBackground, GetPopUrl(record, true))
+                    actions.Add(new AddinAction(record, "ShowRecordInEditMode", AddinActionKind.Default, GetPopUrl(record, true))
                     {
                         DisplayText = "Show Note in edit mode",
                         ImageSet = ImageSet.FromResourcesOfCallingAssembly("AutotaskNote")

@@ -62,7 +62,7 @@ namespace CrmAddin.Autotask
             EntitiesOptionList = new OptionList(AutotaskSettings.SupportedEntities)
             {
                 Label = "Entities",
-                ListType = OptionList.OptionListType.CheckboxList
+                ListType = OptionList.OptionListType.Grid
             };
 
             _controls.Clear();

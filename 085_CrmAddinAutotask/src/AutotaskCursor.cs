@@ -42,7 +42,7 @@ namespace CrmAddin.Autotask
             {
                 // DeleteAll is queued before any record, so the address book is cleared before
                 // records are added again.
-                _operations.Add(new CursorOperation(CursorOperationType.DeleteAll, null), _canceller.Token);
+                _operations.Add(new CursorOperation(CursorOperationType.Reset, null), _canceller.Token);
 
                 //Reset all the cache dates to start from the beginning
                 foreach (var ent in _addin.Settings.Entities)
@@ -117,7 +117,7 @@ namespace CrmAddin.Autotask
             {
                 foreach (var resource in response.Items)
                 {
-                    _operations.Add(new CursorOperation(CursorOperationType.AddOrUpdate, _addin.GetResourceAbr(resource)), _canceller.Token);
+                    _operations.Add(new CursorOperation(CursorOperationType.Changed, _addin.GetResourceAbr(resource)), _canceller.Token);
                 }
                 if (string.IsNullOrEmpty(response?.PageDetails?.NextPageUrl))
                     break;
@@ -138,8 +138,8 @@ namespace CrmAddin.Autotask
                     // Records created before the cutoff may already be in the address book, so
                     // they are updated. Newer ones can simply be added.
                     var opType = company.CreateDate < modifiedSinceUtc
-                        ? CursorOperationType.AddOrUpdate
-                        : CursorOperationType.Add;
+                        ? CursorOperationType.Changed
+                        : CursorOperationType.Added;
                     _operations.Add(new CursorOperation(opType, _addin.GetCompanyAbr(company)),
                         _canceller.Token);
                 }
@@ -166,8 +166,8 @@ namespace CrmAddin.Autotask
                 foreach (var contact in response.Items)
                 {
                     var opType = contact.CreateDate < modifiedSinceUtc
-                        ? CursorOperationType.AddOrUpdate
-                        : CursorOperationType.Add;
+                        ? CursorOperationType.Changed
+                        : CursorOperationType.Added;
                     contactOps.Add(new CursorOperation(opType, _addin.GetContactWithoutCompanyNameAbr(contact)));
                     wantedCompanyIds.Add(contact.CompanyID);
                 }

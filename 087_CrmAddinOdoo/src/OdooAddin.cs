@@ -74,7 +74,7 @@ namespace CrmAddin.Odoo
         
         internal static async Task AwaitPhotosAsync(AddressBookRecord abr)
         {
-            foreach (AddressBookField f in abr.Fields.Where(f => f.Descriptor.FieldType == FieldType.Photo))
+            foreach (AddressBookField f in abr.Fields.Where(f => f.Descriptor.FieldType == FieldType.Image))
             {
                 if (f.Value is Task<RawImage> ti)
                 {
@@ -345,7 +345,7 @@ namespace CrmAddin.Odoo
                     // A missing pop url does not drop the action. The action is still added, with
                     // a null url.
                     TryGetPopUrl(addinRecord, out var popUrl);
-                    actions.Add(new AddinAction(addinRecord, nameof(ShowRecord), AddinActionKind.Show, popUrl)
+                    actions.Add(new AddinAction(addinRecord, nameof(ShowRecord), AddinActionKind.Default, popUrl)
                     {
                         DisplayText = "Show " + abr.Type.Name,
                         ImageSet = GetImage("Addin", "")
@@ -353,7 +353,7 @@ namespace CrmAddin.Odoo
                 }
                 if (et.SupportsCreatePhoneActivity)
                 {
-                    actions.Add(new AddinAction(addinRecord, nameof(CreatePhoneActivity), AddinActionKind.Activity)
+                    actions.Add(new AddinAction(addinRecord, nameof(CreatePhoneActivity), AddinActionKind.CallAction)
                     {
                         DisplayText = "Create phone activity",
                         ImageSet = GetImage("Call", "")
@@ -361,7 +361,7 @@ namespace CrmAddin.Odoo
                 }
                 if (et.SupportsCreatePhoneActivityAndShow)
                 {
-                    actions.Add(new AddinAction(addinRecord, nameof(CreatePhoneActivityAndShow), AddinActionKind.Activity)
+                    actions.Add(new AddinAction(addinRecord, AddinAction.CommonActions.CreatePhoneActivityAndShow, AddinActionKind.CallAction)
                     {
                         DisplayText = "Create and show phone activity",
                         ImageSet = GetImage("Call", "")
@@ -375,7 +375,7 @@ namespace CrmAddin.Odoo
                     return actions.ToArray();
 
                 TryGetPopUrl(addinRecord, out var popUrl);
-                actions.Add(new AddinAction(addinRecord, nameof(ShowRecord), AddinActionKind.Show, popUrl)
+                actions.Add(new AddinAction(addinRecord, nameof(ShowRecord), AddinActionKind.Default, popUrl)
                 {
                     DisplayText = "Show " + rdr.Type.Name,
                     ImageSet = rdr.Icon
@@ -458,7 +458,7 @@ namespace CrmAddin.Odoo
             if (nameof(CreatePhoneActivity).Equals(addinAction?.Action, StringComparison.Ordinal))
                 return CreatePhoneActivity(abr, cao);
 
-            if (nameof(CreatePhoneActivityAndShow).Equals(addinAction?.Action, StringComparison.Ordinal))
+            if (AddinAction.CommonActions.CreatePhoneActivityAndShow.Equals(addinAction?.Action, StringComparison.Ordinal))
                 return CreatePhoneActivity(abr, cao, true);
 
             throw new NotSupportedException($"Doing the action '{addinAction?.Action}' is not supported");

@@ -88,12 +88,12 @@ namespace CrmAddin.Odoo
             _database = new TextBox { Label = "Database" };
             _username = new TextBox { Label = "Username" };
             _password = new TextBox { Label = "Password or API Key", IsPassword = true };
-            _activeOnly = new OptionButton { Label = "Active records only", Type = OptionButton.OptionButtonType.Switch };
+            _activeOnly = new OptionButton { Label = "Active records only", Type = OptionButton.OptionButtonType.CheckBox };
             _getObjects = new Button { Label = "Validate" };
             _getObjects.Clicked += Validate;
             _error = new Tip();
             // All supported models start checked until LoadConfig applies the saved selection.
-            _enabledModels = new OptionList(addin.SupportedModels) { Label = "Objects", ListType = OptionList.OptionListType.CheckBoxes, SelectedValues = addin.SupportedModels.ToArray() };
+            _enabledModels = new OptionList(addin.SupportedModels) { Label = "Objects", ListType = OptionList.OptionListType.Grid, SelectedValues = addin.SupportedModels.ToArray() };
             _controls.Clear();
             // This order is the order the controls appear in the settings editor.
             _controls.AddRange(new BaseControl[] { _url, _database, _username, _password, _activeOnly, _getObjects, _error, _enabledModels });

@@ -76,7 +76,7 @@ namespace CrmAddin.Odoo
                 {
                     var entities = (await et.ListAsync(_addin, DateTime.MinValue, start, pageSize, _canceller?.Token ?? CancellationToken.None).ConfigureAwait(false)).ToArray();
                     for (int i = 0; i < entities.Length; i++)
-                        _operations.Add(new CursorOperation(CursorOperationType.Update, et.CreateAbrFromEntity(_addin, entities[i])));
+                        _operations.Add(new CursorOperation(CursorOperationType.Changed, et.CreateAbrFromEntity(_addin, entities[i])));
 
                     start += entities.Length;
                     // A short page means the last page. Example: 2500 records with pageSize 1000

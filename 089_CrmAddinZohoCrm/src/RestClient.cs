@@ -165,7 +165,7 @@ namespace CrmAddin.ZohoCrm
 			// For Contacts the Name field is a lookup object, so its "name" member is read instead
 			// of the object itself.
 			var v = from f in module.Fields
-					select f.Descriptor.WellKnownName != FieldWellKnownName.Name || !"Contacts".Equals(module.ApiName, StringComparison.OrdinalIgnoreCase) ?
+					select f.Descriptor.WellKnownName != FieldWellKnownName.ContactName || !"Contacts".Equals(module.ApiName, StringComparison.OrdinalIgnoreCase) ?
 						new AddressBookField(f.Descriptor, GetValue(record, f.ApiName)) :
 						new AddressBookField(f.Descriptor, GetValue(record, f.ApiName + ".name"));
 			// Throws if no record type id matches the module name.
@@ -290,7 +290,7 @@ namespace CrmAddin.ZohoCrm
 		{
 			// Uses its own client with no authorizing handler, since the server list is fetched
 			// before any region or token is known.
-			using (var http = HttpClientFactory.Default.CreateHttpClient(handler => new HttpClientLoggingHandler2(handler, requestLog => DataLogger.Log("ZohoCrmServerInfoClient", DataDirection.ToExternal, requestLog), responseLog => DataLogger.Log("ZohoCrmServerInfoClient", DataDirection.FromExternal, responseLog))))
+			using (var http = HttpClientFactory.Default.CreateHttpClient(handler => new HttpClientLoggingHandler2(handler, requestLog => DataLogger.Log("ZohoCrmServerInfoClient", DataDirection.Sent, requestLog), responseLog => DataLogger.Log("ZohoCrmServerInfoClient", DataDirection.Received, responseLog))))
 			{
 				var serverInfo = await http.GetStringAsync("https://accounts.zoho.com/oauth/serverinfo").ConfigureAwait(false);
 				return JObject.Parse(serverInfo);

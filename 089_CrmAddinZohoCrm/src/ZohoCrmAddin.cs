@@ -223,36 +223,36 @@ namespace CrmAddin.ZohoCrm
                 _types = new List<ZohoCrmRelatedDataRecordType>
                 {
                     // Notes
-                    new ZohoCrmRelatedDataRecordType(addin, "Notes", "Notes", "Note", RelatedDataKind.PersonOrEvent,
+                    new ZohoCrmRelatedDataRecordType(addin, "Notes", "Notes", "Note", RelatedDataKind.Activity,
                         new[] { "Note_Title", "Note_Content", "Created_Time", "Modified_Time" }, "Modified_Time", "Note_Title", "Note_Content", ""),
 
                     // Deals
-                    new ZohoCrmRelatedDataRecordType(addin, "Deals", "Deals", "Deal", RelatedDataKind.BusinessOrPlace,
+                    new ZohoCrmRelatedDataRecordType(addin, "Deals", "Deals", "Deal", RelatedDataKind.Child,
                         new[] { "Deal_Name", "Closing_Date", "Account_Name", "Stage", "Type", "Contact_Name", "Created_Time", "Modified_Time", "Description" },
                         "Closing_Date", "Deal_Name", "Description", "Potentials"),
 
                     // Open activities
-                    new ZohoCrmRelatedDataRecordType(addin, "Activities", "Activities", "Open Activity", RelatedDataKind.PersonOrEvent,
+                    new ZohoCrmRelatedDataRecordType(addin, "Activities", "Activities", "Open Activity", RelatedDataKind.Activity,
                         new[] { "Subject", "Activity_Type", "Description", "Due_Date", "Status", "Priority", "Closed_Time", "Start_DateTime", "End_DateTime", "Participants" },
                         "Due_Date", "Subject", "Description", ""),
 
                     // Closed activities
-                    new ZohoCrmRelatedDataRecordType(addin, "Activities_History", "Activities", "Closed Activity", RelatedDataKind.PersonOrEvent,
+                    new ZohoCrmRelatedDataRecordType(addin, "Activities_History", "Activities", "Closed Activity", RelatedDataKind.Activity,
                         new[] { "Subject", "Activity_Type", "Description", "Due_Date", "Status", "Priority", "Closed_Time", "Start_DateTime", "End_DateTime", "Participants" },
                         "Closed_Time", "Subject", "Description", ""),
 
                     // Events
-                    new ZohoCrmRelatedDataRecordType(addin, "Invited_Events", "Events", "Invited Meeting", RelatedDataKind.PersonOrEvent,
+                    new ZohoCrmRelatedDataRecordType(addin, "Invited_Events", "Events", "Invited Meeting", RelatedDataKind.Activity,
                         new[] { "Event_Title", "Venue", "Start_DateTime", "End_DateTime", "All_day", "Participants", "Description" },
                         "Start_DateTime", "Event_Title", "Description", "Events"),
 
                     // Email
-                    new ZohoCrmRelatedDataRecordType(addin, "Emails", "Emails", "Email", RelatedDataKind.PersonOrEvent,
+                    new ZohoCrmRelatedDataRecordType(addin, "Emails", "Emails", "Email", RelatedDataKind.Activity,
                         new[] { "subject", "to", "sent_time", "status", "from" },
                         "sent_time", "subject", "", ""),
 
                     // Campaigns
-                    new ZohoCrmRelatedDataRecordType(addin, "Campaigns", "Campaigns", "Campaign", RelatedDataKind.BusinessOrPlace,
+                    new ZohoCrmRelatedDataRecordType(addin, "Campaigns", "Campaigns", "Campaign", RelatedDataKind.Child,
                         new[] { "Type", "Campaign_Name", "Status", "Start_Date", "End_Date", "Description" },
                         "Start_Date", "Campaign_Name", "Description", "Campaigns"),
                 };
@@ -265,12 +265,12 @@ namespace CrmAddin.ZohoCrm
                 return _types.Where(t => t.Id != "Campaigns" && t.Id != "Invited_Events").Concat(new[]
                 {
                     // Child Accounts
-                    new ZohoCrmRelatedDataRecordType(addin, "Child_Accounts", "Accounts", "Member Account", RelatedDataKind.BusinessOrPlace,
+                    new ZohoCrmRelatedDataRecordType(addin, "Child_Accounts", "Accounts", "Member Account", RelatedDataKind.Child,
                         new[] { "Modified_Time", "Account_Name", "Description" },
                         "Modified_Time", "Account_Name.name", "Description", "Accounts"),
 
                     // Contacts
-                    new ZohoCrmRelatedDataRecordType(addin, "Contacts", "Contacts", "Contact", RelatedDataKind.BusinessOrPlace,
+                    new ZohoCrmRelatedDataRecordType(addin, "Contacts", "Contacts", "Contact", RelatedDataKind.Child,
                         new[] { "Modified_Time", "Full_Name", "Account_Name", "Description" },
                         "Modified_Time", "Full_Name", "Description", "Contacts")
                 }).ToArray();
@@ -287,7 +287,7 @@ namespace CrmAddin.ZohoCrm
                 return _types.Concat(new[]
                 {
                     // Reporting Contacts
-                    new ZohoCrmRelatedDataRecordType(addin, "Reporting_Contacts", "Contacts", "Reporting Contact", RelatedDataKind.BusinessOrPlace,
+                    new ZohoCrmRelatedDataRecordType(addin, "Reporting_Contacts", "Contacts", "Reporting Contact", RelatedDataKind.Child,
                         new[] { "Modified_Time", "Full_Name", "Account_Name", "Description" },
                         "Modified_Time", "Full_Name", "Description", "Contacts")
                 }).ToArray();
@@ -330,7 +330,7 @@ namespace CrmAddin.ZohoCrm
                         // email, then free words, then names and places. A module with no phone
                         // field falls through to email.
                         if (search.TelephoneNumber != null &&
-                            module.Fields.Any(f => f.Descriptor.FieldType == FieldType.Telephone))
+                            module.Fields.Any(f => f.Descriptor.FieldType == FieldType.Phone))
                         {
                             query["phone"] = search.TelephoneNumber.SearchDigits;
                         }
@@ -395,7 +395,7 @@ namespace CrmAddin.ZohoCrm
 
         internal async Task SetPicture(AddressBookRecord record)
         {
-            var pictureField = record.Fields.FirstOrDefault(f => f.Descriptor.WellKnownName == FieldWellKnownName.PhotoUrl);
+            var pictureField = record.Fields.FirstOrDefault(f => f.Descriptor.WellKnownName == FieldWellKnownName.Picture);
 
             if (pictureField?.Value != null)
             {
@@ -422,27 +422,27 @@ namespace CrmAddin.ZohoCrm
                 if (record is AddressBookRecord abr)
                 {
                     // Records without an id, such as unsaved ones, get the action with no URL.
-                    actions.Add(new AddinAction(record, "ShowRecord", AddinActionKind.Show, string.IsNullOrEmpty(abr.Id) ? null : GetPopUrl(abr, false))
+                    actions.Add(new AddinAction(record, "ShowRecord", AddinActionKind.Default, string.IsNullOrEmpty(abr.Id) ? null : GetPopUrl(abr, false))
                     {
                         DisplayText = "Show " + abr.Type.Name,
                         ImageSet = GetImage(abr.Type.Name)
                     });
-                    actions.Add(new AddinAction(record, "ShowRecordInEditMode", AddinActionKind.Show, string.IsNullOrEmpty(abr.Id) ? null : GetPopUrl(abr, true))
+                    actions.Add(new AddinAction(record, "ShowRecordInEditMode", AddinActionKind.Default, string.IsNullOrEmpty(abr.Id) ? null : GetPopUrl(abr, true))
                     {
                         DisplayText = "Show " + abr.Type.Name + " in edit mode",
                         ImageSet = GetImage(abr.Type.Name)
                     });
-                    actions.Add(new AddinAction(record, "CreatePhoneActivity", AddinActionKind.Create, null)
+                    actions.Add(new AddinAction(record, "CreatePhoneActivity", AddinActionKind.CallAction, null)
                     {
                         DisplayText = "Create Call Activity",
                         ImageSet = GetImage("Call")
                     });
-                    actions.Add(new AddinAction(record, "CreatePhoneActivityAndShow", AddinActionKind.Create, null)
+                    actions.Add(new AddinAction(record, "CreatePhoneActivityAndShow", AddinActionKind.CallAction, null)
                     {
                         DisplayText = "Create and show Call Activity",
                         ImageSet = GetImage("Call")
                     });
-                    actions.Add(new AddinAction(record, "CreatePhoneActivityAndEdit", AddinActionKind.Create, null)
+                    actions.Add(new AddinAction(record, "CreatePhoneActivityAndEdit", AddinActionKind.CallAction, null)
                     {
                         DisplayText = "Create and show Call Activity in edit mode",
                         ImageSet = GetImage("Call")
@@ -450,19 +450,19 @@ namespace CrmAddin.ZohoCrm
                 }
                 else if (record is ActivityRecord)
                 {
-                    actions.Add(new AddinAction(record, "ShowRecord", AddinActionKind.Show, string.IsNullOrEmpty(record.Id) ? null : GetPopUrl(record, false))
+                    actions.Add(new AddinAction(record, "ShowRecord", AddinActionKind.Default, string.IsNullOrEmpty(record.Id) ? null : GetPopUrl(record, false))
                     {
                         DisplayText = "Show Call Activity",
                         ImageSet = GetImage("Call")
                     });
-                    actions.Add(new AddinAction(record, "ShowRecordInEditMode", AddinActionKind.Show, string.IsNullOrEmpty(record.Id) ? null : GetPopUrl(record, true)) { DisplayText = "Show Call Activity in edit mode", ImageSet = GetImage("Call") });
+                    actions.Add(new AddinAction(record, "ShowRecordInEditMode", AddinActionKind.Default, string.IsNullOrEmpty(record.Id) ? null : GetPopUrl(record, true)) { DisplayText = "Show Call Activity in edit mode", ImageSet = GetImage("Call") });
                 }
                 else if (record is RelatedDataRecord rdr)
                 {
                     var url = GetPopUrl(rdr, false);
                     if (!string.IsNullOrEmpty(url))
                     {
-                        actions.Add(new AddinAction(record, "ShowRecord", AddinActionKind.Show, url)
+                        actions.Add(new AddinAction(record, "ShowRecord", AddinActionKind.Default, url)
                         {
                             DisplayText = "Show " + rdr.Type.Name,
                             ImageSet = rdr.Icon
@@ -472,7 +472,7 @@ namespace CrmAddin.ZohoCrm
                     var editUrl = GetPopUrl(rdr, true);
                     if (!string.IsNullOrEmpty(editUrl))
                     {
-                        actions.Add(new AddinAction(record, "ShowRecordInEditMode", AddinActionKind.Show, editUrl)
+                        actions.Add(new AddinAction(record, "ShowRecordInEditMode", AddinActionKind.Default, editUrl)
                         {
                             DisplayText = "Show " + rdr.Type.Name + " in edit mode",
                             ImageSet = rdr.Icon
@@ -609,9 +609,9 @@ namespace CrmAddin.ZohoCrm
                 Subject = callActivity.Subject,
                 Description = callActivity.Description,
                 CallDuration = callActivity.Duration is TimeSpan d ? $"{(int)d.TotalMinutes}:{d.Seconds}" : null,
-                CallDurationInSeconds = (int?)(callActivity.Duration as TimeSpan?)?.TotalSeconds,
+                CallDurationInSeconds = (int)(callActivity.Duration as TimeSpan?)?.TotalSeconds,
                 CallStartTime = callActivity.Start.ToLocalTime().ToString("yyyy-MM-ddTHH:mm:sszzz", CultureInfo.CurrentCulture),
-                CallType = callActivity.Direction == CallDirection.Answered ? "Inbound" : (callActivity.Direction == CallDirection.Dialed ? "Outbound" : (callActivity.CausesActivity == CausesActivityContact.Dialed ? "Outbound" : "Inbound")),
+                CallType = callActivity.Direction == CallDirection.Incoming ? "Inbound" : (callActivity.Direction == CallDirection.Outgoing ? "Outbound" : (callActivity.CausesActivity == CausesActivityContact.Called ? "Outbound" : "Inbound")),
                 Module = abr.Type.Id,
                 WhatId = abr.Type.Id.Equals("Contacts", StringComparison.Ordinal) ? null : new ZohoId { Id = abr.Id },
                 WhoId = !abr.Type.Id.Equals("Contacts", StringComparison.Ordinal) ? null : new ZohoId { Id = abr.Id }
@@ -707,7 +707,7 @@ namespace CrmAddin.ZohoCrm
                 AuthorizeUri = accountServer + "/oauth/v2/auth",
                 ClientId = clientId,
                 ResponseType = "code",
-                Scope = "ZohoCRM.settings.fields.READ,ZohoCRM.modules.ALL,ZohoCRM.org.READ,ZohoCRM.coql.READ".Split(','),
+                Scope = "ZohoCRM.settings.fields.READ,ZohoCRM.modules.ALL,ZohoCRM.org.READ,ZohoCRM.coql.READ",
                 RedirectUri = "http://localhost/",
                 State = state,
                 ExchangeCodeForToken = false,

@@ -109,7 +109,7 @@ namespace CrmAddin.ZohoCrm
 		{
 			_clientId = new TextBox { Label = "Client id" };
 			_clientSecret = new TextBox { Label = "Client secret", IsPassword = true };
-			_modules = new OptionList (Enumerable.Empty<ZohoCrmModule> ()) { Label = "Modules", ListType = OptionList.OptionListType.CheckList };
+			_modules = new OptionList (Enumerable.Empty<ZohoCrmModule> ()) { Label = "Modules", ListType = OptionList.OptionListType.Grid };
 			foreach (var module in ZohoCrmModule.DefaultModuleNames)
 				_modules.Items.Add (new ListItem (module, module, true, _modules));
 			_authorize = new Button { Label = "Authorize" };

@@ -41,7 +41,7 @@ namespace CrmAddin.ZohoCrm
                     var recordTasks = (await _addin.Client.ListRecordsAsync(module).ConfigureAwait(false)).Select(async (rec) =>
                     {
                         await _addin.SetPicture(rec).ConfigureAwait(false);
-                        _operations.Add(new CursorOperation(CursorOperationType.Add, rec));
+                        _operations.Add(new CursorOperation(CursorOperationType.Added, rec));
                     });
                     await Task.WhenAll(recordTasks).ConfigureAwait(false);
                 }));

@@ -243,7 +243,7 @@ namespace CrmAddin.TempWorks
             {
                 throw new ArgumentNullException(nameof(addinRecord));
             }
-            else if(!(addinRecord is AddressBookRecord record))
+            if(!(addinRecord is AddressBookRecord record))
             {
                 throw new NotSupportedException($"Cannot show {addinRecord.GetType().Name}");
             }
@@ -284,7 +284,7 @@ namespace CrmAddin.TempWorks
                     {
                         // The pop URL is built now, so a record type GetPopUrl does not support
                         // throws here, when the action list is built, not when the action is used.
-                        actions.Add(new AddinAction(record, nameof(ShowRecord), AddinActionKind.Invisible, GetPopUrl(record))
+                        actions.Add(new AddinAction(record, nameof(ShowRecord), AddinActionKind.Default, GetPopUrl(record))
                         {
                             DisplayText = $@"Show {type.Name}",
                             ImageSet = GetImage(type.Name)
@@ -293,7 +293,7 @@ namespace CrmAddin.TempWorks
 
                     if (type.SupportsShowRecordInEditMode)
                     {
-                        actions.Add(new AddinAction(record, "ShowRecordInEditMode", AddinActionKind.Invisible, GetPopUrl(record))
+                        actions.Add(new AddinAction(record, "ShowRecordInEditMode", AddinActionKind.Default, GetPopUrl(record))
                         {
                             DisplayText = $@"Show {type.Name} in edit mode",
                             ImageSet = GetImage(type.Name)
@@ -302,7 +302,7 @@ namespace CrmAddin.TempWorks
 
                     if (type.SupportsCreatePhoneActivity)
                     {
-                        actions.Add(new AddinAction(record, nameof(CreatePhoneActivity), AddinActionKind.CreateActivity)
+                        actions.Add(new AddinAction(record, nameof(CreatePhoneActivity), AddinActionKind.CallAction)
                         {
                             DisplayText = $@"Create phone activity",
                             ImageSet = GetImage("Call")
@@ -311,7 +311,7 @@ namespace CrmAddin.TempWorks
 
                     if (type.SupportsCreatePhoneActivityAndShow)
                     {
-                        actions.Add(new AddinAction(record, "CreatePhoneActivityAndShow", AddinActionKind.CreateActivity)
+                        actions.Add(new AddinAction(record, "CreatePhoneActivityAndShow", AddinActionKind.CallAction)
                         {
                             DisplayText = $@"Create and show phone activity",
                             ImageSet = GetImage("Call")
@@ -320,7 +320,7 @@ namespace CrmAddin.TempWorks
 
                     if (type.SupportsCreatePhoneActivityAndEdit)
                     {
-                        actions.Add(new AddinAction(record, "CreatePhoneActivityAndEdit", AddinActionKind.CreateActivity)
+                        actions.Add(new AddinAction(record, "CreatePhoneActivityAndEdit", AddinActionKind.CallAction)
                         {
                             DisplayText = $@"Create and edit phone activity",
                             ImageSet = GetImage("Call")

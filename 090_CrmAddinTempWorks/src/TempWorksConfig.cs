@@ -96,14 +96,14 @@ namespace CrmAddin.TempWorks {
 				// values.
 				Enabled = true,
 				Label = "Live Search Method",
-				ListType = OptionList.OptionListType.RadioButtons,
+				ListType = OptionList.OptionListType.SelectionBox,
 			};
 
 
 			// create entity names control 
 			_enabledEntityNames = new OptionList(TempWorksAddin.SupportedRecordTypeNames) {
 				Label = "Entities",
-				ListType = OptionList.OptionListType.CheckBoxListWithCount,
+				ListType = OptionList.OptionListType.Grid,
                 SelectedValues = _currentSettings?.EnabledRecordTypeNames ?? TempWorksAddin.SupportedRecordTypeNames
             };
 

@@ -83,7 +83,7 @@ namespace CrmAddin.TempWorks
                     page++;
                     foreach (var record in records)
                     {
-                        _operations.Add(new CursorOperation(CursorOperationType.Add, record));
+                        _operations.Add(new CursorOperation(CursorOperationType.Added, record));
                     }
                     // A short page means the last page. A full final page costs one more request,
                     // which returns no records and ends the loop here.

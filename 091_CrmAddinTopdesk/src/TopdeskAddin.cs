@@ -213,7 +213,7 @@ namespace CrmAddin.Topdesk
         {
             var httpClient = HttpClientFactory
                 .Default
-                .CreateHttpClient(handlerAdapter: (HttpClientHandler inner) => CreateLoggingHttpHandler(inner));
+                .CreateHttpClient(callback: (HttpClientHandler inner) => CreateLoggingHttpHandler(inner));
 
             httpClient.BaseAddress = new Uri(Settings.ApiBaseUrl);
             httpClient.DefaultRequestHeaders.Authorization = new AuthenticationHeaderValue(
@@ -284,7 +284,7 @@ namespace CrmAddin.Topdesk
 
                     if (rt.SupportsShowRecord)
                     {
-                        actions.Add(new AddinAction(record, action: "ShowRecord", kind: AddinActionKind.Record, url: GetPopUrl(record, false))
+                        actions.Add(new AddinAction(record, action: "ShowRecord", kind: AddinActionKind.Default, url: GetPopUrl(record, false))
                         {
                             DisplayText = $"Show {rt.Name}",
                             ImageSet = GetImage(rt.Name),
@@ -293,7 +293,7 @@ namespace CrmAddin.Topdesk
 
                     if (rt.SupportsShowRecordInEditMode)
                     {
-                        actions.Add(new AddinAction(record, action: "ShowRecordInEditMode", kind: AddinActionKind.Record, url: GetPopUrl(record, true))
+                        actions.Add(new AddinAction(record, action: "ShowRecordInEditMode", kind: AddinActionKind.Default, url: GetPopUrl(record, true))
                         {
                             DisplayText = $"Show {rt.Name} in edit mode",
                             ImageSet = GetImage(rt.Name),
@@ -302,7 +302,7 @@ namespace CrmAddin.Topdesk
 
                     if (rt.SupportsCreatePhoneActivity)
                     {
-                        actions.Add(new AddinAction(record, "CreatePhoneActivity", AddinActionKind.Activity)
+                        actions.Add(new AddinAction(record, "CreatePhoneActivity", AddinActionKind.CallAction)
                         {
                             DisplayText = "Create incident",
                             ImageSet = GetImage("Call")
@@ -311,7 +311,7 @@ namespace CrmAddin.Topdesk
 
                     if (rt.SupportsCreatePhoneActivityAndShow)
                     {
-                        actions.Add(new AddinAction(record, "CreatePhoneActivityAndShow", AddinActionKind.Activity)
+                        actions.Add(new AddinAction(record, "CreatePhoneActivityAndShow", AddinActionKind.CallAction)
                         {
                             DisplayText = "Create and show incident",
                             ImageSet = GetImage("Call")
@@ -320,7 +320,7 @@ namespace CrmAddin.Topdesk
 
                     if (rt.SupportsCreatePhoneActivityAndEdit)
                     {
-                        actions.Add(new AddinAction(record, "CreatePhoneActivityAndEdit", AddinActionKind.Activity)
+                        actions.Add(new AddinAction(record, "CreatePhoneActivityAndEdit", AddinActionKind.CallAction)
                         {
                             DisplayText = "Create and edit incident",
                             ImageSet = GetImage("Call")
@@ -333,13 +333,13 @@ namespace CrmAddin.Topdesk
                 }
                 else if (record is Api.IncidentRecordType inc)
                 {
-                    actions.Add(new AddinAction(record, action: "ShowRecord", kind: AddinActionKind.Record, url: GetPopUrl(inc, true))
+                    actions.Add(new AddinAction(record, action: "ShowRecord", kind: AddinActionKind.Default, url: GetPopUrl(inc, true))
                     {
                         DisplayText = "Show incident",
                         ImageSet = GetImage("Call")
                     });
 
-                    actions.Add(new AddinAction(record, action: "ShowRecordInEditMode", kind: AddinActionKind.Record, url: GetPopUrl(inc, true))
+                    actions.Add(new AddinAction(record, action: "ShowRecordInEditMode", kind: AddinActionKind.Default, url: GetPopUrl(inc, true))
                     {
                         DisplayText = "Create and edit incident",
                         ImageSet = GetImage("Call")
@@ -360,13 +360,13 @@ namespace CrmAddin.Topdesk
 
             return new[]
             {
-                new AddinAction(rdr, "ShowRecord", AddinActionKind.Record, rdr.Id == null ? null : GetPopUrl(rdr, false) )
+                new AddinAction(rdr, "ShowRecord", AddinActionKind.Default, rdr.Id == null ? null : GetPopUrl(rdr, false) )
                 {
                     DisplayText = "Show incident",
                     ImageSet = GetImage("Call"),
                 },
 
-                new AddinAction(rdr, "ShowRecordInEditMode", AddinActionKind.Record, rdr.Id == null ? null : GetPopUrl(rdr, true) )
+                new AddinAction(rdr, "ShowRecordInEditMode", AddinActionKind.Default, rdr.Id == null ? null : GetPopUrl(rdr, true) )
                 {
                     DisplayText = "Create and edit incident",
                     ImageSet = GetImage("Call"),

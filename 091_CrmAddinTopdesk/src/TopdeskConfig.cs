@@ -69,7 +69,7 @@ namespace CrmAddin.Topdesk
             _enabledEntityNames = new OptionList(TopdeskAddin.SupportedRecordTypeNames)
                                       {
                                           Label = "Entities",
-                                          ListType = OptionList.OptionListType.MultiSelect
+                                          ListType = OptionList.OptionListType.Grid
                                       };
             // _currentSettings is always null when this runs from the constructor, so this
             // resolves to all supported types.

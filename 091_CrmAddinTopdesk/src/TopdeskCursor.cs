@@ -41,7 +41,7 @@ namespace CrmAddin.Topdesk
             if (resetCache)
             {
                 // Tell Venus to invalidate all records
-                _operations.Add(new CursorOperation(CursorOperationType.DeleteAll));
+                _operations.Add(new CursorOperation(CursorOperationType.Reset));
 
                 // Invalidate the cache in Settings
                 _addin.Settings.LastCacheUtc = new Dictionary<string, DateTime>();
@@ -107,7 +107,7 @@ namespace CrmAddin.Topdesk
 
                     // Records created no later than the previous cache time are updates; later
                     // ones are new. With a zero since-time every dated record counts as New.
-                    CursorOperationType op = createdDateTime <= modifiedSinceUtc ? CursorOperationType.Modified : CursorOperationType.New;
+                    CursorOperationType op = createdDateTime <= modifiedSinceUtc ? CursorOperationType.Changed : CursorOperationType.Added;
                     var abr = rt.GetAddressBookRecordFromJson(item);
                     await TopdeskAddin.AwaitPhotosAsync(abr);
                     _operations.Add(new CursorOperation(op, abr));

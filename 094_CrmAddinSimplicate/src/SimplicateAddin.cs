@@ -171,7 +171,7 @@ namespace CrmAddin.Simplicate
 			// image, all in parallel.
 			if (searchParameters.WithPictures)
 				await Task.WhenAll(results.SelectMany(abr => abr
-					.GetFields(FieldWellKnownName.Image)
+					.GetFields(FieldWellKnownName.Picture)
 					.Where(f => f.Value is string urlStr && !string.IsNullOrEmpty(urlStr))
 					.Select(async f => f.Value = await Client.GetImageAsync(f.Value as string).ConfigureAwait(false))
 				));
@@ -191,7 +191,7 @@ namespace CrmAddin.Simplicate
 						results.Add(new AddinAction(record, nameof(ShowRecord), default(AddinActionKind), GetPopUrl(record)) { DisplayText = $"Show {type.Name}", ImageSet = GetImage(type.Name) });
 
 					if (type.SupportsCreatePhoneActivity)
-						results.Add(new AddinAction(record, nameof(CreatePhoneActivity), AddinActionKind.DoActivity) { DisplayText = "Create Timeline Message", ImageSet = GetImage("Addin") });
+						results.Add(new AddinAction(record, nameof(CreatePhoneActivity), AddinActionKind.CallAction) { DisplayText = "Create Timeline Message", ImageSet = GetImage("Addin") });
 
 					break;
 				}

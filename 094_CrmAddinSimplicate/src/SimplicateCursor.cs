@@ -154,7 +154,7 @@ namespace CrmAddin.Simplicate
 					}
 
 					// If the record was created, use creation type cache, otherwise update.
-					var operationType = (DateTime) json["created_at"] > _addin.Settings.LastCacheUtc ? CursorOperationType.Creation : CursorOperationType.Update;
+					var operationType = (DateTime) json["created_at"] > _addin.Settings.LastCacheUtc ? CursorOperationType.Creation : CursorOperationType.Changed;
 					_operations.Add(new CursorOperation(
 						operationType,
 						recordType.GetAbr(json)));

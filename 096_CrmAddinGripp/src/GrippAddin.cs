@@ -96,7 +96,7 @@ namespace CrmAddin.Gripp
             Client = new Api.GrippApiClient(httpClient);
 
             //see if we can connect
-            await Client.SearchAsync(RecordTypes.First().Id, 0, 1).ConfigureAwait(false);
+            await Client.SearchAsync(RecordTypes.First().Id, 0, 1, null).ConfigureAwait(false);
         }
 
         private async Task InitializeSettingsAsync(IKeyValueStorage storage)
@@ -153,34 +153,34 @@ namespace CrmAddin.Gripp
                         return actions.ToArray();
 
                     if (rt.SupportsShowRecord)
-                        actions.Add(new AddinAction(record, nameof(ShowRecord), AddinActionKind.ViewOnline, GetPopUrl(record))
+                        actions.Add(new AddinAction(record, nameof(ShowRecord), AddinActionKind.Default, GetPopUrl(record))
                         {
                             DisplayText = $"Show {rt.Name}",
                             ImageSet = GetImage(rt.Name)
                         });
 
                     if (rt.SupportsShowRecordInEditMode)
-                        actions.Add(new AddinAction(record, "ShowRecordInEditMode", AddinActionKind.ViewOnline, GetPopUrl(record, editMode: true))
+                        actions.Add(new AddinAction(record, "ShowRecordInEditMode", AddinActionKind.Default, GetPopUrl(record, editMode: true))
                         {
                             DisplayText = $"Show {rt.Name} in edit mode",
                             ImageSet = GetImage(rt.Name)
                         });
 
                     if (rt.SupportsCreatePhoneActivity)
-                        actions.Add(new AddinAction(record, nameof(CreatePhoneActivity), AddinActionKind.CreateActivity)
+                        actions.Add(new AddinAction(record, nameof(CreatePhoneActivity), AddinActionKind.CallAction)
                         {
                             DisplayText = "Create phone activity",
                             ImageSet = GetImage("Call")
                         });
 
                     if (rt.SupportsCreatePhoneActivityAndShow)
-                        actions.Add(new AddinAction(record, "CreatePhoneActivityAndShow", AddinActionKind.CreateActivity)
+                        actions.Add(new AddinAction(record, "CreatePhoneActivityAndShow", AddinActionKind.CallAction)
                         {
                             DisplayText = "Create and show phone activity",
                             ImageSet = GetImage("Call")
                         });
                     if (rt.SupportsCreatePhoneActivityAndEdit)
-                        actions.Add(new AddinAction(record, "CreatePhoneActivityAndEdit", AddinActionKind.CreateActivity)
+                        actions.Add(new AddinAction(record, "CreatePhoneActivityAndEdit", AddinActionKind.CallAction)
                         {
                             DisplayText = "Create and edit phone activity",
                             ImageSet = GetImage("Call")
@@ -191,14 +191,14 @@ namespace CrmAddin.Gripp
                     if (rdr.Type is GrippRelatedRecordType rt)
                     {
                         if (rt.SupportsShow)
-                            actions.Add(new AddinAction(record, nameof(ShowRecord), AddinActionKind.ViewOnline, GetPopUrl(record))
+                            actions.Add(new AddinAction(record, nameof(ShowRecord), AddinActionKind.Default, GetPopUrl(record))
                             {
                                 DisplayText = $"Show {rt.Name}",
                                 ImageSet = rdr.Icon
                             });
 
                         if (rt.SupportsEdit)
-                            actions.Add(new AddinAction(record, "ShowRecordInEditMode", AddinActionKind.ViewOnline, GetPopUrl(record, editMode: true))
+                            actions.Add(new AddinAction(record, "ShowRecordInEditMode", AddinActionKind.Default, GetPopUrl(record, editMode: true))
                             {
                                 DisplayText = $"Show {rt.Name} in edit mode",
                                 ImageSet = rdr.Icon

@@ -87,7 +87,7 @@ namespace CrmAddin.Gripp
         /// Matching is by company name, or by either a person name or a company name.
         /// </summary>
         protected override AddressBookRecordExtensions.NameMatchFlags NameMatchFlags { get; } =
-            AddressBookRecordExtensions.NameMatchFlags.Company | AddressBookRecordExtensions.NameMatchFlags.NameOrCompanyName;
+            AddressBookRecordExtensions.NameMatchFlags.CompanyName | AddressBookRecordExtensions.NameMatchFlags.All;
 
         internal GrippCompanyRecordType(GrippAddin addin)
             : base(addin, "company", SingularName, supportsAdd: true)

@@ -71,7 +71,7 @@ namespace CrmAddin.Gripp
 			_enabledEntityNames = new OptionList(GrippAddin.SupportedRecordTypeNames)
 			{
 				Label = "Entities",
-				ListType = OptionList.OptionListType.ListBox
+				ListType = OptionList.OptionListType.Grid
 			};
 			// Runs from the constructor, before LoadConfig, so the settings are still null here
 			// and every supported kind starts selected.

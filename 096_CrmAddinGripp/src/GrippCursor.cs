@@ -93,7 +93,7 @@ namespace CrmAddin.Gripp
 
                         var abr = recordType.GetAddressBookRecordFromJson(row);
 
-                        _operations.Add(new CursorOperation(IXRIRIX.Common.CursorOperationType.Create, abr));
+                        _operations.Add(new CursorOperation(IXRIRIX.Common.CursorOperationType.Added, abr));
                     }
 
                     if (!response.Result.MoreItemsInCollection)

@@ -24,6 +24,13 @@ namespace CrmAddin.Gripp
         protected virtual AddressBookRecordExtensions.NameMatchFlags NameMatchFlags { get; }
         protected override string IdProperty { get; }
 
+        protected GrippRecordType(GrippAddin addin, string id, string name, bool supportsAdd = false, bool supportsMultipleAddressBooks = false, bool alwaysFetchDetails = true)
+            : base(addin, id, name, supportsAdd, false, addin.AllRelatedRecordTypes)
+        {
+            IdProperty = "id";
+            AddressFieldNames = EmailFieldNames = PhoneFieldNames = NameFieldNames = OtherFieldNames = new string[0];
+        }
+
         /// <summary>
         /// Takes the number after the first colon, for example "employee:42" gives 42. Text that
         /// isn't a number throws.

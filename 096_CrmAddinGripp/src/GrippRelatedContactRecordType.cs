@@ -16,7 +16,7 @@ namespace CrmAddin.Gripp
             {"employee", null},
         };
 
-        public GrippRelatedContactRecordType(GrippAddin addin) : base(addin, "contact", "Contact", RelatedDataKind.Person)
+        public GrippRelatedContactRecordType(GrippAddin addin) : base(addin, "contact", "Contact", RelatedDataKind.Child)
         {
         }
 
@@ -27,7 +27,7 @@ namespace CrmAddin.Gripp
                 return new[]{
                     new CrmRelatedRecordFieldDescriptor(RelatedFieldWellKnownName.Id, nameof(Id), "id"),
                     new CrmRelatedRecordFieldDescriptor(RelatedFieldWellKnownName.Icon, "Icon", "Contact"),
-                    new CrmRelatedRecordFieldDescriptor(RelatedFieldWellKnownName.Name, "Name", "firstname"),
+                    new CrmRelatedRecordFieldDescriptor(RelatedFieldWellKnownName.Title, "Name", "firstname"),
                     new CrmRelatedRecordFieldDescriptor(RelatedFieldWellKnownName.Description, "Notes", "notes"),
                 };
             }
@@ -36,7 +36,7 @@ namespace CrmAddin.Gripp
 
         public override object GetFieldValue(CrmRelatedRecordFieldDescriptor descriptor, JObject json)
         {
-            if (descriptor.WellKnownName == RelatedFieldWellKnownName.Name)
+            if (descriptor.WellKnownName == RelatedFieldWellKnownName.Title)
                 return $"{((JObject)json).SelectToken("firstname")} {((JObject)json).SelectToken("lastname")}".Trim();
             return base.GetFieldValue(descriptor, json);
         }

@@ -18,7 +18,7 @@ namespace CrmAddin.Gripp
             {"employee", "employees"},
         };
 
-        public GrippRelatedContractRecordType(GrippAddin addin) : base(addin, "contract", "Contract", RelatedDataKind.Item)
+        public GrippRelatedContractRecordType(GrippAddin addin) : base(addin, "contract", "Contract", RelatedDataKind.Child)
         {
         }
 
@@ -29,8 +29,8 @@ namespace CrmAddin.Gripp
                 return new[]{
                     new CrmRelatedRecordFieldDescriptor(RelatedFieldWellKnownName.Id, nameof(Id), "id"),
                     new CrmRelatedRecordFieldDescriptor(RelatedFieldWellKnownName.Icon, "Icon", "Contract"),
-                    new CrmRelatedRecordFieldDescriptor(RelatedFieldWellKnownName.Start, "Date", "date"),
-                    new CrmRelatedRecordFieldDescriptor(RelatedFieldWellKnownName.Name, "Name", "name"),
+                    new CrmRelatedRecordFieldDescriptor(RelatedFieldWellKnownName.DateTime, "Date", "date"),
+                    new CrmRelatedRecordFieldDescriptor(RelatedFieldWellKnownName.Title, "Name", "name"),
                     new CrmRelatedRecordFieldDescriptor(RelatedFieldWellKnownName.Description, "Description", "description"),
                 };
             }
@@ -38,7 +38,7 @@ namespace CrmAddin.Gripp
 
         public override object GetFieldValue(CrmRelatedRecordFieldDescriptor descriptor, JObject json)
         {
-            if (descriptor.WellKnownName == RelatedFieldWellKnownName.Name)
+            if (descriptor.WellKnownName == RelatedFieldWellKnownName.Title)
                 return $"{json["number"]} {json["subject"]}".Trim();
             else if (descriptor.WellKnownName == RelatedFieldWellKnownName.Description)
             {

@@ -15,7 +15,7 @@ namespace CrmAddin.Gripp
             {"employee", "employees"},
         };
 
-        public GrippRelatedOfferRecordType(GrippAddin addin) : base(addin, "offer", "Offer", RelatedDataKind.Item)
+        public GrippRelatedOfferRecordType(GrippAddin addin) : base(addin, "offer", "Offer", RelatedDataKind.Child)
         {
         }
 
@@ -29,8 +29,8 @@ namespace CrmAddin.Gripp
                 return new[]{
                     new CrmRelatedRecordFieldDescriptor(RelatedFieldWellKnownName.Id, nameof(Id), "id"),
                     new CrmRelatedRecordFieldDescriptor(RelatedFieldWellKnownName.Icon, "Icon", "Quote"),
-                    new CrmRelatedRecordFieldDescriptor(RelatedFieldWellKnownName.Start, "Date", "date"),
-                    new CrmRelatedRecordFieldDescriptor(RelatedFieldWellKnownName.Name, "Name", "name"),
+                    new CrmRelatedRecordFieldDescriptor(RelatedFieldWellKnownName.DateTime, "Date", "date"),
+                    new CrmRelatedRecordFieldDescriptor(RelatedFieldWellKnownName.Title, "Name", "name"),
                     new CrmRelatedRecordFieldDescriptor(RelatedFieldWellKnownName.Description, "Description", "description"),
                 };
             }

@@ -16,7 +16,7 @@ namespace CrmAddin.Gripp
             {"employee", "employees"},
         };
 
-        public GrippRelatedProjectRecordType(GrippAddin addin) : base(addin, "project", "Project", RelatedDataKind.Item)
+        public GrippRelatedProjectRecordType(GrippAddin addin) : base(addin, "project", "Project", RelatedDataKind.Child)
         {
         }
 
@@ -27,8 +27,8 @@ namespace CrmAddin.Gripp
                 return new[]{
                     new CrmRelatedRecordFieldDescriptor(RelatedFieldWellKnownName.Id, nameof(Id), "id"),
                     new CrmRelatedRecordFieldDescriptor(RelatedFieldWellKnownName.Icon, "Icon", "Order"),
-                    new CrmRelatedRecordFieldDescriptor(RelatedFieldWellKnownName.Start, "Start", "startdate"),
-                    new CrmRelatedRecordFieldDescriptor(RelatedFieldWellKnownName.Name, "Name", "name"),
+                    new CrmRelatedRecordFieldDescriptor(RelatedFieldWellKnownName.DateTime, "Start", "startdate"),
+                    new CrmRelatedRecordFieldDescriptor(RelatedFieldWellKnownName.Title, "Name", "name"),
                     new CrmRelatedRecordFieldDescriptor(RelatedFieldWellKnownName.Description, "Description", "description"),
                 };
             }
@@ -38,7 +38,7 @@ namespace CrmAddin.Gripp
         {
             // Builds "number name" and appends the client reference in brackets, e.g. "P100
             // Website (REF-7)".
-            if (descriptor.WellKnownName == RelatedFieldWellKnownName.Name)
+            if (descriptor.WellKnownName == RelatedFieldWellKnownName.Title)
             {
                 // Trim drops the stray space when either the number or the name is missing.
                 var name = $"{json["number"]} {json["name"]}".Trim();

@@ -17,7 +17,7 @@ namespace CrmAddin.Gripp
             {"employee", "employees"},
         };
 
-        public GrippRelatedPurchaseOrderRecordType(GrippAddin addin) : base(addin, "purchaseorder", "Purchase Order", RelatedDataKind.Person)
+        public GrippRelatedPurchaseOrderRecordType(GrippAddin addin) : base(addin, "purchaseorder", "Purchase Order", RelatedDataKind.Child)
         {
         }
 
@@ -28,8 +28,8 @@ namespace CrmAddin.Gripp
                 return new[]{
                     new CrmRelatedRecordFieldDescriptor(RelatedFieldWellKnownName.Id, nameof(Id), "id"),
                     new CrmRelatedRecordFieldDescriptor(RelatedFieldWellKnownName.Icon, "Icon", "Order"),
-                    new CrmRelatedRecordFieldDescriptor(RelatedFieldWellKnownName.Start, "Date", "date"),
-                    new CrmRelatedRecordFieldDescriptor(RelatedFieldWellKnownName.Name, "Name", "name"),
+                    new CrmRelatedRecordFieldDescriptor(RelatedFieldWellKnownName.DateTime, "Date", "date"),
+                    new CrmRelatedRecordFieldDescriptor(RelatedFieldWellKnownName.Title, "Name", "name"),
                     new CrmRelatedRecordFieldDescriptor(RelatedFieldWellKnownName.Description, "Description", "description"),
                 };
             }
@@ -37,7 +37,7 @@ namespace CrmAddin.Gripp
 
         public override object GetFieldValue(CrmRelatedRecordFieldDescriptor descriptor, JObject json)
         {
-            if (descriptor.WellKnownName == RelatedFieldWellKnownName.Name)
+            if (descriptor.WellKnownName == RelatedFieldWellKnownName.Title)
                 return $"{json["number"]} {json["name"]}".Trim();
             else if (descriptor.WellKnownName == RelatedFieldWellKnownName.Description)
             {

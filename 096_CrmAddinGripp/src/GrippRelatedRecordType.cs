@@ -48,7 +48,7 @@ namespace CrmAddin.Gripp
         {
             get
             {
-                string sortField = Fields.FirstOrDefault(f => f.WellKnownName == RelatedFieldWellKnownName.Start)?.Property;
+                string sortField = Fields.FirstOrDefault(f => f.WellKnownName == RelatedFieldWellKnownName.DateTime)?.Property;
                 if (sortField == null)
                 {
                     var idField = Fields.FirstOrDefault(f => f.WellKnownName == RelatedFieldWellKnownName.Id);
@@ -90,7 +90,7 @@ namespace CrmAddin.Gripp
                     icon = descriptor.Property;
                 return GrippAddin.GetImage(icon.Replace("-", ""));
             }
-            if (descriptor.WellKnownName == RelatedFieldWellKnownName.Start)
+            if (descriptor.WellKnownName == RelatedFieldWellKnownName.DateTime)
             {
                 var value = json.SelectToken(descriptor.Property);
                 // Only object dates carry a zone; other token types go to the base lookup.
@@ -103,7 +103,7 @@ namespace CrmAddin.Gripp
                     return utcValue.UtcDateTime;
                 }
             }
-            else if (descriptor.WellKnownName == RelatedFieldWellKnownName.Name)
+            else if (descriptor.WellKnownName == RelatedFieldWellKnownName.Title)
             {
                 var value = base.GetFieldValue(descriptor, json);
                 return ((string) value).OrDefaultIfNullOrEmpty("(no name)");

@@ -17,7 +17,7 @@ namespace CrmAddin.Gripp
             {"employee", null},
         };
 
-        public GrippRelatedSalesInvoiceRecordType(GrippAddin addin) : base(addin, "invoice", "Sales Invoice", RelatedDataKind.Person)
+        public GrippRelatedSalesInvoiceRecordType(GrippAddin addin) : base(addin, "invoice", "Sales Invoice", RelatedDataKind.Child)
         {
         }
 
@@ -28,8 +28,8 @@ namespace CrmAddin.Gripp
                 return new[]{
                     new CrmRelatedRecordFieldDescriptor(RelatedFieldWellKnownName.Id, nameof(Id), "id"),
                     new CrmRelatedRecordFieldDescriptor(RelatedFieldWellKnownName.Icon, "Icon", "Invoice"),
-                    new CrmRelatedRecordFieldDescriptor(RelatedFieldWellKnownName.Start, "Date", "date"),
-                    new CrmRelatedRecordFieldDescriptor(RelatedFieldWellKnownName.Name, "Subject", "subject"),
+                    new CrmRelatedRecordFieldDescriptor(RelatedFieldWellKnownName.DateTime, "Date", "date"),
+                    new CrmRelatedRecordFieldDescriptor(RelatedFieldWellKnownName.Title, "Subject", "subject"),
                     new CrmRelatedRecordFieldDescriptor(RelatedFieldWellKnownName.Description, "Description", "description"),
                 };
             }
@@ -37,7 +37,7 @@ namespace CrmAddin.Gripp
 
         public override object GetFieldValue(CrmRelatedRecordFieldDescriptor descriptor, JObject json)
         {
-            if (descriptor.WellKnownName == RelatedFieldWellKnownName.Name)
+            if (descriptor.WellKnownName == RelatedFieldWellKnownName.Title)
                 return $"{json["number"]} {json["subject"]}".Trim();
             else if (descriptor.WellKnownName == RelatedFieldWellKnownName.Description)
             {

@@ -18,7 +18,7 @@ namespace CrmAddin.Gripp
             {"employee", null},
         };
 
-        public GrippRelatedTaskRecordType(GrippAddin addin) : base(addin, "task", "Task", RelatedDataKind.Item)
+        public GrippRelatedTaskRecordType(GrippAddin addin) : base(addin, "task", "Task", RelatedDataKind.Child)
         {
         }
 
@@ -29,8 +29,8 @@ namespace CrmAddin.Gripp
                 return new[]{
                     new CrmRelatedRecordFieldDescriptor(RelatedFieldWellKnownName.Id, nameof(Id), "id"),
                     new CrmRelatedRecordFieldDescriptor(RelatedFieldWellKnownName.Icon, "Icon", "Task"),
-                    new CrmRelatedRecordFieldDescriptor(RelatedFieldWellKnownName.Start, "Start", "startdate"),
-                    new CrmRelatedRecordFieldDescriptor(RelatedFieldWellKnownName.Name, "Content", "content"),
+                    new CrmRelatedRecordFieldDescriptor(RelatedFieldWellKnownName.DateTime, "Start", "startdate"),
+                    new CrmRelatedRecordFieldDescriptor(RelatedFieldWellKnownName.Title, "Content", "content"),
                     new CrmRelatedRecordFieldDescriptor(RelatedFieldWellKnownName.Description, "Description", "description"),
                 };
             }

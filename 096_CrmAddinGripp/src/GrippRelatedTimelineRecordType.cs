@@ -13,7 +13,7 @@ namespace CrmAddin.Gripp
 
         public override bool SupportsEdit => false;
 
-        public GrippRelatedTimelineRecordType(GrippAddin addin) : base(addin, "timelineentry", "Timeline Entry", RelatedDataKind.Item)
+        public GrippRelatedTimelineRecordType(GrippAddin addin) : base(addin, "timelineentry", "Timeline Entry", RelatedDataKind.Child)
         {
         }
 
@@ -24,8 +24,8 @@ namespace CrmAddin.Gripp
                 return new[]{
                     new CrmRelatedRecordFieldDescriptor(RelatedFieldWellKnownName.Id, nameof(Id), "id"),
                     new CrmRelatedRecordFieldDescriptor(RelatedFieldWellKnownName.Icon, "Icon", "appointmenttype.searchname"),
-                    new CrmRelatedRecordFieldDescriptor(RelatedFieldWellKnownName.Start, "Date", "date"),
-                    new CrmRelatedRecordFieldDescriptor(RelatedFieldWellKnownName.Name, "Subject", "subject"),
+                    new CrmRelatedRecordFieldDescriptor(RelatedFieldWellKnownName.DateTime, "Date", "date"),
+                    new CrmRelatedRecordFieldDescriptor(RelatedFieldWellKnownName.Title, "Subject", "subject"),
                     new CrmRelatedRecordFieldDescriptor(RelatedFieldWellKnownName.Description, "Message", "message"),
                 };
             }
@@ -35,7 +35,7 @@ namespace CrmAddin.Gripp
         {
             // The subject is used when present; an empty one is replaced by a label chosen from
             // the timeline type.
-            if (descriptor.WellKnownName == RelatedFieldWellKnownName.Name)
+            if (descriptor.WellKnownName == RelatedFieldWellKnownName.Title)
             {
                 // Read before the subject so the fallback label can use it.
                 var timelineType = (string)json.SelectToken("timelinetype.searchname");

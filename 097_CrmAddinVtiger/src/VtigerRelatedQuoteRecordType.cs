@@ -23,7 +23,7 @@ namespace CrmAddin.Vtiger
                                    new CrmRelatedRecordFieldDescriptor(RelatedFieldWellKnownName.Image, "Placeholder", "Placeholder"),
                                    new CrmRelatedRecordFieldDescriptor(RelatedFieldWellKnownName.Subject, "Subject", "subject"),
                                    new CrmRelatedRecordFieldDescriptor(RelatedFieldWellKnownName.Text, "Description", "description"),
-                                   new CrmRelatedRecordFieldDescriptor(RelatedFieldWellKnownName.Date, "Date", "createdtime")
+                                   new CrmRelatedRecordFieldDescriptor(RelatedFieldWellKnownName.DateTime, "Date", "createdtime")
                                };
 
     }

@@ -139,7 +139,7 @@ namespace CrmAddin.Weclapp
         {
             // Builds a new HttpClient from the current settings, so a changed tenant or token
             // takes effect only after the next Load.
-            var client = HttpClientFactory.Default.CreateHttpClient(defaultHandlerFactory: h => CreateLoggingHttpHandler(h));
+            var client = HttpClientFactory.Default.CreateHttpClient(callback: h => CreateLoggingHttpHandler(h));
             client.BaseAddress = new Uri($"https://{Settings.Tenant}.weclapp.com/webapp/api/v1/");
             // Basic auth with "*" as user name and the API token as password, for example "*:abc"
             // encoded as Base64.
@@ -159,7 +159,7 @@ namespace CrmAddin.Weclapp
         /// </summary>
         internal static async Task AwaitPhotosAsync(AddressBookRecord abr)
         {
-            foreach (var field in abr.Fields.Where(f => f.Descriptor.FieldType == FieldType.Picture))
+            foreach (var field in abr.Fields.Where(f => f.Descriptor.FieldType == FieldType.Image))
             {
                 if (field.Value is Task<RawImage> rawImageDownload)
                 {
@@ -232,7 +232,7 @@ namespace CrmAddin.Weclapp
                     {
                         // The URL is computed now; it is null if the id cannot be resolved to a
                         // party or user link.
-                        actions.Add(new AddinAction(record, "ShowRecord", AddinActionKind.Click, GetPopUrl(record))
+                        actions.Add(new AddinAction(record, "ShowRecord", AddinActionKind.Default, GetPopUrl(record))
                         {
                             DisplayText = $"Show {crmRecordType.Name}",
                             ImageSet = GetImage(crmRecordType.Name),
@@ -241,7 +241,7 @@ namespace CrmAddin.Weclapp
 
                     if (crmRecordType.SupportsCreatePhoneActivity)
                     {
-                        actions.Add(new AddinAction(record, "CreatePhoneActivity", AddinActionKind.ItemData, null)
+                        actions.Add(new AddinAction(record, "CreatePhoneActivity", AddinActionKind.CallAction, null)
                         {
                             DisplayText = "Create call event",
                             ImageSet = GetImage("Event"),
@@ -250,7 +250,7 @@ namespace CrmAddin.Weclapp
 
                     if (crmRecordType.SupportsCreatePhoneActivityAndShow)
                     {
-                        actions.Add(new AddinAction(record, "CreatePhoneActivityAndShow", AddinActionKind.ItemData, null)
+                        actions.Add(new AddinAction(record, "CreatePhoneActivityAndShow", AddinActionKind.CallAction, null)
                         {
                             DisplayText = "Create and show call event",
                             ImageSet = GetImage("Event"),
@@ -261,7 +261,7 @@ namespace CrmAddin.Weclapp
                 // CRM event records.
                 else if (record is CrmEventRecord)
                 {
-                    actions.Add(new AddinAction(record, "ShowRecord", AddinActionKind.Click, GetPopUrl(record))
+                    actions.Add(new AddinAction(record, "ShowRecord", AddinActionKind.Default, GetPopUrl(record))
                     {
                         DisplayText = "Show events list",
                         ImageSet = GetImage("Event")

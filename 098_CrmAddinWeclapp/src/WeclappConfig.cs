@@ -11,6 +11,9 @@ namespace CrmAddin.Weclapp
     /// </summary>
     public class WeclappConfig : CrmConfiguration
     {
+        internal const string ValuePartyContactLabelSingular = "Contact";
+        internal const string ValuePartyContactLabelPlural = "Contacts";
+
         private readonly List<BaseControl> _controls = new List<BaseControl>();
 
         private TextBox _tenant;
@@ -61,7 +64,7 @@ namespace CrmAddin.Weclapp
             _enabledEntityNames = new OptionList(WeclappAddin.SupportedRecordTypeNames)
             {
                 Label = "Entities",
-                ListType = OptionList.OptionListType.CheckMulti,
+                ListType = OptionList.OptionListType.Grid,
                 SelectedValues = _currentSettings?.EnabledRecordTypeNames ?? WeclappAddin.SupportedRecordTypeNames
             };
 

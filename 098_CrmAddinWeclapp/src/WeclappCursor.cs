@@ -41,7 +41,7 @@ namespace CrmAddin.Weclapp
             if (parameters.StartFromTheBeginning || addin.Settings.FirstCacheUtc < DateTime.UtcNow.AddDays(-7))
             {
                 Logger.Info($"Resetting cache (first cache since {addin.Settings.FirstCacheUtc:R})");
-                _operations.Add(new CursorOperation(CursorOperationType.Refresh), _canceller?.Token ?? CancellationToken.None);
+                _operations.Add(new CursorOperation(CursorOperationType.Reset), _canceller?.Token ?? CancellationToken.None);
                 addin.Settings.LastModifiedTimestamp.Clear();
                 addin.Settings.FirstCacheUtc = DateTime.UtcNow;
             }

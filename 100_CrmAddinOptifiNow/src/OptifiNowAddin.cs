@@ -165,7 +165,7 @@ namespace CrmAddin.OptifiNow
                     {
                         // The browser URL is computed now and carried with the action; it is null
                         // when the record has no id.
-                        actions.Add(new AddinAction(record, nameof(ShowRecord), AddinActionKind.Record, GetPopUrl(record))
+                        actions.Add(new AddinAction(record, nameof(ShowRecord), AddinActionKind.Default, GetPopUrl(record))
                         {
                             DisplayText = $"Show {rt.Name}",
                             ImageSet = GetImage(rt.Name),
@@ -174,7 +174,7 @@ namespace CrmAddin.OptifiNow
 
                     if (rt.SupportsCreatePhoneActivity)
                     {
-                        actions.Add(new AddinAction(record, nameof(CreatePhoneActivity), AddinActionKind.RecordNotification, null)
+                        actions.Add(new AddinAction(record, nameof(CreatePhoneActivity), AddinActionKind.CallAction, null)
                         {
                             DisplayText = "Create phone activity",
                             ImageSet = GetImage("Call"),
@@ -263,7 +263,7 @@ namespace CrmAddin.OptifiNow
                     CallEndTimeStamp = call.Start.ToLocalTime().Add(call.Duration).ToString("HH:mm:ss"),
                     CallDuration = (int)call.Duration.TotalSeconds,
                     CallResult = "",
-                    CallType = call.Direction == CallDirection.Outbound ? "Outbound" : "Inbound",
+                    CallType = call.Direction == CallDirection.Outgoing ? "Outbound" : "Inbound",
                     FkUserId = _userExtension
                 };
                 Logger.Debug("Call Sent to Api : " + body.SerializeToJson());

@@ -100,7 +100,7 @@ namespace CrmAddin.OptifiNow
             _staging = new OptionButton()
             {
                 Label = "Staging environment",
-                Type = OptionButton.OptionButtonType.Check,
+                Type = OptionButton.OptionButtonType.CheckBox,
             };
 
             // This list order is the on-screen order: account and the staging switch first, then

@@ -138,7 +138,7 @@ namespace CrmAddin.GraphContacts
       // Request images
       foreach (var abr in records)
       {
-        var idField = abr.GetFields(FieldWellKnownName.Image).FirstOrDefault();
+        var idField = abr.GetFields(FieldWellKnownName.Picture).FirstOrDefault();
         if (idField != null)
           idField.Value = searchParameters.WithPictures && idField.Value is string id ? Client.GetPhotoAsync(id) : null;
       }
@@ -164,7 +164,7 @@ namespace CrmAddin.GraphContacts
       if (record != null)
       {
         if (record is AddressBookRecord)
-          actions.Add(new AddinAction(record, "ShowRecord", AddinActionKind.Activate) { DisplayText = "Show Contact", ImageSet = GetImage("Addin") });
+          actions.Add(new AddinAction(record, "ShowRecord", AddinActionKind.Default) { DisplayText = "Show Contact", ImageSet = GetImage("Addin") });
         else if (record is RelatedDataRecord related)
         {
           // A related record's Id holds a value, a '|', and then the URL to open. An Id with no
@@ -206,7 +206,7 @@ namespace CrmAddin.GraphContacts
       json = await Client.CreateContactAsync(folder.Id, json).ConfigureAwait(false);
       // The record is rebuilt from the service's reply, so it carries the Id assigned there.
       addressBookRecord = folder.GetAddressBookRecordFromJson(json);
-      var img = addressBookRecord.GetFields(FieldWellKnownName.Image)?.FirstOrDefault();
+      var img = addressBookRecord.GetFields(FieldWellKnownName.Picture)?.FirstOrDefault();
       // The image field of the newly created record is cleared rather than left holding an id
       // string.
       if (img != null)
@@ -231,7 +231,7 @@ namespace CrmAddin.GraphContacts
     {
       try
       {
-        var image = abr.GetFields(FieldWellKnownName.Image).FirstOrDefault();
+        var image = abr.GetFields(FieldWellKnownName.Picture).FirstOrDefault();
         if (image != null)
           image.Value = image.Value is string id ?
             await Client.GetPhotoAsync(id).ConfigureAwait(false) : null;

@@ -96,7 +96,7 @@ namespace CrmAddin.GraphContacts
             _relatedCalendars = new OptionList(Enumerable.Empty<Calendar>())
             {
                 Label = "Calendars",
-                ListType = OptionList.OptionListType.Checkbox
+                ListType = OptionList.OptionListType.Grid
             };
             _relatedMailFolders = new TreeList(true) { Label = "Mail folders" };
             _relatedMailFolders.NodeExpanded += ExpandMailFolderAsync;

@@ -35,7 +35,7 @@ namespace CrmAddin.GraphContacts
             if (_parameters.StartFromTheBeginning)
             {
                 _addin.Settings.DeltaCursors.Clear();
-                _operations.Add(new CursorOperation(CursorOperationType.NoMore, null));
+                _operations.Add(new CursorOperation(CursorOperationType.Reset, null));
             }
             StartCacheTasks();
         }
@@ -94,7 +94,7 @@ namespace CrmAddin.GraphContacts
                     // Delete operations carrying only the record id.
                     if (item.ContainsKey("@removed"))
                     {
-                        _operations.Add(new CursorOperation(CursorOperationType.Delete,
+                        _operations.Add(new CursorOperation(CursorOperationType.Deleted,
                             new AddressBookRecord(recordType, recordType.GetAbrIdFromJson(item))));
                     }
                     else
@@ -103,7 +103,7 @@ namespace CrmAddin.GraphContacts
                         // The photo is fetched before queuing so a consumer never sees an Upsert
                         // without its photo attempt done.
                         await _addin.GetPhotoAsync(record).ConfigureAwait(false);
-                        _operations.Add(new CursorOperation(CursorOperationType.Upsert, record));
+                        _operations.Add(new CursorOperation(CursorOperationType.Changed, record));
                     }
                 }
                 if (!string.IsNullOrEmpty(page.NextLink))

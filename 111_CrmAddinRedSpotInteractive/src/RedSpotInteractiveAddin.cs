@@ -9,7 +9,7 @@ using CrmAddin.Common.Events;
 using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;
 using IXRIRIX.AddinHost;
-using IXRIRIX.AddinHost.Models.CallsChangedEventModel;
+using static IXRIRIX.AddinHost.Models.CallsChangedEventModel;
 using IXRIRIX.Common;
 using IXRIRIX.Common.CrmAddin;
 using IXRIRIX.Common.Extensions;
@@ -238,10 +238,10 @@ public sealed class RedSpotInteractiveAddin : CrmAddinBase
                 // into them from a known state also sends a notification with an empty state.
                 switch (mergedCall.CallState)
                 {
-                    case CallState.NonSetupInitiated:
+                    case CallState.Dialtone:
                     case CallState.Dialing:
                     case CallState.Ringing:
-                    case CallState.Proceeding:
+                    case CallState.Ringback:
                         apiCallState = "Ringing";
                         break;
 
@@ -250,14 +250,14 @@ public sealed class RedSpotInteractiveAddin : CrmAddinBase
                         break;
 
                     case CallState.Disconnected:
-                    case CallState.Completed:
+                    case CallState.Transferred:
                         apiCallState = "Disconnected";
                         break;
 
                     case CallState.Held:
                         break;
 
-                    case CallState.Parked:
+                    case CallState.Park:
                         break;
 
                     case CallState.Conferenced:
@@ -277,7 +277,7 @@ public sealed class RedSpotInteractiveAddin : CrmAddinBase
                     await CallNotifyAsync(apiCallState, mergedCall).ConfigureAwait(false);
                 }
 
-                if (mergedCall.CallState == CallState.Completed || mergedCall.CallState == CallState.Disconnected)
+                if (mergedCall.CallState == CallState.Transferred || mergedCall.CallState == CallState.Disconnected)
                 {
                     // Removing here means a later batch that still carries this call starts a new
                     // record with an empty last status.
@@ -302,10 +302,10 @@ public sealed class RedSpotInteractiveAddin : CrmAddinBase
     {
         string subject = call.Direction switch
         {
-            CallDirection.Inbound => "Incoming call",
-            CallDirection.Outbound => "Outgoing call",
+            CallDirection.Incoming => "Incoming call",
+            CallDirection.Outgoing => "Outgoing call",
             CallDirection.Internal => "Internal call",
-            CallDirection.UnifiedConference => "Meeting",
+            CallDirection.Meeting => "Meeting",
             _ => "Call"
         };
 
@@ -349,7 +349,7 @@ public sealed class RedSpotInteractiveAddin : CrmAddinBase
                 callState = apiCallState,
                 ActivitySubject = CallSubject(callData),
                 Title = CallSubject(callData),
-                direction = callData.Direction == CallDirection.Outbound ? "O" : "I",
+                direction = callData.Direction == CallDirection.Outgoing ? "O" : "I",
                 receiverPhoneNumber = callData.CalledContact.DialString,
                 callerPhoneNumber = callData.CallerContact.DialString,
                 createActivity = callData.Direction != CallDirection.Internal ? 1 : 0,

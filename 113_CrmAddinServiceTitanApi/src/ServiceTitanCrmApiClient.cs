@@ -321,7 +321,7 @@ namespace CrmAddin.ServiceTitan.Api
                     if (!(bool)et["active"])
                     {
                         deleted++;
-                        operations.Add(new CursorOperation(CursorOperationType.Delete, new AddressBookRecord(this, GetAbrIdFromJson(et))), cancel);
+                        operations.Add(new CursorOperation(CursorOperationType.Deleted, new AddressBookRecord(this, GetAbrIdFromJson(et))), cancel);
                     }
                     else
                     {

@@ -49,7 +49,7 @@ namespace CrmAddin.ServiceTitan.Api
                     }
                     if (!(bool)et["active"])
                     {
-                        ops.Add(new CursorOperation(CursorOperationType.Delete, new AddressBookRecord(this, GetAbrIdFromJson(et))), cancel);
+                        ops.Add(new CursorOperation(CursorOperationType.Deleted, new AddressBookRecord(this, GetAbrIdFromJson(et))), cancel);
                     }
                     else
                     {

@@ -147,12 +147,12 @@ namespace CrmAddin.ServiceTitan.Api
                     if (!active)
                     {
                         deleted++;
-                        operations.Add(new CursorOperation(CursorOperationType.Remove, new AddressBookRecord(this, GetAbrIdFromJson(json))), cancel);
+                        operations.Add(new CursorOperation(CursorOperationType.Deleted, new AddressBookRecord(this, GetAbrIdFromJson(json))), cancel);
                         continue;
                     }
 
                     changed++;
-                    operations.Add(new CursorOperation(CursorOperationType.Update, GetAddressBookRecordFromJson(json)), cancel);
+                    operations.Add(new CursorOperation(CursorOperationType.Changed, GetAddressBookRecordFromJson(json)), cancel);
                 }
 
                 if (!response.HasMore) break;

@@ -109,7 +109,7 @@ namespace CrmAddin.ServiceTitan.Api
                     if (!active)
                     {
                         deleted++;
-                        operations.Add(new CursorOperation(CursorOperationType.Remove, new AddressBookRecord(this, GetAbrIdFromJson(json))), cancel);
+                        operations.Add(new CursorOperation(CursorOperationType.Deleted, new AddressBookRecord(this, GetAbrIdFromJson(json))), cancel);
                         continue;
                     }
 
@@ -120,12 +120,12 @@ namespace CrmAddin.ServiceTitan.Api
                     if (created > lastCache)
                     {
                         added++;
-                        op = CursorOperationType.Add;
+                        op = CursorOperationType.Added;
                     }
                     else
                     {
                         changed++;
-                        op = CursorOperationType.Update;
+                        op = CursorOperationType.Changed;
                     }
 
                     operations.Add(new CursorOperation(op, GetAddressBookRecordFromJson(json)), cancel);

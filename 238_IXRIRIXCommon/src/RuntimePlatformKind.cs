@@ -9,6 +9,8 @@ namespace IXRIRIX.Common
 		Windows = 1,
 		Android = 2,
 		iOS = 3,
-		Mac = 4
+		Mac = 4,
+		// The Windows Store (packaged) build of the Windows app.
+		BriaWindowsStore = 5
 	}
 }

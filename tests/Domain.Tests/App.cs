@@ -29,7 +29,7 @@ namespace Domain.Tests
     {
     }
 
-    public sealed class App : IDisposable
+    public sealed class App : IDisposable, IXRIRIX.Common.Application.IApplication
     {
         public const string MockAddinId = "mock1";
         public readonly string Home = Path.Combine(Path.GetTempPath(), "Domain.Tests." + Guid.NewGuid().ToString("N"));
@@ -56,7 +56,7 @@ namespace Domain.Tests
             TypeEnumerator2.Initialize();
 
             Root = Bootstrapper.BuildRootContainer();
-            Scope = Root.BeginLifetimeScope(Bootstrapper.LifetimeScope, Bootstrapper.RegisterScoped);
+            Scope = Root.BeginLifetimeScope(Bootstrapper.LifetimeScope, b => { Bootstrapper.RegisterScoped(b); b.RegisterInstance(this).As<IXRIRIX.Common.Application.IApplication>().ExternallyOwned(); });
             Session = Scope.Resolve<UcSession>();
             Session.Login(new LoginCredentials { Username = "alice", Password = "secret" }, false).Wait();
             Until(() => Demo != null && Demo.IsReady);
@@ -130,6 +130,11 @@ namespace Domain.Tests
                 Thread.Sleep(50);
             }
         }
+
+        // The program as WinApp registers it (add-ins that take the add-in host need it); the tests neither restart nor end it.
+        void IXRIRIX.Common.Application.IApplication.SoftRestart() { }
+
+        void IXRIRIX.Common.Application.IApplication.End() { }
 
         public void Dispose()
         {

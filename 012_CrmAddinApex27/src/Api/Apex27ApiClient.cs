@@ -25,7 +25,7 @@ namespace CrmAddin.Apex27.Api
             return true;
         }
 
-        internal async Task<JArray> ListAsync(string entityEndPoint, int pageNumber, DateTime minDtsUpdated)
+        internal async Task<JArray> ListAsync(string entityEndPoint, int pageNumber = 0, DateTime minDtsUpdated = default)
         {
             var qs = HttpUtility.ParseQueryString("");
             // Page 0 and a default date are left out of the query string, so the server defaults

@@ -4,7 +4,7 @@ using System.Net.Http;
 using IXRIRIX.Common;
 using IXRIRIX.Common.Core;
 using IXRIRIX.Common.Extensions;
-using static IXRIRIX.Common.CrmAddin.AddressBookFieldKind;
+//using static IXRIRIX.Common.CrmAddin.AddressBookFieldKind;
 
 namespace CrmAddin.Aptify.Api
 {
@@ -32,5 +32,8 @@ namespace CrmAddin.Aptify.Api
         public ContactRecordType(ICrmAddin addin) : base(addin, "Contact", SingularName, true, false)
         {
         }
+
+        // The add-in pops contacts in Aptify itself; it offers no search.
+        public override System.Threading.Tasks.Task<IEnumerable<AddressBookRecord>> SearchAsync(SearchParameters searchParameters) => throw new System.NotSupportedException();
     }
 }

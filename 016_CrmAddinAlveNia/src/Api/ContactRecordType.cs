@@ -2,7 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Web;
-using CrmAddin.AlveNia.CrmRecordTypes;
+using CrmAddin.AlveNia;
 using IXRIRIX.Common;
 using IXRIRIX.Common.Core;
 using IXRIRIX.Common.CrmAddin;
@@ -134,7 +134,7 @@ namespace CrmAddin.AlveNia.Api
         var abr = GetAddressBookRecordFromJson(contact);
         
         //The API is super broad in its searching, so actually confirm the result
-        if (!abr.MatchesSearchParameters(searchParameters, searchNameMatchFlags: AddressBookRecordExtensions.NameMatchFlags.AtLeastPartialTokenMatches) ||
+        if (!abr.MatchesSearchParameters(searchParameters, match: AddressBookRecordExtensions.NameMatchFlags.Contains) ||
           results.FirstOrDefault(x => x.Id == abr.Id) != null)
           continue;
 

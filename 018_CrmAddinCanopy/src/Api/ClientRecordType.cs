@@ -5,7 +5,7 @@ using System.Threading.Tasks;
 using IXRIRIX.Common.Core;
 using IXRIRIX.Common.CrmAddin;
 using IXRIRIX.Common.Extensions;
-using static IXRIRIX.Common.Comparison;
+//using static IXRIRIX.Common.Comparison;
 using static IXRIRIX.Common.Extensions.AddressBookFieldDescriptorExtensions;
 using static IXRIRIX.Common.Extensions.EnumerableExtensions;
 

@@ -107,10 +107,10 @@ namespace CrmAddin.CargasEnergy.Api
 
                     if (cargasAddin.Settings.LookupCustomerPhones)
                     {
-                        var jArray = await cargasAddin.Client.GetCustomerPhoneNumbers(id).ConfigureAwait(false);
+                        var phones = await cargasAddin.Client.GetCustomerPhoneNumbers(id).ConfigureAwait(false);
                         // Phones come from the dedicated endpoint; TelephoneNumber is blanked so
                         // the single-number field does not duplicate them.
-                        json["PhoneNumbers"] = jArray;
+                        json["PhoneNumbers"] = phones;
                         json["TelephoneNumber"] = "";
                     }
                     return new[] { GetAddressBookRecordFromJson(json) };

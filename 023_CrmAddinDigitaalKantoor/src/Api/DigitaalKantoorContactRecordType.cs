@@ -106,7 +106,7 @@ namespace CrmAddin.DigitaalKantoor.Api
         {
             // A missing url is not counted as unknown, so such a record is offered as "Show".
             var url = (string)JObject.Parse(abr.Id)["url"];
-            return new AddinAction(abr, "ShowRecord", AddinActionKind.ShowCrmRecord, url)
+            return new AddinAction(abr, "ShowRecord", AddinActionKind.Default, url)
             {
                 DisplayText = (IsUnknown(url) ? "Add " : "Show ") + this.Name,
                 ImageSet = DigitaalKantoorAddin.GetImage(this.Name),

@@ -17,7 +17,7 @@ namespace CrmAddin.Kommo.Api
 		/// <summary>
 		/// Search hits are checked against company names.
 		/// </summary>
-		protected override AddressBookRecordExtensions.NameMatchFlags NameMatchFlag => AddressBookRecordExtensions.NameMatchFlags.CompanyNames;
+		protected override AddressBookRecordExtensions.NameMatchFlags NameMatchFlag => AddressBookRecordExtensions.NameMatchFlags.CompanyName;
 
 		/// <summary>
 		/// Website and address come from custom fields matched by field code; each JSONPath may

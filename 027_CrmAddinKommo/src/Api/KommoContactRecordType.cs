@@ -14,7 +14,7 @@ namespace CrmAddin.Kommo.Api
 		internal static string SingularName => "Contact";
 		internal static string PluralName => SingularName + "s";
 
-		protected override AddressBookRecordExtensions.NameMatchFlags NameMatchFlag => AddressBookRecordExtensions.NameMatchFlags.PersonNames;
+		protected override AddressBookRecordExtensions.NameMatchFlags NameMatchFlag => AddressBookRecordExtensions.NameMatchFlags.PersonName;
 
 		/// <summary>
 		/// Only the first linked company is read, and its id rather than its name; the cursor swaps

@@ -14,10 +14,10 @@ namespace CrmAddin.ModMed.Api
         protected override CrmRelatedRecordFieldDescriptor[] Fields { get; } = new CrmRelatedRecordFieldDescriptor[]
         {
             new CrmRelatedRecordFieldDescriptor(RelatedFieldWellKnownName.Id, "Id", "id"),
-            new CrmRelatedRecordFieldDescriptor(RelatedFieldWellKnownName.Image, "Placeholder", "Placeholder"),
+            new CrmRelatedRecordFieldDescriptor(RelatedFieldWellKnownName.Icon, "Placeholder", "Placeholder"),
             new CrmRelatedRecordFieldDescriptor(RelatedFieldWellKnownName.Title, "Appointment Type", "appointmentType.text"),
-            new CrmRelatedRecordFieldDescriptor(RelatedFieldWellKnownName.Status, "Status", "status"),
-            new CrmRelatedRecordFieldDescriptor(RelatedFieldWellKnownName.Timestamp, "Appointment Date", "start"),
+            new CrmRelatedRecordFieldDescriptor(RelatedFieldWellKnownName.Other, "Status", "status"),
+            new CrmRelatedRecordFieldDescriptor(RelatedFieldWellKnownName.DateTime, "Appointment Date", "start"),
         };
 
         public override bool SupportsShow => true;

@@ -13,7 +13,7 @@ namespace CrmAddin.ModMed.Api
         public override object GetFieldValue(CrmRelatedRecordFieldDescriptor descriptor, JObject json)
         {
             // Images come from the type name with spaces removed, not from the record JSON.
-            if (descriptor.WellKnownName == RelatedFieldWellKnownName.Image)
+            if (descriptor.WellKnownName == RelatedFieldWellKnownName.Icon)
             {
                 var identifer = Name.Replace(" ", "");
                 return ModMedAddin.GetImage(identifer);

@@ -9,7 +9,6 @@ using static IXRIRIX.Common.CrmAddin.AddressBookFieldDescriptor;
 using Newtonsoft.Json.Linq;
 using static IXRIRIX.Common.Extensions.AddressBookRecordExtensions;
 using System;
-using CrmAddin.ModMed.Service;
 using IXRIRIX.Common;
 
 namespace CrmAddin.ModMed.Api
@@ -158,7 +157,7 @@ namespace CrmAddin.ModMed.Api
             {
                 var abr = GetAddressBookRecordFromJson(record["resource"] as JObject);
                 // Only add if it matches basic criteria
-                if (abr.MatchesSearchParameters(searchParameters, NameMatchFlags.NameJunkFilter) &&
+                if (abr.MatchesSearchParameters(searchParameters, NameMatchFlags.None) &&
                     results.FirstOrDefault(x => x.Id == abr.Id) == null)
                     results.Add(abr);
             }

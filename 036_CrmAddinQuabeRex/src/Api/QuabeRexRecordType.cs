@@ -9,7 +9,6 @@ using Newtonsoft.Json.Linq;
 using IXRIRIX.Common.Extensions;
 using IXRIRIX.Common.CrmAddin;
 using IXRIRIX.Common.Logging;
-using IXRIRIX.Common.Core.ExtensionMethods;
 
 namespace CrmAddin.QuabeRex.Api
 {
@@ -24,6 +23,11 @@ namespace CrmAddin.QuabeRex.Api
         /// </summary>
         public virtual bool SupportsSearch => false;
         public virtual bool CreateSubContact => false;
+
+        // Types that only read records give their read map, types that only create records their write map: each is the other reversed.
+        protected override Dictionary<string, AddressBookFieldDescriptor> PropertyToDescriptorMap => DescriptorToPropertyMap.ToDictionary(kv => kv.Value, kv => kv.Key);
+        protected override Dictionary<AddressBookFieldDescriptor, string> DescriptorToPropertyMap => PropertyToDescriptorMap.ToDictionary(kv => kv.Value, kv => kv.Key);
+        protected override AddressBookFieldDescriptor[] RequiredDescriptors => new AddressBookFieldDescriptor[0];
 
         protected QuabeRexRecordType(ICrmAddin addin, string id, string name, bool canCreate = default,
            bool canShowInEditMode = default, RelatedDataRecordType[] relatedDataRecordTypes = null,

@@ -2,7 +2,6 @@ using System.Collections.Generic;
 
 using Newtonsoft.Json.Linq;
 
-using IXRIRIX.AddinHost.Attributes;
 using IXRIRIX.Common;
 using IXRIRIX.Common.CrmAddin;
 

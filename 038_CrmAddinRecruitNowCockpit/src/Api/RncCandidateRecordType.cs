@@ -17,6 +17,10 @@ namespace CrmAddin.RecruitNowCockpit.Api
         internal const string PluralName = "Candidates";
         internal const string ResourceId = PluralName;
 
+        internal RncCandidateRecordType(RecruitNowCockpitAddin addin)
+            : base(addin, ResourceId, SingularName)
+        {}
+
         /// <summary>
         /// A separate descriptor so the mobile number maps to its own property while still being
         /// treated as a phone number field.
@@ -35,7 +39,7 @@ namespace CrmAddin.RecruitNowCockpit.Api
                 {"lastName", AddressBookFieldDescriptor.LastName},
                 // Apparently 'politically correct' editors of the Cockpit website wanted to rename 'Location' to 'Town'.
                 { "currentWorkAddress.geoLocation.name", AddressBookFieldDescriptor.Building},
-                { "currentWorkAddress.geoLocation.town", AddressBookFieldDescriptor.Town },
+                { "currentWorkAddress.geoLocation.town", AddressBookFieldDescriptor.City },
                 {"currentWorkAddress.geoLocation.country", AddressBookFieldDescriptor.Country},
                 {"internalRemarks", AddressBookFieldDescriptor.Notes},
                 {"emailAddress", AddressBookFieldDescriptor.Email},
@@ -58,7 +62,7 @@ namespace CrmAddin.RecruitNowCockpit.Api
                 {AddressBookFieldDescriptor.LastName, "lastName"},
                 // Apparently 'politically correct' editors of the Cockpit website wanted to rename 'Location' to 'Town'.
                 { AddressBookFieldDescriptor.Building, "currentWorkAddress.geoLocation.name" },
-                {AddressBookFieldDescriptor.Town, "currentWorkAddress.geoLocation.town"},
+                {AddressBookFieldDescriptor.City, "currentWorkAddress.geoLocation.town"},
                 {AddressBookFieldDescriptor.Country, "currentWorkAddress.geoLocation.country"},
                 {AddressBookFieldDescriptor.Notes, "internalRemarks"},
                 {AddressBookFieldDescriptor.Email, "emailAddress"},
@@ -82,7 +86,7 @@ namespace CrmAddin.RecruitNowCockpit.Api
             AddressBookFieldDescriptor.CompanyName,
             AddressBookFieldDescriptor.JobTitle,
             AddressBookFieldDescriptor.Building,
-            AddressBookFieldDescriptor.Town,
+            AddressBookFieldDescriptor.City,
             AddressBookFieldDescriptor.Country
         };
 

@@ -19,6 +19,10 @@ namespace CrmAddin.RecruitNowCockpit.Api
         internal const string PluralName = "Companies";
         internal const string ResourceId = PluralName;
 
+        internal RncCompanyRecordType(RecruitNowCockpitAddin addin)
+            : base(addin, ResourceId, SingularName)
+        {}
+
         /// <summary>
         /// The read and write maps are symmetric except for Phone, whose read path includes
         /// ".number".
@@ -30,9 +34,9 @@ namespace CrmAddin.RecruitNowCockpit.Api
                 {"name", AddressBookFieldDescriptor.CompanyName},
                 {"websiteUrl", AddressBookFieldDescriptor.Website},
                 // Apparently 'politically correct' editors of the Cockpit website wanted to rename 'Location' to 'Town'.
-                { "address.geoLocation.town", AddressBookFieldDescriptor.Town },
+                { "address.geoLocation.town", AddressBookFieldDescriptor.City },
                 {"address.geoLocation.country", AddressBookFieldDescriptor.Country},
-                {"address.streetName", AddressBookFieldDescriptor.StreetName},
+                {"address.streetName", AddressBookFieldDescriptor.Street},
                 {"address.postalCode", AddressBookFieldDescriptor.PostalCode},
                 {"phoneNumber.number", AddressBookFieldDescriptor.Phone},
                 {"logo.properties.attachment", AddressBookFieldDescriptor.Picture}
@@ -44,9 +48,9 @@ namespace CrmAddin.RecruitNowCockpit.Api
                 {AddressBookFieldDescriptor.CompanyName, "name"},
                 {AddressBookFieldDescriptor.Website, "websiteUrl"},
                 // Apparently 'politically correct' editors of the Cockpit website wanted to rename 'Location' to 'Town'.
-                { AddressBookFieldDescriptor.Town, "address.geoLocation.town" },
+                { AddressBookFieldDescriptor.City, "address.geoLocation.town" },
                 {AddressBookFieldDescriptor.Country, "address.geoLocation.country"},
-                {AddressBookFieldDescriptor.StreetName, "address.streetName"},
+                {AddressBookFieldDescriptor.Street, "address.streetName"},
                 {AddressBookFieldDescriptor.PostalCode, "address.postalCode"},
                 {AddressBookFieldDescriptor.Phone, "phoneNumber"},
                 {AddressBookFieldDescriptor.Picture, "logo.properties.attachment"}
@@ -60,7 +64,7 @@ namespace CrmAddin.RecruitNowCockpit.Api
             AddressBookFieldDescriptor.CompanyName,
             AddressBookFieldDescriptor.Phone,
             AddressBookFieldDescriptor.Country,
-            AddressBookFieldDescriptor.StreetName,
+            AddressBookFieldDescriptor.Street,
             AddressBookFieldDescriptor.PostalCode,
         };
     }

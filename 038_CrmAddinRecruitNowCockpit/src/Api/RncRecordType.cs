@@ -5,7 +5,6 @@ using System.Net;
 using System.Threading.Tasks;
 
 using IXRIRIX.Common;
-using IXRIRIX.Common.Composition;
 using IXRIRIX.Common.Core;
 using IXRIRIX.Common.CrmAddin;
 using IXRIRIX.Common.Exceptions;
@@ -164,8 +163,8 @@ namespace CrmAddin.RecruitNowCockpit.Api
             // match on first and last name separately.
             return results.Where(abr => abr != null && abr.MatchesSearchParameters(searchParameters,
                 PropertyToDescriptorMap.ContainsValue(AddressBookFieldDescriptor.FirstName)
-                    ? NameMatchFlags.SeparateFirstNameAndLastName
-                    : NameMatchFlags.CombinedName));
+                    ? NameMatchFlags.PersonName
+                    : NameMatchFlags.All));
         }
 
         private async Task<AddressBookRecord> GetData(string id, bool withPicture)
@@ -207,7 +206,7 @@ namespace CrmAddin.RecruitNowCockpit.Api
 
             // Phone strings are replaced by an object holding the number in E.164 form, which the
             // server expects. Empty or non-string values are left as they are.
-            foreach (var propName in DescriptorToPropertyMap.Where(kvp => kvp.Key.FieldType == FieldType.PhoneNumber)
+            foreach (var propName in DescriptorToPropertyMap.Where(kvp => kvp.Key.FieldType == FieldType.Phone)
                 .Select(kvp => kvp.Value))
             {
                 if (!json.TryGetValue(propName, out var value) || value.Type != JTokenType.String ||

@@ -28,7 +28,7 @@ namespace CrmAddin.RecruitNowCockpit.Api
             get => new[]
             {
                 new CrmRelatedRecordFieldDescriptor(RelatedFieldWellKnownName.Id, "Id", "id"),
-                new CrmRelatedRecordFieldDescriptor(RelatedFieldWellKnownName.Name, "Name", "name"),
+                new CrmRelatedRecordFieldDescriptor(RelatedFieldWellKnownName.Title, "Name", "name"),
                 new CrmRelatedRecordFieldDescriptor(RelatedFieldWellKnownName.Icon, "Icon", Name)
             };
         }

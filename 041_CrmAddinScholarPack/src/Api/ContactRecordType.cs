@@ -84,7 +84,7 @@ namespace CrmAddin.ScholarPack.Api
         /// Passes SingularName as the plural name, so the plural shown is "Contact".
         /// </summary>
         public ContactRecordType(ICrmAddin addin)
-            : base(addin, singularName: SingularName, pluralName: SingularName, hasDetailsUrl: false)
+            : base(addin, id: SingularName, name: SingularName, canCreate: false)
         {
         }
     }

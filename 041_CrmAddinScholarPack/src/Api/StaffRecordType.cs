@@ -68,7 +68,7 @@ namespace CrmAddin.ScholarPack.Api
         };
 
         public StaffRecordType(ICrmAddin addin)
-            : base(addin, singularName: SingularName, pluralName: PluralName, hasDetailsUrl: false)
+            : base(addin, id: SingularName, name: PluralName, canCreate: false)
         {
         }
     }

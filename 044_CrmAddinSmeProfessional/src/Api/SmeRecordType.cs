@@ -34,6 +34,9 @@ namespace CrmAddin.SmeProfessional.Api
         /// </summary>
         protected override string IdFormat => EntityApiEndPoint + "/{0}";
 
+        // Records come in through the cursor only; the add-in offers no live search.
+        public override Task<IEnumerable<AddressBookRecord>> SearchAsync(SearchParameters searchParameters) => throw new NotSupportedException();
+
         /// <summary>
         /// Each definition makes one field per matching array element, with the element's "type"
         /// built into the field id, so a "mobile" phone becomes "Phone_mobile".

@@ -3,6 +3,7 @@ namespace CrmAddin.Surefire.Api
 	using System;
 	using System.Collections.Generic;
 	using IXRIRIX.Common.CrmAddin;
+	using IXRIRIX.Common.Extensions;
 
 	public class ContactEntity : CrmEntity
 	{

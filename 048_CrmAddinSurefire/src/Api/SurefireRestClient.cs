@@ -79,7 +79,7 @@ namespace CrmAddin.Surefire.Api
 			// the logged copy never carries it.
 			var requestUri = $"Search?{qsParams}";
 			qsParams.Set("key", "***");
-			DataLogger.Log(typeof(SurefireAddin).Name, DataDirection.Request, "Get " + $"Search?{qsParams}");
+			DataLogger.Log(typeof(SurefireAddin).Name, DataDirection.Sent, "Get " + $"Search?{qsParams}");
 			// The body must be a JSON array of contact objects; JArray.Load throws on any other
 			// top-level value.
 			Stream resp = await this._http.GetStreamAsync(requestUri).ConfigureAwait(false);

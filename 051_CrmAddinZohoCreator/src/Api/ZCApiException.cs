@@ -9,7 +9,7 @@ namespace CrmAddin.ZohoCreator.Api
     /// </summary>
     public class ZCApiException : UserFriendlyException
     {
-        public ZCApiException(HttpStatusCode statusCode, int errorCode, string message, Exception innerException)
+        public ZCApiException(HttpStatusCode statusCode, int errorCode, string message, Exception innerException = null)
             : base(message, innerException)
         {
             StatusCode = statusCode;

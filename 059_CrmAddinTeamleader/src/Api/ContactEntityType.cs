@@ -6,6 +6,7 @@ using System.Threading.Tasks;
 using Newtonsoft.Json.Linq;
 using IXRIRIX.Common.Core;
 using IXRIRIX.Common.CrmAddin;
+using IXRIRIX.Common.Extensions;
 
 namespace CrmAddin.Teamleader.Api
 {
@@ -104,7 +105,7 @@ namespace CrmAddin.Teamleader.Api
             var result = new ContactEntity(abr);
 
             var customFields = abr
-                .GetFields(FieldWellKnownName.CustomPhoneField)
+                .GetFields(FieldWellKnownName.Phone)
                 .Select(f => new IdValueTuple
                 {
                     Id = this.CustomPhoneFieldDescriptors.Any(cfd => cfd.Id == f.Descriptor.Id) ? f.Descriptor.Id.Substring(f.Descriptor.Id.IndexOf('-') + 1) : null,

@@ -8,7 +8,7 @@ namespace CrmAddin.HousecallPro.Api
     internal class HousecallAddressRecordType : HousecallRelatedRecordType
     {
         public HousecallAddressRecordType(HousecallProAddin addin)
-            : base(addin, "customers/:customer_id/addresses", "Address", RelatedDataKind.RelatedEntities)
+            : base(addin, "customers/:customer_id/addresses", "Address", RelatedDataKind.Child)
         {
         }
         /// <summary>
@@ -18,9 +18,9 @@ namespace CrmAddin.HousecallPro.Api
         protected override CrmRelatedRecordFieldDescriptor[] Fields { get; }
             = new[]
             {
-                new CrmRelatedRecordFieldDescriptor(RelatedFieldWellKnownName.Link, "Id", "id"),
+                new CrmRelatedRecordFieldDescriptor(RelatedFieldWellKnownName.Id, "Id", "id"),
                 new CrmRelatedRecordFieldDescriptor(RelatedFieldWellKnownName.Description, "Address","*"),
-                new CrmRelatedRecordFieldDescriptor(RelatedFieldWellKnownName.Grouping, "Type", "type"),
+                new CrmRelatedRecordFieldDescriptor(RelatedFieldWellKnownName.Other, "Type", "type"),
                 new CrmRelatedRecordFieldDescriptor(RelatedFieldWellKnownName.Icon, "Icon","placeholder")
             };
 
@@ -40,7 +40,7 @@ namespace CrmAddin.HousecallPro.Api
                 return string.Join(", ", values);
             }
 
-            if (descriptor.WellKnownName == RelatedFieldWellKnownName.Grouping)
+            if (descriptor.WellKnownName == RelatedFieldWellKnownName.Other)
             {
                 // Assumes a non-empty "type" value; a null or empty one throws on the
                 // first-character access.

@@ -55,9 +55,7 @@ namespace CrmAddin.HousecallPro.Api
 			addin: addin,
 			id: "customers",
 			name: SingularName,
-			showInAddressBook: true,
-			showInSearch: false,
-			relatedRecordTypes: new RelatedDataRecordType[] {
+			relatedDataRecordTypes: new RelatedDataRecordType[] {
 				new HousecallAddressRecordType(addin),
 				new HousecallLeadRecordType(addin),
 				new HousecallEstimateRecordType(addin),
@@ -122,7 +120,7 @@ namespace CrmAddin.HousecallPro.Api
 						EnsureTelExists(j, searchParameters.TelephoneNumber?.DialString);
 						return GetAddressBookRecordFromJson(j);
 					})
-					.Where(abr => abr.MatchesSearchParameters(searchParameters, AddressBookRecordExtensions.NameMatchFlags.FirstNameExact | AddressBookRecordExtensions.NameMatchFlags.LastNameExact)));
+					.Where(abr => abr.MatchesSearchParameters(searchParameters, AddressBookRecordExtensions.NameMatchFlags.PersonName)));
 
 				// Final condition may vary. Check API results.
 				if (res.TotalPages <= res.Page)

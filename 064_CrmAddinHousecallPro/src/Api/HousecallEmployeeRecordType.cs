@@ -49,9 +49,7 @@ namespace CrmAddin.HousecallPro.Api
 			addin: addin,
 			id: "employees",
 			name: SingularName,
-			showInAddressBook: false,
-			showInSearch: false,
-			relatedRecordTypes: null)
+			relatedDataRecordTypes: null)
 		{
 			_api = addin.Client;
 		}
@@ -78,7 +76,7 @@ namespace CrmAddin.HousecallPro.Api
 
 				results.AddRange((res.Employees ?? Array.Empty<JObject>())
 					.Select(j => GetAddressBookRecordFromJson(j))
-					.Where(abr => abr.MatchesSearchParameters(searchParameters, AddressBookRecordExtensions.NameMatchFlags.LastNameExact)));
+					.Where(abr => abr.MatchesSearchParameters(searchParameters, AddressBookRecordExtensions.NameMatchFlags.PersonName)));
 
 				// Final condition may vary. Check API results.
 				if (res.TotalPages <= res.Page || (searchById && results.Count > 0))

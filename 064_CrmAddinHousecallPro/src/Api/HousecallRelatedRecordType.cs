@@ -17,7 +17,7 @@ namespace CrmAddin.HousecallPro.Api
 		/// </summary>
 		public override object GetFieldValue(CrmRelatedRecordFieldDescriptor descriptor, JObject json)
 		{
-			if (descriptor.WellKnownName == RelatedFieldWellKnownName.Image)
+			if (descriptor.WellKnownName == RelatedFieldWellKnownName.Icon)
 			{
 				return HousecallProAddin.GetImage(Name);
 			}

@@ -109,7 +109,7 @@ namespace CrmAddin.SmartOffice.Api
 				var rec = GetAddressBookRecordFromXml( contact );
 
 				// Phone hits must also match the name parameters, by prefix.
-				if( rec.MatchesSearchParameters( searchParameters, AddressBookRecordExtensions.NameMatchFlags.StartsWith ) )
+				if( rec.MatchesSearchParameters( searchParameters, AddressBookRecordExtensions.NameMatchFlags.None ) )
 				{
 					// One contact can have several matching numbers; only the first is kept.
 					if( null == results.FirstOrDefault( x => x.Id == rec.Id ) )

@@ -28,7 +28,7 @@ namespace CrmAddin.SmartOffice.Api
 		internal static AddressBookFieldDescriptor Street2 = AddressBookFieldDescriptor.Street.CloneWithNewName("Steet 2");
 		internal static AddressBookFieldDescriptor Street3 = AddressBookFieldDescriptor.Street.CloneWithNewName("Steet 3");
 		internal static AddressBookFieldDescriptor Street4 = AddressBookFieldDescriptor.Street.CloneWithNewName("Steet 4");
-		internal static AddressBookFieldDescriptor MiddleName = ButWithName(AddressBookFieldDescriptor.FirstName, "Middle Name");
+		internal static AddressBookFieldDescriptor MiddleName = AddressBookFieldDescriptorExtensions.ButWithName(AddressBookFieldDescriptor.FirstName, "Middle Name");
 
 
 		protected abstract string[] SearchableNameFields { get; }
@@ -139,7 +139,7 @@ namespace CrmAddin.SmartOffice.Api
 		protected AddressBookFieldDescriptor[] RequiredDescriptors { get; } = { AddressBookFieldDescriptor.FirstName, AddressBookFieldDescriptor.LastName };
 		#endregion
 
-		public SmartOfficeRecordType(ICrmAddin addin, string id, string name, bool canCreate)
+		public SmartOfficeRecordType(ICrmAddin addin, string id, string name, bool canCreate = true)
 			: base(addin, id, name, canCreate)
 		{
 		}
@@ -458,7 +458,7 @@ namespace CrmAddin.SmartOffice.Api
 
 			// Every non-null phone is written with the same fixed Preferred and PhoneType values;
 			// an empty string is still written.
-			IEnumerable<AddressBookField> phones = abr.GetFields(FieldWellKnownName.PhoneMain);
+			IEnumerable<AddressBookField> phones = abr.GetFields(FieldWellKnownName.Phone);
 			XElement xPhones = new XElement("Phones", "");
 			xmlP.Add(xPhones);
 			foreach (AddressBookField f in phones)

@@ -1,4 +1,4 @@
-using CxRestClient;
+using static CrmAddin.Carerix.Api.CxRestClient;
 using System;
 using System.Collections.Generic;
 using System.Globalization;

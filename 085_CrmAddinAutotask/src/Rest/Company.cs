@@ -151,6 +151,10 @@ namespace CrmAddin.Autotask.Rest
         /// </summary>
         [JsonProperty(DefaultValueHandling = DefaultValueHandling.Ignore)]
         public DateTime CreateDate { get; set; }
+        [JsonProperty(DefaultValueHandling = DefaultValueHandling.Ignore)]
+        public DateTime? LastActivityDate { get; set; }
+        [JsonProperty(DefaultValueHandling = DefaultValueHandling.Ignore)]
+        public DateTime? LastTrackedModifiedDateTime { get; set; }
 
         public long OwnerResourceID { get; set; }
 

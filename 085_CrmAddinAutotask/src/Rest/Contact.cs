@@ -149,6 +149,8 @@ namespace CrmAddin.Autotask.Rest
         /// </summary>
         [JsonProperty(DefaultValueHandling = DefaultValueHandling.Ignore)]
         public DateTime CreateDate { get; set; }
+        [JsonProperty(DefaultValueHandling = DefaultValueHandling.Ignore)]
+        public DateTime? LastActivityDate { get; set; }
 
         /// <summary>
         /// Work phone.

@@ -6,6 +6,7 @@ using CrmAddin.Odoo.JsonRpc;
 using IXRIRIX.Common;
 using IXRIRIX.Common.Core;
 using IXRIRIX.Common.CrmAddin;
+using IXRIRIX.Common.Extensions;
 using IXRIRIX.Common.Logging;
 
 namespace CrmAddin.Odoo.Model

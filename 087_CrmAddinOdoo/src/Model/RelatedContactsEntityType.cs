@@ -9,7 +9,7 @@ namespace CrmAddin.Odoo.Model
 {
     internal class RelatedContactsEntityType : OdooRelatedEntityType<RelatedContact>
     {
-        public override RelatedDataKind Kind => RelatedDataKind.Related;
+        public override RelatedDataKind Kind => RelatedDataKind.Child;
         public override string SingularName => "Contact";
         public override string ApiResource => "res.partner";
         public override string[] AllFieldNames => new[] { "display_name", "type", "company_type", "create_date" };

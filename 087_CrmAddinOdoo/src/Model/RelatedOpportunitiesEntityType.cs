@@ -9,7 +9,7 @@ namespace CrmAddin.Odoo.Model
 {
     internal class RelatedOpportunitiesEntityType : OdooRelatedEntityType<RelatedOpportunity>
     {
-        public override RelatedDataKind Kind => RelatedDataKind.Related;
+        public override RelatedDataKind Kind => RelatedDataKind.Child;
         public override string SingularName => "Opportunity";
         public override string PluralName => "Opportunities";
         public override string ApiResource => "crm.lead";

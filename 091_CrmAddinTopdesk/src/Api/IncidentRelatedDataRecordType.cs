@@ -23,27 +23,27 @@ namespace CrmAddin.Topdesk.Api
                 new(RelatedFieldWellKnownName.Description, "Description", "briefDescription"),
                 new(RelatedFieldWellKnownName.DateTime, "Created At", "creationDate"),
                 new(RelatedFieldWellKnownName.DateTime, "Call Date", "callDate"),
-                new(RelatedFieldWellKnownName.Status, "Updated At", "modificationDate"),
+                new(RelatedFieldWellKnownName.Other, "Updated At", "modificationDate"),
                 new(RelatedFieldWellKnownName.DateTime, "Closed At", "closedDate"),
                 new(RelatedFieldWellKnownName.DateTime, "Completed At", "completedDate"),
                 new(RelatedFieldWellKnownName.DateTime, "Target Date", "targetDate"),
 
                 // dynamic fields
-                new(RelatedFieldWellKnownName.Status, "Status", "status"),
-                new(RelatedFieldWellKnownName.Status, "Processing Status", "processingStatus.name"),
-                new(RelatedFieldWellKnownName.Status, "Escalation Status", "escalationStatus"),
-                new(RelatedFieldWellKnownName.Status, "Supplier", "supplier.name"),
-                new(RelatedFieldWellKnownName.Status, "Operator Group", "operatorGroup.name"),
-                new(RelatedFieldWellKnownName.Status, "Operator", "operator.name"),
-                new(RelatedFieldWellKnownName.Status, "Category", "category.name"),
-                new(RelatedFieldWellKnownName.Status, "subcategory", "subcategory.name"),
-                new(RelatedFieldWellKnownName.Status, "callType", "callType.name"),
-                new(RelatedFieldWellKnownName.Status, "entryType", "entryType.name"),
-                new(RelatedFieldWellKnownName.Status, "object", "entryType.name"),
+                new(RelatedFieldWellKnownName.Other, "Status", "status"),
+                new(RelatedFieldWellKnownName.Other, "Processing Status", "processingStatus.name"),
+                new(RelatedFieldWellKnownName.Other, "Escalation Status", "escalationStatus"),
+                new(RelatedFieldWellKnownName.Other, "Supplier", "supplier.name"),
+                new(RelatedFieldWellKnownName.Other, "Operator Group", "operatorGroup.name"),
+                new(RelatedFieldWellKnownName.Other, "Operator", "operator.name"),
+                new(RelatedFieldWellKnownName.Other, "Category", "category.name"),
+                new(RelatedFieldWellKnownName.Other, "subcategory", "subcategory.name"),
+                new(RelatedFieldWellKnownName.Other, "callType", "callType.name"),
+                new(RelatedFieldWellKnownName.Other, "entryType", "entryType.name"),
+                new(RelatedFieldWellKnownName.Other, "object", "entryType.name"),
             };
 
         public IncidentRelatedDataRecordType(TopdeskAddin addin)
-            : base(addin, "IncidentRelated", "Incident", RelatedDataKind.RecentlyViewed)
+            : base(addin, "IncidentRelated", "Incident", RelatedDataKind.Child)
         {
         }
 

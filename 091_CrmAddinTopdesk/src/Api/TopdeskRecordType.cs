@@ -64,13 +64,17 @@ namespace CrmAddin.Topdesk.Api
         {
         }
 
+        // TOPdesk records are searched in the add-in's cache (ICursorFeature); there is no live search.
+        public override System.Threading.Tasks.Task<IEnumerable<AddressBookRecord>> SearchAsync(IXRIRIX.Common.Core.SearchParameters searchParameters) =>
+            throw new NotSupportedException();
+
         public override AddressBookRecord GetAddressBookRecordFromJson(JObject json)
         {
             var addin = Addin as TopdeskAddin;
             var abr = base.GetAddressBookRecordFromJson(json);
             foreach (var f in abr.Fields)
             {
-                if (f.Descriptor.FieldType == FieldType.AvatarUrl)
+                if (f.Descriptor.FieldType == FieldType.Image)
                 {
                     if (f.Value is string uri && !string.IsNullOrEmpty(uri))
                     {

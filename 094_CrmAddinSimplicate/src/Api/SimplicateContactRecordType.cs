@@ -9,16 +9,16 @@ namespace CrmAddin.Simplicate.Api
   internal class SimplicateContactRecordType : SimplicateRelatedRecordType
   {
     public SimplicateContactRecordType(SimplicateAddin addin)
-        : base(addin, "crm", "person", "Contact", RelatedDataKind.Detail)
+        : base(addin, "crm", "person", "Contact", RelatedDataKind.Child)
     {
     }
 
     protected override CrmRelatedRecordFieldDescriptor[] Fields => new[]
       {
         new CrmRelatedRecordFieldDescriptor(RelatedFieldWellKnownName.Id,        "Id",     "id"),
-        new CrmRelatedRecordFieldDescriptor(RelatedFieldWellKnownName.Notes,     "Note",   "note"),
-        new CrmRelatedRecordFieldDescriptor(RelatedFieldWellKnownName.Name,      "Full name",   "full_name"),
-        new CrmRelatedRecordFieldDescriptor(RelatedFieldWellKnownName.SymbolUrl, "Icon",   "Contact"),
+        new CrmRelatedRecordFieldDescriptor(RelatedFieldWellKnownName.Description,     "Note",   "note"),
+        new CrmRelatedRecordFieldDescriptor(RelatedFieldWellKnownName.Title,      "Full name",   "full_name"),
+        new CrmRelatedRecordFieldDescriptor(RelatedFieldWellKnownName.Icon, "Icon",   "Contact"),
       };
 
     internal override KeyValuePair<string, string>[] GetFilters(SimplicateId id)

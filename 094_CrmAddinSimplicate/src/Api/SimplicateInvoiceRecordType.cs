@@ -9,20 +9,20 @@ namespace CrmAddin.Simplicate.Api
   internal class SimplicateInvoiceRecordType : SimplicateRelatedRecordType
   {
     public SimplicateInvoiceRecordType(SimplicateAddin addin)
-        : base(addin, "invoices", "invoice", "Invoice", RelatedDataKind.List)
+        : base(addin, "invoices", "invoice", "Invoice", RelatedDataKind.Child)
     {
     }
 
     protected override CrmRelatedRecordFieldDescriptor[] Fields => new[]
       {
         new CrmRelatedRecordFieldDescriptor(RelatedFieldWellKnownName.Id,          "Id",  "id"),
-        new CrmRelatedRecordFieldDescriptor(RelatedFieldWellKnownName.Date,        "Date", "date"),
-        new CrmRelatedRecordFieldDescriptor(RelatedFieldWellKnownName.Notes,       "Comments", "comments"),
-        new CrmRelatedRecordFieldDescriptor(RelatedFieldWellKnownName.Name,        "Subject", "subject"),
-        new CrmRelatedRecordFieldDescriptor(RelatedFieldWellKnownName.File,        "Reference", "reference"),
-        new CrmRelatedRecordFieldDescriptor(RelatedFieldWellKnownName.File,        "Number", "invoice_number"),
-        new CrmRelatedRecordFieldDescriptor(RelatedFieldWellKnownName.File,        "Status", "status.name"),
-        new CrmRelatedRecordFieldDescriptor(RelatedFieldWellKnownName.SymbolUrl,   "Icon", "Project"),
+        new CrmRelatedRecordFieldDescriptor(RelatedFieldWellKnownName.DateTime,        "Date", "date"),
+        new CrmRelatedRecordFieldDescriptor(RelatedFieldWellKnownName.Description,       "Comments", "comments"),
+        new CrmRelatedRecordFieldDescriptor(RelatedFieldWellKnownName.Title,        "Subject", "subject"),
+        new CrmRelatedRecordFieldDescriptor(RelatedFieldWellKnownName.Other,        "Reference", "reference"),
+        new CrmRelatedRecordFieldDescriptor(RelatedFieldWellKnownName.Other,        "Number", "invoice_number"),
+        new CrmRelatedRecordFieldDescriptor(RelatedFieldWellKnownName.Other,        "Status", "status.name"),
+        new CrmRelatedRecordFieldDescriptor(RelatedFieldWellKnownName.Icon,   "Icon", "Project"),
       };
 
     internal override KeyValuePair<string, string>[] GetFilters(SimplicateId id)

@@ -9,18 +9,18 @@ namespace CrmAddin.Simplicate.Api
   internal class SimplicateProjectRecordType : SimplicateRelatedRecordType
   {
     public SimplicateProjectRecordType(SimplicateAddin addin)
-        : base(addin, "projects", "project", "Project", RelatedDataKind.List)
+        : base(addin, "projects", "project", "Project", RelatedDataKind.Child)
     {
     }
 
     protected override CrmRelatedRecordFieldDescriptor[] Fields => new[]
     {
       new CrmRelatedRecordFieldDescriptor(RelatedFieldWellKnownName.Id,          "Id",  "id"),
-      new CrmRelatedRecordFieldDescriptor(RelatedFieldWellKnownName.Date,        "End", "end_date"),
-      new CrmRelatedRecordFieldDescriptor(RelatedFieldWellKnownName.Notes,       "Note", "note"),
-      new CrmRelatedRecordFieldDescriptor(RelatedFieldWellKnownName.Name,        "Name", "name"),
-      new CrmRelatedRecordFieldDescriptor(RelatedFieldWellKnownName.File,        "Number", "project_number"),
-      new CrmRelatedRecordFieldDescriptor(RelatedFieldWellKnownName.SymbolUrl,   "Icon", "Project"),
+      new CrmRelatedRecordFieldDescriptor(RelatedFieldWellKnownName.DateTime,        "End", "end_date"),
+      new CrmRelatedRecordFieldDescriptor(RelatedFieldWellKnownName.Description,       "Note", "note"),
+      new CrmRelatedRecordFieldDescriptor(RelatedFieldWellKnownName.Title,        "Name", "name"),
+      new CrmRelatedRecordFieldDescriptor(RelatedFieldWellKnownName.Other,        "Number", "project_number"),
+      new CrmRelatedRecordFieldDescriptor(RelatedFieldWellKnownName.Icon,   "Icon", "Project"),
     };
 
     internal override KeyValuePair<string, string>[] GetFilters(SimplicateId id)

@@ -36,7 +36,7 @@ namespace CrmAddin.Simplicate.Api
     private static readonly string[] CommonFields = new[] { "simplicate_url", "id", "updated_at", "created_at" };
     internal string Module { get; }
 
-    protected SimplicateRecordType(SimplicateAddin addin, string module, string resource, string name, bool canCreate = true, RelatedDataRecordType[] relatedDataRecordTypes = null, AddressBookRecordExtensions.NameMatchFlags nameMatchFlags = AddressBookRecordExtensions.NameMatchFlags.FullName)
+    protected SimplicateRecordType(SimplicateAddin addin, string module, string resource, string name, bool canCreate = true, RelatedDataRecordType[] relatedDataRecordTypes = null, AddressBookRecordExtensions.NameMatchFlags nameMatchFlags = AddressBookRecordExtensions.NameMatchFlags.All)
         : base(addin, resource, name, canCreate, false, relatedDataRecordTypes, false)
     {
       Module = module;
@@ -47,6 +47,8 @@ namespace CrmAddin.Simplicate.Api
     /// Returns at most the matches from the pages fetched. If an Id is given, it searches by that
     /// Id alone and ignores the other parameters.
     /// </summary>
+    public override Task<IEnumerable<AddressBookRecord>> SearchAsync(SearchParameters searchParameters) => SearchAsync(searchParameters, new HashSet<string>());
+
     public async Task<IEnumerable<AddressBookRecord>> SearchAsync(SearchParameters searchParameters, HashSet<string> excludePersonIds)
     {
       var results = new List<AddressBookRecord>();
@@ -138,7 +140,7 @@ namespace CrmAddin.Simplicate.Api
       else if (searchParameters.Others?.Any(w => !string.IsNullOrWhiteSpace(w)) == true)
       {
         var word = $"*{string.Join(" ", searchParameters.Others.SelectNonEmptyAndTrim())}*";
-        return PropertyToDescriptorMap.Where(kvp => kvp.Value.WellKnownName == FieldWellKnownName.None).Select(kvp => new KeyValuePair<string, string>($"{(count++ == 0 ? "q" : "q[or]")}[{kvp.Key}]", word)).ToArray();
+        return PropertyToDescriptorMap.Where(kvp => kvp.Value.WellKnownName == FieldWellKnownName.Custom).Select(kvp => new KeyValuePair<string, string>($"{(count++ == 0 ? "q" : "q[or]")}[{kvp.Key}]", word)).ToArray();
       }
       return Array.Empty<KeyValuePair<string, string>>();
     }

@@ -34,7 +34,7 @@ namespace CrmAddin.Simplicate.Api
     public override object GetFieldValue(CrmRelatedRecordFieldDescriptor descriptor, JObject json)
     {
       // For icon fields, Property holds an image name, not a JSON path.
-      if (descriptor.WellKnownName == RelatedFieldWellKnownName.SymbolUrl)
+      if (descriptor.WellKnownName == RelatedFieldWellKnownName.Icon)
       {
         return SimplicateAddin.GetImage(descriptor.Property);
       }

@@ -9,19 +9,19 @@ namespace CrmAddin.Simplicate.Api
   internal class SimplicateSaleRecordType : SimplicateRelatedRecordType
   {
     public SimplicateSaleRecordType(SimplicateAddin addin)
-        : base(addin, "sales", "sales", "Sale", RelatedDataKind.List)
+        : base(addin, "sales", "sales", "Sale", RelatedDataKind.Child)
     {
     }
 
     protected override CrmRelatedRecordFieldDescriptor[] Fields => new[]
       {
         new CrmRelatedRecordFieldDescriptor(RelatedFieldWellKnownName.Id,          "Id",  "id"),
-        new CrmRelatedRecordFieldDescriptor(RelatedFieldWellKnownName.Date,        "Start", "start_date"),
-        new CrmRelatedRecordFieldDescriptor(RelatedFieldWellKnownName.Notes,       "Note", "note"),
-        new CrmRelatedRecordFieldDescriptor(RelatedFieldWellKnownName.Name,        "Subject", "subject"),
-        new CrmRelatedRecordFieldDescriptor(RelatedFieldWellKnownName.File,        "Progress", "progress.label"),
-        new CrmRelatedRecordFieldDescriptor(RelatedFieldWellKnownName.File,        "Status", "status.label"),
-        new CrmRelatedRecordFieldDescriptor(RelatedFieldWellKnownName.SymbolUrl,   "Icon", "Sale"),
+        new CrmRelatedRecordFieldDescriptor(RelatedFieldWellKnownName.DateTime,        "Start", "start_date"),
+        new CrmRelatedRecordFieldDescriptor(RelatedFieldWellKnownName.Description,       "Note", "note"),
+        new CrmRelatedRecordFieldDescriptor(RelatedFieldWellKnownName.Title,        "Subject", "subject"),
+        new CrmRelatedRecordFieldDescriptor(RelatedFieldWellKnownName.Other,        "Progress", "progress.label"),
+        new CrmRelatedRecordFieldDescriptor(RelatedFieldWellKnownName.Other,        "Status", "status.label"),
+        new CrmRelatedRecordFieldDescriptor(RelatedFieldWellKnownName.Icon,   "Icon", "Sale"),
       };
 
     internal override KeyValuePair<string, string>[] GetFilters(SimplicateId id)

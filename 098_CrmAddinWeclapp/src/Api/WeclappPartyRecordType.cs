@@ -1,5 +1,4 @@
 using CrmAddin.Common;
-using CrmAddin.Common.Extensions;
 using Newtonsoft.Json.Linq;
 using System;
 using System.Collections.Concurrent;
@@ -20,17 +19,17 @@ namespace CrmAddin.Weclapp.Api
 {
 	internal class WeclappPartyRecordType : CrmRecordType
 	{
-		internal static readonly string SingularName = WeclappConfiguration.ValuePartyContactLabelSingular;
-		internal static readonly string PluralName = WeclappConfiguration.ValuePartyContactLabelPlural;
-		internal static readonly AddressBookFieldDescriptor Fixed_Phone_2 = new AddressBookFieldDescriptor("Fixed Phone 2", FieldType.String, FieldWellKnownName.Phone, 2);
-		internal static readonly AddressBookFieldDescriptor Mobile_Phone = new AddressBookFieldDescriptor("MobilePhone", FieldType.String, FieldWellKnownName.Mobile, 1);
-		internal static readonly AddressBookFieldDescriptor Street_2 = new AddressBookFieldDescriptor("Street2", FieldType.String, FieldWellKnownName.Street2, 2);
-		internal static readonly AddressBookFieldDescriptor Person_Company = new AddressBookFieldDescriptor("PartyType", FieldType.String, FieldWellKnownName.PartyType, 1);
-		internal static readonly AddressBookFieldDescriptor Mobile_Phone_2 = new AddressBookFieldDescriptor("Mobile Phone 2", FieldType.String, FieldWellKnownName.Mobile, 2);
-		internal static readonly AddressBookFieldDescriptor Home_Phone = new AddressBookFieldDescriptor("Home Phone", FieldType.String, FieldWellKnownName.Phone, 3);
+		internal static readonly string SingularName = WeclappConfig.ValuePartyContactLabelSingular;
+		internal static readonly string PluralName = WeclappConfig.ValuePartyContactLabelPlural;
+		internal static readonly AddressBookFieldDescriptor Fixed_Phone_2 = new AddressBookFieldDescriptor("Fixed Phone 2", FieldType.Text, FieldWellKnownName.Phone, "Fixed Phone 2", 2);
+		internal static readonly AddressBookFieldDescriptor Mobile_Phone = new AddressBookFieldDescriptor("MobilePhone", FieldType.Text, FieldWellKnownName.Phone, "MobilePhone", 1);
+		internal static readonly AddressBookFieldDescriptor Street_2 = new AddressBookFieldDescriptor("Street2", FieldType.Text, FieldWellKnownName.Street, "Street2", 2);
+		internal static readonly AddressBookFieldDescriptor Person_Company = new AddressBookFieldDescriptor("PartyType", FieldType.Text, FieldWellKnownName.ContactType, "PartyType", 1);
+		internal static readonly AddressBookFieldDescriptor Mobile_Phone_2 = new AddressBookFieldDescriptor("Mobile Phone 2", FieldType.Text, FieldWellKnownName.Phone, "Mobile Phone 2", 2);
+		internal static readonly AddressBookFieldDescriptor Home_Phone = new AddressBookFieldDescriptor("Home Phone", FieldType.Text, FieldWellKnownName.Phone, "Home Phone", 3);
 
 		private static readonly FieldWellKnownName[] NameFwkns = new[] { FieldWellKnownName.FirstName, FieldWellKnownName.LastName };
-		private static readonly FieldWellKnownName[] AddressFwkns = new[] { FieldWellKnownName.City, FieldWellKnownName.Country, FieldWellKnownName.PostalCode, FieldWellKnownName.State, FieldWellKnownName.Street, FieldWellKnownName.Street2 };
+		private static readonly FieldWellKnownName[] AddressFwkns = new[] { FieldWellKnownName.City, FieldWellKnownName.Country, FieldWellKnownName.PostalCode, FieldWellKnownName.State, FieldWellKnownName.Street, FieldWellKnownName.Street };
 
 		internal static (string type, string entityType, string entityId) DeconstructId(string id)
 		{
@@ -288,7 +287,7 @@ namespace CrmAddin.Weclapp.Api
 				additionalFilterValue = $"{string.Join("", searchParameters.TelephoneNumber.SearchDigits.Select(c => $"%{c}"))}%";
 				// One query per phone-typed property is issued, since the filters run as separate
 				// requests rather than being combined with OR.
-				additionalFilterFields = PropertyToDescriptorMap.Where(kvp => kvp.Value.FieldType == FieldType.TelephoneNumber).Select(kvp => $"{kvp.Key}-like")
+				additionalFilterFields = PropertyToDescriptorMap.Where(kvp => kvp.Value.FieldType == FieldType.Phone).Select(kvp => $"{kvp.Key}-like")
 					.Concat(Id == "party" ? new[] { "addresses.phoneNumber-like" } : Enumerable.Empty<string>()).ToArray();
 			}
 			else if (!string.IsNullOrEmpty(searchName))
@@ -390,7 +389,7 @@ namespace CrmAddin.Weclapp.Api
 						}
 						// A record created after the last sync is reported as new; otherwise it is
 						// an update.
-						var op = new CursorOperation((long)item["createdDate"] > lastModifiedTimestamp ? CursorOperationType.Create : CursorOperationType.Update, abr);
+						var op = new CursorOperation((long)item["createdDate"] > lastModifiedTimestamp ? CursorOperationType.Added : CursorOperationType.Changed, abr);
 
 						var picture = abr.Fields.FirstOrDefault(f => f.Descriptor == AddressBookFieldDescriptor.Picture);
 						if (picture?.Value != null)

@@ -104,7 +104,7 @@ namespace CrmAddin.GraphContacts.Api
             var homePhones = new JArray();
             var emailAddresses = new JArray();
 
-            foreach (var field in abr.GetFields(FieldWellKnownName.Telephone))
+            foreach (var field in abr.GetFields(FieldWellKnownName.Phone))
             {
                 if (!(field.Value is string number)) continue;
                 // Only descriptors whose id carries a '#' suffix are routed; the part after the
@@ -217,7 +217,7 @@ namespace CrmAddin.GraphContacts.Api
                 foreach (var obj in response.Value)
                 {
                     var match = GetAddressBookRecordFromJson(obj);
-                    if (match.MatchesSearchParameters(searchParameters, AddressBookRecordExtensions.NameMatchFlags.Full))
+                    if (match.MatchesSearchParameters(searchParameters, AddressBookRecordExtensions.NameMatchFlags.All))
                     {
                         results.Add(match);
                     }

@@ -21,17 +21,17 @@ namespace CrmAddin.GraphContacts.Api
         internal const string SelectList = "bodyPreview,id,subject,start,end,showAs,importance,sensitivity,categories,webLink,attendees";
 
         protected override CrmRelatedRecordFieldDescriptor[] Fields { get; } = {
-            new CrmRelatedRecordFieldDescriptor(RelatedFieldWellKnownName.CommunicationPreview, "Preview", "bodyPreview"),
-            new CrmRelatedRecordFieldDescriptor(RelatedFieldWellKnownName.Identifier, "Id", "id"),
+            new CrmRelatedRecordFieldDescriptor(RelatedFieldWellKnownName.Description, "Preview", "bodyPreview"),
+            new CrmRelatedRecordFieldDescriptor(RelatedFieldWellKnownName.Id, "Id", "id"),
             new CrmRelatedRecordFieldDescriptor(RelatedFieldWellKnownName.Icon, "Icon", "placeholder"),
-            new CrmRelatedRecordFieldDescriptor(RelatedFieldWellKnownName.CommunicationSubject, "Subject", "subject"),
-            new CrmRelatedRecordFieldDescriptor(RelatedFieldWellKnownName.CommunicationDate, "Start", "start"),
-            new CrmRelatedRecordFieldDescriptor(RelatedFieldWellKnownName.ActivityCategory, "End", "end"),
-            new CrmRelatedRecordFieldDescriptor(RelatedFieldWellKnownName.ActivityCategory, "Status", "showAs"),
-            new CrmRelatedRecordFieldDescriptor(RelatedFieldWellKnownName.ActivityCategory, "Importance", "importance"),
-            new CrmRelatedRecordFieldDescriptor(RelatedFieldWellKnownName.ActivityCategory, "Sensitivity", "sensitivity"),
-            new CrmRelatedRecordFieldDescriptor(RelatedFieldWellKnownName.ActivityCategory, "Categories", "categories"),
-            new CrmRelatedRecordFieldDescriptor(RelatedFieldWellKnownName.ActivityCategory, "Link", "webLink"),
+            new CrmRelatedRecordFieldDescriptor(RelatedFieldWellKnownName.Title, "Subject", "subject"),
+            new CrmRelatedRecordFieldDescriptor(RelatedFieldWellKnownName.DateTime, "Start", "start"),
+            new CrmRelatedRecordFieldDescriptor(RelatedFieldWellKnownName.Other, "End", "end"),
+            new CrmRelatedRecordFieldDescriptor(RelatedFieldWellKnownName.Other, "Status", "showAs"),
+            new CrmRelatedRecordFieldDescriptor(RelatedFieldWellKnownName.Other, "Importance", "importance"),
+            new CrmRelatedRecordFieldDescriptor(RelatedFieldWellKnownName.Other, "Sensitivity", "sensitivity"),
+            new CrmRelatedRecordFieldDescriptor(RelatedFieldWellKnownName.Other, "Categories", "categories"),
+            new CrmRelatedRecordFieldDescriptor(RelatedFieldWellKnownName.Other, "Link", "webLink"),
         };
 
         public GraphEventRelatedRecordType(GraphContactsAddin addin, string id, string name) : base(addin, id, name) { }
@@ -42,13 +42,13 @@ namespace CrmAddin.GraphContacts.Api
             {
                 return GraphContactsAddin.GetImage("Event");
             }
-            else if (descriptor.WellKnownName == RelatedFieldWellKnownName.Identifier)
+            else if (descriptor.WellKnownName == RelatedFieldWellKnownName.Id)
             {
                 // The id and web link are joined with a bar so a single identifier string carries
                 // both; a consumer splitting on the first bar gets the id back.
                 return $"{json["id"]}|{json["webLink"]}";
             }
-            else if (descriptor.WellKnownName == RelatedFieldWellKnownName.CommunicationDate)
+            else if (descriptor.WellKnownName == RelatedFieldWellKnownName.DateTime)
             {
                 // start.dateTime is a wall-clock time in start.timeZone, not UTC, so it is
                 // converted below before being returned.

@@ -8,7 +8,6 @@ using Newtonsoft.Json.Linq;
 using IXRIRIX.Common.CrmAddin;
 using IXRIRIX.Common.Core;
 
-using ucSR = CrmAddin.GraphContacts.Properties.Resources;
 
 namespace CrmAddin.GraphContacts.Api
 {
@@ -17,17 +16,17 @@ namespace CrmAddin.GraphContacts.Api
         internal const string SelectList = "bodyPreview,id,subject,receivedDateTime,flag,from,toRecipients,importance,isRead,webLink";
 
         protected override CrmRelatedRecordFieldDescriptor[] Fields { get; } = {
-            new CrmRelatedRecordFieldDescriptor(RelatedFieldWellKnownName.CommunicationPreview, "Preview", "bodyPreview"),
-            new CrmRelatedRecordFieldDescriptor(RelatedFieldWellKnownName.Identifier, "Id", "id"),
+            new CrmRelatedRecordFieldDescriptor(RelatedFieldWellKnownName.Description, "Preview", "bodyPreview"),
+            new CrmRelatedRecordFieldDescriptor(RelatedFieldWellKnownName.Id, "Id", "id"),
             new CrmRelatedRecordFieldDescriptor(RelatedFieldWellKnownName.Icon, "Icon", "placeholder"),
-            new CrmRelatedRecordFieldDescriptor(RelatedFieldWellKnownName.CommunicationSubject, "Subject", "subject"),
-            new CrmRelatedRecordFieldDescriptor(RelatedFieldWellKnownName.CommunicationDate, "Received", "receivedDateTime"),
-            new CrmRelatedRecordFieldDescriptor(RelatedFieldWellKnownName.ActivityCategory, "Flag", "flag"),
-            new CrmRelatedRecordFieldDescriptor(RelatedFieldWellKnownName.ActivityCategory, "From", "from"),
-            new CrmRelatedRecordFieldDescriptor(RelatedFieldWellKnownName.ActivityCategory, "To", "toRecipients"),
-            new CrmRelatedRecordFieldDescriptor(RelatedFieldWellKnownName.ActivityCategory, "Importance", "importance"),
-            new CrmRelatedRecordFieldDescriptor(RelatedFieldWellKnownName.ActivityCategory, "Read", "isRead"),
-            new CrmRelatedRecordFieldDescriptor(RelatedFieldWellKnownName.ActivityCategory, "Link", "webLink"),
+            new CrmRelatedRecordFieldDescriptor(RelatedFieldWellKnownName.Title, "Subject", "subject"),
+            new CrmRelatedRecordFieldDescriptor(RelatedFieldWellKnownName.DateTime, "Received", "receivedDateTime"),
+            new CrmRelatedRecordFieldDescriptor(RelatedFieldWellKnownName.Other, "Flag", "flag"),
+            new CrmRelatedRecordFieldDescriptor(RelatedFieldWellKnownName.Other, "From", "from"),
+            new CrmRelatedRecordFieldDescriptor(RelatedFieldWellKnownName.Other, "To", "toRecipients"),
+            new CrmRelatedRecordFieldDescriptor(RelatedFieldWellKnownName.Other, "Importance", "importance"),
+            new CrmRelatedRecordFieldDescriptor(RelatedFieldWellKnownName.Other, "Read", "isRead"),
+            new CrmRelatedRecordFieldDescriptor(RelatedFieldWellKnownName.Other, "Link", "webLink"),
         };
 
         public GraphMessageRelatedRecordType(GraphContactsAddin addin, string id, string name) : base(addin, id, name) { }
@@ -38,7 +37,7 @@ namespace CrmAddin.GraphContacts.Api
             {
                 return GraphContactsAddin.GetImage("Message");
             }
-            else if (descriptor.WellKnownName == RelatedFieldWellKnownName.Identifier)
+            else if (descriptor.WellKnownName == RelatedFieldWellKnownName.Id)
             {
                 return $"{json["id"]}|{json["webLink"]}";
             }

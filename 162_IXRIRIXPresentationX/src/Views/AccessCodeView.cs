@@ -24,7 +24,7 @@ namespace IXRIRIX.Presentation.X.Views
     /// and a layout height has been reported.
     /// </summary>
     [ViewBehaviour(ViewCreationMethod.SingleOfAType, ShowOnNavigate = false)]
-    public class AccessCodeView : BaseTranslatableView, IDiscoveryFragment2
+    public class AccessCodeView : BaseTranslatableView, IDiscoveryFragment2, ICommonActionsFragment
     {
         private readonly IViewPresenter _presenter;
         private bool _isEnvMode;

@@ -24,7 +24,7 @@ using static IXRIRIX.Common.Presentation.ViewPresenter;
 namespace IXRIRIX.Presentation.X.Views
 {
 	[ViewBehaviour(ViewCreationMethod.SingleOfAType, ShowOnNavigate = false)]
-	public partial class LoginView : BaseTranslatableView, ILoginFragment
+	public partial class LoginView : BaseTranslatableView, ILoginFragment, ICommonActionsFragment
 	{
 		private EnumViewModel[] _modes;
 

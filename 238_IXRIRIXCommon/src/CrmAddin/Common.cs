@@ -42,6 +42,8 @@ namespace IXRIRIX.Common.CrmAddin {
         Phone,
         Email,
         Image,
+        List,
+        Password,
     }
 
     /// <summary>
@@ -102,7 +104,8 @@ namespace IXRIRIX.Common.CrmAddin {
         Available,
         Away,
         Tentative,
-        WorkingElsewhere
+        WorkingElsewhere,
+        Unknown
     }
 
     /// <summary>

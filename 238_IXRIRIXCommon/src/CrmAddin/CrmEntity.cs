@@ -11,7 +11,7 @@ namespace IXRIRIX.Common.CrmAddin {
     public abstract class CrmEntity
     {
         private string _id;
-        public abstract IEnumerable<AddressBookField> GetABFields();
+        public virtual IEnumerable<AddressBookField> GetABFields() => Enumerable.Empty<AddressBookField>();
         public string GetId() {
             return this._id;
         }

@@ -15,7 +15,7 @@ namespace IXRIRIX.Common.CrmAddin
         /// </summary>
         public AddressBookRecord AddressBookRecord { get;}
 
-        public CursorOperation(CursorOperationType type, AddressBookRecord addressBookRecord) {
+        public CursorOperation(CursorOperationType type, AddressBookRecord addressBookRecord = null) {
             this.OperationType = type;
             this.AddressBookRecord = addressBookRecord;
         }

@@ -72,6 +72,9 @@ namespace IXRIRIX.Common.Extensions
         public static T GetValue<T>(this AddressBookRecord record, FieldWellKnownName wellKnownName) =>
             Convert<T>(record.GetFields(wellKnownName).FirstOrDefault(f => f.Value != null)?.Value);
 
+        public static IEnumerable<T> GetValues<T>(this AddressBookRecord record, params FieldWellKnownName[] wellKnownNames) =>
+            record.GetFields(wellKnownNames).Where(f => f.Value != null).Select(f => Convert<T>(f.Value));
+
         public static IEnumerable<AddressBookField> GetFields(this AddressBookRecord record, params FieldWellKnownName[] wellKnownNames) =>
             record.Fields.Where(f => wellKnownNames.Contains(f.Descriptor.WellKnownName));
 

@@ -117,5 +117,12 @@ namespace IXRIRIX.Common.Extensions
             sourceMinusOther = new HashSet<T>(source.ToEnumerableWithNullCheck().Where(i => other == null || !other.Contains(i)));
             otherMinusSource = new HashSet<T>(other.ToEnumerableWithNullCheck().Where(i => source == null || !source.Contains(i)));
         }
+
+        public static bool ContainsAll(this IEnumerable<string> source, IEnumerable<string> values, StringComparison comparison) =>
+            values.All(v => source.Any(s => string.Equals(s, v, comparison)));
+
+        // The items in consecutive pages of at most pageSize items.
+        public static IEnumerable<T[]> Pages<T>(this IEnumerable<T> source, int pageSize) =>
+            source.Select((item, index) => new { item, index }).GroupBy(x => x.index / pageSize, x => x.item).Select(g => g.ToArray());
     }
 }

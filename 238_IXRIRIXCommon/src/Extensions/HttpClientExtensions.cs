@@ -25,7 +25,20 @@ namespace IXRIRIX.Common.Extensions
         public static Task<T> SendJsonForResultAs<T>(this HttpClient client, HttpMethod method, string uri, object body, IEnumerable<KeyValuePair<string, string>> headers = null, JsonSerializerSettings settings = null) =>
             client.SendContentForResultAs<T>(method, uri, new StringContent(JsonConvert.SerializeObject(body, settings), Encoding.UTF8, "application/json"), headers, settings);
 
+        public static Task<string> PostJsonForResultAsString(this HttpClient client, string uri, object body, IEnumerable<KeyValuePair<string, string>> headers = null) =>
+            client.PostContentForResultAsString(uri, new StringContent(JsonConvert.SerializeObject(body), Encoding.UTF8, "application/json"), headers);
+
+        public static Task<string> PostContentForResultAsString(this HttpClient client, string uri, HttpContent content, IEnumerable<KeyValuePair<string, string>> headers = null) =>
+            client.SendContentForResultAsString(HttpMethod.Post, uri, content, headers);
+
         public static async Task<T> SendContentForResultAs<T>(this HttpClient client, HttpMethod method, string uri, HttpContent content, IEnumerable<KeyValuePair<string, string>> headers = null, JsonSerializerSettings settings = null)
+        {
+            var text = await client.SendContentForResultAsString(method, uri, content, headers).ConfigureAwait(false);
+            return string.IsNullOrEmpty(text) ? default : JsonConvert.DeserializeObject<T>(text, settings);
+        }
+
+        // The answer's body as text.
+        public static async Task<string> SendContentForResultAsString(this HttpClient client, HttpMethod method, string uri, HttpContent content, IEnumerable<KeyValuePair<string, string>> headers = null)
         {
             using (var request = new HttpRequestMessage(method, uri) { Content = content })
             {
@@ -37,7 +50,7 @@ namespace IXRIRIX.Common.Extensions
                     var text = response.Content == null ? null : await response.Content.ReadAsStringAsync().ConfigureAwait(false);
                     if (!response.IsSuccessStatusCode)
                         throw new HttpResponseException(response.StatusCode, text);
-                    return string.IsNullOrEmpty(text) ? default : JsonConvert.DeserializeObject<T>(text, settings);
+                    return text;
                 }
             }
         }

@@ -95,5 +95,12 @@ namespace IXRIRIX.Common.Extensions
                 throw new HttpResponseException(response.Headers, response.StatusCode, content);
             }
         }
+
+        // Throws HttpResponseException with the error body when the response is not a success.
+        public static async Task EnsureSuccessStatusCodeAsync(this HttpResponseMessage response)
+        {
+            if (!response.IsSuccessStatusCode)
+                await response.ReadAsStringOrThrow().ConfigureAwait(false);
+        }
     }
 }

@@ -1225,6 +1225,7 @@ namespace IXRIRIX.Common.Extensions
         }
 
         public static bool IsNullOrEmpty(this string str) => string.IsNullOrEmpty(str);
+        public static bool IsNullOrWhiteSpace(this string str) => string.IsNullOrWhiteSpace(str);
 
         public static bool GuidTryParse(string s, out Guid result)
         {

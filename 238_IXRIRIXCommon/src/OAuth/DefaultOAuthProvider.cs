@@ -76,6 +76,9 @@ namespace IXRIRIX.Common.OAuth
             }
         }
 
+        public Task<OAuthResult> RequestAccessToken(IDictionary<string, string> parameters, OAuthParams p) =>
+            RequestAccessToken(parameters, p.TokenUri, false, p.AlternativeClientAuth, p.CustomExchangeHeaders);
+
         public async Task<OAuthResult> RequestRefreshToken(OAuthParams p, string refreshToken)
         {
             var result = await RequestAccessToken(p.CreateRefreshTokenParameters(refreshToken), p.TokenUri, headers: p.CustomExchangeHeaders).ConfigureAwait(false);

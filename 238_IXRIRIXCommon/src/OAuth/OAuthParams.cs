@@ -25,6 +25,8 @@ namespace IXRIRIX.Common.OAuth
         public string PkceVerifier { get; set; }
         // After sign-in, exchange the code for tokens at TokenUri.
         public bool ExchangeCodeForToken { get; set; }
+        // Client id and secret also go in a Basic Authorization header of the token request.
+        public bool AlternativeClientAuth { get; set; }
         // Extra query parameters of the authorize request.
         public Dictionary<string, string> CustomParams { get; set; }
         public Func<string, Dictionary<string, string>> CustomExchangeTokenParameters { get; set; }

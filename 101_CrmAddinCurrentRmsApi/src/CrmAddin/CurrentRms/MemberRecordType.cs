@@ -34,7 +34,7 @@ namespace CrmAddin.CurrentRms
             if (customFieldName != null) key += '`' + customFieldName;
             // The id appends "-" plus the Phone id, which is where MemberFromAbr stops when
             // cutting the layout name back out.
-            return _descriptors.GetOrAdd(key, () => new AddressBookFieldDescriptor($"{key}-{AddressBookFieldDescriptor.Phone.Id}", FieldType.String, FieldWellKnownName.Phone, typeDisplayName, AddressBookFieldDescriptor.Phone.Ordinal));
+            return _descriptors.GetOrAdd(key, () => new AddressBookFieldDescriptor($"{key}-{AddressBookFieldDescriptor.Phone.Id}", FieldType.Text, FieldWellKnownName.Phone, typeDisplayName, AddressBookFieldDescriptor.Phone.Ordinal));
         }
 
         /// <summary>

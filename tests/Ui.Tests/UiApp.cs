@@ -1,0 +1,166 @@
+using System;
+using System.Collections.Concurrent;
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using System.Threading;
+using System.Threading.Tasks;
+using Autofac;
+using Domain.Tests;
+using IXRIRIX.Common;
+using IXRIRIX.Common.Branding;
+using IXRIRIX.Common.Core;
+using IXRIRIX.Common.Localization;
+using IXRIRIX.Common.Platform;
+using IXRIRIX.Common.Preferences;
+using IXRIRIX.Common.Presentation;
+using IXRIRIX.Domain;
+using IXRIRIX.Localization;
+using IXRIRIX.Presentation.Services;
+using IXRIRIX.Presentation.X.Views;
+using IXRIRIX.Presentation.X.Windows;
+using IXRIRIX.Presentation.X.Windows.Views;
+using MyWebWindow;
+
+using MyWebWindow.WinformsCef;
+using TalraDex;
+using TalraDex.Shared;
+using Xunit;
+
+namespace Ui.Tests
+{
+    [CollectionDefinition("Ui")]
+    public class UiCollection : ICollectionFixture<UiApp>
+    {
+    }
+
+    // The program as Program.MainWithOpts and WinApp.RunForever join it: views on the browser-engine stand-in, the view
+    // service, WinApp's own message loop (which opens the start view); the branding and login of Domain.Tests' App.
+    public sealed class UiApp : IDisposable
+    {
+        public readonly string Home = Path.Combine(Path.GetTempPath(), "Ui.Tests." + Guid.NewGuid().ToString("N"));
+        public readonly Desktop Desktop;
+        public readonly Engine Engine = new Engine();
+        public IContainer Root;
+        public ILifetimeScope Scope;
+        public readonly UcSession Session;
+
+        // The discovery stand-in's address and login choices the login view lists.
+        public static readonly Dictionary<string, object> BrandingValues = new Dictionary<string, object>(App.BrandingValues)
+        {
+            ["DiscoveryUrlString"] = "https://discovery.ixririx.com/discovery",
+            ["LoginConnectionMethodStringArray"] = "Client",
+            ["LoginDirectoryModeStringArray"] = "AutoDetect",
+        };
+
+        public UiApp()
+        {
+            Directory.CreateDirectory(Home);
+            UcEnvironment.SystemAppDataPath = Home;
+            UcEnvironment.WithDemoDevice = true;
+            UcEnvironment.IsMemoryCache = true;
+            UcEnvironment.IsX = true;
+            Platform.Initialize(Desktop = new Desktop());
+            Platform.Current.InitializeEncryptionKey(null);
+            Preferences.Initialize(new JsonFilePreferences(Path.Combine(Home, "settings.json")));
+            // As Program.LoadBranding: the program's resource brandings, after the test's values.
+            var bin = AppDomain.CurrentDomain.BaseDirectory;
+            BrandingValueConverter.Current = IXRIRIX.Presentation.X.Misc.XBrandingConverter.Default;
+            Branding.Load(new BrandingHub(new IBranding[] { new DictionaryBranding(BrandingValues) }
+                .Concat(new[] { "X.", "Windows.", "" }.Select(s => new OptimizedResourceBranding(Path.Combine(bin, $"UC.Static.{s}Resources.resources"))))));
+            AreaProvider.Initialize(new SqliteAreaProvider(Path.Combine(bin, "Areas.db")));
+            Translator.Initialize(new SqliteTranslatorProvider(Path.Combine(bin, "Languages.db")));
+            TypeEnumerator2.Initialize();
+            MyWebWindow.Native.Platform.Initialize(Engine);
+            IXRIRIX.Common.X.Resources.AddToPipeline(ResourceLocator.Pipeline);
+            IXRIRIX.Presentation.X.Resources.AddToPipeline(ResourceLocator.Pipeline);
+
+            var ready = new ManualResetEventSlim();
+            var ui = new Thread(() =>
+            {
+                System.Windows.Forms.WindowsFormsSynchronizationContext.AutoInstall = false;
+                SynchronizationContext.SetSynchronizationContext(new System.Windows.Forms.WindowsFormsSynchronizationContext());
+                UiContext.Initialize();
+                System.Windows.Forms.Application.ThreadException += (s, e) => IXRIRIX.Common.Logging.Logger.Exception(e.Exception);
+                Root = Bootstrapper.BuildRootContainer();
+                Scope = Root.BeginLifetimeScope(Bootstrapper.LifetimeScope, builder =>
+                {
+                    Bootstrapper.RegisterScoped(builder);
+                    builder.RegisterType<WindowsTrayView>().AsSelf().Named<IView>("ViewRole.Main").ExternallyOwned();
+                    builder.RegisterType<WindowsNotificationView>().AsSelf().Named<IView>("ViewRole.Notification").ExternallyOwned();
+                    builder.RegisterType<WindowsPresenceView>().AsSelf().Named<IView>("ViewRole.Presence").ExternallyOwned();
+                    builder.RegisterType<WindowsXViewService>().As<IViewService>().SingleInstance();
+                    builder.RegisterType<WinApp>().AsSelf().AsImplementedInterfaces().SingleInstance();
+                });
+                ready.Set();
+                Scope.Resolve<WinApp>().Run();
+            }) { IsBackground = true };
+            ui.SetApartmentState(ApartmentState.STA);
+            ui.Start();
+            ready.Wait();
+
+            Session = Scope.Resolve<UcSession>();
+            Session.Login(new LoginCredentials { Username = "alice", Password = "secret" }, false).Wait();
+            App.Until(() => Session.DeviceHub.AllDevices.Any(d => d.IsReady));
+        }
+
+        // Opens a screen as the program does (the view service, by role and state) and waits for its page.
+        public T Open<T>(string role, StateObject state = null) where T : BaseView
+        {
+            UiContext.Execute(() => Scope.Resolve<IViewService>().NavigateTo(new NavigateOptions(role, null) { State = state }));
+            return Loaded<T>();
+        }
+
+        // The newest view of type T, once its page has loaded.
+        public T Loaded<T>() where T : BaseView
+        {
+            T view = null;
+            App.Until(() =>
+            {
+                lock (Engine.Views)
+                    view = Engine.Views.OfType<T>().LastOrDefault(v => !((System.Windows.Forms.Form)v.NativeWebWindow).IsDisposed);
+                if (view != null && !view.IsLoaded && typeof(T).Name == "LoginView") try { UiContext.Execute(() => typeof(WebWindow).GetMethod("OnJavaScriptEvent", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).Invoke(view, new object[] { new JavaScriptEventEventArgs(Newtonsoft.Json.JsonConvert.DeserializeObject<EventData>("{\"type\":\"load\"}")) })); } catch (Exception e) { System.Console.Error.WriteLine("DBGE " + e); }
+                return view != null && view.IsLoaded;
+            });
+            return view;
+        }
+
+        // Runs a script in the view's page (jsdom) and returns its result as text.
+        public static string Js(BaseView view, string script) => ((CefBrowserControl)view.NativeWebWindow.Browser).EvaluateJavaScript(script);
+
+        public static string Text(BaseView view) => Js(view, "document.body.textContent");
+
+        public void Dispose()
+        {
+            UiContext.Execute(() => Scope.Resolve<WinApp>().End());
+            Scope.Dispose();
+            Root.Dispose();
+            Directory.Delete(Home, true);
+        }
+    }
+
+    // The Windows platform with the desktop's browser and message boxes stood in for: what they are asked is kept.
+    public class Desktop : App.BrowserStandIn, IXRIRIX.Common.Platform.IPlatform
+    {
+        public readonly ConcurrentQueue<string> Errors = new ConcurrentQueue<string>();
+
+        Task IXRIRIX.Common.Platform.IPlatform.ShowError(string title, string message)
+        {
+            Errors.Enqueue(message);
+            return Task.CompletedTask;
+        }
+    }
+
+    // The program's views platform (215) that keeps each web window it makes a window for.
+    public class Engine : XWindowsPlatform
+    {
+        public readonly List<WebWindow> Views = new List<WebWindow>();
+
+        public override MyWebWindow.Native.INativeWebWindow CreateWindow(object state, MyWebWindow.Native.NativeWindowConfiguration cfg)
+        {
+            lock (Views)
+                Views.Add((WebWindow)state);
+            return base.CreateWindow(state, cfg);
+        }
+    }
+}
