@@ -35,9 +35,9 @@ namespace Device.Goto
 
         public override CallAction Actions
             => base.Actions &
-               ~(CallAction.Hold | CallAction.InviteCurrentAddress | CallAction.Bridge | CallAction.Unbridge |
-                 CallAction.StartRecord | CallAction.StopRecord | CallAction.ReturnCall | CallAction.GroupPickup |
-                 CallAction.DirectedPickup);
+               ~(CallAction.Hold | CallAction.ConferenceStart | CallAction.Conference | CallAction.TransferCancel |
+                 CallAction.RecordResume | CallAction.RecordSuspend | CallAction.Unhold | CallAction.Pickup |
+                 CallAction.Pickup);
 
         /// <summary>
         /// A payload that is not a StateObject leaves the leg set untouched; a null LegId would

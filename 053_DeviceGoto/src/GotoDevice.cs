@@ -50,7 +50,7 @@ namespace Device.Goto
             {
                 if (await CreateConnectionIfNeeded())
                 {
-                    ReadyState(true, HookState.On_Hook);
+                    ReadyState(true, HookState.OnHook);
                 }
 
                 await Connection.ReaderLock(async o =>
@@ -67,7 +67,7 @@ namespace Device.Goto
             }
             catch (Exception)
             {
-                await DropConnection(HookState.Not_Monitored);
+                await DropConnection(HookState.NoMonitor);
                 throw;
             }
         }
@@ -169,7 +169,7 @@ namespace Device.Goto
 
                     string uri = session.Ws;
 
-                    wsClient = new GotoWsClient(uri, s => DataLogger.Log(DeviceType.ToString(), DataDirection.Inbound, s));
+                    wsClient = new GotoWsClient(uri, s => DataLogger.Log(DeviceType.ToString(), DataDirection.Received, s));
                     wsClient.MessageHandler = (object o) =>
                     {
                         CallEventDto evt = (CallEventDto)o;
@@ -318,8 +318,8 @@ namespace Device.Goto
                             var item = z.FirstOrDefault(f => f.AnswerTime.HasValue) ?? z.First();
 
                             var direction = item.Direction.Equals("OUTBOUND", StringComparison.OrdinalIgnoreCase)
-                                ? CallDirection.Outbound
-                                : CallDirection.Inbound;
+                                ? CallDirection.Outgoing
+                                : CallDirection.Incoming;
 
                             bool isMissed = !item.AnswerTime.HasValue;
 
@@ -369,7 +369,7 @@ namespace Device.Goto
                     return _telephonyFeature;
                 case FeatureType.CallHistory:
                     return _callHistoryFeature;
-                case FeatureType.PeerDirectory:
+                case FeatureType.Peer:
                     return _peerFeature;
             }
 
@@ -383,7 +383,7 @@ namespace Device.Goto
 
         protected override Task InnerUnload(bool reset)
         {
-            return DropConnection(HookState.Unloaded);
+            return DropConnection(HookState.Offline);
         }
 
         private class GotoTelephonyFeature : TelephonyFeature<GotoDevice>
@@ -396,11 +396,11 @@ namespace Device.Goto
                 new Dictionary<string, CallState>(StringComparer.OrdinalIgnoreCase)
                 {
                     { "ANSWERED", CallState.Connected },
-                    { "HUNGUP", CallState.Terminated },
-                    { "RINGING", CallState.OfferingKnown },
-                    { "CREATED", CallState.SetupAck },
-                    { "BRIDGED", CallState.SetupAck },
-                    { "UNBRIDGED", CallState.SetupAck }
+                    { "HUNGUP", CallState.Disconnected },
+                    { "RINGING", CallState.Ringback },
+                    { "CREATED", CallState.Dialing },
+                    { "BRIDGED", CallState.Dialing },
+                    { "UNBRIDGED", CallState.Dialing }
                 };
 
             public GotoTelephonyFeature(GotoDevice device) : base(device)
@@ -495,14 +495,14 @@ namespace Device.Goto
                 }
 
                 // Unmapped states give Undefined and are dropped.
-                CallState callState = CallStateMap.GetValueOrDefault(callEvent.Data.State, CallState.Undefined);
+                CallState callState = CallStateMap.GetValueOrDefault(callEvent.Data.State, CallState.None);
 
-                if (callState == CallState.Undefined)
+                if (callState == CallState.None)
                 {
                     return;
                 }
 
-                if (callState == CallState.SetupAck)
+                if (callState == CallState.Dialing)
                 {
                     return;
                 }
@@ -511,7 +511,7 @@ namespace Device.Goto
 
                 // Hangup removes only this leg; the call ends once its last known leg is gone. A
                 // hangup for an unknown call is ignored.
-                if (callState == CallState.Terminated)
+                if (callState == CallState.Disconnected)
                 {
                     if (hubCall != null)
                     {
@@ -558,16 +558,16 @@ namespace Device.Goto
                 Contact calledContact = Device.CreateContact(new ContactInfo(calledTel, calledDisplayName));
 
                 // Inbound ringing is reported as Offering; outbound ringing stays OfferingKnown.
-                if (callState == CallState.OfferingKnown && !isOutgoing)
+                if (callState == CallState.Ringback && !isOutgoing)
                 {
-                    callState = CallState.Offering;
+                    callState = CallState.Ringing;
                 }
 
                 CallHub.UpdateCall(
                     new CallUpdateInfo(callId, callState)
                     {
                         Direction =
-                            isOutgoing ? CallDirection.Outbound : CallDirection.Inbound,
+                            isOutgoing ? CallDirection.Outgoing : CallDirection.Incoming,
                         Called = calledContact,
                         Caller = callerContact,
                         Data = new GotoCall.StateObject

@@ -102,8 +102,8 @@ namespace Device.Goto
                 {
                     //wrap the supplied handler in a logger
                     return new HttpClientLoggingHandler2(handler,
-                        rq => { DataLogger.Log(DeviceType.Goto.ToString(), DataDirection.Outgoing, rq); },
-                        rp => { DataLogger.Log(DeviceType.Goto.ToString(), DataDirection.Incoming, rp); });
+                        rq => { DataLogger.Log(DeviceType.Goto.ToString(), DataDirection.Sent, rq); },
+                        rp => { DataLogger.Log(DeviceType.Goto.ToString(), DataDirection.Received, rp); });
                 }));
         }
 
@@ -232,6 +232,11 @@ namespace Device.Goto
                     return newCreds;
                 }
             }, GetOAuthParams(), Tag);
+        }
+
+        public Task ChangePassword(LoginCredentials creds, string oldPassword, string newPassword)
+        {
+            throw new NotSupportedException();
         }
     }
 

@@ -19,20 +19,20 @@ namespace Device.UcOne
 			get
 			{
 				CallAction fromBase = base.Actions;
-				if (CallState == CallState.OnHold)
+				if (CallState == CallState.Held)
 				{
 					// Touch tones are refused while the call is on hold.
-					fromBase &= ~CallAction.sendevent; //cannot send dtmf in hold
+					fromBase &= ~CallAction.SendDigits; //cannot send dtmf in hold
 				}
 
-				fromBase &= ~CallAction.transfer; //пока не поддерживаем transfer
-				fromBase &= ~CallAction.conference; //пока не поддерживаем conference
-				fromBase &= ~CallAction.conferenceto; //пока не поддерживаем conference
+				fromBase &= ~CallAction.TransferConsult; //пока не поддерживаем transfer
+				fromBase &= ~CallAction.Conference; //пока не поддерживаем conference
+				fromBase &= ~CallAction.ConferenceStart; //пока не поддерживаем conference
 
 				// Pickup and parking are always removed, whatever the call state.
-				fromBase &= ~CallAction.pickup;
-				fromBase &= ~CallAction.parksilent;
-				fromBase &= ~CallAction.parkaudio;
+				fromBase &= ~CallAction.Pickup;
+				fromBase &= ~CallAction.Park;
+				fromBase &= ~CallAction.Park;
 
 				return fromBase;
 			}

@@ -100,12 +100,12 @@ namespace Device.UcOne
 
 		private void OnRequest(object sender, HttpClientLoggingHandler.DataEventArgs e)
 		{
-			DataLogger.Log(DeviceType.ToString(),DataDirection.Outgoing, string.Join(Environment.NewLine, e.Info, e.Content));
+			DataLogger.Log(DeviceType.ToString(),DataDirection.Sent, string.Join(Environment.NewLine, e.Info, e.Content));
 		}
 		
 		private void OnResponse(object sender, HttpClientLoggingHandler.DataEventArgs e)
 		{
-			DataLogger.Log(DeviceType.ToString(), DataDirection.Incoming, string.Join(Environment.NewLine, e.Info, e.Content));
+			DataLogger.Log(DeviceType.ToString(), DataDirection.Received, string.Join(Environment.NewLine, e.Info, e.Content));
 		}
 
 		protected override Task<object> InnerLoad(DeviceLoadInfo cfg)
@@ -160,7 +160,7 @@ namespace Device.UcOne
 			{
 				// Marks the device faulted before rethrowing so the failure is visible to the
 				// keep-alive caller.
-				ReadyState(false, HookState.LocalFault);
+				ReadyState(false, HookState.Failed);
 				throw;
 			}
 		}
@@ -236,7 +236,7 @@ namespace Device.UcOne
 					);
 
 					
-					ReadyState(true, HookState.Ok);
+					ReadyState(true, HookState.OnHook);
 					return hub;
 				}
 				catch
@@ -266,7 +266,7 @@ namespace Device.UcOne
 			{
 				_actionMapper.MapObject(e.NotificationPacket.Notification);
 			}
-			DataLogger.Log(DeviceType.ToString(), DataDirection.Incoming,e.Raw);
+			DataLogger.Log(DeviceType.ToString(), DataDirection.Received,e.Raw);
 		}
 		private void OnCallState(CallStateNotificationDto obj)
 		{
@@ -304,8 +304,8 @@ namespace Device.UcOne
 
 			// "ringing" maps to Dialing for outgoing and Connecting for incoming; unknown states
 			// fall back to Idle.
-			var callState = callParams.State == "ringing" ? isOut ? CallState.Dialing : CallState.Connecting :
-				StringToCallStateMap.GetValueOrDefault(callParams.State, CallState.Idle);
+			var callState = callParams.State == "ringing" ? isOut ? CallState.Dialing : CallState.Ringing :
+				StringToCallStateMap.GetValueOrDefault(callParams.State, CallState.None);
 				
 			if (callParams.State == "ringing")
 			{
@@ -316,8 +316,8 @@ namespace Device.UcOne
 			}
 
 
-			IContact caller = null;
-			IContact called = null;
+			Contact caller = null;
+			Contact called = null;
 				
 			if (isOut)
 			{
@@ -338,7 +338,7 @@ namespace Device.UcOne
 				Called = called,
 				Direction = isOut ? CallDirection.Outgoing : CallDirection.Incoming
 				
-			}, UpdateCallAction.Default);
+			}, UpdateCallAction.AddIfNotExists);
 		}
 
 		private static void DoSuppressWindow()
@@ -363,7 +363,7 @@ namespace Device.UcOne
 		{
 			{ "closed", CallState.Disconnected },
 			{ "open", CallState.Connected },
-			{ "onhold", CallState.OnHold }
+			{ "onhold", CallState.Held }
 		};
 
 		private class UcOneTelephonyFeature : TelephonyFeature<UcOneDevice>

@@ -1,6 +1,7 @@
 using System;
 using System.Threading.Tasks;
 using Device.UcOne.Client;
+using IXRIRIX.Common;
 using IXRIRIX.Common.Core;
 using IXRIRIX.Common.Device;
 using IXRIRIX.Common.Device.Features;

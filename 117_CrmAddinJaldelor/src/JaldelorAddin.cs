@@ -121,17 +121,17 @@ namespace CrmAddin.Jaldelor
 
                 switch (hostCall.CallState)
                 {
-                    case IXRIRIX.Common.CallState.Talking:
-                    case IXRIRIX.Common.CallState.Conference:
+                    case IXRIRIX.Common.CallState.Connected:
+                    case IXRIRIX.Common.CallState.Conferenced:
                         query["status"] = "CONNECTED";
                         break;
-                    case IXRIRIX.Common.CallState.Hold:
-                    case IXRIRIX.Common.CallState.Parked:
+                    case IXRIRIX.Common.CallState.Held:
+                    case IXRIRIX.Common.CallState.Park:
                         query["status"] = "DISCONNECTED";
                         break;
-                    case IXRIRIX.Common.CallState.Incoming:
+                    case IXRIRIX.Common.CallState.Ringing:
                     case IXRIRIX.Common.CallState.Dialing:
-                    case IXRIRIX.Common.CallState.Divert:
+                    case IXRIRIX.Common.CallState.Ringback:
                         query["status"] = "RINGING";
                         break;
                     default:

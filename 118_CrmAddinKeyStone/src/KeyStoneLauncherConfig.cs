@@ -81,7 +81,7 @@ namespace CrmAddin.KeyStone
 			_popArgs = new TextBox { Label = "Pop args" };
 			_argsTip = new Tip { Value = "Use {{tel}} as phone number placeholder" };
 			// These labels are the stored values that the direction filter compares against calls.
-			_direction = new OptionList(new[] { "External inbound", "External outbound", "Internal (any direction)" }) { Label = "Direction", ListType = OptionList.OptionListType.CheckBoxList };
+			_direction = new OptionList(new[] { "External inbound", "External outbound", "Internal (any direction)" }) { Label = "Direction", ListType = OptionList.OptionListType.Grid };
 			_state = new OptionList(new[] { "Ringing", "Connected" }) { Label = "State", Value = "Ringing" };
 			_telFormat = new OptionList(KeyStoneLauncherSettings.NumberFormats) { Label = "Number format", Value = KeyStoneLauncherSettings.E164Format };
 

@@ -165,7 +165,7 @@ namespace CrmAddin.SurveyBooker
                     return result.ToArray();
                 }
 
-                result.Add(new AddinAction(record, "ShowRecord", AddinActionKind.InsideCrmApplication, this.GetPopUrl(record))
+                result.Add(new AddinAction(record, "ShowRecord", AddinActionKind.Default, this.GetPopUrl(record))
                     {
                         DisplayText = "Show " + rt.Name,
                         ImageSet = GetImage(rt.Name)
@@ -177,13 +177,13 @@ namespace CrmAddin.SurveyBooker
                 if ("customCompany" != addressBookRecord.Id?.SplitLeft("/"))
                 {
                     result.Add(
-                        new AddinAction(record, "CreatePhoneActivity", AddinActionKind.OutsideCrmApplication, null)
+                        new AddinAction(record, "CreatePhoneActivity", AddinActionKind.CallAction, null)
                             {
                                 DisplayText = "Create phone activity",
                                 ImageSet = GetImage("Call")
                             });
                     result.Add(
-                        new AddinAction(record, "CreatePhoneActivityAndShow", AddinActionKind.OutsideCrmApplication, null)
+                        new AddinAction(record, "CreatePhoneActivityAndShow", AddinActionKind.CallAction, null)
                             {
                                 DisplayText = "Create and show phone activity",
                                 ImageSet = GetImage("Call")
@@ -193,7 +193,7 @@ namespace CrmAddin.SurveyBooker
             else if (record is SurveyBookerCallHistoryRecord callHistory)
             {
                 // For call-history records, ShowRecord opens the Id itself as the URL.
-                result.Add(new AddinAction(record, "ShowRecord", AddinActionKind.InsideCrmApplication, record.Id)
+                result.Add(new AddinAction(record, "ShowRecord", AddinActionKind.Default, record.Id)
                     {
                         DisplayText = "Show calls",
                         ImageSet =  GetImage("Call")
@@ -201,17 +201,17 @@ namespace CrmAddin.SurveyBooker
             }
             else if (record is RelatedDataRecord relatedDataRecord)
             {
-                result.Add(new AddinAction(record, "ShowRecord", AddinActionKind.InsideCrmApplication, this.GetPopUrl(relatedDataRecord))
+                result.Add(new AddinAction(record, "ShowRecord", AddinActionKind.Default, this.GetPopUrl(relatedDataRecord))
                 {
                     DisplayText = "Show job",
                     ImageSet = relatedDataRecord.Icon
                 });
-                result.Add(new AddinAction(record, "CreatePhoneActivity", AddinActionKind.OutsideCrmApplication, null)
+                result.Add(new AddinAction(record, "CreatePhoneActivity", AddinActionKind.CallAction, null)
                 {
                     DisplayText = "Create phone activity",
                     ImageSet = GetImage("Call")
                 });
-                result.Add(new AddinAction(record, "CreatePhoneActivityAndShow", AddinActionKind.OutsideCrmApplication, null)
+                result.Add(new AddinAction(record, "CreatePhoneActivityAndShow", AddinActionKind.CallAction, null)
                 {
                     DisplayText = "Create and show phone activity",
                     ImageSet = GetImage("Call")

@@ -173,35 +173,35 @@ namespace CrmAddin.Torvevo
                     actions.Add(new AddinAction(
                         record: addinRecord,
                         action: "ShowRecord",
-                        actionKind: AddinActionKind.Browser,
+                        kind: AddinActionKind.Default,
                         url: GetPopUrl(addinRecord, false)
                     ) { DisplayText = "Show " + abr.Type.Name, ImageSet = ImageSet.FromResourcesOfCallingAssembly("TorvevoLead") });
 
                     actions.Add(new AddinAction(
                         record: addinRecord,
                         action: "ShowRecordInEditMode",
-                        actionKind: AddinActionKind.Browser,
+                        kind: AddinActionKind.Default,
                         url: GetPopUrl(addinRecord, true)
                     ) { DisplayText = "Show " + abr.Type.Name + " in edit mode", ImageSet = ImageSet.FromResourcesOfCallingAssembly("TorvevoLead") });
 
                     actions.Add(new AddinAction(
                         record: addinRecord,
                         action: "CreatePhoneActivity",
-                        actionKind: AddinActionKind.ActivityLogging,
+                        kind: AddinActionKind.CallAction,
                         url: null
                     ) { DisplayText = "Create telephone call", ImageSet = ImageSet.FromResourcesOfCallingAssembly("TorvevoCall") });
 
                     actions.Add(new AddinAction(
                         record: addinRecord,
                         action: "CreatePhoneActivityAndShow",
-                        actionKind: AddinActionKind.ActivityLogging,
+                        kind: AddinActionKind.CallAction,
                         url: null
                     ) { DisplayText = "Create and show telephone call", ImageSet = ImageSet.FromResourcesOfCallingAssembly("TorvevoCall") });
                 } else if (addinRecord is NoteRecord nr) {
                     actions.Add(new AddinAction(
                         record: nr,
                         action: "ShowRecord",
-                        actionKind: AddinActionKind.Browser,
+                        kind: AddinActionKind.Default,
                         url: GetPopUrl(addinRecord, false)
                     ) { DisplayText = "Show telephone call", ImageSet = ImageSet.FromResourcesOfCallingAssembly("TorvevoCall") });
                 }

@@ -61,7 +61,7 @@ namespace CrmAddin.Torvevo
                         foreach (var record in result.Records)
                         {
                             _operations.Add(new CursorOperation(
-                                CursorOperationType.New,
+                                CursorOperationType.Added,
                                 _addin.Leads.FromXml(record)
                             ));
                         }

@@ -26,5 +26,10 @@ namespace CrmAddin.Torvevo
         private TorvevoException() : base("An unknown error occurred")
         {
         }
+
+        internal TorvevoException(string[] messages, string code) : base(messages == null || messages.Length == 0 ? "An unknown error occurred" : string.Join(Environment.NewLine, messages))
+        {
+            Code = code;
+        }
     }
 }

@@ -19,8 +19,8 @@ namespace Device.Telepo
 					~CallAction.Deflect &
 					~CallAction.TransferComplete &
 					~CallAction.Conference &
-					~CallAction.HoldWithConsult &
-					~CallAction.Redirect &
+					~CallAction.TransferConsult &
+					~CallAction.TransferBlind &
 					~CallAction.Hold &
 					~CallAction.Unhold;
 			}

@@ -7,6 +7,7 @@ using Device.Telepo.Client.WsDTO;
 using IXRIRIX.Common;
 using IXRIRIX.Common.Branding;
 using IXRIRIX.Common.Contacts;
+using IXRIRIX.Common.Core;
 using IXRIRIX.Common.Device;
 using IXRIRIX.Common.Device.Features;
 using IXRIRIX.Common.Extensions;
@@ -111,7 +112,7 @@ namespace Device.Telepo
 			}
 			catch
 			{
-				await DropConnection(HookState.ConnectionLost);
+				await DropConnection(HookState.Failed);
 				throw;
 			}
 		}
@@ -154,7 +155,7 @@ namespace Device.Telepo
 
 		protected override Task InnerUnload(bool reset)
 		{
-			return DropConnection(HookState.Manual);
+			return DropConnection(HookState.Offline);
 		}
 
 		/// <summary>
@@ -253,7 +254,7 @@ namespace Device.Telepo
 				// The external contact carries the same number and name as the internal one, but
 				// without the department.
 				OwnerContactExt = CreateContact(new ContactInfo(contactInfo.PreferredNumber, $"{contactInfo.Firstname} {contactInfo.Lastname}".Trim()));
-				ReadyState(true, HookState.Ok);
+				ReadyState(true, HookState.OnHook);
 				return new TelepoConnectionObject(i, restClient, wsClient);
 			});
 		}
@@ -347,7 +348,7 @@ namespace Device.Telepo
 
 						return new CallHistoryItem(this, s.ItemId)
 						{
-							Direction = isOut ? CallDirection.Outbound : CallDirection.Inbound,
+							Direction = isOut ? CallDirection.Outgoing : CallDirection.Incoming,
 
 							IsAnswered = !missed,
 							Duration = TimeSpan.FromSeconds(s.Duration),
@@ -469,13 +470,13 @@ namespace Device.Telepo
 
 				bool isOutgoing = callEventDto.Direction == CallDirectionOutgoing;
 
-				CallState callState = CallState.Unknown;
+				CallState callState = CallState.None;
 
 				switch (callEventDto.State)
 				{
 					case CallEventEarly:
 					{
-						callState = isOutgoing ? CallState.Alerting : CallState.Offered;
+						callState = isOutgoing ? CallState.Ringback : CallState.Ringing;
 						break;
 					}
 
@@ -486,7 +487,7 @@ namespace Device.Telepo
 						if (callEventDto.SeqNum == 1)
 							return;
 
-						callState = CallState.Net;
+						callState = CallState.Connected;
 						break;
 					}
 

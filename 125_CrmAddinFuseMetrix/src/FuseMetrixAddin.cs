@@ -144,7 +144,7 @@ namespace CrmAddin.FuseMetrix
             {
                 if (type.SupportsShowRecord)
                 {
-                    actions.Add(new AddinAction(record, "ShowRecord", AddinActionKind.OpenUrl, GetPopUrl(record))
+                    actions.Add(new AddinAction(record, "ShowRecord", AddinActionKind.Default, GetPopUrl(record))
                     {
                         DisplayText = "Show " + type.Name,
                         ImageSet = GetImage(type.Name),

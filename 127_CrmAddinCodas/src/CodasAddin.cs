@@ -177,7 +177,7 @@ namespace CrmAddin.Codas
 
                     if (crmRecordType.SupportsShowRecord)
                     {
-                        actions.Add(new AddinAction(record, nameof(ShowRecord), AddinActionKind.Web, GetPopUrl(record))
+                        actions.Add(new AddinAction(record, nameof(ShowRecord), AddinActionKind.Default, GetPopUrl(record))
                         {
                             DisplayText = "Show Web " + crmRecordType.Name,
                             ImageSet = GetImage(crmRecordType.Name)
@@ -274,7 +274,7 @@ namespace CrmAddin.Codas
                     case CallState.Connected:
                         CODASEvent = string.Format(Codas_Params, "connected", CODASDirection, CODASId) + CODASTelNo;
                         break;
-                    case CallState.Completed:
+                    case CallState.Disconnected:
                         // A completed call counts as missed unless at least one leg was answered.
                         // Both cases append the duration in seconds, for example " /dur:37".
                         if (callData.Calls.Any(c => c.IsAnswered))

@@ -96,7 +96,7 @@ namespace CrmAddin.Codas
 
             _eventsEnabled = new OptionButton
             {
-                Type = OptionButton.OptionButtonType.Toggle,
+                Type = OptionButton.OptionButtonType.CheckBox,
                 Label = "Enabled",
                 Selected = false
             };
@@ -114,7 +114,7 @@ namespace CrmAddin.Codas
 
             _addLogParam = new OptionButton
             {
-                Type = OptionButton.OptionButtonType.Toggle,
+                Type = OptionButton.OptionButtonType.CheckBox,
                 Label = "Add /log param",
                 Selected = false
             };

@@ -44,8 +44,8 @@ namespace CrmAddin.Codas
         /// These have getters only, so the filter always covers all directions and scopes, and
         /// stored values are not read back in.
         /// </summary>
-        public override string Direction { get; } = "All";
-        public override string Scope { get; } = "All";
+        public override string Direction => "All";
+        public override string Scope => "All";
 
         /// <summary>
         /// Populate fills in a missing "Version" with the default, which equals CurrentVersion.

@@ -10,7 +10,7 @@ using System.Text;
 using System.Threading;
 using System.Threading.Tasks;
 using IXRIRIX.AddinHost;
-using IXRIRIX.AddinHost.Models.CallsChangedEventModel;
+using static IXRIRIX.AddinHost.Models.CallsChangedEventModel;
 using IXRIRIX.Common;
 using IXRIRIX.Common.Core;
 using IXRIRIX.Common.CrmAddin;
@@ -170,7 +170,7 @@ namespace CrmAddin.Bravero
                             // The action is still offered with a null URL when the lookup fails.
                             Logger.Warning($"Could not get pop url for record with id '{record?.Id}': {exc.Message}");
                         }
-                        actionList.Add(new AddinAction(record, "ShowRecord", AddinActionKind.Normal, pop) { DisplayText = $"Show {recordType.Name}", ImageSet = BraveroAddin.GetImage(recordType.Name)} );
+                        actionList.Add(new AddinAction(record, "ShowRecord", AddinActionKind.Default, pop) { DisplayText = $"Show {recordType.Name}", ImageSet = BraveroAddin.GetImage(recordType.Name)} );
                     }
                 }
             }
@@ -281,20 +281,20 @@ namespace CrmAddin.Bravero
                     {
                         case CallState.Dialing:
                             break;
-                        case CallState.Early:
+                        case CallState.Ringback:
                             break;
                         case CallState.Ringing:
-                        case CallState.RemotelyOnHold:
-                        case CallState.WaitingForDivert:
-                        case CallState.QueuedForDelivery:
+                        case CallState.Held:
+                        case CallState.Transfering:
+                        case CallState.Network:
                             lApiCallState = "ringing";
                             break;
                         case CallState.Connected:
                             lApiCallState = "connected";
                             break;
-                        case CallState.Failed:
+                        case CallState.Busy:
                             break;
-                        case CallState.Completed:
+                        case CallState.Transferred:
                         case CallState.Disconnected:
                             lApiCallState = "disconnected";
                             break;
@@ -307,7 +307,7 @@ namespace CrmAddin.Bravero
                     }
 
                     // Removed here so the cleanup below does not also post "ended" for it.
-                    if (mergedCall.CallState == CallState.Completed || mergedCall.CallState == CallState.Disconnected)
+                    if (mergedCall.CallState == CallState.Transferred || mergedCall.CallState == CallState.Disconnected)
                     {
                         //We're done with the call, remove it from the array
                         lCallsInProgress.RemoveWhere(x => { return x.CallId == mergedCall.Id; });

@@ -178,9 +178,9 @@ namespace CrmAddin.ZalraTor
 				var state = CallStat.Unknown;
 				switch (e.CallState)
 				{
-					case CallState.Idle:
-					case CallState.Finished:
-					case CallState.Unknown:
+					case CallState.None:
+					case CallState.Disconnected:
+					case CallState.Transferred:
 						state = CallStat.Idle;
 						break;
 
@@ -190,8 +190,8 @@ namespace CrmAddin.ZalraTor
 						state = CallStat.Connected;
 						break;
 
-					case CallState.OfferringWithoutRinging:
-					case CallState.Rerouted:
+					case CallState.Network:
+					case CallState.Transfering:
 						state = CallStat.Offering;
 						break;
 				}
@@ -232,7 +232,7 @@ namespace CrmAddin.ZalraTor
 			var send = true;
 
 			var strState = state.ToString();
-			var calltype = call.Direction == CallDirection.Outbound ? CallType.Outbound : CallType.Inbound;
+			var calltype = call.Direction == CallDirection.Outgoing ? CallType.Outbound : CallType.Inbound;
 
 			string fromType;
 			string fromNumber;
@@ -244,7 +244,7 @@ namespace CrmAddin.ZalraTor
 
 			// The local side is always typed "ext" and uses the owner's internal contact when
 			// present; only the remote side's type comes from the contact.
-			if (call.Direction == CallDirection.Outbound)
+			if (call.Direction == CallDirection.Outgoing)
 			{
 				fromType = "ext";
 				fromNumber = _host.OwnerContactInt?.DialString ?? GetFormattedTel(call.CallerContact);
@@ -252,15 +252,15 @@ namespace CrmAddin.ZalraTor
 
 				switch (call.CalledContact?.Type)
 				{
-					case ContactType.Extension:
+					case ContactType.Internal:
 						toType = "ext";
 						break;
 
-					case ContactType.Number:
+					case ContactType.External:
 						toType = "number";
 						break;
 
-					case ContactType.SipUser:
+					case ContactType.Uri:
 						toType = "sipuser";
 						break;
 
@@ -276,15 +276,15 @@ namespace CrmAddin.ZalraTor
 			{
 				switch (call.CallerContact?.Type)
 				{
-					case ContactType.Extension:
+					case ContactType.Internal:
 						fromType = "ext";
 						break;
 
-					case ContactType.Number:
+					case ContactType.External:
 						fromType = "number";
 						break;
 
-					case ContactType.SipUser:
+					case ContactType.Uri:
 						fromType = "sipuser";
 						break;
 

@@ -215,7 +215,7 @@ namespace CrmAddin.ServiceM8
                         answer.Add(
                             new AddinAction(record, 
                                 "ShowRecord", 
-                                AddinActionKind.ShowRecord)
+                                AddinActionKind.Default)
                             {
                                 DisplayText = "Show " + ct.Name,
                                 ImageSet = GetImage(ct.Name)
@@ -227,7 +227,7 @@ namespace CrmAddin.ServiceM8
                         answer.Add(
                             new AddinAction(record,
                                 "CreatePhoneActivity",
-                                AddinActionKind.ActivityAction)
+                                AddinActionKind.CallAction)
                             {
                                 DisplayText = "Log phone call",
                                 ImageSet = GetImage("Note")

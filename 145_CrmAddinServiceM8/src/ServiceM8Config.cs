@@ -79,7 +79,7 @@ namespace CrmAddin.ServiceM8
 
             _password = new TextBox {Label = "Password", IsPassword = true};
 
-            _enabledEntityNames = new OptionList(ServiceM8Addin.SupportedRecordTypeNames) { Label = "Entities", ListType = OptionList.OptionListType.StringCheckboxesUniqueSelection };
+            _enabledEntityNames = new OptionList(ServiceM8Addin.SupportedRecordTypeNames) { Label = "Entities", ListType = OptionList.OptionListType.Grid };
             // The settings are always null while the controls are being built, so every type
             // starts selected until LoadConfig replaces the selection.
             _enabledEntityNames.SelectedValues

@@ -215,7 +215,7 @@ namespace CrmAddin.ServiceM8
                             }
                         }
 
-                        _operations.Add(new CursorOperation(CursorOperationType.AddNew, record));
+                        _operations.Add(new CursorOperation(CursorOperationType.Added, record));
                     }
                     catch (Exception ex)
                     {

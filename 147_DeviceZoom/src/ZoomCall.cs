@@ -22,14 +22,14 @@ namespace Device.Zoom {
         public override CallAction Actions
             => base.Actions
                & ~CallAction.Conference
-               & ~CallAction.RecordStart
-               & ~CallAction.RecordStop
-               & ~CallAction.Release
-               & ~CallAction.Alternate
-               & ~CallAction.Forward
-               & ~CallAction.DialDtmf
-               & ~CallAction.DeflectToVoiceMail
-               & ~CallAction.DeflectToDevice;
+               & ~CallAction.RecordResume
+               & ~CallAction.RecordSuspend
+               & ~CallAction.Hangup
+               & ~CallAction.Unhold
+               & ~CallAction.Deflect
+               & ~CallAction.SendDigits
+               & ~CallAction.TransferToVoiceMail
+               & ~CallAction.Deflect;
 
         #endregion
     }

@@ -9,6 +9,7 @@ using Device.Zoom.Client.WsDTO;
 using IXRIRIX.Common;
 using IXRIRIX.Common.Branding;
 using IXRIRIX.Common.Core;
+using IXRIRIX.Common.Contacts;
 using IXRIRIX.Common.Device;
 using IXRIRIX.Common.Device.Features;
 using IXRIRIX.Common.Extensions;
@@ -96,10 +97,10 @@ namespace Device.Zoom {
         protected override async Task KeepAliveProc(DeviceBase.KeepAliveState arg) {
             try {
                 if(await CreateConnectionIfNeeded())
-                    ReadyState(true, HookState.On);
+                    ReadyState(true, HookState.OnHook);
             }
             catch {
-                await DropConnection(HookState.Error);
+                await DropConnection(HookState.Failed);
                 throw;
             }
         }
@@ -109,7 +110,7 @@ namespace Device.Zoom {
         }
 
         protected override Task InnerUnload(bool reset) {
-            return DropConnection(HookState.Off);
+            return DropConnection(HookState.Offline);
         }
 
         /// <summary>
@@ -155,8 +156,8 @@ namespace Device.Zoom {
                             "https://api.zoom.us/v2",
                             HttpClientFactory.Default.CreateHttpClient(handler =>
                                 new HttpClientLoggingHandler2(handler,
-                                    rq => { DataLogger.Log(DeviceType.ToString(), DataDirection.Out, rq); },
-                                    rp => { DataLogger.Log(DeviceType.ToString(), DataDirection.In, rp); }
+                                    rq => { DataLogger.Log(DeviceType.ToString(), DataDirection.Sent, rq); },
+                                    rp => { DataLogger.Log(DeviceType.ToString(), DataDirection.Received, rp); }
                                 )
                             )
                         );
@@ -167,7 +168,7 @@ namespace Device.Zoom {
 
                         wsClient = new ZoomWsClient(
                             LoadInfo.AccessToken.Value, WebsocketUrl.Value,
-                            s => { DataLogger.Log(DeviceType.ToString(), DataDirection.In, s); }
+                            s => { DataLogger.Log(DeviceType.ToString(), DataDirection.Received, s); }
                         );
 
                         // Set before Connect so no message arriving right after connecting is
@@ -370,10 +371,10 @@ namespace Device.Zoom {
                 { "phone.callee_ended", CallState.Disconnected },
                 { "phone.callee_missed", CallState.Disconnected },
                 { "phone.callee_rejected", CallState.Disconnected },
-                { "phone.callee_ringing", CallState.Incoming },
+                { "phone.callee_ringing", CallState.Ringing },
                 { "phone.caller_connected", CallState.Connected },
                 { "phone.caller_ended", CallState.Disconnected },
-                { "phone.caller_ringing", CallState.Alerting }
+                { "phone.caller_ringing", CallState.Ringback }
             };
 
             /// <summary>
@@ -381,7 +382,7 @@ namespace Device.Zoom {
             /// </summary>
             internal void ProcessPhoneEvent(PhoneEventDto phoneEvent) {
                 var callId = phoneEvent.Payload.Object.CallId;
-                var state = CallStateMap.GetValueOrDefault(phoneEvent.Event, CallState.Undefined);
+                var state = CallStateMap.GetValueOrDefault(phoneEvent.Event, CallState.Update);
                 if(state == CallState.Disconnected) {
                     CallHub.RemoveCallByHostId(callId);
                     return;

@@ -195,7 +195,7 @@ namespace CrmAddin.MicroHis
 		        // The id is dropped when the call ends or is reused for dialling, which keeps the
 		        // list from growing and lets a later ringing state with the same id launch the
 		        // helper again.
-		        if (callData.CallState == CallState.Terminated || callData.CallState == CallState.Dialing)
+		        if (callData.CallState == CallState.Disconnected || callData.CallState == CallState.Dialing)
 		        {
 		            lCalls.Remove(callData.Id);
 		        }

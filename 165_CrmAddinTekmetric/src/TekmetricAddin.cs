@@ -192,7 +192,7 @@ namespace CrmAddin.Tekmetric
 								new AddinAction(
 										   record,
 										   nameof(ShowRecord),
-										   AddinActionKind.Read,
+										   AddinActionKind.Default,
 										   GetPopUrl(record))
 									   {
 										   // The show action carries the browser URL built for the
@@ -203,15 +203,15 @@ namespace CrmAddin.Tekmetric
 								new AddinAction(
 										   record,
 										   nameof(CreatePhoneActivity),
-										   AddinActionKind.Create)
+										   AddinActionKind.CallAction)
 									   {
 										   DisplayText = "Create phone activity",
 										   ImageSet = GetImage("Call")
 									   },
 								new AddinAction(
 										   record,
-										   nameof(CreatePhoneActivityAndShow),
-										   AddinActionKind.Create)
+										   AddinAction.CommonActions.CreatePhoneActivityAndShow,
+										   AddinActionKind.CallAction)
 									   {
 										   DisplayText = "Create and show phone activity",
 										   ImageSet = GetImage("Call")
@@ -226,7 +226,7 @@ namespace CrmAddin.Tekmetric
 						new AddinAction(
 							    record,
 							    nameof(ShowRecord),
-							    AddinActionKind.Read,
+							    AddinActionKind.Default,
 							    GetPopUrl(record))
 						    {
 							    DisplayText = "Show Appointment",
@@ -315,7 +315,7 @@ namespace CrmAddin.Tekmetric
 			{
 				case nameof(CreatePhoneActivity):
 					return CreatePhoneActivity(record, callActivity);
-				case nameof(CreatePhoneActivityAndShow):
+				case AddinAction.CommonActions.CreatePhoneActivityAndShow:
 					return CreatePhoneActivity(record, callActivity, showAfterCreate: true);
 			}
 			throw new NotSupportedException();

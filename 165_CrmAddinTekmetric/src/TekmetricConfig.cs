@@ -101,7 +101,7 @@ namespace CrmAddin.Tekmetric
 			_authorize = new Button { Label = "Authorize..." };
 			_authorize.Clicked += Authorize_Clicked;
 			_authState = new Tip { Value = "Not authorized" };
-			_shop = new OptionList(Enumerable.Empty<TekmetricShop>()) { Label = "Shop", ListType = OptionList.OptionListType.List };
+			_shop = new OptionList(Enumerable.Empty<TekmetricShop>()) { Label = "Shop", ListType = OptionList.OptionListType.ComboBox };
 
 			_controls.Clear();
 			_controls.AddRange(new BaseControl[]
@@ -133,7 +133,7 @@ namespace CrmAddin.Tekmetric
 					ClientId = _clientId.Value,
 					ClientSecret = _clientSecret.Value,
 					GrantType = "client_credentials",
-					ResponseMethod = OAuthResponseMethod.Json
+					ResponseMethod = OAuthResponseMethod.Query
 				})
 				{
 					// The token endpoint follows the sandbox option as it is at click time, not

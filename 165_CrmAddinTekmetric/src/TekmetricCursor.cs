@@ -124,7 +124,7 @@ namespace CrmAddin.Tekmetric
                         else
                         {
                             var id = dates.Id.ToString(CultureInfo.InvariantCulture);
-                            _operations.Add(new CursorOperation(CursorOperationType.Delete, new AddressBookRecord(_addin.CustomerRecordType, id)));
+                            _operations.Add(new CursorOperation(CursorOperationType.Deleted, new AddressBookRecord(_addin.CustomerRecordType, id)));
                         }
                     }
                     else
@@ -138,8 +138,8 @@ namespace CrmAddin.Tekmetric
                             // Created after the last sync means new to the cache; otherwise it
                             // replaces an existing entry.
                             var operationType = dates.CreatedDate > _addin.Settings.LastCacheUtc
-                                ? CursorOperationType.Add
-                                : CursorOperationType.Update;
+                                ? CursorOperationType.Added
+                                : CursorOperationType.Changed;
                             _operations.Add(new CursorOperation(operationType, _addin.CustomerRecordType.GetAddressBookRecordFromJson(rec)));
                         }
                     }

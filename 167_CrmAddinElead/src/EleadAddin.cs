@@ -45,7 +45,7 @@ namespace CrmAddin.Elead
             ClientId = settings.ClientId,
             ClientSecret = settings.ClientSecret,
             GrantType = "client_credentials",
-            ResponseMethod = OAuthResponseMethod.Other,
+            ResponseMethod = OAuthResponseMethod.Query,
             Scope = "anonymous",
             IncludeScopeInAccessTokenRequest = true,
             ExtraParameters = new[] { new KeyValuePair<string, string>("prompt", null) },
@@ -182,7 +182,7 @@ namespace CrmAddin.Elead
 
                if (type.SupportsShowRecord)
                {
-                  list.Add(new AddinAction(record, "ShowRecord", AddinActionKind.Browser, GetPopUrl(record))
+                  list.Add(new AddinAction(record, "ShowRecord", AddinActionKind.Default, GetPopUrl(record))
                   {
                      DisplayText = "Show " + type.Name,
                      ImageSet = GetImage(type.Name)
@@ -190,7 +190,7 @@ namespace CrmAddin.Elead
                }
                else
                {
-                  list.Add(new AddinAction(record, "ShowRecord", AddinActionKind.DoNotShow)
+                  list.Add(new AddinAction(record, "ShowRecord", AddinActionKind.Default)
                   {
                      DisplayText = "Show " + type.Name,
                      ImageSet = GetImage(type.Name)

@@ -86,7 +86,7 @@ namespace CrmAddin.Elead
          _authorize = new Button { Label = "Authorize..." };
          _authorize.Clicked += Authorize_Clicked;
          _authState = new Tip { Value = "Not authorized" };
-         _subscription = new OptionList(Enumerable.Empty<EleadSubscription>()) { Label = "Subscription", ListType = OptionList.OptionListType.DropDown };
+         _subscription = new OptionList(Enumerable.Empty<EleadSubscription>()) { Label = "Subscription", ListType = OptionList.OptionListType.ComboBox };
 
          _controls.Clear();
          _controls.AddRange(new BaseControl[] { _clientId, _clientSecret, _authorize, _authState, _subscription});

@@ -169,7 +169,7 @@ namespace CrmAddin.PropertyCrm
           {
             // Phone activity actions have no URL, and DoAction throws NotImplementedException for
             // them.
-            addinActions.Add(new AddinAction(record, "CreatePhoneActivity", AddinActionKind.Activity, null)
+            addinActions.Add(new AddinAction(record, "CreatePhoneActivity", AddinActionKind.CallAction, null)
             {
               DisplayText = "Create phone activity",
               ImageSet = GetImage("Call")
@@ -178,7 +178,7 @@ namespace CrmAddin.PropertyCrm
 
           if (clientType.SupportsCreatePhoneActivityAndShow)
           {
-            addinActions.Add(new AddinAction(record, "CreatePhoneActivityAndShow", AddinActionKind.Activity, null)
+            addinActions.Add(new AddinAction(record, "CreatePhoneActivityAndShow", AddinActionKind.CallAction, null)
             {
               DisplayText = "Create and show phone activity",
               ImageSet = GetImage("Call")

@@ -220,7 +220,7 @@ namespace CrmAddin.RecruitCrm
 
                 if (recType.SupportsCreatePhoneActivity)
                 {
-                    actions.Add(new AddinAction(record, ActionCreatePhoneActivity, AddinActionKind.Activity, null)
+                    actions.Add(new AddinAction(record, ActionCreatePhoneActivity, AddinActionKind.CallAction, null)
                     {
                         DisplayText = $"Create phone activity",
                         ImageSet = GetImage("Call")
@@ -229,7 +229,7 @@ namespace CrmAddin.RecruitCrm
 
                 if (recType.SupportsCreatePhoneActivityAndShow)
                 {
-                    actions.Add(new AddinAction(record, ActionCreatePhoneActivityAndShowRecord, AddinActionKind.Activity, null)
+                    actions.Add(new AddinAction(record, ActionCreatePhoneActivityAndShowRecord, AddinActionKind.CallAction, null)
                     {
                         DisplayText = $"Create and show phone activity",
                         ImageSet = GetImage("Call")
@@ -322,9 +322,9 @@ namespace CrmAddin.RecruitCrm
            var ids = record.Id.Split(':');
            var json = JObject.FromObject(new
            {
-                call_direction = call.Direction == CallDirection.Out ?  "CALL_OUTGOING" : "CALL_INCOMING",
+                call_direction = call.Direction == CallDirection.Outgoing ?  "CALL_OUTGOING" : "CALL_INCOMING",
                 called_datetime = call.Start.ToString("O"),
-                phone_number = call.Direction == CallDirection.Out ? call.Called.DisplayTel : call.Caller.DisplayTel,
+                phone_number = call.Direction == CallDirection.Outgoing ? call.Called.DisplayTel : call.Caller.DisplayTel,
                 call_summary = call.Description.Replace("\r\n", "<br/>"),
                 relationship_type = ids.Last(),
                 module = record.Type.Name.ToLower()

@@ -135,9 +135,9 @@ namespace CrmAddin.RecruitCrm
 		{
 			_apiToken = new TextBox { Label = "API token", IsPassword = true };
 			_dialStringTelSearch = new OptionButton
-					{ Label = "Use dial format searching", Type = OptionButton.OptionButtonType.Simple };
+					{ Label = "Use dial format searching", Type = OptionButton.OptionButtonType.CheckBox };
 			_e164TelSearch = new OptionButton
-					{ Label = "Use E.164 format for searching", Type = OptionButton.OptionButtonType.Simple };
+					{ Label = "Use E.164 format for searching", Type = OptionButton.OptionButtonType.CheckBox };
 			_populateUsers = new Button { Label = "List users" };
 			_user = new OptionList(Enumerable.Empty<object>()) { Label = "User" };
 			_error = new Tip();
@@ -147,7 +147,7 @@ namespace CrmAddin.RecruitCrm
 				Label = "Entities",
 				SelectedValues = _currentSettings?.EnabledRecordTypeNames ??
 				                 RecruitCrmAddin.SupportedRecordTypeNames,
-				ListType = OptionList.OptionListType.Check
+				ListType = OptionList.OptionListType.Grid
 			};
 			_unsearchableEntityTypes = new Tip { Value = "(Companies are only available in Cached mode)" };
 

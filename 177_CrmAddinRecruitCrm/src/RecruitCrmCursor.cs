@@ -8,6 +8,7 @@ using CrmAddin.RecruitCrm.Api;
 using Newtonsoft.Json.Linq;
 using IXRIRIX.Common;
 using IXRIRIX.Common.CrmAddin;
+using IXRIRIX.Common.Extensions;
 using IXRIRIX.Common.Logging;
 using Nito.AsyncEx;
 
@@ -97,7 +98,7 @@ namespace CrmAddin.RecruitCrm
 				Logger.Trace("Downloaded picture for cached record " + abr.Id + ".");
 
 				// A record with a picture is emitted only after its download finishes.
-				_operations.Add(new CursorOperation(CursorOperationType.Update, abr));
+				_operations.Add(new CursorOperation(CursorOperationType.Changed, abr));
 			}
 
 			Logger.Trace("No more pictures to download for cache.");
@@ -153,7 +154,7 @@ namespace CrmAddin.RecruitCrm
 					}
 					else
 					{
-						_operations.Add(new CursorOperation(CursorOperationType.Update, abr));
+						_operations.Add(new CursorOperation(CursorOperationType.Changed, abr));
 					}
 				}
 

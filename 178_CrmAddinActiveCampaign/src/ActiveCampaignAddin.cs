@@ -131,7 +131,7 @@ namespace CrmAddin.ActiveCampaign
           }
           if (crt.SupportsShowRecord)
           {
-            actions.Add(new AddinAction(record, @"ShowRecord", AddinActionKind.AddressBook, GetPopUrl(record))
+            actions.Add(new AddinAction(record, @"ShowRecord", AddinActionKind.Default, GetPopUrl(record))
             {
               DisplayText = $@"Show {crt.Name}",
               ImageSet = GetImage(crt.Name)

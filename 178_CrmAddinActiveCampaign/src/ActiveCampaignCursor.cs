@@ -108,7 +108,7 @@ namespace CrmAddin.ActiveCampaign
           }
           // Contacts created after the window start are inserts. With no watermark, since is the
           // default value, so every contact counts as an insert.
-          var operation = created > since ? CursorOperationType.Insert : CursorOperationType.Update;
+          var operation = created > since ? CursorOperationType.Added : CursorOperationType.Changed;
           var rec = _addin.ContactRecordType.GetAddressBookRecordFromJson(row);
           _operations.Add(new CursorOperation(operation, rec));
         }

@@ -182,7 +182,7 @@ namespace CrmAddin.Opendental
                     }
                     else
                     {
-                        addinActions.Add(new AddinAction(record, "ShowRecord", AddinActionKind.NotAddressBookRecord)
+                        addinActions.Add(new AddinAction(record, "ShowRecord", AddinActionKind.Default)
                         {
                             DisplayText = "Show " + rec.Type.Name,
                             ImageSet = GetImage(rec.Type.Name),
@@ -191,7 +191,7 @@ namespace CrmAddin.Opendental
 
                     if (type.SupportsCreatePhoneActivity)
                     {
-                        addinActions.Add(new AddinAction(record, "CreatePhoneActivity", AddinActionKind.CreatePhoneActivity)
+                        addinActions.Add(new AddinAction(record, "CreatePhoneActivity", AddinActionKind.CallAction)
                         {
                             DisplayText = "Create phone activity",
                             ImageSet = GetImage("Call"),

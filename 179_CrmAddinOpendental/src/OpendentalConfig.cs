@@ -117,7 +117,7 @@ namespace CrmAddin.Opendental
             _enabledEntityNames = new OptionList(OpendentalAddin.SupportedRecordTypeNames)
             {
                 Label = "Entities",
-                ListType = OptionList.OptionListType.Checklist,
+                ListType = OptionList.OptionListType.Grid,
                 SelectedValues = _currentSettings?.EnabledRecordTypeNames ?? OpendentalAddin.SupportedRecordTypeNames
             };
 

@@ -50,7 +50,7 @@ namespace CrmAddin.Opendental
             if (cacheReset)
             {
                 // Queue the operation that resets the cache
-                _operations.Add(new CursorOperation(CursorOperationType.ResetCache));
+                _operations.Add(new CursorOperation(CursorOperationType.Reset));
 
                 // Clear the last cache time since a reset was requested
                 _addin.Settings.LastCacheUtc = default;
@@ -191,10 +191,10 @@ namespace CrmAddin.Opendental
 
             if (lastUpdateTime > modifiedSinceUtc)
             {
-                return CursorOperationType.UpsertRecord;
+                return CursorOperationType.Changed;
             }
 
-            return CursorOperationType.DeleteRecord;
+            return CursorOperationType.Deleted;
         }
         /// <summary>
         /// Fields are nulled so later calls through the null-conditional guards do nothing.

@@ -338,16 +338,16 @@ namespace CrmAddin.Salesforce.OpenCti
             //Action for Custom Type
             if (abr.Type.Id.StartsWith("#SalesforceCustom_"))
             {
-                actions.Add(new AddinAction(addinRecord, "ShowRecord", AddinActionKind.HyperLink, url) { DisplayText = $"Show {abr.Type.Name}", ImageSet = ImageSet.FromResourcesOfCallingAssembly("SalesforceOpenCTIContact") });
+                actions.Add(new AddinAction(addinRecord, "ShowRecord", AddinActionKind.Default, url) { DisplayText = $"Show {abr.Type.Name}", ImageSet = ImageSet.FromResourcesOfCallingAssembly("SalesforceOpenCTIContact") });
             }
 
             else
             {
-                actions.Add(new AddinAction(addinRecord, "ShowRecord", AddinActionKind.HyperLink, url) { DisplayText = $"Show {abr.Type.Name}", ImageSet = ImageSet.FromResourcesOfCallingAssembly("SalesforceOpenCTI" + abr.Type.Name) });
+                actions.Add(new AddinAction(addinRecord, "ShowRecord", AddinActionKind.Default, url) { DisplayText = $"Show {abr.Type.Name}", ImageSet = ImageSet.FromResourcesOfCallingAssembly("SalesforceOpenCTI" + abr.Type.Name) });
             }
 
-            actions.Add(new AddinAction(addinRecord, "CreatePhoneActivity", AddinActionKind.ActivityFunction, null) { DisplayText = "Create phone activity", ImageSet = ImageSet.FromResourcesOfCallingAssembly("SalesforceOpenCTICall") });
-            actions.Add(new AddinAction(addinRecord, "CreatePhoneActivityAndShow", AddinActionKind.ActivityFunction, null) { DisplayText = "Create and show phone activity", ImageSet = ImageSet.FromResourcesOfCallingAssembly("SalesforceOpenCTICall") });
+            actions.Add(new AddinAction(addinRecord, "CreatePhoneActivity", AddinActionKind.CallAction, null) { DisplayText = "Create phone activity", ImageSet = ImageSet.FromResourcesOfCallingAssembly("SalesforceOpenCTICall") });
+            actions.Add(new AddinAction(addinRecord, "CreatePhoneActivityAndShow", AddinActionKind.CallAction, null) { DisplayText = "Create and show phone activity", ImageSet = ImageSet.FromResourcesOfCallingAssembly("SalesforceOpenCTICall") });
 
             return actions.ToArray();
         }
@@ -490,7 +490,7 @@ namespace CrmAddin.Salesforce.OpenCti
 
         internal async Task<AddinRecord> CreatePhoneActivity(AddressBookRecord record, CallActivityObject call, bool showAfterCreate = false, bool showInEditMode = false)
         {
-            DataLogger.Log(nameof(SalesforceOpenCtiAddin), DataDirection.Outgoing, $"CreatePhoneActivity {record.Id} {call}");
+            DataLogger.Log(nameof(SalesforceOpenCtiAddin), DataDirection.Sent, $"CreatePhoneActivity {record.Id} {call}");
 
             // The returned recordId is stored as the Task id; a Task record uses a type that is
             // not in RecordTypes, so searching by its id resolves to the generic search result

@@ -162,7 +162,7 @@ namespace CrmAddin.Belnono
         /// </summary>
         internal static async Task AwaitPhotosAsync(AddressBookRecord abr)
         {
-            foreach (var f in abr.Fields.Where(f => f.Descriptor.FieldType == FieldType.Photo))
+            foreach (var f in abr.Fields.Where(f => f.Descriptor.FieldType == FieldType.Image))
             {
                 if (!(f.Value is Task<RawImage> task))
                     continue;
@@ -261,7 +261,7 @@ namespace CrmAddin.Belnono
 
         private void StartGetPhotosAsync(IEnumerable<AddressBookRecord> records)
         {
-            foreach (var photoField in records.Where(rec => rec.Type is ContactRecordType).SelectMany(rec => rec.GetFields(FieldWellKnownName.Photo)))
+            foreach (var photoField in records.Where(rec => rec.Type is ContactRecordType).SelectMany(rec => rec.GetFields(FieldWellKnownName.Picture)))
             {
                 // The photo field holds the contact id on input and is replaced by the pending
                 // thumbnail task.
@@ -282,7 +282,7 @@ namespace CrmAddin.Belnono
                         return results.ToArray();
 
                     results.Add(
-                        new AddinAction(record, "ShowRecord", AddinActionKind.BrowserWindow, GetPopUrl(record))
+                        new AddinAction(record, "ShowRecord", AddinActionKind.Default, GetPopUrl(record))
                         {
                             DisplayText = $"Show {type.Name}",
                             ImageSet = GetImage(type.Name)

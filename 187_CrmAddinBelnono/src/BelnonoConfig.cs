@@ -85,7 +85,7 @@ namespace CrmAddin.Belnono
             };
             // _currentSettings is always null at construction time, so the initial selection is
             // every supported type.
-            _enabledEntityNames = new OptionList(BelnonoAddin.SupportedRecordTypeNames) { Label = "Entities", ListType = OptionList.OptionListType.MultipleValue, SelectedValues = _currentSettings?.EnabledRecordTypeNames ?? BelnonoAddin.SupportedRecordTypeNames };
+            _enabledEntityNames = new OptionList(BelnonoAddin.SupportedRecordTypeNames) { Label = "Entities", ListType = OptionList.OptionListType.Grid, SelectedValues = _currentSettings?.EnabledRecordTypeNames ?? BelnonoAddin.SupportedRecordTypeNames };
             _controls.Clear();
             // This order is the order in which the controls are displayed, with each credential
             // field placed under its radio button.

@@ -59,7 +59,7 @@ namespace CrmAddin.QuickBooksOnline
 
             // Note the record types that are selected for use
             RecordTypes = Settings.EnabledRecordTypeNames
-                .Select(etn =>
+                .Select<string, QuickBooksOnlineRecordType>(etn =>
                 {
                     if (etn.Equals(VendorRecordType.PluralName, StringComparison.OrdinalIgnoreCase))
                     {
@@ -131,7 +131,7 @@ namespace CrmAddin.QuickBooksOnline
             {
                 if (crt.SupportsShowRecord)
                 {
-                    actions.Add(new AddinAction(record, nameof(ShowRecord), AddinActionKind.OpenWithBrowser)
+                    actions.Add(new AddinAction(record, nameof(ShowRecord), AddinActionKind.Default)
                     {
                         DisplayText = $"Show {crt.Name}",
                         ImageSet = GetImage(crt.Name)
@@ -139,7 +139,7 @@ namespace CrmAddin.QuickBooksOnline
                 }
                 if (crt.SupportsShowRecordInEditMode)
                 {
-                    actions.Add(new AddinAction(record, nameof(ShowRecordInEditMode), AddinActionKind.OpenWithBrowser)
+                    actions.Add(new AddinAction(record, AddinAction.CommonActions.ShowRecordInEditMode, AddinActionKind.Default)
                     {
                         DisplayText = $"Show {crt.Name} in edit mode",
                         ImageSet = GetImage(crt.Name)
@@ -157,7 +157,7 @@ namespace CrmAddin.QuickBooksOnline
             {
                 return ShowRecord(addinAction.Record);
             }
-            if (nameof(ShowRecordInEditMode).Equals(addinAction?.Action, StringComparison.Ordinal))
+            if (AddinAction.CommonActions.ShowRecordInEditMode.Equals(addinAction?.Action, StringComparison.Ordinal))
             {
                 return ShowRecord(addinAction.Record, true);
             }
@@ -250,14 +250,14 @@ namespace CrmAddin.QuickBooksOnline
         {
             // Init OAuth client
             var oauth = new OAuthClient(AddinDescription, GetImage("Addin"),
-                responseContainsUnauthorized: (hrm, t) => Task.FromResult(hrm.StatusCode == HttpStatusCode.Unauthorized))
+                needsNewAuthorization: (hrm, t) => Task.FromResult(hrm.StatusCode == HttpStatusCode.Unauthorized))
             {
                 AuthorizationEndpoint = new Uri("https://appcenter.intuit.com/connect/oauth2?client_id={0}&response_type=code&scope=com.intuit.quickbooks.accounting&redirect_uri={1}&state=test"),
                 ClientId = settings.Sandbox ? "YOUR_SANDBOX_CLIENT_ID" : ProductionSettings.CLIENT_ID,
                 ClientSecret = settings.Sandbox ? "YOUR_SANDBOX_CLIENT_SECRET" : ProductionSettings.CLIENT_SECRET,
                 GrantType = "authorization_code",
                 RedirectEndpoint = new Uri("https://callback.galnotec.net:21049/quickbooksonline/"),
-                ResponseMethod = OAuthResponseMethod.QueryString,
+                ResponseMethod = OAuthResponseMethod.Query,
                 Scope = "com.intuit.quickbooks.accounting",
                 TokenEndpoint = new Uri("https://oauth.platform.intuit.com/oauth2/v1/tokens/bearer"),
                 Tokens = string.IsNullOrEmpty(settings.OAuthTokens) ? null : new OAuthResult(null, JObject.Parse(settings.OAuthTokens))

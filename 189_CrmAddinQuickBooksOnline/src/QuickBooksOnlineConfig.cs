@@ -96,7 +96,7 @@ namespace CrmAddin.QuickBooksOnline
             _enabledEntityNames = new OptionList(QuickBooksOnlineAddin.SupportedRecordTypeNames)
             {
                 Label = "Entities",
-                ListType = OptionList.OptionListType.MultiCheckbox
+                ListType = OptionList.OptionListType.Grid
             };
             // _currentSettings is always null while the constructor runs, so all types start
             // selected until LoadConfig overrides them.

@@ -74,7 +74,7 @@ namespace CrmAddin.QuickBooksOnline
                 var pageOfRecords = await rt.ListAsync(++pageNum, ApiPageSize).ConfigureAwait(false);
                 foreach (var record in pageOfRecords)
                 {
-                    _operations.Add(new CursorOperation(CursorOperationType.Add, record));
+                    _operations.Add(new CursorOperation(CursorOperationType.Added, record));
                 }
                 if (pageOfRecords.Length < ApiPageSize) break;
             }

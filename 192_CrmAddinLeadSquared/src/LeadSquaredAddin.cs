@@ -171,7 +171,7 @@ namespace CrmAddin.LeadSquared
                     }
                     if (crmRecordType.SupportsCreatePhoneActivity)
                     {
-                        list.Add(new AddinAction(record, "CreatePhoneActivity", AddinActionKind.ActivityAction, null)
+                        list.Add(new AddinAction(record, "CreatePhoneActivity", AddinActionKind.CallAction, null)
                         {
                             DisplayText = "Create phone activity",
                             ImageSet = GetImage("Call")

@@ -128,8 +128,8 @@ namespace CrmAddin.LeadSquared
             // A lead created after the sync start point is new; anything older, or with no
             // CreatedOn, is treated as an update.
             return (obj["CreatedOn"] != null ? Convert.ToDateTime(obj["CreatedOn"]).ToUniversalTime() : DateTime.MinValue) > modifiedSinceUtc
-                ? CursorOperationType.Add
-                : CursorOperationType.Update;
+                ? CursorOperationType.Added
+                : CursorOperationType.Changed;
         }
 
         public Task<CursorOperation[]> MoveNext(CancellationToken cancel)

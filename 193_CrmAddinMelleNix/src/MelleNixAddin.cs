@@ -147,7 +147,7 @@ namespace CrmAddin.MelleNix
         /// </summary>
         internal async static Task AwaitPhotosAsync(AddressBookRecord abr)
         {
-            foreach (var field in abr.Fields.Where(f => f.Descriptor.FieldType == FieldType.Picture))
+            foreach (var field in abr.Fields.Where(f => f.Descriptor.FieldType == FieldType.Image))
             {
                 if (field.Value is Task<RawImage> awaitableImage)
                 {
@@ -256,7 +256,7 @@ namespace CrmAddin.MelleNix
 
                 if (crt.SupportsShowRecord)
                 {
-                    actions.Add(new AddinAction(record, nameof(ShowRecord), AddinActionKind.Action, GetPopUrl(record))
+                    actions.Add(new AddinAction(record, nameof(ShowRecord), AddinActionKind.Default, GetPopUrl(record))
                     {
                         DisplayText = $"Show {crt.Name}",
                         ImageSet = GetImage(crt.Name),
@@ -264,7 +264,7 @@ namespace CrmAddin.MelleNix
                 }
                 if (crt.SupportsCreatePhoneActivity)
                 {
-                    actions.Add(new AddinAction(record, nameof(CreatePhoneActivity), AddinActionKind.Activity, null)
+                    actions.Add(new AddinAction(record, nameof(CreatePhoneActivity), AddinActionKind.CallAction, null)
                     {
                         DisplayText = $"Create phone activity",
                         ImageSet = GetImage("Call"),

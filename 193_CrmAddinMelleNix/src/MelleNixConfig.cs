@@ -62,12 +62,12 @@ namespace CrmAddin.MelleNix
 
             _UserEmail = new TextBox { Label = "User email" };
 
-            _acceptanceEnvironment = new OptionButton { Label = "Acceptance environment", Type = OptionButton.OptionButtonType.Checkbox };
+            _acceptanceEnvironment = new OptionButton { Label = "Acceptance environment", Type = OptionButton.OptionButtonType.CheckBox };
 
             _enabledEntityNames = new OptionList(MelleNixAddin.SupportedRecordTypeNames)
             {
                 Label = "Entities",
-                ListType = OptionList.OptionListType.MultiSelectCheckBox,
+                ListType = OptionList.OptionListType.Grid,
             };
             // _currentSettings is always null while the constructor runs, so this sets the default
             // selection until LoadConfig replaces it.

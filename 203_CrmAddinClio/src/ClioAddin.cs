@@ -93,7 +93,7 @@ namespace CrmAddin.Clio
 				ExpiresInMilliseconds = false,
 				GrantType = "authorization_code",
 				RedirectEndpoint = new Uri("clio/", UriKind.Relative),
-				ResponseMethod = OAuthResponseMethod.RedirectUri,
+				ResponseMethod = OAuthResponseMethod.LocalServer,
 				TokenEndpoint = new Uri($"{baseUrl.TrimEnd('/')}/oauth/token"),
 				Tokens = tokens,
 				WebServer = webServer,
@@ -385,7 +385,7 @@ namespace CrmAddin.Clio
 					}
 					if (_Contacts.SupportsCreatePhoneActivity)
 					{
-						actions.Add(new AddinAction(addinRecord, nameof(CreatePhoneActivity), AddinActionKind.RecordActivity, null)
+						actions.Add(new AddinAction(addinRecord, nameof(CreatePhoneActivity), AddinActionKind.CallAction, null)
 						{
 							DisplayText = "Create phone log",
 							ImageSet = ImageSet.FromResourcesOfCallingAssembly("ClioCall"),
@@ -393,7 +393,7 @@ namespace CrmAddin.Clio
 					}
 					if (_Contacts.SupportsCreatePhoneActivityAndShow)
 					{
-						actions.Add(new AddinAction(addinRecord, "CreatePhoneActivityAndShow", AddinActionKind.RecordActivity, null)
+						actions.Add(new AddinAction(addinRecord, "CreatePhoneActivityAndShow", AddinActionKind.CallAction, null)
 						{
 							DisplayText = "Create and show phone log",
 							ImageSet = ImageSet.FromResourcesOfCallingAssembly("ClioCall"),
@@ -401,7 +401,7 @@ namespace CrmAddin.Clio
 					}
 					if (_Contacts.SupportsCreatePhoneActivityAndEdit)
 					{
-						actions.Add(new AddinAction(addinRecord, "CreatePhoneActivityAndEdit", AddinActionKind.RecordActivity, null)
+						actions.Add(new AddinAction(addinRecord, "CreatePhoneActivityAndEdit", AddinActionKind.CallAction, null)
 						{
 							DisplayText = "Create and edit phone log",
 							ImageSet = ImageSet.FromResourcesOfCallingAssembly("ClioCall"),
@@ -488,14 +488,14 @@ namespace CrmAddin.Clio
 			// Direction decides which side holds the remote contact and which side holds the
 			// authenticated user. The remote party carries no Type, while the user party is marked
 			// "User".
-			if (CallDirection.Outbound == call.Direction)
+			if (CallDirection.Outgoing == call.Direction)
 			{
 				// If the call is outbound, the remote party is the receiver of the message
 				receiver.Id = remoteId;
 				sender.Id = myId;
 				sender.Type = "User";
 			}
-			else if (CallDirection.Inbound == call.Direction)
+			else if (CallDirection.Incoming == call.Direction)
 			{
 				// If the call is inbound, the remote party is the sender of the message
 				sender.Id = remoteId;

@@ -109,7 +109,7 @@ namespace CrmAddin.Clio
                     ((ClioAddin)Addin).CreateLoggingHttpHandler(hch),
                     _oauthClient.RetryRequired,
                     _oauthClient.GetAccessTokenAsync,
-                    authScheme: "Bearer")),
+                    scheme: "Bearer")),
                 _urlTextBox.Value);
                 try
                 {
@@ -147,7 +147,7 @@ namespace CrmAddin.Clio
             _telSearchStyle = new OptionList(new string[] { "E.164", "Display format", "Dial format" })
             {
                 Label = "Telephone number format for searches",
-                ListType = OptionList.OptionListType.Radio
+                ListType = OptionList.OptionListType.SelectionBox
             };
             _telSearchExample = new Tip() { Label = "(select from above)" };
             _telSearchStyle.ItemSelectedChanged += (sender, e) =>
@@ -168,7 +168,7 @@ namespace CrmAddin.Clio
                 _telSearchExample.Value = ClioAddin.GetSearchTel(myTel, e.Item.Label);
             };
 
-            _enabledEntityNames = new OptionList(new string[] { "People", "Companies" }) { Label = "Entities", ListType = OptionList.OptionListType.CheckBox };
+            _enabledEntityNames = new OptionList(new string[] { "People", "Companies" }) { Label = "Entities", ListType = OptionList.OptionListType.Grid };
             // At construction _currentSettings is still null, so this always sets the defaults
             // until LoadConfig replaces them.
             _enabledEntityNames.SelectedValues = _currentSettings?.EnabledEntityTypeNames ?? new string[] { "People", "Companies" };

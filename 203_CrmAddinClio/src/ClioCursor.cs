@@ -88,7 +88,7 @@ namespace CrmAddin.Clio
             {
                 var abr = ClioAddin._Contacts.CreateAbrFromEntity(_addin, contact);
                 await ClioAddin.AwaitPhotosAsync(abr).ConfigureAwait(false);
-                _operations.Add(new CursorOperation(IXRIRIX.Common.CursorOperationType.Add, abr));
+                _operations.Add(new CursorOperation(IXRIRIX.Common.CursorOperationType.Added, abr));
             }
             catch (Exception ex)
             {

@@ -8,6 +8,7 @@ using System.Reflection;
 using System.Threading;
 using System.Threading.Tasks;
 using Newtonsoft.Json.Linq;
+using IXRIRIX.Common;
 using IXRIRIX.Common.Core;
 using IXRIRIX.Common.CrmAddin;
 using IXRIRIX.Common.Extensibility.WebServer;
@@ -228,7 +229,7 @@ namespace CrmAddin.MaximizerCrm
 				}
 				else
 				{
-					fields.Add(new AddressBookField(new AddressBookFieldDescriptor(mappedString, default(FieldType), FieldWellKnownName.None, mappedString, int.MaxValue), value));
+					fields.Add(new AddressBookField(new AddressBookFieldDescriptor(mappedString, default(FieldType), FieldWellKnownName.Custom, mappedString, int.MaxValue), value));
 				}
 			}
 
@@ -349,8 +350,8 @@ namespace CrmAddin.MaximizerCrm
 							return null;
 						}
 					}).ConfigureAwait(false).GetAwaiter().GetResult();
-				actions.Add(new AddinAction(record, nameof(ShowRecord), AddinActionKind.Read, popUrl) { DisplayText = @"Show " + abr.Type.Name, ImageSet = ImageSet.FromResourcesOfCallingAssembly("MaximizerCrmAddin") });
-				actions.Add(new AddinAction(record, nameof(CreatePhoneActivity), AddinActionKind.Write) { DisplayText = "Add a call note", ImageSet = ImageSet.FromResourcesOfCallingAssembly("MaximizerCrmNote") });
+				actions.Add(new AddinAction(record, nameof(ShowRecord), AddinActionKind.Default, popUrl) { DisplayText = @"Show " + abr.Type.Name, ImageSet = ImageSet.FromResourcesOfCallingAssembly("MaximizerCrmAddin") });
+				actions.Add(new AddinAction(record, nameof(CreatePhoneActivity), AddinActionKind.CallAction) { DisplayText = "Add a call note", ImageSet = ImageSet.FromResourcesOfCallingAssembly("MaximizerCrmNote") });
 			}
 			return actions.ToArray();
 		}
@@ -381,7 +382,7 @@ namespace CrmAddin.MaximizerCrm
 			var note = new
 			{
 				Key = new { Value = (string)null },
-				Type = call.Direction == CallDirection.Inbound ? 14 : 2,
+				Type = call.Direction == CallDirection.Incoming ? 14 : 2,
 				Data1 = call.Description,
 				Data3 = call.Start.ToString("s", CultureInfo.InvariantCulture) + "Z",
 				EntityKey = entityKey
@@ -467,7 +468,7 @@ namespace CrmAddin.MaximizerCrm
 				jObject.Add("LastName", lastName);
 			}
 
-			foreach (var field in record.GetFields(FieldWellKnownName.Phone, FieldWellKnownName.Email, FieldWellKnownName.None))
+			foreach (var field in record.GetFields(FieldWellKnownName.Phone, FieldWellKnownName.Email, FieldWellKnownName.Custom))
 			{
 				switch (field.Descriptor.WellKnownName)
 				{

@@ -149,7 +149,7 @@ namespace CrmAddin.MaximizerCrm
                 ClientId = _currentSettings.ClientId,
                 ClientSecret = _currentSettings.ClientSecret,
                 GrantType = "authorization_code",
-                ResponseMethod = OAuthResponseMethod.BasicAuth,
+                ResponseMethod = OAuthResponseMethod.LocalServer,
                 TokenEndpoint = tokenUri,
                 Tokens = tokens
             };
@@ -200,7 +200,7 @@ namespace CrmAddin.MaximizerCrm
             
             _useOauth = new OptionButton
             {
-                Type = OptionButton.OptionButtonType.OptionList,
+                Type = OptionButton.OptionButtonType.Radio,
                 Label = "Use OAuth to authorize",
                 Selected = true,
             };
@@ -251,7 +251,7 @@ namespace CrmAddin.MaximizerCrm
 
             _usePassword = new OptionButton
             {
-                Type = OptionButton.OptionButtonType.OptionList,
+                Type = OptionButton.OptionButtonType.Radio,
                 Label = "Use username and password to authorize"
             };
             _database = new TextBox
@@ -318,7 +318,7 @@ namespace CrmAddin.MaximizerCrm
             _entities = new OptionList(Array.Empty<object>())
             {
                 Label = "Entities:",
-                ListType = OptionList.OptionListType.CheckBoxList
+                ListType = OptionList.OptionListType.Grid
             };
 
             foreach (var e in MaximizerCrmSettings.DefaultEntities)
@@ -387,10 +387,10 @@ namespace CrmAddin.MaximizerCrm
                     State =  _lastState,
                     ClientId =  _clientId.Value,
                     ResponseType = "code",
-                    Scope = new[]
+                    Scope = string.Join(" ", new[]
                     {
                         "data"
-                    },
+                    }),
                     RedirectUri = _redirect,
                     CustomParams = new Dictionary<string, string>
                     {

@@ -9,7 +9,7 @@ using System.Text;
 using System.Threading;
 using System.Threading.Tasks;
 using IXRIRIX.AddinHost;
-using IXRIRIX.AddinHost.Models.CallsChangedEventModel;
+using static IXRIRIX.AddinHost.Models.CallsChangedEventModel;
 using IXRIRIX.Common;
 using IXRIRIX.Common.CrmAddin;
 using IXRIRIX.Common.Extensions;
@@ -183,21 +183,19 @@ namespace CrmAddin.BakaGlass
                     switch (mergedCall.CallState)
                     {
                         case CallState.Ringing:
-                        case CallState.Connecting:
-                        case CallState.Init:
-                        case CallState.OnHold:
+                        case CallState.Dialing:
+                        case CallState.Dialtone:
+                        case CallState.Held:
                             lastStatus = "created";
                             break;
                         case CallState.Connected:
                             lastStatus = "in-progress";
                             break;
                         case CallState.Disconnected:
-                        case CallState.Ended:
                             lastStatus = "ended";
                             break;
-                        case CallState.Partial: break;
-                        case CallState.Transferring: break;
-                        case CallState.Deleted: break;
+                        case CallState.Update: break;
+                        case CallState.Transfering: break;
                     }
 
                     //Only do something if it changed
@@ -209,7 +207,7 @@ namespace CrmAddin.BakaGlass
 
                     // Ended calls are dropped at once so the sweep below never sends a second
                     // "ended" for them.
-                    if (mergedCall.CallState == CallState.Ended || mergedCall.CallState == CallState.Disconnected)
+                    if (mergedCall.CallState == CallState.Transferred || mergedCall.CallState == CallState.Disconnected)
                     {
                         lCallsInProgress.RemoveWhere(x => x.CallId == mergedCall.Id);
                     }
@@ -228,9 +226,9 @@ namespace CrmAddin.BakaGlass
             {
                 // The remote number goes in Cnumber for inbound calls and in Phone for outbound
                 // calls; the other field is sent as an empty string.
-                var cnumber = callData.Direction == CallDirection.Inbound ? callData?.RemoteParty?.DialString : "";
-                var phone = callData.Direction == CallDirection.Outbound ? callData?.RemoteParty?.DialString : "";
-                var baka = new { CallState = apiCallState, Direction = callData.Direction == CallDirection.Outbound ? "outbound" : "inbound", Cnumber = new { Number = cnumber }, Phone = new { Number = phone } };
+                var cnumber = callData.Direction == CallDirection.Incoming ? callData?.RemoteParty?.DialString : "";
+                var phone = callData.Direction == CallDirection.Outgoing ? callData?.RemoteParty?.DialString : "";
+                var baka = new { CallState = apiCallState, Direction = callData.Direction == CallDirection.Outgoing ? "outbound" : "inbound", Cnumber = new { Number = cnumber }, Phone = new { Number = phone } };
                 var url = "https://" + Settings.Subdomain + ".bakaglass.nl/api/phone/call";
                 using (var httpContent = new StringContent(JObject.FromObject(baka).ToString(), Encoding.UTF8, "application/json"))
                 using (var response = await _httpClient.PostAsync(url, httpContent))

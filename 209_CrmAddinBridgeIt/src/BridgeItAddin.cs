@@ -146,13 +146,13 @@ namespace CrmAddin.BridgeIt
 				CallId = ucCall.Id,
 				CallOrigin = GetContactDisplayString(ucCall.CallerContact),
 				ClientId = Settings.ClientId,
-				Direction = ucCall.Direction == CallDirection.Outbound ? "OUTBOUND" : "INBOUND",
+				Direction = ucCall.Direction == IXRIRIX.Common.CallDirection.Outgoing ? "OUTBOUND" : "INBOUND",
 				DisconnectReason = CallDisconnectReason.GetDisconnectReason(ucCall),
-				External = ucCall.Participants.Any(p => p.Type == ContactType.ExternalTelephoneNumber),
+				External = ucCall.Participants.Any(p => p.Type == ContactType.External),
 				OccurredAt = DateTime.UtcNow,
 				Provider = "galnotec",
-				Status = CallStatus.GetStatus(forceDisconnect ? CallState.Terminated : ucCall.CallState),
-				Answered = ucCall.CallState == CallState.Connected || ucCall.CallState == CallState.Hold,
+				Status = CallStatus.GetStatus(forceDisconnect ? CallState.Disconnected : ucCall.CallState),
+				Answered = ucCall.CallState == CallState.Connected || ucCall.CallState == CallState.Held,
 			};
 			// Only states that map to a service status are sent. A removal is still sent even when
 			// the current state has no status.
@@ -205,7 +205,7 @@ namespace CrmAddin.BridgeIt
 				// New entry
 				_mergedCallIdToBridgeItCall[ucCall.Id] = bridgeItCall;
 				Logger.Trace($"Added call {_mergedCallIdToBridgeItCall.Count}: {bridgeItCall.CallId}");
-				task = Client.SendEventAsync(bridgeItCall, create: true);
+				task = Client.SendEventAsync(bridgeItCall, post: true);
 			}
 			// This event handler is a little funky, but no exceptions should ever be thrown
 			task.GetAwaiter().GetResult();
@@ -296,7 +296,7 @@ namespace CrmAddin.BridgeIt
 			{
 				return new AddinAction[]
 				{
-					new AddinAction(addinRecord, nameof(ShowRecord), Settings.UseEvents ? AddinActionKind.ShowRecord /* AW can click this */ : AddinActionKind.CreateRecord /* blocks an AW doubleclick from showing the contact */ )
+					new AddinAction(addinRecord, AddinAction.CommonActions.ShowRecord, Settings.UseEvents ? AddinActionKind.Default /* AW can click this */ : AddinActionKind.ApplicationToPerform /* blocks an AW doubleclick from showing the contact */ )
 					{
 						DisplayText = Settings.UseEvents ? "Show Contact" : "Send to Bridge-IT",
 						ImageSet = GetImage("Contact")
@@ -325,7 +325,7 @@ namespace CrmAddin.BridgeIt
 				Provider = "galnotec-fake-events",
 				Status = "RINGING",
 			};
-			await Client.SendEventAsync(fakeCall, create: true).ConfigureAwait(false);
+			await Client.SendEventAsync(fakeCall, post: true).ConfigureAwait(false);
 		}
 
 		/// <summary>

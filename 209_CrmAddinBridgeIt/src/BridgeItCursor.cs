@@ -88,11 +88,11 @@ namespace CrmAddin.BridgeIt
 					// Any other entry is added or updated.
 					if (entry.TryGetValue("deleted", StringComparison.OrdinalIgnoreCase, out var deleted) && deleted.Type == JTokenType.Boolean && (bool)deleted)
 					{
-						_operations.Add(new CursorOperation(CursorOperationType.Delete, new AddressBookRecord(type, type.GetAbrIdFromJson(entry))));
+						_operations.Add(new CursorOperation(CursorOperationType.Deleted, new AddressBookRecord(type, type.GetAbrIdFromJson(entry))));
 					}
 					else
 					{
-						_operations.Add(new CursorOperation(CursorOperationType.AddOrUpdate, type.GetAddressBookRecordFromJson(entry)));
+						_operations.Add(new CursorOperation(CursorOperationType.Changed, type.GetAddressBookRecordFromJson(entry)));
 					}
 				}
 
@@ -114,7 +114,7 @@ namespace CrmAddin.BridgeIt
 		{
 			try
 			{
-				return await _addin.Client.SearchContactsAsync(link: link).ConfigureAwait(false);
+				return await _addin.Client.SearchContactsAsync(nextPage: link).ConfigureAwait(false);
 			}
 			catch (HttpResponseException hrex)
 			{

@@ -17,7 +17,7 @@ namespace CrmAddin.BridgeIt
 		public bool UseEvents { get; set; } = !Branding.Addin.HideOnlyAwe.Value;
 		public EventSettings EventSettings { get; set; } = new EventSettings
 		{
-			CallTypes = new string[] { nameof(Callstates.Ringing), nameof(Callstates.Completed), nameof(Callstates.Connected), nameof(Callstates.Missed) },
+			CallTypes = new string[] { nameof(EventCallType.Ringing), nameof(EventCallType.Completed), nameof(EventCallType.Connected), nameof(EventCallType.Missed) },
 			Scope = "All",
 			Direction = "All",
 		};

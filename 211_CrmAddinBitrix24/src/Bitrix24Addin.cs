@@ -218,7 +218,7 @@ namespace CrmAddin.Bitrix24
         internal async Task DownloadPhotoAsync(AddressBookRecord abr)
         {
             var field = abr.Fields.FirstOrDefault(f =>
-            f.Descriptor.FieldType == FieldType.ThumbnailAbsoluteUri && f.Value is string && !string.IsNullOrEmpty((string)f.Value));
+            f.Descriptor.FieldType == FieldType.Image && f.Value is string && !string.IsNullOrEmpty((string)f.Value));
             if (field is null)
             {
                 return;
@@ -316,7 +316,7 @@ namespace CrmAddin.Bitrix24
                                 Logger.Warning("Could not get pop url for record with id '" + record?.Id + "': " + x.Message);
                             }
 
-                            list.Add(new AddinAction(record, "ShowRecord", AddinActionKind.ShowRecord, url)
+                            list.Add(new AddinAction(record, "ShowRecord", AddinActionKind.Default, url)
                             {
                                 DisplayText = "Show " + abr.Type.Name,
                                 ImageSet = GetImage(abr.Type.Name)
@@ -324,7 +324,7 @@ namespace CrmAddin.Bitrix24
                         }
                         if (entityType.SupportsCreatePhoneActivity)
                         {
-                            list.Add(new AddinAction(record, "CreatePhoneActivity", AddinActionKind.CreateActivity, null)
+                            list.Add(new AddinAction(record, "CreatePhoneActivity", AddinActionKind.CallAction, null)
                             {
                                 DisplayText = "Create phone activity",
                                 ImageSet = GetImage("Call")
@@ -332,7 +332,7 @@ namespace CrmAddin.Bitrix24
                         }
                         if (entityType.SupportsCreatePhoneActivityAndShow)
                         {
-                            list.Add(new AddinAction(record, "CreatePhoneActivityAndShow", AddinActionKind.CreateActivity, null)
+                            list.Add(new AddinAction(record, "CreatePhoneActivityAndShow", AddinActionKind.CallAction, null)
                             {
                                 DisplayText = "Create and show phone activity",
                                 ImageSet = GetImage("Call")
@@ -340,7 +340,7 @@ namespace CrmAddin.Bitrix24
                         }
                         if (entityType.SupportsCreatePhoneActivityAndEdit)
                         {
-                            list.Add(new AddinAction(record, "CreatePhoneActivityAndEdit", AddinActionKind.CreateActivity, null)
+                            list.Add(new AddinAction(record, "CreatePhoneActivityAndEdit", AddinActionKind.CallAction, null)
                             {
                                 DisplayText = "Create and edit phone activity",
                                 ImageSet = GetImage("Call")
@@ -352,7 +352,7 @@ namespace CrmAddin.Bitrix24
                     {
                         if (rdr.Type is Bitrix24RelatedDataType rdrType && rdrType.SupportsShow)
                         {
-                            list.Add(new AddinAction(record, "ShowRecord", AddinActionKind.ShowRecord, GetPopUrl(record))
+                            list.Add(new AddinAction(record, "ShowRecord", AddinActionKind.Default, GetPopUrl(record))
                             {
                                 DisplayText = "Show " + rdrType.Name,
                                 ImageSet = rdr.Icon

@@ -69,7 +69,7 @@ namespace CrmAddin.Bitrix24 {
 					var abr = entityType.CreateAbrFromEntity(_addin, e);
 					await _addin.DownloadPhotoAsync(abr).ConfigureAwait(false);
 
-					_operations.Add(new CursorOperation(CursorOperationType.Upsert, abr));
+					_operations.Add(new CursorOperation(CursorOperationType.Added, abr));
 					Console.WriteLine($"bitrix added op {abr.Names?.ToString()} {abr.Id}");
 					if (_canceller.IsCancellationRequested)
 						break;

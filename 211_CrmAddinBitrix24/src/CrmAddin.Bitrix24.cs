@@ -101,7 +101,7 @@ namespace CrmAddin.Bitrix24 {
 			_AppId = new TextBox { Label = "App Id", Value = _currentSettings?.AppId ?? "" };
 			_AppSecret = new TextBox { Label = "App Secret", Value = _currentSettings?.AppSecret ?? "" };
 			_enabledEntityNames = new OptionList(Bitrix24Addin.SupportedEntityTypes.Select(et => et.PluralName)) {
-				Label = "Entities", ListType = OptionList.OptionListType.Checklist
+				Label = "Entities", ListType = OptionList.OptionListType.Grid
 			};
 			_enabledEntityNames.SelectedValues = _currentSettings?.EnabledEntityTypeNames ?? Bitrix24Addin.SupportedEntityTypes.Select(et => et.PluralName).ToArray();
 

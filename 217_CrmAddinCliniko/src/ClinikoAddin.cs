@@ -84,7 +84,7 @@ namespace CrmAddin.Cliniko
 			}).Where(rt => rt != null);
 			var httpClient =
 				HttpClientFactory.Default
-					.CreateHttpClient(hch => new AuthorizingHandler(hch, RetryRequired, GetBasicAuthString, authType: "Basic"));
+					.CreateHttpClient(hch => new AuthorizingHandler(hch, RetryRequired, GetBasicAuthString, scheme: "Basic"));
 			Client = new ClinikoRestClient(httpClient, Settings.BaseApiUrl);
 			// The account subdomain is read from the public settings endpoint at load; GetPopUrl
 			// needs it to build browser links. Load fails if the call fails or the response lacks
@@ -137,7 +137,7 @@ namespace CrmAddin.Cliniko
 		/// </summary>
 		internal static async Task AwaitPhotosAsync(AddressBookRecord abr)
 		{
-			foreach (AddressBookField field in abr.Fields.Where(f => f.Descriptor.FieldType == FieldType.Blob))
+			foreach (AddressBookField field in abr.Fields.Where(f => f.Descriptor.FieldType == FieldType.Image))
 			{
 				if (field.Value is Task<RawImage> task)
 				{
@@ -164,34 +164,34 @@ namespace CrmAddin.Cliniko
 					// A record may have these actions:
 					// - Show
 					if (crt.SupportsShowRecord)
-						result.Add(new AddinAction(record, nameof(ShowRecord), AddinActionKind.ListView)
+						result.Add(new AddinAction(record, nameof(ShowRecord), AddinActionKind.Default)
 						{
 							DisplayText = "Show " + crt.Name,
 							ImageSet = GetImage(crt.Name)
 						});
 					if (crt.SupportsShowRecordInEditMode)
-						result.Add(new AddinAction(record, "ShowRecordInEditMode", AddinActionKind.ListView)
+						result.Add(new AddinAction(record, "ShowRecordInEditMode", AddinActionKind.Default)
 						{
 							DisplayText = "Show " + crt.Name + " in edit mode",
 							ImageSet = GetImage(crt.Name)
 						});
 					// - Call
 					if (crt.SupportsCreatePhoneActivity)
-						result.Add(new AddinAction(record, nameof(CreatePhoneActivity), AddinActionKind.Activity)
+						result.Add(new AddinAction(record, nameof(CreatePhoneActivity), AddinActionKind.CallAction)
 						{
 							DisplayText = "Create phone activity",
 							ImageSet = GetImage("Call")
 						});
 					// - Call and show record
 					if (crt.SupportsCreatePhoneActivityAndShow)
-						result.Add(new AddinAction(record, "CreatePhoneActivityAndShow", AddinActionKind.Activity)
+						result.Add(new AddinAction(record, "CreatePhoneActivityAndShow", AddinActionKind.CallAction)
 						{
 							DisplayText = "Create and show phone activity",
 							ImageSet = GetImage("Call")
 						});
 					// - Call and edit record
 					if (crt.SupportsCreatePhoneActivityAndEdit)
-						result.Add(new AddinAction(record, "CreatePhoneActivityAndEdit", AddinActionKind.Activity)
+						result.Add(new AddinAction(record, "CreatePhoneActivityAndEdit", AddinActionKind.CallAction)
 						{
 							DisplayText = "Create and edit phone activity",
 							ImageSet = GetImage("Call")

@@ -63,7 +63,7 @@ namespace CrmAddin.Cliniko
 			this._enabledEntityNames = new OptionList(ClinikoAddin.SupportedRecordTypeNames)
 			{
 				Label = "Entities",
-				ListType = OptionList.OptionListType.CheckBoxes
+				ListType = OptionList.OptionListType.Grid
 			};
 			this._enabledEntityNames.SelectedValues = _currentSettings?.EnabledRecordTypeNames ?? ClinikoAddin.SupportedRecordTypeNames;
 			_controls.Clear();

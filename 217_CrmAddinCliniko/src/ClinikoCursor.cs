@@ -74,7 +74,7 @@ namespace CrmAddin.Cliniko
 				var results = await rt.ListAsync(++pageNum, ClinikoSettings.PageSize).ConfigureAwait(false);
 				foreach (var item in results)
 				{
-					_operations.Add(new CursorOperation(IXRIRIX.Common.CursorOperationType.Create, item));
+					_operations.Add(new CursorOperation(IXRIRIX.Common.CursorOperationType.Added, item));
 				}
 				if (results.Length < 50)
 					break;

@@ -155,20 +155,20 @@ namespace CrmAddin.Selnotor
             {
                 // The remote party is the called contact for outbound calls and the caller for
                 // everything else.
-                var tel = hostCall.Direction == IXRIRIX.Common.CallDirection.Outbound ? hostCall.CalledContact?.DialString : hostCall.CallerContact?.DialString;
+                var tel = hostCall.Direction == IXRIRIX.Common.CallDirection.Outgoing ? hostCall.CalledContact?.DialString : hostCall.CallerContact?.DialString;
                 // Start date and time are sent as separate local strings, "yyyy-MM-dd" and
                 // "HH:mm:ss".
                 var localStart = new DateTimeOffset(hostCall.StartTimeUtc.ToLocalTime());
                 var untermCall = new SelnotorCall()
                 {
-                    ActiveCall = hostCall.Direction == IXRIRIX.Common.CallDirection.Outbound,
+                    ActiveCall = hostCall.Direction == IXRIRIX.Common.CallDirection.Outgoing,
                     Dial = ConfiguredExtensionNumber,
                     Phone = tel,
                     DateFrom = localStart.ToString("yyyy-MM-dd"),
                     TimeFrom = localStart.ToString("HH:mm:ss")
                 };
 
-                if (removeCall || hostCall.CallState == IXRIRIX.Common.CallState.Disconnected || hostCall.CallState == IXRIRIX.Common.CallState.RemoteHasHungUp)
+                if (removeCall || hostCall.CallState == IXRIRIX.Common.CallState.Disconnected || hostCall.CallState == IXRIRIX.Common.CallState.Disconnected)
                 {
                     untermCall.Disconnected = true;
                     // The end is derived as start plus duration, converted to local time the same
@@ -254,7 +254,7 @@ namespace CrmAddin.Selnotor
             if (record is AddressBookRecord abr
                 && abr.Type is SelnotorAddressRecordType rt)
             {
-                actions.Add(new AddinAction(record, "ShowRecord", AddinActionKind.ShowPopup, GetPopUrl(record))
+                actions.Add(new AddinAction(record, "ShowRecord", AddinActionKind.Default, GetPopUrl(record))
                 {
                     DisplayText = "Show " + rt.Name,
                     ImageSet = GetImage(rt.Name)

@@ -54,7 +54,7 @@ namespace CrmAddin.MethodCrm
             {
                 new Api.ContactRecordType(this),
             };
-            Client.GetAsync("Contacts").ConfigureAwait(false);
+            Client.GetAsync("Contacts", 1, 1, default).ConfigureAwait(false);
         }
 
         /// <summary>
@@ -120,7 +120,7 @@ namespace CrmAddin.MethodCrm
         /// </summary>
         internal static async Task AwaitPhotosAsync(AddressBookRecord abr)
         {
-            foreach (var field in abr.Fields.Where(f => f.Descriptor.FieldType == IXRIRIX.Common.CrmAddin.FieldType.Picture))
+            foreach (var field in abr.Fields.Where(f => f.Descriptor.FieldType == IXRIRIX.Common.CrmAddin.FieldType.Image))
             {
                 if (field.Value is Task<RawImage> image)
                 {
@@ -202,7 +202,7 @@ namespace CrmAddin.MethodCrm
                     case AddressBookRecord ptabr:
                         if ((ptabr.Type as CrmRecordType) is CrmRecordType type)
                         {
-                            actions.Add(new AddinAction(record, nameof(Api.Actions.ShowRecord), AddinActionKind.ShowRecord)
+                            actions.Add(new AddinAction(record, nameof(AddinAction.CommonActions.ShowRecord), AddinActionKind.Default)
                             {
                                 DisplayText = $"Show {ptabr.Type.Name}",
                                 ImageSet = GetImage(ptabr.Type.Name)
@@ -210,7 +210,7 @@ namespace CrmAddin.MethodCrm
 
                             if (type.SupportsCreatePhoneActivity)
                             {
-                                actions.Add(new AddinAction(record, nameof(Api.Actions.CreatePhoneActivity), AddinActionKind.CreateActivity)
+                                actions.Add(new AddinAction(record, nameof(AddinAction.CommonActions.CreatePhoneActivity), AddinActionKind.CallAction)
                                 {
                                     DisplayText = $"Create phone activity",
                                     ImageSet = GetImage("Call")
@@ -243,15 +243,15 @@ namespace CrmAddin.MethodCrm
                 throw new NotSupportedException();
             }
 
-            if (nameof(Api.Actions.CreatePhoneActivity).Equals(addinAction?.Action, StringComparison.Ordinal))
+            if (nameof(AddinAction.CommonActions.CreatePhoneActivity).Equals(addinAction?.Action, StringComparison.Ordinal))
             {
                 return CreatePhoneActivity(tabr, tac);
             }
-            if (nameof(Api.Actions.CreatePhoneActivityAndShow).Equals(addinAction?.Action, StringComparison.Ordinal))
+            if (nameof(AddinAction.CommonActions.CreatePhoneActivityAndShow).Equals(addinAction?.Action, StringComparison.Ordinal))
             {
                 return CreatePhoneActivity(tabr, tac, showAfterCreate: true);
             }
-            if (nameof(Api.Actions.CreatePhoneActivityAndEdit).Equals(addinAction?.Action, StringComparison.Ordinal))
+            if (nameof(AddinAction.CommonActions.CreatePhoneActivityAndEdit).Equals(addinAction?.Action, StringComparison.Ordinal))
             {
                 return CreatePhoneActivity(tabr, tac, showAfterCreate: true, showInEditMode: true);
             }
@@ -267,7 +267,7 @@ namespace CrmAddin.MethodCrm
             {
                 AssignedUserId = Settings.NewActivityAssignedUserId,
                 Regarding = record.Id,
-                Complete = call.Direction == CallDirection.Outbound ? "2" : "1",
+                Complete = call.Direction == CallDirection.Outgoing ? "2" : "1",
                 Status = call.Completed ? 3 : 2,
                 Subject = call.Subject,
                 DateScheduled = call.Start.ToString("yyyy-MM-ddTHH:mm:ss"),

@@ -48,7 +48,7 @@ namespace CrmAddin.MethodCrm
 			{
 				// Queued before the fetch tasks start, so the reset always comes ahead of any
 				// record operation.
-				_operations.Add(new CursorOperation(CursorOperationType.ResetCache, null));
+				_operations.Add(new CursorOperation(CursorOperationType.Reset, null));
 				_addin.Settings.LastCacheResetUtc = DateTime.UtcNow;
 				_addin.Settings.LastCacheUtc = default(DateTime);
 			}
@@ -106,12 +106,12 @@ namespace CrmAddin.MethodCrm
 
 					CursorOperationType operationType = GetOperationType(obj, modifiedSinceUtc);
 
-					if (operationType == CursorOperationType.ReplyComplete)
+					if (operationType == CursorOperationType.Deleted)
 					{
 						// The record was only updated due to an Activities modification,
 						// and we stash that in Detail, so get rid of the detail.
 						foreach (AddressBookField f in record.Fields.Where(
-							f => f.Descriptor.FieldType == FieldType.Multiline && f.Value != null))
+							f => f.Descriptor.FieldType == FieldType.Text && f.Value != null))
 							f.Value = null;
 					}
 					_operations.Add(new CursorOperation(operationType, record));
@@ -170,7 +170,7 @@ namespace CrmAddin.MethodCrm
 
 			// A record created after the cutoff is new (Save) and any other is Reply. A record
 			// with no create date is never new.
-			return createDate > modifiedSinceUtc ? CursorOperationType.Save : CursorOperationType.Reply;
+			return createDate > modifiedSinceUtc ? CursorOperationType.Added : CursorOperationType.Changed;
 		}
 
 		public void Dispose()

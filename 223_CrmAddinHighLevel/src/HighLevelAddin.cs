@@ -112,7 +112,7 @@ namespace CrmAddin.HighLevel
                 ClientSecret = HighLevelSettings.ClientSecret,
                 GrantType = "authorization_code",
                 RedirectEndpoint = new Uri("https://localhost:10443/GoHL", UriKind.Absolute),
-                ResponseMethod = OAuthResponseMethod.WebServer,
+                ResponseMethod = OAuthResponseMethod.LocalServer,
                 Scope = "contacts.readonly contacts.write locations.readonly",
                 TokenEndpoint = new Uri("https://services.leadconnectorhq.com/oauth/token"),
                 Tokens = string.IsNullOrEmpty(settings.OAuthTokens) ? null : new OAuthResult(null, JObject.Parse(settings.OAuthTokens), null),
@@ -181,21 +181,21 @@ namespace CrmAddin.HighLevel
                 // depends on what that type supports.
                 case AddressBookRecord abr when abr.Type is CrmRecordType crt:
                     if (crt.SupportsShowRecord)
-                        actions.Add(new AddinAction(record, "ShowRecord", AddinActionKind.Record, GetPopUrl(record)) { DisplayText = $"Show {crt.Name}", ImageSet = GetImage(crt.Name) });
+                        actions.Add(new AddinAction(record, "ShowRecord", AddinActionKind.Default, GetPopUrl(record)) { DisplayText = $"Show {crt.Name}", ImageSet = GetImage(crt.Name) });
                     if (crt.SupportsShowRecordInEditMode)
-                        actions.Add(new AddinAction(record, "ShowRecordInEditMode", AddinActionKind.Record, GetPopUrl(record)) { DisplayText = $"Show {crt.Name} in edit mode", ImageSet = GetImage(crt.Name) });
+                        actions.Add(new AddinAction(record, "ShowRecordInEditMode", AddinActionKind.Default, GetPopUrl(record)) { DisplayText = $"Show {crt.Name} in edit mode", ImageSet = GetImage(crt.Name) });
                     if (crt.SupportsCreatePhoneActivity)
-                        actions.Add(new AddinAction(record, "CreatePhoneActivity", AddinActionKind.Activity) { DisplayText = $"Create phone activity", ImageSet = GetImage("Call") });
+                        actions.Add(new AddinAction(record, "CreatePhoneActivity", AddinActionKind.CallAction) { DisplayText = $"Create phone activity", ImageSet = GetImage("Call") });
                     if (crt.SupportsCreatePhoneActivityAndShow)
-                        actions.Add(new AddinAction(record, "CreatePhoneActivityAndShow", AddinActionKind.Activity) { DisplayText = $"Create and show phone activity", ImageSet = GetImage("Call") });
+                        actions.Add(new AddinAction(record, "CreatePhoneActivityAndShow", AddinActionKind.CallAction) { DisplayText = $"Create and show phone activity", ImageSet = GetImage("Call") });
                     if (crt.SupportsCreatePhoneActivityAndEdit)
-                        actions.Add(new AddinAction(record, "CreatePhoneActivityAndEdit", AddinActionKind.Activity) { DisplayText = $"Create and edit phone activity", ImageSet = GetImage("Call") });
+                        actions.Add(new AddinAction(record, "CreatePhoneActivityAndEdit", AddinActionKind.CallAction) { DisplayText = $"Create and edit phone activity", ImageSet = GetImage("Call") });
                     break;
 
                 // Notes created from a call can only be reopened; they offer no activity actions
                 // of their own.
                 case ContactRecordNotes crn:
-                    actions.Add(new AddinAction(crn, "ShowRecord", AddinActionKind.Record, GetPopUrl(record)) { DisplayText = "Show phone activity", ImageSet = GetImage("Call") });
+                    actions.Add(new AddinAction(crn, "ShowRecord", AddinActionKind.Default, GetPopUrl(record)) { DisplayText = "Show phone activity", ImageSet = GetImage("Call") });
                     break;
             }
             return actions.ToArray();

@@ -6,6 +6,7 @@ using System.Threading;
 using System.Threading.Tasks;
 using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;
+using IXRIRIX.Common;
 using IXRIRIX.Common.CrmAddin;
 using IXRIRIX.Common.Extensions;
 using IXRIRIX.Common.Logging;
@@ -50,7 +51,7 @@ namespace CrmAddin.HighLevel
             {
                 // The delete-all operation is queued before any cache task starts, so the host
                 // clears its records before new ones arrive.
-                _operations.Add(new CursorOperation(CursorOperationType.Delete, null));
+                _operations.Add(new CursorOperation(CursorOperationType.Reset, null));
 
                 // Clearing the last cache time makes the fetch take every contact, not only the
                 // recently modified ones.
@@ -153,7 +154,7 @@ namespace CrmAddin.HighLevel
             var created = obj["dateAdded"] != null ? Convert.ToDateTime(obj["dateAdded"])
                                                           .ToUniversalTime()
                 : DateTime.MinValue;
-            return created > modifiedSinceUtc ? CursorOperationType.Create : CursorOperationType.Update;
+            return created > modifiedSinceUtc ? CursorOperationType.Added : CursorOperationType.Changed;
         }
 
         public Task<CursorOperation[]> MoveNext(CancellationToken cancel)

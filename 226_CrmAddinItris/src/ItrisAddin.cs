@@ -344,7 +344,7 @@ namespace CrmAddin.Itris
                     { DisplayText = $"Show {recordType.Name}", ImageSet = GetImage(recordType.Name) });
 
                 if (recordType.SupportsCreatePhoneActivity)
-                    actions.Add(new AddinAction(record, "CreatePhoneActivity", AddinActionKind.ActivityAction)
+                    actions.Add(new AddinAction(record, "CreatePhoneActivity", AddinActionKind.CallAction)
                     { DisplayText = "Create phone activity", ImageSet = GetImage("Call") });
             }
             return actions.ToArray();
@@ -407,7 +407,7 @@ namespace CrmAddin.Itris
             // the inbound one; the call subject becomes the comment text.
             var commentData = new
             {
-                categoryId = (call.Direction == CallDirection.Outbound) ? Settings.OutboundCallCategory : Settings.InboundCallCategory,
+                categoryId = (call.Direction == CallDirection.Outgoing) ? Settings.OutboundCallCategory : Settings.InboundCallCategory,
                 comment = call.Subject
             };
 

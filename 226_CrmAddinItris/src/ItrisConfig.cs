@@ -226,14 +226,14 @@ namespace CrmAddin.Itris
 		    _populateError = new Tip { Value = "" };
 			      
 		    var label1 = new Tip {Value = "Creating activities", IsSubHeading = true};
-		    _inboundCallCategory = new OptionList(Enumerable.Empty<string>()) {Label = "Inbound call category", ListType = OptionList.OptionListType.DropDownList};
-		    _outboundCallCategory = new OptionList(Enumerable.Empty<string>()) {Label = "Outbound call category", ListType = OptionList.OptionListType.DropDownList};
+		    _inboundCallCategory = new OptionList(Enumerable.Empty<string>()) {Label = "Inbound call category", ListType = OptionList.OptionListType.SelectionBox};
+		    _outboundCallCategory = new OptionList(Enumerable.Empty<string>()) {Label = "Outbound call category", ListType = OptionList.OptionListType.SelectionBox};
 
 		    var label2 = new Tip {Value = "Creating contacts", IsSubHeading = true};
-		    _newPhoneTypeId = new OptionList(Enumerable.Empty<string>()) {Label = "Phone type", ListType = OptionList.OptionListType.DropDownList};
-		    _newEmailTypeId = new OptionList(Enumerable.Empty<string>()) {Label = "Email type", ListType = OptionList.OptionListType.DropDownList};
+		    _newPhoneTypeId = new OptionList(Enumerable.Empty<string>()) {Label = "Phone type", ListType = OptionList.OptionListType.SelectionBox};
+		    _newEmailTypeId = new OptionList(Enumerable.Empty<string>()) {Label = "Email type", ListType = OptionList.OptionListType.SelectionBox};
 
-		    _enabledEntityNames = new OptionList(ItrisAddin.SupportedRecordTypeNames) {Label = "Entities", ListType = OptionList.OptionListType.CheckBox};
+		    _enabledEntityNames = new OptionList(ItrisAddin.SupportedRecordTypeNames) {Label = "Entities", ListType = OptionList.OptionListType.Grid};
 		    _enabledEntityNames.SelectedValues = _currentSettings?.EnabledRecordTypeNames ?? ItrisAddin.SupportedRecordTypeNames;
 
 		    _controls.Clear();

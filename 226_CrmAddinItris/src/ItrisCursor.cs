@@ -57,7 +57,7 @@ namespace CrmAddin.Itris
             {
                 // Queued before any cache task starts, so the consumer clears its cache before it
                 // sees the first record.
-                _operations.Add(new CursorOperation(CursorOperationType.ResetCache, null));
+                _operations.Add(new CursorOperation(CursorOperationType.Reset, null));
                 _addin.Settings.LastCacheResetUtc = DateTime.UtcNow;
                 _addin.Settings.LastCacheUtc = new DateTime();
             }
@@ -149,9 +149,9 @@ namespace CrmAddin.Itris
                         var operationType = GetOperationType(item, modifiedSinceUtc);
 
                         // Photos of removed records are cleared
-                        if (operationType == CursorOperationType.Remove)
+                        if (operationType == CursorOperationType.Deleted)
                         {
-                            foreach (var field in record.Fields.Where(f => f.Descriptor.FieldType == FieldType.Photo && f.Value != null))
+                            foreach (var field in record.Fields.Where(f => f.Descriptor.FieldType == FieldType.Image && f.Value != null))
                             {
                                 field.Value = null;
                             }
@@ -192,9 +192,9 @@ namespace CrmAddin.Itris
             // If the LastCacheUtc is close to the time that a contact is created then you can get
             // both a Create and a ReplaceAll. I am pretty sure this needs to be a ReplaceAll.
             if (createdUtc <= modifiedSinceUtc)
-                return CursorOperationType.ReplaceAll;
+                return CursorOperationType.Changed;
 
-            return CursorOperationType.Create;
+            return CursorOperationType.Added;
         }
 
         public Task<CursorOperation[]> MoveNext(CancellationToken cancel)

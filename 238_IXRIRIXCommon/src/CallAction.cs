@@ -23,6 +23,8 @@ namespace IXRIRIX.Common
         RecordSuspend = 1 << 14,
         RecordResume = 1 << 15,
         Reject = 1 << 16,
-        TransferToVoiceMail = 1 << 17
+        TransferToVoiceMail = 1 << 17,
+        Pickup = 1 << 18,
+        Park = 1 << 19
     }
 }

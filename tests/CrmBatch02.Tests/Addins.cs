@@ -1,5 +1,7 @@
 using System;
+using System.Collections.Generic;
 using System.Linq;
+using System.Threading;
 using System.Threading.Tasks;
 using Autofac;
 using Domain.Tests;
@@ -38,5 +40,19 @@ namespace CrmBatch02.Tests
 
         public static string Field(this AddressBookRecord record, FieldWellKnownName name) =>
             record.Fields.FirstOrDefault(f => f.Descriptor.WellKnownName == name)?.Value as string;
+
+        // Reads a whole cached sync through the add-in's cursor.
+        public static List<CursorOperation> Sync(ICursorFeature addin)
+        {
+            var cursor = addin.GetCursor(new CursorParameters { StartFromTheBeginning = true });
+            var all = new List<CursorOperation>();
+            using (var cts = new CancellationTokenSource(20000))
+            {
+                CursorOperation[] page;
+                while ((page = cursor.MoveNext(cts.Token).Result).Length > 0)
+                    all.AddRange(page);
+            }
+            return all;
+        }
     }
 }

@@ -55,7 +55,12 @@ namespace Domain.Tests
             UiThread();
             TypeEnumerator2.Initialize();
 
-            Root = Bootstrapper.BuildRootContainer();
+            // As WinApp does: the callback factory and the built-in web server, which add-ins with a sign-in redirect use.
+            Root = Bootstrapper.BuildRootContainer(root =>
+            {
+                root.RegisterType<IXRIRIX.Common.Windows.CrmAddins.WindowsCallbackFactory>().As<IXRIRIX.Common.CrmAddin.ICallbackFactory>().SingleInstance();
+                root.Register(ctx => IXRIRIX.Extensibility.WebServer.Embedio.EmbedioWebServer.FromBranding()).AsImplementedInterfaces().SingleInstance();
+            });
             Scope = Root.BeginLifetimeScope(Bootstrapper.LifetimeScope, b => { Bootstrapper.RegisterScoped(b); b.RegisterInstance(this).As<IXRIRIX.Common.Application.IApplication>().ExternallyOwned(); });
             Session = Scope.Resolve<UcSession>();
             Session.Login(new LoginCredentials { Username = "alice", Password = "secret" }, false).Wait();
@@ -74,6 +79,7 @@ namespace Domain.Tests
         public static readonly Dictionary<string, object> BrandingValues = new Dictionary<string, object>
         {
             { "PartnerIdString", "demo" },
+            { "ExtensibilityWebServerUrlsStringArray", "http://localhost:10080/" },
             { "ProviderProfileStringArray", IXRIRIX.Domain.Sample.SampleProvider.ProviderId },
             { "ProviderLicenseString", IXRIRIX.Domain.Sample.SampleProvider.ProviderId },
             { "ProviderPolicyString", IXRIRIX.Domain.Sample.SampleProvider.ProviderId },

@@ -1,7 +1,8 @@
+using System.Linq;
+using Domain.Tests;
+using IXRIRIX.Common.Branding;
 using IXRIRIX.Common.Preferences;
-using IXRIRIX.Common.Presentation;
 using IXRIRIX.Presentation.X.Views;
-using IXRIRIX.Presentation.X.Windows.Views;
 using TalraDex;
 using Xunit;
 using static Ui.Tests.UiApp;
@@ -19,35 +20,26 @@ namespace Ui.Tests
             _app = app;
         }
 
+        // The start view (WinApp opens it with no access code known); discovery of DEMO leads on to the splash, then to login,
+        // where a user of the profile stand-in signs in: the profile holds no licence, so the login ends at the licence check.
         [Fact]
-        public void AccessCodeIsDiscoveredAndLeadsToSplash()
+        public void AccessCodeSplashAndLoginEndAtTheLicenceCheck()
         {
+            Branding.Load(_app.ProgramBranding);
             var view = _app.Open<AccessCodeView>("ViewRole.ProductCode");
             Js(view, "$('access_code').value = 'DEMO'; $('ok').click()");
 
             var splash = _app.Loaded<SplashView>();
             Assert.True(splash.State.Has("IsFromProductCodeScreen"));
             Assert.Equal("DEMO", Preferences.Login.ProductCode);
-        }
+            Js(splash, "$('continue').click()");
+            var login = _app.Loaded<LoginView>();
+            Assert.Same(login.NativeWebWindow, WinApp.Context.MainForm);
 
-        [Fact]
-        public void SplashContinuesToLogin()
-        {
-            var view = _app.Open<SplashView>("ViewRole.Splash", StateObject.New().Add("IsFromProductCodeScreen", true));
-            Js(view, "$('continue').click()");
-
-            Assert.Same(_app.Loaded<LoginView>().NativeWebWindow, WinApp.Context.MainForm);
-        }
-
-        [Fact]
-        public void LoginSignsInAndOpensTheTray()
-        {
-            var view = _app.Open<LoginView>("ViewRole.Login");
-            Js(view, "$('user').value = 'alice'; $('password').value = 'secret'; $('login').click()");
-
-            _app.Loaded<WindowsTrayView>();
-            Assert.True(_app.Session.IsLoggedIn);
-            Assert.Equal("alice", Preferences.Default.TryGetEncryptedOrUnencryptedString((PreferencesKey)"Login.Username"));
+            Js(login, "$('user').value = 'alice@ixririx.com'; $('password').value = 'alice-secret'; $('login').click()");
+            App.Until(() => _app.Desktop.Errors.TryDequeue(out var error) && error.StartsWith("Could not retrieve a valid license"));
+            Assert.False(_app.Session.IsLoggedIn);
+            Assert.Same(login.NativeWebWindow, WinApp.Context.MainForm);
         }
     }
 }

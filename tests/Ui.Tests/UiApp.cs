@@ -45,13 +45,8 @@ namespace Ui.Tests
         public ILifetimeScope Scope;
         public readonly UcSession Session;
 
-        // The discovery stand-in's address and login choices the login view lists.
-        public static readonly Dictionary<string, object> BrandingValues = new Dictionary<string, object>(App.BrandingValues)
-        {
-            ["DiscoveryUrlString"] = "https://discovery.ixririx.com/discovery",
-            ["LoginConnectionMethodStringArray"] = "Client",
-            ["LoginDirectoryModeStringArray"] = "AutoDetect",
-        };
+        // The program's branding (as Program.LoadBranding) for the start screens; behind the login, Domain.Tests' values over it.
+        public BrandingHub ProgramBranding, SignedInBranding;
 
         public UiApp()
         {
@@ -66,8 +61,10 @@ namespace Ui.Tests
             // As Program.LoadBranding: the program's resource brandings, after the test's values.
             var bin = AppDomain.CurrentDomain.BaseDirectory;
             BrandingValueConverter.Current = IXRIRIX.Presentation.X.Misc.XBrandingConverter.Default;
-            Branding.Load(new BrandingHub(new IBranding[] { new DictionaryBranding(BrandingValues) }
-                .Concat(new[] { "X.", "Windows.", "" }.Select(s => new OptimizedResourceBranding(Path.Combine(bin, $"UC.Static.{s}Resources.resources"))))));
+            var resources = new[] { "X.", "Windows.", "" }.Select(s => (IBranding)new OptimizedResourceBranding(Path.Combine(bin, $"UC.Static.{s}Resources.resources"))).ToArray();
+            ProgramBranding = new BrandingHub(resources);
+            SignedInBranding = new BrandingHub(new IBranding[] { new DictionaryBranding(App.BrandingValues) }.Concat(resources));
+            Branding.Load(ProgramBranding);
             AreaProvider.Initialize(new SqliteAreaProvider(Path.Combine(bin, "Areas.db")));
             Translator.Initialize(new SqliteTranslatorProvider(Path.Combine(bin, "Languages.db")));
             TypeEnumerator2.Initialize();
@@ -100,6 +97,14 @@ namespace Ui.Tests
             ready.Wait();
 
             Session = Scope.Resolve<UcSession>();
+        }
+
+        // Where the screens behind the login begin: the session logged in through the offline SampleProvider, the demo device ready.
+        public void SignedIn()
+        {
+            if (Session.IsLoggedIn)
+                return;
+            Branding.Load(SignedInBranding);
             Session.Login(new LoginCredentials { Username = "alice", Password = "secret" }, false).Wait();
             App.Until(() => Session.DeviceHub.AllDevices.Any(d => d.IsReady));
         }
@@ -118,11 +123,19 @@ namespace Ui.Tests
             App.Until(() =>
             {
                 lock (Engine.Views)
-                    view = Engine.Views.OfType<T>().LastOrDefault(v => !((System.Windows.Forms.Form)v.NativeWebWindow).IsDisposed);
-                if (view != null && !view.IsLoaded && typeof(T).Name == "LoginView") try { UiContext.Execute(() => typeof(WebWindow).GetMethod("OnJavaScriptEvent", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).Invoke(view, new object[] { new JavaScriptEventEventArgs(Newtonsoft.Json.JsonConvert.DeserializeObject<EventData>("{\"type\":\"load\"}")) })); } catch (Exception e) { System.Console.Error.WriteLine("DBGE " + e); }
+                    view = Engine.Views.Concat(OpenedViews()).OfType<T>().LastOrDefault(v => (v.NativeWebWindow as System.Windows.Forms.Form)?.IsDisposed == false);
                 return view != null && view.IsLoaded;
             });
             return view;
+        }
+
+        // The views the view service keeps open; the tray makes its own window, not through the engine.
+        private WebWindow[] OpenedViews()
+        {
+            WebWindow[] views = null;
+            UiContext.Execute(() => views = ((IEnumerable<BaseView>)typeof(WindowsXViewService).GetField("_openedForms", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance)
+                .GetValue(Scope.Resolve<IViewService>())).ToArray<WebWindow>());
+            return views;
         }
 
         // Runs a script in the view's page (jsdom) and returns its result as text.

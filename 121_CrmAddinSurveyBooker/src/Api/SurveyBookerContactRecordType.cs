@@ -80,7 +80,7 @@ namespace CrmAddin.SurveyBooker.Api
 		public SurveyBookerContactRecordType(SurveyBookerAddin addin) :
 			base(addin, "SurveyBookerContactRecordType", SingularName, true, false, new []
 			{
-				new RelatedDataRecordType(addin, "associated_jobs", "Job", RelatedDataKind.Relationship),
+				new RelatedDataRecordType(addin, "associated_jobs", "Job", RelatedDataKind.Child),
 			}, false)
 		{
 			_client = addin.Client;

@@ -15,12 +15,12 @@ namespace CrmAddin.JobAdder.Api
     /// GetImage. The two Moniker rows show type and status.
     /// </summary>
     protected override CrmRelatedRecordFieldDescriptor[] Fields { get; } = {
-      new CrmRelatedRecordFieldDescriptor(RelatedFieldWellKnownName.RelatedRecordId,    "Id",            "activityId"),
-      new CrmRelatedRecordFieldDescriptor(RelatedFieldWellKnownName.RelatedRecordImage, "Placeholder",   "Placeholder"),
-      new CrmRelatedRecordFieldDescriptor(RelatedFieldWellKnownName.RelatedRecordTitle, "Activity Name", "activityName"),
-      new CrmRelatedRecordFieldDescriptor(RelatedFieldWellKnownName.Moniker,            "Activity Type", "activityType"),
-      new CrmRelatedRecordFieldDescriptor(RelatedFieldWellKnownName.Moniker,            "Status",        "status"),
-      new CrmRelatedRecordFieldDescriptor(RelatedFieldWellKnownName.CreatedAt,          "Created At",    "createdAt")
+      new CrmRelatedRecordFieldDescriptor(RelatedFieldWellKnownName.Id,    "Id",            "activityId"),
+      new CrmRelatedRecordFieldDescriptor(RelatedFieldWellKnownName.Icon, "Placeholder",   "Placeholder"),
+      new CrmRelatedRecordFieldDescriptor(RelatedFieldWellKnownName.Title, "Activity Name", "activityName"),
+      new CrmRelatedRecordFieldDescriptor(RelatedFieldWellKnownName.Description,            "Activity Type", "activityType"),
+      new CrmRelatedRecordFieldDescriptor(RelatedFieldWellKnownName.Description,            "Status",        "status"),
+      new CrmRelatedRecordFieldDescriptor(RelatedFieldWellKnownName.DateTime,          "Created At",    "createdAt")
     };
 
 
@@ -28,7 +28,7 @@ namespace CrmAddin.JobAdder.Api
     /// Name "Activity" becomes both the id prefix and the image name.
     /// </summary>
     internal JobAdderRelatedActivityRecordType(JobAdderAddin addin) :
-      base(addin, ":id/activities", "Activity", RelatedDataKind.OneToMany)
+      base(addin, ":id/activities", "Activity", RelatedDataKind.Activity)
     { }
   }
 }

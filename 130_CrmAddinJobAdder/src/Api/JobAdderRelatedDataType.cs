@@ -15,11 +15,11 @@ namespace CrmAddin.JobAdder.Api
     {
       // The image is picked by Name with spaces removed, for example "Job Applications" becomes
       // "JobApplications".
-      if (descriptor.WellKnownName == RelatedFieldWellKnownName.RelatedRecordImage)
+      if (descriptor.WellKnownName == RelatedFieldWellKnownName.Icon)
         return JobAdderAddin.GetImage(Name.Replace(" ", ""));
 
       // The related id carries Name as a prefix, for example "Notes/42".
-      if (descriptor.WellKnownName == RelatedFieldWellKnownName.RelatedRecordId)
+      if (descriptor.WellKnownName == RelatedFieldWellKnownName.Id)
         return $"{Name}/{base.GetFieldValue(descriptor, json)}";
 
       // A field that cannot be read shows as empty and does not fail the whole record.

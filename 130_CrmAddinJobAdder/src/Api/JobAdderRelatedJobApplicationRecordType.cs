@@ -10,12 +10,12 @@ namespace CrmAddin.JobAdder.Api
     /// and falls back to null when absent.
     /// </summary>
     protected override CrmRelatedRecordFieldDescriptor[] Fields { get; } = {
-      new CrmRelatedRecordFieldDescriptor(RelatedFieldWellKnownName.RelatedRecordId,    "Id",            "applicationId"),
-      new CrmRelatedRecordFieldDescriptor(RelatedFieldWellKnownName.RelatedRecordImage, "Placeholder",   "Placeholder"),
-      new CrmRelatedRecordFieldDescriptor(RelatedFieldWellKnownName.RelatedRecordTitle, "Job Title",     "jobTitle"),
-      new CrmRelatedRecordFieldDescriptor(RelatedFieldWellKnownName.Moniker,            "Job Reference", "jobReference"),
-      new CrmRelatedRecordFieldDescriptor(RelatedFieldWellKnownName.Moniker,            "Status",        "status.name"),
-      new CrmRelatedRecordFieldDescriptor(RelatedFieldWellKnownName.CreatedAt,          "Created At",    "createdAt")
+      new CrmRelatedRecordFieldDescriptor(RelatedFieldWellKnownName.Id,    "Id",            "applicationId"),
+      new CrmRelatedRecordFieldDescriptor(RelatedFieldWellKnownName.Icon, "Placeholder",   "Placeholder"),
+      new CrmRelatedRecordFieldDescriptor(RelatedFieldWellKnownName.Title, "Job Title",     "jobTitle"),
+      new CrmRelatedRecordFieldDescriptor(RelatedFieldWellKnownName.Description,            "Job Reference", "jobReference"),
+      new CrmRelatedRecordFieldDescriptor(RelatedFieldWellKnownName.Description,            "Status",        "status.name"),
+      new CrmRelatedRecordFieldDescriptor(RelatedFieldWellKnownName.DateTime,          "Created At",    "createdAt")
     };
 
 
@@ -24,7 +24,7 @@ namespace CrmAddin.JobAdder.Api
     /// image name "JobApplications".
     /// </summary>
     internal JobAdderRelatedJobApplicationRecordType(JobAdderAddin addin) :
-      base(addin, ":id/applications", "Job Applications", RelatedDataKind.OneToMany)
+      base(addin, ":id/applications", "Job Applications", RelatedDataKind.Activity)
     { }
   }
 }

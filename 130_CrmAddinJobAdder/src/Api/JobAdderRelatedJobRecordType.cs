@@ -10,13 +10,13 @@ namespace CrmAddin.JobAdder.Api
     /// base type returns null for that field.
     /// </summary>
     protected override CrmRelatedRecordFieldDescriptor[] Fields { get; } = {
-      new CrmRelatedRecordFieldDescriptor(RelatedFieldWellKnownName.RelatedRecordId,    "Id",            "jobId"),
-      new CrmRelatedRecordFieldDescriptor(RelatedFieldWellKnownName.RelatedRecordImage, "Placeholder",   "Placeholder"),
-      new CrmRelatedRecordFieldDescriptor(RelatedFieldWellKnownName.RelatedRecordTitle, "Job Title",     "jobTitle"),
-      new CrmRelatedRecordFieldDescriptor(RelatedFieldWellKnownName.Moniker,            "Location",      "location.name"),
-      new CrmRelatedRecordFieldDescriptor(RelatedFieldWellKnownName.Moniker,            "Company",       "company.name"),
-      new CrmRelatedRecordFieldDescriptor(RelatedFieldWellKnownName.Moniker,            "Status",        "status.name"),
-      new CrmRelatedRecordFieldDescriptor(RelatedFieldWellKnownName.CreatedAt,          "Created At",    "createdAt")
+      new CrmRelatedRecordFieldDescriptor(RelatedFieldWellKnownName.Id,    "Id",            "jobId"),
+      new CrmRelatedRecordFieldDescriptor(RelatedFieldWellKnownName.Icon, "Placeholder",   "Placeholder"),
+      new CrmRelatedRecordFieldDescriptor(RelatedFieldWellKnownName.Title, "Job Title",     "jobTitle"),
+      new CrmRelatedRecordFieldDescriptor(RelatedFieldWellKnownName.Description,            "Location",      "location.name"),
+      new CrmRelatedRecordFieldDescriptor(RelatedFieldWellKnownName.Description,            "Company",       "company.name"),
+      new CrmRelatedRecordFieldDescriptor(RelatedFieldWellKnownName.Description,            "Status",        "status.name"),
+      new CrmRelatedRecordFieldDescriptor(RelatedFieldWellKnownName.DateTime,          "Created At",    "createdAt")
     };
 
 
@@ -25,7 +25,7 @@ namespace CrmAddin.JobAdder.Api
     /// prefix and image name.
     /// </summary>
     internal JobAdderRelatedJobRecordType(JobAdderAddin addin) :
-      base(addin, ":id/jobs", "Jobs", RelatedDataKind.OneToOne)
+      base(addin, ":id/jobs", "Jobs", RelatedDataKind.Child)
     { }
   }
 }

@@ -15,12 +15,12 @@ namespace CrmAddin.JobAdder.Api
     /// and type appear as monikers.
     /// </summary>
     protected override CrmRelatedRecordFieldDescriptor[] Fields { get; } = {
-      new CrmRelatedRecordFieldDescriptor(RelatedFieldWellKnownName.RelatedRecordId,    "Id",         "noteId"),
-      new CrmRelatedRecordFieldDescriptor(RelatedFieldWellKnownName.RelatedRecordImage, "Placeholder","Placeholder"),
-      new CrmRelatedRecordFieldDescriptor(RelatedFieldWellKnownName.RelatedRecordTitle, "Notes",      "textPartial"),
-      new CrmRelatedRecordFieldDescriptor(RelatedFieldWellKnownName.Moniker,            "Reference",  "reference"),
-      new CrmRelatedRecordFieldDescriptor(RelatedFieldWellKnownName.Moniker,            "Type",       "type"),
-      new CrmRelatedRecordFieldDescriptor(RelatedFieldWellKnownName.CreatedAt,           "Created At", "createdAt")
+      new CrmRelatedRecordFieldDescriptor(RelatedFieldWellKnownName.Id,    "Id",         "noteId"),
+      new CrmRelatedRecordFieldDescriptor(RelatedFieldWellKnownName.Icon, "Placeholder","Placeholder"),
+      new CrmRelatedRecordFieldDescriptor(RelatedFieldWellKnownName.Title, "Notes",      "textPartial"),
+      new CrmRelatedRecordFieldDescriptor(RelatedFieldWellKnownName.Description,            "Reference",  "reference"),
+      new CrmRelatedRecordFieldDescriptor(RelatedFieldWellKnownName.Description,            "Type",       "type"),
+      new CrmRelatedRecordFieldDescriptor(RelatedFieldWellKnownName.DateTime,           "Created At", "createdAt")
     };
 
 
@@ -28,7 +28,7 @@ namespace CrmAddin.JobAdder.Api
     /// Name "Notes" gives ids like "Notes/&lt;noteId&gt;" and the image name "Notes".
     /// </summary>
     internal JobAdderRelatedNoteRecordType(JobAdderAddin addin) :
-      base(addin, ":id/notes", "Notes", RelatedDataKind.OneToMany)
+      base(addin, ":id/notes", "Notes", RelatedDataKind.Activity)
     { }
   }
 }

@@ -28,7 +28,7 @@ internal class ServiceM8ClientContactRecordType : CrmRecordType
     {
         // The address book id appends the company uuid to the formatted uuid, for example
         // "companycontact:{uuid}:{company_uuid}". A missing company_uuid leaves a trailing colon.
-        return base.GetAbrIdFromJson(json) + ":" + (string) json["company_uuid"];
+        return base.GetAbrIdFromJson(json) is string id ? id + ":" + (string) json["company_uuid"] : null;
     }
 
     /// <summary>

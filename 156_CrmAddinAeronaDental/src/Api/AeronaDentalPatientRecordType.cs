@@ -1,6 +1,7 @@
 namespace CrmAddin.AeronaDental.Api
 {
     using CrmAddin.Common;
+    using IXRIRIX.Common.Core;
     using Newtonsoft.Json;
     using Newtonsoft.Json.Linq;
     using System;

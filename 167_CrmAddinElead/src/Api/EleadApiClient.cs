@@ -40,7 +40,7 @@ namespace CrmAddin.Elead.Api
       /// Always sent as POST because a body is passed. Paging goes in the query string: page 0 and
       /// pageSize 15 give "search?page=0&amp;pageSize=15".
       /// </summary>
-      internal async Task<JObject> SearchCustomersAsync(string firstName, string lastName, string phoneNumber, string emailAddress, int page, int pageSize)
+      internal async Task<JObject> SearchCustomersAsync(string firstName, string lastName, string phoneNumber, string emailAddress, int page, int pageSize = 15)
       {
          var query = HttpUtility.ParseQueryString("");
          query["page"] = Convert.ToString(page, CultureInfo.InvariantCulture);

@@ -161,7 +161,7 @@ namespace CrmAddin.Elead.Api
                 foreach (var item in ((JArray)jObject["items"]).Cast<JObject>())
                 {
                     var abr = GetAddressBookRecordFromJson(item);
-                    if (abr.MatchesSearchParameters(searchParameters, AddressBookRecordExtensions.NameMatchFlags.StartWith))
+                    if (abr.MatchesSearchParameters(searchParameters, AddressBookRecordExtensions.NameMatchFlags.None))
                     {
                         records.Add(abr);
                         if (records.Count == records.Capacity)

@@ -106,8 +106,7 @@ namespace CrmAddin.RecruitCrm.Api
 				{
 					AddressBookRecord record = GetAddressBookRecordFromJson( responseItem );
 					const AddressBookRecordExtensions.NameMatchFlags openOutlookNameMatchFlags =
-						AddressBookRecordExtensions.NameMatchFlags.MatchByFirstNameOnly |
-						AddressBookRecordExtensions.NameMatchFlags.MatchByLastNameOnly;
+						AddressBookRecordExtensions.NameMatchFlags.PersonName;
 					// The service's matches are filtered again on the client side. A record whose
 					// first name or last name alone matches the search still counts as a match.
 					if ( record.MatchesSearchParameters( searchParameters, openOutlookNameMatchFlags ) )

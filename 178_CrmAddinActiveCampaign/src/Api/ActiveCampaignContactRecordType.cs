@@ -44,7 +44,7 @@ namespace CrmAddin.ActiveCampaign.Api
       /// <summary>
       /// Client must already be assigned on the add-in, because it is copied here.
       /// </summary>
-      public ActiveCampaignContactRecordType(ActiveCampaignAddin addin) : base(addin: addin, name: SingularName, description: SingularName, supportsShowRecord: true, supportsCreateOnRecord: false, relatedDataTypes: null, registerShowRecord: false)
+      public ActiveCampaignContactRecordType(ActiveCampaignAddin addin) : base(addin: addin, id: SingularName, name: SingularName)
     {
       _client = addin.Client;
     }

@@ -90,7 +90,7 @@ namespace CrmAddin.Opendental.Api
                 {
                     var nc = GetAddressBookRecordFromJson(r);
                     // Search filtering is done client side against every clinic.
-                    if (nc.MatchesSearchParameters(searchParameters, AddressBookRecordExtensions.NameMatchFlags.PreferFirstThenLast))
+                    if (nc.MatchesSearchParameters(searchParameters, AddressBookRecordExtensions.NameMatchFlags.PersonName))
                     {
                         searchResults.Add(nc);
                     }

@@ -51,7 +51,7 @@ namespace CrmAddin.Opendental.Api
         /// <param name="name">The friendly name of this record type. E.g. "Account"</param>
         /// <param name="canCreate">if set to <c>true</c>, records of this type can be created by the addin.</param>
         /// <param name="relatedDataRecordTypes">The related data record types.</param>
-        public OpendentalRecordType(ICrmAddin addin, string id, string name, bool canCreate, RelatedDataRecordType[] relatedDataRecordTypes) : base(addin, id, name, canCreate, relatedDataRecordTypes: relatedDataRecordTypes)
+        public OpendentalRecordType(ICrmAddin addin, string id, string name, bool canCreate, params RelatedDataRecordType[] relatedDataRecordTypes) : base(addin, id, name, canCreate, relatedDataRecordTypes: relatedDataRecordTypes)
         {
         }
 
@@ -65,7 +65,7 @@ namespace CrmAddin.Opendental.Api
             {
                 var id = (string)jRecord[this.IdProperty];
                 var nc = GetAddressBookRecordFromJson(jRecord);
-                var matchesSearch = nc.MatchesSearchParameters(searchParameters, AddressBookRecordExtensions.NameMatchFlags.PreferFirstThenLast);
+                var matchesSearch = nc.MatchesSearchParameters(searchParameters, AddressBookRecordExtensions.NameMatchFlags.PersonName);
 
                 // TryAdd reserves the key so the first search to find an id keeps it; later
                 // duplicates are skipped.

@@ -12,16 +12,16 @@ namespace CrmAddin.Opendental.Api
         protected override CrmRelatedRecordFieldDescriptor[] Fields { get; } =
             new[]
             {
-                new CrmRelatedRecordFieldDescriptor(RelatedFieldWellKnownName.Name, "Id", "AllergyNum"),
-                new CrmRelatedRecordFieldDescriptor(RelatedFieldWellKnownName.Image, "Placeholder", "Placeholder"),
-                new CrmRelatedRecordFieldDescriptor(RelatedFieldWellKnownName.Subtitle, "Allergy", "defDescription"),
+                new CrmRelatedRecordFieldDescriptor(RelatedFieldWellKnownName.Title, "Id", "AllergyNum"),
+                new CrmRelatedRecordFieldDescriptor(RelatedFieldWellKnownName.Icon, "Placeholder", "Placeholder"),
+                new CrmRelatedRecordFieldDescriptor(RelatedFieldWellKnownName.Description, "Allergy", "defDescription"),
                 new CrmRelatedRecordFieldDescriptor(RelatedFieldWellKnownName.Description,"Rash","Rash"),
-                new CrmRelatedRecordFieldDescriptor(RelatedFieldWellKnownName.RelatedDate,"Date Adverse Reaction","DateAdverseReaction")
+                new CrmRelatedRecordFieldDescriptor(RelatedFieldWellKnownName.DateTime,"Date Adverse Reaction","DateAdverseReaction")
             };
 
         /// <summary>
         /// Endpoint filtered by PatNum through the ":id" placeholder.
         /// </summary>
-        internal OpendentalRelatedAllergyRecordType(OpendentalAddin addin) : base(addin, "allergies?PatNum=:id", "Allergy", RelatedDataKind.Card) { }
+        internal OpendentalRelatedAllergyRecordType(OpendentalAddin addin) : base(addin, "allergies?PatNum=:id", "Allergy", RelatedDataKind.Child) { }
     }
 }

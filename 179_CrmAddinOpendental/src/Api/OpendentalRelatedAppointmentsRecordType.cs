@@ -13,16 +13,16 @@ namespace CrmAddin.Opendental.Api
         protected override CrmRelatedRecordFieldDescriptor[] Fields { get; } =
             new[]
             {
-                new CrmRelatedRecordFieldDescriptor(RelatedFieldWellKnownName.Name, "Id", "AptNum"),
-                new CrmRelatedRecordFieldDescriptor(RelatedFieldWellKnownName.Image, "Placeholder", "Placeholder"),
-                new CrmRelatedRecordFieldDescriptor(RelatedFieldWellKnownName.Subtitle, "Activity Name", "ProcDescript"),
-                new CrmRelatedRecordFieldDescriptor(RelatedFieldWellKnownName.Status,"Status","AptStatus"),
-                new CrmRelatedRecordFieldDescriptor(RelatedFieldWellKnownName.RelatedDate,"Created At","DateTStamp") // See: https://helpdesk.opendental.com/opendentalsupport/index.php?threadid=3150
+                new CrmRelatedRecordFieldDescriptor(RelatedFieldWellKnownName.Title, "Id", "AptNum"),
+                new CrmRelatedRecordFieldDescriptor(RelatedFieldWellKnownName.Icon, "Placeholder", "Placeholder"),
+                new CrmRelatedRecordFieldDescriptor(RelatedFieldWellKnownName.Description, "Activity Name", "ProcDescript"),
+                new CrmRelatedRecordFieldDescriptor(RelatedFieldWellKnownName.Other,"Status","AptStatus"),
+                new CrmRelatedRecordFieldDescriptor(RelatedFieldWellKnownName.DateTime,"Created At","DateTStamp") // See: https://helpdesk.opendental.com/opendentalsupport/index.php?threadid=3150
             };
 
         /// <summary>
         /// ":id" in the endpoint is the patient placeholder; appointments show as a list.
         /// </summary>
-        internal OpendentalRelatedAppointmentsRecordType(OpendentalAddin addin) : base(addin, "appointments?PatNum=:id", "Appointment", RelatedDataKind.List) { }
+        internal OpendentalRelatedAppointmentsRecordType(OpendentalAddin addin) : base(addin, "appointments?PatNum=:id", "Appointment", RelatedDataKind.Activity) { }
     }
 }

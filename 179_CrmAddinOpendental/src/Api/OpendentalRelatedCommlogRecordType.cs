@@ -11,16 +11,16 @@ namespace CrmAddin.Opendental.Api
         protected override CrmRelatedRecordFieldDescriptor[] Fields { get; } =
             new[]
             {
-                new CrmRelatedRecordFieldDescriptor(RelatedFieldWellKnownName.Name, "Id", "CommlogNum"),
-                new CrmRelatedRecordFieldDescriptor(RelatedFieldWellKnownName.Image, "Placeholder", "Placeholder"),
-                new CrmRelatedRecordFieldDescriptor(RelatedFieldWellKnownName.Subtitle, "Comm Type", "commType"),
+                new CrmRelatedRecordFieldDescriptor(RelatedFieldWellKnownName.Title, "Id", "CommlogNum"),
+                new CrmRelatedRecordFieldDescriptor(RelatedFieldWellKnownName.Icon, "Placeholder", "Placeholder"),
+                new CrmRelatedRecordFieldDescriptor(RelatedFieldWellKnownName.Description, "Comm Type", "commType"),
                 new CrmRelatedRecordFieldDescriptor(RelatedFieldWellKnownName.Description,"Note","Note"),
-                new CrmRelatedRecordFieldDescriptor(RelatedFieldWellKnownName.RelatedDate,"CommDateTime","CommDateTime")
+                new CrmRelatedRecordFieldDescriptor(RelatedFieldWellKnownName.DateTime,"CommDateTime","CommDateTime")
             };
 
         /// <summary>
         /// The display name contains a space that is removed when picking the image.
         /// </summary>
-        internal OpendentalRelatedCommlogRecordType(OpendentalAddin addin) : base(addin, "commlogs?PatNum=:id", "Comm Logs", RelatedDataKind.List) { }
+        internal OpendentalRelatedCommlogRecordType(OpendentalAddin addin) : base(addin, "commlogs?PatNum=:id", "Comm Logs", RelatedDataKind.Activity) { }
     }
 }

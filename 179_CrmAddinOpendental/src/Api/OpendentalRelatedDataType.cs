@@ -17,13 +17,13 @@ namespace CrmAddin.Opendental.Api
         /// </summary>
         public override object GetFieldValue(CrmRelatedRecordFieldDescriptor descriptor, JObject json)
         {
-            if (descriptor.WellKnownName == RelatedFieldWellKnownName.Image)
+            if (descriptor.WellKnownName == RelatedFieldWellKnownName.Icon)
             {
                 // The image key is the display name without spaces, e.g. "Comm Logs" gives
                 // "CommLogs".
                 return OpendentalAddin.GetImage(Name.Replace(" ", ""));
             }
-            else if (descriptor.WellKnownName == RelatedFieldWellKnownName.Name)
+            else if (descriptor.WellKnownName == RelatedFieldWellKnownName.Title)
             {
                 // This will generate something like "Appointment/1234"
                 return $"{Name}/{base.GetFieldValue(descriptor, json)}";

@@ -13,16 +13,16 @@ namespace CrmAddin.Opendental.Api
         protected override CrmRelatedRecordFieldDescriptor[] Fields { get; } =
             new[]
             {
-                new CrmRelatedRecordFieldDescriptor(RelatedFieldWellKnownName.Name, "Id", "HistApptNum"),
-                new CrmRelatedRecordFieldDescriptor(RelatedFieldWellKnownName.Image, "Placeholder", "Placeholder"),
-                new CrmRelatedRecordFieldDescriptor(RelatedFieldWellKnownName.Subtitle,"AptStatus","AptStatus"),
+                new CrmRelatedRecordFieldDescriptor(RelatedFieldWellKnownName.Title, "Id", "HistApptNum"),
+                new CrmRelatedRecordFieldDescriptor(RelatedFieldWellKnownName.Icon, "Placeholder", "Placeholder"),
+                new CrmRelatedRecordFieldDescriptor(RelatedFieldWellKnownName.Description,"AptStatus","AptStatus"),
                 new CrmRelatedRecordFieldDescriptor(RelatedFieldWellKnownName.Description,"Note","Note"),
-                new CrmRelatedRecordFieldDescriptor(RelatedFieldWellKnownName.RelatedDate,"AptDateTime","AptDateTime")
+                new CrmRelatedRecordFieldDescriptor(RelatedFieldWellKnownName.DateTime,"AptDateTime","AptDateTime")
             };
 
         /// <summary>
         /// Listed per patient via the ":id" placeholder in the PatNum filter.
         /// </summary>
-        internal OpendentalRelatedHistAppointmentsRecordType(OpendentalAddin addin) : base(addin, "histappointments?PatNum=:id", "Historical Appointment", RelatedDataKind.List) { }
+        internal OpendentalRelatedHistAppointmentsRecordType(OpendentalAddin addin) : base(addin, "histappointments?PatNum=:id", "Historical Appointment", RelatedDataKind.Activity) { }
     }
 }

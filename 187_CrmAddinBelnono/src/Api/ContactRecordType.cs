@@ -20,6 +20,8 @@ namespace CrmAddin.Belnono.Api
 
         public override bool SupportsCreatePhoneActivity => false;
         public override bool SupportsCreatePhoneActivityAndShow => false;
+        // The add-in searches both types in one call (BelnonoAddin.Search).
+        public override System.Threading.Tasks.Task<IEnumerable<AddressBookRecord>> SearchAsync(SearchParameters searchParameters) => throw new NotSupportedException();
 
         protected override Dictionary<string, AddressBookFieldDescriptor> PropertyToDescriptorMap { get; } =
             new Dictionary<string, AddressBookFieldDescriptor>

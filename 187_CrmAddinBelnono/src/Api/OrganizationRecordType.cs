@@ -21,6 +21,8 @@ namespace CrmAddin.Belnono.Api
 
         public override bool SupportsCreatePhoneActivity => false;
         public override bool SupportsCreatePhoneActivityAndShow => false;
+        // The add-in searches both types in one call (BelnonoAddin.Search).
+        public override System.Threading.Tasks.Task<IEnumerable<AddressBookRecord>> SearchAsync(SearchParameters searchParameters) => throw new NotSupportedException();
 
         protected override Dictionary<string, AddressBookFieldDescriptor> PropertyToDescriptorMap { get; } =
             new Dictionary<string, AddressBookFieldDescriptor>
@@ -55,7 +57,7 @@ namespace CrmAddin.Belnono.Api
         /// <summary>
         /// Ordinal int.MaxValue sorts the Code field after all other fields.
         /// </summary>
-        internal static readonly AddressBookFieldDescriptor Code = new AddressBookFieldDescriptor("Code", FieldType.String, FieldWellKnownName.None, "Code", int.MaxValue);
+        internal static readonly AddressBookFieldDescriptor Code = new AddressBookFieldDescriptor("Code", FieldType.Text, FieldWellKnownName.Custom, "Code", int.MaxValue);
 
         public OrganizationRecordType(ICrmAddin addin) : base(addin, SingularName, SingularName)
         {

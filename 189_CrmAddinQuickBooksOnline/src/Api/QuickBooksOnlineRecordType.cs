@@ -122,5 +122,8 @@ namespace CrmAddin.QuickBooksOnline.Api
         public override bool SupportsCreatePhoneActivityAndShow => false;
 
         public override bool SupportsCreatePhoneActivityAndEdit => false;
+
+        // Records are only read through the cursor (cached mode).
+        public override Task<IEnumerable<AddressBookRecord>> SearchAsync(SearchParameters searchParameters) => throw new NotSupportedException();
     }
 }

@@ -14,6 +14,28 @@ namespace CrmAddin.LeadSquared.Api
 {
     class LeadRecordType: CrmRecordType
     {
+        // Leads, with the lead's related lists, and the account's own Phone and Email lead fields (schema name -> display name).
+        internal LeadRecordType(LeadSquaredAddin addin, Dictionary<string, string> customPhoneFields, Dictionary<string, string> customEmailFields)
+            : base(addin, SingularName, SingularName, true, false, new RelatedDataRecordType[]
+            {
+                new LeadSquaredRelatedActivitiesRecordType(addin), new LeadSquaredRelatedSalesActivitiesRecordType(addin), new LeadSquaredRelatedOpportunitiesRecordType(addin),
+                new LeadSquaredRelatedTasksRecordType(addin), new LeadSquaredRelatedNotesRecordType(addin), new LeadSquaredRelatedListsRecordType(addin)
+            })
+        {
+            DynamicDescriptorDefinitions = new List<DynamicDescriptorDefinition>();
+            RequiredDescriptors = new AddressBookFieldDescriptor[0];
+            foreach (var f in customPhoneFields.Where(f => !PropertyToDescriptorMap.ContainsKey(f.Key)))
+                AddField(f.Key, AddressBookFieldDescriptor.Phone.CloneWithNewName(f.Value));
+            foreach (var f in customEmailFields.Where(f => !PropertyToDescriptorMap.ContainsKey(f.Key)))
+                AddField(f.Key, AddressBookFieldDescriptor.Email.CloneWithNewName(f.Value));
+        }
+
+        private void AddField(string property, AddressBookFieldDescriptor descriptor)
+        {
+            PropertyToDescriptorMap[property] = descriptor;
+            DescriptorToPropertyMap[descriptor] = property;
+        }
+
         // the actual name of the ID property on a contact from the LeadSquared API
         protected override string IdProperty => "ProspectID";
 
@@ -62,8 +84,8 @@ namespace CrmAddin.LeadSquared.Api
             { "Phone", AddressBookFieldDescriptor.Phone },
             { "mx_Custom_4", Mobile },
             { "mx_Custom_1", AddressBookFieldDescriptor.CompanyName },
-            { "mx_Custom_5", AddressBookFieldDescriptor.Title  },
-            { "mx_Custom_6", AddressBookFieldDescriptor.PersonalTitle },
+            { "mx_Custom_5", AddressBookFieldDescriptor.JobTitle  },
+            { "mx_Custom_6", AddressBookFieldDescriptor.Title },
             { "mx_Custom_7", AccountPhone },
             { "mx_Custom_8", AccountStreet },
             { "mx_Custom_9", AccountStreet2 },
@@ -89,8 +111,8 @@ namespace CrmAddin.LeadSquared.Api
             { AddressBookFieldDescriptor.Phone, "Phone" },
             { Mobile, "mx_Custom_4" },
             { AddressBookFieldDescriptor.CompanyName, "mx_Custom_1" },
-            { AddressBookFieldDescriptor.Title, "mx_Custom_5" },
-            { AddressBookFieldDescriptor.PersonalTitle, "mx_Custom_6" },
+            { AddressBookFieldDescriptor.JobTitle, "mx_Custom_5" },
+            { AddressBookFieldDescriptor.Title, "mx_Custom_6" },
             { AccountPhone, "mx_Custom_7" },
             { AccountStreet, "mx_Custom_8" },
             { AccountStreet2, "mx_Custom_9" },

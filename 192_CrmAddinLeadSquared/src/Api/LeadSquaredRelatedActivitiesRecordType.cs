@@ -17,13 +17,13 @@ namespace CrmAddin.LeadSquared.Api
         protected override CrmRelatedRecordFieldDescriptor[] Fields { get; } =
         {
             new CrmRelatedRecordFieldDescriptor(RelatedFieldWellKnownName.Id, "Id", "Id"),
-            new CrmRelatedRecordFieldDescriptor(Placeholder, "Placeholder", "Placeholder"),
-            new CrmRelatedRecordFieldDescriptor(FriendlyName, "Event Name", "EventName"),
-            new CrmRelatedRecordFieldDescriptor(Status, "Type", "Type"),
-            new CrmRelatedRecordFieldDescriptor(ModifiedAt, "Created At", "CreatedOn"),
+            new CrmRelatedRecordFieldDescriptor(Icon, "Placeholder", "Placeholder"),
+            new CrmRelatedRecordFieldDescriptor(Title, "Event Name", "EventName"),
+            new CrmRelatedRecordFieldDescriptor(Other, "Type", "Type"),
+            new CrmRelatedRecordFieldDescriptor(RelatedFieldWellKnownName.DateTime, "Created At", "CreatedOn"),
         };
 
-        internal LeadSquaredRelatedActivitiesRecordType(LeadSquaredAddin addin) : base(addin, "ProspectActivity.svc/Retrieve?leadId=:id", "Activity", FromParent)
+        internal LeadSquaredRelatedActivitiesRecordType(LeadSquaredAddin addin) : base(addin, "ProspectActivity.svc/Retrieve?leadId=:id", "Activity", Child)
         {
         }
     }

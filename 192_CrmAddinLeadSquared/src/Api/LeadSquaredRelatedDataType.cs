@@ -22,7 +22,7 @@ namespace CrmAddin.LeadSquared.Api
         {
             // The placeholder image is chosen by the type name without spaces, so "Sales Activity"
             // looks up "SalesActivity".
-            if (descriptor.WellKnownName == Placeholder)
+            if (descriptor.WellKnownName == Icon)
             {
                 return LeadSquaredAddin.GetImage(Name.Replace(" ", ""));
             }

@@ -11,15 +11,15 @@ namespace CrmAddin.LeadSquared.Api {
 
 		protected override CrmRelatedRecordFieldDescriptor[] Fields { get; } = {
 			new CrmRelatedRecordFieldDescriptor( RelatedFieldWellKnownName.Id, "Id", "ID" ),
-			new CrmRelatedRecordFieldDescriptor( RelatedFieldWellKnownName.Placeholder, "Placeholder", "Placeholder" ),
+			new CrmRelatedRecordFieldDescriptor( RelatedFieldWellKnownName.Icon, "Placeholder", "Placeholder" ),
 			new CrmRelatedRecordFieldDescriptor( RelatedFieldWellKnownName.Description, "Name", "Name" ),
 		};
 
 		/// <summary>
-		/// Marketing lists are the one type fetched as RelatedDataKind.Multi.
+		/// Marketing lists are the one type fetched as RelatedDataKind.Child.
 		/// </summary>
 		internal LeadSquaredRelatedListsRecordType( LeadSquaredAddin addin )
-			: base( addin, "LeadSegmentation.svc/Lists.GetByLeadId?leadId=:id", "Lists", RelatedDataKind.Multi ) {
+			: base( addin, "LeadSegmentation.svc/Lists.GetByLeadId?leadId=:id", "Lists", RelatedDataKind.Child ) {
 		}
 	}
 }

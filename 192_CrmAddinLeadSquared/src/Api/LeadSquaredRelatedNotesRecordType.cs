@@ -14,16 +14,16 @@ namespace CrmAddin.LeadSquared.Api {
 		/// </summary>
 		protected override CrmRelatedRecordFieldDescriptor[] Fields { get; } = {
 			new CrmRelatedRecordFieldDescriptor( RelatedFieldWellKnownName.Id, "Id", "ProspectNoteId" ),
-			new CrmRelatedRecordFieldDescriptor( RelatedFieldWellKnownName.Placeholder, "Placeholder", "Placeholder" ),
+			new CrmRelatedRecordFieldDescriptor( RelatedFieldWellKnownName.Icon, "Placeholder", "Placeholder" ),
 			new CrmRelatedRecordFieldDescriptor( RelatedFieldWellKnownName.Description, "Note", "Note" ),
-			new CrmRelatedRecordFieldDescriptor( RelatedFieldWellKnownName.CreatedOn, "Created At", "CreatedOn" ),
+			new CrmRelatedRecordFieldDescriptor( RelatedFieldWellKnownName.DateTime, "Created At", "CreatedOn" ),
 		};
 
 		/// <summary>
 		/// The lead id fills ":id" through the RelatedId query parameter, not leadId.
 		/// </summary>
 		internal LeadSquaredRelatedNotesRecordType( LeadSquaredAddin addin )
-			: base( addin, "LeadSegmentation.svc/RetrieveNote?RelatedId=:id", "Notes", RelatedDataKind.Single ) {
+			: base( addin, "LeadSegmentation.svc/RetrieveNote?RelatedId=:id", "Notes", RelatedDataKind.Child ) {
 		}
 	}
 }

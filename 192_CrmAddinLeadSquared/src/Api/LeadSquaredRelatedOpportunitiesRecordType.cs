@@ -17,19 +17,19 @@ namespace CrmAddin.LeadSquared.Api
         protected override CrmRelatedRecordFieldDescriptor[] Fields { get; } =
         {
             new CrmRelatedRecordFieldDescriptor(RelatedFieldWellKnownName.Id, "Id", "OpportunityId"),
-            new CrmRelatedRecordFieldDescriptor(Placeholder, "Placeholder", "Placeholder"),
-            new CrmRelatedRecordFieldDescriptor(FriendlyName, "Lead Description", ""),
-            new CrmRelatedRecordFieldDescriptor(CreatedAt, "Notes", "OpportunityNote"),
-            new CrmRelatedRecordFieldDescriptor(Status, "Status", "Status"),
-            new CrmRelatedRecordFieldDescriptor(ModifiedAt, "Created At", "PACreatedOn"),
+            new CrmRelatedRecordFieldDescriptor(Icon, "Placeholder", "Placeholder"),
+            new CrmRelatedRecordFieldDescriptor(Title, "Lead Description", ""),
+            new CrmRelatedRecordFieldDescriptor(RelatedFieldWellKnownName.DateTime, "Notes", "OpportunityNote"),
+            new CrmRelatedRecordFieldDescriptor(Other, "Status", "Status"),
+            new CrmRelatedRecordFieldDescriptor(RelatedFieldWellKnownName.DateTime, "Created At", "PACreatedOn"),
         };
 
-        internal LeadSquaredRelatedOpportunitiesRecordType(LeadSquaredAddin addin) : base(addin, "OpportunityManagement.svc/GetOpportunitiesOfLead?leadId=:id", "Opportunity", FromParent)
+        internal LeadSquaredRelatedOpportunitiesRecordType(LeadSquaredAddin addin) : base(addin, "OpportunityManagement.svc/GetOpportunitiesOfLead?leadId=:id", "Opportunity", Child)
         {
         }
         public override object GetFieldValue(CrmRelatedRecordFieldDescriptor descriptor, JObject json)
         {
-            if (descriptor.WellKnownName == FriendlyName)
+            if (descriptor.WellKnownName == Title)
             {
                 // Built from the lead's first name, last name and the mx_Custom_1 field, which the
                 // lead map treats as company name; absent values leave empty gaps between spaces.

@@ -18,13 +18,13 @@ namespace CrmAddin.LeadSquared.Api
         protected override CrmRelatedRecordFieldDescriptor[] Fields { get; } =
         {
             new CrmRelatedRecordFieldDescriptor(RelatedFieldWellKnownName.Id, "Id", "ID"),
-            new CrmRelatedRecordFieldDescriptor(Placeholder, "Placeholder", "Placeholder"),
-            new CrmRelatedRecordFieldDescriptor(FriendlyName, "Name", "Name"),
-            new CrmRelatedRecordFieldDescriptor(Status, "Type", "Type"),
-            new CrmRelatedRecordFieldDescriptor(ModifiedAt, "Created At", "CreatedOn"),
+            new CrmRelatedRecordFieldDescriptor(Icon, "Placeholder", "Placeholder"),
+            new CrmRelatedRecordFieldDescriptor(Title, "Name", "Name"),
+            new CrmRelatedRecordFieldDescriptor(Other, "Type", "Type"),
+            new CrmRelatedRecordFieldDescriptor(RelatedFieldWellKnownName.DateTime, "Created At", "CreatedOn"),
         };
 
-        internal LeadSquaredRelatedSalesActivitiesRecordType(LeadSquaredAddin addin) : base(addin, "SalesActivity.svc/RetrieveByLeadId?leadId=:id", "Sales Activity", FromParent)
+        internal LeadSquaredRelatedSalesActivitiesRecordType(LeadSquaredAddin addin) : base(addin, "SalesActivity.svc/RetrieveByLeadId?leadId=:id", "Sales Activity", Child)
         {
         }
     }

@@ -12,19 +12,19 @@ namespace CrmAddin.LeadSquared.Api {
 
 		protected override CrmRelatedRecordFieldDescriptor[] Fields { get; } = {
 			new CrmRelatedRecordFieldDescriptor( RelatedFieldWellKnownName.Id, "Id", "TaskID" ),
-			new CrmRelatedRecordFieldDescriptor( RelatedFieldWellKnownName.Placeholder, "Placeholder", "Placeholder" ),
+			new CrmRelatedRecordFieldDescriptor( RelatedFieldWellKnownName.Icon, "Placeholder", "Placeholder" ),
 			new CrmRelatedRecordFieldDescriptor( RelatedFieldWellKnownName.Description, "Name", "Name" ),
-			new CrmRelatedRecordFieldDescriptor( RelatedFieldWellKnownName.Notes, "Description", "Description" ),
-			new CrmRelatedRecordFieldDescriptor( RelatedFieldWellKnownName.Status, "Status", "Status" ),
-			new CrmRelatedRecordFieldDescriptor( RelatedFieldWellKnownName.CreatedOn, "Created At", "CreatedOn" ),
+			new CrmRelatedRecordFieldDescriptor( RelatedFieldWellKnownName.Description, "Description", "Description" ),
+			new CrmRelatedRecordFieldDescriptor( RelatedFieldWellKnownName.Other, "Status", "Status" ),
+			new CrmRelatedRecordFieldDescriptor( RelatedFieldWellKnownName.DateTime, "Created At", "CreatedOn" ),
 		};
 
 		/// <summary>
 		/// The ":id" marker in the endpoint stands for the lead's id. Tasks come back as
-		/// RelatedDataKind.Single, unlike lists.
+		/// RelatedDataKind.Child, unlike lists.
 		/// </summary>
 		internal LeadSquaredRelatedTasksRecordType( LeadSquaredAddin addin )
-			: base( addin, "LeadManagement.svc/RetrieveTaskByLeadId?leadId=:id", "Tasks", RelatedDataKind.Single ) {
+			: base( addin, "LeadManagement.svc/RetrieveTaskByLeadId?leadId=:id", "Tasks", RelatedDataKind.Child ) {
 		}
 	}
 }

@@ -25,9 +25,9 @@ namespace CrmAddin.Clio.Api
         /// By default communications sort by their Date field newest first and other kinds by their
         /// Subject field ascending. With no such field the result is just "(asc)" or "(desc)".
         /// </summary>
-        internal virtual string OrderField => RelatedDataKind.Communication != RelationKind
-            ? Fields.FirstOrDefault(f => RelatedFieldWellKnownName.Subject == f.WellKnownName)?.Property + "(asc)"
-            : Fields.FirstOrDefault(f => RelatedFieldWellKnownName.Date == f.WellKnownName)?.Property + "(desc)";
+        internal virtual string OrderField => RelatedDataKind.Activity != RelationKind
+            ? Fields.FirstOrDefault(f => RelatedFieldWellKnownName.Title == f.WellKnownName)?.Property + "(asc)"
+            : Fields.FirstOrDefault(f => RelatedFieldWellKnownName.DateTime == f.WellKnownName)?.Property + "(desc)";
         /// <summary>
         /// Query parameter that filters the list to one contact; several subclasses use client_id
         /// instead.
@@ -69,7 +69,7 @@ namespace CrmAddin.Clio.Api
         {
             switch (descriptor.WellKnownName)
             {
-                case RelatedFieldWellKnownName.BrowsableImage:
+                case RelatedFieldWellKnownName.Icon:
                     // The image column holds no data from the service; it is an icon looked up by
                     // the type name.
                     return ClioAddin.GetImage(Name);
@@ -106,17 +106,17 @@ namespace CrmAddin.Clio.Api
         internal override string RelatedField { get; } = "client_id";
         protected override CrmRelatedRecordFieldDescriptor[] Fields { get; } =
         {
-            new CrmRelatedRecordFieldDescriptor(RelatedFieldWellKnownName.BrowsableImage, "", ""),
+            new CrmRelatedRecordFieldDescriptor(RelatedFieldWellKnownName.Icon, "", ""),
             new CrmRelatedRecordFieldDescriptor(RelatedFieldWellKnownName.Title, "Id", "id"),
-            new CrmRelatedRecordFieldDescriptor(RelatedFieldWellKnownName.Date, "Open Date", "open_date"),
+            new CrmRelatedRecordFieldDescriptor(RelatedFieldWellKnownName.DateTime, "Open Date", "open_date"),
             new CrmRelatedRecordFieldDescriptor(RelatedFieldWellKnownName.Description, "Description", "description"),
-            new CrmRelatedRecordFieldDescriptor(RelatedFieldWellKnownName.Subject, "Display Number", "display_number"),
-            new CrmRelatedRecordFieldDescriptor(RelatedFieldWellKnownName.GenericBrowsable, "Close Date", "close_date"),
-            new CrmRelatedRecordFieldDescriptor(RelatedFieldWellKnownName.GenericBrowsable, "Pending Date", "pending_date"),
-            new CrmRelatedRecordFieldDescriptor(RelatedFieldWellKnownName.GenericBrowsable, "Status", "status"),
+            new CrmRelatedRecordFieldDescriptor(RelatedFieldWellKnownName.Title, "Display Number", "display_number"),
+            new CrmRelatedRecordFieldDescriptor(RelatedFieldWellKnownName.Other, "Close Date", "close_date"),
+            new CrmRelatedRecordFieldDescriptor(RelatedFieldWellKnownName.Other, "Pending Date", "pending_date"),
+            new CrmRelatedRecordFieldDescriptor(RelatedFieldWellKnownName.Other, "Status", "status"),
         };
 
-        internal ClioRelatedMattersRecordType(ClioAddin addin) : base(addin, "matters", "Matter", RelatedDataKind.Task)
+        internal ClioRelatedMattersRecordType(ClioAddin addin) : base(addin, "matters", "Matter", RelatedDataKind.Activity)
         {
         }
     }
@@ -128,15 +128,15 @@ namespace CrmAddin.Clio.Api
         internal override string OrderField => "received_at(desc)";
         protected override CrmRelatedRecordFieldDescriptor[] Fields { get; } =
         {
-            new CrmRelatedRecordFieldDescriptor(RelatedFieldWellKnownName.BrowsableImage, "", ""),
+            new CrmRelatedRecordFieldDescriptor(RelatedFieldWellKnownName.Icon, "", ""),
             new CrmRelatedRecordFieldDescriptor(RelatedFieldWellKnownName.Title, "Id", "id"),
-            new CrmRelatedRecordFieldDescriptor(RelatedFieldWellKnownName.Date, "Received At", "received_at"),
+            new CrmRelatedRecordFieldDescriptor(RelatedFieldWellKnownName.DateTime, "Received At", "received_at"),
             new CrmRelatedRecordFieldDescriptor(RelatedFieldWellKnownName.Description, "Body", "body"),
-            new CrmRelatedRecordFieldDescriptor(RelatedFieldWellKnownName.Subject, "Subject", "subject"),
-            new CrmRelatedRecordFieldDescriptor(RelatedFieldWellKnownName.GenericBrowsable, "Type", "type"),
+            new CrmRelatedRecordFieldDescriptor(RelatedFieldWellKnownName.Title, "Subject", "subject"),
+            new CrmRelatedRecordFieldDescriptor(RelatedFieldWellKnownName.Other, "Type", "type"),
         };
 
-        internal ClioRelatedCommsRecordType(ClioAddin addin) : base(addin, "communications", "Communication", RelatedDataKind.Communication)
+        internal ClioRelatedCommsRecordType(ClioAddin addin) : base(addin, "communications", "Communication", RelatedDataKind.Activity)
         {
         }
     }
@@ -145,18 +145,18 @@ namespace CrmAddin.Clio.Api
         internal override string RelatedField { get; } = "client_id";
         protected override CrmRelatedRecordFieldDescriptor[] Fields { get; } =
         {
-            new CrmRelatedRecordFieldDescriptor(RelatedFieldWellKnownName.BrowsableImage, "", ""),
+            new CrmRelatedRecordFieldDescriptor(RelatedFieldWellKnownName.Icon, "", ""),
             new CrmRelatedRecordFieldDescriptor(RelatedFieldWellKnownName.Title, "Id", "id"),
-            new CrmRelatedRecordFieldDescriptor(RelatedFieldWellKnownName.Date, "Created At", "created_at"),
+            new CrmRelatedRecordFieldDescriptor(RelatedFieldWellKnownName.DateTime, "Created At", "created_at"),
             new CrmRelatedRecordFieldDescriptor(RelatedFieldWellKnownName.Description, "Detail", "detail"),
-            new CrmRelatedRecordFieldDescriptor(RelatedFieldWellKnownName.Subject, "Subject", "subject"),
+            new CrmRelatedRecordFieldDescriptor(RelatedFieldWellKnownName.Title, "Subject", "subject"),
         };
 
         /// <summary>
         /// Notes filter by client_id and also need "&amp;type=Contact" appended, so only contact
         /// notes come back.
         /// </summary>
-        internal ClioRelatedNotesRecordType(ClioAddin addin) : base(addin, "notes", "Note", RelatedDataKind.Communication)
+        internal ClioRelatedNotesRecordType(ClioAddin addin) : base(addin, "notes", "Note", RelatedDataKind.Activity)
         {
         }
 
@@ -174,17 +174,17 @@ namespace CrmAddin.Clio.Api
         public override bool SupportsShow { get; } = true;
         protected override CrmRelatedRecordFieldDescriptor[] Fields { get; } =
         {
-            new CrmRelatedRecordFieldDescriptor(RelatedFieldWellKnownName.BrowsableImage, "", ""),
+            new CrmRelatedRecordFieldDescriptor(RelatedFieldWellKnownName.Icon, "", ""),
             new CrmRelatedRecordFieldDescriptor(RelatedFieldWellKnownName.Title, "Id", "id"),
-            new CrmRelatedRecordFieldDescriptor(RelatedFieldWellKnownName.Date, "Updated At", "updated_at"),
+            new CrmRelatedRecordFieldDescriptor(RelatedFieldWellKnownName.DateTime, "Updated At", "updated_at"),
             new CrmRelatedRecordFieldDescriptor(RelatedFieldWellKnownName.Description, "Last Message", "last_message{body}"),
-            new CrmRelatedRecordFieldDescriptor(RelatedFieldWellKnownName.Subject, "Subject", "subject"),
-            new CrmRelatedRecordFieldDescriptor(RelatedFieldWellKnownName.GenericBrowsable, "Archived", "archived"),
-            new CrmRelatedRecordFieldDescriptor(RelatedFieldWellKnownName.GenericBrowsable, "Read", "read"),
-            new CrmRelatedRecordFieldDescriptor(RelatedFieldWellKnownName.GenericBrowsable, "Message Count", "message_count"),
+            new CrmRelatedRecordFieldDescriptor(RelatedFieldWellKnownName.Title, "Subject", "subject"),
+            new CrmRelatedRecordFieldDescriptor(RelatedFieldWellKnownName.Other, "Archived", "archived"),
+            new CrmRelatedRecordFieldDescriptor(RelatedFieldWellKnownName.Other, "Read", "read"),
+            new CrmRelatedRecordFieldDescriptor(RelatedFieldWellKnownName.Other, "Message Count", "message_count"),
         };
 
-        internal ClioRelatedConversationsRecordType(ClioAddin addin) : base(addin, "conversations", "Conversation", RelatedDataKind.Communication)
+        internal ClioRelatedConversationsRecordType(ClioAddin addin) : base(addin, "conversations", "Conversation", RelatedDataKind.Activity)
         {
         }
 
@@ -209,15 +209,15 @@ namespace CrmAddin.Clio.Api
         internal override string RelatedField { get; } = "client_id";
         protected override CrmRelatedRecordFieldDescriptor[] Fields { get; } =
         {
-            new CrmRelatedRecordFieldDescriptor(RelatedFieldWellKnownName.BrowsableImage, "", ""),
+            new CrmRelatedRecordFieldDescriptor(RelatedFieldWellKnownName.Icon, "", ""),
             new CrmRelatedRecordFieldDescriptor(RelatedFieldWellKnownName.Title, "Id", "id"),
-            new CrmRelatedRecordFieldDescriptor(RelatedFieldWellKnownName.Date, "Received At", "received_at"),
-            new CrmRelatedRecordFieldDescriptor(RelatedFieldWellKnownName.Subject, "Name", "name"),
-            new CrmRelatedRecordFieldDescriptor(RelatedFieldWellKnownName.GenericBrowsable, "Filename", "filename"),
-            new CrmRelatedRecordFieldDescriptor(RelatedFieldWellKnownName.GenericBrowsable, "Content Type", "content_type"),
+            new CrmRelatedRecordFieldDescriptor(RelatedFieldWellKnownName.DateTime, "Received At", "received_at"),
+            new CrmRelatedRecordFieldDescriptor(RelatedFieldWellKnownName.Title, "Name", "name"),
+            new CrmRelatedRecordFieldDescriptor(RelatedFieldWellKnownName.Other, "Filename", "filename"),
+            new CrmRelatedRecordFieldDescriptor(RelatedFieldWellKnownName.Other, "Content Type", "content_type"),
         };
 
-        internal ClioRelatedDocsRecordType(ClioAddin addin) : base(addin, "documents", "Document", RelatedDataKind.Task)
+        internal ClioRelatedDocsRecordType(ClioAddin addin) : base(addin, "documents", "Document", RelatedDataKind.Activity)
         {
         }
     }
@@ -232,14 +232,14 @@ namespace CrmAddin.Clio.Api
         internal override string RelatedField { get; } = "client_id";
         protected override CrmRelatedRecordFieldDescriptor[] Fields { get; } =
         {
-            new CrmRelatedRecordFieldDescriptor(RelatedFieldWellKnownName.BrowsableImage, "", ""),
+            new CrmRelatedRecordFieldDescriptor(RelatedFieldWellKnownName.Icon, "", ""),
             new CrmRelatedRecordFieldDescriptor(RelatedFieldWellKnownName.Title, "Id", "id"),
-            new CrmRelatedRecordFieldDescriptor(RelatedFieldWellKnownName.Date, "Last Sent At", "last_sent_at"),
+            new CrmRelatedRecordFieldDescriptor(RelatedFieldWellKnownName.DateTime, "Last Sent At", "last_sent_at"),
             new CrmRelatedRecordFieldDescriptor(RelatedFieldWellKnownName.Description, "Memo", "memo"),
-            new CrmRelatedRecordFieldDescriptor(RelatedFieldWellKnownName.Subject, "Number", "number"),
+            new CrmRelatedRecordFieldDescriptor(RelatedFieldWellKnownName.Title, "Number", "number"),
         };
 
-        internal ClioRelatedBillsRecordType(ClioAddin addin) : base(addin, "bills", "Bill", RelatedDataKind.Task)
+        internal ClioRelatedBillsRecordType(ClioAddin addin) : base(addin, "bills", "Bill", RelatedDataKind.Activity)
         {
         }
         /// <summary>
@@ -250,7 +250,7 @@ namespace CrmAddin.Clio.Api
             var ret = base.GetFieldValue(descriptor, json);
             switch (descriptor.WellKnownName)
             {
-                case RelatedFieldWellKnownName.Subject: return "Invoice #" + ret;
+                case RelatedFieldWellKnownName.Title: return "Invoice #" + ret;
                 default: return ret;
             }
         }

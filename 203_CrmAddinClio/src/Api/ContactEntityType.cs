@@ -53,6 +53,9 @@ namespace CrmAddin.Clio.Api
 			return await clioAddin.Client.SearchContactsAsync(query, searchParameters.Count, searchParameters.Offset, searchParameters.WithPictures, type).ConfigureAwait(false);
 		}
 
+        // The cursor pages through ApiClient.ListContactsAsync itself.
+        public override Task<IEnumerable<CrmEntity>> ListAsync(ICrmAddin addin, DateTime modifiedAfterUtc, int start, int count, System.Threading.CancellationToken cancellationToken) => throw new NotSupportedException();
+
         public override async Task<CrmEntity> GetAsync(ICrmAddin addin, String id, Boolean withPictures)
         {
             return await ((ClioAddin)addin).Client.GetContactAsync(id, withPictures).ConfigureAwait(false);

@@ -112,7 +112,7 @@ namespace CrmAddin.Clio.Api
                 EmailAddresses = new[] {new EmailAddress {Address = record.Email, DefaultEmail = true}};
             // Only phone fields with a non-blank string value are sent, each named after its
             // descriptor.
-            PhoneNumbers = record.GetFields(FieldWellKnownName.PhoneNumber)
+            PhoneNumbers = record.GetFields(FieldWellKnownName.Phone)
                 .Where(f => !string.IsNullOrWhiteSpace(f.Value as string)).Select(f => new PhoneNumber {Name = f.Descriptor.Name, Number = f.Value as string}).ToList();
             if (record.Picture!=null)
             {

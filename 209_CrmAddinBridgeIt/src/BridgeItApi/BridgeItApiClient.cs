@@ -29,7 +29,7 @@ namespace CrmAddin.BridgeIt.BridgeItApi
             return result.TryGetValue("value", out var value) && value.Type == JTokenType.Object ? (JObject)value : null;
         }
 
-        internal async Task<SearchResponse> SearchContactsAsync(string filter, string nextPage)
+        internal async Task<SearchResponse> SearchContactsAsync(string filter = null, string nextPage = null)
         {
             // A non-empty next-page link is used as the whole request, so the filter is ignored
             // when paging.
@@ -62,7 +62,7 @@ namespace CrmAddin.BridgeIt.BridgeItApi
         /// <summary>
         /// Failures are logged and swallowed, so a failed call event never reaches the caller.
         /// </summary>
-        internal async Task SendEventAsync(Call call, bool post)
+        internal async Task SendEventAsync(Call call, bool post = false)
         {
             Logger.Trace($"{(post ? "POSTing" : "PATCHing")} {call}...");
 

@@ -65,7 +65,7 @@ namespace CrmAddin.BridgeIt.BridgeItApi
         public BridgeItContactRecordType(
             BridgeItAddin addin,
             string name,
-            bool residential) :
+            bool residential = false) :
             base(addin, $"BridgeItRecord+{name}", name, false, false, null, residential)
         {
         }

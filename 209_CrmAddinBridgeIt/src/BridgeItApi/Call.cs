@@ -64,8 +64,7 @@ namespace CrmAddin.BridgeIt.BridgeItApi
         {
             switch (call.CallState)
             {
-                case CallState.Completed:
-                case CallState.Rejected:
+                case CallState.Disconnected:
                     return None;
                 case CallState.Busy:
                     return Busy;

@@ -18,27 +18,24 @@ namespace CrmAddin.BridgeIt.BridgeItApi
             switch (callState)
             {
                 // Call-waiting counts as ringing, like an incoming call.
-                case CallState.Incoming:
-                case CallState.Waiting:
+                case CallState.Ringing:
                     return Ringing;
                 case CallState.Connected:
                 // Connecting is reported as already connected.
-                case CallState.Connecting:
                     return Connected;
                 case CallState.Held:
-                case CallState.LocalHold:
-                case CallState.RemoteHold:
+                case CallState.HeldXfer:
+                case CallState.Park:
                     return Held;
-                case CallState.Completed:
+                case CallState.Disconnected:
                 case CallState.Busy:
-                case CallState.Rejected:
                     return Disconnected;
                 // Outgoing calls still being set up are reported as ringing; DIALING is never
                 // returned.
                 case CallState.Dialing:
-                case CallState.Proceeding:
-                case CallState.Progress:
-                case CallState.Early:
+                case CallState.Ringback:
+                case CallState.Network:
+                case CallState.Dialtone:
                     return Ringing;
                 // Unmapped states give null, so no status is set.
                 default:

@@ -3,21 +3,21 @@ using IXRIRIX.Common.CrmAddin;
 namespace CrmAddin.Bitrix24.Api {
 	/// <summary>
 	/// Deals, leads, quotes and invoices share the same four fields and differ only in list method
-	/// and name. All are reported as RelatedDataKind.Tasks.
+	/// and name. All are reported as RelatedDataKind.Child.
 	/// </summary>
 	class Bitrix24RelatedDealRecordType : Bitrix24RelatedDataType {
 
 		protected override CrmRelatedRecordFieldDescriptor[] Fields { get; } = {
-			new CrmRelatedRecordFieldDescriptor(RelatedFieldWellKnownName.CaptionCombined, "Id", "ID"),
-			new CrmRelatedRecordFieldDescriptor(RelatedFieldWellKnownName.Placeholder, "Placeholder", "Placeholder"),
-			new CrmRelatedRecordFieldDescriptor(RelatedFieldWellKnownName.Subject, "Subject", "TITLE"),
-			new CrmRelatedRecordFieldDescriptor(RelatedFieldWellKnownName.CaptionTimestamp, "Created At", "DATE_CREATE"),
+			new CrmRelatedRecordFieldDescriptor(RelatedFieldWellKnownName.Id, "Id", "ID"),
+			new CrmRelatedRecordFieldDescriptor(RelatedFieldWellKnownName.Icon, "Placeholder", "Placeholder"),
+			new CrmRelatedRecordFieldDescriptor(RelatedFieldWellKnownName.Title, "Subject", "TITLE"),
+			new CrmRelatedRecordFieldDescriptor(RelatedFieldWellKnownName.DateTime, "Created At", "DATE_CREATE"),
 		};
 
 		/// <summary>
 		/// Read through crm.deal.list.
 		/// </summary>
-		internal Bitrix24RelatedDealRecordType(Bitrix24Addin addin) : base(addin, "crm.deal.list", "Deal", RelatedDataKind.Tasks) { }
+		internal Bitrix24RelatedDealRecordType(Bitrix24Addin addin) : base(addin, "crm.deal.list", "Deal", RelatedDataKind.Child) { }
 
 	}
 
@@ -27,16 +27,16 @@ namespace CrmAddin.Bitrix24.Api {
 	class Bitrix24RelatedLeadRecordType : Bitrix24RelatedDataType {
 
 		protected override CrmRelatedRecordFieldDescriptor[] Fields { get; } = {
-			new CrmRelatedRecordFieldDescriptor(RelatedFieldWellKnownName.CaptionCombined, "Id", "ID"),
-			new CrmRelatedRecordFieldDescriptor(RelatedFieldWellKnownName.Placeholder, "Placeholder", "Placeholder"),
-			new CrmRelatedRecordFieldDescriptor(RelatedFieldWellKnownName.Subject, "Subject", "TITLE"),
-			new CrmRelatedRecordFieldDescriptor(RelatedFieldWellKnownName.CaptionTimestamp, "Created At", "DATE_CREATE"),
+			new CrmRelatedRecordFieldDescriptor(RelatedFieldWellKnownName.Id, "Id", "ID"),
+			new CrmRelatedRecordFieldDescriptor(RelatedFieldWellKnownName.Icon, "Placeholder", "Placeholder"),
+			new CrmRelatedRecordFieldDescriptor(RelatedFieldWellKnownName.Title, "Subject", "TITLE"),
+			new CrmRelatedRecordFieldDescriptor(RelatedFieldWellKnownName.DateTime, "Created At", "DATE_CREATE"),
 		};
 
 		/// <summary>
 		/// Read through crm.lead.list.
 		/// </summary>
-		internal Bitrix24RelatedLeadRecordType(Bitrix24Addin addin) : base(addin, "crm.lead.list", "Lead", RelatedDataKind.Tasks) { }
+		internal Bitrix24RelatedLeadRecordType(Bitrix24Addin addin) : base(addin, "crm.lead.list", "Lead", RelatedDataKind.Child) { }
 
 	}
 
@@ -46,16 +46,16 @@ namespace CrmAddin.Bitrix24.Api {
 	class Bitrix24RelatedQuoteRecordType : Bitrix24RelatedDataType {
 
 		protected override CrmRelatedRecordFieldDescriptor[] Fields { get; } = {
-			new CrmRelatedRecordFieldDescriptor(RelatedFieldWellKnownName.CaptionCombined, "Id", "ID"),
-			new CrmRelatedRecordFieldDescriptor(RelatedFieldWellKnownName.Placeholder, "Placeholder", "Placeholder"),
-			new CrmRelatedRecordFieldDescriptor(RelatedFieldWellKnownName.Subject, "Subject", "TITLE"),
-			new CrmRelatedRecordFieldDescriptor(RelatedFieldWellKnownName.CaptionTimestamp, "Created At", "DATE_CREATE"),
+			new CrmRelatedRecordFieldDescriptor(RelatedFieldWellKnownName.Id, "Id", "ID"),
+			new CrmRelatedRecordFieldDescriptor(RelatedFieldWellKnownName.Icon, "Placeholder", "Placeholder"),
+			new CrmRelatedRecordFieldDescriptor(RelatedFieldWellKnownName.Title, "Subject", "TITLE"),
+			new CrmRelatedRecordFieldDescriptor(RelatedFieldWellKnownName.DateTime, "Created At", "DATE_CREATE"),
 		};
 
 		/// <summary>
 		/// Read through crm.quote.list.
 		/// </summary>
-		internal Bitrix24RelatedQuoteRecordType(Bitrix24Addin addin) : base(addin, "crm.quote.list", "Quote", RelatedDataKind.Tasks) { }
+		internal Bitrix24RelatedQuoteRecordType(Bitrix24Addin addin) : base(addin, "crm.quote.list", "Quote", RelatedDataKind.Child) { }
 
 	}
 
@@ -65,16 +65,16 @@ namespace CrmAddin.Bitrix24.Api {
 	class Bitrix24RelatedInvoiceRecordType : Bitrix24RelatedDataType {
 
 		protected override CrmRelatedRecordFieldDescriptor[] Fields { get; } = {
-			new CrmRelatedRecordFieldDescriptor(RelatedFieldWellKnownName.CaptionCombined, "Id", "ID"),
-			new CrmRelatedRecordFieldDescriptor(RelatedFieldWellKnownName.Placeholder, "Placeholder", "Placeholder"),
-			new CrmRelatedRecordFieldDescriptor(RelatedFieldWellKnownName.Subject, "Subject", "TITLE"),
-			new CrmRelatedRecordFieldDescriptor(RelatedFieldWellKnownName.CaptionTimestamp, "Created At", "DATE_CREATE"),
+			new CrmRelatedRecordFieldDescriptor(RelatedFieldWellKnownName.Id, "Id", "ID"),
+			new CrmRelatedRecordFieldDescriptor(RelatedFieldWellKnownName.Icon, "Placeholder", "Placeholder"),
+			new CrmRelatedRecordFieldDescriptor(RelatedFieldWellKnownName.Title, "Subject", "TITLE"),
+			new CrmRelatedRecordFieldDescriptor(RelatedFieldWellKnownName.DateTime, "Created At", "DATE_CREATE"),
 		};
 
 		/// <summary>
 		/// Read through crm.invoice.list.
 		/// </summary>
-		internal Bitrix24RelatedInvoiceRecordType(Bitrix24Addin addin) : base(addin, "crm.invoice.list", "Invoice", RelatedDataKind.Tasks) { }
+		internal Bitrix24RelatedInvoiceRecordType(Bitrix24Addin addin) : base(addin, "crm.invoice.list", "Invoice", RelatedDataKind.Child) { }
 
 	}
 }

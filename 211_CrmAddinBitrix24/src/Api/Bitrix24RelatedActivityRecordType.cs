@@ -13,14 +13,14 @@ namespace CrmAddin.Bitrix24.Api {
 		public override bool SupportsShow => false;
 
 		protected override CrmRelatedRecordFieldDescriptor[] Fields { get; } = {
-			new CrmRelatedRecordFieldDescriptor(RelatedFieldWellKnownName.CaptionCombined, "Id", "ID"),
-			new CrmRelatedRecordFieldDescriptor(RelatedFieldWellKnownName.Placeholder, "Placeholder", "Placeholder"),
-			new CrmRelatedRecordFieldDescriptor(RelatedFieldWellKnownName.Subject, "Subject", "SUBJECT"),
-			new CrmRelatedRecordFieldDescriptor(RelatedFieldWellKnownName.Body, "Description", "DESCRIPTION"),
-			new CrmRelatedRecordFieldDescriptor(RelatedFieldWellKnownName.CaptionTimestamp, "Created At", "CREATED"),
+			new CrmRelatedRecordFieldDescriptor(RelatedFieldWellKnownName.Id, "Id", "ID"),
+			new CrmRelatedRecordFieldDescriptor(RelatedFieldWellKnownName.Icon, "Placeholder", "Placeholder"),
+			new CrmRelatedRecordFieldDescriptor(RelatedFieldWellKnownName.Title, "Subject", "SUBJECT"),
+			new CrmRelatedRecordFieldDescriptor(RelatedFieldWellKnownName.Description, "Description", "DESCRIPTION"),
+			new CrmRelatedRecordFieldDescriptor(RelatedFieldWellKnownName.DateTime, "Created At", "CREATED"),
 		};
 
-		internal Bitrix24RelatedActivityRecordType(Bitrix24Addin addin) : base(addin, "crm.activity.list", "Activity", RelatedDataKind.Activities) { }
+		internal Bitrix24RelatedActivityRecordType(Bitrix24Addin addin) : base(addin, "crm.activity.list", "Activity", RelatedDataKind.Activity) { }
 
 	}
 }

@@ -25,11 +25,11 @@ namespace CrmAddin.Bitrix24.Api {
 		/// fails to read yields null.
 		/// </summary>
 		public override object GetFieldValue(CrmRelatedRecordFieldDescriptor descriptor, JObject json) {
-			if (descriptor.WellKnownName == RelatedFieldWellKnownName.Placeholder)
+			if (descriptor.WellKnownName == RelatedFieldWellKnownName.Icon)
 				return Bitrix24Addin.GetImage(Name.Replace(" ", ""));
-			else if (descriptor.WellKnownName == RelatedFieldWellKnownName.CaptionCombined)
+			else if (descriptor.WellKnownName == RelatedFieldWellKnownName.Id)
 				return $"{Name}:{base.GetFieldValue(descriptor, json)}";
-			else if (descriptor.WellKnownName == RelatedFieldWellKnownName.Body)
+			else if (descriptor.WellKnownName == RelatedFieldWellKnownName.Description)
 				return TryStripTags((string)base.GetFieldValue(descriptor, json));
 			else
 				try {

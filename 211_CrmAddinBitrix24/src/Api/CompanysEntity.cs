@@ -2,6 +2,7 @@ using Newtonsoft.Json;
 using System.Collections.Generic;
 using System.Linq;
 using IXRIRIX.Common.CrmAddin;
+using IXRIRIX.Common.Extensions;
 
 namespace CrmAddin.Bitrix24.Api
 {

@@ -139,6 +139,10 @@ namespace CrmAddin.Bitrix24.Api
       return companys;
     }
 
+    // The add-in reads companies only through its cursor (cached mode).
+    public override Task<IEnumerable<CrmEntity>> SearchAsync(ICrmAddin addin, SearchParameters searchParameters) => throw new NotSupportedException();
+    public override Task<IEnumerable<CrmEntity>> ListAsync(ICrmAddin addin, DateTime modifiedAfterUtc, int start, int count, CancellationToken cancellationToken) => throw new NotSupportedException();
+
     public override CrmEntity CreateEmptyEntity()
     {
       return new CompanysEntity();

@@ -99,6 +99,9 @@ namespace CrmAddin.Bitrix24.Api
             return entity;
         }
 
+        // The add-in reads contacts only through its cursor (cached mode).
+        public override Task<IEnumerable<CrmEntity>> SearchAsync(ICrmAddin addin, SearchParameters searchParameters) => throw new NotSupportedException();
+        public override Task<IEnumerable<CrmEntity>> ListAsync(ICrmAddin addin, DateTime modifiedAfterUtc, int start, int count, CancellationToken cancellationToken) => throw new NotSupportedException();
         public override CrmEntity CreateEmptyEntity() => new ContactsEntity();
         public override CrmEntity CreateEntityFromAbr(AddressBookRecord abr) => new ContactsEntity(abr);
     }

@@ -11,8 +11,8 @@ namespace CrmAddin.Cliniko.Api {
     /// type.
     /// </summary>
     internal class ContactRecordType : ClinikoRecordType {
-        internal static string SingularName { get => "Contact"; }
-        internal static string PluralName { get => SingularName + "s"; }
+        internal const string SingularName = "Contact";
+        internal const string PluralName = "contacts";
 
         public override string EntityApiEndPoint => "contacts";
         public override bool SupportsCreatePhoneActivity => false;

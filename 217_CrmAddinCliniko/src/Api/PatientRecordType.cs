@@ -10,8 +10,8 @@ namespace CrmAddin.Cliniko.Api {
     /// activities.
     /// </summary>
     internal class PatientRecordType : ClinikoRecordType {
-        internal static string SingularName { get => "Patient"; }
-        internal static string PluralName { get => SingularName + "s"; }
+        internal const string SingularName = "Patient";
+        internal const string PluralName = "patients";
 
         public override string EntityApiEndPoint => "patients";
         public override bool SupportsCreatePhoneActivity => true;

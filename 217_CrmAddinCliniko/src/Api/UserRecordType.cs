@@ -8,8 +8,8 @@ namespace CrmAddin.Cliniko.Api {
     /// Maps staff users; only names and e-mail are mapped, and nothing is written for phones.
     /// </summary>
     internal class UserRecordType : ClinikoRecordType {
-        internal static string SingularName { get => "User"; }
-        internal static string PluralName { get => SingularName + "s"; }
+        internal const string SingularName = "User";
+        internal const string PluralName = "users";
 
         public override string EntityApiEndPoint => "users";
         public override bool SupportsCreatePhoneActivity => false;

@@ -171,7 +171,7 @@ namespace CrmAddin.MethodCrm.Api
                     // are OR-ed; every piece ends in " or ", so the trailing one is cut below.
                     // With two phone fields and digits 555 this gives "contains(Phone, '555') or
                     // contains(Mobile, '555')".
-                    var conditions = string.Join(" ", PropertyToDescriptorMap.Where(kvp => kvp.Value.FieldType == FieldType.NumberWithDescriptionInSameString)
+                    var conditions = string.Join(" ", PropertyToDescriptorMap.Where(kvp => kvp.Value.FieldType == FieldType.Phone)
                                                                                  .Select(kvp => $"contains({kvp.Key}, '{EscapeFilterValue(searchParameters.TelephoneNumber.SearchDigits)}') or "));
                     if (conditions.EndsWith(" or "))
                     {

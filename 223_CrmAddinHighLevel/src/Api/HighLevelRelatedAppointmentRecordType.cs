@@ -14,11 +14,11 @@ namespace CrmAddin.HighLevel.Api
         /// </summary>
         protected override CrmRelatedRecordFieldDescriptor[] Fields { get; } = new[]
         {
-            new CrmRelatedRecordFieldDescriptor(RelatedFieldWellKnownName.FK, "Id", "id"),
+            new CrmRelatedRecordFieldDescriptor(RelatedFieldWellKnownName.Id, "Id", "id"),
             new CrmRelatedRecordFieldDescriptor(RelatedFieldWellKnownName.Icon, "Placeholder", "Placeholder"),
-            new CrmRelatedRecordFieldDescriptor(RelatedFieldWellKnownName.Name, "Appointment Name", "title"),
-            new CrmRelatedRecordFieldDescriptor(RelatedFieldWellKnownName.Notes, "Notes", "notes"),
-            new CrmRelatedRecordFieldDescriptor(RelatedFieldWellKnownName.Date, "Due Date", "startTime")
+            new CrmRelatedRecordFieldDescriptor(RelatedFieldWellKnownName.Title, "Appointment Name", "title"),
+            new CrmRelatedRecordFieldDescriptor(RelatedFieldWellKnownName.Description, "Notes", "notes"),
+            new CrmRelatedRecordFieldDescriptor(RelatedFieldWellKnownName.DateTime, "Due Date", "startTime")
         };
 
         internal override string PopPath => "?view=appointment";

@@ -23,7 +23,7 @@ namespace CrmAddin.HighLevel.Api
                 return HighLevelAddin.GetImage(Name.Replace(" ", ""));
             }
 
-            if (descriptor.WellKnownName == IXRIRIX.Common.CrmAddin.RelatedFieldWellKnownName.FK)
+            if (descriptor.WellKnownName == IXRIRIX.Common.CrmAddin.RelatedFieldWellKnownName.Id)
             {
                 // The key is prefixed with the type name, so the same id under tasks and notes
                 // gives different keys.

@@ -13,10 +13,10 @@ namespace CrmAddin.HighLevel.Api
         /// </summary>
         protected override CrmRelatedRecordFieldDescriptor[] Fields { get; } = new[]
         {
-            new CrmRelatedRecordFieldDescriptor(RelatedFieldWellKnownName.FK, "Id", "id"),
+            new CrmRelatedRecordFieldDescriptor(RelatedFieldWellKnownName.Id, "Id", "id"),
             new CrmRelatedRecordFieldDescriptor(RelatedFieldWellKnownName.Icon, "Placeholder", "Placeholder"),
-            new CrmRelatedRecordFieldDescriptor(RelatedFieldWellKnownName.Notes, "Notes", "body"),
-            new CrmRelatedRecordFieldDescriptor(RelatedFieldWellKnownName.Date, "Date Added", "dateAdded")
+            new CrmRelatedRecordFieldDescriptor(RelatedFieldWellKnownName.Description, "Notes", "body"),
+            new CrmRelatedRecordFieldDescriptor(RelatedFieldWellKnownName.DateTime, "Date Added", "dateAdded")
         };
 
         internal override string PopPath => "?view=note";
@@ -25,7 +25,7 @@ namespace CrmAddin.HighLevel.Api
         /// Uses the Note kind, not Activity, so notes are grouped apart from tasks and
         /// appointments.
         /// </summary>
-        internal HighLevelRelatedNotesRecordType(HighLevelAddin addin) : base(addin, ":id/notes", "Notes", RelatedDataKind.Note)
+        internal HighLevelRelatedNotesRecordType(HighLevelAddin addin) : base(addin, ":id/notes", "Notes", RelatedDataKind.Child)
         {
         }
     }

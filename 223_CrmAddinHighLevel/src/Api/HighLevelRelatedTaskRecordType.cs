@@ -14,11 +14,11 @@ namespace CrmAddin.HighLevel.Api
         /// </summary>
         protected override CrmRelatedRecordFieldDescriptor[] Fields { get; } = new[]
         {
-            new CrmRelatedRecordFieldDescriptor(RelatedFieldWellKnownName.FK, "Id", "id"),
+            new CrmRelatedRecordFieldDescriptor(RelatedFieldWellKnownName.Id, "Id", "id"),
             new CrmRelatedRecordFieldDescriptor(RelatedFieldWellKnownName.Icon, "Placeholder", "Placeholder"),
-            new CrmRelatedRecordFieldDescriptor(RelatedFieldWellKnownName.Name, "Task Name", "title"),
-            new CrmRelatedRecordFieldDescriptor(RelatedFieldWellKnownName.Notes, "Notes", "body"),
-            new CrmRelatedRecordFieldDescriptor(RelatedFieldWellKnownName.Date, "Due Date", "dueDate")
+            new CrmRelatedRecordFieldDescriptor(RelatedFieldWellKnownName.Title, "Task Name", "title"),
+            new CrmRelatedRecordFieldDescriptor(RelatedFieldWellKnownName.Description, "Notes", "body"),
+            new CrmRelatedRecordFieldDescriptor(RelatedFieldWellKnownName.DateTime, "Due Date", "dueDate")
         };
 
         internal override string PopPath => "?view=task";

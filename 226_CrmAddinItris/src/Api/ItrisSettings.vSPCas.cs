@@ -237,7 +237,7 @@ namespace CrmAddin.Itris.Api
         {
             // A string value for a photo field is taken as an attachment id, and the bytes are
             // downloaded right away, one call per record.
-            if (descriptor.FieldType == IXRIRIX.Common.CrmAddin.FieldType.Photo && value is string attachmentId)
+            if (descriptor.FieldType == IXRIRIX.Common.CrmAddin.FieldType.Image && value is string attachmentId)
             {
                 var bytes = _client.DownloadAttachment(attachmentId);
                 return new IXRIRIX.Common.CrmAddin.AddressBookField(descriptor, bytes);

@@ -111,8 +111,12 @@ namespace IXRIRIX.Common.CrmAddin
             set => SelectedValues = new[] { value };
         }
 
-        // The label of the (first) selected item.
-        public string Text => Items.FirstOrDefault(i => i.Selected)?.Label;
+        // The label of the (first) selected item; setting it selects the item with that label.
+        public string Text
+        {
+            get => Items.FirstOrDefault(i => i.Selected)?.Label;
+            set => Items.Where(i => i.Label == value).ToList().ForEach(i => i.Selected = true);
+        }
 
         // The item the user last clicked in a grid.
         public ListItem HighlightedItem

@@ -6,6 +6,10 @@ namespace IXRIRIX.Common.Extensions
 {
     public static class DictionaryExtensions
     {
+        // "a=1&b=2", keys and values URL-encoded (the caller adds the "?").
+        public static string ToQueryString(this IDictionary<string, string> dict) =>
+            string.Join("&", dict.Select(s => $"{System.Web.HttpUtility.UrlEncode(s.Key)}={System.Web.HttpUtility.UrlEncode(s.Value)}"));
+
         public static TValue GetValueOrDefault<TKey, TValue>(this IDictionary<TKey, TValue> dict, TKey key, TValue defaultValue = default) =>
             key != null && dict.TryGetValue(key, out var value) ? value : defaultValue;
 

@@ -38,6 +38,9 @@ namespace IXRIRIX.Common.Extensions
         }
 
         // The answer's body as text.
+        public static Task<string> ExecuteWithHeaders(this HttpClient client, string uri, HttpMethod method, IEnumerable<KeyValuePair<string, string>> headers, HttpContent content = null) =>
+            client.SendContentForResultAsString(method, uri, content, headers);
+
         public static async Task<string> SendContentForResultAsString(this HttpClient client, HttpMethod method, string uri, HttpContent content, IEnumerable<KeyValuePair<string, string>> headers = null)
         {
             using (var request = new HttpRequestMessage(method, uri) { Content = content })

@@ -42,6 +42,9 @@ namespace IXRIRIX.Common.Extensions
 
         public static T Cast<T>(this object obj) => (T)obj;
 
+        // The pair (item1, obj): the result and the kept object of AsyncLocked.UpdateObjectForResult.
+        public static Tuple<T1, T2> CreateTuple2<T2, T1>(this T2 obj, T1 item1) => Tuple.Create(item1, obj);
+
         public static string SerializeToJson(this object obj, Formatting formatting = Formatting.Indented) =>
             JsonConvert.SerializeObject(obj, formatting);
 

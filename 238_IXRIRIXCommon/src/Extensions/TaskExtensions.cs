@@ -20,6 +20,9 @@ namespace IXRIRIX.Common.Extensions
         }
 
         // The task's result, or TimeoutException when it takes longer than timeout.
+        public static Task<T> GetResultWithin<T>(this Task<T> task, int timeoutMs, CancellationToken ct = default) =>
+            task.GetResultWithin(TimeSpan.FromMilliseconds(timeoutMs), ct);
+
         public static async Task<T> GetResultWithin<T>(this Task<T> task, TimeSpan timeout, CancellationToken ct = default)
         {
             var done = await Task.WhenAny(task, Task.Delay(timeout, ct)).ConfigureAwait(false);

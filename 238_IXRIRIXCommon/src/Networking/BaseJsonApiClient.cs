@@ -91,6 +91,12 @@ namespace IXRIRIX.Common.Networking
         /// </summary>
         protected virtual async Task<T> GetResult<T>(HttpResponseMessage response)
         {
+            // Callers that send for themselves get the API's error here, as Send gives it.
+            if (!response.IsSuccessStatusCode)
+            {
+                var hrx = new HttpResponseException(response.Headers, response.StatusCode, response.Content == null ? null : await response.Content.ReadAsStringAsync().ConfigureAwait(false));
+                throw TryGetApiSpecificException(hrx, out var apiException) && apiException != null ? apiException : hrx;
+            }
             if (typeof(T) == typeof(byte[]))
                 return (T)(object)await response.Content.ReadAsByteArrayAsync().ConfigureAwait(false);
             var text = response.Content == null ? null : await response.Content.ReadAsStringAsync().ConfigureAwait(false);

@@ -31,6 +31,9 @@ namespace IXRIRIX.Common.OAuth
                 : AccessToken.FromOAuthResult(r);
         }
 
+        // The stored token as it is (null when none is stored).
+        public static AccessToken LoadTokenFromPreferences(string tag) => Load(tag) is OAuthResult r ? ToToken(r) : null;
+
         public static async Task<AccessToken> RefreshTokenFromPreferences(OAuthParams p, string tag)
         {
             var stored = Load(tag) ?? throw new InvalidOperationException("No stored token for " + tag);

@@ -1,0 +1,3 @@
+namespace CrmAddin.Zendesk.Sell.Auth
+{
+}

@@ -1,0 +1,14 @@
+using System;
+using System.Runtime.InteropServices;
+
+namespace IXRIRIX.Common.Windows.Native
+{
+    public static class User32
+    {
+        [DllImport("user32.dll", CharSet = CharSet.Unicode)]
+        public static extern IntPtr FindWindow(string lpClassName, string lpWindowName);
+
+        [DllImport("user32.dll")]
+        public static extern bool ShowWindow(IntPtr hWnd, int nCmdShow);
+    }
+}
