@@ -170,7 +170,7 @@ namespace CrmAddin.ScholarPack
                             if (studentsList.TryGetValue(student_uuid, out JObject fullstudent))
                             {
                                 // 1. Build a student summary
-                                var student_name = $"{fullstudent["forename"]} {fullstudent["middle_names"]} {fullstudent["surname"]}".Replace("  ", "").Trim();
+                                var student_name = $"{fullstudent["forename"]} {fullstudent["middle_names"]} {fullstudent["surname"]}".Replace("  ", " ").Trim();
 
                                 val["notes"] = "Student: " + student_name + Environment.NewLine;
                             }

@@ -15,6 +15,7 @@ INSERT INTO Country (ID, Code, Name, LocalName, InternationalAccess, StdAccess, 
 INSERT INTO Area (ID, CountryId, Code, Name, Digits, DialingRule, OverlayCode, Mobile, NonGeographic, Latitude, Longitude, LocalName) VALUES
     (4420, 44, '4420', 'London', 8, '', '', 0, 0, 51.5, -0.12, 'London'),
     (44161, 44, '44161', 'Manchester', 7, '', '', 0, 0, 53.48, -2.24, 'Manchester'),
+    (44117, 44, '44117', 'Bristol', 7, '', '', 0, 0, 51.45, -2.59, 'Bristol'),
     (447, 44, '447', 'Mobile', 9, '', '', 1, 1, 0, 0, 'Mobile'),
     (1212, 1, '1212', 'New York', 7, '', '', 0, 0, 40.71, -74.0, 'New York'),
     (4930, 49, '4930', 'Berlin', 8, '', '', 0, 0, 52.52, 13.4, 'Berlin'),

@@ -188,14 +188,14 @@ namespace Device.Caltetix
 
         public void ProcessEvent(CallEvent evt)
         {
-            DataLogger.Log(DeviceType.ToString(), DataDirection.In, evt.SerializeToJson(Newtonsoft.Json.Formatting.None));
+            DataLogger.Log(DeviceType.ToString(), DataDirection.Received, evt.SerializeToJson(Newtonsoft.Json.Formatting.None));
             switch (evt.EventType)
             {
                 case "calling":
                 case "ringing":
                     // Calling and ringing events share one path. The direction field alone decides
                     // whether the call counts as outgoing (Calling) or incoming (Ringing).
-                    var st = evt.CallDirection == "outgoing" ? CallState.Calling : CallState.Ringing;
+                    var st = evt.CallDirection == "outgoing" ? CallState.Ringback : CallState.Ringing;
                     _telephonyFeature.CallEvent(st, evt);
                     break;
 
@@ -204,7 +204,7 @@ namespace Device.Caltetix
                     break;
 
                 case "callHeld":
-                    _telephonyFeature.CallEvent(CallState.Hold, evt);
+                    _telephonyFeature.CallEvent(CallState.Held, evt);
                     break;
 
                 // Unhold and peer changes both map back to Connected. CallHub receives an update
@@ -451,7 +451,7 @@ namespace Device.Caltetix
 
                 var ev = new CallUpdateInfo(evt.CallId, state)
                 {
-                    Direction = inc ? CallDirection.In : CallDirection.Out,
+                    Direction = inc ? CallDirection.Incoming : CallDirection.Outgoing,
                     Caller = caller,
                     Called = called,
                     EndpointReplace = endpointId,
@@ -478,7 +478,7 @@ namespace Device.Caltetix
                         var response = await r.UnifiedClient.VoiceClient.CallsClient.MakeCall(body);
                         // The call is entered as Initiating under the id returned by the server.
                         // Later subscription events with the same call id update this same entry.
-                        var call = CallHub.UpdateCall(new CallUpdateInfo(response.CallId, CallState.Initiating)
+                        var call = CallHub.UpdateCall(new CallUpdateInfo(response.CallId, CallState.Dialing)
                         {
                             IsCallerOwner = true,
                             Called = Contact.Create(new Contacts.ContactInfo(tel), false)

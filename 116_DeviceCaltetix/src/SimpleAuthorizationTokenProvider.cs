@@ -70,7 +70,7 @@ namespace Device.Caltetix
             {
                 // Refresh needs an existing token; InnerGetToken only refreshes after it has
                 // checked that Token is set.
-                result = await OAuthProvider.Default.RefreshToken(o, Token.RefreshToken);
+                result = await OAuthProvider.Default.RequestRefreshToken(o, Token.RefreshToken);
             }
             else
             {

@@ -67,10 +67,11 @@ ab.render = function () {
 ws.on('address_book_load_icons', function (icons) { ab.icons = icons; });
 ws.on('address_book_set_query', function (q) { if ($('ab_query')) $('ab_query').value = q; });
 ws.on('address_book_selected_source', function (id) { if ($('ab_source')) $('ab_source').value = id; });
-ws.on('address_book_load_sources', function (list) { if ($('ab_source')) fill($('ab_source'), list, 'id', 'text'); });
+// Lists come as separate arguments (the host's params array).
+ws.on('address_book_load_sources', function () { if ($('ab_source')) fill($('ab_source'), [].slice.call(arguments), 'id', 'text'); });
 ws.on('address_book_activate', function (on) { if (on && $('ab_query')) $('ab_query').focus(); });
-ws.on('address_book_load_items', function (items) {
-    ab.items = items || [];
+ws.on('address_book_load_items', function () {
+    ab.items = [].slice.call(arguments);
     ab.render();
 });
 ws.on('address_book_update_item', function (u) {

@@ -5,6 +5,8 @@ using IXRIRIX.Common;
 using IXRIRIX.Common.Contacts;
 using IXRIRIX.Common.Device;
 using IXRIRIX.Common.Logging;
+using IXRIRIX.Common.Misc;
+using Features = IXRIRIX.Common.Device.Features;
 
 namespace Device.Daldevan
 {

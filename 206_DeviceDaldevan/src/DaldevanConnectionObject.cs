@@ -16,6 +16,8 @@ using IXRIRIX.Common.Extensions;
 using IXRIRIX.Common.Logging;
 using IXRIRIX.Common.Misc;
 using IXRIRIX.Common.Networking;
+using Logger = IXRIRIX.Common.Logging.Logger;
+using Features = IXRIRIX.Common.Device.Features;
 
 namespace Device.Daldevan
 {
@@ -59,7 +61,7 @@ namespace Device.Daldevan
                 // Cookies are off so the session rests only on the client's own session state, not
                 // on a shared cookie jar.
                 handler.UseCookies = false;
-                return new HttpClientLoggingHandler2(handler, rq => DataLogger.Log(DeviceType.Daldevan.ToString(), DataDirection.Request, rq), rp => DataLogger.Log(DeviceType.Daldevan.ToString(), DataDirection.Response, rp));
+                return new HttpClientLoggingHandler2(handler, rq => DataLogger.Log(DeviceType.DaldevanTeams.ToString(), DataDirection.Sent, rq), rp => DataLogger.Log(DeviceType.DaldevanTeams.ToString(), DataDirection.Received, rp));
             });
             DaldevanRestClient? client = null;
             try
@@ -126,7 +128,7 @@ namespace Device.Daldevan
             _callEventHandler = callEventHandler;
             CurrentUser = currentUser;
             Client = client;
-            WsClient = new DaldevanWsClient(client.SessionId, new Uri(client.BaseUrl).Host, Branding.Daldevan.EventProxyUrl.Value, msg => DataLogger.Log($"{DeviceType.Daldevan}_Events", DataDirection.Response, msg));
+            WsClient = new DaldevanWsClient(client.SessionId, new Uri(client.BaseUrl).Host, Branding.Daldevan.EventProxyUrl.Value, msg => DataLogger.Log($"{DeviceType.DaldevanTeams}_Events", DataDirection.Received, msg));
             WsClient.OnCallEvent = OnCallEvent;
         }
 

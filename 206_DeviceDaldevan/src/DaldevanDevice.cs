@@ -19,10 +19,10 @@ using Logger = IXRIRIX.Common.Logging.Logger;
 
 namespace Device.Daldevan
 {
-    [DeviceDescription("Microsoft Teams (daldevan)", DeviceType = DeviceType.DaldevanDevice)]
+    [DeviceDescription("Microsoft Teams (daldevan)", DeviceType = DeviceType.DaldevanTeams)]
     public class DaldevanDevice : DeviceBase
     {
-        public const DeviceType DaldevanDeviceType = DeviceType.DaldevanDevice;
+        public const DeviceType DaldevanDeviceType = DeviceType.DaldevanTeams;
 
         private class DaldevanPeerFeature : PeerFeature<DaldevanDevice>
         {
@@ -152,7 +152,7 @@ namespace Device.Daldevan
                 var dir = dto.GetCallDirection(obj.CurrentUserId);
                 // Every new call starts as Alerting; later participant updates move it to Active,
                 // Held or Resumed.
-                CallHub.UpdateCall(new CallUpdateInfo(dto.CallId, CallState.Alerting)
+                CallHub.UpdateCall(new CallUpdateInfo(dto.CallId, CallState.Ringing)
                 {
                     Direction = dir,
                     Caller = caller,
@@ -229,7 +229,7 @@ namespace Device.Daldevan
                             Email = string.Empty
                         }
                     });
-                    CallHub.UpdateCall(new CallUpdateInfo(dto.CallId, CallState.Resumed)
+                    CallHub.UpdateCall(new CallUpdateInfo(dto.CallId, CallState.Connected)
                     {
                         Called = calleeContact,
                         Participants = c.ToArray(),
@@ -244,7 +244,7 @@ namespace Device.Daldevan
 
                 // Unknown stays the state unless the current user's audio media state says
                 // otherwise.
-                var state = CallState.Unknown;
+                var state = CallState.Update;
                 var direction = call.Direction;
                 Contact newCaller = null;
                 Contact newCalled = null;
@@ -291,10 +291,10 @@ namespace Device.Daldevan
                     // Inactive audio counts as Held only after the call has been Active once, so a
                     // call still being set up is not shown as held.
                     if (thisCall.MediaState.Audio == "Inactive" &&
-                        call.CallStateHistory.Any(a => a.State == CallState.Active))
+                        call.CallStateHistory.Any(a => a.State == CallState.Connected))
                         state = CallState.Held;
                     else if (thisCall.MediaState.Audio == "Active")
-                        state = CallState.Active;
+                        state = CallState.Connected;
                 }
 
                 var updateDto = caller.FirstOrDefault();
@@ -373,7 +373,7 @@ namespace Device.Daldevan
         {
             return type switch
             {
-                FeatureType.Peers => _peerFeature,
+                FeatureType.Peer => _peerFeature,
                 FeatureType.Telephony => _telephonyFeature,
                 _ => null
             };

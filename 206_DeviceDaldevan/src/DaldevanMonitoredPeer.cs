@@ -17,7 +17,7 @@ namespace Device.Daldevan
             // state set by the base class.
             Info.UpdateFrom(new Dictionary<string, object>
             {
-                [nameof(Status.HookState)] = HookState.Invalid
+                [nameof(BundleValues.HookState)] = HookState.NoMonitor
             });
         }
     }

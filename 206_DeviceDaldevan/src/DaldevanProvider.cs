@@ -175,7 +175,7 @@ public class DaldevanProvider : ILicenseProvider, IConfigurationProvider, IProfi
                 Server = creds.Server,
                 DialingEndpoints = new[]
                 {
-                    new DialingEndpointInfo("Teams", "Teams", "Teams", DeviceClass.Softphone, defaultOne: true)
+                    new DialingEndpointInfo("Teams", "Teams", "Teams", DeviceClass.Softphone, isPrimary: true)
                 },
                 AccessToken = creds.AccessToken,
                 DeviceClass = DeviceClass.Softphone,
@@ -353,10 +353,10 @@ public class DaldevanProvider : ILicenseProvider, IConfigurationProvider, IProfi
                         EnableActivitiesOnInternalNumbers = cc.EnableActivitiesOnInternalNumbers,
                         ShowActivityOnCall = cc.ShowActivityOnCall,
                         Cached = cc.Cached,
-                        CacheFrequencyUnit = cfu == CacheFrequencyUnit.None ? CacheFrequencyUnit.Minutes : cfu,
+                        CacheFrequencyUnit = cfu == CacheFrequencyUnit.unknown ? CacheFrequencyUnit.Minutes : cfu,
                         CacheFrequency = cc.CacheFrequency,
                         RelatedDataEnabled = cc.RelatedDataEnabled,
-                        OsabKind = OsabKind.CrmHead
+                        OsabKind = OsabKind.Osab
                     };
                 }
                 else
@@ -365,7 +365,7 @@ public class DaldevanProvider : ILicenseProvider, IConfigurationProvider, IProfi
                     {
                         Name = s.Description,
                         Enabled = true,
-                        OsabKind = OsabKind.CrmHead
+                        OsabKind = OsabKind.Osab
                     };
                 }
 

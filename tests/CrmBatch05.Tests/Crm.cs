@@ -5,7 +5,9 @@ using System.Threading;
 using Autofac;
 using Domain.Tests;
 using IXRIRIX.Common;
+using IXRIRIX.Common.Core;
 using IXRIRIX.Common.CrmAddin;
+using IXRIRIX.Common.Localization;
 using IXRIRIX.Common.Storage;
 using Xunit;
 
@@ -50,6 +52,11 @@ namespace CrmBatch05.Tests
             }
             return all;
         }
+
+        public static SearchParameters ByNumber(string tel, int areaId) =>
+            new SearchParameters { TelephoneNumber = AreaProvider.Default.CreateNumber(tel, AreaProvider.Default.FindAreaById(areaId)), Count = 20 };
+
+        public static SearchParameters ByName(params string[] names) => new SearchParameters { Names = names, Count = 20 };
 
         public static Exception Error(Action a)
         {

@@ -9,7 +9,7 @@ using Xunit;
 namespace CrmBatch11.Tests
 {
     // Beldaro (225) hands the number of a ringing external inbound call to the Beldaro program through phone_call.txt in
-    // the local application data folder; outgoing calls are left out by its default direction filter.
+    // the LocalLow application data folder; outgoing calls are left out by its default direction filter.
     [Collection("App")]
     public class BeldaroTests
     {
@@ -23,7 +23,10 @@ namespace CrmBatch11.Tests
         [Fact]
         public void WritesTheNumberOfARingingInboundCallOnly()
         {
-            var file = Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.LocalApplicationData), "phone_call.txt");
+            // The program runs on the Windows platform, where the file goes to LocalLow (which Windows always has).
+            var folder = Environment.GetFolderPath(Environment.SpecialFolder.LocalApplicationData) + "Low";
+            Directory.CreateDirectory(folder);
+            var file = Path.Combine(folder, "phone_call.txt");
             File.Delete(file);
             var addin = Crm.Create<BeldaroAddin>(_app, "beldaro1");
             Crm.Configure(_app, addin, new Dictionary<string, string>());

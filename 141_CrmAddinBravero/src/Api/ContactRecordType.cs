@@ -101,7 +101,8 @@ namespace CrmAddin.Bravero.Api
                 record = new AddressBookRecord(this, record.Id, newFields.ToArray());
 
                 // Phone hits are not filtered or de-duplicated, unlike text hits.
-                results.Add(record);
+                lock (results)
+                    results.Add(record);
             }
         }
         internal async Task GetResults(SearchParameters searchParameters, List<AddressBookRecord> results, string query)
@@ -113,6 +114,7 @@ namespace CrmAddin.Bravero.Api
                 AddressBookRecord record = GetAddressBookRecordFromJson(person);
                 // Text hits must match the search parameters, and an id already in the list is
                 // skipped.
+                lock (results)
                 if (record.MatchesSearchParameters(searchParameters) && results.FirstOrDefault(x => x.Id == record.Id) == null)
                 {
                     results.Add(record);

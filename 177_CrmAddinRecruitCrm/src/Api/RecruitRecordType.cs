@@ -22,6 +22,8 @@ namespace CrmAddin.RecruitCrm.Api
 		/// SearchAsync relies on this prefix to filter ids and strip them.
 		/// </summary>
 		protected override string IdFormat => base.Id + ":{0}";
+		// The dynamic field ids come from each record's custom fields, so an empty record declares none.
+		protected override bool IncludeDynamicFieldsInEmptyRecord => false;
 
 		protected override List<DynamicDescriptorDefinition> DynamicDescriptorDefinitions { get; } = new List<DynamicDescriptorDefinition>
 		{

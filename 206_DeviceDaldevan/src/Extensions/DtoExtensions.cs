@@ -36,10 +36,10 @@ namespace Device.Daldevan.Extensions
             // either side count as intercepts.
             if (dto.IsNormalCall())
             {
-                return dto.Caller.UserId == currentUserId ? CallDirection.Out : CallDirection.In;
+                return dto.Caller.UserId == currentUserId ? CallDirection.Outgoing : CallDirection.Incoming;
             }
 
-            return CallDirection.Intercept;
+            return CallDirection.Unknown;
         }
 
         /// <summary>

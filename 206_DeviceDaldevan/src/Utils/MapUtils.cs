@@ -37,7 +37,7 @@ internal static class MapUtils
 
     public static void MapDaldevanToConfig(this Dictionary<string, string> daldevan, ConfigurationBlob cfg)
     {
-        cfg.Addins[nameof(HotkeyAddin)] = new ConfigurationBlob.AddinBlob
+        cfg.Addins["HotkeyAddin"] = new ConfigurationBlob.AddinBlob
         {
             Enabled = true,
             Configuration = new AddinHotkey.Configuration
@@ -46,7 +46,7 @@ internal static class MapUtils
             }.Save()
         };
 
-        cfg.Addins[nameof(StartAutomaticallyAddin)] = new ConfigurationBlob.AddinBlob
+        cfg.Addins["StartAutomaticallyAddin"] = new ConfigurationBlob.AddinBlob
         {
             Enabled = true,
             Configuration = new AddinStartAutomatically.Configuration
@@ -57,7 +57,7 @@ internal static class MapUtils
             }.Save()
         };
 
-        cfg.Addins[nameof(DialingAddin)] = new ConfigurationBlob.AddinBlob
+        cfg.Addins["DialingAddin"] = new ConfigurationBlob.AddinBlob
         {
             Enabled = true,
             Configuration = new AddinDialing.Configuration
@@ -79,7 +79,7 @@ internal static class MapUtils
 
     public static void MapConfigToDaldevan(this ConfigurationBlob cfg, Dictionary<string, string> daldevan)
     {
-        if (cfg.Addins.TryGetValue(nameof(HotkeyAddin), out var hotkeyAddin))
+        if (cfg.Addins.TryGetValue("HotkeyAddin", out var hotkeyAddin))
         {
             var hc = hotkeyAddin.Configuration.IsNullOrEmpty()
                 ? null
@@ -88,7 +88,7 @@ internal static class MapUtils
             daldevan["hotkey::makeCall"] = hc?.MakeCallHotkey ?? string.Empty;
         }
 
-        if (cfg.Addins.TryGetValue(nameof(StartAutomaticallyAddin), out var startAutomaticallyAddin))
+        if (cfg.Addins.TryGetValue("StartAutomaticallyAddin", out var startAutomaticallyAddin))
         {
             var sac = startAutomaticallyAddin.Configuration.IsNullOrEmpty()
                 ? null
@@ -97,7 +97,7 @@ internal static class MapUtils
             daldevan["interface::applicationLoadAtWindowsStartup"] = (sac?.StartAutomatically ?? false).ToString();
         }
 
-        if (cfg.Addins.TryGetValue(nameof(DialingAddin), out var dialingAddin))
+        if (cfg.Addins.TryGetValue("DialingAddin", out var dialingAddin))
         {
             var dc = dialingAddin.Configuration.IsNullOrEmpty()
                 ? null

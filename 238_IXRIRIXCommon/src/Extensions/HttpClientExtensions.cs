@@ -25,6 +25,12 @@ namespace IXRIRIX.Common.Extensions
         public static Task<T> SendJsonForResultAs<T>(this HttpClient client, HttpMethod method, string uri, object body, IEnumerable<KeyValuePair<string, string>> headers = null, JsonSerializerSettings settings = null) =>
             client.SendContentForResultAs<T>(method, uri, new StringContent(JsonConvert.SerializeObject(body, settings), Encoding.UTF8, "application/json"), headers, settings);
 
+        public static Task<string> GetForResultAsString(this HttpClient client, string uri, IEnumerable<KeyValuePair<string, string>> headers = null) =>
+            client.SendContentForResultAsString(HttpMethod.Get, uri, null, headers);
+
+        public static Task<string> PutContentForResultAsString(this HttpClient client, string uri, HttpContent content, IEnumerable<KeyValuePair<string, string>> headers = null) =>
+            client.SendContentForResultAsString(HttpMethod.Put, uri, content, headers);
+
         public static Task<string> PostJsonForResultAsString(this HttpClient client, string uri, object body, IEnumerable<KeyValuePair<string, string>> headers = null) =>
             client.PostContentForResultAsString(uri, new StringContent(JsonConvert.SerializeObject(body), Encoding.UTF8, "application/json"), headers);
 

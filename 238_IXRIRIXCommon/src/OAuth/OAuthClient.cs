@@ -104,6 +104,9 @@ namespace IXRIRIX.Common.OAuth
             var p = CreateParams();
             if (!string.IsNullOrEmpty(Username) && !string.IsNullOrEmpty(Password))
                 return Tokens = await RequestTokens(p.CreatePasswordTokenParameters(Username, Password), null).ConfigureAwait(false);
+            // The client-credentials grant asks for a token with the client's own id and secret, no sign-in page.
+            if (GrantType == "client_credentials")
+                return Tokens = await RequestTokens(new Dictionary<string, string> { ["grant_type"] = GrantType, ["client_id"] = ClientId, ["client_secret"] = ClientSecret }, null).ConfigureAwait(false);
 
             OAuthResult result;
             if (WebServer != null)

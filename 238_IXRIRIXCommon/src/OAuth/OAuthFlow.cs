@@ -34,6 +34,10 @@ namespace IXRIRIX.Common.OAuth
         // The stored token as it is (null when none is stored).
         public static AccessToken LoadTokenFromPreferences(string tag) => Load(tag) is OAuthResult r ? ToToken(r) : null;
 
+        public static void SaveAcessTokenToPreferences(AccessToken token, string tag) =>
+            Save(tag, new OAuthResult(null, new JObject { ["access_token"] = token.Value, ["refresh_token"] = token.RefreshToken,
+                ["expires_at"] = new DateTimeOffset(DateTime.SpecifyKind(token.ExpiresAt, DateTimeKind.Utc)).ToUnixTimeSeconds() }));
+
         public static async Task<AccessToken> RefreshTokenFromPreferences(OAuthParams p, string tag)
         {
             var stored = Load(tag) ?? throw new InvalidOperationException("No stored token for " + tag);

@@ -212,7 +212,7 @@ namespace IXRIRIX.Common.Windows.Platform
 
         // Numbers go to Teams as PSTN targets ("4:"), addresses as users.
         public void MakeCallToTeams(string target) =>
-            OpenUrlInBrowser("msteams:/l/call/0/0?users=" + Uri.EscapeDataString(target.Contains("@") ? target : "4:" + target));
+            ((IPlatform)this).OpenUrlInBrowser("msteams:/l/call/0/0?users=" + Uri.EscapeDataString(target.Contains("@") ? target : "4:" + target));
 
         public bool IsTeamsInstalled => IsProtocolRegistered("msteams");
 

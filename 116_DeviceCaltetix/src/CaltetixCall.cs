@@ -1,0 +1,12 @@
+using IXRIRIX.Common.Device;
+using IXRIRIX.Common.Device.Features;
+
+namespace Device.Caltetix
+{
+    public class CaltetixCall : Call
+    {
+        public CaltetixCall(ITelephonyFeature parent, CallUpdateInfo info) : base(parent, info)
+        {
+        }
+    }
+}

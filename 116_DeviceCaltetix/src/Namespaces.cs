@@ -1,0 +1,5 @@
+namespace IXRIRIX.Common.LocaleFormats { }
+namespace IXRIRIX.Common.AudioPipeLine { }
+namespace IXRIRIX.Common.Pbx { }
+namespace IXRIRIX.Common.OAuth.Jwt { }
+namespace IXRIRIX.Common.AddressBook { }

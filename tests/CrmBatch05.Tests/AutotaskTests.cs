@@ -1,0 +1,93 @@
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using CrmAddin.Autotask;
+using Domain.Tests;
+using IXRIRIX.Common.CrmAddin;
+using IXRIRIX.Common.Exceptions;
+using IXRIRIX.Common.Extensions;
+using Xunit;
+
+namespace CrmBatch05.Tests
+{
+    // Autotask (085) against its stand-in (stubs/StubServers/Crm/Autotask.cs, data stubs/data/autotask.json): zone lookup,
+    // search of companies/contacts/resources, screen pop, call logged as a company note (impersonating), new contact, sync.
+    [Collection("App")]
+    public class AutotaskTests
+    {
+        private readonly App _app;
+
+        public AutotaskTests(App app)
+        {
+            _app = app;
+        }
+
+        private AutotaskAddin Loaded(string id, string secret = "at-secret-1")
+        {
+            var addin = Crm.Create<AutotaskAddin>(_app, id);
+            Crm.Configure(_app, addin, new Dictionary<string, string>
+            {
+                ["API user"] = "api7@acme.example", ["API user secret"] = secret, ["Impersonate user"] = "tom@acme.example"
+            });
+            addin.Load(Crm.Storage(_app, id)).Wait();
+            return addin;
+        }
+
+        [Fact]
+        public void FindsCallerByNumberAndSearchesByName()
+        {
+            var addin = Loaded("autotask1");
+
+            var caller = addin.Search(Crm.ByNumber("+1 212 555 0101", 1212)).Result;
+            var holm = addin.Search(Crm.ByName("holm")).Result;
+            var staff = addin.Search(Crm.ByNumber("+1 212 555 0399", 1212)).Result;
+
+            Assert.Equal("Contacts:601:501", Assert.Single(caller).Id);
+            Assert.Equal("Anna Berg", caller[0].ContactName);
+            Assert.Equal(new[] { "Companies:502", "Contacts:602:502" }, holm.Select(r => r.Id));
+            Assert.Equal("Tom Reed", Assert.Single(staff).ContactName);
+        }
+
+        [Fact]
+        public void ShowsContactAndLogsACallAsCompanyNote()
+        {
+            var addin = Loaded("autotask2");
+            var anna = addin.Search(Crm.ByName("anna")).Result.Single();
+
+            addin.DoAction(addin.GetActions(anna).Single(a => a.Action == "ShowRecord")).Wait();
+            var call = new CallActivityObject { Start = DateTime.UtcNow.AddMinutes(-2), Duration = TimeSpan.FromMinutes(2), Direction = IXRIRIX.Common.CallDirection.Incoming };
+            var note = addin.DoActivityAction(addin.GetActions(anna).Single(a => a.Action == "CreatePhoneActivityAndShow"), call).Result;
+
+            Assert.Contains("https://ww16.autotask.net/Autotask/AutotaskExtend/AutotaskCommand.aspx?Code=OpenContact&ContactID=601", _app.Desktop.Opened);
+            Assert.Matches(@"^ToDo:\d+$", note.Id);
+            Assert.Contains("https://ww16.autotask.net/Autotask/AutotaskExtend/AutotaskCommand.aspx?Code=OpenToDo&ToDoID=" + note.Id.Substring(5), _app.Desktop.Opened);
+        }
+
+        [Fact]
+        public void AddsContactUnderANewCompanyAndSyncs()
+        {
+            var addin = Loaded("autotask3");
+            var last = "Grant" + Guid.NewGuid().ToString("N").Substring(0, 6);
+            var record = addin.CreateEmptyRecord("Contacts");
+            record.ContactName = "Paula " + last;
+            record.CompanyName = last + " Ltd";
+            record.SetValue(FieldWellKnownName.Email, "paula@grant.example");
+
+            var saved = addin.Save(record).Result;
+            var ids = Crm.Sync(addin).Select(o => o.AddressBookRecord.Id).ToList();
+
+            Assert.Equal("Paula " + last, saved.ContactName);
+            Assert.Equal(2, addin.Search(Crm.ByName(last)).Result.Length);
+            Assert.Contains(saved.Id, ids);
+            Assert.Subset(ids.ToHashSet(), new[] { "Companies:501", "Companies:502", "Contacts:601:501", "Resources:29682886" }.ToHashSet());
+        }
+
+        [Fact]
+        public void AWrongSecretIsRefusedAtLoad()
+        {
+            var error = Crm.Error(() => Loaded("autotask4", "wrong"));
+
+            Assert.StartsWith("Either the user, secret, or integration code is incorrect", Assert.IsType<UserFriendlyException>(error).Message);
+        }
+    }
+}
