@@ -125,22 +125,22 @@ namespace Addin.Busylight
             // warning. Every unmatched colour switches the lamp off.
             switch (ColorUtils.PickConceptualColor(hs, av.Availability))
             {
-                case ConceptualColor.Away:
+                case ConceptualColor.Warning:
                     _busylightDriver.SetColor(Color.Yellow);
                     break;
-                case ConceptualColor.OndemandWithHoldWarning:
+                case ConceptualColor.Emergency:
                     _busylightDriver.Blink(Color.Yellow, 2);
                     break;
-                case ConceptualColor.Onsite:
+                case ConceptualColor.Red:
                     _busylightDriver.SetColor(Color.Red);
                     break;
-                case ConceptualColor.OndemandWithoutHoldWarning:
+                case ConceptualColor.Busy:
                     _busylightDriver.Pulse(Color.Red);
                     break;
-                case ConceptualColor.Available:
+                case ConceptualColor.Event:
                     _busylightDriver.SetColor(Color.Green);
                     break;
-                case ConceptualColor.Held:
+                case ConceptualColor.Yellow:
                     _busylightDriver.Blink(Color.Red, 5);
                     break;
                 default:

@@ -46,10 +46,10 @@ namespace Addin.Busylight.Windows.X
                     string text = null;
                     switch (_addin.AttachedState)
                     {
-                        case AttachedState.Yes:
+                        case AttachedState.Attached:
                             text = _addin.SimpleState;
                             break;
-                        case AttachedState.No:
+                        case AttachedState.Detached:
                             text = "Not connected";
                             break;
                         case AttachedState.Unknown:

@@ -73,7 +73,7 @@ namespace CrmAddin.Trengo
 
             RecordTypes = new AddressBookRecordType[]
             {
-                new AddressBookRecordType(this, ContactsEntityType.Instance.ApiResource, ContactsEntityType.Instance.SingularName, isTrackingRecord:true, false)
+                new AddressBookRecordType(this, ContactsEntityType.Instance.ApiResource, ContactsEntityType.Instance.SingularName, canCreate:true, false)
             };
 
             ApiClient = new TrengoApiClient(CreateLoggingHttpClient());

@@ -32,16 +32,18 @@ namespace CrmBatch01.Tests
             string shown = null;
             Crm.Configure(_app, addin, new Dictionary<string, string> { ["Client id"] = "canopy-app-1" }, c =>
             {
-                // The page checks the stored sign-in in the background; a refused one leaves "Not authorized".
+                // The page checks the stored sign-in in the background.
                 var tip = c.OfType<Tip>().Single();
-                try { App.Until(() => tip.Value == "Connected", 4000); } catch (Xunit.Sdk.XunitException) { }
+                if (refreshToken == "canopy-rt-signed-in")
+                    App.Until(() => tip.Value == "Connected");
                 shown = tip.Value;
             });
             state = shown;
             return addin;
         }
 
-        private static SearchParameters Query(string q) => new SearchParametersModel(q).ToSearchParameters();
+        // A search typed in the address book or a caller's number, in the device's area as the CRM manager asks.
+        private SearchParameters Query(string q) => new SearchParametersModel(q).ToSearchParameters(_app.Session.DeviceHub.Area);
 
         [Fact]
         public void FindsTheCallerAndNamesAndSyncs()
@@ -50,8 +52,6 @@ namespace CrmBatch01.Tests
             Assert.Equal("Connected", state);
             addin.Load(Crm.Storage(_app, "canopy1")).Wait();
 
-            var sp = Query("020 7946 5102"); System.Console.WriteLine("DBG [" + sp.TelephoneNumber?.Area?.Code + "][" + sp.TelephoneNumber?.Remainder + "] " + sp.TelephoneNumber?.E164);
-            try { System.Console.WriteLine("DBG names " + addin.Search(Query("Whit")).Result.Length); } catch (System.Exception e) { System.Console.WriteLine("DBG " + e); }
             var caller = addin.Search(Query("020 7946 5102")).Result.Single();
             var whit = addin.Search(Query("Whit")).Result;
             var byMail = addin.Search(Query("hannah@whitlock.example")).Result.Single();

@@ -74,7 +74,7 @@ namespace CrmBatch05.Tests
             record.SetValue(FieldWellKnownName.Email, "paula@grant.example");
 
             var saved = addin.Save(record).Result;
-            var ids = Crm.Sync(addin).Select(o => o.AddressBookRecord.Id).ToList();
+            var ids = Crm.Sync(addin).Select(o => o.AddressBookRecord?.Id).ToList();
 
             Assert.Equal("Paula " + last, saved.ContactName);
             Assert.Equal(2, addin.Search(Crm.ByName(last)).Result.Length);

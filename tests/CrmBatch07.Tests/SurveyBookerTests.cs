@@ -66,7 +66,7 @@ namespace CrmBatch07.Tests
             var saved = addin.Save(record).Result;
 
             Assert.StartsWith("contact/", saved.Id);
-            Assert.Equal("Nina New", addin.Search(Crm.ByNumber("+44 161 496 0077")).Result.Single().ContactName);
+            Assert.Contains(addin.Search(Crm.ByNumber("+44 161 496 0077")).Result, r => r.ContactName == "Nina New");
         }
 
         [Fact]

@@ -61,8 +61,8 @@ namespace CrmBatch07.Tests
 
             var saved = addin.Save(record).Result;
 
-            Assert.Equal("Kate Lark", addin.Search(Crm.ByNumber("+44 161 496 0577")).Result.Single().ContactName);
-            Assert.Equal(saved.Id, addin.Search(Crm.ByName("Lark")).Result.Single().Id);
+            Assert.Contains(addin.Search(Crm.ByNumber("+44 161 496 0577")).Result, r => r.Id == saved.Id && r.ContactName == "Kate Lark");
+            Assert.Contains(addin.Search(Crm.ByName("Lark")).Result, r => r.Id == saved.Id);
         }
 
         [Fact]

@@ -1,3 +1,4 @@
+using System.Collections.Generic;
 using System.Linq;
 using Domain.Tests;
 using IXRIRIX.Common.Branding;
@@ -5,12 +6,15 @@ using IXRIRIX.Common.Preferences;
 using IXRIRIX.Presentation.X.Views;
 using TalraDex;
 using Xunit;
+using Xunit.Abstractions;
+using Xunit.Sdk;
+using IXRIRIX.Presentation.X.Windows.Views;
 using static Ui.Tests.UiApp;
 
 namespace Ui.Tests
 {
-    // The start screens: access code, splash and login, driven through their pages.
-    [Collection("Ui")]
+    // The screens in the program's order (by name): access code, splash and login, then those behind the login.
+    [Collection("Ui"), TestCaseOrderer("Ui.Tests.ByName", "Ui.Tests")]
     public class StartTests
     {
         private readonly UiApp _app;
@@ -41,5 +45,27 @@ namespace Ui.Tests
             Assert.False(_app.Session.IsLoggedIn);
             Assert.Same(login.NativeWebWindow, WinApp.Context.MainForm);
         }
+
+        // The tray lists the demo device as preferred device; its menu opens the address book, whose sources are the Mock add-ins.
+        [Fact]
+        public void TrayMenuOpensTheAddressBook()
+        {
+            // Behind the login: the offline session; the login's way on (Navigate to ViewRole.Main) makes the tray the main window.
+            _app.SignedIn();
+            var tray = _app.Open<WindowsTrayView>("ViewRole.Main");
+            Assert.Same(tray.NativeWebWindow, WinApp.Context.MainForm);
+            Assert.Contains("Demo device", Js(tray, "$('devices').textContent"));
+
+            Js(tray, "document.querySelector('[data-menu=address_book]').click()");
+            var ab = _app.Loaded<AddressBookView>();
+            App.Until(() => Js(ab, "$('ab_source').options.length") == "3");
+            Assert.Equal("(All)|Mock addin #1 residential|Mock addin #1 residential",
+                Js(ab, "[].map.call($('ab_source').options, function (o) { return o.text; }).join('|')"));
+        }
+    }
+
+    public class ByName : ITestCaseOrderer
+    {
+        public IEnumerable<TTestCase> OrderTestCases<TTestCase>(IEnumerable<TTestCase> cases) where TTestCase : ITestCase => cases.OrderBy(c => c.TestMethod.Method.Name);
     }
 }

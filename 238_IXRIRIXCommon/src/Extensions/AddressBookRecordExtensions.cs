@@ -129,7 +129,9 @@ namespace IXRIRIX.Common.Extensions
             return AllTermsMatch(names, p.Names, contains)
                 && AllTermsMatch(record.PlacesIndex, p.Places, contains)
                 && AllTermsMatch(record.OthersIndex, p.Others, contains)
-                && AllTermsMatch(record.NamesIndex.Concat(record.PlacesIndex).Concat(record.OthersIndex), p.Query?.WordsOnly(), contains);
+                // A query typed as a number or an email was matched as such above; its words are no name terms.
+                && (p.TelephoneNumber != null || !string.IsNullOrEmpty(p.EmailAddress)
+                    || AllTermsMatch(record.NamesIndex.Concat(record.PlacesIndex).Concat(record.OthersIndex), p.Query?.WordsOnly(), contains));
         }
 
         private static bool AllTermsMatch(IEnumerable<string> values, IEnumerable<string> terms, bool contains)

@@ -81,7 +81,7 @@ namespace StubServers.Crm
 
         // Every "(a||b)" group must hold for one of its alternatives.
         private static bool Matches(JsonNode record, string criteria) =>
-            criteria.Split("&&").All(group => group.Trim('(', ')').Split("||").Any(term =>
+            criteria.Split("&&").All(group => group[1..^1].Split("||").Any(term =>
             {
                 var m = Regex.Match(term, "^([\\w.]+?)(?:\\.contains\\(\"(.*)\"\\)|=\"(.*)\")$");
                 if (!m.Success)
