@@ -12,6 +12,7 @@ using Newtonsoft.Json.Linq;
 using IXRIRIX.Common;
 using IXRIRIX.Common.Core;
 using IXRIRIX.Common.CrmAddin;
+using IXRIRIX.Common.Extensions;
 using IXRIRIX.Common.Graphics;
 using IXRIRIX.Common.Logging;
 using IXRIRIX.Common.Networking;
@@ -219,7 +220,7 @@ namespace CrmAddin.Street
 					{
 						// The URL is computed here as well and stored with the action, and it may
 						// be null when the record has no id.
-						result.Add(new AddinAction(record, nameof(ShowRecord), AddinActionKind.DoNothing, GetPopUrl(record, false))
+						result.Add(new AddinAction(record, nameof(ShowRecord), AddinActionKind.Default, GetPopUrl(record, false))
 						{
 							DisplayText = $"Show {recordType.Name}",
 							ImageSet = GetImage(recordType.Name)
@@ -227,7 +228,7 @@ namespace CrmAddin.Street
 					}
 					if (recordType.SupportsShowRecordInEditMode)
 					{
-						result.Add(new AddinAction(record, nameof(ShowRecordInEditMode), AddinActionKind.DoNothing, GetPopUrl(record, true))
+						result.Add(new AddinAction(record, nameof(AddinAction.CommonActions.ShowRecordInEditMode), AddinActionKind.Default, GetPopUrl(record, true))
 						{
 							DisplayText = $"Show {recordType.Name} in edit mode",
 							ImageSet = GetImage(recordType.Name)
@@ -235,7 +236,7 @@ namespace CrmAddin.Street
 					}
 					if (recordType.SupportsCreatePhoneActivity)
 					{
-						result.Add(new AddinAction(record, nameof(CreatePhoneActivity), AddinActionKind.RequestCallActivityDialog)
+						result.Add(new AddinAction(record, nameof(CreatePhoneActivity), AddinActionKind.CallAction)
 						{
 							DisplayText = "Create phone activity",
 							ImageSet = GetImage("Call")
@@ -265,7 +266,7 @@ namespace CrmAddin.Street
 				return ShowRecord(addinAction.Record);
 			}
 
-			if (nameof(ShowRecordInEditMode).Equals(addinAction?.Action, StringComparison.Ordinal))
+			if (nameof(AddinAction.CommonActions.ShowRecordInEditMode).Equals(addinAction?.Action, StringComparison.Ordinal))
 			{
 				return ShowRecord(addinAction.Record, showInEditMode: true);
 			}
@@ -576,7 +577,7 @@ namespace CrmAddin.Street
 			_enabledEntityNames = new OptionList(StreetAddin.SupportedRecordTypeNames)
 			{
 				Label = "Entities",
-				ListType = OptionList.OptionListType.CheckBoxList,
+				ListType = OptionList.OptionListType.Grid,
 				SelectedValues = _currentSettings?.EnabledRecordTypeNames ?? StreetAddin.SupportedRecordTypeNames
 			};
 

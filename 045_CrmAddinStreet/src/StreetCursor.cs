@@ -59,7 +59,7 @@ namespace CrmAddin.Street
             {
                 // Queued before any cache task starts, so the Resync is always the first operation
                 // the host receives.
-                _operations.Add(new CursorOperation(CursorOperationType.Resync));
+                _operations.Add(new CursorOperation(CursorOperationType.Reset));
                 _addin.Settings.LastCacheUtc      = DateTime.MinValue;
                 _addin.Settings.LastCacheResetUtc = DateTime.UtcNow;
             }
@@ -127,11 +127,11 @@ namespace CrmAddin.Street
                     var tp     = GetOperationType(jObj, modifiedSinceUtc);
                     // Records created before the cutoff are sent as Unset, with every Timestamp
                     // field cleared.
-                    if (CursorOperationType.Patch == tp)
+                    if (CursorOperationType.Changed == tp)
                     {
                         // This is a bit hacky but calling unset to make sure fields are null
                         foreach (var abf in record.Fields
-                                                  .Where(f => FieldType.Timestamp == f.Descriptor.FieldType 
+                                                  .Where(f => FieldType.DateTime == f.Descriptor.FieldType 
                                                            && f.Value != null))
                         {
                             abf.Value = null;
@@ -159,8 +159,8 @@ namespace CrmAddin.Street
             // A missing created_at counts as MinValue, so such records are never Set unless the
             // cutoff is also MinValue.
             return (obj["attributes"]["created_at"] != null ? Convert.ToDateTime(obj["attributes"]["created_at"]).ToUniversalTime() : DateTime.MinValue) > modifiedSinceUtc 
-                ? CursorOperationType.Set 
-                : CursorOperationType.Unset;
+                ? CursorOperationType.Added
+                : CursorOperationType.Changed;
         }
 
         /// <summary>

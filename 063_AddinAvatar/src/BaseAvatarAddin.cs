@@ -28,8 +28,8 @@ namespace Addin.Avatar
         private void AddinHostOnEvent(object sender, AddinHostEventEventArgs e)
         {
             // Both operands test OwnerConfigChanged, so no other event type starts a reload.
-            if (e.Event.EventType == EventType.OwnerConfigChanged ||
-                e.Event.EventType == EventType.OwnerConfigChanged)
+            if (e.Event.EventType == EventType.OwnerContactIntChanged ||
+                e.Event.EventType == EventType.OwnerContactExtChanged)
             {
                 Task.Run(async () =>
                 {

@@ -61,7 +61,7 @@ namespace CrmAddin.Vantagepoint
             oauth.ClientId = settings.ClientId;
             oauth.ClientSecret = settings.ClientSecret;
             oauth.GrantType = "password";
-            oauth.ResponseMethod = OAuthResponseMethod.FormPostRequest;
+            oauth.ResponseMethod = OAuthResponseMethod.FormPost;
             oauth.TokenEndpoint = new Uri(settings.Url?.Trim('/') + "/api/token");
             oauth.Tokens = string.IsNullOrEmpty(settings.OAuthTokens) ? null : new OAuthResult(null, Newtonsoft.Json.Linq.JObject.Parse(settings.OAuthTokens));
             oauth.AlternativeClientAuth = true;
@@ -156,7 +156,7 @@ namespace CrmAddin.Vantagepoint
         {
             // Only fields whose value is the string "1" are replaced, with the photo loaded for
             // that record.
-            foreach (var field in abr.Fields.Where(f => (f.Descriptor.FieldType == FieldType.HasPhoto) && ("1".Equals(f.Value))))
+            foreach (var field in abr.Fields.Where(f => (f.Descriptor.FieldType == FieldType.Image) && ("1".Equals(f.Value))))
             {
                 // Record ids have the form "table:uid", and only the part after the first colon is
                 // sent. An id without a colon gives IndexOf -1 + 1 = 0, so the whole id is used.
@@ -298,7 +298,7 @@ namespace CrmAddin.Vantagepoint
                     }
                     if (type.SupportsShowRecord)
                     {
-                        actions.Add(new AddinAction(record, nameof(ActionFeatureIdentifier.ShowRecord), AddinActionKind.Read, GetAnonymousPopUrl(record))
+                        actions.Add(new AddinAction(record, nameof(AddinAction.CommonActions.ShowRecord), AddinActionKind.Default, GetAnonymousPopUrl(record))
                         {
                             DisplayText = "Show " + type.Name,
                             ImageSet = GetImage(type.Name)
@@ -312,7 +312,7 @@ namespace CrmAddin.Vantagepoint
         public async Task DoAction(AddinAction addinAction)
         {
             // Show record is the only action; any other action, or a null one, throws.
-            if (nameof(ActionFeatureIdentifier.ShowRecord).Equals(addinAction?.Action, StringComparison.Ordinal))
+            if (nameof(AddinAction.CommonActions.ShowRecord).Equals(addinAction?.Action, StringComparison.Ordinal))
             {
                 await ShowRecordAsync(addinAction.Record).ConfigureAwait(false);
             }

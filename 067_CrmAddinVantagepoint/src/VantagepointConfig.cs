@@ -87,7 +87,7 @@ namespace CrmAddin.Vantagepoint
             // Every change of the URL property triggers a database lookup against that server.
             _url.PropertyChanged += UrlChangedAsync;
 
-            _database = new OptionList(Enumerable.Empty<string>()) {Label = "Database", ListType = OptionList.OptionListType.DropDown};
+            _database = new OptionList(Enumerable.Empty<string>()) {Label = "Database", ListType = OptionList.OptionListType.ComboBox};
 
             _username = new TextBox {Label = "Username"};
             _password = new TextBox {Label = "Password", IsPassword = true};
@@ -101,7 +101,7 @@ namespace CrmAddin.Vantagepoint
             _authState = new Tip { Value = "Not authorized." };
 
             _enabledEntityNames = new OptionList(VantagepointAddin.SupportedRecordTypeNames) 
-                { Label = "Entities", ListType = OptionList.OptionListType.CheckBoxes, SelectedValues = _currentSettings?.EnabledRecordTypeNames ?? VantagepointAddin.SupportedRecordTypeNames};
+                { Label = "Entities", ListType = OptionList.OptionListType.Grid, SelectedValues = _currentSettings?.EnabledRecordTypeNames ?? VantagepointAddin.SupportedRecordTypeNames};
 
             _controls.Clear();
             // This order is the order the controls are shown in.

@@ -9,6 +9,7 @@ using Newtonsoft.Json.Linq;
 using IXRIRIX.Common;
 using IXRIRIX.Common.CrmAddin;
 using IXRIRIX.Common.Logging;
+using IXRIRIX.Common.Extensions;
 
 namespace CrmAddin.Vantagepoint
 {
@@ -32,7 +33,7 @@ namespace CrmAddin.Vantagepoint
             if (_parameters.StartFromTheBeginning || (DateTime.UtcNow - _addin.Settings.LastCacheUtc).TotalDays > 14)
             {
                 Logger.Info("Resetting cache. Last cache: " + (_addin.Settings.LastCacheUtc == default ? "never" : _addin.Settings.LastCacheUtc.ToString("u")));
-                _operations.Add(new CursorOperation(CursorOperationType.ResetAll, null));
+                _operations.Add(new CursorOperation(CursorOperationType.Reset, null));
                 // Clearing the per-type timestamps makes every record type page through from the
                 // start.
                 _addin.Settings.LastContactCache = default;
@@ -107,7 +108,7 @@ namespace CrmAddin.Vantagepoint
                     // A record created after the last cache is a Create. For example, with after =
                     // Jan 5, a record created Jan 7 is a Create, while one created Jan 1 and
                     // changed Jan 6 is an Update.
-                    var op = new CursorOperation((DateTime)item["CreateDate"] > after ? CursorOperationType.Create : CursorOperationType.Update, ar);
+                    var op = new CursorOperation((DateTime)item["CreateDate"] > after ? CursorOperationType.Added : CursorOperationType.Changed, ar);
                     
                     if ((int)item["HasPhoto"] == 1)
                         _needPhotos.Add(op);
@@ -134,7 +135,7 @@ namespace CrmAddin.Vantagepoint
             try
             {
                 var ar = cop.AddressBookRecord;
-                var photoField = ar.GetFields(FieldWellKnownName.Photo).FirstOrDefault();
+                var photoField = ar.GetFields(FieldWellKnownName.Picture).FirstOrDefault();
                 if (photoField != null)
                 {
                     // The record id is expected to be "prefix:key"; only the part after the first

@@ -172,7 +172,7 @@ namespace CrmAddin.WebCrm
 
 					if (crt.SupportsShowRecord)
 					{
-						actions.Add(new AddinAction(record, "ShowRecord", AddinActionKind.Display, GetPopUrl(record, false))
+						actions.Add(new AddinAction(record, "ShowRecord", AddinActionKind.Default, GetPopUrl(record, false))
 						{
 							DisplayText = "Show " + crt.Name,
 							ImageSet = GetImage(crt.Name)
@@ -181,7 +181,7 @@ namespace CrmAddin.WebCrm
 
 					if (crt.SupportsShowRecordInEditMode)
 					{
-						actions.Add(new AddinAction(record, "ShowRecordInEditMode", AddinActionKind.Display, GetPopUrl(record, true))
+						actions.Add(new AddinAction(record, "ShowRecordInEditMode", AddinActionKind.Default, GetPopUrl(record, true))
 						{
 							DisplayText = "Show " + crt.Name + " in edit mode",
 							ImageSet = GetImage(crt.Name)
@@ -190,7 +190,7 @@ namespace CrmAddin.WebCrm
 
 					if (crt.SupportsCreatePhoneActivity)
 					{
-						actions.Add(new AddinAction(record, "CreatePhoneActivity", AddinActionKind.ActivityAction)
+						actions.Add(new AddinAction(record, "CreatePhoneActivity", AddinActionKind.CallAction)
 						{
 							DisplayText = "Create phone activity",
 							ImageSet = GetImage("Activity")
@@ -199,7 +199,7 @@ namespace CrmAddin.WebCrm
 
 					if (crt.SupportsCreatePhoneActivityAndShow)
 					{
-						actions.Add(new AddinAction(record, "CreatePhoneActivityAndShow", AddinActionKind.ActivityAction)
+						actions.Add(new AddinAction(record, "CreatePhoneActivityAndShow", AddinActionKind.CallAction)
 						{
 							DisplayText = "Create and show phone activity",
 							ImageSet = GetImage("Activity")
@@ -208,7 +208,7 @@ namespace CrmAddin.WebCrm
 
 					if (crt.SupportsCreatePhoneActivityAndEdit)
 					{
-						actions.Add(new AddinAction(record, "CreatePhoneActivityAndEdit", AddinActionKind.ActivityAction)
+						actions.Add(new AddinAction(record, "CreatePhoneActivityAndEdit", AddinActionKind.CallAction)
 						{
 							DisplayText = "Create and edit phone activity",
 							ImageSet = GetImage("Activity")
@@ -217,12 +217,12 @@ namespace CrmAddin.WebCrm
 				}
 				else if (record is ActivityRecord)
 				{
-					actions.Add(new AddinAction(record, "ShowRecord", AddinActionKind.Display, GetPopUrl(record, false))
+					actions.Add(new AddinAction(record, "ShowRecord", AddinActionKind.Default, GetPopUrl(record, false))
 					{
 						DisplayText = "Show activity",
 						ImageSet = GetImage("Activity")
 					});
-					actions.Add(new AddinAction(record, "ShowRecordInEditMode", AddinActionKind.Display, GetPopUrl(record, true))
+					actions.Add(new AddinAction(record, "ShowRecordInEditMode", AddinActionKind.Default, GetPopUrl(record, true))
 					{
 						DisplayText = "Show activity in edit mode",
 						ImageSet = GetImage("Activity")

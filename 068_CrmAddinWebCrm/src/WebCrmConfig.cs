@@ -65,7 +65,7 @@ namespace CrmAddin.WebCrm
 			_enabledEntityNames = new OptionList(WebCrmAddin.SupportedRecordTypeNames)
 			{
 				Label = "Entities",
-				ListType = OptionList.OptionListType.CheckboxList
+				ListType = OptionList.OptionListType.Grid
 			};
 			// _currentSettings is still null during construction, so this always selects every
 			// supported type until LoadConfig runs.

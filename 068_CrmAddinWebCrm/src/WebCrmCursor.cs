@@ -39,7 +39,7 @@ namespace CrmAddin.WebCrm
 				{
 					Logger.Info("Resetting cache...");
 					_startUtc = DateTime.MinValue;
-					_operations.Add(new CursorOperation(CursorOperationType.ClearCache, null), _canceller.Token);
+					_operations.Add(new CursorOperation(CursorOperationType.Reset, null), _canceller.Token);
 				}
 				else
 				{
@@ -109,7 +109,7 @@ namespace CrmAddin.WebCrm
 					var abr = rt.GetAddressBookRecordFromJson(obj);
 					// Records created after the start point are new to the cache; older ones that
 					// changed are sent as deltas.
-					var opId = ((DateTime)obj[rt.CreatedFieldName] > sinceUtc) ? CursorOperationType.Add : CursorOperationType.Delta;
+					var opId = ((DateTime)obj[rt.CreatedFieldName] > sinceUtc) ? CursorOperationType.Added : CursorOperationType.Changed;
 
 					_operations.Add(new CursorOperation(opId, abr), _canceller.Token);
 				}

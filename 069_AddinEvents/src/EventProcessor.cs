@@ -21,10 +21,10 @@ namespace Addin.Events
         /// </summary>
         private static readonly Dictionary<HookState, HookStateMatch> HookStateMap = new Dictionary<HookState, HookStateMatch>
         {
-            { HookState.Busy, HookStateMatch.Busy },
-            { HookState.Idle, HookStateMatch.Idle },
-            { HookState.Offhook, HookStateMatch.Offhook },
-            { HookState.Onhook, HookStateMatch.Onhook },
+            { HookState.Busy, HookStateMatch.OffHook },
+            { HookState.NoCalls, HookStateMatch.OnHook },
+            { HookState.OffHook, HookStateMatch.OffHook },
+            { HookState.OnHook, HookStateMatch.OnHook },
             { HookState.Ringing, HookStateMatch.Ringing }
         };
 
@@ -34,16 +34,16 @@ namespace Addin.Events
         /// </summary>
         public static readonly Dictionary<CallState, CallStateMatch> CallStateMap = new Dictionary<CallState, CallStateMatch>
         {
-            { CallState.InCall,   CallStateMatch.In },
-            { CallState.Accepted, CallStateMatch.Ringing },
-            { CallState.CallInitiated, CallStateMatch.Ringing },
+            { CallState.Connected,   CallStateMatch.Connected },
+            { CallState.Ringback, CallStateMatch.Ringing },
+            { CallState.Dialing, CallStateMatch.Ringing },
             { CallState.Ringing, CallStateMatch.Ringing },
         };
 
         public static readonly Dictionary<CallDirection, CallDirectionMatch> CallDirectionMap = new Dictionary<CallDirection, CallDirectionMatch>
         {
-            { CallDirection.In, CallDirectionMatch.In },
-            { CallDirection.Out, CallDirectionMatch.Out }
+            { CallDirection.Incoming, CallDirectionMatch.Inbound },
+            { CallDirection.Outgoing, CallDirectionMatch.Outbound }
         };
 
         /// <summary>
@@ -55,16 +55,16 @@ namespace Addin.Events
                 dndCheck = false;
 
             // Ignore passes straight away; otherwise an unmapped hook state leaves this false.
-            hsCheck = t.HookState == HookStateMatch.Ignore;
+            hsCheck = t.HookState == HookStateMatch.All;
 
             if (!hsCheck && HookStateMap.TryGetValue(hookState, out var hs))
                 hsCheck = hs == t.HookState;
 
-            dndCheck = t.Dnd == DndMatch.Ignore;
+            dndCheck = t.Dnd == DndMatch.All;
 
             // An active DND flag matches only Active and an inactive one only Inactive.
             if (!dndCheck)
-                dndCheck = (dnd && t.Dnd == DndMatch.Active) || (!dnd && t.Dnd == DndMatch.Inactive);
+                dndCheck = (dnd && t.Dnd == DndMatch.On) || (!dnd && t.Dnd == DndMatch.Off);
 
             return hsCheck && dndCheck;
         }
@@ -77,7 +77,7 @@ namespace Addin.Events
         {
             // Uses the remote side: the caller on inbound calls, the called party otherwise. A
             // null contact leaves the last field empty.
-            var contact = call.Direction == CallDirection.In ? call.CallerContact : call.CalledContact;
+            var contact = call.Direction == CallDirection.Incoming ? call.CallerContact : call.CalledContact;
 
             var hash = $"{call.Id} | {call.CallState} | {call.Direction} | {contact?.DisplayTel}";
             return hash;
@@ -100,7 +100,7 @@ namespace Addin.Events
                 if (hashHistory.Contains(hash))
                     continue;
 
-                var direction = t.CallDirection == CallDirectionMatch.Ignore;
+                var direction = t.CallDirection == CallDirectionMatch.All;
 
                 if (!direction && CallDirectionMap.TryGetValue(call.Direction, out var dir))
                     direction = dir == t.CallDirection;
@@ -109,7 +109,7 @@ namespace Addin.Events
 
                 if (direction && matchstate)
                 {
-                    var scope = t.CallScope == CallScopeMatch.Ignore;
+                    var scope = t.CallScope == CallScopeMatch.All;
 
                     if (!scope)
                     {
@@ -119,7 +119,7 @@ namespace Addin.Events
 
                         // Picks the remote contact the opposite way round from CalcCallHash: here
                         // only Out selects the called contact.
-                        var contact = call.Direction == CallDirection.Out ? call.CalledContact : call.CallerContact;
+                        var contact = call.Direction == CallDirection.Outgoing ? call.CalledContact : call.CallerContact;
 
                         if (contact != null)
                         {
@@ -162,29 +162,29 @@ namespace Addin.Events
         /// </summary>
         public static bool IsSameCallState(CallStateMatch cs, MergedCallModel c)
         {
-            var match = cs == CallStateMatch.Ignore;
+            var match = cs == CallStateMatch.All;
 
             if (match)
                 return true;
 
             // NotConnected and Connected are judged only on completed calls: the whole state
             // history of every merged call, checked for InCall. An active call fails both.
-            if (cs == CallStateMatch.NotConnected)
+            if (cs == CallStateMatch.Missed)
             {
                 if (c.Completed)
                     return !c.Calls
                         .SelectMany(s => s.CallStateHistory)
-                        .Any(a => a.State == CallState.InCall);
+                        .Any(a => a.State == CallState.Connected);
                 else
                     return false;
             }
 
-            if (cs == CallStateMatch.Connected)
+            if (cs == CallStateMatch.Completed)
             {
                 if (c.Completed)
                     return c.Calls
                         .SelectMany(s => s.CallStateHistory)
-                        .Any(a => a.State == CallState.InCall);
+                        .Any(a => a.State == CallState.Connected);
                 else
                     return false;
             }
@@ -212,7 +212,7 @@ namespace Addin.Events
             // fails never fires for later lookups.
             hashHistory.Add(clem.Payload.Call.Id);
 
-            var direction = t.CallDirection == CallDirectionMatch.Ignore;
+            var direction = t.CallDirection == CallDirectionMatch.All;
 
             if (!direction && CallDirectionMap.TryGetValue(call.Direction, out var dir))
                 direction = dir == t.CallDirection;
@@ -224,9 +224,9 @@ namespace Addin.Events
             var entriesFound = crmResult.OriginalResults.Length;
 
             // If the entries found criteria isn't met, then skip
-            if (t.EntriesFound == ContactEntriesFoundMatch.NoEntries && entriesFound > 0
-                || t.EntriesFound == ContactEntriesFoundMatch.SingleEntries && entriesFound != 1
-                || t.EntriesFound == ContactEntriesFoundMatch.MultipleEntries && crmResult.Name != "(Multiple matches)")
+            if (t.EntriesFound == ContactEntriesFoundMatch.None && entriesFound > 0
+                || t.EntriesFound == ContactEntriesFoundMatch.One && entriesFound != 1
+                || t.EntriesFound == ContactEntriesFoundMatch.Multiple && crmResult.Name != "(Multiple matches)")
                 return false;
 
             // collect the matched CRM addins

@@ -1,6 +1,6 @@
 using System;
 using IXRIRIX.Common.Addin.Events;
-using IXRIRIX.Common.Addin.Events.Configuration;
+using static IXRIRIX.Common.Addin.Events.Configuration;
 
 namespace Addin.Events
 {

@@ -193,7 +193,7 @@ namespace CrmAddin.Otys
           {
             // The pop URL is computed when the action is built, so Settings.Subdomain is read at
             // that moment.
-            actions.Add(new AddinAction(addinRecord, nameof(ShowRecord), AddinActionKind.Execute, GetPopUrl(addinRecord))
+            actions.Add(new AddinAction(addinRecord, nameof(ShowRecord), AddinActionKind.Default, GetPopUrl(addinRecord))
             {
               DisplayText = "Show " + recordType.Name,
               ImageSet = GetImage(recordType.Name),
@@ -201,7 +201,7 @@ namespace CrmAddin.Otys
           }
           if (recordType.SupportsShowRecordInEditMode)
           {
-            actions.Add(new AddinAction(addinRecord, "ShowRecordInEditMode", AddinActionKind.Execute)
+            actions.Add(new AddinAction(addinRecord, "ShowRecordInEditMode", AddinActionKind.Default)
             {
               DisplayText = "Show " + recordType.Name + " in edit mode",
               ImageSet = GetImage(recordType.Name),
@@ -209,7 +209,7 @@ namespace CrmAddin.Otys
           }
           if (recordType.SupportsCreatePhoneActivity)
           {
-            actions.Add(new AddinAction(addinRecord, nameof(CreatePhoneActivity), AddinActionKind.CreateActivity)
+            actions.Add(new AddinAction(addinRecord, nameof(CreatePhoneActivity), AddinActionKind.CallAction)
             {
               DisplayText = "Create phone activity",
               ImageSet = GetImage("Call")
@@ -217,7 +217,7 @@ namespace CrmAddin.Otys
           }
           if (recordType.SupportsCreatePhoneActivityAndShow)
           {
-            actions.Add(new AddinAction(addinRecord, "CreatePhoneActivityAndShow", AddinActionKind.CreateActivity)
+            actions.Add(new AddinAction(addinRecord, "CreatePhoneActivityAndShow", AddinActionKind.CallAction)
             {
               DisplayText = "Create and show phone activity",
               ImageSet = GetImage("Call")
@@ -225,7 +225,7 @@ namespace CrmAddin.Otys
           }
           if (recordType.SupportsCreatePhoneActivityAndEdit)
           {
-            actions.Add(new AddinAction(addinRecord, "CreatePhoneActivityAndEdit", AddinActionKind.CreateActivity)
+            actions.Add(new AddinAction(addinRecord, "CreatePhoneActivityAndEdit", AddinActionKind.CallAction)
             {
               DisplayText = "Create and edit phone activity",
               ImageSet = GetImage("Call")
@@ -237,7 +237,7 @@ namespace CrmAddin.Otys
           // Activity records get only a Show action and skip the record type flags.
           if (addinRecord is ActivityRecord)
           {
-            return new AddinAction[] { new AddinAction(addinRecord, nameof(ShowRecord), AddinActionKind.Execute, GetPopUrl(addinRecord))
+            return new AddinAction[] { new AddinAction(addinRecord, nameof(ShowRecord), AddinActionKind.Default, GetPopUrl(addinRecord))
             {
               DisplayText = "Show Call Activity",
               ImageSet = GetImage("Call"),
@@ -502,7 +502,7 @@ namespace CrmAddin.Otys
       this._enabledEntityNames = new OptionList(OtysAddin.SupportedRecordTypeNames)
       {
         Label = "Entities",
-        ListType = OptionList.OptionListType.CheckBoxes | OptionList.OptionListType.MultipleChoice,
+        ListType = OptionList.OptionListType.Grid,
         SelectedValues = _currentSettings?.EnabledRecordTypeNames ?? OtysAddin.SupportedRecordTypeNames,
       };
 

@@ -73,7 +73,7 @@ namespace CrmAddin.Otys
 				{
 					// Records are queued before their photos finish, so a consumer may still see a
 					// pending image task on a record.
-					_operations.Add(new CursorOperation(CursorOperationType.Add, record));
+					_operations.Add(new CursorOperation(CursorOperationType.Added, record));
 				}
 				await Task.WhenAll(records.Select(abr => OtysAddin.AwaitPhotosAsync(abr))).ConfigureAwait(false);
 				// A short page marks the end. With a page size of 100, a page of 37 stops the

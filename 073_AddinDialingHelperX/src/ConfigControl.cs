@@ -65,11 +65,11 @@ namespace Addin.DialingHelper.X
 
             // On Mac these buttons are null and never added, so the dictionary stays empty and no
             // dialing helper is shown.
-            enableTapiDllBtn.IfNotNull(b => { _buttons[DialingHelperKind.TapiLineDll] = b; });
+            enableTapiDllBtn.IfNotNull(b => { _buttons[DialingHelperKind.TapiDriver] = b; });
 
-            enableTapRequestHandler.IfNotNull(b => { _buttons[DialingHelperKind.TapiRequestHandler] = b; });
+            enableTapRequestHandler.IfNotNull(b => { _buttons[DialingHelperKind.TapiHandler] = b; });
 
-            enableProtocolHandler.IfNotNull(b => { _buttons[DialingHelperKind.CallToProtocolHandler] = b; });
+            enableProtocolHandler.IfNotNull(b => { _buttons[DialingHelperKind.CallTo] = b; });
 
             // Each handler captures its own kind and button, so one click toggles only that
             // helper.

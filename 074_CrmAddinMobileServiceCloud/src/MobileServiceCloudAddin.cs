@@ -214,12 +214,12 @@ namespace CrmAddin.MobileServiceCloud
 		/// </summary>
 		private static string CallStateToEventType(CallState state)
 		{
-			if (state == CallState.Connected || state == CallState.Hold)
+			if (state == CallState.Connected || state == CallState.Held)
 			{
 				return MobileServiceCloudCall.ConnectedEventType;
 			}
 
-			if (state == CallState.Disconnected || state == CallState.Failed)
+			if (state == CallState.Disconnected || state == CallState.Busy)
 			{
 				return MobileServiceCloudCall.DisconnectedEventType;
 			}

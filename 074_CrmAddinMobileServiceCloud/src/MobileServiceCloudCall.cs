@@ -37,7 +37,7 @@ namespace CrmAddin.MobileServiceCloud
 			PhoneReferrer		= call.LocalParty?.Ddi ?? call.LocalParty?.DialString ?? "";
 			// Every direction other than Outbound, including internal calls, is reported as
 			// Inbound.
-			Direction			= call.Direction == CallDirection.Outbound ? OutboundDirection : InboundDirection;
+			Direction			= call.Direction == CallDirection.Outgoing ? OutboundDirection : InboundDirection;
 
 			Logger.Debug($"Created Mobile Service Cloud call:\r\n{JsonConvert.SerializeObject(this, Formatting.Indented)}\r\n\tfrom Merged Call Model:\r\n{JsonConvert.SerializeObject(call, Formatting.Indented, _converter)}");
 		}

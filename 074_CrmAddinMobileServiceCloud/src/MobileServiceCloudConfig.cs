@@ -61,7 +61,7 @@ namespace CrmAddin.MobileServiceCloud
 			// _currentSettings is still null when this runs from the constructor, so the key
 			// starts empty until LoadConfig fills it.
 			_apiKey				= new TextBox { Label = "API key", Value = _currentSettings?.ApiKey ?? "", IsPassword = true };
-			_callTypes			= new OptionList(new [] { "External inbound", "External outbound", "Internal (any direction)" }) { ListType = OptionList.OptionListType.CheckBoxList, Label = "Call types" };
+			_callTypes			= new OptionList(new [] { "External inbound", "External outbound", "Internal (any direction)" }) { ListType = OptionList.OptionListType.Grid, Label = "Call types" };
 
 			_controls.Clear();
 			_controls.AddRange(new BaseControl[] { _apiKey, _callTypes });

@@ -7,6 +7,7 @@ using System.Threading.Tasks;
 using System.Web;
 using Newtonsoft.Json.Linq;
 using IXRIRIX.Common.CrmAddin;
+using IXRIRIX.Common.Extensions;
 using IXRIRIX.Common.Graphics;
 using IXRIRIX.Common.Logging;
 using IXRIRIX.Common.Platform;
@@ -84,10 +85,10 @@ namespace CrmAddin.ExactOnline
             {
                 [new RelatedDataRecordType(this, "activities/Tasks", "Task", RelatedDataKind.Activity)] = typeof(Types.RelatedTask),
                 [new RelatedDataRecordType(this, "activities/CommunicationNotes", "Communication Note", RelatedDataKind.Activity)] = typeof(Types.RelatedCommNote),
-                [new RelatedDataRecordType(this, "read/crm/Documents", "Document", RelatedDataKind.Note)] = typeof(Types.RelatedDocument),
+                [new RelatedDataRecordType(this, "read/crm/Documents", "Document", RelatedDataKind.Child)] = typeof(Types.RelatedDocument),
                 [new RelatedDataRecordType(this, "crm/Opportunities", "Opportunity", RelatedDataKind.Activity)] = typeof(Types.RelatedOpportunity),
                 [new RelatedDataRecordType(this, "crm/Quotations", "Quotation", RelatedDataKind.Activity)] = typeof(Types.RelatedQuotation),
-                [new RelatedDataRecordType(this, "crm/Contacts", "Contact", RelatedDataKind.Note)] = typeof(Types.RelatedContact),
+                [new RelatedDataRecordType(this, "crm/Contacts", "Contact", RelatedDataKind.Child)] = typeof(Types.RelatedContact),
                 [new RelatedDataRecordType(this, "project/Projects", "Project", RelatedDataKind.Activity)] = typeof(Types.RelatedProject),
             };
 
@@ -96,8 +97,8 @@ namespace CrmAddin.ExactOnline
             // Contacts get every related type except the last two in the dictionary's enumeration
             // order, so adding or reordering entries above changes which types contacts see.
             RecordTypes = Settings.EnabledEntityTypeNames.Select(name =>
-                new AddressBookRecordType(this, name, name.Substring(0, name.Length - 1), toP: true, toA: false,
-                    relatedTypes: name != "Contacts" ?
+                new AddressBookRecordType(this, name, name.Substring(0, name.Length - 1), canCreate: true, canShowInEditMode: false,
+                    relatedDataRecordTypes: name != "Contacts" ?
                         _relatedTypes.Keys.ToArray() :
                         _relatedTypes.Keys.Take(_relatedTypes.Count - 2).ToArray())).ToArray();
         }
@@ -161,25 +162,25 @@ namespace CrmAddin.ExactOnline
             {
                 if (addinRecord is AddressBookRecord addressBookRecord)
                 {
-                    actions.Add(new AddinAction(addinRecord, nameof(ShowRecord), AddinActionKind.Secondary, GetPopUrl(addinRecord))
+                    actions.Add(new AddinAction(addinRecord, nameof(ShowRecord), AddinActionKind.Default, GetPopUrl(addinRecord))
                     { DisplayText = "Show " + addressBookRecord.Type.Name, ImageSet = ImageSet.FromResourcesOfCallingAssembly("ExactOnlineAddin") });
 
-                    actions.Add(new AddinAction(addinRecord, nameof(CreatePhoneActivity), AddinActionKind.Primary)
+                    actions.Add(new AddinAction(addinRecord, nameof(CreatePhoneActivity), AddinActionKind.CallAction)
                     { DisplayText = "Create Communication Activity", ImageSet = ImageSet.FromResourcesOfCallingAssembly("ExactOnlineTask") });
 
-                    actions.Add(new AddinAction(addinRecord, nameof(CreatePhoneActivityAndEdit), AddinActionKind.Primary)
+                    actions.Add(new AddinAction(addinRecord, nameof(AddinAction.CommonActions.CreatePhoneActivityAndEdit), AddinActionKind.CallAction)
                     { DisplayText = "Create and edit Communication Activity", ImageSet = ImageSet.FromResourcesOfCallingAssembly("ExactOnlineTask") });
                 }
                 else
                 if (addinRecord is Types.CommNoteRecord _)
                 {
-                    actions.Add(new AddinAction(addinRecord, nameof(ShowRecord), AddinActionKind.Secondary, GetPopUrl(addinRecord))
+                    actions.Add(new AddinAction(addinRecord, nameof(ShowRecord), AddinActionKind.Default, GetPopUrl(addinRecord))
                     { DisplayText = "Show Communication Activity", ImageSet = ImageSet.FromResourcesOfCallingAssembly("ExactOnlineTask") });
                 }
                 else
                 if (addinRecord is RelatedDataRecord relatedData)
                 {
-                    actions.Add(new AddinAction(addinRecord, nameof(ShowRecord), AddinActionKind.Secondary, GetPopUrl(addinRecord))
+                    actions.Add(new AddinAction(addinRecord, nameof(ShowRecord), AddinActionKind.Default, GetPopUrl(addinRecord))
                     { DisplayText = "Show " + relatedData.Type.Name, ImageSet = relatedData.Icon });
                 }
             }
@@ -285,7 +286,7 @@ namespace CrmAddin.ExactOnline
             if (nameof(CreatePhoneActivity).Equals(addinAction?.Action, StringComparison.Ordinal))
                 return CreatePhoneActivity(addressBookRecord, callActivity);
 
-            if (nameof(CreatePhoneActivityAndEdit).Equals(addinAction?.Action, StringComparison.Ordinal))
+            if (nameof(AddinAction.CommonActions.CreatePhoneActivityAndEdit).Equals(addinAction?.Action, StringComparison.Ordinal))
                 return CreatePhoneActivity(addressBookRecord, callActivity, showAfterCreate: true);
 
             throw new NotSupportedException();

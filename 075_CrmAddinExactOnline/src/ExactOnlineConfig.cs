@@ -137,7 +137,7 @@ namespace CrmAddin.ExactOnline
 					  catch ( OAuthException ex )
 					  {
 						  Logger.Exception( ex );
-						  _state.Value = "Error: " + ( ex.Message ?? ex.Error );
+						  _state.Value = "Error: " + ( ex.Message ?? ex.InnerException?.Message );
 					  }
 					  catch ( Exception ex )
 					  {
@@ -165,8 +165,8 @@ namespace CrmAddin.ExactOnline
 			_authorizeButton = new Button() { Label = "Authorize..." };
 			_authorizeButton.Clicked += AuthorizeButton_Clicked;
 			_state = new Tip() { Value = "Not authorized" };
-			_division = new OptionList( Enumerable.Empty<Types.Division>() ) { Label = "Division", ListType = OptionList.OptionListType.DropDown };
-			_entityTypes = new OptionList( ExactOnlineSettings.AllEntityTypeNames ) { Label = "Entities", ListType = OptionList.OptionListType.CheckBoxesList };
+			_division = new OptionList( Enumerable.Empty<Types.Division>() ) { Label = "Division", ListType = OptionList.OptionListType.ComboBox };
+			_entityTypes = new OptionList( ExactOnlineSettings.AllEntityTypeNames ) { Label = "Entities", ListType = OptionList.OptionListType.Grid };
 			// Every entity type starts checked.
 			_entityTypes.SelectedIndices = Enumerable.Range( 0, _entityTypes.Items.Count ).ToArray();
 
@@ -223,7 +223,7 @@ namespace CrmAddin.ExactOnline
 				ExtraParameters = oap.CustomParams,
 				GrantType = "authorization_code",
 				RedirectEndpoint = new Uri( "https://callback.example:21049/ExactOnline/" ),
-				ResponseMethod = OAuthResponseMethod.Url,
+				ResponseMethod = OAuthResponseMethod.Query,
 				TokenEndpoint = new Uri( _serverList.Text + "/api/oauth2/token" )
 			} )
 			{
@@ -243,7 +243,7 @@ namespace CrmAddin.ExactOnline
 				ClientId = _clientIdTextBox.Value,
 				ClientSecret = _clientSecretTextBox.Value,
 				GrantType = "authorization_code",
-				ResponseMethod = OAuthResponseMethod.AuthorizationHeader,
+				ResponseMethod = OAuthResponseMethod.Query,
 				Tokens = _tokens,
 				TokenEndpoint = tokenEndpoint
 			} )

@@ -45,7 +45,7 @@ namespace CrmAddin.ExactOnline
                 // and the Reload operation is queued before any record operation.
                 addin.Settings.ContactsTimestamp = addin.Settings.AccountsTimestamp = addin.Settings.DeletedTimestamp = 0;
                 addin.Settings.LastSyncDeletedUtc = DateTime.MinValue;
-                _operations.Add(new CursorOperation(CursorOperationType.Reload));
+                _operations.Add(new CursorOperation(CursorOperationType.Reset));
                 addin.Settings.LastDivisionMoveDate = addin.RestClient.DivisionMoveDate;
                 addin.Settings.Save();
             }
@@ -114,16 +114,16 @@ namespace CrmAddin.ExactOnline
                     // to Delete; delete records carry no fields.
                     if (entity.EndDate < DateTime.UtcNow)
                     {
-                        type = CursorOperationType.InsertOrUpdate;
+                        type = CursorOperationType.Changed;
                     }
                     else
                     {
-                        type = CursorOperationType.Delete;
+                        type = CursorOperationType.Deleted;
                     }
                     var rt = _addin.GetRecordType(entity);
                     if (rt != null)
                     {
-                        var operation = new CursorOperation(type, new AddressBookRecord(rt, entity.ID, type == CursorOperationType.Delete ? new AddressBookField[0] : entity.GetABFields()));
+                        var operation = new CursorOperation(type, new AddressBookRecord(rt, entity.ID, type == CursorOperationType.Deleted ? new AddressBookField[0] : entity.GetABFields()));
                         _operations.Add(operation);
                     }
                     // The position is taken from the last qualifying entity, not the largest, so
@@ -228,14 +228,14 @@ namespace CrmAddin.ExactOnline
                         {
                             if (contactsAbrt != null)
                             {
-                                _operations.Add(new CursorOperation(CursorOperationType.Delete, new AddressBookRecord(contactsAbrt, item.ID)));
+                                _operations.Add(new CursorOperation(CursorOperationType.Deleted, new AddressBookRecord(contactsAbrt, item.ID)));
                             }
                         }
                         else if (item.EntityType == 2)
                         {
                             foreach (var rt in otherAbrts)
                             {
-                                _operations.Add(new CursorOperation(CursorOperationType.Delete, new AddressBookRecord(rt, item.ID)));
+                                _operations.Add(new CursorOperation(CursorOperationType.Deleted, new AddressBookRecord(rt, item.ID)));
                             }
                         }
                     }

@@ -245,7 +245,7 @@ namespace CrmAddin.Workbooks
 
 					if (crmType.SupportsShowRecord)
 					{
-						result.Add(new AddinAction(record, "ShowRecord", AddinActionKind.Show, GetPopUrl(record))
+						result.Add(new AddinAction(record, "ShowRecord", AddinActionKind.Default, GetPopUrl(record))
 						{
 							DisplayText = $"Show {crmType.Name}",
 							ImageSet = GetImage(crmType.Name)
@@ -253,7 +253,7 @@ namespace CrmAddin.Workbooks
 					}
 					if (crmType.SupportsCreatePhoneActivity)
 					{
-						result.Add(new AddinAction(record, "CreatePhoneActivity", AddinActionKind.CreateActivity, null)
+						result.Add(new AddinAction(record, "CreatePhoneActivity", AddinActionKind.CallAction, null)
 						{
 							DisplayText = "Create phone activity",
 							ImageSet = GetImage("Call"),
@@ -262,7 +262,7 @@ namespace CrmAddin.Workbooks
 
 					if (crmType.SupportsCreatePhoneActivityAndShow)
 					{
-						result.Add(new AddinAction(record, "CreatePhoneActivityAndShow", AddinActionKind.CreateActivity, null)
+						result.Add(new AddinAction(record, "CreatePhoneActivityAndShow", AddinActionKind.CallAction, null)
 						{
 							DisplayText = "Create and show phone activity",
 							ImageSet = GetImage("Call"),
@@ -273,7 +273,7 @@ namespace CrmAddin.Workbooks
 				{
 					if (rdr.Type is WorkbooksRelatedRecordType workbooksRdrType && workbooksRdrType.SupportsShow)
 					{
-						result.Add(new AddinAction(record, "ShowRecord", AddinActionKind.Show, GetPopUrl(record))
+						result.Add(new AddinAction(record, "ShowRecord", AddinActionKind.Default, GetPopUrl(record))
 						{
 							DisplayText = $"Show {workbooksRdrType.Name}",
 							ImageSet = rdr.Icon

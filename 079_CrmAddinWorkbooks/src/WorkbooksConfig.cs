@@ -76,7 +76,7 @@ namespace CrmAddin.Workbooks
             _enabledEntityNames = new OptionList(Enumerable.Empty<string>())
             {
                 Label = "Record types",
-                ListType = OptionList.OptionListType.MultiSelect
+                ListType = OptionList.OptionListType.Grid
             };
             _listRecordTypes = new Button { Label = "List record types" };
             _listRecordTypes.Clicked += ListRecordTypes_Clicked;

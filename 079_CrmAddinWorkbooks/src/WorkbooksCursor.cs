@@ -131,7 +131,7 @@ namespace CrmAddin.Workbooks
                     var ab = recordType.GetAddressBookRecordFromJson(j);
                     if ((bool)j["is_deleted"])
                     {
-                        _operations.Add(new CursorOperation(CursorOperationType.Delete, ab));
+                        _operations.Add(new CursorOperation(CursorOperationType.Deleted, ab));
                     }
                     else
                     {
@@ -139,7 +139,7 @@ namespace CrmAddin.Workbooks
                         // Updates.
                         var op = new CursorOperation(
                             WorkbooksDateTimeStringConverter.Deserialize((string)j["created_at"]) > startUtc
-                            ? CursorOperationType.New : CursorOperationType.Update,
+                            ? CursorOperationType.Added : CursorOperationType.Changed,
                                 ab);
 
                         if (recordType.Metadata.ClassName == "Private::Crm::PersonLeadParty")
@@ -148,7 +148,7 @@ namespace CrmAddin.Workbooks
                             if (salesLeadId.HasValue && !leadUrls.ContainsKey(salesLeadId.Value))
                                 leadUrls.Add(salesLeadId.Value, null);
                         }
-                        else if (ab.GetFields(FieldWellKnownName.Photo)
+                        else if (ab.GetFields(FieldWellKnownName.Picture)
                                    .Any(f => f.Value != null))
                         {
                             // Hold the record back until its photo arrives.
@@ -188,7 +188,7 @@ namespace CrmAddin.Workbooks
                     salesLeadId.HasValue && leadUrls.TryGetValue(salesLeadId.Value, out string url)
                     && !string.IsNullOrEmpty(url)
                         ? record.AssignId(record.Id + url) : record);
-                    if (op.AddressBookRecord.GetFields(FieldWellKnownName.Photo)
+                    if (op.AddressBookRecord.GetFields(FieldWellKnownName.Picture)
                                    .Any(f => f.Value != null))
                         pendingOps.Add(op);
                     else

@@ -117,7 +117,7 @@ namespace Addin.CallSounds
             var muted = cfg is
             {
                 MuteSpeaker: true
-            } && _addinHost.HookState == HookState.Off;
+            } && _addinHost.HookState == HookState.OffHook;
             if (RenderDevice != null)
             {
                 RenderDevice.IsMuted = muted;
@@ -162,7 +162,7 @@ namespace Addin.CallSounds
                     // absorbs so the finally still runs.
                     foreach (var evt in _events.GetConsumingEnumerable(ct))
                     {
-                        if (evt.EventType == IXRIRIX.AddinHost.EventType.OnHookStateChanged)
+                        if (evt.EventType == IXRIRIX.AddinHost.EventType.HookStateChanged)
                         {
                             DoMuteSpeaker(ccfg);
                         }
@@ -197,8 +197,8 @@ namespace Addin.CallSounds
         /// Looked up on each use, so a change of default playback device is followed; null when
         /// audio control is unavailable.
         /// </summary>
-        static IAudioDevice RenderDevice => Platform.Current.GetCapability(PlatformCapabilityKind.AudioControl)
-            .Cast<IAudioCapability>()?.EnumerateDevices(ActiveState.Enabled, AudioDeviceKind.Render)
+        static IAudioDevice RenderDevice => Platform.Current.GetCapability(PlatformCapabilityKind.Audio)
+            .Cast<IAudioCapability>()?.EnumerateDevices(ActiveState.Active, AudioDeviceKind.Output)
             .FirstOrDefault(f => f.IsDefault);
 
         public override Task Unload()

@@ -30,7 +30,7 @@ namespace Addin.Events.X
 
             _grid = ContentElement.CreateWithNewId("Grid")
                 .WithWidth("full")
-                .WithGridHeaders(enabled: true)
+                .WithGridHeaders(renderHeaders: true)
                 .WithGridHeight(3)
                 .WithGridSelection("single")
                 .WithGridRows()

@@ -34,7 +34,7 @@ namespace Addin.Events.X
         };
 
         private static readonly Dictionary<string, ActionType> JsToActionTypeMap =
-            ActionTypeToJsMap.Reverse();
+            ActionTypeToJsMap.InvertDictionary();
 
         private static readonly Dictionary<TriggerType, string> TriggerTypeToJsMap = new()
         {
@@ -44,7 +44,7 @@ namespace Addin.Events.X
         };
 
         private static readonly Dictionary<string, TriggerType> JsToTriggerTypeMap =
-            TriggerTypeToJsMap.Reverse();
+            TriggerTypeToJsMap.InvertDictionary();
 
         private static readonly Dictionary<HookStateMatch, string> HookStateToJsMap = new()
         {
@@ -57,7 +57,7 @@ namespace Addin.Events.X
         };
 
         private static readonly Dictionary<string, HookStateMatch> JsToHookStateMap =
-            HookStateToJsMap.Reverse();
+            HookStateToJsMap.InvertDictionary();
 
         private static readonly Dictionary<DndMatch, string> DndToJsMap = new()
         {
@@ -66,7 +66,7 @@ namespace Addin.Events.X
             { DndMatch.On, "on" }
         };
 
-        private static readonly Dictionary<string, DndMatch> JsToDndMap = DndToJsMap.Reverse();
+        private static readonly Dictionary<string, DndMatch> JsToDndMap = DndToJsMap.InvertDictionary();
 
         private static readonly Dictionary<CallStateMatch, string> CallStateToJsMap = new()
         {
@@ -77,7 +77,7 @@ namespace Addin.Events.X
             { CallStateMatch.Ringing, "ringing" }
         };
 
-        private static readonly Dictionary<string, CallStateMatch> JsToCallStateMap = CallStateToJsMap.Reverse();
+        private static readonly Dictionary<string, CallStateMatch> JsToCallStateMap = CallStateToJsMap.InvertDictionary();
 
         private static readonly Dictionary<CallDirectionMatch, string> CallDirectionToJsMap = new()
         {
@@ -87,7 +87,7 @@ namespace Addin.Events.X
         };
 
         private static readonly Dictionary<string, CallDirectionMatch> JsToCallDirectionMap =
-            CallDirectionToJsMap.Reverse();
+            CallDirectionToJsMap.InvertDictionary();
 
         private static readonly Dictionary<CallScopeMatch, string> CallScopeToJsMap = new()
         {
@@ -96,7 +96,7 @@ namespace Addin.Events.X
             { CallScopeMatch.Internal, "internal" }
         };
 
-        private static readonly Dictionary<string, CallScopeMatch> JsToCallScopeMap = CallScopeToJsMap.Reverse();
+        private static readonly Dictionary<string, CallScopeMatch> JsToCallScopeMap = CallScopeToJsMap.InvertDictionary();
 
         private static readonly Dictionary<ContactEntriesFoundMatch, string> ContactEntriesToJsMap = new()
         {
@@ -107,7 +107,7 @@ namespace Addin.Events.X
         };
 
         private static readonly Dictionary<string, ContactEntriesFoundMatch> JsToContactEntriesMap =
-            ContactEntriesToJsMap.Reverse();
+            ContactEntriesToJsMap.InvertDictionary();
 
         private const int Width = 500;
         /// <summary>

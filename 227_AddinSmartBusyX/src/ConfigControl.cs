@@ -12,6 +12,8 @@ namespace Addin.SmartBusy.X
     /// </summary>
     internal class ConfigControl : XBaseAddinConfigControl
     {
+        private readonly ContentElementWrapper _onConfCheckBox, _atAllTimesCheckBox, _dstTextBox;
+
         public ConfigControl()
         {
             _onConfCheckBox = ContentElement.CreateWithNewId("CheckBox").WithTitle("When user on a call or conference").CreateWrapper();

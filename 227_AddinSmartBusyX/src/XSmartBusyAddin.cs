@@ -7,6 +7,7 @@ namespace Addin.SmartBusy.X
     //
     // Addin "SmartBusy for Teams"
     //
+    [AddinDescription("SmartBusyAddin", Description = AddinDescription)]
     public class XSmartBusyAddin : BaseSmartBusyAddin
     {
         public XSmartBusyAddin(IAddinHost host) : base(host) { }

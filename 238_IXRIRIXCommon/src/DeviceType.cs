@@ -39,5 +39,6 @@ public enum DeviceType
     Custom = 25,
     VirtualAddinHost = 26,
     DeskphoneCisco = 27,
-    DeskphoneJabra = 28
+    DeskphoneJabra = 28,
+    Gravatar = 29
 }

@@ -14,20 +14,23 @@ namespace AddinsBatch01.Tests
     // saved into the configuration's add-in entry, which the AddinManager reads to Load it.
     public static class Addins
     {
-        // A branding names the add-ins it ships; the harness's branding names none of these yet.
-        private static readonly object Branded = Brand();
+        private static bool _branded;
 
-        private static object Brand()
+        // A branding names the add-ins it ships and the configuration store; the harness's branding names neither yet.
+        private static void Brand(App app)
         {
+            if (_branded) return;
+            _branded = true;
+            App.BrandingValues["ProviderConfigurationString"] = nameof(ConfigStore);
             foreach (var a in new[] { "Hotkey", "Bluetooth", "Busylight", "MeetingDetection", "Events", "SmartBusy", "CallSounds" })
                 App.BrandingValues["General" + a + "AddinEnabledBoolean"] = a == "Events" || a == "SmartBusy" || a == "CallSounds" ? "false" : "true";
             IXRIRIX.Common.Branding.Branding.Load(new IXRIRIX.Common.Branding.DictionaryBranding(App.BrandingValues));
-            return true;
+            app.Session.LoadConfiguration().Wait();
         }
 
         public static T Get<T>(App app, string id) where T : IAddin
         {
-            Assert.NotNull(Branded);
+            Brand(app);
             Assert.Contains(TypeEnumerator2.Addins, e => e.Type == typeof(T));
             return Assert.IsType<T>(app.Scope.Resolve<IAddinManager>().FindAddinById(id));
         }

@@ -27,12 +27,14 @@ namespace AddinsBatch01.Tests
             var idle = Light;
 
             var hub = _app.Session.MergedCallHub;
-            hub.MakeCall("0800500017", null).Wait();
+            _app.Demo.SimulateIncomingCall("01632960417");
+            App.Until(() => Light == "Blink 255,255,0 2/2");
+            hub.Answer(_app.Call("01632960417")).Wait();
             App.Until(() => Light == "Light 255,0,0");
-            hub.Hangup(_app.Call("0800500017")).Wait();
+            hub.Hangup(_app.Call("01632960417")).Wait();
             App.Until(() => Light == idle);
 
-            Assert.NotEqual("Light 255,0,0", idle);
+            Assert.Equal("Off", idle);
         }
 
         [Fact]
@@ -48,7 +50,7 @@ namespace AddinsBatch01.Tests
             Busylight.SDK.Last.Replug(true);
             App.Until(() => addin.AttachedState == AttachedState.Attached && Light != null);
 
-            Assert.StartsWith("Light", Light);
+            Assert.Equal("Off", Light);
         }
     }
 }

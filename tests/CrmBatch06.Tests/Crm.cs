@@ -31,6 +31,8 @@ namespace CrmBatch06.Tests
                 var control = config.Controls.First(c => c.Label == label && used.Add(c));
                 if (control is OptionButton b)
                     b.Selected = (bool)value;
+                else if (control is OptionList l)
+                    l.Value = value;
                 else
                     control.Value = (string)value;
             }

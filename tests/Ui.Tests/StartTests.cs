@@ -29,8 +29,7 @@ namespace Ui.Tests
         [Fact]
         public void AccessCodeSplashAndLoginEndAtTheLicenceCheck()
         {
-            Branding.Load(_app.ProgramBranding);
-            var view = _app.Open<AccessCodeView>("ViewRole.ProductCode");
+            var view = _app.Loaded<AccessCodeView>();
             Js(view, "$('access_code').value = 'DEMO'; $('ok').click()");
 
             var splash = _app.Loaded<SplashView>();

@@ -124,7 +124,7 @@ namespace CrmAddin.Common.Events
 		/// <summary>
 		/// Check whether the given call direction is matched in our allowed directions.
 		/// </summary>
-		public static bool DirectionWantedEx(IEnumerable<string> allowedDirections, CallDirection direction)
+		public static bool DirectionWantedEx(this IEnumerable<string> allowedDirections, CallDirection direction)
 		{
 			string target = "";
 			switch (direction)

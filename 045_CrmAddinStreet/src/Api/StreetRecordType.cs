@@ -14,6 +14,9 @@ namespace CrmAddin.Street.Api
     /// </summary>
     internal abstract class StreetRecordType : CrmRecordType
     {
+        // JSON path of a record's fields under one item of the response's "data".
+        protected const string BasePath = "attributes.";
+
         public abstract string EntityApiEndPoint { get; }
         public virtual bool SupportsSearching => false;
         public override bool SupportsShowRecord => true;
@@ -36,7 +39,7 @@ namespace CrmAddin.Street.Api
 
         protected override AddressBookFieldDescriptor[] RequiredDescriptors { get; } = Array.Empty<AddressBookFieldDescriptor>();
 
-        public StreetRecordType(ICrmAddin addin, string id, string name, bool canCreate)
+        public StreetRecordType(ICrmAddin addin, string id, string name, bool canCreate = false)
             : base(addin, id, name, canCreate)
         {
         }

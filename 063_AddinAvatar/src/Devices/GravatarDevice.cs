@@ -104,7 +104,7 @@ namespace Addin.Avatar.Devices
             /// NotSupportedException.
             /// </summary>
             public override PeerFeatureCap[] Caps =>
-                new[] { PeerFeatureCap.ERead };
+                new[] { PeerFeatureCap.ReadMyProfile };
 
             protected override Task<MonitorResult> InnerMonitorPeer(Peer peer)
             {

@@ -106,6 +106,6 @@ namespace CrmAddin.Vantagepoint.Api
 		/// <summary>
 		/// Contacts are matched by first and last name.
 		/// </summary>
-		protected override AddressBookRecordExtensions.NameMatchFlags NameMatchFlags => AddressBookRecordExtensions.NameMatchFlags.FirstLast;
+		protected override AddressBookRecordExtensions.NameMatchFlags NameMatchFlags => AddressBookRecordExtensions.NameMatchFlags.PersonName;
 	}
 }

@@ -96,6 +96,6 @@ namespace CrmAddin.Vantagepoint.Api
 		/// No field is required for an employee record.
 		/// </summary>
 		protected override AddressBookFieldDescriptor[] RequiredDescriptors { get; } = Array.Empty<AddressBookFieldDescriptor>();
-		protected override AddressBookRecordExtensions.NameMatchFlags NameMatchFlags => AddressBookRecordExtensions.NameMatchFlags.FirstLast;
+		protected override AddressBookRecordExtensions.NameMatchFlags NameMatchFlags => AddressBookRecordExtensions.NameMatchFlags.PersonName;
 	}
 }

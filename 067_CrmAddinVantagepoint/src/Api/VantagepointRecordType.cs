@@ -16,11 +16,11 @@ namespace CrmAddin.Vantagepoint.Api
     {
         protected static readonly FieldWellKnownName[] PlaceFieldWellKnownNames =
         {
-                    FieldWellKnownName.FullAddress, FieldWellKnownName.Address, FieldWellKnownName.PostOfficeBox,
-                    FieldWellKnownName.AddressLine1, FieldWellKnownName.AddressLine2, FieldWellKnownName.AddressLine3,
-                    FieldWellKnownName.AddressLine4, FieldWellKnownName.Locality, FieldWellKnownName.AdministrativeArea,
-                    FieldWellKnownName.StateOrProvince, FieldWellKnownName.Country,
-                    FieldWellKnownName.PostOrZipCode
+                    FieldWellKnownName.Address, FieldWellKnownName.Address, FieldWellKnownName.Building,
+                    FieldWellKnownName.Street, FieldWellKnownName.Street, FieldWellKnownName.Street,
+                    FieldWellKnownName.Street, FieldWellKnownName.City, FieldWellKnownName.County,
+                    FieldWellKnownName.State, FieldWellKnownName.Country,
+                    FieldWellKnownName.PostalCode
                 };
 
         protected readonly VantagepointApiClient _client;

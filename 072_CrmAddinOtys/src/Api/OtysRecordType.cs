@@ -4,6 +4,8 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Threading.Tasks;
 using Newtonsoft.Json.Linq;
+using IXRIRIX.Common.Core;
+using IXRIRIX.Common.Extensions;
 using IXRIRIX.Common.CrmAddin;
 using IXRIRIX.Common.Logging;
 

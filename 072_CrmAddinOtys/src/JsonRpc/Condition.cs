@@ -67,11 +67,11 @@ namespace CrmAddin.Otys.JsonRpc
         public string op;
         public string param;
 
-        internal ConditionItem(string Field, string @operator, string Param)
+        internal ConditionItem(string field, string operation, string value)
         {
-            field = Field;
-            op = @operator;
-            param = Param;
+            this.field = field;
+            op = operation;
+            param = value;
         }
 
     }

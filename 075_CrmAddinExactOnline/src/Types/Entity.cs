@@ -164,7 +164,7 @@ namespace CrmAddin.ExactOnline.Types
         /// <summary>
         /// Holds the GUID of the linked account for round trips through the address book record.
         /// </summary>
-        internal static readonly AddressBookFieldDescriptor AccountAbfd = new AddressBookFieldDescriptor("Account");
+        internal static readonly AddressBookFieldDescriptor AccountAbfd = new AddressBookFieldDescriptor("Account", FieldType.Text, FieldWellKnownName.Custom, "Account");
         internal static readonly char[] _space = { ' ' };
 
         public string Account { get; set; }                 // This is the GUID of the account this contact is associated with

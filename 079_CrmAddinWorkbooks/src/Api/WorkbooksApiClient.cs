@@ -86,7 +86,7 @@ namespace CrmAddin.Workbooks.Api
             }
         }
 
-        protected override HttpRequestMessage GetRequest(HttpMethod method, string uri, object content,
+        protected override HttpRequestMessage GetRequest(HttpMethod method, string uri, object content = null,
             IEnumerable<KeyValuePair<string, string>> headers = null)
         {
             var uriB = new UriBuilder("https://secure.workbooks.com/" + uri);

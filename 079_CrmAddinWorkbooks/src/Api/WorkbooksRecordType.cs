@@ -30,6 +30,29 @@ namespace CrmAddin.Workbooks.Api
 
         internal RecordTypeMetadata Metadata { get; private set; }
 
+        // Built-in classes take their fixed field map; custom record types map the field that
+        // describes their instances. The class's phone_link and email_link custom fields are added.
+        internal WorkbooksRecordType(WorkbooksAddin addin, RecordTypeMetadata metadata, RelatedDataRecordType[] relatedTypes)
+            : base(addin, metadata.ControllerPath, metadata.HumanClassName, true, false, relatedTypes)
+        {
+            Metadata = metadata;
+            var isOrg = metadata.ClassName == WorkbooksSettings.OrgClassName;
+            PropertyToDescriptorMap = BuiltInFields.FromClassName.TryGetValue(metadata.ClassName, out var builtIn)
+                ? builtIn.ToDictionary(kvp => kvp.Key, kvp => kvp.Value)
+                : new Dictionary<string, AddressBookFieldDescriptor> { ["['" + (metadata.InstancesDescribedBy ?? "name") + "']"] = AddressBookFieldDescriptor.ContactName };
+            foreach (var cf in metadata.CustomPhoneFields ?? Array.Empty<CustomField>())
+                PropertyToDescriptorMap["['" + cf.ValueColumnName + "']"] = AddressBookFieldDescriptor.Phone.CloneWithNewName(cf.Name);
+            foreach (var cf in metadata.CustomEmailFields ?? Array.Empty<CustomField>())
+                PropertyToDescriptorMap["['" + cf.ValueColumnName + "']"] = AddressBookFieldDescriptor.Email.CloneWithNewName(cf.Name);
+            DescriptorToPropertyMap = PropertyToDescriptorMap.ToDictionary(kvp => kvp.Value, kvp => kvp.Key);
+            RequiredDescriptors = (metadata.Fields ?? Array.Empty<FieldMetadata>())
+                .Where(f => f.Required && PropertyToDescriptorMap.ContainsKey("['" + f.Name + "']"))
+                .Select(f => PropertyToDescriptorMap["['" + f.Name + "']"]).ToArray();
+            _extraColumns = metadata.ClassName == WorkbooksSettings.SalesLeadPersonClassName ? new[] { "sales_lead[id]" } : Array.Empty<string>();
+            _nameMatchFlags = isOrg ? AddressBookRecordExtensions.NameMatchFlags.CompanyName : AddressBookRecordExtensions.NameMatchFlags.PersonName;
+            _nameSearchFields = new[] { isOrg ? FieldWellKnownName.CompanyName : FieldWellKnownName.ContactName };
+        }
+
         /// <summary>
         /// Column names sent to the CRM: map keys with any ['...'] wrapper removed, plus the common
         /// and extra columns, without duplicates.

@@ -9,18 +9,18 @@ namespace CrmAddin.Workbooks.Api
     /// </summary>
     internal class WorkbooksRelatedActivityType : WorkbooksRelatedRecordType
     {
-        public WorkbooksRelatedActivityType(WorkbooksAddin addin) : base(addin, "activity/activities", "Activity", RelatedDataKind.NeedsId)
+        public WorkbooksRelatedActivityType(WorkbooksAddin addin) : base(addin, "activity/activities", "Activity", RelatedDataKind.Activity)
         {
         }
 
         protected override CrmRelatedRecordFieldDescriptor[] Fields => new[] {
             new CrmRelatedRecordFieldDescriptor(RelatedFieldWellKnownName.Id, "Id", "id"),
-            new CrmRelatedRecordFieldDescriptor(RelatedFieldWellKnownName.Name, "Name", "name"),
+            new CrmRelatedRecordFieldDescriptor(RelatedFieldWellKnownName.Title, "Name", "name"),
             new CrmRelatedRecordFieldDescriptor(RelatedFieldWellKnownName.Description, "Description", "description"),
-            new CrmRelatedRecordFieldDescriptor(RelatedFieldWellKnownName.Date, "Scheduled Start", "scheduled_start_datetime"),
-            new CrmRelatedRecordFieldDescriptor(RelatedFieldWellKnownName.Image, "Type", "type"),
-            new CrmRelatedRecordFieldDescriptor(RelatedFieldWellKnownName.Details, "Priority", "activity_priority"),
-            new CrmRelatedRecordFieldDescriptor(RelatedFieldWellKnownName.Details, "Scheduled Finish", "scheduled_finish_datetime")
+            new CrmRelatedRecordFieldDescriptor(RelatedFieldWellKnownName.DateTime, "Scheduled Start", "scheduled_start_datetime"),
+            new CrmRelatedRecordFieldDescriptor(RelatedFieldWellKnownName.Icon, "Type", "type"),
+            new CrmRelatedRecordFieldDescriptor(RelatedFieldWellKnownName.Other, "Priority", "activity_priority"),
+            new CrmRelatedRecordFieldDescriptor(RelatedFieldWellKnownName.Other, "Scheduled Finish", "scheduled_finish_datetime")
         };
 
         internal override SearchFilter[] GetFilters(string className, string recordId)
@@ -37,7 +37,7 @@ namespace CrmAddin.Workbooks.Api
             object result = base.GetFieldValue(descriptor, json);
             // The base type's image lookup is replaced by one based on activity_type with spaces
             // and hyphens removed; if activity_type is empty the base result is kept.
-            if (descriptor.WellKnownName == RelatedFieldWellKnownName.Image) // The image is returned as a textual representation of the enumeration, which needs to be converted to an image key
+            if (descriptor.WellKnownName == RelatedFieldWellKnownName.Icon) // The image is returned as a textual representation of the enumeration, which needs to be converted to an image key
             {
                 string typeEnumValue = (string)json["activity_type"];
                 if (!string.IsNullOrEmpty(typeEnumValue))
@@ -45,7 +45,7 @@ namespace CrmAddin.Workbooks.Api
             }
             else if (descriptor.WellKnownName == RelatedFieldWellKnownName.Description) // Remove the description if it's the same as the name field
             {
-                var nameField = Fields.FirstOrDefault(f => f.WellKnownName == RelatedFieldWellKnownName.Name);
+                var nameField = Fields.FirstOrDefault(f => f.WellKnownName == RelatedFieldWellKnownName.Title);
                 // Compares the raw name value with the description after the base class has taken
                 // any HTML text out of it, so a description equal to the name is shown only once.
                 if (Equals(base.GetFieldValue(nameField, json), result))

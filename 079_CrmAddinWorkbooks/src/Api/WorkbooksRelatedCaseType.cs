@@ -23,13 +23,13 @@ internal class WorkbooksRelatedCaseType : WorkbooksRelatedRecordType
         protected override CrmRelatedRecordFieldDescriptor[] Fields => new CrmRelatedRecordFieldDescriptor[]
         {
             new CrmRelatedRecordFieldDescriptor(RelatedFieldWellKnownName.Id, "Id", "id"),
-            new CrmRelatedRecordFieldDescriptor(RelatedFieldWellKnownName.Name, "Name", "name"),
+            new CrmRelatedRecordFieldDescriptor(RelatedFieldWellKnownName.Title, "Name", "name"),
             new CrmRelatedRecordFieldDescriptor(RelatedFieldWellKnownName.Description, "Problem", "problem"),
-            new CrmRelatedRecordFieldDescriptor(RelatedFieldWellKnownName.Updated, "Updated", "updated_at"),
-            new CrmRelatedRecordFieldDescriptor(RelatedFieldWellKnownName.Type, "Type", "type"),
-            new CrmRelatedRecordFieldDescriptor(RelatedFieldWellKnownName.None, "Case Type", "['case_type[value]']"),
-            new CrmRelatedRecordFieldDescriptor(RelatedFieldWellKnownName.None, "Status", "['case_status[value]']"),
-            new CrmRelatedRecordFieldDescriptor(RelatedFieldWellKnownName.None, "Priority", "['case_priority[value]']"),
+            new CrmRelatedRecordFieldDescriptor(RelatedFieldWellKnownName.DateTime, "Updated", "updated_at"),
+            new CrmRelatedRecordFieldDescriptor(RelatedFieldWellKnownName.Other, "Type", "type"),
+            new CrmRelatedRecordFieldDescriptor(RelatedFieldWellKnownName.Other, "Case Type", "['case_type[value]']"),
+            new CrmRelatedRecordFieldDescriptor(RelatedFieldWellKnownName.Other, "Status", "['case_status[value]']"),
+            new CrmRelatedRecordFieldDescriptor(RelatedFieldWellKnownName.Other, "Priority", "['case_priority[value]']"),
         };
 
         /// <summary>

@@ -13,16 +13,16 @@ namespace CrmAddin.Workbooks.Api
         /// </summary>
         public override bool SupportsShow => false;
 
-        public WorkbooksRelatedNoteType(WorkbooksAddin addin) : base(addin, "abstract_notes", "Note", RelatedDataKind.NoId)
+        public WorkbooksRelatedNoteType(WorkbooksAddin addin) : base(addin, "abstract_notes", "Note", RelatedDataKind.Child)
         {
         }
 
         protected override CrmRelatedRecordFieldDescriptor[] Fields => new[] {
             new CrmRelatedRecordFieldDescriptor(RelatedFieldWellKnownName.Id, "Id", "id"),
-            new CrmRelatedRecordFieldDescriptor(RelatedFieldWellKnownName.Name, "Subject", "subject"),
+            new CrmRelatedRecordFieldDescriptor(RelatedFieldWellKnownName.Title, "Subject", "subject"),
             new CrmRelatedRecordFieldDescriptor(RelatedFieldWellKnownName.Description, "Text", "text"),
-            new CrmRelatedRecordFieldDescriptor(RelatedFieldWellKnownName.Date, "Updated", "updated_at"),
-            new CrmRelatedRecordFieldDescriptor(RelatedFieldWellKnownName.Image, "Type", "type")
+            new CrmRelatedRecordFieldDescriptor(RelatedFieldWellKnownName.DateTime, "Updated", "updated_at"),
+            new CrmRelatedRecordFieldDescriptor(RelatedFieldWellKnownName.Icon, "Type", "type")
         };
 
         internal override SearchFilter[] GetFilters(string className, string recordId)

@@ -17,7 +17,7 @@ namespace CrmAddin.Workbooks.Api
 
         internal abstract SearchFilter[] GetFilters(string className, string recordId);
 
-        protected WorkbooksRelatedRecordType(WorkbooksAddin addin, string id, string name, RelatedDataKind relationKind) :
+        protected WorkbooksRelatedRecordType(WorkbooksAddin addin, string id, string name, RelatedDataKind relationKind = RelatedDataKind.Child) :
             base(addin, id, name, relationKind)
         {
         }
@@ -30,7 +30,7 @@ namespace CrmAddin.Workbooks.Api
 
         public override object GetFieldValue(CrmRelatedRecordFieldDescriptor descriptor, JObject json)
         {
-            if (descriptor.WellKnownName == RelatedFieldWellKnownName.Date)
+            if (descriptor.WellKnownName == RelatedFieldWellKnownName.DateTime)
             {
                 var dateString = (string)json.SelectToken(descriptor.Property);
                 if (!string.IsNullOrEmpty(dateString))
@@ -42,7 +42,7 @@ namespace CrmAddin.Workbooks.Api
             var result = base.GetFieldValue(descriptor, json);
             if (descriptor.WellKnownName == RelatedFieldWellKnownName.Id) // The Id is combined with the object_url, which is needed for a subsequent show call
                 result = string.Format("{0}|{1}|{2}", Id, result, json["object_url"]);
-            else if (descriptor.WellKnownName == RelatedFieldWellKnownName.Image) // The image is returned as a key to a 16x16 icon, which needs to be found in the connector, and returned
+            else if (descriptor.WellKnownName == RelatedFieldWellKnownName.Icon) // The image is returned as a key to a 16x16 icon, which needs to be found in the connector, and returned
             {
                 if (result is string s)
                     result = WorkbooksAddin.GetImage(s.Substring(s.LastIndexOf("::") + 2));

@@ -101,13 +101,13 @@ namespace IXRIRIX.Common.X.Extensions
         /// </summary>
         public static GridRow[] GetGridRows(this ContentElement e) => (ConfigContent.GridRow[])e.Config.GetValueOrDefault("rows", null);
         public static void SetGridRows(this ContentElement e, GridRow[] rows) => e.WithGridRows(rows);
-        public static ContentElement WithGridRows(this ContentElement e, GridRow[] rows) => e.With("rows", rows);
+        public static ContentElement WithGridRows(this ContentElement e, params GridRow[] rows) => e.With("rows", rows);
         public static void SetGridCols(this ContentElement e, GridColumn[] cols) => e.WithGridCols(cols);
         public static ContentElement WithGridCols(this ContentElement e, params GridColumn[] cols) => e.With("cols", cols.ToArray());
         /// <summary>
         /// Children are stored as their raw config dictionaries, not as ContentElement objects, so
         /// the element type of each child is not kept.
         /// </summary>
-        public static ContentElement WithChildrenElements(this ContentElement e, string name, ContentElement[] elements) => e.With(name, elements.Select(s => s.Config).ToArray());
+        public static ContentElement WithChildrenElements(this ContentElement e, string name, params ContentElement[] elements) => e.With(name, elements.Select(s => s.Config).ToArray());
     }
 }

@@ -44,6 +44,7 @@ namespace IXRIRIX.Common.CrmAddin {
         Image,
         List,
         Password,
+        DateTime,
     }
 
     /// <summary>

@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
+using System.Runtime.CompilerServices;
 
 namespace IXRIRIX.Common.Extensions
 {
@@ -19,5 +20,9 @@ namespace IXRIRIX.Common.Extensions
 
         public static T FindException<T>(this Exception ex) where T : Exception =>
             ex.EnumerateInnerExceptions().OfType<T>().FirstOrDefault();
+
+        // Logs the exception under the caller's name.
+        public static void Exception(this Exception ex, [CallerMemberName] string memberName = "") =>
+            Logging.Logger.Exception(ex, memberName);
     }
 }

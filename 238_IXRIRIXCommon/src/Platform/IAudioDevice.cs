@@ -15,6 +15,8 @@ namespace IXRIRIX.Common.Platform
 
         bool IsActive { get; }
 
+        bool IsMuted { get; set; }
+
         ISound LoadSound(RawSound sound);
     }
 }

@@ -103,7 +103,7 @@ namespace StubServers.Crm
             if (Name(r).Contains(f, StringComparison.OrdinalIgnoreCase) || string.Equals((string)r["emailAddress"], f, StringComparison.OrdinalIgnoreCase))
                 return true;
             var digits = Digits(f);
-            return digits.Length >= 6 && digits.Length == f.TrimStart('+').Length
+            return digits.Length >= 6 && f.All(ch => char.IsDigit(ch) || " +-().".Contains(ch))
                 && new[] { r["phoneNumber"]?["number"], r["mobilePhoneNumber"]?["number"] }.Any(n => n != null && Digits((string)n).EndsWith(digits[^9..]));
         }
     }

@@ -37,5 +37,18 @@ namespace IXRIRIX.Common.Addin.Events
         public List<Item> Items { get; set; } = new List<Item>();
 
         public string Save() => JsonConvert.SerializeObject(this, SerializerSettings);
+
+        // An unreadable blob gives an empty configuration.
+        public static Configuration Load(string str)
+        {
+            try
+            {
+                return JsonConvert.DeserializeObject<Configuration>(str, SerializerSettings) ?? new Configuration();
+            }
+            catch
+            {
+                return new Configuration();
+            }
+        }
     }
 }

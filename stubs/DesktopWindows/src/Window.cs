@@ -1,0 +1,41 @@
+// Stand-in for IXRIRIX.Common.Windows.Native.Window over user32 (EnumWindows, IsWindowVisible, GetClassName,
+// GetWindowText, FindWindowEx): the desktop is the list Desktop, which the test fills with the meeting apps' windows.
+using System.Collections.Generic;
+using System.Linq;
+
+namespace IXRIRIX.Common.Windows.Native
+{
+    public class Window
+    {
+        public static readonly List<Window> Desktop = new List<Window>();
+
+        private readonly string _className;
+        private readonly string _text;
+        private readonly bool _visible;
+        private readonly Window[] _children;
+
+        public Window(string className, string text = "", bool visible = true, params Window[] children)
+        {
+            _className = className;
+            _text = text;
+            _visible = visible;
+            _children = children;
+        }
+
+        public static List<Window> EnumWindows()
+        {
+            lock (Desktop)
+                return Desktop.ToList();
+        }
+
+        public bool IsVisible() => _visible;
+
+        public string GetClassName() => _className;
+
+        public string GetText() => _text;
+
+        // The next child with this class after the given one (the first one when after is null).
+        public Window FindWindowEx(Window after, string className) =>
+            _children.SkipWhile(w => after != null && w != after).Skip(after == null ? 0 : 1).FirstOrDefault(w => w._className == className);
+    }
+}

@@ -1,0 +1,96 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using System.Net.Http;
+using System.Threading.Tasks;
+using CrmAddin.Medicom;
+using Domain.Tests;
+using IXRIRIX.Common;
+using IXRIRIX.Common.Branding;
+using Newtonsoft.Json.Linq;
+using Xunit;
+
+namespace CrmBatch02.Tests
+{
+    // Medicom (029) against its stand-in (stubs/StubServers/Crm/Medicom.cs): the program branded with the address of Medicom's
+    // client certificate, which the add-in fetches at Load; an answered inbound call is then sent once to the configured
+    // endpoint, a call that is never answered not at all.
+    [Collection("App")]
+    public class MedicomTests
+    {
+        private readonly App _app;
+
+        public MedicomTests(App app)
+        {
+            _app = app;
+            if (!Branding.Current.Has("CrmMedicomCertUrlString"))
+                Branding.Load(new DictionaryBranding(new Dictionary<string, object>(App.BrandingValues)
+                {
+                    ["CrmMedicomCertUrlString"] = "http://127.0.0.1/medicom/cert.pfx",
+                    ["CrmMedicomCertPassString"] = "medicom-pfx-1",
+                }));
+        }
+
+        private static JArray Received(string id)
+        {
+            using (var http = new HttpClient())
+                return JArray.Parse(http.GetStringAsync("http://127.0.0.1/medicom/received?ucId=" + Uri.EscapeDataString(id)).Result);
+        }
+
+        private Task<MedicomAddin> Load() => Addins.Create<MedicomAddin>(_app, c =>
+        {
+            c.Set("URL", "http://127.0.0.1/medicom");
+            c.Set("API key", "medicom-key-1");
+            c.Set("User Id", "desk-4");
+        });
+
+        [Fact]
+        public async Task SendsAnAnsweredInboundCallOnce()
+        {
+            var addin = await Load();
+            var tel = "01632962" + new Random().Next(100, 999);
+            try
+            {
+                Assert.True(File.Exists(Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.LocalApplicationData), "Medicom", "Medicom.pfx")));
+                _app.Demo.SimulateIncomingCall(tel);
+                App.Until(() => _app.Call(tel)?.CallState == CallState.Ringing);
+                var call = _app.Call(tel);
+                await _app.Session.MergedCallHub.Answer(call);
+                App.Until(() => Received(call.Id).Count == 1);
+                await _app.Session.MergedCallHub.Hangup(_app.Call(tel));
+                await Task.Delay(500);
+
+                var sent = Received(call.Id).Single();
+                Assert.Equal("desk-4", (string)sent["UserId"]);
+                Assert.EndsWith(tel.Substring(1), (string)sent["CallerNumber"]);
+            }
+            finally
+            {
+                await addin.Unload();
+            }
+        }
+
+        [Fact]
+        public async Task ACallThatIsNeverAnsweredIsNotSent()
+        {
+            var addin = await Load();
+            var tel = "01632963" + new Random().Next(100, 999);
+            try
+            {
+                _app.Demo.SimulateIncomingCall(tel);
+                App.Until(() => _app.Call(tel)?.CallState == CallState.Ringing);
+                var call = _app.Call(tel);
+                await _app.Session.MergedCallHub.Hangup(call);
+                App.Until(() => _app.Call(tel) == null);
+                await Task.Delay(500);
+
+                Assert.Empty(Received(call.Id));
+            }
+            finally
+            {
+                await addin.Unload();
+            }
+        }
+    }
+}
