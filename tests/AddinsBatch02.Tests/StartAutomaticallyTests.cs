@@ -41,7 +41,9 @@ namespace AddinsBatch02.Tests
             Addins.Enable(_app, addin, "{\"StartAutomatically\":true}");
             App.Until(() => RunEntry() != null);
 
-            Addins.Enable(_app, addin, "");
+            var cfg = _app.Session.GetConfigurationBlob();
+            cfg.Addins[addin.Id] = new IXRIRIX.Common.Core.ConfigurationBlob.AddinBlob { Enabled = true, Configuration = "" };
+            _app.Session.UpdateConfiguration(cfg).Wait();
             System.Threading.Thread.Sleep(1000);
 
             Assert.NotNull(RunEntry());

@@ -47,6 +47,20 @@ namespace CrmBatch06.Tests
 
         public static SearchParameters ByName(params string[] names) => new SearchParameters { Names = names, Count = 50 };
 
+        // Reads a whole cached sync through the add-in's cursor.
+        public static List<CursorOperation> Sync(ICursorFeature addin)
+        {
+            var cursor = addin.GetCursor(new CursorParameters { StartFromTheBeginning = true });
+            var all = new List<CursorOperation>();
+            using (var cts = new System.Threading.CancellationTokenSource(20000))
+            {
+                CursorOperation[] page;
+                while ((page = cursor.MoveNext(cts.Token).Result).Length > 0)
+                    all.AddRange(page);
+            }
+            return all;
+        }
+
         public static Exception Error(Action a)
         {
             var e = Assert.ThrowsAny<Exception>(a);

@@ -113,7 +113,7 @@ namespace StubServers.Crm
                     return Error("Access to shop " + body["shopId"] + " is denied", 403);
                 lock (appointments)
                 {
-                    body["id"] = 9001 + appointments.Count;
+                    body["id"] = 9001L + appointments.Count;
                     appointments.Add(body);
                     return Results.Json(new JsonObject { ["type"] = "SUCCESS", ["message"] = "Appointment created", ["data"] = (long)body["id"] });
                 }
