@@ -196,6 +196,8 @@ namespace CrmAddin.Medicom
 
         public override SystemTask Unload()
         {
+            // Stops the call events, so an unloaded add-in sends nothing more.
+            _eventHandler?.Shutdown();
             return SystemTask.CompletedTask;
         }
     }

@@ -202,7 +202,7 @@ namespace CrmAddin.QuabeRex
                     if (rt.SupportsShowRecord)
                     {
                         actions.Add(
-                            new AddinAction(record, "ShowRecord", AddinActionKind.OpenBrowser, GetPopUrl(record))
+                            new AddinAction(record, "ShowRecord", AddinActionKind.Default, GetPopUrl(record))
                             {
                                 DisplayText = "Show " + rt.Name, ImageSet = GetImage(rt.Name)
                             }
@@ -319,7 +319,7 @@ namespace CrmAddin.QuabeRex
             {
                 // A call first seen in any state other than Connected starts out as missed.
                 _knownCalls.GetOrAdd(mergedCall.Id,
-                                     delegate
+                                     delegate (string _)
                                      {
                                          return new LegacyCallInfo
                                          {
@@ -344,7 +344,7 @@ namespace CrmAddin.QuabeRex
                     _knownCalls[mergedCall.Id].DurationRinging += eventTime - _knownCalls[mergedCall.Id].LastRinging.Value;
                 }
 
-                var ringingStates = new[] { CallState.Offering, CallState.Ringing };
+                var ringingStates = new[] { CallState.Ringing };
                 if (!ringingStates.Contains(mergedCall.CallState))
                 {
                     _knownCalls[mergedCall.Id].LastRinging = null;
@@ -362,7 +362,7 @@ namespace CrmAddin.QuabeRex
 
                 // A call is no longer missed once it is seen Connected or Ended.
                 if (_knownCalls[mergedCall.Id].Missed
-                    && (mergedCall.CallState == CallState.Connected || mergedCall.CallState == CallState.Ended))
+                    && (mergedCall.CallState == CallState.Connected || mergedCall.CallState == CallState.Disconnected))
                 {
                     _knownCalls[mergedCall.Id].Missed = false;
                 }
@@ -383,7 +383,7 @@ namespace CrmAddin.QuabeRex
         {
             try
             {
-                if (Settings.PassesEventConfig(legacyCallData.Call))
+                if (EventHelper.PassesEventConfig(Settings, legacyCallData.Call))
                 {
                     // Each call id is posted at most once until it reaches Completed or Failed.
                     // The id is recorded before the request, so a failed post is logged and not
@@ -422,8 +422,7 @@ namespace CrmAddin.QuabeRex
                 }
 
                 // Removing the id here lets a later event with the same id be posted again.
-                if (legacyCallData.Call.CallState == CallState.Completed ||
-                    legacyCallData.Call.CallState == CallState.Failed)
+                if (legacyCallData.Call.CallState == CallState.Disconnected)
                 {
                     lCalls.Remove(legacyCallData.Call.Id);
                 }

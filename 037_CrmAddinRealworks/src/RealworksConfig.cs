@@ -89,7 +89,7 @@ namespace CrmAddin.Realworks
         new[] { "External inbound", "External outbound" })
       {
         Label = "Direction",
-        ListType = OptionList.OptionListType.CheckBoxes
+        ListType = OptionList.OptionListType.Grid
       };
 
       // Cleared first so a second call does not leave duplicate controls in the list.

@@ -139,16 +139,16 @@ namespace Addin.Blynclight
 
             switch (hs)
             {
-                case HookState.Dialing:
+                case HookState.Offline:
                     _blynclightController.Blink(Color.Yellow);
                     break;
-                case HookState.Idle:
+                case HookState.Unknown:
                     _blynclightController.LampOff();
                     break;
-                case HookState.LocalHold:
+                case HookState.OffHook:
                     _blynclightController.SetColor(Color.Red);
                     break;
-                case HookState.RemoteHold:
+                case HookState.OnHook:
                     _blynclightController.SetColor(Color.Green);
                     break;
                 case HookState.Ringing:

@@ -28,7 +28,13 @@ namespace CrmAddin.Gripp
             : base(addin, id, name, supportsAdd, false, addin.AllRelatedRecordTypes)
         {
             IdProperty = "id";
-            AddressFieldNames = EmailFieldNames = PhoneFieldNames = NameFieldNames = OtherFieldNames = new string[0];
+            // The fields searched for each kind of term, by what the record type maps them to.
+            string[] Fields(Func<AddressBookFieldDescriptor, bool> kind) => PropertyToDescriptorMap.Where(p => kind(p.Value)).Select(p => p.Key).ToArray();
+            EmailFieldNames = Fields(d => d.WellKnownName == FieldWellKnownName.Email);
+            PhoneFieldNames = Fields(d => d.WellKnownName == FieldWellKnownName.Phone);
+            NameFieldNames = Fields(d => AddressBookRecordExtensions.NameFieldNames.Contains(d.WellKnownName));
+            AddressFieldNames = Fields(d => AddressBookRecordExtensions.AddressFieldNames.Contains(d.WellKnownName));
+            OtherFieldNames = Fields(d => AddressBookRecordExtensions.OtherFieldNames.Contains(d.WellKnownName));
         }
 
         /// <summary>

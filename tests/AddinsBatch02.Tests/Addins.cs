@@ -35,16 +35,20 @@ namespace AddinsBatch02.Tests
             return Assert.IsType<T>(app.Scope.Resolve<IAddinManager>().FindAddinById(id));
         }
 
-        // Opens the add-in's settings page, lets the test fill it, saves it into the configuration with the add-in enabled.
+        // Opens the add-in's settings page (where it has one), lets the test fill it, saves it into the configuration with the add-in enabled.
         public static IXAddinConfigControl Enable(App app, IAddin addin, string config = null, System.Action<IXAddinConfigControl> fill = null)
         {
             var cfg = app.Session.GetConfigurationBlob();
-            var page = addin.CreateConfigControl() as IXAddinConfigControl;
-            Assert.NotNull(page);
-            Assert.NotEmpty(page.CreateContent().SelectMany(c => c.Elements));
-            page.LoadConfig(config);
-            fill?.Invoke(page);
-            cfg.Addins[addin.Id] = new ConfigurationBlob.AddinBlob { Enabled = true, Configuration = page.SaveConfig() ?? config };
+            var control = addin.CreateConfigControl();
+            var page = control as IXAddinConfigControl;
+            if (control != null)
+            {
+                Assert.NotNull(page);
+                Assert.NotEmpty(page.CreateContent().SelectMany(c => c.Elements));
+                page.LoadConfig(config);
+                fill?.Invoke(page);
+            }
+            cfg.Addins[addin.Id] = new ConfigurationBlob.AddinBlob { Enabled = true, Configuration = page?.SaveConfig() ?? config };
             app.Session.UpdateConfiguration(cfg).Wait();
             return page;
         }

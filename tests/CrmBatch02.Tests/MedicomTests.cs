@@ -63,6 +63,7 @@ namespace CrmBatch02.Tests
 
                 var sent = Received(call.Id).Single();
                 Assert.Equal("desk-4", (string)sent["UserId"]);
+                Assert.Equal("medicom-key-1", (string)sent["ApiKey"]);
                 Assert.EndsWith(tel.Substring(1), (string)sent["CallerNumber"]);
             }
             finally

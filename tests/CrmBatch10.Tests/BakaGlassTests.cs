@@ -10,7 +10,7 @@ using Xunit;
 namespace CrmBatch10.Tests
 {
     // Baka Glass (207) against its stand-in (stubs/StubServers/Crm/BakaGlass.cs): an incoming call on the demo phone is
-    // posted as created when it rings and as ended when it is hung up; an outgoing call is left out (inbound only).
+    // posted as created when it rings and as ended when it is hung up (a new number each run: the stand-in keeps calls).
     [Collection("App")]
     public class BakaGlassTests
     {
@@ -29,7 +29,7 @@ namespace CrmBatch10.Tests
             var addin = Crm.Create<BakaGlassAddin>(_app, "baka1");
             Crm.Configure(_app, addin, new Dictionary<string, string> { ["Subdomain"] = "acme" });
             addin.Load(Crm.Storage(_app, "baka1")).Wait();
-            const string tel = "02079460777";
+            var tel = "0207946" + new System.Random().Next(1000, 9999);
             try
             {
                 _app.Demo.SimulateIncomingCall(tel);

@@ -74,7 +74,7 @@ namespace CrmBatch10.Tests
         public void ARevokedSignInFailsTheLoad()
         {
             var error = Crm.Error(() => Loaded("b24c", "b24-rt-revoked"));
-            Assert.NotNull(error);
+            Assert.Equal(System.Net.HttpStatusCode.BadRequest, Assert.IsType<IXRIRIX.Common.Exceptions.HttpResponseException>(error).StatusCode);
         }
     }
 }

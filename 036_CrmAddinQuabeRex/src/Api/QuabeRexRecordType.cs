@@ -9,6 +9,7 @@ using Newtonsoft.Json.Linq;
 using IXRIRIX.Common.Extensions;
 using IXRIRIX.Common.CrmAddin;
 using IXRIRIX.Common.Logging;
+using static IXRIRIX.Common.CrmAddin.AddressBookFieldDescriptor;
 
 namespace CrmAddin.QuabeRex.Api
 {

@@ -28,7 +28,7 @@ namespace CrmAddin.QuabeRex.Api
                 return image;
             }
 
-            if (descriptor.WellKnownName == RelatedFieldWellKnownName.Open)
+            if (descriptor.WellKnownName == RelatedFieldWellKnownName.Id)
             {
                 // The open value puts the type name in front, so an id of 7 on Quotes gives
                 // Quotes/7.

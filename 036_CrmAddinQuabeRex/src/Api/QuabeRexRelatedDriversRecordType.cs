@@ -11,15 +11,15 @@ namespace CrmAddin.QuabeRex.Api
         /// </summary>
         protected override CrmRelatedRecordFieldDescriptor[] Fields { get; } = new[]
         {
-            new CrmRelatedRecordFieldDescriptor(RelatedFieldWellKnownName.Open, "Id", "driver_id"),
+            new CrmRelatedRecordFieldDescriptor(RelatedFieldWellKnownName.Id, "Id", "driver_id"),
             new CrmRelatedRecordFieldDescriptor(RelatedFieldWellKnownName.Icon, "Placeholder", "Placeholder"),
-            new CrmRelatedRecordFieldDescriptor(RelatedFieldWellKnownName.WhenStarted, "Driver Name", "{forename} {surname}"),
-            new CrmRelatedRecordFieldDescriptor(RelatedFieldWellKnownName.Notes, "Notes", "")
+            new CrmRelatedRecordFieldDescriptor(RelatedFieldWellKnownName.Title, "Driver Name", "{forename} {surname}"),
+            new CrmRelatedRecordFieldDescriptor(RelatedFieldWellKnownName.Description, "Notes", "")
         };
         /// <summary>
         /// The id "drivers" is the related entity segment of the relationship URL.
         /// </summary>
-        internal QuabeRexRelatedDriversRecordType(QuabeRexAddin addin) : base(addin, "drivers", "Drivers", RelatedDataKind.Dynamic)
+        internal QuabeRexRelatedDriversRecordType(QuabeRexAddin addin) : base(addin, "drivers", "Drivers", RelatedDataKind.Child)
         {
         }
     }

@@ -18,8 +18,8 @@ namespace CrmAddin.QuabeRex.Api
 		/// Each descriptor maps a well-known field and display label to a JSON property. The Id is
 		/// read from "opportunity_id".
 		/// </summary>
-		protected override CrmRelatedRecordFieldDescriptor[] Fields { get; } = { new CrmRelatedRecordFieldDescriptor(RelatedFieldWellKnownName.Id, "Id", "opportunity_id"), new CrmRelatedRecordFieldDescriptor(RelatedFieldWellKnownName.Placeholder, "Placeholder", "Placeholder"), new CrmRelatedRecordFieldDescriptor(RelatedFieldWellKnownName.Text, "Text", "text"), new CrmRelatedRecordFieldDescriptor(RelatedFieldWellKnownName.Date, "Creation Date", "creation_date") };
+		protected override CrmRelatedRecordFieldDescriptor[] Fields { get; } = { new CrmRelatedRecordFieldDescriptor(RelatedFieldWellKnownName.Id, "Id", "opportunity_id"), new CrmRelatedRecordFieldDescriptor(RelatedFieldWellKnownName.Icon, "Placeholder", "Placeholder"), new CrmRelatedRecordFieldDescriptor(RelatedFieldWellKnownName.Title, "Text", "text"), new CrmRelatedRecordFieldDescriptor(RelatedFieldWellKnownName.DateTime, "Creation Date", "creation_date") };
 
-		internal QuabeRexRelatedNotesRecordType(QuabeRexAddin addin) : base(addin, "notes", "Notes", RelatedDataKind.Collection) { }
+		internal QuabeRexRelatedNotesRecordType(QuabeRexAddin addin) : base(addin, "notes", "Notes", RelatedDataKind.Activity) { }
 	}
 }

@@ -11,16 +11,16 @@ namespace CrmAddin.QuabeRex.Api
         /// </summary>
         protected override CrmRelatedRecordFieldDescriptor[] Fields { get; } = new[]
         {
-            new CrmRelatedRecordFieldDescriptor(RelatedFieldWellKnownName.Open, "Id", "opportunity_id"),
+            new CrmRelatedRecordFieldDescriptor(RelatedFieldWellKnownName.Id, "Id", "opportunity_id"),
             new CrmRelatedRecordFieldDescriptor(RelatedFieldWellKnownName.Icon, "Placeholder", "Placeholder"),
-            new CrmRelatedRecordFieldDescriptor(RelatedFieldWellKnownName.WhenStarted, "Opportunity Type", "opportunity_type"),
-            new CrmRelatedRecordFieldDescriptor(RelatedFieldWellKnownName.Notes, "Notes", "opportunity_status")
+            new CrmRelatedRecordFieldDescriptor(RelatedFieldWellKnownName.Title, "Opportunity Type", "opportunity_type"),
+            new CrmRelatedRecordFieldDescriptor(RelatedFieldWellKnownName.Description, "Notes", "opportunity_status")
         };
 
         /// <summary>
         /// The id "opportunities" must match the service's relationship sub-resource name.
         /// </summary>
-        internal QuabeRexRelatedOpportunityRecordType(QuabeRexAddin addin) : base(addin, "opportunities", "Opportunities", RelatedDataKind.Dynamic)
+        internal QuabeRexRelatedOpportunityRecordType(QuabeRexAddin addin) : base(addin, "opportunities", "Opportunities", RelatedDataKind.Child)
         {
         }
     }

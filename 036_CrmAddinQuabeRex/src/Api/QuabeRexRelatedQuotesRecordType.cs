@@ -11,16 +11,16 @@ namespace CrmAddin.QuabeRex.Api
         /// </summary>
         protected override CrmRelatedRecordFieldDescriptor[] Fields { get; } = new[]
         {
-            new CrmRelatedRecordFieldDescriptor(RelatedFieldWellKnownName.Open, "Id", "quote_id"),
+            new CrmRelatedRecordFieldDescriptor(RelatedFieldWellKnownName.Id, "Id", "quote_id"),
             new CrmRelatedRecordFieldDescriptor(RelatedFieldWellKnownName.Icon, "Placeholder", "Placeholder"),
-            new CrmRelatedRecordFieldDescriptor(RelatedFieldWellKnownName.WhenStarted, "Model", "model"),
-            new CrmRelatedRecordFieldDescriptor(RelatedFieldWellKnownName.Notes, "Notes", "derivative")
+            new CrmRelatedRecordFieldDescriptor(RelatedFieldWellKnownName.Title, "Model", "model"),
+            new CrmRelatedRecordFieldDescriptor(RelatedFieldWellKnownName.Description, "Notes", "derivative")
         };
 
         /// <summary>
         /// Quotes cannot be shown; only their Open value is used.
         /// </summary>
-        internal QuabeRexRelatedQuotesRecordType(QuabeRexAddin addin) : base(addin, "quotes", "Quotes", RelatedDataKind.Dynamic)
+        internal QuabeRexRelatedQuotesRecordType(QuabeRexAddin addin) : base(addin, "quotes", "Quotes", RelatedDataKind.Child)
         {
         }
     }

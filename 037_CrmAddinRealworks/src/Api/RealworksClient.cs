@@ -74,7 +74,7 @@ namespace CrmAddin.Realworks.Api
             }
 
             var state = removed ? "Disconnected" : GetSimplifiedState(call);
-            var newStatus = GetRealworksCallStatus(state, call.Direction == CallDirection.Out);
+            var newStatus = GetRealworksCallStatus(state, call.Direction == CallDirection.Outgoing);
 
             if (newStatus == RealworksCallStatus.Unknown)
             {
@@ -117,13 +117,13 @@ namespace CrmAddin.Realworks.Api
 
             // For an outbound call the first number is the local party, falling back to the called
             // number. For an inbound call it is the caller.
-            var tel = call.Direction == CallDirection.Out
+            var tel = call.Direction == CallDirection.Outgoing
                 ? localParty.OrDefaultIfNullOrEmpty(call.CalledContact?.DialString)
                 : call.CallerContact?.DialString;
 
             // For an outbound call the second number is the called number. For an inbound call it
             // is the local party, falling back to the caller.
-            var secondTel = call.Direction == CallDirection.Out
+            var secondTel = call.Direction == CallDirection.Outgoing
                 ? call.CalledContact?.DialString
                 : localParty.OrDefaultIfNullOrEmpty(call.CallerContact?.DialString);
 
@@ -131,7 +131,7 @@ namespace CrmAddin.Realworks.Api
             Logger.Trace(
                 $"Timestamp in UTC UNIX time milliseconds is {DateTimeOffset.UtcNow.ToUnixTimeMilliseconds()} but Realworks requires it in Local ({TimeZoneInfo.Local.DisplayName} {DateTimeOffset.Now.Offset}) UNIX time milliseconds = {runAt}.");
 
-            var isOutbound = call.Direction == CallDirection.Out ? "true" : "false";      
+            var isOutbound = call.Direction == CallDirection.Outgoing ? "true" : "false";      
             // find the call and check all is still good
             if (_knownCalls[call.Id].Status >= newStatus)
             {
@@ -172,7 +172,7 @@ namespace CrmAddin.Realworks.Api
             if (connected)
             {
                 Logger.Trace("Sending fake ringing event for a call that didn't have one.");
-                var firstStatus = call.Direction == CallDirection.Out
+                var firstStatus = call.Direction == CallDirection.Outgoing
                     ? RealworksCallStatus.OutgoingRinging
                     : RealworksCallStatus.IncomingRinging;
                 SendEventSync(realworksCallId, tel, secondTel, firstStatus, isOutbound, runAt - 1);
@@ -244,25 +244,20 @@ namespace CrmAddin.Realworks.Api
             switch (call.CallState)
             {
                 case CallState.Disconnected:
-                case CallState.Completed:
-                case CallState.Hungup:
-                case CallState.Ended:
-                case CallState.Parked:
+                case CallState.Park:
                     return "Disconnected";
                 case CallState.Connected:
-                case CallState.Transferring_Complete:
+                case CallState.Transferred:
                     return "Connected";
-                case CallState.Offering:
-                case CallState.WaitingForAnswer:
-                case CallState.Queued:
-                case CallState.Routeing:
+                case CallState.Ringing:
+                case CallState.Ringback:
                     return "Ringing";
                 case CallState.Held:
-                case CallState.Transferring_Hold:
+                case CallState.HeldXfer:
                     return "Held";
-                case CallState.Dialling:
-                case CallState.Digits:
-                case CallState.Connect:
+                case CallState.Dialing:
+                case CallState.Dialtone:
+                case CallState.Network:
                     return "Dialling";
                 default:
                     // An empty string maps to Unknown below, so the event is ignored.

@@ -60,7 +60,7 @@ namespace Integrator
             public string PartnerApiAddress { get; set; }
 
             [Option("tel", Required = false)]
-            public string ParnerTel { get; set; }
+            public string PartnerTel { get; set; }
 
             [Option("accesscode", Required = false)]
             public string AccessCode { get; set; }
@@ -239,7 +239,7 @@ namespace Integrator
             UcEnvironment.PartnerUser = opts.PartnerUser;
             UcEnvironment.PartnerPreviousUser = opts.PartnerPreviousUser;
             UcEnvironment.PartnerApiAddress = opts.PartnerApiAddress;
-            UcEnvironment.PartnerTel = opts.ParnerTel;
+            UcEnvironment.PartnerTel = opts.PartnerTel;
             UcEnvironment.ProductCodeOverride = opts.AccessCode;
             UcEnvironment.Verbose = opts.Verbose;
             UcEnvironment.NewAccessCode = opts.NewAccessCode;
@@ -333,7 +333,7 @@ namespace Integrator
 
             DllLoader.CheckSigned(signedThumbrints.ToArray());
 
-            TypeEnumerator.Initialize(new[] { Platform.Current.ExtraCrmsFolder });
+            TypeEnumerator2.Initialize(new[] { Platform.Current.ExtraCrmsFolder });
 
             DataLogger.Targets.Add(new PreferencesLoggerTarget(new SerilogDataLoggerTarget()));
             // One log file per process start, named by the start time, e.g.

@@ -103,7 +103,13 @@ namespace IXRIRIX.Common.OAuth
         {
             var p = CreateParams();
             if (!string.IsNullOrEmpty(Username) && !string.IsNullOrEmpty(Password))
-                return Tokens = await RequestTokens(p.CreatePasswordTokenParameters(Username, Password), null).ConfigureAwait(false);
+            {
+                // The client's extra parameters (e.g. the database to sign in to) go with the password grant too.
+                var parameters = p.CreatePasswordTokenParameters(Username, Password);
+                foreach (var kv in p.CustomParams.Where(kv => !string.IsNullOrEmpty(kv.Value)))
+                    parameters[kv.Key] = kv.Value;
+                return Tokens = await RequestTokens(parameters, null).ConfigureAwait(false);
+            }
             // The client-credentials grant asks for a token with the client's own id and secret, no sign-in page.
             if (GrantType == "client_credentials")
                 return Tokens = await RequestTokens(new Dictionary<string, string> { ["grant_type"] = GrantType, ["client_id"] = ClientId, ["client_secret"] = ClientSecret }, null).ConfigureAwait(false);

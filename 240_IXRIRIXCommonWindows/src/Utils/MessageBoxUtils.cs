@@ -17,6 +17,10 @@ namespace IXRIRIX.Common.Windows.Utils
                 ShowExceptionAsync(new UserFriendlyException("The selected device was not able to make the call", e));
         }
 
+        // A message box whose text is shown as given (translated by the caller where needed).
+        public static System.Windows.Forms.DialogResult Show(string text, string caption = "", MessageBoxButtons buttons = MessageBoxButtons.OK, MessageBoxIcon icon = MessageBoxIcon.None) =>
+            MessageBox.Show(text, caption, buttons, icon);
+
         // Shows the exception on the UI thread without blocking the caller.
         public static Task ShowExceptionAsync(this Exception e, string caption = "Error") =>
             UiContext.ExecuteUiNonblockingAsync(() =>

@@ -31,7 +31,7 @@ namespace StubServers.Crm
             app.MapGet("/medicom/received", (string ucId) =>
             {
                 lock (gate)
-                    return Results.Json(new JsonArray(received.Where(r => (string)r["UcId"] == ucId).Select(r => r.DeepClone()).ToArray()));
+                    return Results.Json(new JsonArray(received.Where(r => ucId == null || (string)r["UcId"] == ucId).Select(r => r.DeepClone()).ToArray()));
             }).RequireHost(Host);
         }
     }
