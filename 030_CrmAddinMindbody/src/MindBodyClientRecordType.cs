@@ -194,7 +194,7 @@ namespace CrmAddin.Mindbody
         /// </summary>
         protected override AddressBookField GetAddressBookField(AddressBookFieldDescriptor descriptor, object value)
         {
-            if (descriptor.FieldType == FieldType.Picture)
+            if (descriptor.FieldType == FieldType.Image)
             {
                 if (value is string urlString && System.Uri.TryCreate(urlString, System.UriKind.Absolute, out var uri))
                 {

@@ -215,7 +215,7 @@ namespace CrmAddin.Mindbody
 
         internal static async Task AwaitPhotosAsync(AddressBookRecord abr)
         {
-            foreach (var field in abr.Fields.Where(f => f.Descriptor.FieldType == FieldType.Picture))
+            foreach (var field in abr.Fields.Where(f => f.Descriptor.FieldType == FieldType.Image))
             {
                 // Picture fields built from a photo URL hold a Task<RawImage>. It is replaced by
                 // the downloaded image so consumers see the image itself.
@@ -244,7 +244,7 @@ namespace CrmAddin.Mindbody
                     if (crmRecordType.SupportsShowRecord)
                     {
                         // The URL is computed now. It is null when the record has no Id.
-                        addinActions.Add(new AddinAction(record, "ShowRecord", AddinActionKind.OpenBrowser, GetPopUrl(record))
+                        addinActions.Add(new AddinAction(record, "ShowRecord", AddinActionKind.Default, GetPopUrl(record))
                         {
                             DisplayText = "Show " + crmRecordType.Name,
                             ImageSet = GetImage(crmRecordType.Name)
@@ -253,7 +253,7 @@ namespace CrmAddin.Mindbody
 
                     if (crmRecordType.SupportsCreatePhoneActivity)
                     {
-                        addinActions.Add(new AddinAction(record, "CreatePhoneActivity", AddinActionKind.CreateContactLog)
+                        addinActions.Add(new AddinAction(record, "CreatePhoneActivity", AddinActionKind.CallAction)
                         {
                             DisplayText = "Create contact log",
                             ImageSet = GetImage("Call")
@@ -262,7 +262,7 @@ namespace CrmAddin.Mindbody
 
                     if (crmRecordType.SupportsCreatePhoneActivityAndShow)
                     {
-                        addinActions.Add(new AddinAction(record, "CreatePhoneActivityAndShow", AddinActionKind.CreateContactLog)
+                        addinActions.Add(new AddinAction(record, "CreatePhoneActivityAndShow", AddinActionKind.CallAction)
                         {
                             DisplayText = "Create and show contact log",
                             ImageSet = GetImage("Call")
@@ -271,7 +271,7 @@ namespace CrmAddin.Mindbody
                 }
                 else if (record is MindbodyContactLogRecord)
                 {
-                    addinActions.Add(new AddinAction(record, "ShowRecord", AddinActionKind.OpenBrowser, GetPopUrl(record))
+                    addinActions.Add(new AddinAction(record, "ShowRecord", AddinActionKind.Default, GetPopUrl(record))
                     {
                         DisplayText = "Show contact log",
                         ImageSet = GetImage("Call")

@@ -198,24 +198,24 @@ namespace CrmAddin.Freshdesk
 
 			var actions = new List<AddinAction>
 			{
-				new AddinAction(abr, "ShowRecord", AddinActionKind.ShowRecord, abr.Id == null ? null : GetPopUrl(abr)) { DisplayText = $"Show {type.Name}", ImageSet = GetImage(type.Name) }
+				new AddinAction(abr, "ShowRecord", AddinActionKind.Default, abr.Id == null ? null : GetPopUrl(abr)) { DisplayText = $"Show {type.Name}", ImageSet = GetImage(type.Name) }
 			};
 			if (Settings.CreatePhoneActivityActionIsCreateTicket)
 			{
-				actions.Add(new AddinAction(abr, "CreatePhoneActivity", AddinActionKind.CreateActivity, null) { DisplayText = "Create a new ticket", ImageSet = GetImage("Ticket") });
+				actions.Add(new AddinAction(abr, "CreatePhoneActivity", AddinActionKind.CallAction, null) { DisplayText = "Create a new ticket", ImageSet = GetImage("Ticket") });
 			}
 			else
 			{
-				actions.Add(new AddinAction(abr, "CreatePhoneActivity", AddinActionKind.CreateActivity, null) { DisplayText = "Log activity on timeline", ImageSet = GetImage("Timeline") });
+				actions.Add(new AddinAction(abr, "CreatePhoneActivity", AddinActionKind.CallAction, null) { DisplayText = "Log activity on timeline", ImageSet = GetImage("Timeline") });
 			}
 
 			// Add create ticket action after create activity action
-			actions.Add(new AddinAction(abr, "CreatePhoneActivityAndShow", AddinActionKind.CreateActivity, abr.Id == null ? null : $"{_webUrl}/a/tickets/new?contactId={abr.Id.Substring(9)}")
+			actions.Add(new AddinAction(abr, "CreatePhoneActivityAndShow", AddinActionKind.CallAction, abr.Id == null ? null : $"{_webUrl}/a/tickets/new?contactId={abr.Id.Substring(9)}")
 			{
 				DisplayText = "Create a new ticket in edit mode",
 				ImageSet = GetImage("Ticket")
 			});
-			actions.Add(new AddinAction(abr, "CreatePhoneActivityOnTimeline", AddinActionKind.CreateActivity, null) { DisplayText = "Log activity on timeline and show", ImageSet = GetImage("Timeline") });
+			actions.Add(new AddinAction(abr, "CreatePhoneActivityOnTimeline", AddinActionKind.CallAction, null) { DisplayText = "Log activity on timeline and show", ImageSet = GetImage("Timeline") });
 
 			if (TryGetAddNoteAction(abr, out var action))
 				actions.Add(action);
@@ -247,7 +247,7 @@ namespace CrmAddin.Freshdesk
 				var ticketId = (long)tickets[0]["id"];
 				// The ticket id travels inside the action name after '#'. DoAbrActivityAction
 				// reads it back from there, so the two formats must stay in step.
-				action = new AddinAction(contact, $"CreatePhoneActivityOnTicket#{ticketId}", AddinActionKind.CreateActivity, null)
+				action = new AddinAction(contact, $"CreatePhoneActivityOnTicket#{ticketId}", AddinActionKind.CallAction, null)
 				{
 					DisplayText = $"Add a note to Ticket #{ticketId} ({tickets[0]["subject"]}) and show",
 					ImageSet = GetImage("Note")
@@ -269,9 +269,9 @@ namespace CrmAddin.Freshdesk
 
 			return new[]
 			{
-				new AddinAction(rdr, "ShowRecord", AddinActionKind.ShowRecord, rdr.Id == null ? null : GetPopUrl(rdr)) { DisplayText = "Show Ticket", ImageSet = rdr.Icon },
-				new AddinAction(rdr, "CreatePhoneActivity", AddinActionKind.CreateActivity, null) { DisplayText = "Add note to Ticket", ImageSet = GetImage("Note") },
-				new AddinAction(rdr, "CreatePhoneActivityAndShow", AddinActionKind.CreateActivity, null) { DisplayText = "Add note to Ticket and show", ImageSet = GetImage("Note") }
+				new AddinAction(rdr, "ShowRecord", AddinActionKind.Default, rdr.Id == null ? null : GetPopUrl(rdr)) { DisplayText = "Show Ticket", ImageSet = rdr.Icon },
+				new AddinAction(rdr, "CreatePhoneActivity", AddinActionKind.CallAction, null) { DisplayText = "Add note to Ticket", ImageSet = GetImage("Note") },
+				new AddinAction(rdr, "CreatePhoneActivityAndShow", AddinActionKind.CallAction, null) { DisplayText = "Add note to Ticket and show", ImageSet = GetImage("Note") }
 			};
 		}
 
@@ -387,7 +387,7 @@ namespace CrmAddin.Freshdesk
 			// The description is HTML-encoded before newlines become "<br/>", so the call text
 			// cannot add markup while the inserted breaks stay as tags. The new ticket is assigned
 			// to the agent found at load.
-			var ticket = await Client.CreateTicketAsync(contactId, call.Subject, HttpUtility.HtmlEncode(call.Description).Replace(Environment.NewLine, "<br/> "), tagValue: 3, agentId: _myAgentId).ConfigureAwait(false);
+			var ticket = await Client.CreateTicketAsync(contactId, call.Subject, HttpUtility.HtmlEncode(call.Description).Replace(Environment.NewLine, "<br/> "), source: 3, agentId: _myAgentId).ConfigureAwait(false);
 			return _ticketType.GetRelatedDataRecordFromJson(ticket);
 		}
 
@@ -464,7 +464,7 @@ namespace CrmAddin.Freshdesk
 				throw new NotSupportedException("The only related data type supported is Tickets.");
 
 			// Get tickets of the contact
-			var json = await Client.GetTicketsAsync(record.Id.Substring(9), limit + offset, includeRequester: true).ConfigureAwait(false);
+			var json = await Client.GetTicketsAsync(record.Id.Substring(9), limit + offset, includeDescription: true).ConfigureAwait(false);
 			return json.Skip(offset).Take(limit).Select(j => _ticketType.GetRelatedDataRecordFromJson(j)).ToArray();
 		}
 
@@ -473,7 +473,7 @@ namespace CrmAddin.Freshdesk
 			if (relatedDataTypes == null || relatedDataTypes.Length != 1 || relatedDataTypes[0].Id != "Tickets")
 				throw new NotSupportedException("The only related data type supported is Tickets.");
 
-			var json = await Client.GetTicketsByEmailAddressAsync(search.EmailAddress, search.Offset + search.Count, includeRequester: true).ConfigureAwait(false);
+			var json = await Client.GetTicketsByEmailAddressAsync(search.EmailAddress, search.Offset + search.Count, includeDescription: true).ConfigureAwait(false);
 			var tkts = json.Select(j => _ticketType.GetRelatedDataRecordFromJson(j));
 			// Tickets are filtered to the inclusive date range before Skip and Take are applied.
 			tkts = tkts.Where(t => t.DateTimeUtc >= search.StartDate && t.DateTimeUtc <= search.EndDate).Skip(search.Offset).Take(search.Count);

@@ -70,7 +70,7 @@ namespace CrmAddin.Freshdesk
             var endActionHeading = new Tip {IsSubHeading = true, Value = "Call end activity action (when enabled):"};
             _createTicket = new OptionButton { Type = OptionButton.OptionButtonType.Radio, Label = "Create ticket", Selected = true };
             _createActivity = new OptionButton { Type = OptionButton.OptionButtonType.Radio, Label = "Create timeline entry", Selected = false };
-            _contactType = new OptionList(new[] { "All contacts", "Verified only", "Unverified only" }) { Label = "Contact state", ListType = OptionList.OptionListType.Dropdown };
+            _contactType = new OptionList(new[] { "All contacts", "Verified only", "Unverified only" }) { Label = "Contact state", ListType = OptionList.OptionListType.ComboBox };
 
             _controls.Clear();
             // The list order is the display order. The heading must stay directly before the two

@@ -154,7 +154,7 @@ namespace CrmAddin.Freshdesk
                     // "contacts/{id}" form as added records.
                     if (contactType == "deleted")
                     {
-                        _operations.Add(new CursorOperation(CursorOperationType.Delete, new AddressBookRecord(_contactRecType, $"contacts/{contactId}")), _canceller.Token);
+                        _operations.Add(new CursorOperation(CursorOperationType.Deleted, new AddressBookRecord(_contactRecType, $"contacts/{contactId}")), _canceller.Token);
                     }
                     else
                     {
@@ -170,7 +170,7 @@ namespace CrmAddin.Freshdesk
                             record = _contactRecType.GetAddressBookRecordFromJson(contact);
                         }
 
-                        var op = new CursorOperation(CursorOperationType.Add, record);
+                        var op = new CursorOperation(CursorOperationType.Added, record);
                         var companyId = (Int64?) contact["company_id"];
                         // Without a company id, or with the feature off, the operation is emitted
                         // at once.

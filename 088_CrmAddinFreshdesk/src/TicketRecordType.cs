@@ -10,7 +10,7 @@ namespace CrmAddin.Freshdesk
     /// </summary>
     internal class TicketRecordType : CrmRelatedRecordType
     {
-        public TicketRecordType(FreshdeskAddin addin) : base(addin, "Tickets", "Ticket", RelatedDataKind.Ticket)
+        public TicketRecordType(FreshdeskAddin addin) : base(addin, "Tickets", "Ticket", RelatedDataKind.Child)
         {
         }
 
@@ -19,28 +19,28 @@ namespace CrmAddin.Freshdesk
         /// GetFieldValue supplies an image for it instead.
         /// </summary>
         protected override CrmRelatedRecordFieldDescriptor[] Fields { get; } = {
-                                                                                   new CrmRelatedRecordFieldDescriptor(RelatedFieldWellKnownName.CardTitle, "Id", "id"),
-                                                                                   new CrmRelatedRecordFieldDescriptor(RelatedFieldWellKnownName.CardDescription, "Subject", "subject"),
-                                                                                   new CrmRelatedRecordFieldDescriptor(RelatedFieldWellKnownName.CardIcon, "Icon", ""),
-                                                                                   new CrmRelatedRecordFieldDescriptor(RelatedFieldWellKnownName.CardDetail, "Description", "description_text"),
-                                                                                   new CrmRelatedRecordFieldDescriptor(RelatedFieldWellKnownName.CardDate, "Created At", "created_at"),
-                                                                                   new CrmRelatedRecordFieldDescriptor(RelatedFieldWellKnownName.AddCustomField, "Type", "type"),
-                                                                                   new CrmRelatedRecordFieldDescriptor(RelatedFieldWellKnownName.AddCustomField, "Priority", "priority"),
-                                                                                   new CrmRelatedRecordFieldDescriptor(RelatedFieldWellKnownName.AddCustomField, "Status", "status"),
-                                                                                   new CrmRelatedRecordFieldDescriptor(RelatedFieldWellKnownName.AddCustomField, "Source", "source"),
-                                                                                   new CrmRelatedRecordFieldDescriptor(RelatedFieldWellKnownName.AddCustomField, "Due By", "due_by"),
-                                                                                   new CrmRelatedRecordFieldDescriptor(RelatedFieldWellKnownName.AddCustomField, "Updated At", "updated_at"),
+                                                                                   new CrmRelatedRecordFieldDescriptor(RelatedFieldWellKnownName.Id, "Id", "id"),
+                                                                                   new CrmRelatedRecordFieldDescriptor(RelatedFieldWellKnownName.Title, "Subject", "subject"),
+                                                                                   new CrmRelatedRecordFieldDescriptor(RelatedFieldWellKnownName.Icon, "Icon", ""),
+                                                                                   new CrmRelatedRecordFieldDescriptor(RelatedFieldWellKnownName.Description, "Description", "description_text"),
+                                                                                   new CrmRelatedRecordFieldDescriptor(RelatedFieldWellKnownName.DateTime, "Created At", "created_at"),
+                                                                                   new CrmRelatedRecordFieldDescriptor(RelatedFieldWellKnownName.Other, "Type", "type"),
+                                                                                   new CrmRelatedRecordFieldDescriptor(RelatedFieldWellKnownName.Other, "Priority", "priority"),
+                                                                                   new CrmRelatedRecordFieldDescriptor(RelatedFieldWellKnownName.Other, "Status", "status"),
+                                                                                   new CrmRelatedRecordFieldDescriptor(RelatedFieldWellKnownName.Other, "Source", "source"),
+                                                                                   new CrmRelatedRecordFieldDescriptor(RelatedFieldWellKnownName.Other, "Due By", "due_by"),
+                                                                                   new CrmRelatedRecordFieldDescriptor(RelatedFieldWellKnownName.Other, "Updated At", "updated_at"),
                                                                                };
 
         public override Object GetFieldValue(CrmRelatedRecordFieldDescriptor descriptor, JObject json)
         {
             // The icon is the same fixed image for every ticket and is never read from JSON.
-            if (descriptor.WellKnownName == RelatedFieldWellKnownName.CardIcon)
+            if (descriptor.WellKnownName == RelatedFieldWellKnownName.Icon)
             {
                 return FreshdeskAddin.GetImage("Ticket");
             }
 
-            if (descriptor.WellKnownName == RelatedFieldWellKnownName.CardTitle)
+            if (descriptor.WellKnownName == RelatedFieldWellKnownName.Id)
             {
                 // The title is prefixed with the record kind. For example, id 42 becomes
                 // "tickets/42", matching the "contacts/{id}" keys used for contacts.

@@ -165,7 +165,7 @@ namespace CrmAddin.ZohoCrm
 			// For Contacts the Name field is a lookup object, so its "name" member is read instead
 			// of the object itself.
 			var v = from f in module.Fields
-					select f.Descriptor.WellKnownName != FieldWellKnownName.ContactName || !"Contacts".Equals(module.ApiName, StringComparison.OrdinalIgnoreCase) ?
+					select f.Descriptor.WellKnownName != FieldWellKnownName.CompanyName || !"Contacts".Equals(module.ApiName, StringComparison.OrdinalIgnoreCase) ?
 						new AddressBookField(f.Descriptor, GetValue(record, f.ApiName)) :
 						new AddressBookField(f.Descriptor, GetValue(record, f.ApiName + ".name"));
 			// Throws if no record type id matches the module name.

@@ -48,7 +48,7 @@ namespace Addin.Api
 
         private static readonly EventType[] IgnoreList =
         {
-            EventType.CallLogUpdated
+            EventType.CallHistoryChanged
         };
 
         public Task HandleClientConnected(PreparedWsRequest preparedWsRequest)

@@ -39,7 +39,7 @@ namespace Addin.Api
 
         public event EventHandler AddinPreferencesChanged;
 
-        public BaseApiAddin(IAddinHost addinHost, IWebServerExtensibility webServer) : base(nameof(ApiAddin),
+        public BaseApiAddin(IAddinHost addinHost, IWebServerExtensibility webServer) : base("ApiAddin",
             AddinDescription)
         {
             _addinHost = addinHost;

@@ -8,6 +8,7 @@ using CrmAddin.JobAdder.Api;
 using Newtonsoft.Json.Linq;
 using IXRIRIX.Common.Core;
 using IXRIRIX.Common.CrmAddin;
+using IXRIRIX.Common.Extensions;
 using IXRIRIX.Common.Graphics;
 using IXRIRIX.Common.Logging;
 using IXRIRIX.Common.Networking;
@@ -100,7 +101,7 @@ namespace CrmAddin.JobAdder
                 Scope = "read_contact write_contact write_contact_note read_company write_company write_company_note " +
                     "read_candidate write_candidate write_candidate_note read_job read_jobapplication read_note offline_access",
                 TokenEndpoint = new Uri("https://id.jobadder.com/connect/token"),
-                Tokens = String.IsNullOrEmpty(settings.OAuthTokens) ? null : new OAuthResult(formResult: JObject.Parse(settings.OAuthTokens))
+                Tokens = String.IsNullOrEmpty(settings.OAuthTokens) ? null : new OAuthResult(null, JObject.Parse(settings.OAuthTokens))
             };
 
             // Tokens are persisted only when settings have storage; the instance name is refreshed
@@ -170,7 +171,7 @@ namespace CrmAddin.JobAdder
         {
             // do not fill the task lists, because we have no Image fields
             foreach (var field in records
-                .SelectMany(rec => rec.GetFields(FieldWellKnownName.Photo)))
+                .SelectMany(rec => rec.GetFields(FieldWellKnownName.Picture)))
             {
                 // Replaces the photo URL string with a download task; AwaitPhotosAsync later swaps
                 // each task for the image.
@@ -252,7 +253,7 @@ namespace CrmAddin.JobAdder
 
                     if (rt.SupportsShowRecord)
                     {
-                        actions.Add(new AddinAction(record, nameof(ShowRecord), AddinActionKind.None, GetPopUrl(record))
+                        actions.Add(new AddinAction(record, nameof(ShowRecord), AddinActionKind.Default, GetPopUrl(record))
                         {
                             DisplayText = "Show " + rt.Name,
                             ImageSet = GetImage(rt.Name)
@@ -260,7 +261,7 @@ namespace CrmAddin.JobAdder
                     }
                     if (rt.SupportsCreatePhoneActivity)
                     {
-                        actions.Add(new AddinAction(record, nameof(CreatePhoneActivity), AddinActionKind.Activity)
+                        actions.Add(new AddinAction(record, nameof(CreatePhoneActivity), AddinActionKind.CallAction)
                         {
                             DisplayText = "Create phone activity",
                             ImageSet = GetImage("Call")
@@ -268,7 +269,7 @@ namespace CrmAddin.JobAdder
                     }
                     if (rt.SupportsCreatePhoneActivityAndShow)
                     {
-                        actions.Add(new AddinAction(record, "CreatePhoneActivityAndShow", AddinActionKind.Activity)
+                        actions.Add(new AddinAction(record, "CreatePhoneActivityAndShow", AddinActionKind.CallAction)
                         {
                             DisplayText = "Create and show phone activity",
                             ImageSet = GetImage("Call")
@@ -279,7 +280,7 @@ namespace CrmAddin.JobAdder
                 {
                     if (rdr.Type is JobAdderRelatedDataType jrt && jrt.SupportsShow)
                     {
-                        actions.Add(new AddinAction(record, nameof(ShowRecord), AddinActionKind.None, GetPopUrl(record))
+                        actions.Add(new AddinAction(record, nameof(ShowRecord), AddinActionKind.Default, GetPopUrl(record))
                         {
                             DisplayText = "Show " + jrt.Name,
                             ImageSet = rdr.Icon
@@ -434,7 +435,7 @@ namespace CrmAddin.JobAdder
             JObject res = await Client.CreateEntity(recType.Id, json).ConfigureAwait(false);
 
             // Update the photo
-            var photo = addressBookRecord.GetValue<RawImage>(FieldWellKnownName.Photo);
+            var photo = addressBookRecord.GetValue<RawImage>(FieldWellKnownName.Picture);
             if (photo != null)
             {
                 // The photo is uploaded only after creation, because the upload needs the new id

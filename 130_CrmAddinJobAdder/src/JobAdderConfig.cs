@@ -94,7 +94,7 @@ namespace CrmAddin.JobAdder
             _enabledEntityNames = new OptionList(JobAdderAddin.SupportedRecordTypeNames)
             {
                 Label = "Entities",
-                ListType = OptionList.OptionListType.BoxAndMenu,
+                ListType = OptionList.OptionListType.ComboBox,
             };
             // On construction _currentSettings is still null, so this always falls back to all
             // supported kinds; LoadConfig sets the real selection.

@@ -38,7 +38,7 @@ namespace CrmAddin.JobAdder
             }
             if (resetCache)
             {
-                _operations.Add(new CursorOperation(CursorOperationType.DeleteAll, null));
+                _operations.Add(new CursorOperation(CursorOperationType.Reset, null));
                 _addin.Settings.LastCacheUtc = default;
                 _addin.Settings.LastCacheResetUtc = DateTime.UtcNow;
             }
@@ -94,7 +94,7 @@ namespace CrmAddin.JobAdder
                     var abr = rt.GetAddressBookRecordFromJson(record);
                     if (_addin.Settings.IncludePictures)
                     {
-                        foreach (var photoField in abr.GetFields(FieldWellKnownName.Photo))
+                        foreach (var photoField in abr.GetFields(FieldWellKnownName.Picture))
                         {
                             photoField.Value = _addin.Client.DownloadPhoto(photoField.Value as string);
                         }
@@ -129,10 +129,10 @@ namespace CrmAddin.JobAdder
                         : DateTime.MinValue;
             if (createdAt <= modifiedSinceUtc)
             {
-                return CursorOperationType.Update;
+                return CursorOperationType.Changed;
             }
 
-            return CursorOperationType.Create;
+            return CursorOperationType.Added;
         }
 
         /// <summary>

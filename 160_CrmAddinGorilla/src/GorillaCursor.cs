@@ -92,7 +92,7 @@ namespace CrmAddin.Gorilla
                     foreach (var r in results.Cast<JObject>())
                     {
                         var record = rt.GetAddressBookRecordFromJson(r);
-                        _operations.Add(new CursorOperation(CursorOperationType.Insert, record));
+                        _operations.Add(new CursorOperation(CursorOperationType.Added, record));
                         if (rt.Id == "Company" && compcallback != null) // also create CompanyContacts for each company
                         {
                             for ( int compPageNo = 1;
@@ -114,7 +114,7 @@ namespace CrmAddin.Gorilla
                                     {
                                         c["companyId"] = compId;
                                         record = compcallback.GetAddressBookRecordFromJson(c);
-                                        _operations.Add(new CursorOperation(CursorOperationType.Insert, record));
+                                        _operations.Add(new CursorOperation(CursorOperationType.Added, record));
                                     }
                                     // A short page means this was the last page. Exactly a
                                     // multiple of 100 costs one extra, empty request.

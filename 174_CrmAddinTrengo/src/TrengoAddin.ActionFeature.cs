@@ -21,15 +21,15 @@ namespace CrmAddin.Trengo
             var actions = new List<AddinAction>();
             if (ContactsEntityType.Instance.SupportsCreatePhoneActivity)
             {
-                actions.Add(new AddinAction(record, "CreatePhoneActivity", AddinActionKind.CreateActivity, null) { DisplayText = "Create phone activity note", ImageSet = ImageSet.FromResourcesOfCallingAssembly("TrengoAddin") });
+                actions.Add(new AddinAction(record, "CreatePhoneActivity", AddinActionKind.CallAction, null) { DisplayText = "Create phone activity note", ImageSet = ImageSet.FromResourcesOfCallingAssembly("TrengoAddin") });
             }
             if (ContactsEntityType.Instance.SupportsCreatePhoneActivityAndShow)
             {
-                actions.Add(new AddinAction(record, "CreatePhoneActivityAndShow", AddinActionKind.CreateActivity, null) { DisplayText = "Create and show phone activity note", ImageSet = ImageSet.FromResourcesOfCallingAssembly("TrengoAddin") });
+                actions.Add(new AddinAction(record, "CreatePhoneActivityAndShow", AddinActionKind.CallAction, null) { DisplayText = "Create and show phone activity note", ImageSet = ImageSet.FromResourcesOfCallingAssembly("TrengoAddin") });
             }
             if (ContactsEntityType.Instance.SupportsCreatePhoneActivityAndEdit)
             {
-                actions.Add(new AddinAction(record, "CreatePhoneActivityAndEdit", AddinActionKind.CreateActivity, null) { DisplayText = "Create and edit phone activity note", ImageSet = ImageSet.FromResourcesOfCallingAssembly("TrengoAddin") });
+                actions.Add(new AddinAction(record, "CreatePhoneActivityAndEdit", AddinActionKind.CallAction, null) { DisplayText = "Create and edit phone activity note", ImageSet = ImageSet.FromResourcesOfCallingAssembly("TrengoAddin") });
             }
             return actions;
         }

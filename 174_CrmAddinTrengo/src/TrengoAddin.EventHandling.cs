@@ -202,22 +202,14 @@ namespace CrmAddin.Trengo
             {
                 switch (call.Values.CallState)
                 {
-                    case IXRIRIX.Common.CallState.Setup:
-                    case IXRIRIX.Common.CallState.Initiating:
-                    case IXRIRIX.Common.CallState.Trying:
-                    case IXRIRIX.Common.CallState.Alerting:
-                    case IXRIRIX.Common.CallState.Proceeding:
-                    case IXRIRIX.Common.CallState.Circuit:
-                    case IXRIRIX.Common.CallState.ReachableOutside:
-                    case IXRIRIX.Common.CallState.Other:
-                    case IXRIRIX.Common.CallState.RedirectedByDivert:
-                    case IXRIRIX.Common.CallState.RedirectedByTransfer:
-                    case IXRIRIX.Common.CallState.RedirectedByForward:
-                    case IXRIRIX.Common.CallState.RedirectedByRule:
+                    case IXRIRIX.Common.CallState.Dialtone:
+                    case IXRIRIX.Common.CallState.Dialing:
+                    case IXRIRIX.Common.CallState.Network:
+                    case IXRIRIX.Common.CallState.Ringback:
+                    case IXRIRIX.Common.CallState.None:
+                    case IXRIRIX.Common.CallState.Transfering:
                         break;
-                    case IXRIRIX.Common.CallState.Routing:
-                    case IXRIRIX.Common.CallState.Alert:
-                    case IXRIRIX.Common.CallState.Presented:
+                    case IXRIRIX.Common.CallState.Ringing:
                         status = "ringing";
                         break;
                     case IXRIRIX.Common.CallState.Connected:
@@ -225,8 +217,6 @@ namespace CrmAddin.Trengo
                         status = "in-progress";
                         break;
                     case IXRIRIX.Common.CallState.Disconnected:
-                    case IXRIRIX.Common.CallState.Completed:
-                    case IXRIRIX.Common.CallState.Unknown:
                         status = "completed";
                         break;
                     default:
@@ -255,7 +245,7 @@ namespace CrmAddin.Trengo
             }
             GetTels(call.Values, out string local, out string called, out string extension);
             // This only logs; the event is still posted with an empty destination.
-            if (string.IsNullOrEmpty(called) && call.Values.Direction == IXRIRIX.Common.CallDirection.Out)
+            if (string.IsNullOrEmpty(called) && call.Values.Direction == IXRIRIX.Common.CallDirection.Outgoing)
             {
                 Logger.Debug($"Ignoring outgoing call without a valid E.164 called contact");
             }
@@ -280,9 +270,9 @@ namespace CrmAddin.Trengo
         {
             switch (direction)
             {
-                case IXRIRIX.Common.CallDirection.In:
+                case IXRIRIX.Common.CallDirection.Incoming:
                     return "inbound";
-                case IXRIRIX.Common.CallDirection.Out:
+                case IXRIRIX.Common.CallDirection.Outgoing:
                     return "outbound";
                 default:
                     return null;
@@ -305,13 +295,13 @@ namespace CrmAddin.Trengo
             if (string.IsNullOrEmpty(callerTel))
             {
                 // We only know my number when we are making the outbound call
-                callerTel = call.Direction == IXRIRIX.Common.CallDirection.Out ? Settings.MyPhoneNumber : null;
+                callerTel = call.Direction == IXRIRIX.Common.CallDirection.Outgoing ? Settings.MyPhoneNumber : null;
             }
             calledTel = call.CalledContact?.E164;
             if (string.IsNullOrEmpty(calledTel))
             {
                 // We only know my number when we are receiving an inbound call
-                calledTel = call.Direction == IXRIRIX.Common.CallDirection.In ? Settings.MyPhoneNumber : null;
+                calledTel = call.Direction == IXRIRIX.Common.CallDirection.Incoming ? Settings.MyPhoneNumber : null;
             }
         }
     }

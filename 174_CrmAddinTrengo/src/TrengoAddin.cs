@@ -34,7 +34,7 @@ namespace CrmAddin.Trengo
                     {
                         // The URL is computed now and may be null when the record has no id yet;
                         // ShowRecord recomputes it when the action runs.
-                        actions.Add(new AddinAction(record, nameof(ShowRecord), AddinActionKind.ExecuteMethod, GetPopUrl(record)) { DisplayText = "Show " + abr.Type.Name, ImageSet = ImageSet.FromResourcesOfCallingAssembly("TrengoContact") });
+                        actions.Add(new AddinAction(record, nameof(ShowRecord), AddinActionKind.Default, GetPopUrl(record)) { DisplayText = "Show " + abr.Type.Name, ImageSet = ImageSet.FromResourcesOfCallingAssembly("TrengoContact") });
                     }
                     actions.AddRange(GetActivityActions(record));
                 }

@@ -36,13 +36,13 @@ namespace CrmAddin.Trengo
             {
                 try
                 {
-                    var response = await _addin.ApiClient.ListContactsAsync().ConfigureAwait(false);
+                    var response = await _addin.ApiClient.ListContactsAsync(1).ConfigureAwait(false);
                     // An empty or missing Data array ends paging even if a next link is present.
                     while (0 < (response.Data?.Length ?? 0))
                     {
                         foreach (var contactEntity in response.Data)
                         {
-                            _operations.Add(new CursorOperation(CursorOperationType.Add, _addin.GetAbrFromCrmEntity(contactEntity)));
+                            _operations.Add(new CursorOperation(CursorOperationType.Added, _addin.GetAbrFromCrmEntity(contactEntity)));
                         }
                         if (string.IsNullOrEmpty(response.Links?.Next))
                         {

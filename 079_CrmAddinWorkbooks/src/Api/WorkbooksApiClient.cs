@@ -35,7 +35,7 @@ namespace CrmAddin.Workbooks.Api
             httpClient.DefaultRequestHeaders.UserAgent.Clear();
 
             var workbooksAssemblyName = typeof(WorkbooksAddin).Assembly.GetName();
-            var venusAssemblyName = Assembly.GetEntryAssembly().GetName();
+            var venusAssemblyName = (Assembly.GetEntryAssembly() ?? typeof(WorkbooksAddin).Assembly).GetName();
 
             // The product name is URL-encoded and its backslashes and quotes are escaped so it
             // fits inside a User-Agent comment.

@@ -306,7 +306,7 @@ namespace CrmAddin.Freshdesk.Api
                             {
                                 // The numeric company id is stored for now and swapped for the
                                 // name once all distinct companies have been fetched.
-                                result.SetValue(FieldWellKnownName.CompanyId, contactCompany.Value);
+                                result.SetValue(FieldWellKnownName.CompanyName, contactCompany.Value);
                             }
                         }
                         return result;
@@ -326,7 +326,7 @@ namespace CrmAddin.Freshdesk.Api
                 // Populate company names
                 long[] companyIds = results
                     .Where(abr => abr.CompanyName != null)
-                    .Select(abr => abr.GetValue<long>(FieldWellKnownName.CompanyId)).Distinct().ToArray();
+                    .Select(abr => abr.GetValue<long>(FieldWellKnownName.CompanyName)).Distinct().ToArray();
                 var companyNames = new ConcurrentDictionary<long, string>();
 
                 async Task GetCompanyName(long id)
@@ -349,7 +349,7 @@ namespace CrmAddin.Freshdesk.Api
 
                 void SetAbrCompany(AddressBookRecord abr)
                 {
-                    long companyId = abr.GetValue<long>(FieldWellKnownName.CompanyId);
+                    long companyId = abr.GetValue<long>(FieldWellKnownName.CompanyName);
                     // Zero means no company id was stored, and such records keep their current
                     // value.
                     if (companyId != 0)

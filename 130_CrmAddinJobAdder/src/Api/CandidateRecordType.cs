@@ -31,7 +31,24 @@ namespace CrmAddin.JobAdder.Api
         protected override List<DynamicDescriptorDefinition> DynamicDescriptorDefinitions { get; } = new List<DynamicDescriptorDefinition>();
 
         protected override AddressBookFieldDescriptor[] RequiredDescriptors { get; } =
-            new AddressBookFieldDescriptor[] { FieldWellKnownName.FormattedName };
+            new AddressBookFieldDescriptor[] { AddressBookFieldDescriptor.ContactName };
+
+        internal CandidateRecordType(JobAdderAddin addin)
+            : base(addin, "candidates", SingularName, true, new RelatedDataRecordType[] { new JobAdderRelatedActivityRecordType(addin), new JobAdderRelatedNoteRecordType(addin), new JobAdderRelatedJobApplicationRecordType(addin) })
+        {
+            Map("{firstName} {lastName}", AddressBookFieldDescriptor.ContactName, null);
+            Map("firstName", AddressBookFieldDescriptor.FirstName);
+            Map("lastName", AddressBookFieldDescriptor.LastName);
+            Map("email", AddressBookFieldDescriptor.Email);
+            Map("phone", AddressBookFieldDescriptor.Phone);
+            Map("mobile", Mobile);
+            Map("address.street", AddressBookFieldDescriptor.Street);
+            Map("address.city", AddressBookFieldDescriptor.City);
+            Map("address.state", AddressBookFieldDescriptor.State);
+            Map("address.postalCode", AddressBookFieldDescriptor.PostalCode);
+            Map("address.countryCode", AddressBookFieldDescriptor.Country);
+            Map(IdProperty, AddressBookFieldDescriptor.Picture, null);
+        }
 
         protected override NameValueCollection GetQueryParameters(SearchParameters searchParameters)
         {

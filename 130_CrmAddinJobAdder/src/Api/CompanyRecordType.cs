@@ -30,7 +30,21 @@ namespace CrmAddin.JobAdder.Api
         protected override List<DynamicDescriptorDefinition> DynamicDescriptorDefinitions { get; } = new List<DynamicDescriptorDefinition>();
 
         protected override AddressBookFieldDescriptor[] RequiredDescriptors { get; } =
-            new AddressBookFieldDescriptor[] { FieldWellKnownName.FormattedName };
+            new AddressBookFieldDescriptor[] { AddressBookFieldDescriptor.ContactName };
+
+        internal CompanyRecordType(JobAdderAddin addin)
+            : base(addin, "companies", SingularName, true, new RelatedDataRecordType[] { new JobAdderRelatedNoteRecordType(addin), new JobAdderRelatedJobRecordType(addin) })
+        {
+            Map("name", AddressBookFieldDescriptor.CompanyName);
+            Map("{name}", AddressBookFieldDescriptor.ContactName, "name");
+            Map("phone", AddressBookFieldDescriptor.Phone);
+            Map("address.street", AddressBookFieldDescriptor.Street);
+            Map("address.city", AddressBookFieldDescriptor.City);
+            Map("address.state", AddressBookFieldDescriptor.State);
+            Map("address.postalCode", AddressBookFieldDescriptor.PostalCode);
+            Map("address.countryCode", AddressBookFieldDescriptor.Country);
+            Map(IdProperty, AddressBookFieldDescriptor.Picture, null);
+        }
 
         protected override NameValueCollection GetQueryParameters(SearchParameters searchParameters)
         {

@@ -28,7 +28,22 @@ namespace CrmAddin.JobAdder.Api
         protected override List<DynamicDescriptorDefinition> DynamicDescriptorDefinitions { get; } = new List<DynamicDescriptorDefinition>();
 
         protected override AddressBookFieldDescriptor[] RequiredDescriptors { get; } =
-            new AddressBookFieldDescriptor[] { FieldWellKnownName.FormattedName };
+            new AddressBookFieldDescriptor[] { AddressBookFieldDescriptor.ContactName };
+
+        internal ContactRecordType(JobAdderAddin addin)
+            : base(addin, "contacts", SingularName, true, new RelatedDataRecordType[] { new JobAdderRelatedActivityRecordType(addin), new JobAdderRelatedNoteRecordType(addin), new JobAdderRelatedJobRecordType(addin) })
+        {
+            Map("{firstName} {lastName}", AddressBookFieldDescriptor.ContactName, null);
+            Map("firstName", AddressBookFieldDescriptor.FirstName);
+            Map("lastName", AddressBookFieldDescriptor.LastName);
+            Map("email", AddressBookFieldDescriptor.Email);
+            Map("phone", AddressBookFieldDescriptor.Phone);
+            Map("mobile", Mobile);
+            Map("position", AddressBookFieldDescriptor.JobTitle);
+            Map("officePhone", OfficePhone);
+            Map("company.name", AddressBookFieldDescriptor.CompanyName, null);
+            Map(IdProperty, AddressBookFieldDescriptor.Picture, null);
+        }
 
         protected override NameValueCollection GetQueryParameters(SearchParameters searchParameters)
         {

@@ -33,6 +33,14 @@ namespace CrmAddin.JobAdder.Api
       base(addin, id, name, canCreate, false, relatedDataRecordTypes, false)
     { }
 
+    // Fills the property maps; a null write property leaves the field read-only.
+    protected void Map(string property, AddressBookFieldDescriptor descriptor, string writeProperty = "")
+    {
+      PropertyToDescriptorMap[property] = descriptor;
+      if (writeProperty != null)
+        DescriptorToPropertyMap[descriptor] = writeProperty == "" ? property : writeProperty;
+    }
+
 
     /// <summary>
     /// Record ids take the form "&lt;Id&gt;/&lt;value&gt;", which SearchAsync checks for by prefix.

@@ -18,5 +18,9 @@ namespace CrmAddin.Gorilla.Api
         /// before use.
         /// </summary>
         public abstract string EntityApiEndPoint { get; }
+
+        protected GorillaRecordType(GorillaAddin addin, string id, string name, bool canCreate) : base(addin, id, name, canCreate)
+        {
+        }
     }
 }

@@ -18,7 +18,7 @@ namespace CrmAddin.Gorilla.Api
         {
             // Image fields are not read from the JSON; they come from an embedded image keyed by
             // the type name without spaces, so "Call Activity" looks up "CallActivity".
-            if (descriptor.WellKnownName == RelatedFieldWellKnownName.Image)
+            if (descriptor.WellKnownName == RelatedFieldWellKnownName.Icon)
             {
                 return GorillaAddin.GetImage(this.Name.Replace(" ",""));
             }

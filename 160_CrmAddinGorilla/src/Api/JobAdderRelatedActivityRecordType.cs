@@ -14,17 +14,17 @@ namespace CrmAddin.Gorilla.Api
         /// </summary>
         protected override CrmRelatedRecordFieldDescriptor[] Fields { get; } =
         {
-            new CrmRelatedRecordFieldDescriptor(RelatedFieldWellKnownName.RelationId, "Id", "callId"),
-            new CrmRelatedRecordFieldDescriptor(RelatedFieldWellKnownName.Image, "Placeholder", "Placeholder"),
-            new CrmRelatedRecordFieldDescriptor(RelatedFieldWellKnownName.CreatedDate, "Title", "notes"),
-            new CrmRelatedRecordFieldDescriptor(RelatedFieldWellKnownName.StartDate, "Date Time", "dateTime"),
+            new CrmRelatedRecordFieldDescriptor(RelatedFieldWellKnownName.Id, "Id", "callId"),
+            new CrmRelatedRecordFieldDescriptor(RelatedFieldWellKnownName.Icon, "Placeholder", "Placeholder"),
+            new CrmRelatedRecordFieldDescriptor(RelatedFieldWellKnownName.Title, "Title", "notes"),
+            new CrmRelatedRecordFieldDescriptor(RelatedFieldWellKnownName.DateTime, "Date Time", "dateTime"),
         };
 
         /// <summary>
         /// The id "call-activity" and the name "Call Activity" feed the image lookup through the
         /// name, so renaming it changes which image is found.
         /// </summary>
-        internal JobAdderRelatedActivityRecordType(GorillaAddin addin) : base(addin, "call-activity", "Call Activity", RelatedDataKind.OneToMany)
+        internal JobAdderRelatedActivityRecordType(GorillaAddin addin) : base(addin, "call-activity", "Call Activity", RelatedDataKind.Child)
         {
         }
     }

@@ -48,6 +48,24 @@ namespace IXRIRIX.Presentation.FragmentPresenters
             this.MergedCallHubManager = mergedCallHubManager;
         }
 
+        // The counterpart of OnDetachFragment: hands the fragment its rows, listens, and fills the rows once.
+        protected override void OnAttachFragment()
+        {
+            base.OnAttachFragment();
+
+            this.Fragment.CallHistory = this._callHistory;
+            this.PeerHubManager.PeersChanged += this.PeerHubManagerOnPeersChanged;
+            this.PeerHubManager.PeerProfileFetched += this.PeerHubManagerOnPeerProfileFetched;
+            this.CrmAddinManager.InfoFetched += this.CrmAddinManagerOnInfoFetched;
+            this._eventBusService.EventPosted += this.EventBusServiceOnEventPosted;
+            this.Fragment.VisibleItemsChanged += this.FragmentOnVisibleItemsChanged;
+            this.Fragment.RefreshCallHistory += this.FragmentOnRefreshCallHistory;
+            this._callHistoryManager.CallHistoryChanged += this.CallHistoryManagerOnCallHistoryChanged;
+            this._recentCallsManager.CallHistoryChanged += this.CallHistoryManagerOnCallHistoryChanged;
+            this.CrmAddinManager.LoadedAddinsChanged += this.CrmAddinManagerOnLoadedAddinsChanged;
+            this.OnCallHistoryChanged(true);
+        }
+
         protected override void OnDetachFragment()
         {
             base.OnDetachFragment();

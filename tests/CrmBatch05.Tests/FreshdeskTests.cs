@@ -1,0 +1,73 @@
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using CrmAddin.Freshdesk;
+using CrmAddin.Freshdesk.Api;
+using Domain.Tests;
+using IXRIRIX.Common.CrmAddin;
+using Xunit;
+
+namespace CrmBatch05.Tests
+{
+    // Freshdesk (088) against its stand-in (stubs/StubServers/Crm/Freshdesk.cs, data stubs/data/freshdesk.json): contact
+    // search by number (filter query) and by name (autocomplete), screen pop, a contact's tickets, a call logged as a ticket.
+    [Collection("App")]
+    public class FreshdeskTests
+    {
+        private readonly App _app;
+
+        public FreshdeskTests(App app)
+        {
+            _app = app;
+        }
+
+        private FreshdeskAddin Loaded(string id, string key = "fd-key-1")
+        {
+            var addin = Crm.Create<FreshdeskAddin>(_app, id);
+            Crm.Configure(_app, addin, new Dictionary<string, string> { ["Domain"] = "acme", ["API key"] = key },
+                c => Crm.Control<OptionButton>(c, "Create ticket").Selected = true);
+            addin.Load(Crm.Storage(_app, id)).Wait();
+            return addin;
+        }
+
+        [Fact]
+        public void FindsCallerByNumberAndSearchesByName()
+        {
+            var addin = Loaded("freshdesk1");
+
+            var caller = addin.Search(Crm.ByNumber("+1 212 555 0101", 1212)).Result;
+            var holm = addin.Search(Crm.ByName("holm")).Result;
+
+            Assert.Equal(new[] { "contacts/801", "contacts/803" }, caller.Select(r => r.Id).OrderBy(i => i));
+            Assert.Equal("Anna Berg", caller.Single(r => r.Id == "contacts/801").ContactName);
+            Assert.Equal("contacts/802", Assert.Single(holm).Id);
+        }
+
+        [Fact]
+        public void ShowsContactWithTicketsAndLogsACallAsTicket()
+        {
+            var addin = Loaded("freshdesk2");
+            var anna = addin.Search(Crm.ByName("anna")).Result.Single();
+            var tickets = anna.Type.RelatedDataRecordTypes.ToArray();
+
+            var before = addin.GetRelatedData(anna, tickets, 0, 50).Result;
+            addin.DoAction(addin.GetActions(anna).Single(a => a.Action == "ShowRecord")).Wait();
+            var call = new CallActivityObject { Start = DateTime.UtcNow.AddMinutes(-2), Duration = TimeSpan.FromMinutes(2), Direction = IXRIRIX.Common.CallDirection.Incoming };
+            var ticket = addin.DoActivityAction(addin.GetActions(anna).Single(a => a.Action == "CreatePhoneActivity"), call).Result;
+            var after = addin.GetRelatedData(anna, tickets, 0, 50).Result;
+
+            Assert.Contains(before, t => t.Id == "tickets/11");
+            Assert.Contains(after, t => t.Id == ticket.Id);
+            Assert.Equal(before.Length + 1, after.Length);
+            Assert.Contains(_app.Desktop.Opened, u => u.StartsWith("https://acme.freshdesk.com/") && u.Contains("801"));
+        }
+
+        [Fact]
+        public void AWrongApiKeyIsRefusedAtLoad()
+        {
+            var error = Crm.Error(() => Loaded("freshdesk3", "wrong"));
+
+            Assert.Equal("You have to be logged in to perform this action.", Assert.IsType<FreshdeskException>(error).Message);
+        }
+    }
+}

@@ -1,0 +1,123 @@
+using System.Collections.Generic;
+using System.Linq;
+using System.Reflection;
+using System.Windows.Forms;
+using Domain.Tests;
+using IXRIRIX.Common;
+using IXRIRIX.Common.Device;
+using IXRIRIX.Common.Platform;
+using IXRIRIX.Common.Preferences;
+using IXRIRIX.Presentation.Services;
+using IXRIRIX.Presentation.ViewModels;
+using IXRIRIX.Presentation.Windows.Controls;
+using IXRIRIX.Presentation.Windows.Views;
+using Xunit;
+using Xunit.Abstractions;
+using Xunit.Sdk;
+using static Integrator.Tests.IntegratorApp;
+
+namespace Integrator.Tests
+{
+    // The Integrator's jobs through its WinForms views, in the program's order (by name): the access code and login first,
+    // then the screens behind the licence check.
+    [Collection("Integrator"), TestCaseOrderer("Integrator.Tests.ByName", "Integrator.Tests")]
+    public class JobTests
+    {
+        private readonly IntegratorApp _app;
+
+        public JobTests(IntegratorApp app)
+        {
+            _app = app;
+        }
+
+        // The harmless mistake: OK with no access code shows the code's own message and stays on the access code screen.
+        [Fact]
+        public void A1_AnEmptyAccessCodeIsRefused()
+        {
+            var view = _app.Opened<AccessCodeFormView>();
+            UiContext.Execute(() => { view.ProductCode = ""; view.Discover(); });
+
+            App.Until(() => Ui(() => view.Status) == "Access code is missing or invalid!");
+            Assert.Same(view, Ui(() => WindowsApp.Context.MainForm));
+        }
+
+        // Discovery of DEMO leads on to the login, which takes over as main window; a user of the profile stand-in signs in:
+        // the profile holds no licence, so the login ends at the licence check.
+        [Fact]
+        public void A2_AccessCodeLeadsToTheLoginWhichEndsAtTheLicenceCheck()
+        {
+            var view = _app.Opened<AccessCodeFormView>();
+            UiContext.Execute(() => { view.ProductCode = "DEMO"; view.Discover(); });
+
+            var login = _app.Opened<LoginView>();
+            Assert.Equal("DEMO", Preferences.Login.ProductCode);
+            App.Until(() => Ui(() => WindowsApp.Context.MainForm) == login && Ui(() => view.IsDisposed));
+            UiContext.Execute(() => { login.Username = "alice@ixririx.com"; login.Password = "alice-secret"; login.Login(); });
+            App.Until(() => Ui(() => login.Status).StartsWith("Could not retrieve a valid license")
+                || _app.Desktop.Errors.Any(e => e.StartsWith("Could not retrieve a valid license")));
+            Assert.False(_app.Session.IsLoggedIn);
+        }
+
+        // Contact lookup: the address book view searches the Mock CRM add-in.
+        [Fact]
+        public void B_AddressBookFindsContactsInTheMockCrm()
+        {
+            _app.SignedIn();
+            var view = _app.Open<AddressBookFormView>("ViewRole.AddressBook");
+            App.Until(() => Ui(() => view.Search.Sources?.Any(s => s.Id == App.MockAddinId)) == true);
+            UiContext.Execute(() => { view.Search.SelectedSourceId = App.MockAddinId; view.Search.SearchQuery = "smith"; view.Search.RaiseSearch(); });
+
+            string[] found = null;
+            App.Until(() => (found = Ui(() => view.Search.SearchResults.OfType<SearchAddressBookRecordViewModel>().Select(r => r.RecordModel.RecordId).OrderBy(o => o).ToArray())).Length == 3);
+            Assert.Equal(new[] { "103", "104", "106" }, found);
+        }
+
+        // Call history: a missed call on the demo device shows in the call history view.
+        [Fact]
+        public void C_CallHistoryViewShowsAMissedCall()
+        {
+            _app.SignedIn();
+            var view = _app.Open<CallHistoryFormView>("ViewRole.CallHistory");
+            Missed("01400223122");
+
+            App.Until(() => Ui(() => view.CallHistory.CallHistory.Any(h => h.Item.Tel == "01400223122")));
+            Assert.Equal(CallHistoryDirection.Missed, Ui(() => view.CallHistory.CallHistory.First(h => h.Item.Tel == "01400223122").Direction));
+        }
+
+        // A call on the demo device: the Call link of a call history entry dials its number.
+        [Fact]
+        public void D_CallLinkInTheHistoryDialsOnTheDemoDevice()
+        {
+            _app.SignedIn();
+            var view = _app.Open<CallHistoryFormView>("ViewRole.CallHistory");
+            Missed("01536200101");
+
+            LinkLabel call = null;
+            App.Until(() => (call = Ui(() => Find<CallHistoryItemControl>(view).Where(c => c.ViewModel?.Item.Tel == "01536200101")
+                .SelectMany(c => Find<LinkLabel>(c)).FirstOrDefault(l => l.Text == "Call"))) != null);
+            UiContext.Execute(() => typeof(LinkLabel).GetMethod("OnLinkClicked", BindingFlags.NonPublic | BindingFlags.Instance)
+                .Invoke(call, new object[] { new LinkLabelLinkClickedEventArgs(call.Links[0]) }));
+
+            App.Until(() => _app.Session.MergedCallHub.MergedCalls.Any(c => c.Direction == CallDirection.Outgoing && c.CalledContact?.DialString == "01536200101"));
+            var outgoing = _app.Session.MergedCallHub.MergedCalls.First(c => c.Direction == CallDirection.Outgoing);
+            _app.Session.MergedCallHub.Hangup(outgoing).Wait();
+        }
+
+        // An incoming call from tel on the demo device, hung up unanswered; the demo device ids its calls by the second.
+        private void Missed(string tel)
+        {
+            System.Threading.Thread.Sleep(1000);
+            _app.Demo.SimulateIncomingCall(tel);
+            App.Until(() => _app.Session.MergedCallHub.MergedCalls.Any(c => c.CallerContact?.DialString == tel));
+            _app.Session.MergedCallHub.Hangup(_app.Session.MergedCallHub.MergedCalls.First(c => c.CallerContact?.DialString == tel)).Wait();
+        }
+
+        private static IEnumerable<T> Find<T>(Control parent) where T : Control
+            => parent.Controls.Cast<Control>().SelectMany(c => (c is T t ? new[] { t } : new T[0]).Concat(Find<T>(c)));
+    }
+
+    public class ByName : ITestCaseOrderer
+    {
+        public IEnumerable<TTestCase> OrderTestCases<TTestCase>(IEnumerable<TTestCase> cases) where TTestCase : ITestCase => cases.OrderBy(c => c.TestMethod.Method.Name);
+    }
+}
