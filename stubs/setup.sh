@@ -25,7 +25,9 @@ if [ ! -f server.crt ] || [ "$(cat san.txt 2>/dev/null)" != "$san" ]; then
 fi
 cd ..
 
-cp .certs/ca.crt /usr/local/share/ca-certificates/stub-servers-ca.crt
+# One file per CA (named by its fingerprint), so that setting up another clone never takes away this one's trust.
+fp=$(openssl x509 -noout -fingerprint -sha1 -in .certs/ca.crt | cut -d= -f2 | tr -d ':')
+cp .certs/ca.crt "/usr/local/share/ca-certificates/stub-servers-$fp.crt"
 update-ca-certificates >/dev/null 2>&1
 cert-sync /etc/ssl/certs/ca-certificates.crt >/dev/null
 
