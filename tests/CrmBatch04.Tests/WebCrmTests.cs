@@ -31,8 +31,8 @@ namespace CrmBatch04.Tests
         {
             var addin = Addin("webcrm1");
 
-            var mobile = addin.Search(Crm.ByNumber("+45 20 12 34 11", 4420)).Result;
-            var company = addin.Search(Crm.ByNumber("+45 86 12 34 02", 4420)).Result;
+            var mobile = addin.Search(Crm.ByNumber("07700 900411", 4420)).Result;
+            var company = addin.Search(Crm.ByNumber("0161 496 0402", 4420)).Result;
             var holms = addin.Search(Crm.ByName("holm")).Result;
 
             Assert.Equal("Person:601:501", Assert.Single(mobile).Id);
@@ -52,9 +52,9 @@ namespace CrmBatch04.Tests
             var activity = addin.DoActivityAction(addin.GetActions(mette).Single(a => a.Action == "CreatePhoneActivityAndShow"), call).Result;
 
             Assert.Equal("Mette Holm", mette.ContactName);
-            Assert.Contains("https://app.webcrm.com/MainMenu/Persons/PersonView.aspx?eId=601", _app.Desktop.Opened);
+            Assert.Contains("https://app.webcrm.com/MainMenu/Persons/PersonView.aspx?ActionType=view&eId=601", _app.Desktop.Opened);
             Assert.StartsWith("Activity:", activity.Id);
-            Assert.Contains(_app.Desktop.Opened, u => u.StartsWith("https://app.webcrm.com/MainMenu/Activities/ActivityView.aspx?eId=" + activity.Id.Split(':')[1]));
+            Assert.Contains(_app.Desktop.Opened, u => u == "https://app.webcrm.com/MainMenu/Activities/ActivityView.aspx?ActionType=view&eId=" + activity.Id.Split(':')[1]);
         }
 
         [Fact]

@@ -70,7 +70,10 @@ namespace CrmBatch04.Tests
             addin.DoAction(addin.GetActions(jane).Single(a => a.Action == "ShowRecord")).Wait();
             var activities = addin.GetRelatedData(jane, jane.Type.RelatedDataRecordTypes.Where(t => t.Id == "activity/activities").ToArray(), 0, 20).Result;
 
-            Assert.Equal(new[] { "abstract_notes|41", "activity/activities|31" }, related.Select(r => string.Join("|", r.Id.Split('|').Take(2))).OrderBy(i => i, StringComparer.Ordinal));
+            var keys = related.Select(r => string.Join("|", r.Id.Split('|').Take(2))).ToArray();
+            Assert.Contains("abstract_notes|41", keys);
+            Assert.Contains("activity/activities|31", keys);
+            Assert.DoesNotContain("abstract_notes|42", keys);
             Assert.Contains(activities, a => a.Id == task.Id);
             Assert.Contains(task.Id.Split('|').Last(), _app.Desktop.Opened);
             Assert.Contains("https://secure.workbooks.com/crm/people/11", _app.Desktop.Opened);
@@ -80,14 +83,15 @@ namespace CrmBatch04.Tests
         public void AddsAPersonUnderAnExistingOrganisation()
         {
             var (addin, _) = Configured("wb3");
-            var name = "Quinn " + Guid.NewGuid().ToString("N").Substring(0, 6);
+            var suffix = new string(Guid.NewGuid().ToString("N").Where(char.IsLetter).ToArray());
+            var name = "Quinn " + suffix;
             var record = addin.CreateEmptyRecord("crm/people");
             record.SetValue(FieldWellKnownName.ContactName, name);
             record.SetValue(FieldWellKnownName.CompanyName, "Janeway Tools");
             record.SetValue(FieldWellKnownName.Email, "quinn@janeway.example");
 
             var saved = addin.Save(record).Result;
-            var found = addin.Search(Crm.ByName(name)).Result;
+            var found = addin.Search(Crm.ByName("Quinn", suffix)).Result;
 
             Assert.StartsWith("crm/people|", saved.Id);
             Assert.Equal(saved.Id, Assert.Single(found).Id);

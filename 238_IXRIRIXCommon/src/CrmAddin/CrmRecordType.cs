@@ -449,8 +449,9 @@ namespace IXRIRIX.Common.CrmAddin
                         else
                         {
                             // JObject.Add throws if the property already exists, so no two fields
-                            // may map to the same name.
-                            result.Add(new JProperty(propertyName, field.Value));
+                            // may map to the same name. A path in bracket form, ['name'], is that one property (as read).
+                            var name = propertyName.StartsWith("['") && propertyName.EndsWith("']") ? propertyName.Substring(2, propertyName.Length - 4) : propertyName;
+                            result.Add(new JProperty(name, field.Value));
                         }
                     }
                 }

@@ -82,7 +82,7 @@ namespace StubServers.Crm
                     var body = (await JsonNode.ParseAsync(r.Body)).AsObject();
                     lock (gate)
                     {
-                        if (table == "Person" && store["Organisation"].AsArray().All(o => (long)o["OrganisationId"] != ((long?)body["PersonOrganisationId"] ?? -1)))
+                        if (table == "Person" && store["Organisation"].AsArray().All(o => o["OrganisationId"]?.ToString() != body["PersonOrganisationId"]?.ToString()))
                             return Error("ValidationException", "PersonOrganisationId does not refer to an organisation.");
                         if (table == "Organisation" && string.IsNullOrEmpty((string)body["OrganisationName"]))
                             return Error("ValidationException", "OrganisationName is required.");
