@@ -12,7 +12,7 @@ hosts=$(grep -v '# stubs$' /etc/hosts || true)
 
 mkdir -p .certs && cd .certs
 if [ ! -f ca.key ] || [ ! -f ca.crt ]; then
-    openssl req -x509 -newkey rsa:2048 -nodes -keyout ca.key -out ca.crt -days 3650 -subj "/CN=Stub Servers Local CA" \
+    openssl req -x509 -newkey rsa:2048 -nodes -keyout ca.key -out ca.crt -days 3650 -subj "/CN=Stub Servers Local CA $(openssl rand -hex 4)" \
         -addext "basicConstraints=critical,CA:TRUE" -addext "keyUsage=critical,keyCertSign,cRLSign" 2>/dev/null
     rm -f server.crt
 fi
