@@ -66,6 +66,32 @@ namespace CrmBatch08.Tests
         }
 
         [Fact]
+        public void AddsACustomerAndSyncsTheShopsCustomers()
+        {
+            var addin = Loaded("tekmetric2");
+            var name = "Newcar" + Guid.NewGuid().ToString("N").Substring(0, 6);
+            var record = addin.CreateEmptyRecord("Customer");
+            record.SetValue(FieldWellKnownName.FirstName, "Nina");
+            record.SetValue(FieldWellKnownName.LastName, name);
+            record.SetValue(FieldWellKnownName.Email, name + "@example.com");
+
+            var saved = addin.Save(record).Result;
+            var byEmail = addin.Search(new SearchParameters { EmailAddress = name + "@example.com", Count = 10 }).Result;
+            var synced = Crm.Sync(addin);
+
+            Assert.Equal(saved.Id, Assert.Single(byEmail).Id);
+            Assert.Equal(name, (string)Get("customers/" + saved.Id)["lastName"]);
+            Assert.Equal(CursorOperationType.Reset, synced[0].OperationType);
+            var ids = synced.Skip(1).Select(o => o.AddressBookRecord.Id).ToList();
+            Assert.Contains("501", ids);
+            Assert.Contains("502", ids);
+            Assert.Contains(saved.Id, ids);
+            Assert.DoesNotContain("503", ids);
+            Assert.DoesNotContain("601", ids);
+            Assert.All(synced.Skip(1), o => Assert.Equal(CursorOperationType.Added, o.OperationType));
+        }
+
+        [Fact]
         public void AWrongSecretLeavesThePageNotAuthorized()
         {
             var addin = Crm.Create<TekmetricAddin>(_app, "tekmetric3");

@@ -13,10 +13,7 @@ namespace CrmAddin.AgentOs.Api
     /// <summary>Use to fetch the branches and records of an Agent-OS account.</summary>
     internal class AgentOsContactsApiClient : BaseJsonApiClient
     {
-        /// <summary>
-        /// A single query collection is shared and changed by every call, so calls made at the same
-        /// time can send another call's branchID.
-        /// </summary>
+        /// <summary>The query every call starts from; a call that adds to it works on its own copy.</summary>
         private readonly NameValueCollection _query;
         internal AgentOsContactsApiClient(HttpClient httpClient) : base(httpClient)
         {
@@ -26,22 +23,20 @@ namespace CrmAddin.AgentOs.Api
 
         internal async Task<ListResponse> GetBranchesAsync(int offset, int count)
         {
-            // branchID is removed so a value left by GetPeopleAsync is not sent.
-            _query.Remove("branchID");
             string path = $"company/branches/{offset}/{count}?{_query}";
             return await GetAsync<ListResponse>(path).ConfigureAwait(false);
         }
 
         internal async Task<ListResponse> GetPeopleAsync(string type, int offset, int count, string branchId)
         {
-            _query["branchID"] = branchId;
-            string path = $"{type}/{offset}/{count}?{_query}";
+            var query = System.Web.HttpUtility.ParseQueryString(_query.ToString());
+            query["branchID"] = branchId;
+            string path = $"{type}/{offset}/{count}?{query}";
             return await GetAsync<ListResponse>(path).ConfigureAwait(false);
         }
 
         internal async Task<PersonContactsResponse> GetPersonContactsAsync(string personId)
         {
-            _query.Remove("branchID");
             string path = $"person/{personId}/personcontacts?{_query}";
             return await GetAsync<PersonContactsResponse>(path).ConfigureAwait(false);
         }
@@ -67,7 +62,6 @@ namespace CrmAddin.AgentOs.Api
                     Logger.Warning("Unsupported person type: " + type);
                     return null;
             }
-            _query.Remove("branchID");
             path += "?" + _query;
             return await GetAsync<JObject>(path).ConfigureAwait(false);
         }
