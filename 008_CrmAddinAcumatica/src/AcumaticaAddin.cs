@@ -231,7 +231,7 @@ namespace CrmAddin.Acumatica
                 if (crmRt.SupportsShowRecord)
                 {
                     string popUrl = GetPopUrl(abr);
-                    addinActions.Add(new AddinAction(record, "ShowRecord", AddinActionKind.QuickAction, popUrl)
+                    addinActions.Add(new AddinAction(record, "ShowRecord", AddinActionKind.Default, popUrl)
                     {
                         DisplayText = "Show " + crmRt.Name,
                         ImageSet = GetImage(crmRt.Name),
@@ -240,7 +240,7 @@ namespace CrmAddin.Acumatica
 
                 if (crmRt.SupportsCreatePhoneActivity)
                 {
-                    addinActions.Add(new AddinAction(record, "CreatePhoneActivity", AddinActionKind.CreateActivity)
+                    addinActions.Add(new AddinAction(record, "CreatePhoneActivity", AddinActionKind.CallAction)
                     {
                         DisplayText = "Create phone activity",
                         ImageSet = GetImage("Call"),
@@ -249,7 +249,7 @@ namespace CrmAddin.Acumatica
 
                 if (crmRt.SupportsCreatePhoneActivityAndShow)
                 {
-                    addinActions.Add(new AddinAction(record, "CreatePhoneActivityAndShow", AddinActionKind.CreateActivity)
+                    addinActions.Add(new AddinAction(record, "CreatePhoneActivityAndShow", AddinActionKind.CallAction)
                     {
                         DisplayText = "Create and show phone activity",
                         ImageSet = GetImage("Call"),
@@ -261,7 +261,7 @@ namespace CrmAddin.Acumatica
             {
                 var popUrl = GetPopUrl(activityRecord);
 
-                addinActions.Add(new AddinAction(record, "ShowRecord", AddinActionKind.QuickAction, popUrl)
+                addinActions.Add(new AddinAction(record, "ShowRecord", AddinActionKind.Default, popUrl)
                 {
                     DisplayText = "Show phone activity",
                     ImageSet = GetImage("Call"),

@@ -89,13 +89,13 @@ namespace CrmAddin.Acumatica
             _popAccountInsteadOfCustomer = new OptionButton
             {
                 Label = "Pop Account instead of Customer/Contact",
-                Type = OptionButton.OptionButtonType.Checkbox,
+                Type = OptionButton.OptionButtonType.CheckBox,
             };
 
             _enabledEntityNames = new OptionList(AcumaticaAddin.SupportedRecordTypeNames)
             {
                 Label = "Entities",
-                ListType = OptionList.OptionListType.CheckList,
+                ListType = OptionList.OptionListType.Grid,
                 SelectedValues = _currentSettings?.EnabledRecordTypeNames ?? AcumaticaAddin.SupportedRecordTypeNames
             };
 

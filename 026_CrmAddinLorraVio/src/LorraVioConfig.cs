@@ -184,37 +184,37 @@ namespace CrmAddin.LorraVio
             _entityOwner = new OptionList(Enumerable.Empty<string>())
             {
                 Label = "Owner for created items",
-                ListType = OptionList.OptionListType.DropDownList
+                ListType = OptionList.OptionListType.SelectionBox
             };
 
             _activityStatus = new OptionList(Enumerable.Empty<string>())
             {
                 Label = "Ticket status for activities",
-                ListType = OptionList.OptionListType.DropDownList
+                ListType = OptionList.OptionListType.SelectionBox
             };
 
             _activityPriority = new OptionList(Enumerable.Empty<string>())
             {
                 Label = "Ticket priority for activities",
-                ListType = OptionList.OptionListType.DropDownList
+                ListType = OptionList.OptionListType.SelectionBox
             };
 
             _accountAccountType = new OptionList(Enumerable.Empty<string>())
             {
                 Label = "Account Type for accounts",
-                ListType = OptionList.OptionListType.DropDownList
+                ListType = OptionList.OptionListType.SelectionBox
             };
 
             _accountBusinessType = new OptionList(Enumerable.Empty<string>())
             {
                 Label = "Business Type for accounts",
-                ListType = OptionList.OptionListType.DropDownList
+                ListType = OptionList.OptionListType.SelectionBox
             };
 
             _enabledEntityNames = new OptionList(LorraVioAddin.SupportedRecordTypeNames)
             {
                 Label = "Entities",
-                ListType = OptionList.OptionListType.ListBox
+                ListType = OptionList.OptionListType.Grid
             };
 
             _enabledEntityNames.SelectedValues = _currentSettings?.EnabledRecordTypeNames ??

@@ -53,7 +53,7 @@ namespace CrmAddin.LorraVio
             {
                 // The CacheReset is queued before any download starts, so it always comes ahead of
                 // the records that refill the cache.
-                _operations.Add(new CursorOperation(CursorOperationType.CacheReset));
+                _operations.Add(new CursorOperation(CursorOperationType.Reset));
                 _addin.Settings.LastCacheResetUtc = DateTime.UtcNow;
                 // Clearing LastCacheUtc here is what makes the restart below download every
                 // record, not only recent changes.
@@ -124,7 +124,7 @@ namespace CrmAddin.LorraVio
                         // Remove all dynamic fields where modifiedsince is true
                         // These would otherwise stay as they don't appear in this query
                         var operationType = GetOperationType(json, modifiedSinceUtc);
-                        if (operationType == CursorOperationType.Delete)
+                        if (operationType == CursorOperationType.Deleted)
                             foreach (var f in rec.Fields.Where(f => f.Descriptor.FieldType == FieldType.DynamicDescriptorId && f.Value != null))
                                 f.Value = null;
 
@@ -158,9 +158,9 @@ namespace CrmAddin.LorraVio
         {
             var created = Convert.ToDateTime(obj["createdOn"]).ToUniversalTime();
             if (created > modifiedSinceUtc)
-                return CursorOperationType.Create;
+                return CursorOperationType.Added;
 
-            return CursorOperationType.Update;
+            return CursorOperationType.Changed;
         }
 
         public Task<CursorOperation[]> MoveNext(CancellationToken cancel)

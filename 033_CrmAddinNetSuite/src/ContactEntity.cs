@@ -13,9 +13,9 @@ namespace CrmAddin.NetSuite
 	internal class ContactEntity : NetSuiteEntity
 	{
 		// https://system.netsuite.com/app/help/helpcenter.nl?fid=section_4292068140.html
-		internal static readonly AddressBookFieldDescriptor AltPhone = new AddressBookFieldDescriptor("contact.altPhone", FieldType.String, FieldWellKnownName.WorkPhone, "Other phone");
-		internal static readonly AddressBookFieldDescriptor HomePhone = new AddressBookFieldDescriptor("contact.homePhone", FieldType.String, FieldWellKnownName.WorkPhone, "Home");
-		internal static readonly AddressBookFieldDescriptor MobilePhone = new AddressBookFieldDescriptor("contact.mobilePhone", FieldType.String, FieldWellKnownName.WorkPhone, "Mobile");
+		internal static readonly AddressBookFieldDescriptor AltPhone = new AddressBookFieldDescriptor("contact.altPhone", FieldType.Phone, FieldWellKnownName.Custom, "Other phone");
+		internal static readonly AddressBookFieldDescriptor HomePhone = new AddressBookFieldDescriptor("contact.homePhone", FieldType.Phone, FieldWellKnownName.Custom, "Home");
+		internal static readonly AddressBookFieldDescriptor MobilePhone = new AddressBookFieldDescriptor("contact.mobilePhone", FieldType.Phone, FieldWellKnownName.Custom, "Mobile");
 		private readonly AddressBookFieldDescriptor[] _unmodifiableFields = new AddressBookFieldDescriptor[]
 		{
 			AddressBookFieldDescriptor.Country,

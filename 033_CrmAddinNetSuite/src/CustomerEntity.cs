@@ -8,9 +8,9 @@ namespace CrmAddin.NetSuite
 {
     class CustomerEntity : NetSuiteEntity
     {
-        internal static readonly AddressBookFieldDescriptor AltPhone = new AddressBookFieldDescriptor("customer.altPhone", FieldType.Phone, FieldWellKnownName.OtherPhone, "Other phone");
-        internal static readonly AddressBookFieldDescriptor HomePhone = new AddressBookFieldDescriptor("customer.homePhone", FieldType.Phone, FieldWellKnownName.OtherPhone, "Home");
-        internal static readonly AddressBookFieldDescriptor MobilePhone = new AddressBookFieldDescriptor("customer.mobilePhone", FieldType.Phone, FieldWellKnownName.OtherPhone, "Mobile");
+        internal static readonly AddressBookFieldDescriptor AltPhone = new AddressBookFieldDescriptor("customer.altPhone", FieldType.Phone, FieldWellKnownName.Custom, "Other phone");
+        internal static readonly AddressBookFieldDescriptor HomePhone = new AddressBookFieldDescriptor("customer.homePhone", FieldType.Phone, FieldWellKnownName.Custom, "Home");
+        internal static readonly AddressBookFieldDescriptor MobilePhone = new AddressBookFieldDescriptor("customer.mobilePhone", FieldType.Phone, FieldWellKnownName.Custom, "Mobile");
         internal override string[] SupportedRelatedRecordTypeIds { get; } = new[] { "Message", "Case", "Note", "Opportunity", "Contact", "Customer", "Call", "Task", "Event" };
         internal override SuiteTalk.RecordType SuiteTalkType => SuiteTalk.RecordType.customer;
 

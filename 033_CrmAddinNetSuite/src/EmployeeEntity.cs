@@ -14,9 +14,9 @@ namespace CrmAddin.NetSuite
         /// All three extra phone fields share the OfficePrimary well-known name and differ only by
         /// key and label.
         /// </summary>
-        internal static readonly AddressBookFieldDescriptor AltPhone = new AddressBookFieldDescriptor("employee.altPhone", FieldType.Telephone, FieldWellKnownName.OfficePrimary, "Other phone", int.MaxValue);
-        internal static readonly AddressBookFieldDescriptor HomePhone = new AddressBookFieldDescriptor("employee.homePhone", FieldType.Telephone, FieldWellKnownName.OfficePrimary, "Home", int.MaxValue);
-        internal static readonly AddressBookFieldDescriptor MobilePhone = new AddressBookFieldDescriptor("employee.mobilePhone", FieldType.Telephone, FieldWellKnownName.OfficePrimary, "Mobile", int.MaxValue);
+        internal static readonly AddressBookFieldDescriptor AltPhone = new AddressBookFieldDescriptor("employee.altPhone", FieldType.Phone, FieldWellKnownName.Custom, "Other phone", int.MaxValue);
+        internal static readonly AddressBookFieldDescriptor HomePhone = new AddressBookFieldDescriptor("employee.homePhone", FieldType.Phone, FieldWellKnownName.Custom, "Home", int.MaxValue);
+        internal static readonly AddressBookFieldDescriptor MobilePhone = new AddressBookFieldDescriptor("employee.mobilePhone", FieldType.Phone, FieldWellKnownName.Custom, "Mobile", int.MaxValue);
 
         #endregion
 

@@ -20,9 +20,9 @@ namespace CrmAddin.NetSuite
             "Message", "Note", "Opportunity", "Contact", "Customer", "Call", "Task", "Event"
         };
 
-        internal static readonly AddressBookFieldDescriptor AltPhone = new AddressBookFieldDescriptor("partner.altPhone", FieldType.DirectoryPhone, FieldWellKnownName.PrimaryContactPhone, "Other phone", int.MaxValue);
-        internal static readonly AddressBookFieldDescriptor HomePhone = new AddressBookFieldDescriptor("partner.homePhone", FieldType.DirectoryPhone, FieldWellKnownName.PrimaryContactPhone, "Home", int.MaxValue);
-        internal static readonly AddressBookFieldDescriptor MobilePhone = new AddressBookFieldDescriptor("partner.mobilePhone", FieldType.DirectoryPhone, FieldWellKnownName.PrimaryContactPhone, "Mobile", int.MaxValue);
+        internal static readonly AddressBookFieldDescriptor AltPhone = new AddressBookFieldDescriptor("partner.altPhone", FieldType.Phone, FieldWellKnownName.Custom, "Other phone", int.MaxValue);
+        internal static readonly AddressBookFieldDescriptor HomePhone = new AddressBookFieldDescriptor("partner.homePhone", FieldType.Phone, FieldWellKnownName.Custom, "Home", int.MaxValue);
+        internal static readonly AddressBookFieldDescriptor MobilePhone = new AddressBookFieldDescriptor("partner.mobilePhone", FieldType.Phone, FieldWellKnownName.Custom, "Mobile", int.MaxValue);
         /// <summary>
         /// These fields are kept out of changes made to partner records.
         /// </summary>

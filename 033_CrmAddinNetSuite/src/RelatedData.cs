@@ -22,15 +22,15 @@ namespace CrmAddin.NetSuite
 		{
 			return new[]
 			{
-				new RelatedDataRecordType(addin, "Message", "Message", RelatedDataKind.SingleRecord),
-				new RelatedDataRecordType(addin, "Note", "User Note", RelatedDataKind.SingleRecord),
-				new RelatedDataRecordType(addin, "Case", "Case", RelatedDataKind.SingleRecord),
-				new RelatedDataRecordType(addin, "Opportunity", "Opportunity"),
-				new RelatedDataRecordType(addin, "Contact", "Contact"),
-				new RelatedDataRecordType(addin, "Call", "Call", RelatedDataKind.SingleRecord),
-				new RelatedDataRecordType(addin, "Task", "Task", RelatedDataKind.SingleRecord),
-				new RelatedDataRecordType(addin, "Event", "Event", RelatedDataKind.SingleRecord),
-				new RelatedDataRecordType(addin, "Customer", "Customer")
+				new RelatedDataRecordType(addin, "Message", "Message", RelatedDataKind.Activity),
+				new RelatedDataRecordType(addin, "Note", "User Note", RelatedDataKind.Activity),
+				new RelatedDataRecordType(addin, "Case", "Case", RelatedDataKind.Activity),
+				new RelatedDataRecordType(addin, "Opportunity", "Opportunity", RelatedDataKind.Child),
+				new RelatedDataRecordType(addin, "Contact", "Contact", RelatedDataKind.Child),
+				new RelatedDataRecordType(addin, "Call", "Call", RelatedDataKind.Activity),
+				new RelatedDataRecordType(addin, "Task", "Task", RelatedDataKind.Activity),
+				new RelatedDataRecordType(addin, "Event", "Event", RelatedDataKind.Activity),
+				new RelatedDataRecordType(addin, "Customer", "Customer", RelatedDataKind.Child)
 			};
 		}
 

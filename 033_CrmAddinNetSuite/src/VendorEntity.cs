@@ -9,8 +9,8 @@ namespace CrmAddin.NetSuite
 {
     internal class VendorEntity : NetSuiteEntity
     {
-        internal static readonly AddressBookFieldDescriptor AltPhone = new("vendor.altPhone", FieldType.StringPhone,
-            FieldWellKnownName.Other, "Other phone", int.MaxValue);
+        internal static readonly AddressBookFieldDescriptor AltPhone = new("vendor.altPhone", FieldType.Phone,
+            FieldWellKnownName.Custom, "Other phone", int.MaxValue);
 
         /// <summary>
         /// These fields are reported through UnmodifiableFields. The alternate phone is still read
@@ -22,10 +22,10 @@ namespace CrmAddin.NetSuite
         };
 
         internal static readonly AddressBookFieldDescriptor HomePhone = new("vendor.homePhone",
-            FieldType.StringPhone, FieldWellKnownName.Other, "Home", int.MaxValue);
+            FieldType.Phone, FieldWellKnownName.Custom, "Home", int.MaxValue);
 
         internal static readonly AddressBookFieldDescriptor MobilePhone = new("vendor.mobilePhone",
-            FieldType.StringPhone, FieldWellKnownName.Other, "Mobile", int.MaxValue);
+            FieldType.Phone, FieldWellKnownName.Custom, "Mobile", int.MaxValue);
 
         internal override RecordType SuiteTalkType => RecordType.vendor;
         internal override string PluralName => "Vendors";

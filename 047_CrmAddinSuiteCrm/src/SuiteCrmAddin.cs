@@ -166,31 +166,31 @@ namespace CrmAddin.SuiteCrm
 					if (abr.Type is SuiteCrmRecordTypeBase srtb)
 					{
 						if (srtb.SupportsShowRecord)
-							res.Add(new(record, "ShowRecord", AddinActionKind.Action, this.GetPopUrl(record, false))
+							res.Add(new(record, "ShowRecord", AddinActionKind.Default, this.GetPopUrl(record, false))
 							{
 								DisplayText = $"Show {srtb.Name}",
 								ImageSet = GetImage(srtb.Name)
 							});
 						if (srtb.SupportsShowRecordInEditMode)
-							res.Add(new(record, "ShowRecordInEditMode", AddinActionKind.Action, this.GetPopUrl(record, true))
+							res.Add(new(record, "ShowRecordInEditMode", AddinActionKind.Default, this.GetPopUrl(record, true))
 							{
 								DisplayText = $"Show {srtb.Name} in edit mode",
 								ImageSet = GetImage(srtb.Name)
 							});
 						if (srtb.SupportsCreatePhoneActivity)
-							res.Add(new(record, "CreatePhoneActivity", AddinActionKind.ActivityAction, null)
+							res.Add(new(record, "CreatePhoneActivity", AddinActionKind.CallAction, null)
 							{
 								DisplayText = "Create call activity",
 								ImageSet = GetImage("Call")
 							});
 						if (srtb.SupportsCreatePhoneActivityAndShow)
-							res.Add(new(record, "CreatePhoneActivityAndShow", AddinActionKind.ActivityAction, null)
+							res.Add(new(record, "CreatePhoneActivityAndShow", AddinActionKind.CallAction, null)
 							{
 								DisplayText = "Create and show call activity",
 								ImageSet = GetImage("Call")
 							});
 						if (srtb.SupportsCreatePhoneActivityAndEdit)
-							res.Add(new(record, "CreatePhoneActivityAndEdit", AddinActionKind.ActivityAction, null)
+							res.Add(new(record, "CreatePhoneActivityAndEdit", AddinActionKind.CallAction, null)
 							{
 								DisplayText = "Create and edit call activity",
 								ImageSet = GetImage("Call")
@@ -199,12 +199,12 @@ namespace CrmAddin.SuiteCrm
 				}
 				else if (record is SuiteCrmCallRecord)
 				{
-					res.Add(new(record, "ShowRecord", AddinActionKind.Action, this.GetPopUrl(record, false))
+					res.Add(new(record, "ShowRecord", AddinActionKind.Default, this.GetPopUrl(record, false))
 					{
 						DisplayText = "Show call activity",
 						ImageSet = GetImage("Call")
 					});
-					res.Add(new(record, "ShowRecordInEditMode", AddinActionKind.Action, this.GetPopUrl(record, true))
+					res.Add(new(record, "ShowRecordInEditMode", AddinActionKind.Default, this.GetPopUrl(record, true))
 					{
 						DisplayText = "Show call activity in edit mode",
 						ImageSet = GetImage("Call")
@@ -281,8 +281,8 @@ namespace CrmAddin.SuiteCrm
 				DurationMinutes = !call.Completed ? null : (int?)call.Duration.Minutes,
 				Direction = call.Direction switch
 				{
-					CallDirection.Inbound => "Inbound",
-					CallDirection.Outbound => "Outbound",
+					CallDirection.Incoming => "Inbound",
+					CallDirection.Outgoing => "Outbound",
 					_ => call.Direction.ToString(),
 				},
 				ParentType = record.Type.Id,
@@ -295,7 +295,7 @@ namespace CrmAddin.SuiteCrm
 			{
 				case CallDirection.Meeting: sc.Name = "Meeting"; break;
 				case CallDirection.Unknown:
-				case CallDirection.Voicemail: sc.Name = "Call"; break;
+				case CallDirection.None: sc.Name = "Call"; break;
 				default: sc.Name = call.Direction + " call"; break;
 			}
 			var newRecord = await this.Client.CreateRecordAsync(new SuiteCrmRecord() { Type = "Calls", Attributes = JObject.FromObject(sc) }).ConfigureAwait(false);

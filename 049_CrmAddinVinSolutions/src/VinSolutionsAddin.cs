@@ -111,7 +111,7 @@ namespace CrmAddin.VinSolutions {
                 ClientId = clientId,
                 ClientSecret = secret,
                 GrantType = "client_credentials",
-                ResponseMethod = OAuthResponseMethod.Unknown,
+                ResponseMethod = OAuthResponseMethod.Query,
                 Tokens = tokens,
                 Scope = "PublicAPI",
                 TokenEndpoint = new Uri(VinSolutionsSettings.TokenEndPoint),
@@ -222,7 +222,7 @@ namespace CrmAddin.VinSolutions {
 
                     if (eet.SupportsShowRecord)
                     {
-                        actions.Add(new AddinAction(record, "ShowRecord", AddinActionKind.ShowRecord, GetPopUrl(record))
+                        actions.Add(new AddinAction(record, "ShowRecord", AddinActionKind.Default, GetPopUrl(record))
                         {
                             DisplayText = "Show " + abr.Type.Name,
                             ImageSet = ImageSet.FromResourcesOfCallingAssembly(AddinDescription + abr.Type.Name)
@@ -230,7 +230,7 @@ namespace CrmAddin.VinSolutions {
                     }
 
                     if (eet.SupportsCreatePhoneActivity) {
-                        actions.Add(new AddinAction(record, "CreatePhoneActivity", AddinActionKind.CreateActivity, null) {
+                        actions.Add(new AddinAction(record, "CreatePhoneActivity", AddinActionKind.CallAction, null) {
                             DisplayText = "Create phone activity",
                             ImageSet = ImageSet.FromResourcesOfCallingAssembly("VinSolutionsCall")
                         });

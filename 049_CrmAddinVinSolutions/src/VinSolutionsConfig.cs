@@ -272,7 +272,7 @@ namespace CrmAddin.VinSolutions
             _enabledEntityNames = new OptionList(VinSolutionsAddin.SupportedEntityTypes.Select(et => et.PluralName))
             {
                 Label = "Entities",
-                ListType = OptionList.OptionListType.Checkbox
+                ListType = OptionList.OptionListType.Grid
             };
             _DDI = new TextBox
             {
@@ -290,7 +290,7 @@ namespace CrmAddin.VinSolutions
             };
             _Sandbox = new OptionButton
             {
-                Type = OptionButton.OptionButtonType.Checkbox,
+                Type = OptionButton.OptionButtonType.CheckBox,
                 Label = "Sandbox Environment"
             };
 
@@ -302,7 +302,7 @@ namespace CrmAddin.VinSolutions
             {
                 Enabled = false,
                 Label = "Users",
-                ListType = OptionList.OptionListType.Dropdown
+                ListType = OptionList.OptionListType.ComboBox
             };
             _verifyDealer.Clicked += async (sender, e) =>
             {

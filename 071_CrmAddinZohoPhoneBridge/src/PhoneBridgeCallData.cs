@@ -11,10 +11,10 @@ namespace CrmAddin.ZohoPhoneBridge
 {
     internal class PhoneBridgeCallData
     {
-        public static readonly CallState[] ConnectedStates = new[] { CallState.InCall, CallState.Connected, CallState.Removing, CallState.Held, CallState.Held_Local };
-        public static readonly CallState[] DisconnectedStates = new[] { CallState.Disconnected, CallState.Disconnected_Local, CallState.Busy };
-        public static readonly CallState[] HeldStates = new[] { CallState.Held, CallState.Held_Local };
-        public static readonly CallState[] RingingStates = new[] { CallState.Ringback, CallState.Alerting, CallState.Alerting_WhenBusy, CallState.MissedCall };
+        public static readonly CallState[] ConnectedStates = new[] { CallState.Connected, CallState.Connected, CallState.Transfering, CallState.Held, CallState.HeldXfer };
+        public static readonly CallState[] DisconnectedStates = new[] { CallState.Disconnected, CallState.Disconnected, CallState.Busy };
+        public static readonly CallState[] HeldStates = new[] { CallState.Held, CallState.HeldXfer };
+        public static readonly CallState[] RingingStates = new[] { CallState.Ringback, CallState.Ringing, CallState.Ringing, CallState.Ringing };
 
         private MergedCallModel _call;
 
@@ -87,11 +87,11 @@ namespace CrmAddin.ZohoPhoneBridge
                 {
                     return "invalid";
                 }
-                else if (IsMissed && Call.Direction == CallDirection.Inbound)
+                else if (IsMissed && Call.Direction == CallDirection.Incoming)
                 {
                     return "missed";
                 }
-                else if (IsMissed && Call.Direction == CallDirection.Outbound)
+                else if (IsMissed && Call.Direction == CallDirection.Outgoing)
                 {
                     if (IsValid)
                     {
@@ -112,7 +112,7 @@ namespace CrmAddin.ZohoPhoneBridge
                 IsDialed = true;
                 return "ringing";
             }
-            else if (CallState.Connecting == Call.CallState)
+            else if (CallState.Dialing == Call.CallState)
             {
                 IsDialed = true;
                 if (!string.IsNullOrEmpty(Call.RemoteParty?.DialString))
@@ -162,7 +162,7 @@ namespace CrmAddin.ZohoPhoneBridge
                     DisconnectNotifiedUtc = DateTime.UtcNow;
                 }
             }
-            else if (Call.Direction == CallDirection.Outbound)
+            else if (Call.Direction == CallDirection.Outgoing)
             {
                 if (string.IsNullOrEmpty(Call.CalledContact?.DialString))
                 {
@@ -192,7 +192,7 @@ namespace CrmAddin.ZohoPhoneBridge
             values["id"] = CallRef;
             values["from"] = CallerTel;
             values["to"] = CalledTel;
-            values["type"] = (Call.Direction == CallDirection.Outbound) ? "dialed" : "received";
+            values["type"] = (Call.Direction == CallDirection.Outgoing) ? "dialed" : "received";
 
             // Add more values
             if (DisconnectedStates.Contains(Call.CallState) || !IsValid)

@@ -53,8 +53,8 @@ namespace CrmAddin.ZohoPhoneBridge
             if (null == _accountServers)
             {
                 using (var http = HttpClientFactory.Default.CreateHttpClient(handler => new HttpClientLoggingHandler2(
-                              handler, requestLog => DataLogger.Log("ZohoPBServerInfoClient", DataDirection.Out, requestLog),
-                              responseLog => DataLogger.Log("ZohoPBServerInfoClient", DataDirection.In, responseLog))))
+                              handler, requestLog => DataLogger.Log("ZohoPBServerInfoClient", DataDirection.Sent, requestLog),
+                              responseLog => DataLogger.Log("ZohoPBServerInfoClient", DataDirection.Received, responseLog))))
                 {
                     _accountServers = JObject.Parse(await http.GetStringAsync("https://accounts.zoho.com/oauth/serverinfo").ConfigureAwait(false));
                 }
@@ -157,28 +157,28 @@ namespace CrmAddin.ZohoPhoneBridge
                     else if (action.Equals("answer", StringComparison.Ordinal))
                     {
                         Logger.Debug($"DoCallAction(Answer,\"{call?.Call?.UniqueId}\",\"\")");
-                        await _telephony.DoCallAction(CallAction.Answer, call?.Call?.UniqueId, "", ssoId: null, force: false).ConfigureAwait(false);
+                        await _telephony.DoCallAction(CallAction.Answer, call?.Call?.UniqueId, "", consultCallId: null, emitOnly: false).ConfigureAwait(false);
                     }
                     else if (action.Equals("hungup", StringComparison.Ordinal))
                     {
                         Logger.Debug($"DoCallAction(Hangup,\"{call?.Call?.UniqueId}\",\"\")");
-                        await _telephony.DoCallAction(CallAction.Hangup, call?.Call?.UniqueId, "", ssoId: null, force: false).ConfigureAwait(false);
+                        await _telephony.DoCallAction(CallAction.Hangup, call?.Call?.UniqueId, "", consultCallId: null, emitOnly: false).ConfigureAwait(false);
                     }
                     else if (action.Equals("hold", StringComparison.Ordinal))
                     {
                         Logger.Debug($"DoCallAction(Hold,\"{call?.Call?.UniqueId}\",\"\")");
-                        await _telephony.DoCallAction(CallAction.Hold, call?.Call?.UniqueId, "", ssoId: null, force: false).ConfigureAwait(false);
+                        await _telephony.DoCallAction(CallAction.Hold, call?.Call?.UniqueId, "", consultCallId: null, emitOnly: false).ConfigureAwait(false);
                     }
                     else if (action.Equals("unhold", StringComparison.Ordinal))
                     {
                         Logger.Debug($"DoCallAction(Unhold,\"{call?.Call?.UniqueId}\",\"\")");
-                        await _telephony.DoCallAction(CallAction.Unhold, call?.Call?.UniqueId, "", ssoId: null, force: false).ConfigureAwait(false);
+                        await _telephony.DoCallAction(CallAction.Unhold, call?.Call?.UniqueId, "", consultCallId: null, emitOnly: false).ConfigureAwait(false);
                     }
                     else if (action.Equals("keypress", StringComparison.Ordinal))
                     {
                         var keyssent = body["digit"] + body["keys"];
                         Logger.Debug($"DoCallAction(SendDigits,\"{call?.Call?.UniqueId}\",\"{keyssent}\")");
-                        await _telephony.DoCallAction(CallAction.SendDigits, call?.Call?.UniqueId, keyssent, ssoId: null, force: false).ConfigureAwait(false);
+                        await _telephony.DoCallAction(CallAction.SendDigits, call?.Call?.UniqueId, keyssent, consultCallId: null, emitOnly: false).ConfigureAwait(false);
                     }
                     else
                     {
@@ -355,7 +355,7 @@ namespace CrmAddin.ZohoPhoneBridge
                 ClientId = Settings.ClientId ?? OAuthClientId,
                 ClientSecret = Settings.ClientSecret ?? OAuthSecret,
                 GrantType = "authorization_code",
-                ResponseMethod = OAuthResponseMethod.Default,
+                ResponseMethod = OAuthResponseMethod.Query,
                 TokenEndpoint = new Uri(accounts + "/oauth/v2/token"),
                 Tokens = tokens,
                 ExpiresInMilliseconds = false,
@@ -382,7 +382,7 @@ namespace CrmAddin.ZohoPhoneBridge
                 new ZohoClickToDialRequestEventModel(new MakeCallRequestModel(toNumber));
 
             private ZohoClickToDialRequestEventModel(MakeCallRequestModel r)
-                : base(EventType.ClickToDialRequest)
+                : base(EventType.MakeCallRequest)
             {
                 Payload = r;
             }

@@ -85,7 +85,7 @@ namespace CrmAddin.ZohoPhoneBridge
                     AuthorizeUri = $"{accounts}/oauth/v2/auth",
                     ClientId = _clientId,
                     ResponseType = "code",
-                    Scope = "PhoneBridge.call.log".Split(','),
+                    Scope = "PhoneBridge.call.log",
                     RedirectUri = "http://localhost",
                     State = _oauthState,
                     ExchangeCodeForToken = false,
@@ -99,7 +99,7 @@ namespace CrmAddin.ZohoPhoneBridge
                 var result = await oauth.PerformOAuth(Addin.GetDescription(),
                     Addin.GetIcons(),
                     oauthParams,
-                    OAuthResponseMethod.QueryString, CancellationToken.None)
+                    OAuthResponseMethod.Query, CancellationToken.None)
                     .ConfigureAwait(continueOnCapturedContext: true);
 
                 // A null result or a missing redirect URI is treated as the user closing the

@@ -87,8 +87,8 @@ namespace CrmAddin.Carerix
 
             _relatedDataTypes = new RelatedDataRecordType[] {
                 new RelatedDataRecordType(this, CRToDoEntityType.EntityName, "Activity", RelatedDataKind.Activity),
-                new RelatedDataRecordType(this, CRVacancyEntityType.EntityName, "Vacancy"),
-                new RelatedDataRecordType(this, CRJobEntityType.EntityName, "Job")
+                new RelatedDataRecordType(this, CRVacancyEntityType.EntityName, "Vacancy", RelatedDataKind.Child),
+                new RelatedDataRecordType(this, CRJobEntityType.EntityName, "Job", RelatedDataKind.Child)
             };
 
             // Only the types whose plural name appears in the settings are enabled, so a type left
@@ -181,7 +181,7 @@ namespace CrmAddin.Carerix
         {
             // Picture fields may hold a pending Task of RawImage; this replaces each one with the
             // loaded image, so callers only see finished values once Search returns.
-            foreach (AddressBookField field in abr.Fields.Where(f => f.Descriptor.FieldType == IXRIRIX.Common.CrmAddin.FieldType.StaticPicture))
+            foreach (AddressBookField field in abr.Fields.Where(f => f.Descriptor.FieldType == IXRIRIX.Common.CrmAddin.FieldType.Image))
             {
                 if (field.Value is Task<RawImage> task)
                 {
@@ -247,7 +247,7 @@ namespace CrmAddin.Carerix
                         if (aet.SupportsCreatePhoneActivity)
                             actions.Add(new AddinAction(addinRecord,
                                                         nameof(CreatePhoneActivity),
-                                                        AddinActionKind.ActivityAction,
+                                                        AddinActionKind.CallAction,
                                                         url: null)
                             {
                                 DisplayText = "Create phone activity",
@@ -256,7 +256,7 @@ namespace CrmAddin.Carerix
                         if (aet.SupportsCreatePhoneActivityAndEdit)
                             actions.Add(new AddinAction(addinRecord,
                                                         nameof(CreatePhoneActivity) + "AndEdit",
-                                                        AddinActionKind.ActivityAction,
+                                                        AddinActionKind.CallAction,
                                                         url: null)
                             {
                                 DisplayText = "Create and edit phone activity",

@@ -179,10 +179,10 @@ namespace CrmAddin.Carerix
             _populateOptions = new Button { Label = "Populate options" };
             _populateOptions.Clicked += PopulateOptions;
             _populateError = new Tip { Value = "" };
-            _activityType = new OptionList(Enumerable.Empty<string>()) { Label = "Note type for activities", ListType = OptionList.OptionListType.Single };
-            _activityStatus = new OptionList(Enumerable.Empty<string>()) { Label = "Note status for activities", ListType = OptionList.OptionListType.Single };
-            _activityOwner = new OptionList(Enumerable.Empty<string>()) { Label = "Note owner for activities", ListType = OptionList.OptionListType.Single };
-            _enabledEntityNames = new OptionList(CarerixAddin.SupportedEntityTypes.Select((et) => et.PluralName)) { Label = "Entities", ListType = OptionList.OptionListType.Multiple };
+            _activityType = new OptionList(Enumerable.Empty<string>()) { Label = "Note type for activities", ListType = OptionList.OptionListType.ComboBox };
+            _activityStatus = new OptionList(Enumerable.Empty<string>()) { Label = "Note status for activities", ListType = OptionList.OptionListType.ComboBox };
+            _activityOwner = new OptionList(Enumerable.Empty<string>()) { Label = "Note owner for activities", ListType = OptionList.OptionListType.ComboBox };
+            _enabledEntityNames = new OptionList(CarerixAddin.SupportedEntityTypes.Select((et) => et.PluralName)) { Label = "Entities", ListType = OptionList.OptionListType.Grid };
             // Settings are not loaded yet when this runs from the constructor, so this normally
             // picks every supported entity type.
             _enabledEntityNames.SelectedValues = _currentSettings?.EnabledEntityTypeNames ?? CarerixAddin.SupportedEntityTypes.Select((et) => et.PluralName).ToArray();

@@ -87,7 +87,7 @@ namespace CrmAddin.Carerix
                 {
                     var op = GetOperationType(entity, modifiedSinceUtc);
                     var abr = entityType.CreateAbrFromEntity(_addin, entity);
-                    if (op != CursorOperationType.DeleteRecord)
+                    if (op != CursorOperationType.Deleted)
                     {
                         // Photos are awaited before queuing so the record goes out complete;
                         // deleted records have their images cleared instead.
@@ -141,15 +141,15 @@ namespace CrmAddin.Carerix
             }
             if (isDeleted)
             {
-                return CursorOperationType.DeleteRecord;
+                return CursorOperationType.Deleted;
             }
             else if (createdUtc > modifiedSinceUtc)
             {
-                return CursorOperationType.AddRecord;
+                return CursorOperationType.Added;
             }
             else
             {
-                return CursorOperationType.UpdateRecord;
+                return CursorOperationType.Changed;
             }
         }
 

@@ -243,7 +243,7 @@ namespace CrmAddin.Freshsales
 
                     if (recordType.SupportsShowRecord)
                     {
-                        actions.Add(new AddinAction(record, "ShowRecord", AddinActionKind.ShowRecord, GetPopUrl(record, false))
+                        actions.Add(new AddinAction(record, "ShowRecord", AddinActionKind.Default, GetPopUrl(record, false))
                         {
                             DisplayText = "Show " + recordType.Name,
                             ImageSet = GetImage(recordType.Name)
@@ -254,7 +254,7 @@ namespace CrmAddin.Freshsales
 
                     if (recordType.SupportsCreatePhoneActivity)
                     {
-                        actions.Add(new AddinAction(record, "CreatePhoneActivity", AddinActionKind.CreateActivity, null)
+                        actions.Add(new AddinAction(record, "CreatePhoneActivity", AddinActionKind.CallAction, null)
                         {
                             DisplayText = "Add call log",
                             ImageSet = GetImage("Call")
@@ -263,7 +263,7 @@ namespace CrmAddin.Freshsales
 
                     if (recordType.SupportsCreatePhoneActivityAndShow)
                     {
-                        actions.Add(new AddinAction(record, "CreatePhoneActivityAndShow", AddinActionKind.CreateActivity, null)
+                        actions.Add(new AddinAction(record, "CreatePhoneActivityAndShow", AddinActionKind.CallAction, null)
                         {
                             DisplayText = "Add call log and show " + recordType.Name,
                             ImageSet = GetImage("Call")
@@ -276,7 +276,7 @@ namespace CrmAddin.Freshsales
 
                     // For when a phone call log has been saved
 
-                    actions.Add(new AddinAction(record, "ShowRecord", AddinActionKind.ShowRecord, GetPopUrl(record, true))
+                    actions.Add(new AddinAction(record, "ShowRecord", AddinActionKind.Default, GetPopUrl(record, true))
                     {
                         DisplayText = "Show " + record.Id.Substring(0, record.Id.IndexOf('|')),
                         ImageSet = GetImage("Addin")

@@ -61,7 +61,7 @@ namespace CrmAddin.Freshsales
             _enabledEntityNames = new OptionList(FreshsalesAddin.SupportedRecordTypeNames)
             {
                 Label = "Entities",
-                ListType = OptionList.OptionListType.CheckBox
+                ListType = OptionList.OptionListType.Grid
             };
             // _currentSettings is still null during construction, so all types start selected
             // until LoadConfig runs.

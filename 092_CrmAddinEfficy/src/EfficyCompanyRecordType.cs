@@ -21,7 +21,7 @@ namespace CrmAddin.Efficy
 
         internal override string PluralName => "Companies";
 
-        internal static readonly AddressBookFieldDescriptor CompanyName = new AddressBookFieldDescriptor("NAME", FieldType.String,
+        internal static readonly AddressBookFieldDescriptor CompanyName = new AddressBookFieldDescriptor("NAME", FieldType.Text,
             FieldWellKnownName.CompanyName, "Company name", int.MaxValue);
     }
 }

@@ -17,7 +17,7 @@ namespace CrmAddin.Efficy
 
         internal override string PluralName => "Contacts";
 
-        internal static readonly AddressBookFieldDescriptor FirstName = new AddressBookFieldDescriptor("FIRSTNAME", FieldType.String,
+        internal static readonly AddressBookFieldDescriptor FirstName = new AddressBookFieldDescriptor("FIRSTNAME", FieldType.Text,
             FieldWellKnownName.FirstName, "First name", int.MaxValue);
 
         /// <summary>
@@ -25,15 +25,15 @@ namespace CrmAddin.Efficy
         /// and inserts.
         /// </summary>
         internal static readonly AddressBookFieldDescriptor LastName = new AddressBookFieldDescriptor("REQD#NAME", 
-            FieldType.String, FieldWellKnownName.LastName, "Last name", int.MaxValue);
+            FieldType.Text, FieldWellKnownName.LastName, "Last name", int.MaxValue);
 
-        internal static readonly AddressBookFieldDescriptor FullName = new AddressBookFieldDescriptor("RO#FULLNAME", FieldType.String,
-            FieldWellKnownName.Name, "Full name", int.MaxValue);
+        internal static readonly AddressBookFieldDescriptor FullName = new AddressBookFieldDescriptor("RO#FULLNAME", FieldType.Text,
+            FieldWellKnownName.ContactName, "Full name", int.MaxValue);
 
-        internal static readonly AddressBookFieldDescriptor CompanyRef = new AddressBookFieldDescriptor("REF#COMPNAME", FieldType.String,
+        internal static readonly AddressBookFieldDescriptor CompanyRef = new AddressBookFieldDescriptor("REF#COMPNAME", FieldType.Text,
             FieldWellKnownName.CompanyName, "Company name", int.MaxValue);
 
-        internal static readonly AddressBookFieldDescriptor CompanyName = new AddressBookFieldDescriptor("RO#COMPANY", FieldType.String,
+        internal static readonly AddressBookFieldDescriptor CompanyName = new AddressBookFieldDescriptor("RO#COMPANY", FieldType.Text,
             FieldWellKnownName.CompanyName, "Company name", int.MaxValue);
     }
 }

@@ -53,7 +53,7 @@ namespace CrmAddin.Efficy
         }
 
         internal static readonly AddressBookFieldDescriptor City =
-            new AddressBookFieldDescriptor("CITY", FieldType.String, FieldWellKnownName.City, "City", int.MaxValue);
+            new AddressBookFieldDescriptor("CITY", FieldType.Text, FieldWellKnownName.City, "City", int.MaxValue);
 
         internal static readonly AddressBookFieldDescriptor Phone1 = new AddressBookFieldDescriptor("PHONE1", FieldType.Phone,
             FieldWellKnownName.Phone, "Phone 1", int.MaxValue);
@@ -76,15 +76,15 @@ namespace CrmAddin.Efficy
         internal static readonly AddressBookFieldDescriptor Email3 = new AddressBookFieldDescriptor("EMAIL3", FieldType.Email,
             FieldWellKnownName.Email, "Email Address 3", int.MaxValue);
 
-        internal static readonly AddressBookFieldDescriptor Web1 = new AddressBookFieldDescriptor("WEB1", FieldType.String, 
+        internal static readonly AddressBookFieldDescriptor Web1 = new AddressBookFieldDescriptor("WEB1", FieldType.Text, 
             FieldWellKnownName.Website, "Web Address", int.MaxValue);
 
-        internal static readonly AddressBookFieldDescriptor Memo = new AddressBookFieldDescriptor("MEMO", FieldType.String, 
-            FieldWellKnownName.Memo, "Memo", int.MaxValue);
+        internal static readonly AddressBookFieldDescriptor Memo = new AddressBookFieldDescriptor("MEMO", FieldType.Text, 
+            FieldWellKnownName.Notes, "Memo", int.MaxValue);
 
         /// <summary>
         /// Read-only thumbnail column; the prefix keeps it out of inserts.
         /// </summary>
-        internal static readonly AddressBookFieldDescriptor Picture = new AddressBookFieldDescriptor("RO#PICTURE", FieldType.Thumbnail, FieldWellKnownName.Picture, "Picture", int.MaxValue);
+        internal static readonly AddressBookFieldDescriptor Picture = new AddressBookFieldDescriptor("RO#PICTURE", FieldType.Image, FieldWellKnownName.Picture, "Picture", int.MaxValue);
     }
 }

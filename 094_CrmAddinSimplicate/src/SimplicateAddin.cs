@@ -302,7 +302,7 @@ namespace CrmAddin.Simplicate
 			if (recType is SimplicatePersonRecordType && !string.IsNullOrEmpty(addressBookRecord.CompanyName))
 			{
 				// Search for organization
-				var orgs = await Client.ListRecordsAsync("crm", "organization", fields: SimplicateRecordType.IdOnly, filters: new[]{
+				var orgs = await Client.ListRecordsAsync("crm", "organization", selectFields: SimplicateRecordType.IdOnly, filters: new[]{
 					new KeyValuePair<string, string>("q[name]", addressBookRecord.CompanyName)
 				}).ConfigureAwait(false);
 
@@ -350,7 +350,7 @@ namespace CrmAddin.Simplicate
 					// Each type fetches offset + limit rows, the most that could land in the
 					// requested page. For example, offset 20 and limit 10 asks every type for 30
 					// rows, and the merged set is then sorted and trimmed to rows 21 to 30.
-					var js = await Client.ListRecordsAsync(srt.Module, srt.Id, limit: offset + limit, fields: srt.SelectFields, filters: filters).ConfigureAwait(false);
+					var js = await Client.ListRecordsAsync(srt.Module, srt.Id, limit: offset + limit, selectFields: srt.SelectFields, filters: filters).ConfigureAwait(false);
 					foreach (var rdr in js.Data.Select(j => srt.GetRelatedDataRecordFromJson(j)))
 						results.Add(rdr);
 				})

@@ -64,7 +64,7 @@ namespace CrmAddin.Simplicate
 			_apiKey = new TextBox {Label = "API key"};
 			_apiSecret = new TextBox {Label = "API secret", IsPassword = true};
 			_includeInactive = new OptionButton {Label = "Include inactive records"};
-			_enabledEntityNames = new OptionList(SimplicateAddin.SupportedRecordTypeNames) {Label = "Entities", ListType = OptionList.OptionListType.CheckboxList};
+			_enabledEntityNames = new OptionList(SimplicateAddin.SupportedRecordTypeNames) {Label = "Entities", ListType = OptionList.OptionListType.Grid};
 			// In the constructor _currentSettings is still null, so this always selects every
 			// supported type until LoadConfig runs.
 			_enabledEntityNames.SelectedValues = _currentSettings?.EnabledRecordTypeNames ?? SimplicateAddin.SupportedRecordTypeNames;

@@ -42,7 +42,7 @@ namespace CrmAddin.Simplicate
 				_addin.Settings.LastCacheResetUtc = DateTime.UtcNow;
 				// Queued before any caching task starts, so the host empties its cache before any
 				// new record arrives.
-				_operations.Add(new CursorOperation(CursorOperationType.EmptyCache, null));
+				_operations.Add(new CursorOperation(CursorOperationType.Reset, null));
 			}
 			StartCacheTasks();
 		}
@@ -154,7 +154,7 @@ namespace CrmAddin.Simplicate
 					}
 
 					// If the record was created, use creation type cache, otherwise update.
-					var operationType = (DateTime) json["created_at"] > _addin.Settings.LastCacheUtc ? CursorOperationType.Creation : CursorOperationType.Changed;
+					var operationType = (DateTime) json["created_at"] > _addin.Settings.LastCacheUtc ? CursorOperationType.Added : CursorOperationType.Changed;
 					_operations.Add(new CursorOperation(
 						operationType,
 						recordType.GetAbr(json)));

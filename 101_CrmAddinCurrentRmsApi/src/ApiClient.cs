@@ -48,7 +48,7 @@ namespace CrmAddin.CurrentRms.Api
             var qs = HttpUtility.ParseQueryString(query);
             qs["per_page"] = maxRowCount.ToString(CultureInfo.InvariantCulture);
             qs["page"] = page.ToString(CultureInfo.InvariantCulture);
-            return await _http.GetForResultAs<MembersResponse>($"members?{qs}").ConfigureAwait(false);
+            return await _http.GetForResultAs<MembersResponse>($"members?{qs.XamarinSafeQueryToString()}").ConfigureAwait(false);
         }
 
         internal async Task<Activity> PostActivityAsync(Activity activity)

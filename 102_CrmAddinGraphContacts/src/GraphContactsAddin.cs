@@ -10,6 +10,7 @@ using Newtonsoft.Json.Linq;
 using IXRIRIX.Common;
 using IXRIRIX.Common.Core;
 using IXRIRIX.Common.CrmAddin;
+using IXRIRIX.Common.Extensions;
 using IXRIRIX.Common.Graphics;
 using IXRIRIX.Common.Logging;
 using IXRIRIX.Common.Networking;
@@ -85,7 +86,7 @@ namespace CrmAddin.GraphContacts
         Settings = await GraphContactsSettings.LoadAsync(storage).ConfigureAwait(false);
       // When no folders are stored, a single default folder with no Id is used.
       if (Settings.Folders == null)
-        Settings.Folders = new[] { new Folder { DisplayName = "Contacts" } };
+        Settings.Folders = new[] { new Folder { Id = "contacts", DisplayName = "Contacts" } };
     }
 
     private async Task UpgradeSettingsAsync()

@@ -11,6 +11,7 @@ using IXRIRIX.Common;
 using IXRIRIX.Common.CrmAddin;
 using IXRIRIX.Common.Logging;
 using IXRIRIX.Common.Storage;
+using Logger = IXRIRIX.Common.Logging.Logger;
 
 namespace CrmAddin.GraphContacts
 {
@@ -141,7 +142,7 @@ namespace CrmAddin.GraphContacts
             {
                 if (parentNode == null)
                 {
-                    AddContactFolder("Contacts", new Folder() { DisplayName = "Contacts" });
+                    AddContactFolder("Contacts", new Folder() { Id = "contacts", DisplayName = "Contacts" });
                     return;
                 }
                 var parentId = (parentNode.Value as Folder)?.Id;
@@ -238,7 +239,7 @@ namespace CrmAddin.GraphContacts
 
             // Clearing before re-adding the root drops nodes from an earlier account or client id.
             _contactFolders.ClearNodes();
-            AddContactFolder("Contacts", new Folder() { DisplayName = "Contacts" });
+            AddContactFolder("Contacts", new Folder() { Id = "contacts", DisplayName = "Contacts" });
 
             if (UcEnvironment.IsRelatedDataEnabled)
             {

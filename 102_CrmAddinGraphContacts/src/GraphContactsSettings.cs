@@ -22,7 +22,7 @@ namespace CrmAddin.GraphContacts
         internal const int DefaultRelatedDataPageSize = 100;
         private const string ClientIdBrandingSetting = "CrmExchangeOAuthClientIdString";
         private const string DefaultClientId = "00000000-0000-0000-0000-000000000000";
-        private readonly object _tokenLock;
+        private readonly object _tokenLock = new object();
 
         internal static async Task<GraphContactsSettings> LoadAsync(IKeyValueStorage storage)
         {
@@ -49,7 +49,7 @@ namespace CrmAddin.GraphContacts
         public Calendar[] RelatedCalendars { get; set; }
         public Folder[] RelatedMailFolders { get; set; }
         public string ClientId { get; set; }
-        public Dictionary<string, string> DeltaCursors { get; set; }
+        public Dictionary<string, string> DeltaCursors { get; set; } = new Dictionary<string, string>();
         public byte[] Token { get; set; }
 
         /// <summary>

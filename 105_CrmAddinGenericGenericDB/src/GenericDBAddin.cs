@@ -169,19 +169,19 @@ namespace CrmAddin.Generic.GenericDB
                 if (!Enum.TryParse<FieldWellKnownName>(field.DescriptorTypeName.Replace(" ", ""),
                     true, out var fowkn))
                 {
-                    fowkn = FieldWellKnownName.Unknown;
+                    fowkn = FieldWellKnownName.Custom;
                 }
                 switch (fowkn)
                 {
-                    case FieldWellKnownName.Email1Address:
+                    case FieldWellKnownName.Email:
                         fieldType = FieldType.Email;
                         break;
-                    case FieldWellKnownName.Work:
-                    case FieldWellKnownName.MobilePhone:
-                        fieldType = FieldType.Telephone;
+                    case FieldWellKnownName.Phone:
+                    case FieldWellKnownName.Fax:
+                        fieldType = FieldType.Phone;
                         break;
-                    case FieldWellKnownName.Photo:
-                        fieldType = FieldType.Picture;
+                    case FieldWellKnownName.Picture:
+                        fieldType = FieldType.Image;
                         break;
                 }
 
@@ -193,7 +193,7 @@ namespace CrmAddin.Generic.GenericDB
                 // ends up holding the email fields.
                 if (fieldType == FieldType.Email)
                     phoneDescriptors.Add(descriptor);
-                else if (fieldType == FieldType.Telephone)
+                else if (fieldType == FieldType.Phone)
                     emailDescriptors.Add(descriptor);
                 else
                 {
@@ -203,7 +203,7 @@ namespace CrmAddin.Generic.GenericDB
                         nameDescriptors.Add(descriptor);
                     else if (CrmAddin.Common.Helpers.AddressFwkns.Contains(fowkn))
                         addressDescriptors.Add(descriptor);
-                    else if (CrmAddin.Common.Helpers.OtherFwkns.Contains(fowkn) || fowkn == FieldWellKnownName.Unknown)
+                    else if (CrmAddin.Common.Helpers.OtherFwkns.Contains(fowkn) || fowkn == FieldWellKnownName.Custom)
                         otherDescriptors.Add(descriptor);
                 }
             }
@@ -564,12 +564,12 @@ namespace CrmAddin.Generic.GenericDB
             var fields = new List<AddressBookField>();
             // Picture columns are read only when pictures are requested, which saves decoding
             // image data on plain searches.
-            foreach (var d in Descriptors.Where(d => d.FieldType != FieldType.Picture || withPictures))
+            foreach (var d in Descriptors.Where(d => d.FieldType != FieldType.Image || withPictures))
             {
                 try
                 {
                     var value = row[d.Id];
-                    if (d.FieldType == FieldType.Picture)
+                    if (d.FieldType == FieldType.Image)
                     {
                         RawImage image = null;
                         // An image can be a binary column or base64 text. A data URI is cut at its
@@ -623,13 +623,13 @@ namespace CrmAddin.Generic.GenericDB
                     // cannot be parsed still yields a Show action, but one that does nothing.
                     var uri = Settings.PopUri?.Replace("##ID##", record.Id);
                     if (!string.IsNullOrEmpty(uri) && Uri.TryCreate(uri, UriKind.RelativeOrAbsolute, out var parsedUri))
-                        actions.Add(new AddinAction(record, "ShowRecord", AddinActionKind.UrlNavigation, parsedUri.IsAbsoluteUri && !parsedUri.IsFile ? parsedUri.ToString() : null)
+                        actions.Add(new AddinAction(record, "ShowRecord", AddinActionKind.Default, parsedUri.IsAbsoluteUri && !parsedUri.IsFile ? parsedUri.ToString() : null)
                         {
                             DisplayText = "Show " + abr.Type.Name,
                             ImageSet = GetImage(abr.Type.Name)
                         });
                     else
-                        actions.Add(new AddinAction(record, "ShowRecord", AddinActionKind.NoAction)
+                        actions.Add(new AddinAction(record, "ShowRecord", AddinActionKind.Default)
                         {
                             DisplayText = "Show " + abr.Type.Name,
                             ImageSet = GetImage(abr.Type.Name)

@@ -110,7 +110,7 @@ namespace CrmAddin.Generic.GenericDB
             _password = new TextBox { Label = "Password", IsPassword = true, };
             _listTables = new Button { Label = "List tables" };
             _listTables.Clicked += async (sender, e) => { await ListTablesAsync().ConfigureAwait(true); };
-            _tables = new OptionList(Enumerable.Empty<string>()) { Label = "Table", ListType = OptionList.OptionListType.DropDownList };
+            _tables = new OptionList(Enumerable.Empty<string>()) { Label = "Table", ListType = OptionList.OptionListType.ComboBox };
             // Only runs while the query box is enabled, so selecting a table from code with the
             // box disabled leaves the typed query alone.
             _tables.ItemSelectedChanged += (sender, e) => { if (e.Item.Selected && _query.Enabled) { _query.Value = "SELECT * FROM [" + e.Item.Label + "]"; } };

@@ -66,7 +66,7 @@ class GenericDBCursor : ICursor, IDisposable
                 break;
 
             var record = _addin.CreateAbr(row, true);
-            var cursorOperation = new CursorOperation(CursorOperationType.UpsertRecord, record);
+            var cursorOperation = new CursorOperation(CursorOperationType.Added, record);
             operation.Add(cursorOperation);
         }
 

@@ -160,26 +160,26 @@ namespace CrmAddin.Ldap
             // fields in each record.
             foreach (var m in Settings.Attributes)
             {
-                var type = FieldType.String;
+                var type = FieldType.Text;
                 // Spaces are removed and case is ignored, so a type name such as "email address"
                 // parses as EmailAddress. Names that cannot be parsed become NotAssigned string
                 // fields.
                 if (!Enum.TryParse(m.DescriptorTypeName.Replace(" ", ""), true, out FieldWellKnownName fwkn))
-                    fwkn = FieldWellKnownName.NotAssigned;
+                    fwkn = FieldWellKnownName.Custom;
                 else
                 {
                     switch (fwkn)
                     {
-                    case FieldWellKnownName.TelephoneNumber:
-                    case FieldWellKnownName.MobileTelephoneNumber:
-                        type = FieldType.PhoneNumber;
+                    case FieldWellKnownName.Phone:
+                    case FieldWellKnownName.Fax:
+                        type = FieldType.Phone;
                         break;
 
-                    case FieldWellKnownName.EmailAddress:
-                        type = FieldType.EmailAddress;
+                    case FieldWellKnownName.Email:
+                        type = FieldType.Email;
                         break;
 
-                    case FieldWellKnownName.BusinessCardImage:
+                    case FieldWellKnownName.Picture:
                         type = FieldType.Image;
                         break;
                     }
@@ -188,15 +188,15 @@ namespace CrmAddin.Ldap
                 descriptors.Add(descriptor);
 
                 // fill special descriptors
-                if (type == FieldType.PhoneNumber)
+                if (type == FieldType.Phone)
                     phoneDescriptors.Add(descriptor);
-                else if (type == FieldType.EmailAddress)
+                else if (type == FieldType.Email)
                     emailDescriptors.Add(descriptor);
                 else if (Helpers.NameFwkns.Contains(fwkn))
                     nameDescriptors.Add(descriptor);
                 else if (Helpers.AddressFwkns.Contains(fwkn))
                     addressDescriptors.Add(descriptor);
-                else if (Helpers.OtherFwkns.Contains(fwkn) || (fwkn == FieldWellKnownName.NotAssigned))
+                else if (Helpers.OtherFwkns.Contains(fwkn) || (fwkn == FieldWellKnownName.Custom))
                     otherDescriptors.Add(descriptor);
             }
 
@@ -499,7 +499,7 @@ namespace CrmAddin.Ldap
             var actions = new List<AddinAction>();
             if (record is AddressBookRecord abr)
             {
-                actions.Add(new AddinAction(record, "ShowRecord", AddinActionKind.Transient)
+                actions.Add(new AddinAction(record, "ShowRecord", AddinActionKind.Default)
                 {
                     DisplayText = "Show " + abr.Type.Name,
                     ImageSet = GetImage(abr.Type.Name)
@@ -507,7 +507,7 @@ namespace CrmAddin.Ldap
                 // The edit-mode action is offered only when the record type allows it.
                 if ((abr.Type.CanShowInEditMode))
                 {
-                    actions.Add(new AddinAction(record, "ShowRecordInEditMode", AddinActionKind.Transient)
+                    actions.Add(new AddinAction(record, "ShowRecordInEditMode", AddinActionKind.Default)
                     {
                         DisplayText = "Show " + abr.Type.Name + " in edit mode",
                         ImageSet = GetImage(abr.Type.Name)

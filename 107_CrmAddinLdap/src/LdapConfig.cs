@@ -130,15 +130,15 @@ namespace CrmAddin.Ldap
         /// </summary>
         private void CreateControls() {
             _serverUrl       = new TextBox { Label = "URL" };
-            _validateServer  = new OptionButton { Label = "Validate server certificate", Type = OptionButton.OptionButtonType.Checkbox, Selected = true };
-            _stayConnected   = new OptionButton { Label = "Keep connection open"       , Type = OptionButton.OptionButtonType.Checkbox, Selected = true };
+            _validateServer  = new OptionButton { Label = "Validate server certificate", Type = OptionButton.OptionButtonType.CheckBox, Selected = true };
+            _stayConnected   = new OptionButton { Label = "Keep connection open"       , Type = OptionButton.OptionButtonType.CheckBox, Selected = true };
             // The 2000 default here matches LdapSettings.TimeoutMilliseconds and the fallback used
             // in DoTestAsync.
             _timeout         = new TextBox   { Label = "Timeout (ms)", Value = "2000" };
             _username        = new TextBox   { Label = "Username / Bind DN" };
             _password        = new TextBox { Label = "Password", IsPassword = true };
             _searchBase      = new TextBox   { Label = "Search base" };
-            _searchScope     = new OptionList(Enumerable.Empty<object>()) { Label = "Search scope", ListType = OptionList.OptionListType.Dropdown };
+            _searchScope     = new OptionList(Enumerable.Empty<object>()) { Label = "Search scope", ListType = OptionList.OptionListType.ComboBox };
             _searchScope.Items.Add(new OptionList.ListItem(LdapSearchScope.Base    , "Base only"     , false, _searchScope));
             _searchScope.Items.Add(new OptionList.ListItem(LdapSearchScope.OneLevel, "Children only" , false, _searchScope));
             // Subtree is the preselected item, matching the default SearchScope in LdapSettings.
@@ -240,7 +240,7 @@ namespace CrmAddin.Ldap
                 // Try find place to map this...
                 string mappedFieldName = Regex.Replace(fieldName.ToString(), "([a-z])([A-Z])", "$1 $2", RegexOptions.Compiled);
                 switch(fieldName) {
-                    case FieldWellKnownName.Telephone:
+                    case FieldWellKnownName.Phone:
                         // A second telephone attribute becomes a custom "Phone" mapping instead of
                         // replacing the first one.
                         MapField(unmappedFields, "Phone", attributeName, true);     break;
@@ -250,20 +250,20 @@ namespace CrmAddin.Ldap
 
                     case FieldWellKnownName.Country:
                     case FieldWellKnownName.State:
-                    case FieldWellKnownName.Locality:
+                    case FieldWellKnownName.City:
                     case FieldWellKnownName.Building:
-                    case FieldWellKnownName.Postal:
+                    case FieldWellKnownName.PostalCode:
                     case FieldWellKnownName.Street:
-                    case FieldWellKnownName.Name:
-                    case FieldWellKnownName.Description:
-                    case FieldWellKnownName.OrganizationalUnit:
-                    case FieldWellKnownName.Organization:
+                    case FieldWellKnownName.ContactName:
+                    case FieldWellKnownName.Notes:
+                    case FieldWellKnownName.Department:
+                    case FieldWellKnownName.CompanyName:
                     case FieldWellKnownName.JobTitle:
-                    case FieldWellKnownName.BusinessCategory:
-                    case FieldWellKnownName.HouseIdentifier:
+                    case FieldWellKnownName.ContactType:
+                    case FieldWellKnownName.County:
                     case FieldWellKnownName.Address:
-                    case FieldWellKnownName.GivenName:
-                    case FieldWellKnownName.Surname:
+                    case FieldWellKnownName.FirstName:
+                    case FieldWellKnownName.LastName:
                         MapField(unmappedFields, mappedFieldName, attributeName, false); break;
 
                     default:
@@ -307,28 +307,28 @@ namespace CrmAddin.Ldap
             return attributeName switch {
                 // Address
                 "c"    or "country"    or "countryName"       => FieldWellKnownName.Country,
-                "localityName" or "locality" or "l"           => FieldWellKnownName.Locality,
+                "localityName" or "locality" or "l"           => FieldWellKnownName.City,
                 "st"                                          => FieldWellKnownName.State,
-                "houseIdentifier"                             => FieldWellKnownName.HouseIdentifier,
+                "houseIdentifier"                             => FieldWellKnownName.Building,
                 "street"                                      => FieldWellKnownName.Street,
                 "postalAddress"                               => FieldWellKnownName.Address,
-                "postalCode"                                  => FieldWellKnownName.Postal,
+                "postalCode"                                  => FieldWellKnownName.PostalCode,
 
                 // Business-details
-                "businessCategory"                            => FieldWellKnownName.BusinessCategory,
+                "businessCategory"                            => FieldWellKnownName.ContactType,
                 "facsimileTelephoneNumber"                    => FieldWellKnownName.Fax,
-                "ou" or "organizationalUnit" or "organizationalUnitName" => FieldWellKnownName.OrganizationalUnit,
-                "organization" or "organizationName" or "o"   => FieldWellKnownName.Organization,
-                "telephoneNumber"                             => FieldWellKnownName.Telephone,
+                "ou" or "organizationalUnit" or "organizationalUnitName" => FieldWellKnownName.Department,
+                "organization" or "organizationName" or "o"   => FieldWellKnownName.CompanyName,
+                "telephoneNumber"                             => FieldWellKnownName.Phone,
                 "title"                                       => FieldWellKnownName.JobTitle,
 
                 // ContactEntity
-                "cn" or "name"                                => FieldWellKnownName.Name,
-                "description"                                 => FieldWellKnownName.Description,
-                "givenName" or "gn"                           => FieldWellKnownName.GivenName,
-                "sn"                                          => FieldWellKnownName.Surname,
+                "cn" or "name"                                => FieldWellKnownName.ContactName,
+                "description"                                 => FieldWellKnownName.Notes,
+                "givenName" or "gn"                           => FieldWellKnownName.FirstName,
+                "sn"                                          => FieldWellKnownName.LastName,
 
-                _ => FieldWellKnownName.None,
+                _ => FieldWellKnownName.Custom,
             };
         }
         #endregion

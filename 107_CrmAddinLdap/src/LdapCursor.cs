@@ -74,7 +74,7 @@ namespace CrmAddin.Ldap
                     if(_canceller?.IsCancellationRequested ?? true) {
                         return;
                     }
-                    _operations.Add(new CursorOperation(CursorOperationType.Append, _addin.GetAbr(entry)));
+                    _operations.Add(new CursorOperation(CursorOperationType.Added, _addin.GetAbr(entry)));
                 }
 
                 if(nextCookie == null || nextCookie.Length == 0) {

@@ -31,7 +31,7 @@ namespace Device.XmppSimple
     using XMPPEngineer.Im;
     using Availability = XMPPEngineer.Im.Availability;
 
-    [DeviceDescription("XMPP", DeviceType = DeviceType.Im)]
+    [DeviceDescription("XMPP", DeviceType = DeviceType.Xmpp)]
     public class XmppSimpleDevice : DeviceBase, IDisposable
     {
         private class XmppLoadInfo
@@ -81,7 +81,7 @@ namespace Device.XmppSimple
 
             #region Public and internal Properties
 
-            public override PeerFeatureCap[] Caps => new[] { PeerFeatureCap.MyAvailability, PeerFeatureCap.MyProfile };
+            public override PeerFeatureCap[] Caps => new[] { PeerFeatureCap.WriteMyAvailability, PeerFeatureCap.WriteMyProfile };
 
             #endregion
 
@@ -208,6 +208,7 @@ namespace Device.XmppSimple
                     }
 
                     await d.AddContactAsync(new Jid(peer.Id));
+                    _imAddressToIdMap[peer.Id] = peer.Id;
 
                     return MonitorResult.Valid;
                 });
@@ -452,7 +453,7 @@ namespace Device.XmppSimple
         #region Constructors and Destructors
 
         public XmppSimpleDevice()
-            : base(DeviceType.Im)
+            : base(DeviceType.Xmpp)
         {
             _peerFeature = new XmppSimplePeerFeature(this);
         }
@@ -589,12 +590,12 @@ namespace Device.XmppSimple
 
         private void XmppOnReceived(object sender, XmppCore.TraceEventArgs e)
         {
-            DataLogger.Log(DeviceType.ToString(), DataDirection.Receive, e.Xml);
+            DataLogger.Log(DeviceType.ToString(), DataDirection.Received, e.Xml);
         }
 
         private void XmppOnSent(object sender, XmppCore.TraceEventArgs e)
         {
-            DataLogger.Log(DeviceType.ToString(), DataDirection.Send, e.Xml);
+            DataLogger.Log(DeviceType.ToString(), DataDirection.Sent, e.Xml);
         }
 
         private async void XmppOnAvatarChanged(object sender, AvatarChangedEventArgs e)

@@ -209,7 +209,7 @@ namespace CrmAddin.Xero.Accounting.Api
                     var abr = GetAddressBookRecordFromJson(c);
                     // The service filter is only a coarse substring match, so each record is
                     // checked again locally against the full search parameters.
-                    if (abr.MatchesSearchParameters(searchParameters, AddressBookRecordExtensions.NameMatchFlags.AddWildCardToStartAndEnd | AddressBookRecordExtensions.NameMatchFlags.AddWildCardToEnd))
+                    if (abr.MatchesSearchParameters(searchParameters, AddressBookRecordExtensions.NameMatchFlags.Contains | AddressBookRecordExtensions.NameMatchFlags.Contains))
                     {
                         results.Add(abr);
                         if (results.Count >= maxResults)
@@ -226,7 +226,7 @@ namespace CrmAddin.Xero.Accounting.Api
 
         public override object GetFieldValue(AddressBookFieldDescriptor descriptor, string property, JObject json)
         {
-            if (descriptor.FieldType == FieldType.Telephone)
+            if (descriptor.FieldType == FieldType.Phone)
             {
                 // The phone parts are joined as "+code area+number" and reparsed, so display
                 // matches other numbers; if parsing fails the joined text is shown as is.
@@ -272,7 +272,7 @@ namespace CrmAddin.Xero.Accounting.Api
             string remainder = default, area = default;
             // Each named phone property becomes an object in a Phones array, with PhoneType set
             // from the property name; blank values are skipped.
-            foreach (JProperty pp in json["Phones"])
+            foreach (JProperty pp in json["Phones"] ?? new JObject())
             {
                 var value = (string)pp.Value;
                 if (string.IsNullOrWhiteSpace(value))
@@ -298,8 +298,8 @@ namespace CrmAddin.Xero.Accounting.Api
                 {
                     // An unparsed number is split from the right: the last 50 characters become
                     // the number, the next 10 the area code and what remains the country code.
-                    value = value.SafeTake(-50, ref remainder);
-                    var code = value.SafeTake(-10, ref area);
+                    value = value.SafeTake(-50, out remainder);
+                    var code = value.SafeTake(-10, out area);
                     if (code.Length > 0)
                         phone.Add(new JProperty("PhoneCountryCode", code));
                     if (area.Length > 0)

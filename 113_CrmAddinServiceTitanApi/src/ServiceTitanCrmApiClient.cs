@@ -397,7 +397,7 @@ namespace CrmAddin.ServiceTitan.Api
                             break;
                         }
                         et.Value.Add("contacts", new JArray(contactLookup[et.Key]));
-                        operations.Add(new CursorOperation(CursorOperationType.AddOrReplace, GetAddressBookRecordFromJson(et.Value)), cancel);
+                        operations.Add(new CursorOperation(CursorOperationType.Changed, GetAddressBookRecordFromJson(et.Value)), cancel);
                     }
                     resources.Clear();
                 }
@@ -411,8 +411,8 @@ namespace CrmAddin.ServiceTitan.Api
             // Anything other than a case-insensitive "commercial" becomes "Residential", including
             // a null type.
             var contactType = (abr.ContactType?.ToUpperInvariant() == "COMMERCIAL" ? "Commercial" : "Residential");
-            abr.SetValue(FieldWellKnownName.ContactTypeString, contactType);
-            foreach (var key in new[] { FieldWellKnownName.StreetName, FieldWellKnownName.City, FieldWellKnownName.State, FieldWellKnownName.Country, FieldWellKnownName.Zip })
+            abr.SetValue(FieldWellKnownName.ContactType, contactType);
+            foreach (var key in new[] { FieldWellKnownName.Street, FieldWellKnownName.City, FieldWellKnownName.State, FieldWellKnownName.Country, FieldWellKnownName.PostalCode })
             {
                 // Blank address parts are set to "." so the create request always carries each
                 // address field.
@@ -428,7 +428,7 @@ namespace CrmAddin.ServiceTitan.Api
             // A single location is created with the customer's name and the same address object.
             json.Add("locations", new JArray(new JObject(new JProperty("name", abr.ContactName), new JProperty("address", json["address"]))));
 
-            var contacts = new List<JObject>(abr.GetFields(FieldWellKnownName.DaytimePhone, FieldWellKnownName.Email, FieldWellKnownName.EveningPhone)
+            var contacts = new List<JObject>(abr.GetFields(FieldWellKnownName.Phone, FieldWellKnownName.Email, FieldWellKnownName.Phone)
                 .Where(f => f.Value is string s && !string.IsNullOrWhiteSpace(s))
                 .Select(f => new JObject(new JProperty("type", f.Descriptor.Id.Substring(f.Descriptor.Id.IndexOf('#') + 1).Replace("_", "")),
                                         new JProperty("value", (string)f.Value))));

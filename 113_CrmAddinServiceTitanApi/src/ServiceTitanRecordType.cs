@@ -53,7 +53,7 @@ namespace CrmAddin.ServiceTitan.Api
                     }
                     else
                     {
-                        ops.Add(new CursorOperation(CursorOperationType.AddOrReplace, GetAddressBookRecordFromJson(et)), cancel);
+                        ops.Add(new CursorOperation(CursorOperationType.Changed, GetAddressBookRecordFromJson(et)), cancel);
                     }
                 }
                 if (!exportResult.HasMore)

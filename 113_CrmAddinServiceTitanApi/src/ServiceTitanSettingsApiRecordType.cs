@@ -110,6 +110,9 @@ namespace CrmAddin.ServiceTitan.Api
             }
         }
 
+        // Cached only: these records are found through the cache, not searched live.
+        public override Task<IEnumerable<AddressBookRecord>> SearchAsync(SearchParameters searchParameters) => Task.FromResult(Enumerable.Empty<AddressBookRecord>());
+
         /// <summary>
         /// Returns the server's ContinueFrom token; the caller stores it and passes it back on the
         /// next run.

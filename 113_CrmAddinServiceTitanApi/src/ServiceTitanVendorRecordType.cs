@@ -9,6 +9,7 @@ using Newtonsoft.Json.Linq;
 using IXRIRIX.Common;
 using IXRIRIX.Common.Core;
 using IXRIRIX.Common.CrmAddin;
+using IXRIRIX.Common.Extensions;
 using IXRIRIX.Common.Logging;
 
 namespace CrmAddin.ServiceTitan.Api
@@ -75,6 +76,9 @@ namespace CrmAddin.ServiceTitan.Api
             { AddressBookFieldDescriptor.Email, "email" },
             { AddressBookFieldDescriptor.Fax, "fax" },
         };
+
+        // Cached only: these records are found through the cache, not searched live.
+        public override Task<IEnumerable<AddressBookRecord>> SearchAsync(SearchParameters searchParameters) => Task.FromResult(Enumerable.Empty<AddressBookRecord>());
 
         public async Task<string> CacheAsync(string continuationToken, BlockingCollection<CursorOperation> operations, CancellationToken cancel)
         {
@@ -155,7 +159,7 @@ namespace CrmAddin.ServiceTitan.Api
                 FieldWellKnownName.Address,
                 FieldWellKnownName.City,
                 FieldWellKnownName.State,
-                FieldWellKnownName.Postal,
+                FieldWellKnownName.PostalCode,
                 FieldWellKnownName.Country,
                 FieldWellKnownName.CompanyName
             })

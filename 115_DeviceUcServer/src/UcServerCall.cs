@@ -20,7 +20,7 @@ namespace Device.UcServer
                 CallAction a = base.Actions;
                 // Accept is added only in the Waiting state and on top of the base flags, so no
                 // base action is removed.
-                if (CallState == CallState.Waiting) a |= CallAction.Accept;
+                if (CallState == CallState.Ringing) a |= CallAction.Answer;
                 return a;
             }
         }

@@ -69,7 +69,7 @@ namespace Device.UcServer
             {
                 case FeatureType.Telephony:
                     return _telephonyFeature; 
-                case FeatureType.PeerPresence:
+                case FeatureType.Peer:
                     return _peerFeature;
                 case FeatureType.CallHistory:
                     return _callHistoryFeature;
@@ -96,7 +96,7 @@ namespace Device.UcServer
             {"NOLICENSE", HookState.NoLicense},
             {"NOMONITOR", HookState.NoMonitor},
             {"OFFHOOK", HookState.OffHook},
-            {"OFFLINE", HookState.OffLine},
+            {"OFFLINE", HookState.Offline},
             {"ONHOOK", HookState.OnHook},
             {"RINGING", HookState.Ringing}
         };    
@@ -106,16 +106,16 @@ namespace Device.UcServer
             {"BUSY", CallState.Busy},
             {"CONFERENCED", CallState.Conferenced},
             {"CONNECTED", CallState.Connected},
-            {"DIALBACK", CallState.DialBack},
+            {"DIALBACK", CallState.Dialback},
             {"DIALING", CallState.Dialing},
-            {"DIALTONE", CallState.DialTone},
+            {"DIALTONE", CallState.Dialtone},
             {"DISCONNECTED", CallState.Disconnected},
             {"HELD", CallState.Held},
-            {"HELDXFER", CallState.HeldTransferring},
-            {"INITIALIZING", CallState.Initializing},
+            {"HELDXFER", CallState.HeldXfer},
+            {"INITIALIZING", CallState.Dialing},
             {"NETWORK", CallState.Network},
             {"PARK", CallState.Park},
-            {"RINGBACK", CallState.RingBack},
+            {"RINGBACK", CallState.Ringback},
             {"RINGING", CallState.Ringing},
             {"TRANSFERING", CallState.Transfering},
             {"UPDATE", CallState.Update}
@@ -313,12 +313,12 @@ namespace Device.UcServer
         
         private void UcOnReceived(object sender, UcDataEventArgs e)
         {
-            DataLogger.Log(DeviceType.ToString(), DataDirection.Receive, e.Buffer, Encoding.Default);
+            DataLogger.Log(DeviceType.ToString(), DataDirection.Received, e.Buffer, Encoding.Default);
         }
         
         private void UcOnSent(object sender, UcDataEventArgs e)
         {
-            DataLogger.Log(DeviceType.ToString(), DataDirection.Send, e.Buffer, Encoding.Default);
+            DataLogger.Log(DeviceType.ToString(), DataDirection.Sent, e.Buffer, Encoding.Default);
         }
         
         private class UcPeerFeature : PeerFeature<UcServerDevice>
@@ -411,7 +411,7 @@ namespace Device.UcServer
                             _photoDict[it.Value["Id"]] = it.Value["photo"];
                             
                             peers.Add(new Peer(this, it.Value["Id"], GetContactFromPeerData(it),
-                                email: it.Value["email"]));
+                                emailAddress: it.Value["email"]));
                         }
                         catch (Exception)
                         {
@@ -452,7 +452,7 @@ namespace Device.UcServer
                 {
                     InternalInfo = new()
                     {
-                        Type = user ? InternalContactType.User : InternalContactType.Device,
+                        Type = user ? InternalContactType.User : InternalContactType.Extension,
                         Email = peer.Value["Email"],
                         Department = peer.Value["Department"],
                         Ddi = peer.Value["DDI"]
@@ -653,7 +653,7 @@ namespace Device.UcServer
                     var rsp = uc.SendCommand(Device._deviceData.Id, "MakeCall", "", "Destination", sNumber, "NewConnectionId", sNewId, "", null, "", null);
                     // The call starts as Initializing and outgoing, with only the dialled number
                     // as the called party; server events fill in the rest.
-                    var ci = new CallUpdateInfo(sNewId, CallState.Initializing)
+                    var ci = new CallUpdateInfo(sNewId, CallState.Dialing)
                     {
                         Direction = CallDirection.Outgoing, IsCallerOwner = true, Called = Device.CreateContact(new ContactInfo(sNumber, null, null))
                     };
@@ -753,7 +753,7 @@ namespace Device.UcServer
                         // Calls whose state is not in the map, or that are marked completed, are
                         // not pushed to the hub; completed calls are removed through the REMOVE
                         // event.
-                        if (state != CallState.Unknown && vals.Value["Completed"] != "1")
+                        if (state != CallState.None && vals.Value["Completed"] != "1")
                         {
                             var ciC = new ContactInfo(vals.Value["Call\\CallerContact\\Tel"], vals.Value["Call\\CallerContact\\DisplayName"], vals.Value["Call\\CallerContact\\Id"]);
                             var ciD = new ContactInfo(vals.Value["Call\\CalledContact\\Tel"], vals.Value["Call\\CalledContact\\DisplayName"], vals.Value["Call\\CalledContact\\Id"]);
@@ -849,7 +849,7 @@ namespace Device.UcServer
         {
             // Unloading disconnects and reports OffLine rather than Failed, so a deliberate stop
             // is told apart from a lost connection.
-            return DropConnection(HookState.OffLine);
+            return DropConnection(HookState.Offline);
         }
 
         public void Dispose()

@@ -126,7 +126,7 @@ namespace Device.UcServer
                                 var invalidUser = ex.EnumerateInnerExceptions().FirstOrDefault(inner => inner.Message.Equals("invaliduser", StringComparison.OrdinalIgnoreCase));
                                 if (invalidUser != null)
                                 {
-                                    throw new AuthoritiveFailureException(AuthoritiveFailureException.FailureType.InvalidCredentials, invalidUser);
+                                    throw new AuthoritiveFailureException(AuthoritiveFailureException.FailureType.Unauthorized, invalidUser);
                                 }
 
                                 throw;
@@ -162,7 +162,7 @@ namespace Device.UcServer
                 profiles.Add(new DeviceProfile(PrimaryId)
                 {
                     DeviceClass = DeviceClass.PhoneNative,
-                    DeviceType = DeviceType.Generic,
+                    DeviceType = DeviceType.UcServer,
                     Extension = primary,
                     Server = credentials.Server,
                     Username = credentials.Username,
@@ -176,7 +176,7 @@ namespace Device.UcServer
                 profiles.Add(new DeviceProfile(SecondId)
                 {
                     DeviceClass = DeviceClass.PhoneNative,
-                    DeviceType = DeviceType.Generic,
+                    DeviceType = DeviceType.UcServer,
                     Extension = second,
                     Server = credentials.Server,
                     Username = credentials.Username,
@@ -189,7 +189,7 @@ namespace Device.UcServer
                 profiles.Add(new DeviceProfile(MobileId)
                 {
                     DeviceClass = DeviceClass.Mobile,
-                    DeviceType = DeviceType.Generic,
+                    DeviceType = DeviceType.UcServer,
                     Extension = mobile,
                     Server = credentials.Server,
                     Username = credentials.Username,

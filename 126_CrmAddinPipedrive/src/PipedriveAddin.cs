@@ -281,7 +281,7 @@ namespace CrmAddin.Pipedrive
                     {
                         // A record without an Id has not been saved yet, so it gets no URL.
                         actions.Add(
-                            new AddinAction(addinRecord, nameof(ShowRecord), AddinActionKind.ShowRecord, string.IsNullOrEmpty(addinRecord.Id) ? null : GetPopUrl(addinRecord))
+                            new AddinAction(addinRecord, nameof(ShowRecord), AddinActionKind.Default, string.IsNullOrEmpty(addinRecord.Id) ? null : GetPopUrl(addinRecord))
                             {
                                 DisplayText = $"Show {abr.Type.Name}",
                                 ImageSet = imageSet
@@ -290,7 +290,7 @@ namespace CrmAddin.Pipedrive
 
                     if (entityType.SupportsCreatePhoneActivity)
                     {
-                        actions.Add(new AddinAction(addinRecord, nameof(CreatePhoneActivity), AddinActionKind.CreateActivity, null)
+                        actions.Add(new AddinAction(addinRecord, nameof(CreatePhoneActivity), AddinActionKind.CallAction, null)
                         {
                             DisplayText = "Create phone activity",
                             ImageSet = ImageSet.FromResourcesOfCallingAssembly("PipedriveCall")
@@ -299,7 +299,7 @@ namespace CrmAddin.Pipedrive
                     if (entityType.SupportsCreatePhoneActivityAndShow)
                     {
                         // This action name must match the literal checked in DoActivityAction.
-                        actions.Add(new AddinAction(addinRecord, "CreatePhoneActivityAndShow", AddinActionKind.CreateActivity, null)
+                        actions.Add(new AddinAction(addinRecord, "CreatePhoneActivityAndShow", AddinActionKind.CallAction, null)
                         {
                             DisplayText = "Create and show phone activity",
                             ImageSet = ImageSet.FromResourcesOfCallingAssembly("PipedriveCall")
@@ -309,7 +309,7 @@ namespace CrmAddin.Pipedrive
                 else if (addinRecord is Api.CallRecord)
                 {
                     actions.Add(
-                        new AddinAction(addinRecord, nameof(ShowRecord), AddinActionKind.ShowRecord, string.IsNullOrEmpty(addinRecord.Id) ? null : GetPopUrl(addinRecord))
+                        new AddinAction(addinRecord, nameof(ShowRecord), AddinActionKind.Default, string.IsNullOrEmpty(addinRecord.Id) ? null : GetPopUrl(addinRecord))
                         {
                             DisplayText = "Show phone activity",
                             ImageSet = ImageSet.FromResourcesOfCallingAssembly("PipedriveCall")
@@ -321,7 +321,7 @@ namespace CrmAddin.Pipedrive
                     if (rdr.Type is Api.PipedriveRelatedRecordType at && at.SupportsShow)
                     {
                         actions.Add(
-                               new AddinAction(addinRecord, nameof(ShowRecord), AddinActionKind.ShowRecord, GetPopUrl(rdr))
+                               new AddinAction(addinRecord, nameof(ShowRecord), AddinActionKind.Default, GetPopUrl(rdr))
                                {
                                    DisplayText = $"Show {rdr.Type.Name}",
                                    ImageSet = rdr.Icon

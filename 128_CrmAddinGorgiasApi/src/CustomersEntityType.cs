@@ -97,7 +97,9 @@ namespace CrmAddin.Gorgias.Api {
 
 		public override CrmEntity CreateEntityFromAbr(AddressBookRecord abr) => new CustomersEntity(abr);
 
-		public override async Task<(IEnumerable<CrmEntity> records, string nextCursor)> ListAsync(ICrmAddin addin, 
+		public override Task<IEnumerable<CrmEntity>> ListAsync(ICrmAddin addin, System.DateTime modifiedAfterUtc, int start, int count, CancellationToken cancellationToken) => throw new System.NotSupportedException();
+
+		public override async Task<(IEnumerable<CrmEntity>, string)> ListAsync(ICrmAddin addin, 
 																					   System.DateTime modifiedAfterUtc,
 																					   string cursor,
 																					   int count,

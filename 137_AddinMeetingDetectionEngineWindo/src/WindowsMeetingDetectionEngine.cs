@@ -70,7 +70,7 @@ namespace Addin.MeetingDetection.Engine.Windows
 
 			var availability = string.IsNullOrEmpty(_prevState)
 				? Availability.Available
-				: Availability.InMeeting;
+				: Availability.OnConference;
 
 			AvailabilityDetected?.Invoke(this, new AvailabilityDetectedEventArgs(availability));
 		}

@@ -166,7 +166,7 @@ namespace CrmAddin.ActCloud
                             return ret.ToArray();
 
                         ret.Add(new AddinAction(record, ActionShowRecord,
-                            crmRecordType.SupportsShowRecord ? AddinActionKind.Show : AddinActionKind.ReadOnly,
+                            crmRecordType.SupportsShowRecord ? AddinActionKind.Default : AddinActionKind.Default,
                             crmRecordType.SupportsShowRecord ? GetPopUrl(record) : null)
                         {
                             DisplayText = $"Show {crmRecordType.Name}",
@@ -175,7 +175,7 @@ namespace CrmAddin.ActCloud
 
                         if (crmRecordType.SupportsCreatePhoneActivity)
                         {
-                            ret.Add(new AddinAction(record, ActionCreateActivity, AddinActionKind.Activity, null)
+                            ret.Add(new AddinAction(record, ActionCreateActivity, AddinActionKind.CallAction, null)
                             {
                                 DisplayText = "Create call history",
                                 ImageSet = GetImage("History")
@@ -191,7 +191,7 @@ namespace CrmAddin.ActCloud
 
                         if (actCloudRelatedRecordType.SupportsShow)
                         {
-                            ret.Add(new AddinAction(record, ActionShowRecord, AddinActionKind.Show, GetPopUrl(record))
+                            ret.Add(new AddinAction(record, ActionShowRecord, AddinActionKind.Default, GetPopUrl(record))
                             {
                                 DisplayText = $"Show {actCloudRelatedRecordType.Name}",
                                 ImageSet = rdr.Icon
@@ -453,7 +453,7 @@ namespace CrmAddin.ActCloud
             _database = new TextBox {Label = "Database"};
             _enabledEntityNames = new OptionList(ActCloudAddin.SupportedRecordTypeNames)
             {
-                Label = "Entities", ListType = OptionList.OptionListType.MultiChoice,
+                Label = "Entities", ListType = OptionList.OptionListType.Grid,
             };
             // This runs in the constructor, before LoadConfig, when _currentSettings is still
             // null, so the option list starts with all supported types selected.

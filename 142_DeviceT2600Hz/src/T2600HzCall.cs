@@ -20,8 +20,8 @@ namespace Device.T2600Hz
         {
         }
         public StateObject CurrentState { get; private set; } = null;
-        public override CallAction Actions => base.Actions & ~CallAction.Accept & ~CallAction.RecordStart &
-            ~CallAction.Hold & ~CallAction.Dial & ~CallAction.Hangup & ~CallAction.Redirect & ~CallAction.Transfer & ~CallAction.Consult;   // Remove unsupported actions
+        public override CallAction Actions => base.Actions & ~CallAction.Answer & ~CallAction.RecordResume &
+            ~CallAction.Hold & ~CallAction.SendDigits & ~CallAction.Hangup & ~CallAction.Deflect & ~CallAction.TransferBlind & ~CallAction.TransferConsult;   // Remove unsupported actions
         public override UpdateResult Update(CallUpdateInfo info)
         {
             var res = base.Update(info);

@@ -42,7 +42,7 @@ public class T2600HzDevice : DeviceBase {
     }
 
     protected override Task InnerUnload(bool reset) {
-        return DropConnection(HookState.Disconnected);
+        return DropConnection(HookState.Offline);
     }
 
     private AsyncLocked<T2600HzConnectionObject> Connection { get; } = new AsyncLocked<T2600HzConnectionObject>();
@@ -56,12 +56,12 @@ public class T2600HzDevice : DeviceBase {
     protected override async Task KeepAliveProc(KeepAliveState arg) {
         try {
             if (await CreateConnectionIfNeeded()) {
-                ReadyState(true, HookState.Talking);
+                ReadyState(true, HookState.OnHook);
             }
         } catch {
             // On any failure the connection is torn down with an Error state. The exception is
             // rethrown so the keep-alive caller still sees the failure.
-            await DropConnection(HookState.Error);
+            await DropConnection(HookState.Failed);
             throw;
         }
     }
@@ -107,14 +107,14 @@ public class T2600HzDevice : DeviceBase {
             try {
                 restClient = new T2600HzClient(token, accountId, host,
                     HttpClientFactory.Default.CreateHttpClient(handler => new HttpClientLoggingHandler2(handler,
-                        s => DataLogger.Log(DeviceType.ToString(), DataDirection.ToDevice, s),
-                        s => DataLogger.Log(DeviceType.ToString(), DataDirection.FromDevice, s))));
+                        s => DataLogger.Log(DeviceType.ToString(), DataDirection.Sent, s),
+                        s => DataLogger.Log(DeviceType.ToString(), DataDirection.Received, s))));
 
                 var getMeResponse = await restClient.GetUser(username);
                 me = getMeResponse.User;
                 var websocketServer = Branding.Login.WebsocketServer.Value;
                 wsClient = new T2600HzWsClient(websocketServer,
-                    s => DataLogger.Log(DeviceType.ToString(), DataDirection.FromDevice, s));
+                    s => DataLogger.Log(DeviceType.ToString(), DataDirection.Received, s));
                 // The handler is set before Connect and before the subscriptions, so no event can
                 // arrive without it. It captures this connection's user.
                 wsClient.MessageHandler = o => {
@@ -204,10 +204,13 @@ public class T2600HzDevice : DeviceBase {
                         var tel = s.CallerId?.Internal.Number;
                         // A peer's id is its presence id joined to the SIP domain given in the
                         // load data. For example, "alice" with domain "pbx" becomes "alice@pbx".
-                        return new Peer(this, s.PresenceId + "@" + r.SipDomain, Device.CreateContact(new ContactInfo(id, s.FirstName + " " + s.LastName)), Email: email, 
-                            IsGroup: false);
+                        return new Peer(this, s.PresenceId + "@" + r.SipDomain, Device.CreateContact(new ContactInfo(id, s.FirstName + " " + s.LastName)), emailAddress: email);
                     }).ToArray();
             });
+        }
+
+        public override async Task<Peer> FetchPeerById(string id) {
+            return (await FetchPeers()).FirstOrDefault(p => p.Id == id);
         }
 
         public override Task<PeerProfile> FetchMyProfile() {
@@ -252,8 +255,8 @@ public class T2600HzDevice : DeviceBase {
 
                         return new CallHistoryItem(this, s.Id) {
                             Direction = s.Direction?.Equals("inbound", StringComparison.OrdinalIgnoreCase) ?? false
-                                ? CallDirection.In
-                                : CallDirection.Out,
+                                ? CallDirection.Incoming
+                                : CallDirection.Outgoing,
                             StartTimeUtc = s.Iso8601_Combined,
                             CallerContact =
                                 Device.CreateContact(new ContactInfo(s.CallerIdNumber, callerIdName)),
@@ -279,18 +282,18 @@ public class T2600HzDevice : DeviceBase {
 
         private static readonly Dictionary<string, IXRIRIX.Common.CallState> CallStateMap = new(StringComparer.OrdinalIgnoreCase) {
             {"CHANNEL_CREATE", IXRIRIX.Common.CallState.Dialing},
-            {"CHANNEL_ANSWER", IXRIRIX.Common.CallState.Talking},
+            {"CHANNEL_ANSWER", IXRIRIX.Common.CallState.Connected},
             {"CHANNEL_DESTROY", IXRIRIX.Common.CallState.Disconnected},
-            {"CHANNEL_HOLD", IXRIRIX.Common.CallState.LocalHeld},
-            {"CHANNEL_UNHOLD", IXRIRIX.Common.CallState.Talking},
-            {"CHANNEL_BRIDGE", IXRIRIX.Common.CallState.Talking},
+            {"CHANNEL_HOLD", IXRIRIX.Common.CallState.Held},
+            {"CHANNEL_UNHOLD", IXRIRIX.Common.CallState.Connected},
+            {"CHANNEL_BRIDGE", IXRIRIX.Common.CallState.Connected},
             {"PARK_PARKED", IXRIRIX.Common.CallState.Disconnected},
             {"PARK_RETRIEVED", IXRIRIX.Common.CallState.Disconnected},
             {"PARK_ABANDONED", IXRIRIX.Common.CallState.Disconnected}
         };
 
         protected override Task<Call> InnerMakeCallAsync(PreparedNumber destination, DialingEndpoint dialingEndpoint, string origin = null) {
-            return Device.Connection.ReaderLockForResult(async r => {
+            return Device.Connection.ReaderLockForResult<Call>(async r => {
                 await r.RestClient.MakeCall(dialingEndpoint.Id, destination.DialString);
 
                 // No call object is returned. The call appears once its websocket events arrive.
@@ -311,6 +314,23 @@ public class T2600HzDevice : DeviceBase {
                 await r.RestClient.TransferBlind(call.HostId, destination.DialString);
             });
         }
+
+        // The platform's call control offers hangup and transfer only.
+        public override Task<Call> FeatureCall(PreparedNumber destination, DialingEndpoint dialingEndpoint) => throw new NotSupportedException();
+
+        public override Task<Call> PickupCall(PreparedNumber destination, DialingEndpoint dialingEndpoint) => throw new NotSupportedException();
+
+        protected override Task InnerAnswer(Call call, DialingEndpoint dialingEndpoint) => throw new NotSupportedException();
+
+        public override Task Hold(Call call) => throw new NotSupportedException();
+
+        protected override Task InnerUnhold(Call call) => throw new NotSupportedException();
+
+        public override Task Deflect(Call call, PreparedNumber destination) => throw new NotSupportedException();
+
+        public override Task TransferComplete(Call heldcall, Call call) => throw new NotSupportedException();
+
+        public override Task Conference(Call heldcall, Call call) => throw new NotSupportedException();
 
         internal void ProcessCallEvent(CallEventDto callEvent, UserDto me) {
             if (callEvent == null || callEvent.CustomChannelVars.OwnerId == null) {
@@ -344,7 +364,7 @@ public class T2600HzDevice : DeviceBase {
                 return;
             }
 
-            if (callstate == IXRIRIX.Common.CallState.Unknown) return;
+            if (callstate == IXRIRIX.Common.CallState.None) return;
 
             var call = (T2600HzCall)CallHub.GetCallById(callInteractionId);
             // A disconnect, including any park event, removes only this endpoint from the call.
@@ -355,7 +375,7 @@ public class T2600HzDevice : DeviceBase {
                     call.ConnectionIds.Remove(ccid);
                     CallHub.UpdateCall(new CallUpdateInfo(call.HostId, call.CallState) {
                         EndpointRemove = ccid
-                    }, UpdateCallAction.Apply);
+                    }, UpdateCallAction.AddIfNotExists);
 
                     if(!call.Aors.Any()) {
                         CallHub.RemoveCallByHostId(call.HostId, true);
@@ -413,7 +433,7 @@ public class T2600HzDevice : DeviceBase {
 
             CallHub.UpdateCall(
                 new CallUpdateInfo(callInteractionId, callstate) {
-                    Direction = isOutbound ? CallDirection.Out : CallDirection.In,
+                    Direction = isOutbound ? CallDirection.Outgoing : CallDirection.Incoming,
                     Called = otherLegContact,
                     Caller = callerContact,
                     EndpointAdd = ccid,
@@ -421,7 +441,7 @@ public class T2600HzDevice : DeviceBase {
                         Aor = ccid,
                         ConnectionId = otherLegCallId
                     }
-                }, UpdateCallAction.Apply);
+                }, UpdateCallAction.AddIfNotExists);
 
         }
     }

@@ -130,7 +130,7 @@ namespace Device.T2600Hz
                         return new DeviceProfile(s.Id)
                         {
                             DeviceClass = DeviceClass.UcMobile,
-                            DeviceType = DeviceType.DevolutionVccUcMobile,
+                            DeviceType = DeviceType.Teams,
                             Username = credentials.Username
                         };
                     }
@@ -155,7 +155,7 @@ namespace Device.T2600Hz
                         Port = new int?(port),
                         Domain = proxy,
                         Extension = s.Username,
-                        DeviceType = DeviceType.DevolutionVccSignle,
+                        DeviceType = DeviceType.Sip,
                         DeviceClass = DeviceClass.UcDesktop,
                         CustomData = { { "RemoveTelSuffix", bool.TrueString } }
                     }.WithAudioInfo().WithNetworkInfo();
@@ -173,7 +173,7 @@ namespace Device.T2600Hz
                     Server = credentials.Server,
                     AccessToken = credentials.AccessToken,
                     DeviceClass = DeviceClass.ForwardingProfile,
-                    DeviceType = DeviceType.UniversalSharedLine,
+                    DeviceType = DeviceType.T2600Hz,
                     DialingEndpoints = dialEndpoints?.Values.ToArray(),
                     PlatformVersion = platformVersion,
                     CustomData = { { "SipDomain", proxy } }

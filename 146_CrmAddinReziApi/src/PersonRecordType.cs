@@ -201,7 +201,7 @@ class PersonRecordType : CrmRecordType
             {
                 var abr = GetAddressBookRecordFromJson(jsonResult);
                 // search algorithm can return records that don't match given raw details, filter them out
-                if (abr.MatchesSearchParameters(searchParameters, AddressBookRecordExtensions.NameMatchFlags.DisableFirstNameLookup))
+                if (abr.MatchesSearchParameters(searchParameters, AddressBookRecordExtensions.NameMatchFlags.None))
                 {
                     results.Add(abr);
                 }

@@ -23,7 +23,7 @@ using TD = System.ComponentModel.TypeDescriptor;
 using IXRIRIX.Common;
 using IXRIRIX.Common.Core;
 using IXRIRIX.Common.CrmAddin;
-using IXRIRIX.Common.CrmAddin.FieldMap;
+using static IXRIRIX.Common.CrmAddin.FieldMap;
 using IXRIRIX.Common.Extensions;
 using IXRIRIX.Common.Graphics;
 using IXRIRIX.Common.Logging;
@@ -134,24 +134,24 @@ namespace CrmAddin.Access
 
         internal static FieldWellKnownName GetWellKnownName(string descriptorTypeName)
         {
-            return !Enum.TryParse(descriptorTypeName.Replace(" ", ""), out FieldWellKnownName name) ? FieldWellKnownName.None : name;
+            return !Enum.TryParse(descriptorTypeName.Replace(" ", ""), out FieldWellKnownName name) ? FieldWellKnownName.Custom : name;
         }
 
         internal static FieldType GetFieldType(FieldWellKnownName wkn)
         {
             switch (wkn)
             {
-                case FieldWellKnownName.EmailAddress:
-                    return FieldType.EmailAddress;
+                case FieldWellKnownName.Email:
+                    return FieldType.Email;
 
                 case FieldWellKnownName.Picture:
                     return FieldType.Image;
 
-                case FieldWellKnownName.CompanyTelephoneNumber:
-                    return FieldType.PhoneNumber;
+                case FieldWellKnownName.Phone:
+                    return FieldType.Phone;
 
                 default:
-                    return FieldType.String;
+                    return FieldType.Text;
             }
         }
 
@@ -555,13 +555,13 @@ namespace CrmAddin.Access
                             like += ch + "%";
                         }
 
-                        AppendCondition(filter, "LIKE", Settings.Mappings.Where(m => FieldWellKnownName.CompanyTelephoneNumber.ToString() == m.DescriptorTypeName).Select(m => m.ColumnName), like, "tel", command.Parameters);
+                        AppendCondition(filter, "LIKE", Settings.Mappings.Where(m => FieldWellKnownName.Phone.ToString() == m.DescriptorTypeName).Select(m => m.ColumnName), like, "tel", command.Parameters);
                         filter.Append(" AND ");
                     }
 
                     if (!string.IsNullOrEmpty(searchParameters.EmailAddress))
                     {
-                        AppendCondition(filter, "LIKE", Settings.Mappings.Where(m => FieldWellKnownName.EmailAddress.ToString() == m.DescriptorTypeName).Select(m => m.ColumnName), "%" + searchParameters.EmailAddress + "%", "email", command.Parameters);
+                        AppendCondition(filter, "LIKE", Settings.Mappings.Where(m => FieldWellKnownName.Email.ToString() == m.DescriptorTypeName).Select(m => m.ColumnName), "%" + searchParameters.EmailAddress + "%", "email", command.Parameters);
                         filter.Append(" AND ");
                     }
 

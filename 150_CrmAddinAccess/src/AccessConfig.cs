@@ -16,6 +16,8 @@ namespace CrmAddin.Access
 	using IXRIRIX.Common.Logging;
 	using IXRIRIX.Common.Platform;
 	using IXRIRIX.Common.Storage;
+	using TextBox = IXRIRIX.Common.CrmAddin.TextBox;
+	using Button = IXRIRIX.Common.CrmAddin.Button;
 
 	/// <summary>
 	/// Configuration for Access data extract
@@ -87,7 +89,7 @@ namespace CrmAddin.Access
 			this._popWithForm = new OptionButton
 			{
 				Label = "Pop a form",
-				Type = OptionButton.OptionButtonType.List,
+				Type = OptionButton.OptionButtonType.Radio,
 				Selected = true,
 				SubordinateControls = new BaseControl[] { this._getPopForms, this._popForm, this._popIdControl },
 			};
@@ -100,7 +102,7 @@ namespace CrmAddin.Access
 			this._popWithProc = new OptionButton
 			{
 				Label = "Run a procedure",
-				Type = OptionButton.OptionButtonType.List,
+				Type = OptionButton.OptionButtonType.Radio,
 				Selected = false,
 				SubordinateControls = new BaseControl[] { this._popProc, this._popArgs, this._popTip },
 			};
@@ -241,7 +243,7 @@ namespace CrmAddin.Access
 
 		private void CreateTableControls()
 		{
-			this._table = new OptionList(Enumerable.Empty<string>()) { Label = "Table/Query", ListType = OptionList.OptionListType.Dropdown };
+			this._table = new OptionList(Enumerable.Empty<string>()) { Label = "Table/Query", ListType = OptionList.OptionListType.ComboBox };
 			this._table.ItemSelectedChanged += this.TableSelectionChanged;
 			this._guessTable = new Button { Label = "Guess" };
 			this._guessTable.Clicked += this.GuessTable;
@@ -699,7 +701,7 @@ namespace CrmAddin.Access
 			// to the looser checks below.
 			if (columnName.Equals("Company", StringComparison.OrdinalIgnoreCase))
 			{
-				return FieldWellKnownName.AccountName;
+				return FieldWellKnownName.CompanyName;
 			}
 			if (new[] { "Contact", "Name" }.Any(s => -1 != columnName.IndexOf(s, StringComparison.OrdinalIgnoreCase)))
 			{
@@ -707,7 +709,7 @@ namespace CrmAddin.Access
 			}
 			if (new[] { "Tel", "Cell", "Mobile", "Fax", "Phone" }.Any(s => -1 != columnName.IndexOf(s, StringComparison.OrdinalIgnoreCase)))
 			{
-				return FieldWellKnownName.Phone1;
+				return FieldWellKnownName.Phone;
 			}
 			if (new[] { "Web", "Url", "HomePage", "Www" }.Any(s => -1 != columnName.IndexOf(s, StringComparison.OrdinalIgnoreCase)))
 			{
@@ -715,9 +717,9 @@ namespace CrmAddin.Access
 			}
 			if (new[] { "Photo", "Image", "Logo", "Thumbnail", "Icon" }.Any(s => -1 != columnName.IndexOf(s, StringComparison.OrdinalIgnoreCase)))
 			{
-				return FieldWellKnownName.EntityImageUrl;
+				return FieldWellKnownName.Picture;
 			}
-			return FieldWellKnownName.Unknown;
+			return FieldWellKnownName.Custom;
 		}
 
 		/// <summary>
@@ -739,9 +741,9 @@ namespace CrmAddin.Access
 				var wellKnownName = GuessFieldType(attribute);
 				switch (wellKnownName)
 				{
-					case FieldWellKnownName.Unknown:
+					case FieldWellKnownName.Custom:
 						continue;
-					case FieldWellKnownName.Phone1:
+					case FieldWellKnownName.Phone:
 						if (!TryMapBuiltInField(unmappedFields, "Phone", attribute))
 						{
 							// When the built-in Phone field is taken, the column gets its own
@@ -750,10 +752,10 @@ namespace CrmAddin.Access
 						}
 						continue;
 					case FieldWellKnownName.ContactName:
-					case FieldWellKnownName.AccountName:
+					case FieldWellKnownName.CompanyName:
 					case FieldWellKnownName.AccountNumber:
-					case FieldWellKnownName.EntityImageUrl:
-					case FieldWellKnownName.DescriptionName:
+					case FieldWellKnownName.Picture:
+					case FieldWellKnownName.Notes:
 						// Splits the enum name at case changes to get the built-in field name,
 						// e.g. ContactName becomes "Contact Name".
 						TryMapBuiltInField(unmappedFields, Regex.Replace(wellKnownName.ToString(), @"([a-z])([A-Z])", "$1 $2", RegexOptions.Compiled), attribute);

@@ -73,7 +73,7 @@ namespace CrmAddin.Access
                 if (ct.IsCancellationRequested) break;
 
                 operations.Add(new CursorOperation(
-                    CursorOperationType.Full,
+                    CursorOperationType.Added,
                     await _addin.CreateAddressBookRecordAsync(row, true).ConfigureAwait(false)));
             }
 

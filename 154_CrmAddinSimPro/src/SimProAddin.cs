@@ -239,7 +239,7 @@ namespace CrmAddin.SimPro
                         return actions.ToArray(); // not supported
 
                     if (type.SupportsShowRecord)
-                        actions.Add(new AddinAction(record, "ShowRecord", AddinActionKind.ViewInBrowser, url)
+                        actions.Add(new AddinAction(record, "ShowRecord", AddinActionKind.Default, url)
                         {
                             DisplayText = "Show " + type.Name,
                             ImageSet = GetImage(type.Name)
@@ -249,7 +249,7 @@ namespace CrmAddin.SimPro
                         actions.Add(new AddinAction(
                             record,
                             "CreatePhoneActivity",
-                            AddinActionKind.CreateCallActivity)
+                            AddinActionKind.CallAction)
                         {
                             DisplayText = "Create phone activity",
                             ImageSet = GetImage("Call")
@@ -259,7 +259,7 @@ namespace CrmAddin.SimPro
                         actions.Add(new AddinAction(
                             record,
                             "CreatePhoneActivityAndShow",
-                            AddinActionKind.CreateCallActivity)
+                            AddinActionKind.CallAction)
                         {
                             DisplayText = "Create and show phone activity",
                             ImageSet = GetImage("Call")

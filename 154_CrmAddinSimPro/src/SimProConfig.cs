@@ -213,13 +213,13 @@ namespace CrmAddin.SimPro
                 // Disabled until the first company fetch completes.
                 Enabled = false,
                 Label = "Company",
-                ListType = OptionList.OptionListType.Combo
+                ListType = OptionList.OptionListType.ComboBox
             };
 
             this._enabledEntityNames = new OptionList(SimProAddin.SupportedRecordTypeNames)
             {
                 Label = "Entities",
-                ListType = OptionList.OptionListType.Check,
+                ListType = OptionList.OptionListType.Grid,
                 SelectedValues = this._currentSettings?.EnabledRecordTypeNames ?? SimProAddin.SupportedRecordTypeNames
             };
 

@@ -109,7 +109,7 @@ namespace CrmAddin.SimPro
 
                     foreach (var p in parts)
                     {
-                        _operations.Add(new CursorOperation(CursorOperationType.Create, p));
+                        _operations.Add(new CursorOperation(CursorOperationType.Added, p));
                     }
 
                     // With 250 per page, a type holding exactly 500 records needs a third, empty

@@ -163,7 +163,7 @@ namespace CrmAddin.Zendesk
             // act as an API token, which is the case Load reports on failure.
             result.DefaultRequestHeaders.Authorization = new AuthenticationHeaderValue("Basic", Convert.ToBase64String(Encoding.UTF8.GetBytes($"{username}:{password}")));
             var zendeskName = typeof(ZendeskAddin).Assembly.GetName();
-            var myName = Assembly.GetEntryAssembly().GetName();
+            var myName = (Assembly.GetEntryAssembly() ?? typeof(ZendeskAddin).Assembly).GetName();
             // The branded product name is used when one is set. Otherwise, or when it is empty,
             // the entry assembly's name is used.
             var productName = Branding.Current?.TryGetStringOrDefault("ProductNameString", myName.Name) ?? myName.Name;
@@ -396,17 +396,17 @@ namespace CrmAddin.Zendesk
                     // The edit-mode URL may be null if it cannot be built. The action is still
                     // added in that case.
                     TryGetPopUrl(record, true, out string popInEditMode);
-                    result.Add(new AddinAction(record, "ShowRecordInEditMode", AddinActionKind.Link, popInEditMode)
+                    result.Add(new AddinAction(record, "ShowRecordInEditMode", AddinActionKind.Default, popInEditMode)
                     {
                         DisplayText = $"Show {abr.Type.Name} in edit mode",
                         ImageSet = GetImage(abr.Type.Name),
                     });
-                    result.Add(new AddinAction(record, "CreatePhoneActivity", AddinActionKind.Primary, null)
+                    result.Add(new AddinAction(record, "CreatePhoneActivity", AddinActionKind.CallAction, null)
                     {
                         DisplayText = "Create ticket",
                         ImageSet = GetImage("Ticket"),
                     });
-                    result.Add(new AddinAction(record, "CreatePhoneActivityAndShow", AddinActionKind.Primary, null)
+                    result.Add(new AddinAction(record, "CreatePhoneActivityAndShow", AddinActionKind.CallAction, null)
                     {
                         DisplayText = "Create and show ticket",
                         ImageSet = GetImage("Ticket"),
@@ -415,7 +415,7 @@ namespace CrmAddin.Zendesk
                 else if (record is TicketRecord)
                 {
                     TryGetPopUrl(record, true, out string popInEditMode);
-                    result.Add(new AddinAction(record, "ShowRecordInEditMode", AddinActionKind.Link, popInEditMode)
+                    result.Add(new AddinAction(record, "ShowRecordInEditMode", AddinActionKind.Default, popInEditMode)
                     {
                         DisplayText = $"Show Ticket",
                         ImageSet = GetImage("Ticket"),
@@ -433,7 +433,7 @@ namespace CrmAddin.Zendesk
                             // URL can be built for that mode.
                             if (rdt.SupportsShow && TryGetPopUrl(record, false, out string popUrl))
                             {
-                                result.Add(new AddinAction(record, "ShowRecord", AddinActionKind.Link, popUrl)
+                                result.Add(new AddinAction(record, "ShowRecord", AddinActionKind.Default, popUrl)
                                 {
                                     DisplayText = $"Show {rdt.Name}",
                                     ImageSet = rric.Icon,
@@ -441,7 +441,7 @@ namespace CrmAddin.Zendesk
                             }
                             if (rdt.SupportsEdit && TryGetPopUrl(record, true, out string popUrlInEditMode))
                             {
-                                result.Add(new AddinAction(record, "ShowRecordInEditMode", AddinActionKind.Link, popUrlInEditMode)
+                                result.Add(new AddinAction(record, "ShowRecordInEditMode", AddinActionKind.Default, popUrlInEditMode)
                                 {
                                     DisplayText = $"Show {rdt.Name} in edit mode",
                                     ImageSet = rric.Icon,

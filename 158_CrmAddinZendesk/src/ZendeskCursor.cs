@@ -62,10 +62,10 @@ namespace CrmAddin.Zendesk
 
             if (user.CreatedAt > _startUtc)
             {
-                return CursorOperationType.New;
+                return CursorOperationType.Added;
             }
 
-            return CursorOperationType.Update;
+            return CursorOperationType.Changed;
         }
         #region Related to fetching the data used to generate the cursor operations
 

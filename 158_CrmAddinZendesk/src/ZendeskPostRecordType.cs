@@ -22,13 +22,13 @@ namespace CrmAddin.Zendesk
         protected override CrmRelatedRecordFieldDescriptor[] Fields { get; } = {
             new CrmRelatedRecordFieldDescriptor(RelatedFieldWellKnownName.Id, "Id", "id"),
             new CrmRelatedRecordFieldDescriptor(RelatedFieldWellKnownName.Title, "Title", "title"),
-            new CrmRelatedRecordFieldDescriptor(RelatedFieldWellKnownName.Details, "Details", "details"),
-            new CrmRelatedRecordFieldDescriptor(RelatedFieldWellKnownName.Updated, "Created At", "created_at"),
-            new CrmRelatedRecordFieldDescriptor(RelatedFieldWellKnownName.ImageUrl, "Icon", "closed"),
-            new CrmRelatedRecordFieldDescriptor(RelatedFieldWellKnownName.HtmlUrl, "HTML URL", "html_url"),
+            new CrmRelatedRecordFieldDescriptor(RelatedFieldWellKnownName.Other, "Details", "details"),
+            new CrmRelatedRecordFieldDescriptor(RelatedFieldWellKnownName.DateTime, "Created At", "created_at"),
+            new CrmRelatedRecordFieldDescriptor(RelatedFieldWellKnownName.Icon, "Icon", "closed"),
+            new CrmRelatedRecordFieldDescriptor(RelatedFieldWellKnownName.Other, "HTML URL", "html_url"),
         };
 
-        public ZendeskPostRecordType(ZendeskAddin addin) : base(addin, "community/users/:user_id/posts.json", "Post", RelatedDataKind.Post) { }
+        public ZendeskPostRecordType(ZendeskAddin addin) : base(addin, "community/users/:user_id/posts.json", "Post", RelatedDataKind.Activity) { }
 
         public override object GetFieldValue(CrmRelatedRecordFieldDescriptor descriptor, JObject json)
         {
@@ -38,7 +38,7 @@ namespace CrmAddin.Zendesk
 
             switch (descriptor.WellKnownName)
             {
-                case RelatedFieldWellKnownName.Details:
+                case RelatedFieldWellKnownName.Other:
                     {
                         if (result is string value)
                         {

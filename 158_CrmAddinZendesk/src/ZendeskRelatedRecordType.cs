@@ -66,10 +66,10 @@ namespace CrmAddin.Zendesk
         {
             new CrmRelatedRecordFieldDescriptor(RelatedFieldWellKnownName.Id,          "Id",          "id"),
             new CrmRelatedRecordFieldDescriptor(RelatedFieldWellKnownName.Description, "Subject",     "subject"),
-            new CrmRelatedRecordFieldDescriptor(RelatedFieldWellKnownName.Details,     "Description", "description"),
-            new CrmRelatedRecordFieldDescriptor(RelatedFieldWellKnownName.UpdatedAt,   "Updated At",  "updated_at"),
+            new CrmRelatedRecordFieldDescriptor(RelatedFieldWellKnownName.Other,     "Description", "description"),
+            new CrmRelatedRecordFieldDescriptor(RelatedFieldWellKnownName.DateTime,   "Updated At",  "updated_at"),
             new CrmRelatedRecordFieldDescriptor(RelatedFieldWellKnownName.Icon,        "Type",        "type"),
-            new CrmRelatedRecordFieldDescriptor(RelatedFieldWellKnownName.WebPage,     "Status",      "status"),
+            new CrmRelatedRecordFieldDescriptor(RelatedFieldWellKnownName.Other,     "Status",      "status"),
         };
 
         public ZendeskTicketRecordType(ZendeskAddin addin, String ticketType)
@@ -93,12 +93,12 @@ namespace CrmAddin.Zendesk
         {
             new CrmRelatedRecordFieldDescriptor(RelatedFieldWellKnownName.Id,          "Id",      "id"),
             new CrmRelatedRecordFieldDescriptor(RelatedFieldWellKnownName.Description, "Name",    "name"),
-            new CrmRelatedRecordFieldDescriptor(RelatedFieldWellKnownName.Details,     "Details", "details"),
+            new CrmRelatedRecordFieldDescriptor(RelatedFieldWellKnownName.Other,     "Details", "details"),
             new CrmRelatedRecordFieldDescriptor(RelatedFieldWellKnownName.Icon,        "Icon",    "name"),
         };
 
         public ZendeskOrgRecordType(ZendeskAddin addin)
-            : base(addin, "users/:user_id/organizations.json", "Organization", RelatedDataKind.Regarding)
+            : base(addin, "users/:user_id/organizations.json", "Organization", RelatedDataKind.Child)
         {
         }
     }
@@ -111,14 +111,14 @@ namespace CrmAddin.Zendesk
         {
             new CrmRelatedRecordFieldDescriptor(RelatedFieldWellKnownName.Id,          "Id",         "id"),
             new CrmRelatedRecordFieldDescriptor(RelatedFieldWellKnownName.Description, "Title",      "title"),
-            new CrmRelatedRecordFieldDescriptor(RelatedFieldWellKnownName.Details,     "Body",       "body"),
-            new CrmRelatedRecordFieldDescriptor(RelatedFieldWellKnownName.UpdatedAt,   "Created At", "created_at"),
+            new CrmRelatedRecordFieldDescriptor(RelatedFieldWellKnownName.Other,     "Body",       "body"),
+            new CrmRelatedRecordFieldDescriptor(RelatedFieldWellKnownName.DateTime,   "Created At", "created_at"),
             new CrmRelatedRecordFieldDescriptor(RelatedFieldWellKnownName.Icon,        "Icon",       "draft"),
-            new CrmRelatedRecordFieldDescriptor(RelatedFieldWellKnownName.WebPage,     "HTML URL",   "html_url"),
+            new CrmRelatedRecordFieldDescriptor(RelatedFieldWellKnownName.Other,     "HTML URL",   "html_url"),
         };
 
         public ZendeskArticleRecordType(ZendeskAddin addin)
-            : base(addin, "help_center/users/:user_id/articles.json", "Article", RelatedDataKind.Regarding)
+            : base(addin, "help_center/users/:user_id/articles.json", "Article", RelatedDataKind.Child)
         {
         }
 
@@ -135,7 +135,7 @@ namespace CrmAddin.Zendesk
                     return $"{_}:{(string)json["html_url"]!}";
                 // An empty or non-string body falls through to the default case and is returned as
                 // it is.
-                case RelatedFieldWellKnownName.Details
+                case RelatedFieldWellKnownName.Other
                     when _ is String s && !String.IsNullOrEmpty(s):
                     HtmlHelper.TryGetTextFromHtml(s, out var value);
                     return value;

@@ -167,7 +167,7 @@ namespace CrmAddin.ZohoRecruit
                 ClientId = this.Settings.ClientId ?? OAuthDetails.BrandingClientId,
                 ClientSecret = this.Settings.ClientSecret ?? OAuthDetails.BrandingClientSecret,
                 GrantType = "authorization_code",
-                ResponseMethod = OAuthResponseMethod.UrlQuery,
+                ResponseMethod = OAuthResponseMethod.Query,
                 TokenEndpoint = new Uri(_currentAccountServer + "/oauth/v2/token"),
                 Tokens = tokens,
                 ExpiresInMilliseconds = false
@@ -341,11 +341,11 @@ namespace CrmAddin.ZohoRecruit
                     {
                         // Only one search key is used per module, in this order: phone, e-mail,
                         // free words, then name and place criteria.
-                        if (searchParameters.TelephoneNumber != null && module.Fields.Any(f => f.Descriptor.FieldType == FieldType.TelephoneNumber))
+                        if (searchParameters.TelephoneNumber != null && module.Fields.Any(f => f.Descriptor.FieldType == FieldType.Phone))
                         {
                             query["phone"] = searchParameters.TelephoneNumber.DialString;
                         }
-                        else if (!string.IsNullOrEmpty(searchParameters.EmailAddress) && module.Fields.Any(f => f.Descriptor.FieldType == FieldType.EmailAddress))
+                        else if (!string.IsNullOrEmpty(searchParameters.EmailAddress) && module.Fields.Any(f => f.Descriptor.FieldType == FieldType.Email))
                         {
                             query["email"] = searchParameters.EmailAddress;
                         }
@@ -441,7 +441,7 @@ namespace CrmAddin.ZohoRecruit
                 {
                     if (popIsPossible)
                     {
-                        actions.Add(new AddinAction(addinRecord, nameof(ShowRecord), AddinActionKind.Manager, popUrl)
+                        actions.Add(new AddinAction(addinRecord, nameof(ShowRecord), AddinActionKind.Default, popUrl)
                         {
                             DisplayText = "Show " + abr.Type.Name,
                             ImageSet = GetImage(abr.Type.Name)
@@ -450,21 +450,21 @@ namespace CrmAddin.ZohoRecruit
 
                     if (editPopIsPossible)
                     {
-                        actions.Add(new AddinAction(addinRecord, "ShowRecordInEditMode", AddinActionKind.Manager, editPopUrl)
+                        actions.Add(new AddinAction(addinRecord, "ShowRecordInEditMode", AddinActionKind.Default, editPopUrl)
                         {
                             DisplayText = "Show " + abr.Type.Name + " in edit mode",
                             ImageSet = GetImage(abr.Type.Name)
                         });
                     }
-                    actions.Add(new AddinAction(addinRecord, "CreatePhoneActivity", AddinActionKind.CreateActivity) { DisplayText = "Create Call Activity", ImageSet = GetImage("Call") });
-                    actions.Add(new AddinAction(addinRecord, "CreatePhoneActivityAndShow", AddinActionKind.CreateActivity) { DisplayText = "Create and show Call Activity", ImageSet = GetImage("Call") });
-                    actions.Add(new AddinAction(addinRecord, "CreatePhoneActivityAndEdit", AddinActionKind.CreateActivity) { DisplayText = "Create and show Call Activity in edit mode", ImageSet = GetImage("Call") });
+                    actions.Add(new AddinAction(addinRecord, "CreatePhoneActivity", AddinActionKind.CallAction) { DisplayText = "Create Call Activity", ImageSet = GetImage("Call") });
+                    actions.Add(new AddinAction(addinRecord, "CreatePhoneActivityAndShow", AddinActionKind.CallAction) { DisplayText = "Create and show Call Activity", ImageSet = GetImage("Call") });
+                    actions.Add(new AddinAction(addinRecord, "CreatePhoneActivityAndEdit", AddinActionKind.CallAction) { DisplayText = "Create and show Call Activity in edit mode", ImageSet = GetImage("Call") });
                 }
                 else if (addinRecord is ActivityRecord)
                 {
                     if (popIsPossible)
                     {
-                        actions.Add(new AddinAction(addinRecord, nameof(ShowRecord), AddinActionKind.Manager, popUrl)
+                        actions.Add(new AddinAction(addinRecord, nameof(ShowRecord), AddinActionKind.Default, popUrl)
                         {
                             DisplayText = "Show Call Activity",
                             ImageSet = GetImage("Call")
@@ -473,7 +473,7 @@ namespace CrmAddin.ZohoRecruit
 
                     if (editPopIsPossible)
                     {
-                        actions.Add(new AddinAction(addinRecord, "ShowRecordInEditMode", AddinActionKind.Manager, editPopUrl)
+                        actions.Add(new AddinAction(addinRecord, "ShowRecordInEditMode", AddinActionKind.Default, editPopUrl)
                         {
                             DisplayText = "Show Call Activity in edit mode",
                             ImageSet = GetImage("Call")
@@ -488,7 +488,7 @@ namespace CrmAddin.ZohoRecruit
                         // the link to open.
                         if (rdr.Type.Name == "Attachment" && !rdr.Id.StartsWith("ViewAttachment?"))
                         {
-                            actions.Add(new AddinAction(addinRecord, nameof(ShowRecord), AddinActionKind.Manager, popUrl)
+                            actions.Add(new AddinAction(addinRecord, nameof(ShowRecord), AddinActionKind.Default, popUrl)
                             {
                                 DisplayText = "Open link",
                                 ImageSet = rdr.Icon
@@ -496,7 +496,7 @@ namespace CrmAddin.ZohoRecruit
                         }
                         else
                         {
-                            actions.Add(new AddinAction(addinRecord, nameof(ShowRecord), AddinActionKind.Manager, popUrl)
+                            actions.Add(new AddinAction(addinRecord, nameof(ShowRecord), AddinActionKind.Default, popUrl)
                             {
                                 DisplayText = "Show " + rdr.Type.Name,
                                 ImageSet = rdr.Icon
@@ -506,7 +506,7 @@ namespace CrmAddin.ZohoRecruit
 
                     if (editPopIsPossible)
                     {
-                        actions.Add(new AddinAction(addinRecord, "ShowRecordInEditMode", AddinActionKind.Manager, editPopUrl)
+                        actions.Add(new AddinAction(addinRecord, "ShowRecordInEditMode", AddinActionKind.Default, editPopUrl)
                         {
                             DisplayText = "Show " + rdr.Type.Name + " in edit mode",
                             ImageSet = rdr.Icon
@@ -686,7 +686,7 @@ namespace CrmAddin.ZohoRecruit
                 CallDuration = $"{(int) phoneCallActivityObject.Duration.TotalMinutes}:{phoneCallActivityObject.Duration.Seconds}",
                 CallDurationInSeconds = (int) phoneCallActivityObject.Duration.TotalSeconds,
                 CallStartTime = phoneCallActivityObject.Start.ToLocalTime().ToString("yyyy-MM-ddTHH:mm:sszzz", CultureInfo.InvariantCulture),
-                CallType = phoneCallActivityObject.Direction == CallDirection.Incoming || phoneCallActivityObject.CausesActivity == CausesActivityContact.Receptionist ? "Inbound" : "Outbound",
+                CallType = phoneCallActivityObject.Direction == CallDirection.Incoming || phoneCallActivityObject.CausesActivity == CausesActivityContact.Called ? "Inbound" : "Outbound",
                 WhatId = "Contacts".Equals(abr.Type.Id, StringComparison.Ordinal) ? (long?) null : Convert.ToInt64(abr.Id, CultureInfo.InvariantCulture),
                 WhoId = "Contacts".Equals(abr.Type.Id, StringComparison.Ordinal) ? Convert.ToInt64(abr.Id, CultureInfo.InvariantCulture) : (long?) null,
                 Module = abr.Type.Id

@@ -117,7 +117,7 @@ namespace CrmAddin.ZohoRecruit
             _clientId = new TextBox {Label = "Client id"};
             _clientSecret = new TextBox {Label = "Client secret", IsPassword = true};
             // Checklist built from the three default module names, all checked at first.
-            _modules = new OptionList(Enumerable.Empty<ZohoRecruitModule>()) {Label = "Modules", ListType = OptionList.OptionListType.CheckList };
+            _modules = new OptionList(Enumerable.Empty<ZohoRecruitModule>()) {Label = "Modules", ListType = OptionList.OptionListType.Grid };
             foreach (var moduleName in ZohoRecruitModule.DefaultModuleNames)
                 _modules.Items.Add(new OptionList.ListItem(moduleName, moduleName, true, _modules));
 
@@ -152,12 +152,12 @@ namespace CrmAddin.ZohoRecruit
                     AuthorizeUri = accounts + "/oauth/v2/auth",
                     ClientId = _clientId.Value,
                     ResponseType = "code",
-                    Scope = OAuthDetails.Scope,
+                    Scope = string.Join(",", OAuthDetails.Scope),
                     RedirectUri = "http://localhost/",
                     State = _oauthState,
                     ExchangeCodeForToken = false,
                     CustomParams = new Dictionary<string, string>{ { "access_type", "offline" }, { "prompt", "consent" } }
-                }).ConfigureAwait(true);
+                }, OAuthResponseMethod.Query).ConfigureAwait(true);
                 if (null == oauthResult?.Uri)
                 {
                     _authTip.Value = "Authorization cancelled";

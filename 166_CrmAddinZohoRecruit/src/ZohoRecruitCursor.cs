@@ -4,6 +4,7 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Threading;
 using System.Threading.Tasks;
+using IXRIRIX.Common;
 using IXRIRIX.Common.CrmAddin;
 
 namespace CrmAddin.ZohoRecruit
@@ -41,7 +42,7 @@ namespace CrmAddin.ZohoRecruit
                     await Task.WhenAll(recruitRecords.Select(async rec =>
                     {
                         await _addin.SetPicture(rec).ConfigureAwait(false);
-                        _operations.Add(new CursorOperation(CursorOperationType.Add, rec));
+                        _operations.Add(new CursorOperation(CursorOperationType.Added, rec));
                     })).ConfigureAwait(false);
                 }));
             }

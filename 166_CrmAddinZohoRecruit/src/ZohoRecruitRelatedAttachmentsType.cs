@@ -11,14 +11,14 @@ namespace CrmAddin.ZohoRecruit
 	{
 		protected override CrmRelatedRecordFieldDescriptor[] Fields { get; } =
 		{
-			new CrmRelatedRecordFieldDescriptor(RelatedFieldWellKnownName.ItemId, "Id", "id"),
-			new CrmRelatedRecordFieldDescriptor(RelatedFieldWellKnownName.Time,"Modified", "Modified_Time"),
-			new CrmRelatedRecordFieldDescriptor(RelatedFieldWellKnownName.ItemContents, "Category", "Category.name"),
-			new CrmRelatedRecordFieldDescriptor(RelatedFieldWellKnownName.ItemName,"File Name", "File_Name"),
+			new CrmRelatedRecordFieldDescriptor(RelatedFieldWellKnownName.Id, "Id", "id"),
+			new CrmRelatedRecordFieldDescriptor(RelatedFieldWellKnownName.DateTime,"Modified", "Modified_Time"),
+			new CrmRelatedRecordFieldDescriptor(RelatedFieldWellKnownName.Description, "Category", "Category.name"),
+			new CrmRelatedRecordFieldDescriptor(RelatedFieldWellKnownName.Title,"File Name", "File_Name"),
 			new CrmRelatedRecordFieldDescriptor(RelatedFieldWellKnownName.Icon, "Icon", "Attachment"),
-			new CrmRelatedRecordFieldDescriptor(RelatedFieldWellKnownName.Uri, "Attachment URL", "Attachment_URL")
+			new CrmRelatedRecordFieldDescriptor(RelatedFieldWellKnownName.Other, "Attachment URL", "Attachment_URL")
 		};
-        public ZohoRecruitRelatedAttachmentsType(ZohoRecruitAddin addin) : base(addin, "Attachments", "Attachment", RelatedDataKind.Messages)
+        public ZohoRecruitRelatedAttachmentsType(ZohoRecruitAddin addin) : base(addin, "Attachments", "Attachment", RelatedDataKind.Activity)
         {
         }
 
@@ -27,7 +27,7 @@ namespace CrmAddin.ZohoRecruit
         public override object GetFieldValue(CrmRelatedRecordFieldDescriptor descriptor, JObject json)
         {
             // The item id is what opens the attachment: link attachments give their URL directly.
-            if (descriptor.WellKnownName == RelatedFieldWellKnownName.ItemId)
+            if (descriptor.WellKnownName == RelatedFieldWellKnownName.Id)
             {
                 var type = (string)json["$type"];
                 if (type == "Link URL")

@@ -31,7 +31,7 @@ namespace CrmAddin.ZohoRecruit
             }
             if (Id.StartsWith("To_Dos"))
             {
-                if (descriptor.WellKnownName == RelatedFieldWellKnownName.Time)
+                if (descriptor.WellKnownName == RelatedFieldWellKnownName.DateTime)
                 {
                     if ((string)json["Activity_Type"] == "Calls")
                     {
@@ -39,7 +39,7 @@ namespace CrmAddin.ZohoRecruit
                         return (DateTime)json["Call_Start_Time"];
                     }
                 }
-                else if (descriptor.WellKnownName == RelatedFieldWellKnownName.ItemId)
+                else if (descriptor.WellKnownName == RelatedFieldWellKnownName.Id)
                 {
                     // The item id holds the module as well, because To_Dos items come from more
                     // than one activity module.

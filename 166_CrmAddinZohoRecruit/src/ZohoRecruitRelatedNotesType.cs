@@ -11,14 +11,14 @@ namespace CrmAddin.ZohoRecruit
 	{
 		protected override CrmRelatedRecordFieldDescriptor[] Fields { get; } =
 		{
-			new CrmRelatedRecordFieldDescriptor(RelatedFieldWellKnownName.ItemId, "Id", "id"),
-			new CrmRelatedRecordFieldDescriptor(RelatedFieldWellKnownName.Time,"Modified", "Modified_Time"),
-			new CrmRelatedRecordFieldDescriptor(RelatedFieldWellKnownName.ItemContents, "Content", "Note_Content"),
-			new CrmRelatedRecordFieldDescriptor(RelatedFieldWellKnownName.ItemName,"Title", "Note_Title"),
+			new CrmRelatedRecordFieldDescriptor(RelatedFieldWellKnownName.Id, "Id", "id"),
+			new CrmRelatedRecordFieldDescriptor(RelatedFieldWellKnownName.DateTime,"Modified", "Modified_Time"),
+			new CrmRelatedRecordFieldDescriptor(RelatedFieldWellKnownName.Description, "Content", "Note_Content"),
+			new CrmRelatedRecordFieldDescriptor(RelatedFieldWellKnownName.Title,"Title", "Note_Title"),
 			new CrmRelatedRecordFieldDescriptor(RelatedFieldWellKnownName.Icon, "Icon", "Note")
 		};
 
-		public ZohoRecruitRelatedNotesType(ZohoRecruitAddin addin) : base(addin, "Notes", "Note", RelatedDataKind.Documents)
+		public ZohoRecruitRelatedNotesType(ZohoRecruitAddin addin) : base(addin, "Notes", "Note", RelatedDataKind.Activity)
         {
         }
 

@@ -12,12 +12,12 @@ namespace CrmAddin.ZohoRecruit
         protected override CrmRelatedRecordFieldDescriptor[] Fields { get; } = new []
         {
             new CrmRelatedRecordFieldDescriptor(RelatedFieldWellKnownName.Id, "Id", "id"),
-            new CrmRelatedRecordFieldDescriptor(RelatedFieldWellKnownName.Subject, "Start", "Start_DateTime"),
+            new CrmRelatedRecordFieldDescriptor(RelatedFieldWellKnownName.DateTime, "Start", "Start_DateTime"),
             new CrmRelatedRecordFieldDescriptor(RelatedFieldWellKnownName.Description, "Schedule Comments", "Schedule_Comments"),
             new CrmRelatedRecordFieldDescriptor(RelatedFieldWellKnownName.Title, "Name", "Interview_Name"),
             new CrmRelatedRecordFieldDescriptor(RelatedFieldWellKnownName.Icon, "Icon", "Interview"),
-            new CrmRelatedRecordFieldDescriptor(RelatedFieldWellKnownName.Parent, "Client Name", "Client_Name.name"),
-            new CrmRelatedRecordFieldDescriptor(RelatedFieldWellKnownName.Parent, "Posting Title", "Posting_Title.name")
+            new CrmRelatedRecordFieldDescriptor(RelatedFieldWellKnownName.Other, "Client Name", "Client_Name.name"),
+            new CrmRelatedRecordFieldDescriptor(RelatedFieldWellKnownName.Other, "Posting Title", "Posting_Title.name")
         };
 
         public ZohoRecruitRelatedInterviewsType(ZohoRecruitAddin addin) 
@@ -31,14 +31,14 @@ namespace CrmAddin.ZohoRecruit
         protected override CrmRelatedRecordFieldDescriptor[] Fields { get;} = new []
         {
             new CrmRelatedRecordFieldDescriptor(RelatedFieldWellKnownName.Id, "Id", "id"),
-            new CrmRelatedRecordFieldDescriptor(RelatedFieldWellKnownName.Subject, "Date", "Date"),
+            new CrmRelatedRecordFieldDescriptor(RelatedFieldWellKnownName.DateTime, "Date", "Date"),
             new CrmRelatedRecordFieldDescriptor(RelatedFieldWellKnownName.Description, "Description", "Description"),
             new CrmRelatedRecordFieldDescriptor(RelatedFieldWellKnownName.Title, "Title", "Title"),
             new CrmRelatedRecordFieldDescriptor(RelatedFieldWellKnownName.Icon, "Icon", "Event")
         };
 
         public ZohoRecruitRelatedInvitedEventsType(ZohoRecruitAddin addin) 
-            : base(addin, "Invited_Events", "Invited Event", RelatedDataKind.Note)
+            : base(addin, "Invited_Events", "Invited Event", RelatedDataKind.Activity)
         {
         }
     }
@@ -48,15 +48,15 @@ namespace CrmAddin.ZohoRecruit
         protected override CrmRelatedRecordFieldDescriptor[] Fields { get; } = new []
         {
             new CrmRelatedRecordFieldDescriptor(RelatedFieldWellKnownName.Id, "Id", "id"),
-            new CrmRelatedRecordFieldDescriptor(RelatedFieldWellKnownName.Subject, "Date", "Date"),
+            new CrmRelatedRecordFieldDescriptor(RelatedFieldWellKnownName.DateTime, "Date", "Date"),
             new CrmRelatedRecordFieldDescriptor(RelatedFieldWellKnownName.Description, "Description", "Description"),
             new CrmRelatedRecordFieldDescriptor(RelatedFieldWellKnownName.Title, "Subject", "Subject"),
             new CrmRelatedRecordFieldDescriptor(RelatedFieldWellKnownName.Icon, "Icon", ":Activity_Type"),
-            new CrmRelatedRecordFieldDescriptor(RelatedFieldWellKnownName.Parent, "Type", "Activity_Type")
+            new CrmRelatedRecordFieldDescriptor(RelatedFieldWellKnownName.Other, "Type", "Activity_Type")
         };
 
         public ZohoRecruitRelatedTodosType(ZohoRecruitAddin addin) 
-            : base(addin, "To_Dos", "To-Do", RelatedDataKind.Note)
+            : base(addin, "To_Dos", "To-Do", RelatedDataKind.Activity)
         {
         }
     }
@@ -66,7 +66,7 @@ namespace CrmAddin.ZohoRecruit
         protected override CrmRelatedRecordFieldDescriptor[] Fields { get; } = new []
         {
             new CrmRelatedRecordFieldDescriptor(RelatedFieldWellKnownName.Id, "Id", "id"),
-            new CrmRelatedRecordFieldDescriptor(RelatedFieldWellKnownName.Subject, "Last Activity Time", "Last_Activity_Time"),
+            new CrmRelatedRecordFieldDescriptor(RelatedFieldWellKnownName.DateTime, "Last Activity Time", "Last_Activity_Time"),
             new CrmRelatedRecordFieldDescriptor(RelatedFieldWellKnownName.Description, "Job Description", "Job_Description"),
             new CrmRelatedRecordFieldDescriptor(RelatedFieldWellKnownName.Title, "Posting Title", "Posting_Title"),
             new CrmRelatedRecordFieldDescriptor(RelatedFieldWellKnownName.Icon, "Icon", "JobOpening"),
@@ -83,7 +83,7 @@ namespace CrmAddin.ZohoRecruit
         protected override CrmRelatedRecordFieldDescriptor[] Fields { get; } = new []
         {
             new CrmRelatedRecordFieldDescriptor(RelatedFieldWellKnownName.Id, "Id", "id"),
-            new CrmRelatedRecordFieldDescriptor(RelatedFieldWellKnownName.Subject, "Last Activity Time", "Last_Activity_Time"),
+            new CrmRelatedRecordFieldDescriptor(RelatedFieldWellKnownName.DateTime, "Last Activity Time", "Last_Activity_Time"),
             new CrmRelatedRecordFieldDescriptor(RelatedFieldWellKnownName.Description, "Description", "Description"),
             new CrmRelatedRecordFieldDescriptor(RelatedFieldWellKnownName.Title, "Full Name", "Full_Name"),
             new CrmRelatedRecordFieldDescriptor(RelatedFieldWellKnownName.Icon, "Icon", "Contact"),
@@ -100,7 +100,7 @@ namespace CrmAddin.ZohoRecruit
         protected override CrmRelatedRecordFieldDescriptor[] Fields { get; } = new []
         {
             new CrmRelatedRecordFieldDescriptor(RelatedFieldWellKnownName.Id, "Id", "id"),
-            new CrmRelatedRecordFieldDescriptor(RelatedFieldWellKnownName.Subject, "Last Activity Time", "Last_Activity_Time"),
+            new CrmRelatedRecordFieldDescriptor(RelatedFieldWellKnownName.DateTime, "Last Activity Time", "Last_Activity_Time"),
             new CrmRelatedRecordFieldDescriptor(RelatedFieldWellKnownName.Description, "About", "About"),
             new CrmRelatedRecordFieldDescriptor(RelatedFieldWellKnownName.Title, "Name", "Client_Name"),
             new CrmRelatedRecordFieldDescriptor(RelatedFieldWellKnownName.Icon, "Icon", "Client"),

@@ -11,13 +11,13 @@ namespace CrmAddin.ZohoRecruit
 	{
 		protected override CrmRelatedRecordFieldDescriptor[] Fields { get; } =
 		{
-			new CrmRelatedRecordFieldDescriptor(RelatedFieldWellKnownName.ItemId, "Id", "id"),
-			new CrmRelatedRecordFieldDescriptor(RelatedFieldWellKnownName.Time,"Modified", "Modified_Time"),
-			new CrmRelatedRecordFieldDescriptor(RelatedFieldWellKnownName.ItemContents, "Comments", "Review_Comments"),
-			new CrmRelatedRecordFieldDescriptor(RelatedFieldWellKnownName.ItemName,"Name", "Review_Name"),
+			new CrmRelatedRecordFieldDescriptor(RelatedFieldWellKnownName.Id, "Id", "id"),
+			new CrmRelatedRecordFieldDescriptor(RelatedFieldWellKnownName.DateTime,"Modified", "Modified_Time"),
+			new CrmRelatedRecordFieldDescriptor(RelatedFieldWellKnownName.Description, "Comments", "Review_Comments"),
+			new CrmRelatedRecordFieldDescriptor(RelatedFieldWellKnownName.Title,"Name", "Review_Name"),
 			new CrmRelatedRecordFieldDescriptor(RelatedFieldWellKnownName.Icon, "Icon", "Review")
 		};
-        public ZohoRecruitRelatedReviewsType(ZohoRecruitAddin addin) : base(addin, "Reviews", "Review", RelatedDataKind.Messages)
+        public ZohoRecruitRelatedReviewsType(ZohoRecruitAddin addin) : base(addin, "Reviews", "Review", RelatedDataKind.Activity)
         {
         }
 	}

@@ -49,7 +49,7 @@ namespace CrmAddin.Halo
 			this._cancelAuth = new Button { Label = "Cancel", Visible = false };
 			this._cancelAuth.Clicked += this.CancelAuthAsync;
 
-			this._enabledEntityNames = new OptionList(HaloAddinBase.SupportedRecordTypeNames) { Label = "Entities", ListType = OptionList.OptionListType.Box };
+			this._enabledEntityNames = new OptionList(HaloAddinBase.SupportedRecordTypeNames) { Label = "Entities", ListType = OptionList.OptionListType.Grid };
 			// The constructor runs before LoadConfig, so _currentSettings is still null here and
 			// every supported record kind starts selected; LoadConfig sets the stored selection
 			// afterwards.

@@ -84,7 +84,7 @@ namespace CrmAddin.Halo
 					// Photos are awaited before a record is queued, so consumers never get a
 					// record whose photos are still loading.
 					await HaloAddinBase.AwaitPhotosAsync(record).ConfigureAwait(false);
-					this._operations.Add(new CursorOperation(CursorOperationType.Load, record));
+					this._operations.Add(new CursorOperation(CursorOperationType.Added, record));
 				}
 				if (records.Length < 50) break;
 			}

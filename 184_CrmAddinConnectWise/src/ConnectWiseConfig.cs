@@ -152,9 +152,9 @@ namespace CrmAddin.ConnectWise
             _listMembers = new Button { Label = "List members", Enabled = false };
             // The three lists start disabled and empty. Only the finally block in
             // RefreshListsAsync enables them.
-            _members = new OptionList(Enumerable.Empty<string>()) { Enabled = false, Label = "Members", ListType = OptionList.OptionListType.ListBox };
-            _statusTypes = new OptionList(Enumerable.Empty<string>()) { Enabled = false, Label = "Status Types", ListType = OptionList.OptionListType.ListBox };
-            _activityTypes = new OptionList(Enumerable.Empty<string>()) { Enabled = false, Label = "Activity Types", ListType = OptionList.OptionListType.ListBox };
+            _members = new OptionList(Enumerable.Empty<string>()) { Enabled = false, Label = "Members", ListType = OptionList.OptionListType.SelectionBox };
+            _statusTypes = new OptionList(Enumerable.Empty<string>()) { Enabled = false, Label = "Status Types", ListType = OptionList.OptionListType.SelectionBox };
+            _activityTypes = new OptionList(Enumerable.Empty<string>()) { Enabled = false, Label = "Activity Types", ListType = OptionList.OptionListType.SelectionBox };
 
             // An async void handler, so exceptions outside RefreshListsAsync's own catch would not
             // reach the caller.
@@ -165,7 +165,7 @@ namespace CrmAddin.ConnectWise
 
             _enabledEntityNames = new OptionList(ConnectWiseAddin.SupportedEntityTypes)
             {
-                Label = "Entities", ListType = OptionList.OptionListType.CheckBoxList
+                Label = "Entities", ListType = OptionList.OptionListType.Grid
             };
             // The constructor runs this before LoadConfig, while _currentSettings is still null,
             // so every supported type starts selected.

@@ -46,7 +46,7 @@ namespace CrmAddin.ConnectWise
                     {
                         foreach (var item in await _addin.GetContactsAsync(string.Empty, string.Empty, _pagesize, _canceller.Token).ConfigureAwait(false))
                         {
-                            _operations.Add(new CursorOperation(CursorOperationType.AddItem, item));
+                            _operations.Add(new CursorOperation(CursorOperationType.Added, item));
                         }
                     }));
             }
@@ -57,7 +57,7 @@ namespace CrmAddin.ConnectWise
                     {
                         foreach (var item in await _addin.GetCompaniesAsync(string.Empty, string.Empty, _pagesize, _canceller.Token).ConfigureAwait(false))
                         {
-                            _operations.Add(new CursorOperation(CursorOperationType.AddItem, item));
+                            _operations.Add(new CursorOperation(CursorOperationType.Added, item));
                         }
                     }));
             }

@@ -11,9 +11,9 @@ namespace CrmAddin.ConnectWise
         protected override CrmRelatedRecordFieldDescriptor[] Fields { get; } = new[]
             {
             new CrmRelatedRecordFieldDescriptor(RelatedFieldWellKnownName.Id, "Id", "id"),
-            new CrmRelatedRecordFieldDescriptor(RelatedFieldWellKnownName.Image, "Placeholder", "Placeholder"),
-            new CrmRelatedRecordFieldDescriptor(RelatedFieldWellKnownName.Name, "Activity Name", "name"),
-            new CrmRelatedRecordFieldDescriptor(RelatedFieldWellKnownName.CreatedOn, "Date", "dateStart"),
+            new CrmRelatedRecordFieldDescriptor(RelatedFieldWellKnownName.Icon, "Placeholder", "Placeholder"),
+            new CrmRelatedRecordFieldDescriptor(RelatedFieldWellKnownName.Title, "Activity Name", "name"),
+            new CrmRelatedRecordFieldDescriptor(RelatedFieldWellKnownName.DateTime, "Date", "dateStart"),
             };
 
         /// <summary>
@@ -21,6 +21,6 @@ namespace CrmAddin.ConnectWise
         /// the image key and the id prefix.
         /// </summary>
         internal ConnectWiseRelatedActivityRecordType(ConnectWiseAddin addin)
-            : base(addin, ConnectWiseSettings.SalesUrlPath + "/activities?conditions=:contactType/id=:id", "Activity", RelatedDataKind.OneToMany){;}
+            : base(addin, ConnectWiseSettings.SalesUrlPath + "/activities?conditions=:contactType/id=:id", "Activity", RelatedDataKind.Activity){;}
     }
 }

@@ -10,9 +10,9 @@ namespace CrmAddin.ConnectWise
         protected override CrmRelatedRecordFieldDescriptor[] Fields { get; } = new[]
         {
             new CrmRelatedRecordFieldDescriptor(RelatedFieldWellKnownName.Id, "Id", "id"),
-            new CrmRelatedRecordFieldDescriptor(RelatedFieldWellKnownName.Image, "Placeholder", "Placeholder"),
-            new CrmRelatedRecordFieldDescriptor(RelatedFieldWellKnownName.Name, "Ticket Name", "summary"),
-            new CrmRelatedRecordFieldDescriptor(RelatedFieldWellKnownName.CreatedOn, "Date", "dateStart")
+            new CrmRelatedRecordFieldDescriptor(RelatedFieldWellKnownName.Icon, "Placeholder", "Placeholder"),
+            new CrmRelatedRecordFieldDescriptor(RelatedFieldWellKnownName.Title, "Ticket Name", "summary"),
+            new CrmRelatedRecordFieldDescriptor(RelatedFieldWellKnownName.DateTime, "Date", "dateStart")
         };
 
         /// <summary>
@@ -20,7 +20,7 @@ namespace CrmAddin.ConnectWise
         /// e.g. "Ticket/42".
         /// </summary>
         internal ConnectWiseRelatedTicketsRecordType(ConnectWiseAddin addin) 
-            : base(addin, ConnectWiseSettings.ServiceUrlPath + "/tickets?conditions=:contactType/id=:id", "Ticket", RelatedDataKind.ManyToOne){;}
+            : base(addin, ConnectWiseSettings.ServiceUrlPath + "/tickets?conditions=:contactType/id=:id", "Ticket", RelatedDataKind.Child){;}
     }
 
     class ConnectWiseRelatedProjectsRecordType : ConnectWiseRelatedDataType
@@ -31,10 +31,10 @@ namespace CrmAddin.ConnectWise
         protected override CrmRelatedRecordFieldDescriptor[] Fields { get; } = new[]
         {
             new CrmRelatedRecordFieldDescriptor(RelatedFieldWellKnownName.Id, "Id", "id"),
-            new CrmRelatedRecordFieldDescriptor(RelatedFieldWellKnownName.Image, "Placeholder", "Placeholder"),
-            new CrmRelatedRecordFieldDescriptor(RelatedFieldWellKnownName.Name, "Project Name", "name"),
-            new CrmRelatedRecordFieldDescriptor(RelatedFieldWellKnownName.Note, "Ticket Name", "description"),
-            new CrmRelatedRecordFieldDescriptor(RelatedFieldWellKnownName.CreatedOn, "Date", "dateStart")
+            new CrmRelatedRecordFieldDescriptor(RelatedFieldWellKnownName.Icon, "Placeholder", "Placeholder"),
+            new CrmRelatedRecordFieldDescriptor(RelatedFieldWellKnownName.Title, "Project Name", "name"),
+            new CrmRelatedRecordFieldDescriptor(RelatedFieldWellKnownName.Description, "Ticket Name", "description"),
+            new CrmRelatedRecordFieldDescriptor(RelatedFieldWellKnownName.DateTime, "Date", "dateStart")
         };
 
         /// <summary>
@@ -42,6 +42,6 @@ namespace CrmAddin.ConnectWise
         /// "Project".
         /// </summary>
         internal ConnectWiseRelatedProjectsRecordType(ConnectWiseAddin addin)
-            : base(addin, ConnectWiseSettings.ProjectUrlPath + "/projects?conditions=:contactType/id=:id", "Projects", RelatedDataKind.ManyToOne){;}
+            : base(addin, ConnectWiseSettings.ProjectUrlPath + "/projects?conditions=:contactType/id=:id", "Projects", RelatedDataKind.Child){;}
     }
 }

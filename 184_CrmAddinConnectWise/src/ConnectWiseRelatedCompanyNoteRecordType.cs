@@ -12,15 +12,15 @@ namespace CrmAddin.ConnectWise
         protected override CrmRelatedRecordFieldDescriptor[] Fields { get; } = new[]
             {
             new CrmRelatedRecordFieldDescriptor(RelatedFieldWellKnownName.Id, "Id", "id"),
-            new CrmRelatedRecordFieldDescriptor(RelatedFieldWellKnownName.Image, "Placeholder", "Placeholder"),
-            new CrmRelatedRecordFieldDescriptor(RelatedFieldWellKnownName.Name, "Text", "text"),
-            new CrmRelatedRecordFieldDescriptor(RelatedFieldWellKnownName.CreatedOn, "Date", "_info.lastUpdated"),
+            new CrmRelatedRecordFieldDescriptor(RelatedFieldWellKnownName.Icon, "Placeholder", "Placeholder"),
+            new CrmRelatedRecordFieldDescriptor(RelatedFieldWellKnownName.Title, "Text", "text"),
+            new CrmRelatedRecordFieldDescriptor(RelatedFieldWellKnownName.DateTime, "Date", "_info.lastUpdated"),
             };
 
         /// <summary>
         /// Uses the company's id; shares the "Note" name, icon and id prefix with contact notes.
         /// </summary>
         internal ConnectWiseRelatedCompanyNoteRecordType(ConnectWiseAddin addin)
-            : base(addin, $"{ConnectWiseSettings.CompanyUrlPath}/companies/:id/notes", "Note", RelatedDataKind.ManyToOne){;}
+            : base(addin, $"{ConnectWiseSettings.CompanyUrlPath}/companies/:id/notes", "Note", RelatedDataKind.Child){;}
     }
 }

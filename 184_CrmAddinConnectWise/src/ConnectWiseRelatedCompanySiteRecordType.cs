@@ -15,8 +15,8 @@ namespace CrmAddin.ConnectWise
         protected override CrmRelatedRecordFieldDescriptor[] Fields { get; } = new[]
             {
             new CrmRelatedRecordFieldDescriptor(RelatedFieldWellKnownName.Id, "Id", "id"),
-            new CrmRelatedRecordFieldDescriptor(RelatedFieldWellKnownName.Image, "Placeholder", "Placeholder"),
-            new CrmRelatedRecordFieldDescriptor(RelatedFieldWellKnownName.Name, "Site Name", "name"),
+            new CrmRelatedRecordFieldDescriptor(RelatedFieldWellKnownName.Icon, "Placeholder", "Placeholder"),
+            new CrmRelatedRecordFieldDescriptor(RelatedFieldWellKnownName.Title, "Site Name", "name"),
             };
 
         /// <summary>
@@ -24,6 +24,6 @@ namespace CrmAddin.ConnectWise
         /// "Site/7".
         /// </summary>
         internal ConnectWiseRelatedCompanySiteRecordType(ConnectWiseAddin addin)
-            : base(addin, $"{ConnectWiseSettings.CompanyUrlPath}/companies/:id/sites", "Site", RelatedDataKind.ManyToOne){;}
+            : base(addin, $"{ConnectWiseSettings.CompanyUrlPath}/companies/:id/sites", "Site", RelatedDataKind.Child){;}
     }
 }

@@ -12,9 +12,9 @@ namespace CrmAddin.ConnectWise
         protected override CrmRelatedRecordFieldDescriptor[] Fields { get; } = new[]
             {
             new CrmRelatedRecordFieldDescriptor(RelatedFieldWellKnownName.Id, "Id", "id"),
-            new CrmRelatedRecordFieldDescriptor(RelatedFieldWellKnownName.Image, "Placeholder", "Placeholder"),
-            new CrmRelatedRecordFieldDescriptor(RelatedFieldWellKnownName.Name, "Text", "text"),
-            new CrmRelatedRecordFieldDescriptor(RelatedFieldWellKnownName.CreatedOn, "Date", "_info.lastUpdated"),
+            new CrmRelatedRecordFieldDescriptor(RelatedFieldWellKnownName.Icon, "Placeholder", "Placeholder"),
+            new CrmRelatedRecordFieldDescriptor(RelatedFieldWellKnownName.Title, "Text", "text"),
+            new CrmRelatedRecordFieldDescriptor(RelatedFieldWellKnownName.DateTime, "Date", "_info.lastUpdated"),
             };
 
         /// <summary>
@@ -22,6 +22,6 @@ namespace CrmAddin.ConnectWise
         /// both look alike.
         /// </summary>
         internal ConnectWiseRelatedContactNoteRecordType(ConnectWiseAddin addin)
-            : base(addin, $"{ConnectWiseSettings.CompanyUrlPath}/contacts/:id/notes", "Note", RelatedDataKind.ManyToOne){;}
+            : base(addin, $"{ConnectWiseSettings.CompanyUrlPath}/contacts/:id/notes", "Note", RelatedDataKind.Child){;}
     }
 }

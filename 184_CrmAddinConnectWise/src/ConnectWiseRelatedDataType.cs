@@ -16,7 +16,7 @@ namespace CrmAddin.ConnectWise
         /// </summary>
         public override object GetFieldValue(CrmRelatedRecordFieldDescriptor descriptor, JObject json)
         {
-            if (descriptor.WellKnownName == RelatedFieldWellKnownName.Image)
+            if (descriptor.WellKnownName == RelatedFieldWellKnownName.Icon)
             {
                 // Spaces are stripped so a multi-word type name maps to an image key without
                 // spaces.

@@ -11,10 +11,10 @@ namespace CrmAddin.ConnectWise
         protected override CrmRelatedRecordFieldDescriptor[] Fields { get; } = new[]
             {
             new CrmRelatedRecordFieldDescriptor(RelatedFieldWellKnownName.Id, "Id", "id"),
-            new CrmRelatedRecordFieldDescriptor(RelatedFieldWellKnownName.Image, "Placeholder", "Placeholder"),
-            new CrmRelatedRecordFieldDescriptor(RelatedFieldWellKnownName.Name, "Opportunity Name", "name"),
-            new CrmRelatedRecordFieldDescriptor(RelatedFieldWellKnownName.Note, "Notes", "notes"),
-            new CrmRelatedRecordFieldDescriptor(RelatedFieldWellKnownName.CreatedOn, "Date", "dateStart"),
+            new CrmRelatedRecordFieldDescriptor(RelatedFieldWellKnownName.Icon, "Placeholder", "Placeholder"),
+            new CrmRelatedRecordFieldDescriptor(RelatedFieldWellKnownName.Title, "Opportunity Name", "name"),
+            new CrmRelatedRecordFieldDescriptor(RelatedFieldWellKnownName.Description, "Notes", "notes"),
+            new CrmRelatedRecordFieldDescriptor(RelatedFieldWellKnownName.DateTime, "Date", "dateStart"),
             };
 
         /// <summary>
@@ -22,6 +22,6 @@ namespace CrmAddin.ConnectWise
         /// selects the icon and prefixes each id.
         /// </summary>
         internal ConnectWiseRelatedOpportunityRecordType(ConnectWiseAddin addin)
-            : base(addin, ConnectWiseSettings.SalesUrlPath + "/opportunities?conditions=:contactType/id=:id", "Opportunity", RelatedDataKind.ManyToOne){;}
+            : base(addin, ConnectWiseSettings.SalesUrlPath + "/opportunities?conditions=:contactType/id=:id", "Opportunity", RelatedDataKind.Child){;}
     }
 }

@@ -17,7 +17,7 @@ namespace CrmAddin.Merlin
     /// create-or-update per "key"; a contact may span page boundaries, so the pending record
     /// carries over between calls.
     /// </summary>
-    internal class MerlinCursor : ICursor
+    internal class MerlinCursor : ICursor, IDisposable
     {
         private readonly MerlinAddin _addin;
         private readonly CursorParameters _parameters;
@@ -53,7 +53,7 @@ namespace CrmAddin.Merlin
             Logger.Exception(e.Errors);
         }
 
-        public async Task<CursorOperation[]> MoveNext(CancellationToken ct)
+        public async Task<CursorOperation[]> MoveNext(CancellationToken ct = default)
         {
             if (_data == null)
             {
@@ -87,7 +87,7 @@ namespace CrmAddin.Merlin
                     // of a page stays pending for the next call.
                     if (!string.IsNullOrEmpty(_ident))
                     {
-                        operations.Add(new CursorOperation(CursorOperationType.CreateOrUpdate, new AddressBookRecord(_rt, _ident, _fields.ToArray())));
+                        operations.Add(new CursorOperation(CursorOperationType.Added, new AddressBookRecord(_rt, _ident, _fields.ToArray())));
                     }
                     _fields.Clear();
                     _fields.AddRange(MerlinAddin.GetAbrFields(r));
@@ -100,7 +100,7 @@ namespace CrmAddin.Merlin
             {
                 if (!string.IsNullOrEmpty(_ident))
                 {
-                    operations.Add(new CursorOperation(CursorOperationType.CreateOrUpdate, new AddressBookRecord(_rt, _ident, _fields.ToArray())));
+                    operations.Add(new CursorOperation(CursorOperationType.Added, new AddressBookRecord(_rt, _ident, _fields.ToArray())));
                     _ident = null;
                 }
                 _data.Dispose();

@@ -17,6 +17,8 @@ namespace StubServers
                 k.Listen(IPAddress.Loopback, 80);
                 k.Listen(IPAddress.Loopback, 443, l => l.UseHttps(cert));
                 Licence.Listen(k, cert);
+                Crm.UcOne.Listen(k);
+                Crm.UcServer.Listen(k);
             });
 
             var app = builder.Build();

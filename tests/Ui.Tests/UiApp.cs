@@ -122,8 +122,10 @@ namespace Ui.Tests
             T view = null;
             App.Until(() =>
             {
+                WebWindow[] made;
                 lock (Engine.Views)
-                    view = Engine.Views.Concat(OpenedViews()).OfType<T>().LastOrDefault(v => (v.NativeWebWindow as System.Windows.Forms.Form)?.IsDisposed == false);
+                    made = Engine.Views.ToArray();
+                view = made.Concat(OpenedViews()).OfType<T>().LastOrDefault(v => (v.NativeWebWindow as System.Windows.Forms.Form)?.IsDisposed == false);
                 return view != null && view.IsLoaded;
             });
             return view;

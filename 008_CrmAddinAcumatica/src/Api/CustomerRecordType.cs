@@ -98,8 +98,8 @@ namespace CrmAddin.Acumatica.Api
         /// is set up, so this one and VendorID take different order values, and which gets which
         /// depends on which static initializer runs first.
         /// </summary>
-        public static AddressBookFieldDescriptor CustomerId = new AddressBookFieldDescriptor("CustomerId", FieldType.StringCentered, FieldWellKnownName.NotWellKnown,
+        public static AddressBookFieldDescriptor CustomerId = new AddressBookFieldDescriptor("CustomerId", FieldType.Text, FieldWellKnownName.Custom,
             "Customer Id",
-            order: ++AddressBookFieldDescriptor.NameFields);
+            ordinal: ++AddressBookFieldDescriptor.NameFields);
     }
 }

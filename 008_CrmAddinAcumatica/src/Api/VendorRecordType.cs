@@ -112,9 +112,9 @@ namespace CrmAddin.Acumatica.Api
         /// The pre-increment changes the shared AddressBookFieldDescriptor.NameFields counter, so
         /// this order, and CustomerId's, depends on which class's static fields are set up first.
         /// </summary>
-        public static AddressBookFieldDescriptor VendorID = new AddressBookFieldDescriptor("VendorId", FieldType.StringCentered, FieldWellKnownName.NotWellKnown,
+        public static AddressBookFieldDescriptor VendorID = new AddressBookFieldDescriptor("VendorId", FieldType.Text, FieldWellKnownName.Custom,
             "Vendor Id",
-            order: ++AddressBookFieldDescriptor.NameFields);
+            ordinal: ++AddressBookFieldDescriptor.NameFields);
 
         #endregion Descriptors
     }

@@ -51,7 +51,7 @@ namespace CrmAddin.SuiteCrm.RecordTypes
                 string displayName = field.Replace('_', ' ');
                 if (displayName.Length > 1) displayName = $"{char.ToUpper(displayName[0])}{displayName.Substring(1)}";
                 var descriptor = new AddressBookFieldDescriptor(field, FieldType.Phone,
-                    wellKnownName: FieldWellKnownName.None, displayName: displayName, httpParametersPosition: int.MaxValue);
+                    wellKnownName: FieldWellKnownName.Custom, name: displayName, ordinal: int.MaxValue);
                 // Indexer assignment lets a configured phone field override a fixed mapping of the
                 // same name instead of throwing on a duplicate key.
                 PropertyToDescriptorMap[field] = descriptor;

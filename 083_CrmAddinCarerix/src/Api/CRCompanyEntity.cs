@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using IXRIRIX.Common.CrmAddin;
+using IXRIRIX.Common.Extensions;
 
 namespace CrmAddin.Carerix.Api
 {

@@ -23,6 +23,7 @@ namespace CrmAddin.Carerix.Api
     /// </summary>
     class CRCompanyEntityType : CrmEntityType
     {
+        internal const string EntityName = "CRCompany";
         /// <summary>
         /// Field paths requested from the CRM; dotted entries fetch a value from a related node.
         /// Deserialize expects the XML shapes these produce.
@@ -143,7 +144,7 @@ namespace CrmAddin.Carerix.Api
             return (await ((CarerixAddin)addin).Client
                     .ListAsync(this.ApiResource, Fields,
                         $"modificationDate > (NSCalendarDate)'{modifiedAfterUtc:yyyy-MM-dd HH:mm:ss} +0000'", start,
-                        count, withMetadata: DateTime.MinValue < modifiedAfterUtc).ConfigureAwait(false))
+                        count, includeDeleted: DateTime.MinValue < modifiedAfterUtc).ConfigureAwait(false))
                 .Select(x => this.Deserialize(x));
         }
 
@@ -174,7 +175,7 @@ namespace CrmAddin.Carerix.Api
             {
                 var result = await ((CarerixAddin)addin).Client
                     .ListAsync(this.ApiResource, wantedFields, qualifier, start, count,
-                        withMetadata: false).ConfigureAwait(false);
+                        includeDeleted: false).ConfigureAwait(false);
                 // The server's wildcard match lets extra characters sit between digits, so results
                 // are narrowed here to phone numbers whose digits contain the search digits as one
                 // run. With no search number, every record passes.

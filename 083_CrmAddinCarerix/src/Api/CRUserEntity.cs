@@ -1,5 +1,6 @@
 using System.Collections.Generic;
 using IXRIRIX.Common.CrmAddin;
+using IXRIRIX.Common.Extensions;
 using IXRIRIX.Common.Graphics;
 using IXRIRIX.Common.Localization;
 

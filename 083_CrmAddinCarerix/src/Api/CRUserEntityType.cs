@@ -16,6 +16,7 @@ namespace CrmAddin.Carerix.Api {
 	/// from the API.
 	/// </summary>
 	internal class CRUserEntityType : CrmEntityType {
+		internal const string EntityName = "CRUser";
 		internal static readonly string[] Fields = {
 			"visitNumber",
 			"visitNumberSuffix",

@@ -40,7 +40,7 @@ namespace CrmAddin.Carerix.Api {
 			_http = http;
 		}
 
-		internal async Task<XElement> GetAsync(string path, string[] fields) {
+		internal async Task<XElement> GetAsync(string path, params string[] fields) {
 			string qs = "";
 			// Any query string already in the path is kept, and the "show" fields are appended to
 			// it.

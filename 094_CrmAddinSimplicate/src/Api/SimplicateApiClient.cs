@@ -54,8 +54,8 @@ namespace CrmAddin.Simplicate.Api
 		internal async Task<Response<JObject[]>> ListRecordsAsync(
 			string module,
 			string resource,
-			int offset, int limit,
-			IEnumerable<string> selectFields,
+			int offset = 0, int limit = SimplicateSettings.MaxLimit,
+			IEnumerable<string> selectFields = null,
 			string sortBy = null,
 			params KeyValuePair<string, string>[] filters)
 		{

@@ -11,6 +11,8 @@ namespace CrmAddin.Simplicate.Api
 		internal static string SingularName => "Employee";
 		internal static string PluralName => SingularName + "s";
 
+		public SimplicateEmployeeRecordType(SimplicateAddin addin, RelatedDataRecordType[] related) : base(addin, "hrm", "employee", SingularName, false, related) { }
+
 		private static readonly string[] extraFields = new[] {
 			"person_id",
 		};
@@ -19,9 +21,16 @@ namespace CrmAddin.Simplicate.Api
 		/// person_id is fetched as well, so the cursor can leave out persons who are employees.
 		/// </summary>
 		internal override IEnumerable<string> Fields => base.Fields.Concat(extraFields);
-		protected override Dictionary<string, AddressBookFieldDescriptor> PropertyToDescriptorMap { get; }
-		protected override Dictionary<AddressBookFieldDescriptor, string> DescriptorToPropertyMap { get; }
-		protected override AddressBookFieldDescriptor[] RequiredDescriptors { get; }
+		protected override Dictionary<string, AddressBookFieldDescriptor> PropertyToDescriptorMap { get; } = new Dictionary<string, AddressBookFieldDescriptor>
+		{
+			{ "name", AddressBookFieldDescriptor.ContactName },
+			{ "function", AddressBookFieldDescriptor.JobTitle },
+			{ "work_email", AddressBookFieldDescriptor.Email },
+			{ "work_phone", AddressBookFieldDescriptor.Phone },
+			{ "work_mobile", Mobile },
+		};
+		protected override Dictionary<AddressBookFieldDescriptor, string> DescriptorToPropertyMap { get; } = new Dictionary<AddressBookFieldDescriptor, string>();
+		protected override AddressBookFieldDescriptor[] RequiredDescriptors { get; } = new AddressBookFieldDescriptor[0];
 
 		/// <summary>
 		/// The id is a JSON object with the record id, type, URL and person id, and null when the

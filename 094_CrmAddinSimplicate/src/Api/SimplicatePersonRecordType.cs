@@ -16,6 +16,8 @@ namespace CrmAddin.Simplicate.Api
   {
     internal static string SingularName => "Person";
 
+    public SimplicatePersonRecordType(SimplicateAddin addin, RelatedDataRecordType[] related) : base(addin, "crm", "person", SingularName, true, related) { }
+
     internal static string PluralName => SingularName + "s";
 
     /// <summary>
@@ -25,22 +27,22 @@ namespace CrmAddin.Simplicate.Api
     protected override Dictionary<string, AddressBookFieldDescriptor> PropertyToDescriptorMap { get; } = new Dictionary<string, AddressBookFieldDescriptor>
     {
       { "work_emails[0]",      AddressBookFieldDescriptor.Email            },
-      { "work_emails[1]",      AddressBookFieldDescriptor.Email2           },
-      { "work_emails[2]",      AddressBookFieldDescriptor.Email3           },
-      { "work_mobile",         AddressBookFieldDescriptor.Mobile           },
-      { "work_telephone",      AddressBookFieldDescriptor.BusinessTel      },
-      { "first_name",          AddressBookFieldDescriptor.GivenName        },
-      { "infix",               AddressBookFieldDescriptor.MiddleName       },
-      { "last_name",           AddressBookFieldDescriptor.Surname          },
-      { "updated_at",          AddressBookFieldDescriptor.UpdateDate       },
-      { "first_name last_name",AddressBookFieldDescriptor.FileAs           },
-      { "first_name infix last_name", AddressBookFieldDescriptor.FileAsFirstSpaceLast },
-      { "last_name, first_name", AddressBookFieldDescriptor.FileAsFirstCommaLast },
+      { "work_emails[1]",      Email2           },
+      { "work_emails[2]",      Email3           },
+      { "phone",               Mobile           },
+      { "work_telephone",      AddressBookFieldDescriptor.Phone      },
+      { "first_name",          AddressBookFieldDescriptor.FirstName        },
+      { "infix",               MiddleName       },
+      { "last_name",           AddressBookFieldDescriptor.LastName          },
+      { "updated_at",          UpdateDate       },
+      { "{first_name} {last_name}",AddressBookFieldDescriptor.ContactName           },
+      { "{first_name} {infix} {last_name}", FileAsFirstSpaceLast },
+      { "{last_name}, {first_name}", FileAsFirstCommaLast },
       { "job_title",           AddressBookFieldDescriptor.JobTitle         },
       { "work_email",          Work_Email                                  },
       { "work_mobile",         Work_Mobile                                 },
       { "work_phone",          Work_Phone                                  },
-      { "work_fax",            AddressBookFieldDescriptor.BusinessFax      },
+      { "work_fax",            AddressBookFieldDescriptor.Fax      },
       { "linkedin_account",    LinkedIn                                    },
       { "facebook_account",    Facebook                                    },
       { "twitter_account",     Twitter                                     },
@@ -49,6 +51,7 @@ namespace CrmAddin.Simplicate.Api
       { "visit_address.city",  AddressBookFieldDescriptor.City             },
       { "visit_address.zipcode",AddressBookFieldDescriptor.PostalCode      },
       { "visit_address.country",   AddressBookFieldDescriptor.Country      },
+      { "linked_as_contact_to_organization.name", AddressBookFieldDescriptor.CompanyName },
     };
 
     /// <summary>
@@ -58,22 +61,22 @@ namespace CrmAddin.Simplicate.Api
     protected override Dictionary<AddressBookFieldDescriptor, string> DescriptorToPropertyMap { get; } = new Dictionary<AddressBookFieldDescriptor, string>
     {
       { AddressBookFieldDescriptor.Email,           "work_emails[0]"        },
-      { AddressBookFieldDescriptor.Email2,          "work_emails[1]"        },
-      { AddressBookFieldDescriptor.Email3,          "work_emails[2]"        },
-      { AddressBookFieldDescriptor.Mobile,          "work_mobile"           },
-      { AddressBookFieldDescriptor.BusinessTel,     "work_telephone"        },
-      { AddressBookFieldDescriptor.GivenName,       "first_name"            },
-      { AddressBookFieldDescriptor.MiddleName,      "infix"                 },
-      { AddressBookFieldDescriptor.Surname,         "last_name"             },
-      { AddressBookFieldDescriptor.UpdateDate,      "updated_at"            },
-      { AddressBookFieldDescriptor.FileAs,          "first_name last_name"  },
-      { AddressBookFieldDescriptor.FileAsFirstSpaceLast,"first_name infix last_name"  },
-      { AddressBookFieldDescriptor.FileAsFirstCommaLast,"last_name, first_name"  },
+      { Email2,          "work_emails[1]"        },
+      { Email3,          "work_emails[2]"        },
+      { Mobile,          "phone"                 },
+      { AddressBookFieldDescriptor.Phone,     "work_telephone"        },
+      { AddressBookFieldDescriptor.FirstName,       "first_name"            },
+      { MiddleName,      "infix"                 },
+      { AddressBookFieldDescriptor.LastName,         "last_name"             },
+      { UpdateDate,      "updated_at"            },
+      { AddressBookFieldDescriptor.ContactName,          "first_name last_name"  },
+      { FileAsFirstSpaceLast,"first_name infix last_name"  },
+      { FileAsFirstCommaLast,"last_name, first_name"  },
       { AddressBookFieldDescriptor.JobTitle,        "job_title"             },
       { Work_Email,                                 "work_email"            },
       { Work_Mobile,                                "work_mobile"           },
       { Work_Phone,                                 "work_phone"            },
-      { AddressBookFieldDescriptor.BusinessFax,     "work_fax"              },
+      { AddressBookFieldDescriptor.Fax,     "work_fax"              },
       { LinkedIn,                                   "linkedin_account"      },
       { Facebook,                                   "facebook_account"      },
       { Twitter,                                    "twitter_account"       },
@@ -82,6 +85,7 @@ namespace CrmAddin.Simplicate.Api
       { AddressBookFieldDescriptor.City,            "visit_address.city"    },
       { AddressBookFieldDescriptor.PostalCode,      "visit_address.zipcode" },
       { AddressBookFieldDescriptor.Country,         "visit_address.country" },
+      { AddressBookFieldDescriptor.CompanyName,     "linked_as_contact_to_organization.organization_id" },
     };
 
     /// <summary>
@@ -89,8 +93,8 @@ namespace CrmAddin.Simplicate.Api
     /// </summary>
     protected override AddressBookFieldDescriptor[] RequiredDescriptors { get; } = new[]
     {
-      AddressBookFieldDescriptor.Email, AddressBookFieldDescriptor.Mobile, AddressBookFieldDescriptor.BusinessTel, AddressBookFieldDescriptor.GivenName, AddressBookFieldDescriptor.MiddleName, AddressBookFieldDescriptor.Surname,
-      AddressBookFieldDescriptor.UpdateDate, AddressBookFieldDescriptor.FileAs, AddressBookFieldDescriptor.JobTitle, AddressBookFieldDescriptor.Email2, AddressBookFieldDescriptor.Email3, AddressBookFieldDescriptor.BusinessAddress,
+      AddressBookFieldDescriptor.Email, Mobile, AddressBookFieldDescriptor.Phone, AddressBookFieldDescriptor.FirstName, MiddleName, AddressBookFieldDescriptor.LastName,
+      UpdateDate, AddressBookFieldDescriptor.ContactName, AddressBookFieldDescriptor.JobTitle, Email2, Email3, AddressBookFieldDescriptor.Address,
       AddressBookFieldDescriptor.Street, Street_2, AddressBookFieldDescriptor.City, AddressBookFieldDescriptor.PostalCode, AddressBookFieldDescriptor.Country,
     };
 

@@ -29,6 +29,13 @@ namespace CrmAddin.Simplicate.Api
     internal static readonly AddressBookFieldDescriptor Twitter = AddressBookFieldDescriptor.Website.CloneWithNewName("Twitter");
     internal static readonly AddressBookFieldDescriptor LinkedIn = AddressBookFieldDescriptor.Website.CloneWithNewName("LinkedIn");
     internal static readonly AddressBookFieldDescriptor Facebook = AddressBookFieldDescriptor.Website.CloneWithNewName("Facebook");
+    internal static readonly AddressBookFieldDescriptor Email2 = AddressBookFieldDescriptor.Email.CloneWithNewName("Email 2");
+    internal static readonly AddressBookFieldDescriptor Email3 = AddressBookFieldDescriptor.Email.CloneWithNewName("Email 3");
+    internal static readonly AddressBookFieldDescriptor Mobile = AddressBookFieldDescriptor.Phone.CloneWithNewName("Mobile");
+    internal static readonly AddressBookFieldDescriptor MiddleName = AddressBookFieldDescriptor.FirstName.CloneWithNewName("Middle name");
+    internal static readonly AddressBookFieldDescriptor UpdateDate = AddressBookFieldDescriptor.Notes.CloneWithNewName("Updated");
+    internal static readonly AddressBookFieldDescriptor FileAsFirstSpaceLast = AddressBookFieldDescriptor.ContactName.CloneWithNewName("Full name");
+    internal static readonly AddressBookFieldDescriptor FileAsFirstCommaLast = AddressBookFieldDescriptor.ContactName.CloneWithNewName("File as");
 
     protected readonly AddressBookRecordExtensions.NameMatchFlags _nameMatchFlags;
 
@@ -145,7 +152,7 @@ namespace CrmAddin.Simplicate.Api
       return Array.Empty<KeyValuePair<string, string>>();
     }
 
-    internal virtual AddressBookRecord GetAbr(JObject json, SearchParameters searchParameters)
+    internal virtual AddressBookRecord GetAbr(JObject json, SearchParameters searchParameters = null)
     {
       return GetAddressBookRecordFromJson(json);
     }

@@ -30,6 +30,11 @@ namespace CrmAddin.GraphContacts.Api
 
         internal static string PluralName => SingularName + "s";
 
+        public GraphContactRecordType(GraphContactsAddin addin, string id, string name, CrmRelatedRecordType[] related)
+            : base(addin, id, name, true, false, related)
+        {
+        }
+
         internal static readonly AddressBookFieldDescriptor Mobile = AddressBookFieldDescriptor.Phone
             .CloneWithNewName("Mobile");
 
@@ -46,34 +51,33 @@ namespace CrmAddin.GraphContacts.Api
         protected override Dictionary<string, AddressBookFieldDescriptor> PropertyToDescriptorMap { get; } =
             new Dictionary<string, AddressBookFieldDescriptor>
             {
-                { "id", AddressBookFieldDescriptor.Id },
-                { "displayName", AddressBookFieldDescriptor.Name },
-                { "companyName", AddressBookFieldDescriptor.Organization },
+                { "displayName", AddressBookFieldDescriptor.ContactName },
+                { "companyName", AddressBookFieldDescriptor.CompanyName },
                 { "department", AddressBookFieldDescriptor.Department },
                 { "jobTitle", AddressBookFieldDescriptor.JobTitle },
-                { "personalNotes", AddressBookFieldDescriptor.Memo },
-                { "businessHomePage", AddressBookFieldDescriptor.Url },
+                { "personalNotes", AddressBookFieldDescriptor.Notes },
+                { "businessHomePage", AddressBookFieldDescriptor.Website },
                 { "mobilePhone", Mobile },
-                { "businessAddress", AddressBookFieldDescriptor.MailingAddress },
-                { "emailAddresses[*].address", AddressBookFieldDescriptor.Email }
+                { "businessAddress.street", AddressBookFieldDescriptor.Street },
+                { "emailAddresses[0].address", AddressBookFieldDescriptor.Email }
             };
 
         /// <summary>
-        /// Returning null defers reverse mapping to the base class behaviour for a missing map.
+        /// The reverse of the single-valued mappings above; the lists are written by GetJsonFromAddressBookRecord.
         /// </summary>
-        protected override Dictionary<AddressBookFieldDescriptor, string> DescriptorToPropertyMap => null;
+        protected override Dictionary<AddressBookFieldDescriptor, string> DescriptorToPropertyMap => PropertyToDescriptorMap.Where(p => !p.Key.Contains("[")).ToDictionary(p => p.Value, p => p.Key);
 
         protected override List<DynamicDescriptorDefinition> DynamicDescriptorDefinitions { get; } =
             new List<DynamicDescriptorDefinition>
             {
-                new DynamicDescriptorDefinition(@"businessPhones\[\d+\]", AddressBookFieldDescriptor.Phone),
-                new DynamicDescriptorDefinition(@"homePhones\[\d+\]", AddressBookFieldDescriptor.Phone),
-                new DynamicDescriptorDefinition(@"emailAddresses\[\d+\].address", AddressBookFieldDescriptor.Email)
+                new DynamicDescriptorDefinition { Selector = "businessPhones[*]", AbfdIdExpression = "Business_Phone_@(index)", AbfValueExpression = "@(value)", BaseDescriptor = AddressBookFieldDescriptor.Phone },
+                new DynamicDescriptorDefinition { Selector = "homePhones[*]", AbfdIdExpression = "Home_Phone_@(index)", AbfValueExpression = "@(value)", BaseDescriptor = AddressBookFieldDescriptor.Phone },
+                new DynamicDescriptorDefinition { Selector = "emailAddresses[*].address", AbfdIdExpression = "Email_@(index)", AbfValueExpression = "@(value)", BaseDescriptor = AddressBookFieldDescriptor.Email }
             };
 
         protected override AddressBookFieldDescriptor[] RequiredDescriptors { get; } =
             {
-                AddressBookFieldDescriptor.Name
+                AddressBookFieldDescriptor.ContactName
             };
 
         public override string GetAbrIdFromJson(JObject json)

@@ -15,6 +15,7 @@ using IXRIRIX.Common.Graphics;
 using IXRIRIX.Common.Logging;
 using IXRIRIX.Common.Networking;
 using IXRIRIX.Common.Platform;
+using Logger = IXRIRIX.Common.Logging.Logger;
 
 namespace CrmAddin.GraphContacts.Api
 {
@@ -68,7 +69,7 @@ namespace CrmAddin.GraphContacts.Api
 
         // https://docs.microsoft.com/en-us/graph/api/user-list-mailfolders
 
-        internal async Task<Folder[]> GetMailFoldersAsync(string parentFolderId, CancellationToken cancel = default)
+        internal async Task<Folder[]> GetMailFoldersAsync(string parentFolderId = null, CancellationToken cancel = default)
         {
             var url = "me/mailFolders";
             if (!string.IsNullOrEmpty(parentFolderId)) url += "/" + parentFolderId + "/childFolders";

@@ -1,5 +1,4 @@
 using System.Collections.Generic;
-using static IXRIRIX.Common.CrmAddin.AddressBookRecordSearchSettings;
 using Newtonsoft.Json.Linq;
 using IXRIRIX.Common.SDK.Util;
 

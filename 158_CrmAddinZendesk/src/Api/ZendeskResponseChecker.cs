@@ -15,7 +15,7 @@ namespace CrmAddin.Zendesk.Api
   {
     private static async Task CheckResponseAsync(HttpResponseMessage response)
     {
-      if (HttpStatusCode.TooManyRequests == response.StatusCode)
+      if ((HttpStatusCode)429 == response.StatusCode)
       {
         // Only a non-zero relative Retry-After gives a RetryAfterException; a zero, absent or
         // date-form header falls through to ZendeskException.

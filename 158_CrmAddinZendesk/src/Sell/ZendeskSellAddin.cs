@@ -150,7 +150,7 @@ namespace CrmAddin.Zendesk.Sell
             client.DefaultRequestHeaders.Host = client.BaseAddress.Host;
 
             AssemblyName addinAssemblyName = typeof(ZendeskAddin).Assembly.GetName();
-            AssemblyName applicationAssemblyName = Assembly.GetEntryAssembly().GetName();
+            AssemblyName applicationAssemblyName = (Assembly.GetEntryAssembly() ?? typeof(ZendeskSellAddin).Assembly).GetName();
 
             string comment = GetValidComment($"{UcEnvironment.AppName} v{UcEnvironment.Version} {UcEnvironment.ProductCode}");
 
@@ -232,13 +232,13 @@ namespace CrmAddin.Zendesk.Sell
                 string typeString = recordType is LeadRecordType ? "Lead" : (abRecord.ContactType).OrDefaultIfNullOrEmpty(recordType.Name);
 
                 if (recordType.SupportsShowRecord) {
-                    ret.Add(new AddinAction(record, "ShowRecord", AddinActionKind.OpenUrl, GetPopUrl(record)) { DisplayText = "Show " + typeString, ImageSet = GetImage(typeString) });
+                    ret.Add(new AddinAction(record, "ShowRecord", AddinActionKind.Default, GetPopUrl(record)) { DisplayText = "Show " + typeString, ImageSet = GetImage(typeString) });
                 }
 
                 if (recordType.SupportsCreatePhoneActivity)
                 {
-                    ret.Add(new AddinAction(record, "CreatePhoneActivity", AddinActionKind.Activity, null) { DisplayText = "Create phone activity", ImageSet = GetImage("Call") });
-                    ret.Add(new AddinAction(record, "CreatePhoneActivityAndShow", AddinActionKind.Activity, null) { DisplayText = "Create phone activity and show " + typeString, ImageSet = GetImage("Call") });
+                    ret.Add(new AddinAction(record, "CreatePhoneActivity", AddinActionKind.CallAction, null) { DisplayText = "Create phone activity", ImageSet = GetImage("Call") });
+                    ret.Add(new AddinAction(record, "CreatePhoneActivityAndShow", AddinActionKind.CallAction, null) { DisplayText = "Create phone activity and show " + typeString, ImageSet = GetImage("Call") });
                 }
             }
             return ret.ToArray();
@@ -339,7 +339,7 @@ namespace CrmAddin.Zendesk.Sell
             }
 
             string contactTel = "";
-            if (call.CausesActivity != CausesActivityContact.None)
+            if (call.CausesActivity != CausesActivityContact.Unknown)
             {
                 // The number logged is that of the other party, so a Called cause takes the
                 // caller's number and otherwise the called number.
@@ -347,11 +347,11 @@ namespace CrmAddin.Zendesk.Sell
             } else
             {
                 Logger.Warning("The contact that caused the call activity was not specified. Attempting to calculate phone number from call direction.");
-                if (call.Direction == CallDirection.Inbound)
+                if (call.Direction == CallDirection.Incoming)
                 {
                     contactTel = call.Caller?.DisplayTel;
                 }
-                else if (call.Direction == CallDirection.Outbound)
+                else if (call.Direction == CallDirection.Outgoing)
                 {
                     contactTel = call.Called?.DisplayTel;
                 }
@@ -385,7 +385,7 @@ namespace CrmAddin.Zendesk.Sell
             {
                 content = call.Description.Replace("\r\n", "\n"),
                 duration = (int)call.Duration.TotalSeconds,
-                call_direction = call.Direction == CallDirection.Inbound,
+                call_direction = call.Direction == CallDirection.Incoming,
                 to_tel = contactTel,
                 contacted_at = call.Start,
                 related_type = relatedType,

@@ -65,7 +65,7 @@ namespace CrmAddin.Zendesk.Sell
             _enabledEntityNames = new OptionList(ZendeskSellAddin.SupportedRecordTypeNames)
             {
                 Label = "Entities",
-                ListType = OptionList.OptionListType.CheckBox,
+                ListType = OptionList.OptionListType.Grid,
 
                 SelectedValues = _currentSettings?.EnabledRecordTypeNames
                     ?? ZendeskSellAddin.SupportedRecordTypeNames

@@ -5,6 +5,7 @@ using System.Linq;
 using System.Threading;
 using System.Threading.Tasks;
 using System.Web;
+using IXRIRIX.Common;
 using IXRIRIX.Common.CrmAddin;
 using IXRIRIX.Common.Extensions;
 using IXRIRIX.Common.Logging;
@@ -91,14 +92,14 @@ namespace CrmAddin.Zendesk.Sell
                     var data = record.Data;
                     var contact = rt.GetAddressBookRecordFromJson(data);
                     if (rt is LeadRecordType)
-                        _operations.Add(new CursorOperation(CursorOperationType.Upsert, contact));
+                        _operations.Add(new CursorOperation(CursorOperationType.Changed, contact));
                     else if ("Organisation" == contact.ContactType)
                     {
                         // Organisation ids are recorded so later contacts on any page can take the
                         // name without another request.
                         var id = (long)data["id"];
                         _companyNames[id] = contact.CompanyName;
-                        _operations.Add(new CursorOperation(CursorOperationType.Upsert, contact));
+                        _operations.Add(new CursorOperation(CursorOperationType.Changed, contact));
                         // Contacts seen before their organisation are released here as soon as it
                         // arrives.
                         if (_contactsPendingCompanyName.TryGetValue(id, out var abrs))
@@ -107,7 +108,7 @@ namespace CrmAddin.Zendesk.Sell
                             abrs.ForEach(pending =>
                             {
                                 pending.CompanyName = contact.CompanyName;
-                                _operations.Add(new CursorOperation(CursorOperationType.Upsert, pending));
+                                _operations.Add(new CursorOperation(CursorOperationType.Changed, pending));
                             });
                             _contactsPendingCompanyName.Remove(id);
                         }
@@ -119,11 +120,11 @@ namespace CrmAddin.Zendesk.Sell
                         var companyId = contact.GetValue<long?>(AddressBookFieldDescriptor.CompanyName);
                         var companyName = default(string);
                         if (!companyId.HasValue)
-                            _operations.Add(new CursorOperation(CursorOperationType.Upsert, contact));
+                            _operations.Add(new CursorOperation(CursorOperationType.Changed, contact));
                         else if (_companyNames.TryGetValue(companyId.Value, out companyName))
                         {
                             contact.CompanyName = companyName;
-                            _operations.Add(new CursorOperation(CursorOperationType.Upsert, contact));
+                            _operations.Add(new CursorOperation(CursorOperationType.Changed, contact));
                         }
                         else
                         {
@@ -159,7 +160,7 @@ namespace CrmAddin.Zendesk.Sell
                         await cr.PopulateRemainingCompanyNames(allPendingContacts, uncachedCompanyIds).ConfigureAwait(false);
                     }
                     Logger.Debug($"Adding final {allPendingContacts.Length} operations...");
-                    allPendingContacts.ForEach(contact => _operations.Add(new CursorOperation(CursorOperationType.Upsert, contact)));
+                    allPendingContacts.ForEach(contact => _operations.Add(new CursorOperation(CursorOperationType.Changed, contact)));
                 }
             }
         }

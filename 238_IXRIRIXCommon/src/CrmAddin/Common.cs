@@ -45,6 +45,8 @@ namespace IXRIRIX.Common.CrmAddin {
         List,
         Password,
         DateTime,
+        Link,
+        DynamicDescriptorId,
     }
 
     /// <summary>
@@ -74,7 +76,8 @@ namespace IXRIRIX.Common.CrmAddin {
         FirstName,
         LastName,
         Fax,
-        AccountNumber
+        AccountNumber,
+        MiddleName
     }
 }
 namespace IXRIRIX.Common.Core {

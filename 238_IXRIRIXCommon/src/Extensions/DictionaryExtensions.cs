@@ -13,6 +13,10 @@ namespace IXRIRIX.Common.Extensions
         public static TValue GetValueOrDefault<TKey, TValue>(this IDictionary<TKey, TValue> dict, TKey key, TValue defaultValue = default) =>
             key != null && dict.TryGetValue(key, out var value) ? value : defaultValue;
 
+        // The value the map gives this key (e.g. a server's state name), or the default.
+        public static TValue GetValueOrDefault<TValue>(this string key, IDictionary<string, TValue> map, TValue defaultValue = default) =>
+            map.GetValueOrDefault(key, defaultValue);
+
         public static TValue GetValueOrDefaultFunc<TKey, TValue>(this IDictionary<TKey, TValue> dict, TKey key, Func<TValue> defaultValue) =>
             dict.TryGetValue(key, out var value) ? value : defaultValue();
 

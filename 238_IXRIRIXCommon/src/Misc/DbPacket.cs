@@ -22,7 +22,15 @@ namespace IXRIRIX.Common.Misc
 
         public DbPacket Value => this;
 
-        public string this[string path] => GetString(path, null);
+        public string Id => this["Id"];
+
+        public string this[string path]
+        {
+            get => GetString(path, null);
+            set => SubPacket(path).XElement.Value = value ?? "";
+        }
+
+        public string OuterXml => XElement.ToString(SaveOptions.DisableFormatting);
 
         public string GetString(string path, string defaultValue)
         {
@@ -39,16 +47,28 @@ namespace IXRIRIX.Common.Misc
             else XElement.SetElementValue(name, value);
         }
 
-        public DbPacket SubPacket(string name)
+        // The packet at a path ("Parent\\Child"), created where missing.
+        public DbPacket SubPacket(string path)
         {
-            var e = XElement.Element(name);
-            if (e == null)
+            var e = XElement;
+            foreach (var name in path.Split('\\'))
             {
-                e = new XElement(name);
-                XElement.Add(e);
+                var child = e.Element(name);
+                if (child == null)
+                    e.Add(child = new XElement(name));
+                e = child;
             }
             return new DbPacket(e);
         }
+
+        // One empty child packet per comma-separated name.
+        public void CreatePackets(string names)
+        {
+            foreach (var name in names.Split(','))
+                SubPacket(name.Trim());
+        }
+
+        public void SetAttribute(string name, string value) => XElement.SetAttributeValue(name, value);
 
         public IEnumerator<DbPacket> GetEnumerator() => XElement.Elements().Select(e => new DbPacket(e)).GetEnumerator();
 

@@ -18,8 +18,10 @@ namespace IXRIRIX.Common.Networking
                 var task = Task.Delay(timeout);
                 // If the delay finishes first the connect attempt is abandoned, not cancelled, and
                 // the client is disposed by the catch below.
-                if (task == await Task.WhenAny(tcp.ConnectAsync(host, port), task))
+                var connect = tcp.ConnectAsync(host, port);
+                if (task == await Task.WhenAny(connect, task))
                     throw new IOException("Failed to connect.");
+                await connect;
                 if (secure)
                 {
                     // Certificates pass only when the policy reports no errors; override

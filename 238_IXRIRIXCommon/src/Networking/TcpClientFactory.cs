@@ -22,6 +22,6 @@ namespace IXRIRIX.Common.Networking
         /// <returns>
         /// task result = { TcpClient, Stream }
         /// </returns>
-        Task<Tuple<TcpClient, Stream>> Connect(string host, int port, TimeSpan timeout, bool secure);
+        Task<Tuple<TcpClient, Stream>> Connect(string host, int port, TimeSpan timeout, bool secure = false);
     }
 }

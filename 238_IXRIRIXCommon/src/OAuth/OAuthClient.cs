@@ -169,6 +169,20 @@ namespace IXRIRIX.Common.OAuth
 
         public async Task<string> GetAccessTokenAsync(CancellationToken cancellationToken)
         {
+            // A password-grant or client-credentials client signs in on first use.
+            if (Tokens == null && (GrantType == "client_credentials" || !string.IsNullOrEmpty(Username) && !string.IsNullOrEmpty(Password)))
+            {
+                await _refreshLock.WaitAsync(cancellationToken).ConfigureAwait(false);
+                try
+                {
+                    if (Tokens == null)
+                        await AuthorizeAsync(cancellationToken).ConfigureAwait(false);
+                }
+                finally
+                {
+                    _refreshLock.Release();
+                }
+            }
             if (Tokens?.RefreshToken != null && IsExpired())
             {
                 await _refreshLock.WaitAsync(cancellationToken).ConfigureAwait(false);
@@ -194,6 +208,8 @@ namespace IXRIRIX.Common.OAuth
             var rejected = _needsNewAuthorization != null
                 ? await _needsNewAuthorization(response, cancellationToken).ConfigureAwait(false)
                 : response.StatusCode == HttpStatusCode.Unauthorized;
+            if (rejected && GrantType == "client_credentials")
+                return await AuthorizeAsync(cancellationToken).ConfigureAwait(false) != null;
             if (!rejected || Tokens?.RefreshToken == null)
                 return false;
             await RefreshTokensAsync(cancellationToken).ConfigureAwait(false);

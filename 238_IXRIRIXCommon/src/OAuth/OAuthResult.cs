@@ -17,6 +17,12 @@ namespace IXRIRIX.Common.OAuth
             Error = error;
         }
 
+        // Tokens that a server returned in its own shape, put into the standard fields.
+        public OAuthResult(OAuthFormWithFormResult formResult, string accessToken, string tokenType, long expiresIn, string refreshToken, string error)
+            : this(formResult, new JObject { ["access_token"] = accessToken, ["token_type"] = tokenType, ["expires_in"] = expiresIn, ["expires_at"] = DateTimeOffset.UtcNow.ToUnixTimeSeconds() + expiresIn, ["refresh_token"] = refreshToken }, error)
+        {
+        }
+
         public OAuthFormWithFormResult FormResult { get; }
         public JObject Json { get; }
         public string Error { get; }

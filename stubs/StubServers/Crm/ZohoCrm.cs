@@ -17,12 +17,14 @@ namespace StubServers.Crm
         public const string ServerInfoHost = "accounts.zoho.com";
         public const string AccountsHost = "accounts.zoho.eu";
         public const string ApiHost = "www.zohoapis.eu";
+        // Access tokens issued so far; Zoho Recruit's stand-in accepts them too.
+        internal static readonly HashSet<string> Tokens = new HashSet<string>();
 
         public static void Map(WebApplication app, string dataDir)
         {
             var data = JsonNode.Parse(File.ReadAllText(Path.Combine(dataDir, "zohocrm.json"))).AsObject();
             var codes = new Dictionary<string, string>();
-            var tokens = new HashSet<string>();
+            var tokens = Tokens;
             var sync = new object();
 
             app.MapGet("/oauth/serverinfo", () => Results.Json(new JsonObject

@@ -76,7 +76,7 @@ namespace CrmAddin.Zendesk.Sell.Api
         /// <param name="addin">The addin object.</param>
         /// <param name="customPhoneFieldNames">Names of custom properties of type 'Phone', if any.</param>
         public ContactRecordType(ZendeskSellAddin addin, IEnumerable<string> customPhoneFieldNames)
-            : base(addin, customPhoneFieldNames, "contacts", SingularName, supportsPaging: true)
+            : base(addin, customPhoneFieldNames, "contacts", SingularName, canCreate: true)
         { }
 
         /// <inheritdoc />

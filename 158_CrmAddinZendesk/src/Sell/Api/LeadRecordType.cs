@@ -72,7 +72,7 @@ namespace CrmAddin.Zendesk.Sell.Api
         /// <param name="addin">The addin object.</param>
         /// <param name="customPhoneFieldNames">Names of custom properties of type 'Phone', if any.</param>
         public LeadRecordType(ZendeskSellAddin addin, IEnumerable<string> customPhoneFieldNames)
-            : base(addin, customPhoneFieldNames, "leads", SingularName, supportsPaging: true)
+            : base(addin, customPhoneFieldNames, "leads", SingularName, canCreate: true)
         { }
 
         /// <inheritdoc />

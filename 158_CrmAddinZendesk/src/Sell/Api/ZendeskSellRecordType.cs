@@ -7,6 +7,7 @@ using System.Threading.Tasks;
 using IXRIRIX.Common.CrmAddin;
 using IXRIRIX.Common.Core;
 using IXRIRIX.Common.Exceptions;
+using IXRIRIX.Common.Extensions;
 using IXRIRIX.Common.Logging;
 using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;

@@ -12,7 +12,7 @@ namespace CrmAddin.Halo.Api.RecordTypes
 	{
 		protected override string ListResponseDataProperty => "clients";
 
-		protected override AddressBookRecordExtensions.NameMatchFlags NameMatchFlags => AddressBookRecordExtensions.NameMatchFlags.NamesDontMatchIndividually;
+		protected override AddressBookRecordExtensions.NameMatchFlags NameMatchFlags => AddressBookRecordExtensions.NameMatchFlags.CompanyName;
 
 		protected override Dictionary<string, AddressBookFieldDescriptor> PropertyToDescriptorMap { get; } = new Dictionary<string, AddressBookFieldDescriptor>
 		{

@@ -14,9 +14,14 @@ namespace CrmAddin.Halo.Api.RecordTypes
 {
 	internal abstract class HaloRecordType : CrmRecordType
 	{
+		protected HaloRecordType(ICrmAddin addin, string id, string name, bool canCreate, params RelatedDataRecordType[] relatedTypes)
+			: base(addin, id, name, canCreate, false, relatedTypes)
+		{
+		}
+
 		protected abstract string ListResponseDataProperty { get; }
 
-		protected virtual AddressBookRecordExtensions.NameMatchFlags NameMatchFlags => AddressBookRecordExtensions.NameMatchFlags.DefaultContactFlags;
+		protected virtual AddressBookRecordExtensions.NameMatchFlags NameMatchFlags => AddressBookRecordExtensions.NameMatchFlags.All;
 
 		protected virtual bool SearchReturnsLimitedData => true;
 

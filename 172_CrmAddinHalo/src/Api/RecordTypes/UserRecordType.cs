@@ -97,7 +97,7 @@ namespace CrmAddin.Halo.Api.RecordTypes
 			)
 		{ }
 
-		protected override IXRIRIX.Common.Extensions.AddressBookRecordExtensions.NameMatchFlags NameMatchFlags { get { return IXRIRIX.Common.Extensions.AddressBookRecordExtensions.NameMatchFlags.NameSegmentIndependentOrder; } }
+		protected override IXRIRIX.Common.Extensions.AddressBookRecordExtensions.NameMatchFlags NameMatchFlags { get { return IXRIRIX.Common.Extensions.AddressBookRecordExtensions.NameMatchFlags.PersonName; } }
 
 		public override async Task<IEnumerable<AddressBookRecord>> SearchAsync(SearchParameters searchParameters)
 		{

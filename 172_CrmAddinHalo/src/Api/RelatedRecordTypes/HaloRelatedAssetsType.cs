@@ -5,7 +5,7 @@ namespace CrmAddin.Halo.Api.RelatedRecordTypes
 	class HaloRelatedAssetsType : HaloRelatedRecordType
 	{
 		internal HaloRelatedAssetsType(HaloAddinBase addin)
-			: base(addin, "asset", "Asset", "assets", RelatedDataKind.Related)
+			: base(addin, "asset", "Asset", "assets", RelatedDataKind.Child)
 		{
 		}
 
@@ -21,7 +21,7 @@ namespace CrmAddin.Halo.Api.RelatedRecordTypes
 		{
 			new CrmRelatedRecordFieldDescriptor(RelatedFieldWellKnownName.Icon, "Icon", "placeholder"),
 			new CrmRelatedRecordFieldDescriptor(RelatedFieldWellKnownName.Id, "Id", "id"),
-			new CrmRelatedRecordFieldDescriptor(RelatedFieldWellKnownName.Subject, "Inventory Number", "inventory_number"),
+			new CrmRelatedRecordFieldDescriptor(RelatedFieldWellKnownName.Title, "Inventory Number", "inventory_number"),
 			new CrmRelatedRecordFieldDescriptor(RelatedFieldWellKnownName.Description, "Asset Type Name", "assettype_name"),
 		};
 	}

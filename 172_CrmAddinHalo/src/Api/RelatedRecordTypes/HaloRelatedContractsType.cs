@@ -8,7 +8,7 @@ namespace CrmAddin.Halo.Api.RelatedRecordTypes
 		{
 			new CrmRelatedRecordFieldDescriptor(RelatedFieldWellKnownName.Icon, "Icon", "placeholder"),
 			new CrmRelatedRecordFieldDescriptor(RelatedFieldWellKnownName.Id, "Id", "id"),
-			new CrmRelatedRecordFieldDescriptor(RelatedFieldWellKnownName.Name, "Ref", "ref"),
+			new CrmRelatedRecordFieldDescriptor(RelatedFieldWellKnownName.Title, "Ref", "ref"),
 			new CrmRelatedRecordFieldDescriptor(RelatedFieldWellKnownName.Description, "Note", "note"),
 			new CrmRelatedRecordFieldDescriptor(RelatedFieldWellKnownName.DateTime, "Start Date", "start_date"),
 		};
@@ -18,7 +18,7 @@ namespace CrmAddin.Halo.Api.RelatedRecordTypes
 		/// "SupplierContract" and "ClientContract" get a link.
 		/// </summary>
 		internal HaloRelatedContractsType(HaloAddinBase addin, string id)
-			: base(addin, id, "Contract", "contracts", RelatedDataKind.Array)
+			: base(addin, id, "Contract", "contracts", RelatedDataKind.Child)
 		{
 		}
 

@@ -16,12 +16,12 @@ namespace CrmAddin.Halo.Api.RelatedRecordTypes
 		{
 			new CrmRelatedRecordFieldDescriptor(RelatedFieldWellKnownName.Icon, "Icon", "placeholder"),
 			new CrmRelatedRecordFieldDescriptor(RelatedFieldWellKnownName.Id, "Id", "id"),
-			new CrmRelatedRecordFieldDescriptor(RelatedFieldWellKnownName.Name, "Note", "note"),
+			new CrmRelatedRecordFieldDescriptor(RelatedFieldWellKnownName.Title, "Note", "note"),
 			new CrmRelatedRecordFieldDescriptor(RelatedFieldWellKnownName.DateTime, "Date/Time", "datetime"),
 		};
 
 		internal HaloRelatedCrmNotesType(HaloAddinBase addin)
-            : base(addin, "CRMNote", "CRM Note", "actions", RelatedDataKind.Array)
+            : base(addin, "CRMNote", "CRM Note", "actions", RelatedDataKind.Child)
 		{
 		}
 	}

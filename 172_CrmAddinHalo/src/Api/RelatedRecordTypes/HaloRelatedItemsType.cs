@@ -13,12 +13,12 @@ namespace CrmAddin.Halo.Api.RelatedRecordTypes
 		{
 			new CrmRelatedRecordFieldDescriptor(RelatedFieldWellKnownName.Icon, "Icon", "placeholder"),
 			new CrmRelatedRecordFieldDescriptor(RelatedFieldWellKnownName.Id, "Id", "id"),
-			new CrmRelatedRecordFieldDescriptor(RelatedFieldWellKnownName.Name, "Name", "name"),
+			new CrmRelatedRecordFieldDescriptor(RelatedFieldWellKnownName.Title, "Name", "name"),
 			new CrmRelatedRecordFieldDescriptor(RelatedFieldWellKnownName.Description, "Description", "description"),
 		};
 
 		internal HaloRelatedItemsType(HaloAddinBase addin, string singularDisplayName)
-			: base(addin, "Item", singularDisplayName, "items", RelatedDataKind.Scalar)
+			: base(addin, "Item", singularDisplayName, "items", RelatedDataKind.Child)
 		{
 		}
 

@@ -10,7 +10,7 @@ namespace CrmAddin.Halo.Api.RelatedRecordTypes
 		{
 			new CrmRelatedRecordFieldDescriptor(RelatedFieldWellKnownName.Icon, "Icon", "placeholder"),
 			new CrmRelatedRecordFieldDescriptor(RelatedFieldWellKnownName.Id, "Id", "id"),
-			new CrmRelatedRecordFieldDescriptor(RelatedFieldWellKnownName.Name, "Id & summary", "idsummary"),
+			new CrmRelatedRecordFieldDescriptor(RelatedFieldWellKnownName.Title, "Id & summary", "idsummary"),
 			new CrmRelatedRecordFieldDescriptor(RelatedFieldWellKnownName.Description, "Details", "details"),
 			new CrmRelatedRecordFieldDescriptor(RelatedFieldWellKnownName.DateTime, "Date Occurred", "dateoccurred"),
 		};
@@ -20,7 +20,7 @@ namespace CrmAddin.Halo.Api.RelatedRecordTypes
 		/// column shows the combined "idsummary" value.
 		/// </summary>
 		internal HaloRelatedTicketsType(HaloAddinBase addin)
-			: base(addin, "Tickets", "Ticket", "tickets", RelatedDataKind.Array)
+			: base(addin, "Tickets", "Ticket", "tickets", RelatedDataKind.Child)
 		{
 		}
 	}

@@ -12,11 +12,11 @@ namespace CrmAddin.Halo.Api.RelatedRecordTypes
 		{
 			new CrmRelatedRecordFieldDescriptor(RelatedFieldWellKnownName.Icon, "Icon", "placeholder"),
 			new CrmRelatedRecordFieldDescriptor(RelatedFieldWellKnownName.Id, "Id", "id"),
-			new CrmRelatedRecordFieldDescriptor(RelatedFieldWellKnownName.Name, "Name", "name"),
+			new CrmRelatedRecordFieldDescriptor(RelatedFieldWellKnownName.Title, "Name", "name"),
 		};
 
 		internal HaloRelatedUsersType(HaloAddinBase addin, string singularDisplayName)
-			: base(addin, "users", singularDisplayName, "users", RelatedDataKind.Scalar)
+			: base(addin, "users", singularDisplayName, "users", RelatedDataKind.Child)
 		{
 		}
 

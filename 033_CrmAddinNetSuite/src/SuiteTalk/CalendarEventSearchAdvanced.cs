@@ -1,0 +1,9 @@
+using System.Xml.Serialization;
+
+namespace CrmAddin.NetSuite.SuiteTalk {
+	[XmlType(Namespace = "urn:scheduling_2024_2.activities.webservices.netsuite.com")]
+	public class CalendarEventSearchAdvanced : SearchRecord {
+		public CalendarEventSearch criteria { get; set; }
+		public CalendarEventSearchRow columns { get; set; }
+	}
+}

@@ -1,0 +1,8 @@
+using System.Xml.Serialization;
+
+namespace CrmAddin.NetSuite.SuiteTalk {
+	[XmlType(Namespace = "urn:common_2024_2.platform.webservices.netsuite.com")]
+	public class CalendarEventSearchBasic : SearchRecordBasic {
+		public SearchMultiSelectField attendee { get; set; }
+	}
+}

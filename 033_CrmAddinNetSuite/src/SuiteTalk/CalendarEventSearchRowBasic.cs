@@ -1,0 +1,11 @@
+using System.Xml.Serialization;
+
+namespace CrmAddin.NetSuite.SuiteTalk {
+	[XmlType(Namespace = "urn:common_2024_2.platform.webservices.netsuite.com")]
+	public class CalendarEventSearchRowBasic : SearchRowBasic {
+		[XmlElement("internalId")] public SearchColumnSelectField[] internalId { get; set; }
+		[XmlElement("title")] public SearchColumnStringField[] title { get; set; }
+		[XmlElement("message")] public SearchColumnStringField[] message { get; set; }
+		[XmlElement("instanceStart")] public SearchColumnDateField[] instanceStart { get; set; }
+	}
+}

@@ -1,0 +1,8 @@
+using System.Xml.Serialization;
+
+namespace CrmAddin.NetSuite.SuiteTalk {
+	[XmlType(Namespace = "urn:employees_2024_2.lists.webservices.netsuite.com")]
+	public class EmployeeSearch : SearchRecord {
+		public EmployeeSearchBasic basic { get; set; }
+	}
+}

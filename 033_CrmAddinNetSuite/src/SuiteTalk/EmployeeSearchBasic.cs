@@ -1,0 +1,16 @@
+using System.Xml.Serialization;
+
+namespace CrmAddin.NetSuite.SuiteTalk {
+	[XmlType(Namespace = "urn:common_2024_2.platform.webservices.netsuite.com")]
+	public class EmployeeSearchBasic : SearchRecordBasic {
+		public SearchStringField phone { get; set; }
+		public SearchStringField email { get; set; }
+		public SearchStringField comments { get; set; }
+		public SearchStringField address { get; set; }
+		public SearchStringField firstName { get; set; }
+		public SearchStringField lastName { get; set; }
+		public SearchStringField entityId { get; set; }
+		[XmlArrayItem("customField", IsNullable = false)] public SearchCustomField[] customFieldList { get; set; }
+		public SearchLongField internalIdNumber { get; set; }
+	}
+}

@@ -1,0 +1,8 @@
+using System.Xml.Serialization;
+
+namespace CrmAddin.NetSuite.SuiteTalk {
+	[XmlType(Namespace = "urn:sales_2024_2.transactions.webservices.netsuite.com")]
+	public class OpportunitySearchRow : SearchRow {
+		public OpportunitySearchRowBasic basic { get; set; }
+	}
+}

@@ -1,0 +1,8 @@
+using System.Xml.Serialization;
+
+namespace CrmAddin.NetSuite.SuiteTalk {
+	[XmlType(Namespace = "urn:relationships_2024_2.lists.webservices.netsuite.com")]
+	public class PartnerSearchRow : SearchRow {
+		public PartnerSearchRowBasic basic { get; set; }
+	}
+}

@@ -1,0 +1,7 @@
+using System.Xml.Serialization;
+
+namespace CrmAddin.NetSuite.SuiteTalk {
+	[XmlType(Namespace = "urn:core_2024_2.platform.webservices.netsuite.com")]
+	public abstract class Record {
+	}
+}

@@ -1,0 +1,9 @@
+using System.Xml.Serialization;
+
+namespace CrmAddin.NetSuite.SuiteTalk {
+	[XmlInclude(typeof(SearchColumnStringCustomField))]
+	[XmlType(Namespace = "urn:core_2024_2.platform.webservices.netsuite.com")]
+	public abstract class SearchColumnCustomField {
+		[XmlAttribute] public string internalId { get; set; }
+	}
+}

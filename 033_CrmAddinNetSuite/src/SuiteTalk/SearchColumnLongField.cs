@@ -1,0 +1,9 @@
+using System.Xml.Serialization;
+
+namespace CrmAddin.NetSuite.SuiteTalk {
+	[XmlType(Namespace = "urn:core_2024_2.platform.webservices.netsuite.com")]
+	public class SearchColumnLongField {
+		public long searchValue { get; set; }
+		[XmlIgnore] public bool searchValueSpecified { get; set; }
+	}
+}

@@ -1,0 +1,8 @@
+using System.Xml.Serialization;
+
+namespace CrmAddin.NetSuite.SuiteTalk {
+	[XmlType(Namespace = "urn:core_2024_2.platform.webservices.netsuite.com")]
+	public class SearchColumnSelectField {
+		public RecordRef searchValue { get; set; }
+	}
+}

@@ -1,0 +1,16 @@
+using System.Xml.Serialization;
+
+namespace CrmAddin.NetSuite.SuiteTalk {
+	[XmlType(Namespace = "urn:core_2024_2.platform.webservices.netsuite.com")]
+	public enum SearchStringFieldOperator {
+		contains,
+		doesNotContain,
+		doesNotStartWith,
+		empty,
+		hasKeywords,
+		@is,
+		isNot,
+		notEmpty,
+		startsWith
+	}
+}

@@ -1,0 +1,7 @@
+using System.Xml.Serialization;
+
+namespace CrmAddin.NetSuite.SuiteTalk {
+	[XmlType(Namespace = "urn:common_2024_2.platform.webservices.netsuite.com")]
+	public class SupportCaseSearchBasic : SearchRecordBasic {
+	}
+}

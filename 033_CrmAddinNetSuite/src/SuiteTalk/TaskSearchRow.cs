@@ -1,0 +1,8 @@
+using System.Xml.Serialization;
+
+namespace CrmAddin.NetSuite.SuiteTalk {
+	[XmlType(Namespace = "urn:scheduling_2024_2.activities.webservices.netsuite.com")]
+	public class TaskSearchRow : SearchRow {
+		public TaskSearchRowBasic basic { get; set; }
+	}
+}

@@ -1,0 +1,9 @@
+using System.Xml.Serialization;
+
+namespace CrmAddin.NetSuite.SuiteTalk {
+	[XmlType(Namespace = "urn:relationships_2024_2.lists.webservices.netsuite.com")]
+	public class VendorSearchAdvanced : SearchRecord {
+		public VendorSearch criteria { get; set; }
+		public VendorSearchRow columns { get; set; }
+	}
+}

@@ -1,0 +1,13 @@
+using Newtonsoft.Json;
+
+namespace CrmAddin.Pipedrive.Api
+{
+    internal class User
+    {
+        [JsonProperty("id")]
+        public int Id { get; set; }
+
+        [JsonProperty("company_domain")]
+        public string CompanyDomain { get; set; }
+    }
+}

@@ -1,0 +1,15 @@
+namespace Device.T2600Hz.Client.DTO;
+
+using Newtonsoft.Json;
+
+public class GetUserDevicesResponseDto
+{
+    [JsonProperty("auth_token")]
+    public string AuthToken { get; set; }
+
+    [JsonProperty("status")]
+    public string Status { get; set; }
+
+    [JsonProperty("data")]
+    public UserDevicesDto[] UserDevices { get; set; }
+}

@@ -1,0 +1,132 @@
+using System.Linq;
+using Autofac;
+using Device.Demo;
+using Domain.Tests;
+using IXRIRIX.Common;
+using IXRIRIX.Common.Device;
+using IXRIRIX.Common.Presentation;
+using IXRIRIX.Domain.Managers;
+using IXRIRIX.Domain.Models;
+using IXRIRIX.Presentation.X.Views;
+using IXRIRIX.Presentation.X.Windows.Views;
+using Xunit;
+using static Ui.Tests.UiApp;
+
+namespace Ui.Tests
+{
+    // The screens behind the login, each opened where the program opens it and driven through its page's own events.
+    [Collection("Ui")]
+    public class ScreenTests
+    {
+        private readonly UiApp _app;
+
+        public ScreenTests(UiApp app)
+        {
+            _app = app;
+            _app.SignedIn();
+        }
+
+        private WindowsTrayView Tray() => _app.Open<WindowsTrayView>("ViewRole.Main");
+
+        private DemoDevice Demo => _app.Session.DeviceHub.AllDevices.OfType<DemoDevice>().First();
+
+        private MergedCallModel Call(string tel) => _app.Session.MergedCallHub.MergedCalls
+            .FirstOrDefault(f => (f.Direction == CallDirection.Incoming ? f.CallerContact : f.CalledContact)?.DialString == tel);
+
+        private static bool Closed(BaseView view) => (view.NativeWebWindow as System.Windows.Forms.Form)?.IsDisposed != false;
+
+        // The tray's Configuration entry opens the settings; the branding's menu lists the two Mock add-ins under Integrations.
+        [Fact]
+        public void ConfigurationListsTheIntegrationsAndSaves()
+        {
+            Js(Tray(), "document.querySelector('[data-menu=configuration]').click()");
+            var cfg = _app.Loaded<ConfigView>();
+            App.Until(() => Js(cfg, "!!$('mi_mock2')") == "true");
+            Assert.Contains("Add integration", Text(cfg));
+
+            Js(cfg, "$('mi_mock1').click()");
+            App.Until(() => Js(cfg, "$('content').textContent").Contains("Mock"));
+            Js(cfg, "$('save').click()");
+            App.Until(() => Closed(cfg));
+            Assert.True(_app.Session.GetConfigurationBlob().CrmAddins.ContainsKey("mock1"));
+        }
+
+        // A call made on the demo device shows in the call history (tray entry); its call button dials the number again.
+        [Fact]
+        public void CallHistoryShowsTheCallAndDialsItAgain()
+        {
+            var hub = _app.Session.MergedCallHub;
+            hub.MakeCall("01632960777", null).Wait();
+            App.Until(() => Call("01632960777") != null);
+            hub.Hangup(Call("01632960777")).Wait();
+            App.Until(() => Call("01632960777") == null);
+
+            Js(Tray(), "document.querySelector('[data-menu=call_history]').click()");
+            var view = _app.Loaded<CallHistoryView>();
+            App.Until(() => Js(view, "$('ch_list').textContent").Contains("01632960777"));
+            Js(view, "document.querySelector('#ch_list [title=\"01632960777\"]').click()");
+            App.Until(() => Call("01632960777") != null);
+            hub.Hangup(Call("01632960777")).Wait();
+        }
+
+        // The tray's Presence entry lists the demo device's colleagues; a colleague's call button calls them.
+        [Fact]
+        public void PresenceListsTheColleaguesAndCallsOne()
+        {
+            Js(Tray(), "document.querySelector('[data-menu=presence]').click()");
+            var view = _app.Loaded<WindowsPresenceView>();
+            App.Until(() => Js(view, "document.body.textContent").Contains("Peer Peerson"));
+            var peer = _app.Scope.Resolve<IPeerHubManager>().Peers.First();
+
+            Js(view, $"document.querySelector('[title=\"{peer.Contact.DialString}\"]').click()");
+            App.Until(() => Call(peer.Contact.DialString) != null);
+            _app.Session.MergedCallHub.Hangup(Call(peer.Contact.DialString)).Wait();
+        }
+
+        // The colleague card (by role, with the peer as its state): name and fields; the favourite button marks the colleague.
+        [Fact]
+        public void PeerInfoShowsTheColleagueAndMarksAFavourite()
+        {
+            var peers = _app.Scope.Resolve<IPeerHubManager>();
+            App.Until(() => peers.Peers.Any());
+            var peer = peers.Peers.Last();
+            var view = _app.Open<PeerInfoView>("ViewRole.PeerInfo", StateObject.New().Add("#PeerId", peer.Id));
+            App.Until(() => Js(view, "$('first_name').textContent") == "Peer");
+            Assert.Contains(peer.Contact.DialString, Js(view, "$('fields').textContent"));
+
+            Js(view, "$('fav').firstChild.click()");
+            App.Until(() => _app.Scope.Resolve<IFavouritesManager>().IsFavourite(peer.Id));
+        }
+
+        // The address book's Add contact button opens the form; the Mock add-in refuses to save, and its message is shown.
+        [Fact]
+        public void AddContactSavesThroughTheAddin()
+        {
+            Js(Tray(), "document.querySelector('[data-menu=address_book]').click()");
+            var ab = _app.Loaded<AddressBookView>();
+            Js(ab, "$('ab_add').click()");
+            var view = _app.Loaded<AddContactView>();
+            App.Until(() => Js(view, "$('type').options.length") != "0");
+            Js(view, "$('name').value = 'Ada Lovelace'; $('number').value = '01632960999'; $('save').click()");
+            App.Until(() => _app.Desktop.Errors.TryDequeue(out var error) && error == "For testing only");
+            Assert.False(Closed(view));
+            Js(view, "$('cancel').click()");
+        }
+
+        // A call from a number that two Mock records share ends: the dedup view lists both, and the one picked gets the call activity.
+        [Fact]
+        public void DedupLinksThePickedRecordToTheCall()
+        {
+            Tray();
+            Demo.SimulateIncomingCall("0800223344");
+            App.Until(() => Call("0800223344") != null);
+            _app.Session.MergedCallHub.Hangup(Call("0800223344")).Wait();
+
+            var view = _app.Loaded<DedupView>();
+            App.Until(() => Js(view, "$('ab_list').textContent").Contains("Debbie Smith"));
+            Js(view, "[].filter.call(document.querySelectorAll('#ab_list .item'), function (r) { return r.textContent.indexOf('John Smith') >= 0; })[0].click()");
+            App.Until(() => Closed(view));
+            App.Until(() => _app.Desktop.Opened.Any(u => u.Contains("caller=0800223344")));
+        }
+    }
+}
