@@ -5,6 +5,8 @@ set -euo pipefail
 run="$(cd "$(dirname "$0")" && pwd)/.run/xmpp"
 cfg="$run/prosody.cfg.lua"
 if [ -f "$run/prosody.pid" ] && kill -0 "$(cat "$run/prosody.pid")" 2>/dev/null; then exit 0; fi
+# Debian's own instance (started by the package on some machines) would hold port 5222.
+[ -f /run/prosody/prosody.pid ] && kill -0 "$(cat /run/prosody/prosody.pid)" 2>/dev/null && prosodyctl stop >/dev/null
 mkdir -p "$run/data" "$run/certs"
 cp "$(dirname "$0")/data/xmpp-groups.txt" "$run/groups.txt"
 cat > "$cfg" <<CFG

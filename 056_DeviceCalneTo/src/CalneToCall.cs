@@ -39,14 +39,14 @@ namespace Device.CalneTo
             {
                 var f = base.Actions;
                 f &= ~CallAction.Drop;
-                f &= ~CallAction.StartRecording;
-                f &= ~CallAction.PauseRecording;
-                f &= ~CallAction.ResumeRecording;
-                f &= ~CallAction.CompleteTransfer;
-                f &= ~CallAction.UnsafeCompleteTransfer;
-                if (CallState != CallState.Alerting)
+                f &= ~CallAction.RecordResume;
+                f &= ~CallAction.RecordSuspend;
+                f &= ~CallAction.RecordResume;
+                f &= ~CallAction.TransferComplete;
+                f &= ~CallAction.TransferComplete;
+                if (CallState != CallState.Ringing)
                 {
-                    f &= ~CallAction.VoicemailTransfer;
+                    f &= ~CallAction.TransferToVoiceMail;
                 }
 
                 return f;

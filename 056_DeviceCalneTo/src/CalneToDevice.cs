@@ -105,7 +105,7 @@ namespace Device.CalneTo
             catch (Exception e)
             {
                 _ = e;
-                await DropConnection(HookState.WasDisconnected);
+                await DropConnection(HookState.Failed);
                 throw;
             }
         }
@@ -128,7 +128,7 @@ namespace Device.CalneTo
         /// <summary>
         /// Always reports not-ready, even if disposing the old connection throws.
         /// </summary>
-        private async Task DropConnection(HookState hookState = HookState.Unexpected)
+        private async Task DropConnection(HookState hookState = HookState.Offline)
         {
             try
             {
@@ -158,8 +158,8 @@ namespace Device.CalneTo
                 if (old == null)
                 {
                     // create new connection
-                    newHttpClient = await RestClient.Create(state.ApiKey, state.BaseUrl, Branding.CalneTo.UserAgentWithVersion, HttpClientFactory.Default.CreateHttpClient(handler => new HttpClientLoggingHandler2(handler, rq => DataLogger.Log(DeviceType.ToString(), DataDirection.Incoming, rq), rp => DataLogger.Log(DeviceType.ToString(), DataDirection.Outgoing, rp))));
-                    newSocketClient = new SocketClient(state.BaseUrl, newHttpClient.Token, (sevent, sdata) => DataLogger.Log(DeviceType.ToString(), DataDirection.Incoming, string.Concat(sevent, ":", Environment.NewLine, sdata)), (revent, rdata) => DataLogger.Log(DeviceType.ToString(), DataDirection.Outgoing, string.Concat(revent, ":", Environment.NewLine, rdata)));
+                    newHttpClient = await RestClient.Create(state.ApiKey, state.BaseUrl, Branding.CalneTo.UserAgentWithVersion, HttpClientFactory.Default.CreateHttpClient(handler => new HttpClientLoggingHandler2(handler, rq => DataLogger.Log(DeviceType.ToString(), DataDirection.Received, rq), rp => DataLogger.Log(DeviceType.ToString(), DataDirection.Sent, rp))));
+                    newSocketClient = new SocketClient(state.BaseUrl, newHttpClient.Token, (sevent, sdata) => DataLogger.Log(DeviceType.ToString(), DataDirection.Received, string.Concat(sevent, ":", Environment.NewLine, sdata)), (revent, rdata) => DataLogger.Log(DeviceType.ToString(), DataDirection.Sent, string.Concat(revent, ":", Environment.NewLine, rdata)));
                     try
                     {
                         var user = await newHttpClient.GetUserData();
@@ -173,7 +173,7 @@ namespace Device.CalneTo
                         await newSocketClient.Connect();
                         // Ready is signalled before the connection object is stored, while the
                         // update lock is still held.
-                        ReadyState(true, HookState.Connected);
+                        ReadyState(true, HookState.OnHook);
 
                         ownerObject = new ConnectionObject
                         {
@@ -369,7 +369,7 @@ namespace Device.CalneTo
 
             protected override Task<Call> InnerMakeCallAsync(PreparedNumber destination, DialingEndpoint dialingEndpoint, string origin = null)
             {
-                return Device.Connection.ReaderLockForResult(async o =>
+                return Device.Connection.ReaderLockForResult<Call>(async o =>
                 {
                     await o.SocketClient.MakeCall(dialingEndpoint.Id, destination.DialString, "");
                     // The Call is created from the socket events that follow, not returned here.
@@ -379,7 +379,7 @@ namespace Device.CalneTo
 
             public override Task<Call> FeatureCall(PreparedNumber destination, DialingEndpoint dialingEndpoint)
             {
-                return Device.Connection.ReaderLockForResult(async o =>
+                return Device.Connection.ReaderLockForResult<Call>(async o =>
                 {
                     await o.SocketClient.MakeCall(dialingEndpoint.Id, destination.DialString, "");
                     return null;
@@ -433,7 +433,7 @@ namespace Device.CalneTo
 
             public override Task<Call> TransferConsult(Call call, PreparedNumber destination, DialingEndpoint dialingEndpoint)
             {
-                return Device.Connection.ReaderLockForResult(async o =>
+                return Device.Connection.ReaderLockForResult<Call>(async o =>
                 {
                     // A fresh origin id marks the consultation call; no Call is returned, and it
                     // appears later through socket events.
@@ -461,8 +461,8 @@ namespace Device.CalneTo
             {
                 { Client.SocketDTO.State.Starting, CallState.Dialing },
                 { Client.SocketDTO.State.Ringing, CallState.Ringing },
-                { Client.SocketDTO.State.Active, CallState.Online },
-                { Client.SocketDTO.State.Ended, CallState.Terminated },
+                { Client.SocketDTO.State.Active, CallState.Connected },
+                { Client.SocketDTO.State.Ended, CallState.Disconnected },
             };
 
             internal void ProcessCall(CallEvent callEvent, CallDto call)
@@ -490,8 +490,8 @@ namespace Device.CalneTo
                         return;
                     }
                     state = oldCall.CallState;
-                    if (state == CallState.Calling) state = CallState.Dialing;
-                    if (state == CallState.Held) state = CallState.Online;
+                    if (state == CallState.Dialing) state = CallState.Dialing;
+                    if (state == CallState.Held) state = CallState.Connected;
                 }
                 else
                 {
@@ -503,14 +503,14 @@ namespace Device.CalneTo
                 {
                     state = CallState.Held;
                 }
-                var direction = call.Direction == "out" || call.Originate ? CallDirection.Outbound : CallDirection.Inbound;
+                var direction = call.Direction == "out" || call.Originate ? CallDirection.Outgoing : CallDirection.Incoming;
                 // Once a call is known, its first recorded direction wins over what later events
                 // report.
                 direction = oldCall?.Direction ?? direction;
                 // Termination only removes this event's phone from the call; the call itself is
                 // removed only when no endpoints remain, so a call ringing on several phones
                 // survives one of them ending.
-                if (state == CallState.Terminated)
+                if (state == CallState.Disconnected)
                 {
                     if (oldCall != null)
                     {
@@ -528,23 +528,23 @@ namespace Device.CalneTo
                 // An empty or anonymous number keeps the remote party already known for the call,
                 // which may be null for a new call.
                 if (remoteParty.Tel.IsNullOrEmpty()) remoteParty = oldCall?.RemoteParty;
-                var caller = direction == CallDirection.Outbound ? ownerContact : remoteParty;
-                var called = direction == CallDirection.Outbound ? remoteParty : ownerContact;
+                var caller = direction == CallDirection.Outgoing ? ownerContact : remoteParty;
+                var called = direction == CallDirection.Outgoing ? remoteParty : ownerContact;
 
                 // Outbound ringing is split: a call this client originated is Calling, otherwise
                 // the far end is Alerted.
                 if (state == CallState.Ringing)
                 {
-                    if (direction == CallDirection.Outbound)
+                    if (direction == CallDirection.Outgoing)
                     {
-                        state = call.Originate ? CallState.Calling : CallState.Alerted;
+                        state = call.Originate ? CallState.Dialing : CallState.Ringback;
                     }
                 }
                 else if (state == CallState.Dialing)
                 {
                     // Starting a new outbound call puts every other online call on hold locally,
                     // matching the server placing them on hold.
-                    var fs = Calls.Where(f => f.HostId != (oldCall?.HostId ?? call.CallId) && f.CallState == CallState.Online);
+                    var fs = Calls.Where(f => f.HostId != (oldCall?.HostId ?? call.CallId) && f.CallState == CallState.Connected);
                     foreach (var f in fs)
                     {
                         CallHub.UpdateCall(new CallUpdateInfo(f.HostId, CallState.Held));
@@ -587,7 +587,7 @@ namespace Device.CalneTo
                             total++;
                             add++;
 
-                            var userDirection = s.FromUserId == myId ? CallDirection.Outbound : CallDirection.Inbound;
+                            var userDirection = s.FromUserId == myId ? CallDirection.Outgoing : CallDirection.Incoming;
 
                             var missed = s.FromStatus == "missed" || s.ToStatus == "missed";
 

@@ -71,7 +71,7 @@ namespace Device.CalneTo
 					// error, including other client exceptions, is rethrown unchanged.
 					if (cliEx.Error.Code.Equals("server.session.login.failed", StringComparison.OrdinalIgnoreCase) || cliEx.Error.Code.Equals("server.session.auth_failed", StringComparison.OrdinalIgnoreCase))
 					{
-						throw new AuthoritiveFailureException(AuthoritiveFailureException.FailureType.User, cliEx);
+						throw new AuthoritiveFailureException(AuthoritiveFailureException.FailureType.Unauthorized, cliEx);
 					}
 				}
 
@@ -122,7 +122,7 @@ namespace Device.CalneTo
 					{
 						Username = phone.Username,
 						Password = phone.Password,
-						DeviceType = DeviceType.SipEndpoint,
+						DeviceType = DeviceType.Sip,
 						DeviceClass = DeviceClass.SipEndPoint,
 						Extension = phone.Username,
 						Server = phone.SipEndpoint

@@ -9,7 +9,7 @@ using IXRIRIX.Common.Device;
 using IXRIRIX.Common.Device.Features;
 using IXRIRIX.Common.EventArgs;
 using IXRIRIX.Common.Windows.Extensions;
-using DeviceTestCommon.ViewModels;
+using Device.Demo.ViewModels;
 using System.Threading.Tasks;
 
 namespace DeviceTestCommon.Controls
@@ -100,7 +100,7 @@ namespace DeviceTestCommon.Controls
         /// Returns the first held call in creation order, or null when none is held. That value is
         /// passed as the other call for cancel, complete and conference.
         /// </summary>
-        public Call HeldCall => Calls.FirstOrDefault(f => f.CallState == CallState.Held || f.CallState == CallState.LocalHeld);
+        public Call HeldCall => Calls.FirstOrDefault(f => f.CallState == CallState.Held || f.CallState == CallState.HeldXfer);
 
         /// <summary>
         /// Missing selection is raised inside DoAsync, so it reaches the same handler as a failed

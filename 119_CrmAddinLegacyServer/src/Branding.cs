@@ -1,6 +1,7 @@
 using System.Drawing;
 using System.IO;
 using System.IO.Pipes;
+using IXRIRIX.Common.Extensions;
 using IXRIRIX.Common.Logging;
 using IXRIRIX.Common.Utils;
 

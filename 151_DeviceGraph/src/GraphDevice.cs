@@ -7,7 +7,7 @@ using System.Security.Authentication;
 using System.Threading;
 using System.Threading.Tasks;
 using Device.Graph.Client;
-using Microsoft.Graph.Beta;
+using Microsoft.Graph;
 using Nito.AsyncEx;
 using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;
@@ -30,7 +30,7 @@ using IXRIRIX.Common.Utils;
 
 namespace Device.Graph;
 
-[DeviceDescription("Microsoft Teams", DeviceType = DeviceType.Graph)]
+[DeviceDescription("Microsoft Teams", DeviceType = DeviceType.Teams)]
 public class GraphDevice : DeviceBase, IDisposable
 {
     private class GraphConnectionObject : IDisposable
@@ -229,17 +229,17 @@ public class GraphDevice : DeviceBase, IDisposable
                     // it.
                     if (isAnswered && rgCallState == CallState.Dialing)
                     {
-                        rgCallState = CallState.ConferenceModerator;
+                        rgCallState = CallState.Connected;
                     }
 
                     if (isCallCenter)
                     {
-                        rgCallState = CallState.Conference;
+                        rgCallState = CallState.Conferenced;
                         CallHub.UpdateCall(new CallUpdateInfo(callId, rgCallState)
                         {
                             Participants = participants.ToArray(),
                             Called = Device.CreateContact(new ContactInfo("", displayName) { InternalInfo = new ContactInfo.InternalContactInfo { Email = "" } }),
-                            Direction = CallDirection.InternalCallCenter,
+                            Direction = CallDirection.Meeting,
                             Data = botData
                         });
                     }
@@ -334,12 +334,12 @@ public class GraphDevice : DeviceBase, IDisposable
                         _userCache[userId] = new Tuple<object, DateTime>(data, DateTime.UtcNow);
                 }
 
-                if (data is Microsoft.Graph.Beta.Models.User user)
+                if (data is Microsoft.Graph.Models.User user)
                 {
                     return Device.CreateContact(new ContactInfo("", user.DisplayName, user.Id) { InternalInfo = new ContactInfo.InternalContactInfo { Email = user.Mail, ImAddress = user.Mail } });
                 }
 
-                if (data is Microsoft.Graph.Beta.Models.TenantInformation tenant)
+                if (data is Microsoft.Graph.Models.TenantInformation tenant)
                 {
                     return Device.CreateContact(new ContactInfo("", tenant.DisplayName, tenant.TenantId) { ExternalInfo = new ContactInfo.ExternalContactInfo() });
                 }
@@ -435,7 +435,7 @@ public class GraphDevice : DeviceBase, IDisposable
         /// Peer presence here is read-only; it is polled, and no status is ever set through this
         /// feature.
         /// </summary>
-        public override PeerFeatureCap[] Caps => [PeerFeatureCap.ReadOnly, PeerFeatureCap.ReadOnly];
+        public override PeerFeatureCap[] Caps => [PeerFeatureCap.ReadMyAvailability, PeerFeatureCap.ReadMyProfile];
 
         public override Task<AvailabilityPair> FetchMyAvailability()
         {
@@ -476,7 +476,7 @@ public class GraphDevice : DeviceBase, IDisposable
             return peers;
         }
 
-        private Peer ConvPeer(Microsoft.Graph.Beta.Models.User s)
+        private Peer ConvPeer(Microsoft.Graph.Models.User s)
         {
             var contact = Device.CreateContact(new ContactInfo
             {
@@ -501,7 +501,7 @@ public class GraphDevice : DeviceBase, IDisposable
         {
             return Device.Connection.ReaderLockForResult(async d =>
             {
-                Microsoft.Graph.Beta.Models.User me;
+                Microsoft.Graph.Models.User me;
                 try
                 {
                     me = await d.Client.Me.GetAsync();
@@ -578,7 +578,7 @@ public class GraphDevice : DeviceBase, IDisposable
                 }
                 catch (Microsoft.Graph.ServiceException ex)
                 {
-                    return new MonitorResult(1, "TODO");
+                    return new MonitorResult(MonitorResultReason.Invalid, "TODO");
                 }
             }, false);
         }
@@ -678,7 +678,7 @@ public class GraphDevice : DeviceBase, IDisposable
                     return;
                 }
 
-                Microsoft.Graph.Beta.Models.Presence u;
+                Microsoft.Graph.Models.Presence u;
 
                 try
                 {
@@ -716,8 +716,8 @@ public class GraphDevice : DeviceBase, IDisposable
                 var availabilityPair = new AvailabilityPair(availability, extNote);
                 var items = new Dictionary<string, object>()
                 {
-                    { nameof(PeerProfile.Availability), availabilityPair },
-                    { nameof(Peer.IsOnline), !(availability == Availability.Offline) },
+                    { MonitoredPeer.BundleValues.Availability, availabilityPair },
+                    { MonitoredPeer.BundleValues.IsOnline, !(availability == Availability.Offline) },
                 };
 
                 s.Info.UpdateFrom(items);
@@ -805,7 +805,7 @@ public class GraphDevice : DeviceBase, IDisposable
     /// </summary>
     private static Lazy<string> WebsocketUrl { get; } = new(() => Branding.Current.GetString("WebsocketServerString"));
 
-    public GraphDevice(IKeyValueStorageFactory storageFactory, string storageKey = null, bool fetchAvailability = true, bool allowCalls = true, bool dieOnAuthCancel = true, bool connectGraph = true) : base(DeviceType.Graph)
+    public GraphDevice(IKeyValueStorageFactory storageFactory, string storageKey = null, bool fetchAvailability = true, bool allowCalls = true, bool dieOnAuthCancel = true, bool connectGraph = true) : base(DeviceType.Teams)
     {
         _tokenCacheProvider = new TokenCacheProvider(storageFactory.GetCommonStorage(), storageKey);
         _storageFactory = storageFactory;
@@ -821,7 +821,7 @@ public class GraphDevice : DeviceBase, IDisposable
     {
         // Both the user's own call and another call count as in a call, which sets Busy/InACall;
         // any other hook state sets Available.
-        var inCall = hookState is HookState.Call or HookState.OtherCall;
+        var inCall = hookState is HookState.InCall or HookState.Busy;
 
         return Connection.ReaderLock(async d =>
         {
@@ -869,7 +869,7 @@ public class GraphDevice : DeviceBase, IDisposable
     {
         return type switch
         {
-            FeatureType.TelephonyCall => _telephonyFeature,
+            FeatureType.Telephony => _telephonyFeature,
             FeatureType.Peer => _peerFeature,
             _ => null
         };
@@ -960,7 +960,7 @@ public class GraphDevice : DeviceBase, IDisposable
 
             var tokenService = new TokenService(_tokenCacheProvider);
 
-            var client = new GraphServiceClient(HttpClientFactory.Default.CreateHttpClient(handler => new HttpClientLoggingHandler2(handler, rq => DataLogger.Log(DeviceType.ToString(), DataDirection.Tx, rq), s => DataLogger.Log(DeviceType.ToString(), DataDirection.Rx, s))), tokenService, BaseUrl);
+            var client = new GraphServiceClient(HttpClientFactory.Default.CreateHttpClient(handler => new HttpClientLoggingHandler2(handler, rq => DataLogger.Log(DeviceType.ToString(), DataDirection.Sent, rq), s => DataLogger.Log(DeviceType.ToString(), DataDirection.Received, s))), tokenService, BaseUrl);
 
             Microsoft.Identity.Client.AuthenticationResult authenticationResult = null;
 
@@ -1006,7 +1006,7 @@ public class GraphDevice : DeviceBase, IDisposable
                     throw new TerminateKeepAliveException("Teams account has been changed. Terminating");
                 }
 
-                wsClient = new GraphWsClient($"bearer {authenticationResult.AccessToken}", WebsocketUrl.Value, s => DataLogger.Log(DeviceType.ToString(), DataDirection.Rx, s))
+                wsClient = new GraphWsClient($"bearer {authenticationResult.AccessToken}", WebsocketUrl.Value, s => DataLogger.Log(DeviceType.ToString(), DataDirection.Received, s))
                 {
                     MessageHandler = dto =>
                     {
@@ -1028,7 +1028,7 @@ public class GraphDevice : DeviceBase, IDisposable
                 }
             }
 
-            ReadyState(true, HookState.Hook);
+            ReadyState(true, HookState.OnHook);
 
             return new GraphConnectionObject(client, tokenService, wsClient, invalidPresence);
         });

@@ -142,7 +142,7 @@ namespace CrmAddin.Kustomer
         /// </summary>
         internal static async Task AwaitPhotosAsync(AddressBookRecord abr)
         {
-            foreach (var field in abr.Fields.Where(f => f.Descriptor.FieldType == FieldType.Photo))
+            foreach (var field in abr.Fields.Where(f => f.Descriptor.FieldType == FieldType.Image))
             {
                 if (field.Value is Task<RawImage> imageTask)
                 {
@@ -201,27 +201,27 @@ namespace CrmAddin.Kustomer
                     }
 
                     // The URL is null when the record has no Id.
-                    actions.Add(new AddinAction(record, nameof(ShowRecord), AddinActionKind.ShowRecord,
+                    actions.Add(new AddinAction(record, nameof(ShowRecord), AddinActionKind.Default,
                             GetPopUrl(record, false))
                         {DisplayText = "Show " + t.Name, ImageSet = GetImage(t.Name)}
                     );
 
-                    actions.Add(new AddinAction(record, nameof(ShowRecordInEditMode), AddinActionKind.ShowRecord,
+                    actions.Add(new AddinAction(record, AddinAction.CommonActions.ShowRecordInEditMode, AddinActionKind.Default,
                             GetPopUrl(record, true))
                         {DisplayText = "Show " + t.Name + " in edit mode", ImageSet = GetImage(t.Name)}
                     );
 
-                    actions.Add(new AddinAction(record, nameof(CreatePhoneActivity), AddinActionKind.AddActivity)
+                    actions.Add(new AddinAction(record, nameof(CreatePhoneActivity), AddinActionKind.CallAction)
                         {DisplayText = "Create Conversation", ImageSet = GetImage("Conversation")}
                     );
 
-                    actions.Add(new AddinAction(record, nameof(CreatePhoneActivityAndShow), AddinActionKind.AddActivity)
+                    actions.Add(new AddinAction(record, AddinAction.CommonActions.CreatePhoneActivityAndShow, AddinActionKind.CallAction)
                         {DisplayText = "Create and show Conversation", ImageSet = GetImage("Conversation")}
                     );
                 }
                 else if (record is KustomerConversationRecord conversation)
                 {
-                    actions.Add(new AddinAction(conversation, nameof(ShowRecord), AddinActionKind.ShowRecord,
+                    actions.Add(new AddinAction(conversation, nameof(ShowRecord), AddinActionKind.Default,
                             GetPopUrl(conversation, false))
                         {DisplayText = "Show Conversation", ImageSet = GetImage("Conversation")}
                     );
@@ -241,7 +241,7 @@ namespace CrmAddin.Kustomer
             {
                 return ShowRecord(addinAction.Record);
             }
-            else if (nameof(ShowRecordInEditMode).Equals(addinAction?.Action, StringComparison.Ordinal))
+            else if (AddinAction.CommonActions.ShowRecordInEditMode.Equals(addinAction?.Action, StringComparison.Ordinal))
             {
                 return ShowRecord(addinAction.Record, true);
             }
@@ -308,7 +308,7 @@ namespace CrmAddin.Kustomer
             {
                 return CreatePhoneActivity(abr, (CallActivityObject) call);
             }
-            else if (nameof(CreatePhoneActivityAndShow).Equals(addinAction?.Action, StringComparison.Ordinal))
+            else if (AddinAction.CommonActions.CreatePhoneActivityAndShow.Equals(addinAction?.Action, StringComparison.Ordinal))
             {
                 return CreatePhoneActivity(abr, (CallActivityObject) call, true);
             }

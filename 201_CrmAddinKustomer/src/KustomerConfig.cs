@@ -70,7 +70,7 @@ namespace CrmAddin.Kustomer
              
             // Clearing first keeps a repeated call from listing the controls twice.
             _controls.Clear();
-            _controls.AddRange(new[]
+            _controls.AddRange(new BaseControl[]
             {
                 _subdomain,
                 _apiKey,

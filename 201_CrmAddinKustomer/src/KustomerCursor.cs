@@ -57,7 +57,7 @@ namespace CrmAddin.Kustomer
             {
                 // Queued before the sync task starts, so the clearing Zap is always the first
                 // operation of a full sync.
-                _operations.Add(new CursorOperation(CursorOperationType.Zap, null));
+                _operations.Add(new CursorOperation(CursorOperationType.Reset, null));
             }
 
             StartCacheTasks(lastSync);
@@ -140,7 +140,7 @@ namespace CrmAddin.Kustomer
                         // so we only send delete ops for items that were created before the previous cache.
                         if ((customer.Attributes.CreatedAt ?? DateTimeOffset.MinValue) <= updatedSince)
                         {
-                            _operations.Add(new CursorOperation(CursorOperationType.Delete,
+                            _operations.Add(new CursorOperation(CursorOperationType.Deleted,
                                 new AddressBookRecord(_addin.Customers, customer.Id)));
                         }
                     }
@@ -154,7 +154,7 @@ namespace CrmAddin.Kustomer
                             // Customers created after the previous sync were never sent, so they
                             // are Adds; older ones are Updates.
                             _operations.Add(new CursorOperation(
-                                (customer.Attributes.CreatedAt ?? DateTimeOffset.MinValue) <= updatedSince ? CursorOperationType.Update : CursorOperationType.Add, abr));
+                                (customer.Attributes.CreatedAt ?? DateTimeOffset.MinValue) <= updatedSince ? CursorOperationType.Changed : CursorOperationType.Added, abr));
                         }
                         catch (Exception ex)
                         {

@@ -25,6 +25,7 @@ namespace IXRIRIX.Common
         Reject = 1 << 16,
         TransferToVoiceMail = 1 << 17,
         Pickup = 1 << 18,
-        Park = 1 << 19
+        Park = 1 << 19,
+        Drop = 1 << 20
     }
 }

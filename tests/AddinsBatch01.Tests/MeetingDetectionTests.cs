@@ -49,7 +49,6 @@ namespace AddinsBatch01.Tests
             }
             finally
             {
-                System.IO.File.Copy(System.IO.Path.Combine(_app.Home, "app.log"), "/tmp/w3ad/app.log", true);
                 Addins.Disable(_app, addin);
             }
         }

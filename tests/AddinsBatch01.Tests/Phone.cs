@@ -6,7 +6,8 @@ using IXRIRIX.Common.Device.ProfileSettings;
 
 namespace AddinsBatch01.Tests
 {
-    // The user's SIP line at the PBX (stand-in): it keeps the user's presence and call settings, which the busy rules change.
+    // The user's SIP line at the PBX (stand-in): it keeps the user's presence and call settings, which the busy rules change
+    // (forwarding always, as the branding picks forwarding over do-not-disturb).
     public static class Phone
     {
         private static SipPhone.SipPhone _phone;
@@ -18,6 +19,7 @@ namespace AddinsBatch01.Tests
                 if (_phone != null) return _phone;
                 App.BrandingValues["PeersMonitorPeerDevicesStringArray"] = "Sip";
                 App.BrandingValues["PeersAvailabilityDevicesStringArray"] = "Sip";
+                App.BrandingValues["SmartBusyAsDndBoolean"] = "false";
                 IXRIRIX.Common.Branding.Branding.Load(new IXRIRIX.Common.Branding.DictionaryBranding(App.BrandingValues));
                 var phone = new SipPhone.SipPhone();
                 phone.Load(new DeviceLoadInfo { Id = "sip1", DeviceType = DeviceType.Sip }).Wait();

@@ -103,6 +103,24 @@ namespace Integrator.Tests
             _app.Session.MergedCallHub.Hangup(outgoing).Wait();
         }
 
+        // Contact lookup from the history: a missed call from a Mock CRM contact names it, and its name opens the contact view.
+        [Fact]
+        public void E_ContactNameInTheHistoryOpensTheContact()
+        {
+            _app.SignedIn();
+            var view = _app.Open<CallHistoryFormView>("ViewRole.CallHistory");
+            Missed("01536200101");
+
+            LinkLabel name = null;
+            App.Until(() => (name = Ui(() => Find<CallHistoryItemControl>(view).Where(c => c.ViewModel?.Item.Tel == "01536200101" && c.ViewModel.Contact?.ContactModel != null)
+                .SelectMany(c => Find<LinkLabel>(c)).FirstOrDefault(l => l.Text.StartsWith("John Briggs")))) != null);
+            UiContext.Execute(() => typeof(LinkLabel).GetMethod("OnLinkClicked", BindingFlags.NonPublic | BindingFlags.Instance)
+                .Invoke(name, new object[] { new LinkLabelLinkClickedEventArgs(name.Links[0]) }));
+
+            var contact = _app.Opened<ContactFormView>();
+            App.Until(() => Ui(() => Find<Control>(contact).Any(c => c.Text.StartsWith("John Briggs"))));
+        }
+
         // An incoming call from tel on the demo device, hung up unanswered; the demo device ids its calls by the second.
         private void Missed(string tel)
         {

@@ -355,7 +355,7 @@ namespace IXRIRIX.Presentation.FragmentPresenters
 				if (crmAddin != null)
 				{
 					// Integration fragment
-					var fragment = (IEditCrmAddinCfgFragment) (_configFragmentProvider ?? Fragment.ConfigFragmentProvider).CreateConfigFragment(ConfigFragmentType.CrmAddin);
+					var fragment = (IEditCrmAddinCfgFragment) (_configFragmentProvider ?? Fragment.ConfigFragmentProvider).CreateConfigFragment(ConfigFragmentType.Crms);
 					if (fragment != null)
 					{
 						var fragmentPresenters = _presenterFactory.CreateFragmentPresenters(Parent, fragment.GetType());

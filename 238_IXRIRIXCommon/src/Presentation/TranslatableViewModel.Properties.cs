@@ -1,3 +1,4 @@
+using System;
 using System.Linq;
 using System.Reflection;
 using System.Text.RegularExpressions;
@@ -8,7 +9,8 @@ namespace IXRIRIX.Common.Presentation
     public abstract partial class TranslatableViewModel
     {
         // Writes the translation of a [Translatable] property into each destination it names.
-        // A FormattedString takes "{Property}" placeholders, each filled with that property's translated value.
+        // A FormattedString takes "{Property}" placeholders, each filled with that property's translated value, and <1>, <2>...
+        // for the ParameterProperties.
         protected static void TranslateProperty(object target, PropertyInfo property)
         {
             if (property == null)
@@ -33,15 +35,30 @@ namespace IXRIRIX.Common.Presentation
                 }
                 else
                 {
-                    text = Regex.Replace(attr.FormattedString, @"\{(\w+)\}", m =>
+                    text = Regex.Replace(attr.FormattedString, @"\{(\w+)((?:\|\|[^{}]*)?)\}", m =>
                     {
                         var p = type.GetProperty(m.Groups[1].Value);
                         if (p == null)
                         {
                             return m.Value;
                         }
-                        var value = p.GetValue(target)?.ToString() ?? string.Empty;
-                        Translator.Default.Translate(ref value);
+                        var raw = p.GetValue(target);
+                        var value = raw?.ToString() ?? string.Empty;
+                        // "{Property||condition=>text||...}": the text of the first case that fits ("null", "(TypeName)", the value, or none).
+                        foreach (var c in m.Groups[2].Value.Split(new[] { "||" }, StringSplitOptions.RemoveEmptyEntries))
+                        {
+                            var arrow = c.IndexOf("=>", StringComparison.Ordinal);
+                            var condition = c.Substring(0, arrow).Trim();
+                            if (condition.Length == 0 || condition == "null" && raw == null || condition == "(" + raw?.GetType().Name + ")"
+                                || string.Equals(condition, value, StringComparison.OrdinalIgnoreCase))
+                            {
+                                return c.Substring(arrow + 2);
+                            }
+                        }
+                        if (m.Groups[2].Length == 0)
+                        {
+                            Translator.Default.Translate(ref value);
+                        }
                         return value;
                     });
                 }
@@ -49,6 +66,8 @@ namespace IXRIRIX.Common.Presentation
                 if (text != null)
                 {
                     Translator.Default.Translate(ref text, false, parameters);
+                    text = Regex.Replace(text, @"<(\d+)>", n => int.Parse(n.Groups[1].Value) <= (parameters?.Length ?? 0)
+                        ? parameters[int.Parse(n.Groups[1].Value) - 1]?.ToString() ?? string.Empty : n.Value);
                 }
                 dst.SetValue(target, text);
             }

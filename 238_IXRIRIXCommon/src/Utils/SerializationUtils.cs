@@ -47,12 +47,12 @@ namespace IXRIRIX.Common.Utils
         /// Despite the parameter name, the input must be Base64 text as produced by SerializeFully;
         /// a malformed string throws FormatException.
         /// </summary>
-        public static T DeserializeFully<T>(String json)
+        public static T DeserializeFully<T>(this String json)
         {
             return Deserialize<T>(Convert.FromBase64String(json));
         }
 
-        public static String SerializeFully(Object value)
+        public static String SerializeFully(this Object value)
         {
             return Convert.ToBase64String(Serialize(value));
         }

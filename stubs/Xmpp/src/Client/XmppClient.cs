@@ -126,8 +126,15 @@ namespace XMPPEngineer.Client
         // The contact's vCard (an empty one where it has none).
         public async Task<XElement> GetvCardAsync(string jid)
         {
-            var result = await _core.IqRequest("get", jid, new XElement(VCard + "vCard"));
-            return result.Element(VCard + "vCard") ?? new XElement(VCard + "vCard");
+            try
+            {
+                var result = await _core.IqRequest("get", jid, new XElement(VCard + "vCard"));
+                return result.Element(VCard + "vCard") ?? new XElement(VCard + "vCard");
+            }
+            catch (IOException e) when (e.Message.EndsWith("item-not-found"))
+            {
+                return new XElement(VCard + "vCard");
+            }
         }
 
         // Puts the image into the user's own vCard as its photo.

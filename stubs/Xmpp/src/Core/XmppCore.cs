@@ -99,7 +99,10 @@ namespace XMPPEngineer.Core
             {
                 if (_reader.NodeType == XmlNodeType.Element)
                 {
-                    var element = (XElement)XNode.ReadFrom(_reader);
+                    // A subtree reader stops at the element's end (ReadFrom would wait for the next stanza).
+                    XElement element;
+                    using (var subtree = _reader.ReadSubtree())
+                        element = XElement.Load(subtree);
                     Received?.Invoke(this, new TraceEventArgs(element.ToString()));
                     return element;
                 }

@@ -16,17 +16,24 @@ namespace Ui.Tests
 {
     // The screens behind the login, each opened where the program opens it and driven through its page's own events.
     [Collection("Ui")]
-    public class ScreenTests
+    public class ViewTests
     {
         private readonly UiApp _app;
 
-        public ScreenTests(UiApp app)
+        public ViewTests(UiApp app)
         {
             _app = app;
             _app.SignedIn();
+            IXRIRIX.Common.Logging.Logger.AddTarget(new DebugLog());
         }
 
-        private WindowsTrayView Tray() => _app.Open<WindowsTrayView>("ViewRole.Main");
+        // The tray, once its presenters are on (its device list is filled).
+        private WindowsTrayView Tray()
+        {
+            var tray = _app.Open<WindowsTrayView>("ViewRole.Main");
+            App.Until(() => Js(tray, "$('devices').textContent").Contains("Demo device"));
+            return tray;
+        }
 
         private DemoDevice Demo => _app.Session.DeviceHub.AllDevices.OfType<DemoDevice>().First();
 
@@ -35,20 +42,21 @@ namespace Ui.Tests
 
         private static bool Closed(BaseView view) => (view.NativeWebWindow as System.Windows.Forms.Form)?.IsDisposed != false;
 
-        // The tray's Configuration entry opens the settings; the branding's menu lists the two Mock add-ins under Integrations.
+        // The tray's Configuration entry opens the settings; the branding's menu lists the two Mock add-ins under Integrations,
+        // and a new name given on mock2's page is saved.
         [Fact]
-        public void ConfigurationListsTheIntegrationsAndSaves()
+        public void ConfigurationRenamesAnIntegration()
         {
             Js(Tray(), "document.querySelector('[data-menu=configuration]').click()");
             var cfg = _app.Loaded<ConfigView>();
             App.Until(() => Js(cfg, "!!$('mi_mock2')") == "true");
             Assert.Contains("Add integration", Text(cfg));
 
-            Js(cfg, "$('mi_mock1').click()");
-            App.Until(() => Js(cfg, "$('content').textContent").Contains("Mock"));
-            Js(cfg, "$('save').click()");
+            Js(cfg, "$('mi_mock2').click()");
+            App.Until(() => Js(cfg, "$('content').textContent").Contains("Caching"));
+            Js(cfg, "var n = $('content').querySelector('input[type=text]'); n.value = 'Mock two'; n.onchange(); $('save').click()");
             App.Until(() => Closed(cfg));
-            Assert.True(_app.Session.GetConfigurationBlob().CrmAddins.ContainsKey("mock1"));
+            Assert.Equal("Mock two", _app.Session.GetConfigurationBlob().CrmAddins["mock2"].Name);
         }
 
         // A call made on the demo device shows in the call history (tray entry); its call button dials the number again.

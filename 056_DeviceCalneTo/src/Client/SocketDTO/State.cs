@@ -1,0 +1,10 @@
+namespace Device.CalneTo.Client.SocketDTO
+{
+    public enum State
+    {
+        Starting,
+        Ringing,
+        Active,
+        Ended
+    }
+}

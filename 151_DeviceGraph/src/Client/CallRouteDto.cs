@@ -1,0 +1,7 @@
+namespace Device.Graph.Client
+{
+    public class CallRouteDto
+    {
+        public IdentityDto Original { get; set; }
+    }
+}

@@ -1,0 +1,7 @@
+namespace Device.Graph.Client
+{
+    public class ChatInfoDto
+    {
+        public string ThreadId { get; set; }
+    }
+}

@@ -1,0 +1,7 @@
+namespace Device.Graph.Client
+{
+    public class SourceDto
+    {
+        public string EndpointType { get; set; }
+    }
+}

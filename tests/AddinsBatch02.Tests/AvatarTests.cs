@@ -1,0 +1,78 @@
+using System;
+using System.Linq;
+using Addin.Avatar;
+using Addin.Avatar.X;
+using Autofac;
+using Domain.Tests;
+using IXRIRIX.Common;
+using IXRIRIX.Common.Contacts;
+using IXRIRIX.Domain.Models;
+using IXRIRIX.Domain.Managers;
+using Xunit;
+
+namespace AddinsBatch02.Tests
+{
+    // Peers' pictures from the Gravatar stand-in (stubs/StubServers/Crm/Gravatar.cs, pictures in stubs/data/gravatar.json).
+    [Collection("App")]
+    public class AvatarTests
+    {
+        private readonly App _app;
+
+        public AvatarTests(App app)
+        {
+            _app = app;
+        }
+
+        private IPeerHubManager Peers => _app.Scope.Resolve<IPeerHubManager>();
+
+        private XAvatarAddin Enable()
+        {
+            var addin = Addins.Get<XAvatarAddin>(_app, BaseAvatarAddin.AddinId);
+            App.BrandingValues["PeersProfileDevicesStringArray"] = "Gravatar";
+            IXRIRIX.Common.Branding.Branding.Load(new IXRIRIX.Common.Branding.DictionaryBranding(App.BrandingValues));
+            Addins.Enable(_app, addin, new Configuration { Enabled = true }.Save());
+            App.Until(() => _app.Session.DeviceHub.AllDevices.Any(d => d.DeviceType == DeviceType.Gravatar && d.IsReady));
+            return addin;
+        }
+
+        // The profile of a peer known under this e-mail address, fetched anew.
+        private PeerProfileModel Profile(string email)
+        {
+            var contact = ContactModel.FromContact(Contact.Create(new ContactInfo("01632960700", email)));
+            var peer = new PeerHubPeerModel(Guid.NewGuid().ToString("N"), contact, emailAddress: email);
+            Peers.EnqueuePeerProfile(peer, true);
+            App.Until(() => Peers.GetPeerProfile(peer) != null);
+            return Peers.GetPeerProfile(peer);
+        }
+
+        [Fact]
+        public void PeersGetTheirGravatarPictureWhileTheAddinIsOn()
+        {
+            var addin = Enable();
+
+            var bob = Profile("bob.peer@example.com");
+            var alice = Profile("alice.owner@example.com");
+            IXRIRIX.Common.Logging.Logger.FlushAllTargets(); System.IO.File.Copy(System.IO.Path.Combine(_app.Home, "app.log"), "/tmp/w3ad/app2.log", true);
+
+            Assert.Equal("image/png", bob.Photo.MimeType);
+            Assert.NotEqual(Convert.ToBase64String(bob.Photo.Buffer), Convert.ToBase64String(alice.Photo.Buffer));
+
+            Addins.Disable(_app, addin);
+            App.Until(() => _app.Session.DeviceHub.AllDevices.All(d => d.DeviceType != DeviceType.Gravatar));
+        }
+
+        [Fact]
+        public void AnAddressWithoutAPictureGetsNone()
+        {
+            var addin = Enable();
+            try
+            {
+                Assert.Null(Profile("nobody.here@example.com").Photo);
+            }
+            finally
+            {
+                Addins.Disable(_app, addin);
+            }
+        }
+    }
+}
