@@ -17,6 +17,8 @@ using IXRIRIX.Common.Graphics;
 using IXRIRIX.Common.Logging;
 using IXRIRIX.Common.Platform;
 using IXRIRIX.Common.Storage;
+using LogLevel = Microsoft.Identity.Client.LogLevel;
+using Logger = IXRIRIX.Common.Logging.Logger;
 
 namespace CrmAddin.Exchange
 {
@@ -581,12 +583,12 @@ namespace CrmAddin.Exchange
         {
             return new[]
             {
-                new AddinAction(addinRecord, nameof(ShowRecord), AddinActionKind.ShowRecord)
+                new AddinAction(addinRecord, nameof(ShowRecord), AddinActionKind.Default)
                 {
                     DisplayText = "Show Contact",
                     ImageSet = ImageSet.FromResourcesOfCallingAssembly("ExchangeAddin")
                 },
-                new AddinAction(addinRecord, "ShowRecordInEditMode", AddinActionKind.ShowRecord)
+                new AddinAction(addinRecord, "ShowRecordInEditMode", AddinActionKind.Default)
                 {
                     DisplayText = "Edit Contact",
                     ImageSet = ImageSet.FromResourcesOfCallingAssembly("ExchangeAddin")

@@ -15,6 +15,8 @@ using IXRIRIX.Common.Platform;
 using IXRIRIX.Common.Storage;
 using IXRIRIX.Common.Threading;
 using Encoding = System.Text.Encoding;
+using LogLevel = Microsoft.Identity.Client.LogLevel;
+using Logger = IXRIRIX.Common.Logging.Logger;
 
 namespace CrmAddin.Exchange;
 
@@ -305,7 +307,7 @@ internal class ExchangeConfig : CrmConfiguration
 			Logger.Warning($"EWS URL auto-discovery will not redirect to non-HTTPS url '{url}'");
 			return false;
 		}
-		var res = DialogResult.None;
+		var res = DialogResult.Unknown;
 		if (_autodiscoverRedirectPermissions.ContainsKey(uri.Host.ToUpperInvariant()))
 		{
 			var allowed = _autodiscoverRedirectPermissions[uri.Host.ToUpperInvariant()];
@@ -326,7 +328,7 @@ internal class ExchangeConfig : CrmConfiguration
 		{
 			res = await Platform.Current.ShowQuestionDialog("Microsoft Outlook on the web",
 				string.Join(Environment.NewLine, "To auto-discover the EWS URL, the addin needs to send your username and password to:", uri.Host,
-					"Do you want to allow this?"), DialogStyle.Question).ConfigureAwait(false);
+					"Do you want to allow this?"), DialogStyle.YesNo).ConfigureAwait(false);
 		}).Wait();
 
 		// Both yes and no are remembered, so a denied host is not asked about again during this

@@ -67,7 +67,7 @@ internal class ExchangeCursor : ICursor
 		return await Task.WhenAll(items.Cast<Contact>().Select(async s =>
 		{
 			var record = await ExchangeAddin.CreateAddressBookRecordFrom(s, _parent.ContactRecordType);
-			return new CursorOperation(CursorOperationType.Insert, record);
+			return new CursorOperation(CursorOperationType.Added, record);
 		}));
 	}
 }

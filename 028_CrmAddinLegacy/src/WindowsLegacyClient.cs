@@ -140,7 +140,7 @@ namespace CrmAddin.Legacy
                 {
                     var s = SerializationUtils.SerializeFully(request);
                     _txReq.WriteLine(s);
-                    _requestPipe.WaitForPipeDrain();
+                    if (Environment.OSVersion.Platform == PlatformID.Win32NT) _requestPipe.WaitForPipeDrain(); // Windows only: elsewhere the flushed write is enough
                     s = _rxRes.ReadLine();
                     return SerializationUtils.DeserializeFully<object>(s);
                 }

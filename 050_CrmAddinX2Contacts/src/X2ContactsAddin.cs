@@ -37,23 +37,23 @@ namespace CrmAddin.X2Contacts {
         /// decides the order in which the fields are shown.
         /// </summary>
         internal static readonly AddressBookFieldDescriptor SkypeDescriptor = new AddressBookFieldDescriptor(
-            "8C09048A-4F95-4B33-A1EB-E1BB4A27FB47", FieldType.Text, FieldWellKnownName.None, "Skype", AddressBookFieldDescriptor.NextField(ref AddressBookFieldDescriptor.ExtraFields));
+            "8C09048A-4F95-4B33-A1EB-E1BB4A27FB47", FieldType.Text, FieldWellKnownName.Custom, "Skype", AddressBookFieldDescriptor.NextField(ref AddressBookFieldDescriptor.ExtraFields));
 
         internal static readonly AddressBookFieldDescriptor TwitterDescriptor = new AddressBookFieldDescriptor(
-            "8C09048A-4F95-4B33-A1EB-E1BB4A27FB48", FieldType.Text, FieldWellKnownName.None, "Twitter", AddressBookFieldDescriptor.NextField(ref AddressBookFieldDescriptor.ExtraFields));
+            "8C09048A-4F95-4B33-A1EB-E1BB4A27FB48", FieldType.Text, FieldWellKnownName.Custom, "Twitter", AddressBookFieldDescriptor.NextField(ref AddressBookFieldDescriptor.ExtraFields));
 
         internal static readonly AddressBookFieldDescriptor FacebookDescriptor = new AddressBookFieldDescriptor(
-            "8C09048A-4F95-4B33-A1EB-E1BB4A27FB49", FieldType.Text, FieldWellKnownName.None, "Facebook", AddressBookFieldDescriptor.NextField(ref AddressBookFieldDescriptor.ExtraFields));
+            "8C09048A-4F95-4B33-A1EB-E1BB4A27FB49", FieldType.Text, FieldWellKnownName.Custom, "Facebook", AddressBookFieldDescriptor.NextField(ref AddressBookFieldDescriptor.ExtraFields));
 
-        internal static readonly AddressBookFieldDescriptor DisplayNameDescriptor = AddressBookFieldDescriptor.ContactName.ButWithName("Display name", nextField: AddressBookFieldDescriptor.NextField(ref AddressBookFieldDescriptor.NameFields));
+        internal static readonly AddressBookFieldDescriptor DisplayNameDescriptor = AddressBookFieldDescriptor.ContactName.ButWithName("Display name", ordinal: AddressBookFieldDescriptor.NextField(ref AddressBookFieldDescriptor.NameFields));
         /// <summary>
         /// Its ordinal is one below LastName, so it is placed directly before the last name.
         /// </summary>
         internal static readonly AddressBookFieldDescriptor PrepositionDescriptor = new AddressBookFieldDescriptor(
-            "3ED440C6-FBDF-4373-9194-5BD1F4E9937A", FieldType.Text, FieldWellKnownName.None, "Preposition", AddressBookFieldDescriptor.LastName.Ordinal - 1);
+            "3ED440C6-FBDF-4373-9194-5BD1F4E9937A", FieldType.Text, FieldWellKnownName.Custom, "Preposition", AddressBookFieldDescriptor.LastName.Ordinal - 1);
 
         internal static readonly AddressBookFieldDescriptor IntegrationIdDescriptor = new AddressBookFieldDescriptor(
-            "053ABD76-F7C5-4C34-B1F8-48CF2022BB44", FieldType.Text, FieldWellKnownName.None, "Integration ID", AddressBookFieldDescriptor.NextField(ref AddressBookFieldDescriptor.BottomFields));
+            "053ABD76-F7C5-4C34-B1F8-48CF2022BB44", FieldType.Text, FieldWellKnownName.Custom, "Integration ID", AddressBookFieldDescriptor.NextField(ref AddressBookFieldDescriptor.BottomFields));
 
         internal static readonly AddressBookFieldDescriptor HomeNumberDescriptor = AddressBookFieldDescriptor.Phone.ButWithName("Phone (home)");
         internal static readonly AddressBookFieldDescriptor WorkNumberDescriptor = AddressBookFieldDescriptor.Phone.ButWithName("Phone (work)");
@@ -359,11 +359,11 @@ namespace CrmAddin.X2Contacts {
 
         public AddinAction[] GetActions(AddinRecord addinRecord) {
             return new[] {
-                new AddinAction(addinRecord, "ShowRecord", AddinActionKind.Verb) {
+                new AddinAction(addinRecord, "ShowRecord", AddinActionKind.ApplicationToPerform) {
                     DisplayText = "Show Contact",
                     ImageSet = null,
                 },
-                new AddinAction(addinRecord, "ShowRecordInEditMode", AddinActionKind.Verb) {
+                new AddinAction(addinRecord, "ShowRecordInEditMode", AddinActionKind.ApplicationToPerform) {
                     DisplayText = "Edit Contact",
                     ImageSet = null,
                 },

@@ -20,6 +20,8 @@ using IXRIRIX.Common.Extensions;
 using IXRIRIX.Common.Localization;
 using IXRIRIX.Common.Misc;
 using IXRIRIX.Common.Utils;
+using Call = IXRIRIX.Common.Device.Call;
+using CallCenter = Device.Xsi.Client.CallCenter;
 
 namespace Device.Xsi
 {
@@ -45,7 +47,7 @@ namespace Device.Xsi
 		    }
 	    }
 
-	    public new const DeviceType Type = DeviceType.Cti;
+	    public new const DeviceType Type = DeviceType.XsiCti;
 
 		public const int KeepAliveCheckTimeout = 60000;
 		/// <summary>

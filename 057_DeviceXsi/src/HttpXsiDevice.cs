@@ -21,6 +21,8 @@ using IXRIRIX.Common.Extensions;
 using IXRIRIX.Common.Logging;
 using IXRIRIX.Common.Misc;
 using IXRIRIX.Common.Utils;
+using Call = IXRIRIX.Common.Device.Call;
+using CallCenter = Device.Xsi.Client.CallCenter;
 
 namespace Device.Xsi
 {

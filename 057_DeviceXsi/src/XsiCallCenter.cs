@@ -9,6 +9,7 @@ namespace Device.Xsi
 	using IXRIRIX.Common.Device;
 	using IXRIRIX.Common.Device.Features;
 	using IXRIRIX.Common.Extensions;
+	using CallCenter = IXRIRIX.Common.Device.CallCenter;
 
 	public class XsiCallCenter : CallCenter
 	{

@@ -12,7 +12,7 @@ namespace CrmAddin.Vtiger
         /// Id and Placeholder come first in every type; Subject, Description and Date then map to
         /// module-specific field names.
         /// </summary>
-        protected override CrmRelatedRecordFieldDescriptor[] Fields { get; } = new[] { new CrmRelatedRecordFieldDescriptor(RelatedFieldWellKnownName.Id, "Id", "id"), new CrmRelatedRecordFieldDescriptor(RelatedFieldWellKnownName.Placeholder, "Placeholder", "Placeholder"), new CrmRelatedRecordFieldDescriptor(RelatedFieldWellKnownName.Subject, "Subject", "productname"), new CrmRelatedRecordFieldDescriptor(RelatedFieldWellKnownName.Description, "Description", "description"), new CrmRelatedRecordFieldDescriptor(RelatedFieldWellKnownName.DateTime, "Date", "createdtime") };
+        protected override CrmRelatedRecordFieldDescriptor[] Fields { get; } = new[] { new CrmRelatedRecordFieldDescriptor(RelatedFieldWellKnownName.Id, "Id", "id"), new CrmRelatedRecordFieldDescriptor(RelatedFieldWellKnownName.Icon, "Placeholder", "Placeholder"), new CrmRelatedRecordFieldDescriptor(RelatedFieldWellKnownName.Title, "Subject", "productname"), new CrmRelatedRecordFieldDescriptor(RelatedFieldWellKnownName.Description, "Description", "description"), new CrmRelatedRecordFieldDescriptor(RelatedFieldWellKnownName.DateTime, "Date", "createdtime") };
 
         internal VtigerProductsRecordType(VtigerAddin addin) : base(addin, "Products", "Products") { }
 
@@ -25,7 +25,7 @@ namespace CrmAddin.Vtiger
         /// <summary>
         /// Activities are dated by their start date rather than their creation time.
         /// </summary>
-        protected override CrmRelatedRecordFieldDescriptor[] Fields { get; } = new[] { new CrmRelatedRecordFieldDescriptor(RelatedFieldWellKnownName.Id, "Id", "id"), new CrmRelatedRecordFieldDescriptor(RelatedFieldWellKnownName.Placeholder, "Placeholder", "Placeholder"), new CrmRelatedRecordFieldDescriptor(RelatedFieldWellKnownName.Subject, "Subject", "subject"), new CrmRelatedRecordFieldDescriptor(RelatedFieldWellKnownName.Description, "Description", "description"), new CrmRelatedRecordFieldDescriptor(RelatedFieldWellKnownName.DateTime, "Date", "date_start") };
+        protected override CrmRelatedRecordFieldDescriptor[] Fields { get; } = new[] { new CrmRelatedRecordFieldDescriptor(RelatedFieldWellKnownName.Id, "Id", "id"), new CrmRelatedRecordFieldDescriptor(RelatedFieldWellKnownName.Icon, "Placeholder", "Placeholder"), new CrmRelatedRecordFieldDescriptor(RelatedFieldWellKnownName.Title, "Subject", "subject"), new CrmRelatedRecordFieldDescriptor(RelatedFieldWellKnownName.Description, "Description", "description"), new CrmRelatedRecordFieldDescriptor(RelatedFieldWellKnownName.DateTime, "Date", "date_start") };
 
         /// <summary>
         /// The Calendar module is shown under the title "Activity History" and tagged as an
@@ -41,7 +41,7 @@ namespace CrmAddin.Vtiger
         /// <summary>
         /// The Description role is titled "Content" here and reads the note body field.
         /// </summary>
-        protected override CrmRelatedRecordFieldDescriptor[] Fields { get; } = new[] { new CrmRelatedRecordFieldDescriptor(RelatedFieldWellKnownName.Id, "Id", "id"), new CrmRelatedRecordFieldDescriptor(RelatedFieldWellKnownName.Placeholder, "Placeholder", "Placeholder"), new CrmRelatedRecordFieldDescriptor(RelatedFieldWellKnownName.Subject, "Subject", "notes_title"), new CrmRelatedRecordFieldDescriptor(RelatedFieldWellKnownName.Description, "Content", "notecontent"), new CrmRelatedRecordFieldDescriptor(RelatedFieldWellKnownName.DateTime, "Date", "createdtime") };
+        protected override CrmRelatedRecordFieldDescriptor[] Fields { get; } = new[] { new CrmRelatedRecordFieldDescriptor(RelatedFieldWellKnownName.Id, "Id", "id"), new CrmRelatedRecordFieldDescriptor(RelatedFieldWellKnownName.Icon, "Placeholder", "Placeholder"), new CrmRelatedRecordFieldDescriptor(RelatedFieldWellKnownName.Title, "Subject", "notes_title"), new CrmRelatedRecordFieldDescriptor(RelatedFieldWellKnownName.Description, "Content", "notecontent"), new CrmRelatedRecordFieldDescriptor(RelatedFieldWellKnownName.DateTime, "Date", "createdtime") };
 
         internal VtigerDocumentsRecordType(VtigerAddin addin) : base(addin, "Documents", "Documents") { }
 
@@ -50,7 +50,7 @@ namespace CrmAddin.Vtiger
 
     class VtigerCampaignsRecordType : VtigerRelatedDataType
     {
-        protected override CrmRelatedRecordFieldDescriptor[] Fields { get; } = new[] { new CrmRelatedRecordFieldDescriptor(RelatedFieldWellKnownName.Id, "Id", "id"), new CrmRelatedRecordFieldDescriptor(RelatedFieldWellKnownName.Placeholder, "Placeholder", "Placeholder"), new CrmRelatedRecordFieldDescriptor(RelatedFieldWellKnownName.Subject, "Subject", "campaignname"), new CrmRelatedRecordFieldDescriptor(RelatedFieldWellKnownName.Description, "Description", "description"), new CrmRelatedRecordFieldDescriptor(RelatedFieldWellKnownName.DateTime, "Date", "createdtime") };
+        protected override CrmRelatedRecordFieldDescriptor[] Fields { get; } = new[] { new CrmRelatedRecordFieldDescriptor(RelatedFieldWellKnownName.Id, "Id", "id"), new CrmRelatedRecordFieldDescriptor(RelatedFieldWellKnownName.Icon, "Placeholder", "Placeholder"), new CrmRelatedRecordFieldDescriptor(RelatedFieldWellKnownName.Title, "Subject", "campaignname"), new CrmRelatedRecordFieldDescriptor(RelatedFieldWellKnownName.Description, "Description", "description"), new CrmRelatedRecordFieldDescriptor(RelatedFieldWellKnownName.DateTime, "Date", "createdtime") };
 
         internal VtigerCampaignsRecordType(VtigerAddin addin) : base(addin, "Campaigns", "Campaigns") { }
 
@@ -59,7 +59,7 @@ namespace CrmAddin.Vtiger
 
     class VtigerInvoiceRecordType : VtigerRelatedDataType
     {
-        protected override CrmRelatedRecordFieldDescriptor[] Fields { get; } = new[] { new CrmRelatedRecordFieldDescriptor(RelatedFieldWellKnownName.Id, "Id", "id"), new CrmRelatedRecordFieldDescriptor(RelatedFieldWellKnownName.Placeholder, "Placeholder", "Placeholder"), new CrmRelatedRecordFieldDescriptor(RelatedFieldWellKnownName.Subject, "Subject", "subject"), new CrmRelatedRecordFieldDescriptor(RelatedFieldWellKnownName.Description, "Description", "description"), new CrmRelatedRecordFieldDescriptor(RelatedFieldWellKnownName.DateTime, "Date", "createdtime") };
+        protected override CrmRelatedRecordFieldDescriptor[] Fields { get; } = new[] { new CrmRelatedRecordFieldDescriptor(RelatedFieldWellKnownName.Id, "Id", "id"), new CrmRelatedRecordFieldDescriptor(RelatedFieldWellKnownName.Icon, "Placeholder", "Placeholder"), new CrmRelatedRecordFieldDescriptor(RelatedFieldWellKnownName.Title, "Subject", "subject"), new CrmRelatedRecordFieldDescriptor(RelatedFieldWellKnownName.Description, "Description", "description"), new CrmRelatedRecordFieldDescriptor(RelatedFieldWellKnownName.DateTime, "Date", "createdtime") };
 
         internal VtigerInvoiceRecordType(VtigerAddin addin) : base(addin, "Invoice", "Invoice") { }
 
@@ -71,7 +71,7 @@ namespace CrmAddin.Vtiger
         /// <summary>
         /// Service contracts show no Description role.
         /// </summary>
-        protected override CrmRelatedRecordFieldDescriptor[] Fields { get; } = new[] { new CrmRelatedRecordFieldDescriptor(RelatedFieldWellKnownName.Id, "Id", "id"), new CrmRelatedRecordFieldDescriptor(RelatedFieldWellKnownName.Placeholder, "Placeholder", "Placeholder"), new CrmRelatedRecordFieldDescriptor(RelatedFieldWellKnownName.Subject, "Subject", "subject"), new CrmRelatedRecordFieldDescriptor(RelatedFieldWellKnownName.DateTime, "Date", "createdtime") };
+        protected override CrmRelatedRecordFieldDescriptor[] Fields { get; } = new[] { new CrmRelatedRecordFieldDescriptor(RelatedFieldWellKnownName.Id, "Id", "id"), new CrmRelatedRecordFieldDescriptor(RelatedFieldWellKnownName.Icon, "Placeholder", "Placeholder"), new CrmRelatedRecordFieldDescriptor(RelatedFieldWellKnownName.Title, "Subject", "subject"), new CrmRelatedRecordFieldDescriptor(RelatedFieldWellKnownName.DateTime, "Date", "createdtime") };
 
         internal VtigerServiceContractsRecordType(VtigerAddin addin) : base(addin, "ServiceContracts", "Service Contracts") { }
 
@@ -80,7 +80,7 @@ namespace CrmAddin.Vtiger
 
     class VtigerServicesRecordType : VtigerRelatedDataType
     {
-        protected override CrmRelatedRecordFieldDescriptor[] Fields { get; } = new[] { new CrmRelatedRecordFieldDescriptor(RelatedFieldWellKnownName.Id, "Id", "id"), new CrmRelatedRecordFieldDescriptor(RelatedFieldWellKnownName.Placeholder, "Placeholder", "Placeholder"), new CrmRelatedRecordFieldDescriptor(RelatedFieldWellKnownName.Subject, "Service Name", "servicename"), new CrmRelatedRecordFieldDescriptor(RelatedFieldWellKnownName.Description, "Description", "description"), new CrmRelatedRecordFieldDescriptor(RelatedFieldWellKnownName.DateTime, "Date", "createdtime") };
+        protected override CrmRelatedRecordFieldDescriptor[] Fields { get; } = new[] { new CrmRelatedRecordFieldDescriptor(RelatedFieldWellKnownName.Id, "Id", "id"), new CrmRelatedRecordFieldDescriptor(RelatedFieldWellKnownName.Icon, "Placeholder", "Placeholder"), new CrmRelatedRecordFieldDescriptor(RelatedFieldWellKnownName.Title, "Service Name", "servicename"), new CrmRelatedRecordFieldDescriptor(RelatedFieldWellKnownName.Description, "Description", "description"), new CrmRelatedRecordFieldDescriptor(RelatedFieldWellKnownName.DateTime, "Date", "createdtime") };
 
         internal VtigerServicesRecordType(VtigerAddin addin) : base(addin, "Services", "Services") { }
 
@@ -93,7 +93,7 @@ namespace CrmAddin.Vtiger
         /// Only Id, Placeholder and Date are listed; the display subject comes from GetFieldValue
         /// instead of a single CRM field.
         /// </summary>
-        protected override CrmRelatedRecordFieldDescriptor[] Fields { get; } = new[] { new CrmRelatedRecordFieldDescriptor(RelatedFieldWellKnownName.Id, "Id", "id"), new CrmRelatedRecordFieldDescriptor(RelatedFieldWellKnownName.Placeholder, "Placeholder", "Placeholder"), new CrmRelatedRecordFieldDescriptor(RelatedFieldWellKnownName.DateTime, "Date", "createdtime") };
+        protected override CrmRelatedRecordFieldDescriptor[] Fields { get; } = new[] { new CrmRelatedRecordFieldDescriptor(RelatedFieldWellKnownName.Id, "Id", "id"), new CrmRelatedRecordFieldDescriptor(RelatedFieldWellKnownName.Icon, "Placeholder", "Placeholder"), new CrmRelatedRecordFieldDescriptor(RelatedFieldWellKnownName.DateTime, "Date", "createdtime") };
 
         /// <summary>
         /// Subject is not in this type's field list, so the shown Subject branch builds it from the
@@ -101,7 +101,7 @@ namespace CrmAddin.Vtiger
         /// </summary>
         public override object GetFieldValue(CrmRelatedRecordFieldDescriptor descriptor, Newtonsoft.Json.Linq.JObject json)
         {
-            if (descriptor.WellKnownName == RelatedFieldWellKnownName.Subject)
+            if (descriptor.WellKnownName == RelatedFieldWellKnownName.Title)
             {
                 // Missing keys read as null and interpolate as empty text, so a record without
                 // duration still yields a line like "Call @ ... Duration:  Status: ...".
@@ -122,7 +122,7 @@ namespace CrmAddin.Vtiger
 
     class VtigerProjectRecordType : VtigerRelatedDataType
     {
-        protected override CrmRelatedRecordFieldDescriptor[] Fields { get; } = new[] { new CrmRelatedRecordFieldDescriptor(RelatedFieldWellKnownName.Id, "Id", "id"), new CrmRelatedRecordFieldDescriptor(RelatedFieldWellKnownName.Placeholder, "Placeholder", "Placeholder"), new CrmRelatedRecordFieldDescriptor(RelatedFieldWellKnownName.Subject, "Project Name", "projectname"), new CrmRelatedRecordFieldDescriptor(RelatedFieldWellKnownName.Description, "Description", "description"), new CrmRelatedRecordFieldDescriptor(RelatedFieldWellKnownName.DateTime, "Date", "createdtime") };
+        protected override CrmRelatedRecordFieldDescriptor[] Fields { get; } = new[] { new CrmRelatedRecordFieldDescriptor(RelatedFieldWellKnownName.Id, "Id", "id"), new CrmRelatedRecordFieldDescriptor(RelatedFieldWellKnownName.Icon, "Placeholder", "Placeholder"), new CrmRelatedRecordFieldDescriptor(RelatedFieldWellKnownName.Title, "Project Name", "projectname"), new CrmRelatedRecordFieldDescriptor(RelatedFieldWellKnownName.Description, "Description", "description"), new CrmRelatedRecordFieldDescriptor(RelatedFieldWellKnownName.DateTime, "Date", "createdtime") };
 
         /// <summary>
         /// The module name is singular while the shown title is plural.
@@ -142,7 +142,7 @@ namespace CrmAddin.Vtiger
         /// <summary>
         /// Comments have no Description role; the comment text itself fills Subject.
         /// </summary>
-        protected override CrmRelatedRecordFieldDescriptor[] Fields { get; } = new[] { new CrmRelatedRecordFieldDescriptor(RelatedFieldWellKnownName.Id, "Id", "id"), new CrmRelatedRecordFieldDescriptor(RelatedFieldWellKnownName.Placeholder, "Placeholder", "Placeholder"), new CrmRelatedRecordFieldDescriptor(RelatedFieldWellKnownName.Subject, "Comment", "commentcontent"), new CrmRelatedRecordFieldDescriptor(RelatedFieldWellKnownName.DateTime, "Date", "createdtime") };
+        protected override CrmRelatedRecordFieldDescriptor[] Fields { get; } = new[] { new CrmRelatedRecordFieldDescriptor(RelatedFieldWellKnownName.Id, "Id", "id"), new CrmRelatedRecordFieldDescriptor(RelatedFieldWellKnownName.Icon, "Placeholder", "Placeholder"), new CrmRelatedRecordFieldDescriptor(RelatedFieldWellKnownName.Title, "Comment", "commentcontent"), new CrmRelatedRecordFieldDescriptor(RelatedFieldWellKnownName.DateTime, "Date", "createdtime") };
 
         internal VtigerCommentsRecordType(VtigerAddin addin) : base(addin, "ModComments", "Comments") { }
 
@@ -154,7 +154,7 @@ namespace CrmAddin.Vtiger
         /// <summary>
         /// The Subject role shows the linked product field rather than an asset name.
         /// </summary>
-        protected override CrmRelatedRecordFieldDescriptor[] Fields { get; } = new[] { new CrmRelatedRecordFieldDescriptor(RelatedFieldWellKnownName.Id, "Id", "id"), new CrmRelatedRecordFieldDescriptor(RelatedFieldWellKnownName.Placeholder, "Placeholder", "Placeholder"), new CrmRelatedRecordFieldDescriptor(RelatedFieldWellKnownName.Subject, "Product", "product"), new CrmRelatedRecordFieldDescriptor(RelatedFieldWellKnownName.Description, "Description", "description"), new CrmRelatedRecordFieldDescriptor(RelatedFieldWellKnownName.DateTime, "Date", "createdtime") };
+        protected override CrmRelatedRecordFieldDescriptor[] Fields { get; } = new[] { new CrmRelatedRecordFieldDescriptor(RelatedFieldWellKnownName.Id, "Id", "id"), new CrmRelatedRecordFieldDescriptor(RelatedFieldWellKnownName.Icon, "Placeholder", "Placeholder"), new CrmRelatedRecordFieldDescriptor(RelatedFieldWellKnownName.Title, "Product", "product"), new CrmRelatedRecordFieldDescriptor(RelatedFieldWellKnownName.Description, "Description", "description"), new CrmRelatedRecordFieldDescriptor(RelatedFieldWellKnownName.DateTime, "Date", "createdtime") };
 
         internal VtigerAssetsRecordType(VtigerAddin addin) : base(addin, "Assets", "Assets") { }
 
@@ -163,7 +163,7 @@ namespace CrmAddin.Vtiger
 
     class VtigerVendorsRecordType : VtigerRelatedDataType
     {
-        protected override CrmRelatedRecordFieldDescriptor[] Fields { get; } = new[] { new CrmRelatedRecordFieldDescriptor(RelatedFieldWellKnownName.Id, "Id", "id"), new CrmRelatedRecordFieldDescriptor(RelatedFieldWellKnownName.Placeholder, "Placeholder", "Placeholder"), new CrmRelatedRecordFieldDescriptor(RelatedFieldWellKnownName.Subject, "Vendor Name", "vendorname"), new CrmRelatedRecordFieldDescriptor(RelatedFieldWellKnownName.Description, "Description", "description"), new CrmRelatedRecordFieldDescriptor(RelatedFieldWellKnownName.DateTime, "Date", "createdtime") };
+        protected override CrmRelatedRecordFieldDescriptor[] Fields { get; } = new[] { new CrmRelatedRecordFieldDescriptor(RelatedFieldWellKnownName.Id, "Id", "id"), new CrmRelatedRecordFieldDescriptor(RelatedFieldWellKnownName.Icon, "Placeholder", "Placeholder"), new CrmRelatedRecordFieldDescriptor(RelatedFieldWellKnownName.Title, "Vendor Name", "vendorname"), new CrmRelatedRecordFieldDescriptor(RelatedFieldWellKnownName.Description, "Description", "description"), new CrmRelatedRecordFieldDescriptor(RelatedFieldWellKnownName.DateTime, "Date", "createdtime") };
 
         internal VtigerVendorsRecordType(VtigerAddin addin) : base(addin, "Vendors", "Vendors") { }
 

@@ -8,7 +8,7 @@ namespace CrmAddin.Vtiger
         /// The id "PurchaseOrder" differs from the display name "Purchase Order"; the icon lookup
         /// strips the space, while the id prefix keeps it.
         /// </summary>
-        internal VtigerPurchaseOrderRecordType(VtigerAddin addin) : base(addin, "PurchaseOrder", "Purchase Order", RelatedDataKind.Data)
+        internal VtigerPurchaseOrderRecordType(VtigerAddin addin) : base(addin, "PurchaseOrder", "Purchase Order", RelatedDataKind.Child)
         {
         } 
         public override bool SupportsShow => true;
@@ -20,9 +20,9 @@ namespace CrmAddin.Vtiger
         protected override CrmRelatedRecordFieldDescriptor[] Fields { get; } = new[]
           {
                                    new CrmRelatedRecordFieldDescriptor(RelatedFieldWellKnownName.Id, "Id", "id"),
-                                   new CrmRelatedRecordFieldDescriptor(RelatedFieldWellKnownName.Image, "Placeholder", "Placeholder"),
-                                   new CrmRelatedRecordFieldDescriptor(RelatedFieldWellKnownName.Subject, "Subject", "subject"),
-                                   new CrmRelatedRecordFieldDescriptor(RelatedFieldWellKnownName.Text, "Description", "description"),
+                                   new CrmRelatedRecordFieldDescriptor(RelatedFieldWellKnownName.Icon, "Placeholder", "Placeholder"),
+                                   new CrmRelatedRecordFieldDescriptor(RelatedFieldWellKnownName.Title, "Subject", "subject"),
+                                   new CrmRelatedRecordFieldDescriptor(RelatedFieldWellKnownName.Description, "Description", "description"),
                                    new CrmRelatedRecordFieldDescriptor(RelatedFieldWellKnownName.DateTime, "Date", "createdtime")
                                };
 

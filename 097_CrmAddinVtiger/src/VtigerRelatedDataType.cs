@@ -9,7 +9,7 @@ namespace CrmAddin.Vtiger
    {
       public virtual string ModuleLabel => Name;
 
-      protected VtigerRelatedDataType(VtigerAddin addin, string id, string name, RelatedDataKind relationKind) : base(addin, id, name, relationKind)
+      protected VtigerRelatedDataType(VtigerAddin addin, string id, string name, RelatedDataKind relationKind = RelatedDataKind.Child) : base(addin, id, name, relationKind)
       {
       }
 
@@ -19,7 +19,7 @@ namespace CrmAddin.Vtiger
       /// </summary>
       public override object GetFieldValue(CrmRelatedRecordFieldDescriptor descriptor, JObject json)
       {
-         if (descriptor.WellKnownName == RelatedFieldWellKnownName.Image)
+         if (descriptor.WellKnownName == RelatedFieldWellKnownName.Icon)
          {
             return VtigerAddin.GetImage(Name.Replace(" ", ""), "Addin");
          }

@@ -12,7 +12,7 @@ namespace CrmAddin.Vtiger
         /// </summary>
         public override object GetFieldValue(CrmRelatedRecordFieldDescriptor descriptor, JObject json)
         {
-            if (descriptor.WellKnownName == RelatedFieldWellKnownName.Text)
+            if (descriptor.WellKnownName == RelatedFieldWellKnownName.Description)
             {
                 var value = base.GetFieldValue(descriptor, json);
                 // Non-string values, including the null returned when reading fails, are passed
@@ -33,7 +33,7 @@ namespace CrmAddin.Vtiger
         /// Unlike the other related types, e-mails are registered as a RelatedList rather than as
         /// Data.
         /// </summary>
-        internal VtigerRelatedEmailsRecordType(VtigerAddin addin) : base(addin, "Emails", "Emails", RelatedDataKind.RelatedList)
+        internal VtigerRelatedEmailsRecordType(VtigerAddin addin) : base(addin, "Emails", "Emails", RelatedDataKind.Child)
         {
         }
 
@@ -44,9 +44,9 @@ namespace CrmAddin.Vtiger
         protected override CrmRelatedRecordFieldDescriptor[] Fields { get; } = new[]
                         {
                                    new CrmRelatedRecordFieldDescriptor(RelatedFieldWellKnownName.Id, "Id", "id"),
-                                   new CrmRelatedRecordFieldDescriptor(RelatedFieldWellKnownName.Image, "Placeholder", "Placeholder"),
-                                   new CrmRelatedRecordFieldDescriptor(RelatedFieldWellKnownName.Subject, "Subject", "subject"),
-                                   new CrmRelatedRecordFieldDescriptor(RelatedFieldWellKnownName.Text, "Description", "description"),
+                                   new CrmRelatedRecordFieldDescriptor(RelatedFieldWellKnownName.Icon, "Placeholder", "Placeholder"),
+                                   new CrmRelatedRecordFieldDescriptor(RelatedFieldWellKnownName.Title, "Subject", "subject"),
+                                   new CrmRelatedRecordFieldDescriptor(RelatedFieldWellKnownName.Description, "Description", "description"),
                                    new CrmRelatedRecordFieldDescriptor(RelatedFieldWellKnownName.DateTime, "Date", "createdtime")
                                };
 

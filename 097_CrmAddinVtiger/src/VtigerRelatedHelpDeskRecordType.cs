@@ -4,7 +4,7 @@ namespace CrmAddin.Vtiger
 {
     internal class VtigerRelatedHelpDeskRecordType : VtigerRelatedDataType
     {
-        internal VtigerRelatedHelpDeskRecordType(VtigerAddin addin) : base(addin, "HelpDesk", "HelpDesk", RelatedDataKind.Data)
+        internal VtigerRelatedHelpDeskRecordType(VtigerAddin addin) : base(addin, "HelpDesk", "HelpDesk", RelatedDataKind.Child)
         {
         } 
         /// <summary>
@@ -20,9 +20,9 @@ namespace CrmAddin.Vtiger
         protected override CrmRelatedRecordFieldDescriptor[] Fields { get; } = new[]
           {
                                    new CrmRelatedRecordFieldDescriptor(RelatedFieldWellKnownName.Id, "Id", "id"),
-                                   new CrmRelatedRecordFieldDescriptor(RelatedFieldWellKnownName.Image, "Placeholder", "Placeholder"),
-                                   new CrmRelatedRecordFieldDescriptor(RelatedFieldWellKnownName.Subject, "Subject", "ticket_title"),
-                                   new CrmRelatedRecordFieldDescriptor(RelatedFieldWellKnownName.Text, "Description", "description"),
+                                   new CrmRelatedRecordFieldDescriptor(RelatedFieldWellKnownName.Icon, "Placeholder", "Placeholder"),
+                                   new CrmRelatedRecordFieldDescriptor(RelatedFieldWellKnownName.Title, "Subject", "ticket_title"),
+                                   new CrmRelatedRecordFieldDescriptor(RelatedFieldWellKnownName.Description, "Description", "description"),
                                    new CrmRelatedRecordFieldDescriptor(RelatedFieldWellKnownName.DateTime, "Date", "createdtime")
                                };
 

@@ -4,7 +4,7 @@ namespace CrmAddin.Vtiger
 {
     internal class VtigerRelatedPotentialsRecordType : VtigerRelatedDataType
     {
-        internal VtigerRelatedPotentialsRecordType(VtigerAddin addin) : base(addin, "Potentials", "Potentials", RelatedDataKind.Data)
+        internal VtigerRelatedPotentialsRecordType(VtigerAddin addin) : base(addin, "Potentials", "Potentials", RelatedDataKind.Child)
         {
         }
 
@@ -21,9 +21,9 @@ namespace CrmAddin.Vtiger
         protected override CrmRelatedRecordFieldDescriptor[] Fields { get; } = new[]
           {
                                    new CrmRelatedRecordFieldDescriptor(RelatedFieldWellKnownName.Id, "Id", "id"),
-                                   new CrmRelatedRecordFieldDescriptor(RelatedFieldWellKnownName.Image, "Placeholder", "Placeholder"),
-                                   new CrmRelatedRecordFieldDescriptor(RelatedFieldWellKnownName.Subject, "Subject", "potentialname"),
-                                   new CrmRelatedRecordFieldDescriptor(RelatedFieldWellKnownName.Text, "Description", "description"),
+                                   new CrmRelatedRecordFieldDescriptor(RelatedFieldWellKnownName.Icon, "Placeholder", "Placeholder"),
+                                   new CrmRelatedRecordFieldDescriptor(RelatedFieldWellKnownName.Title, "Subject", "potentialname"),
+                                   new CrmRelatedRecordFieldDescriptor(RelatedFieldWellKnownName.Description, "Description", "description"),
                                    new CrmRelatedRecordFieldDescriptor(RelatedFieldWellKnownName.DateTime, "Date", "createdtime")
                                };
     }

@@ -4,7 +4,7 @@ namespace CrmAddin.Vtiger
 {
     internal class VtigerRelatedQuoteRecordType : VtigerRelatedDataType
     {
-        internal VtigerRelatedQuoteRecordType(VtigerAddin addin) : base(addin, "Quotes", "Quotes", RelatedDataKind.Data)
+        internal VtigerRelatedQuoteRecordType(VtigerAddin addin) : base(addin, "Quotes", "Quotes", RelatedDataKind.Child)
         {
         } 
         /// <summary>
@@ -20,9 +20,9 @@ namespace CrmAddin.Vtiger
         protected override CrmRelatedRecordFieldDescriptor[] Fields { get; } = new[]
           {
                                    new CrmRelatedRecordFieldDescriptor(RelatedFieldWellKnownName.Id, "Id", "id"),
-                                   new CrmRelatedRecordFieldDescriptor(RelatedFieldWellKnownName.Image, "Placeholder", "Placeholder"),
-                                   new CrmRelatedRecordFieldDescriptor(RelatedFieldWellKnownName.Subject, "Subject", "subject"),
-                                   new CrmRelatedRecordFieldDescriptor(RelatedFieldWellKnownName.Text, "Description", "description"),
+                                   new CrmRelatedRecordFieldDescriptor(RelatedFieldWellKnownName.Icon, "Placeholder", "Placeholder"),
+                                   new CrmRelatedRecordFieldDescriptor(RelatedFieldWellKnownName.Title, "Subject", "subject"),
+                                   new CrmRelatedRecordFieldDescriptor(RelatedFieldWellKnownName.Description, "Description", "description"),
                                    new CrmRelatedRecordFieldDescriptor(RelatedFieldWellKnownName.DateTime, "Date", "createdtime")
                                };
 

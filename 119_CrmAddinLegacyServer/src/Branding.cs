@@ -86,7 +86,7 @@ public class Branding : UCClient.Interfaces.IBranding
         {
             var request = name.SerializeFully();
             _tx.WriteLine(request); _tx.Flush();
-            _pipe.WaitForPipeDrain();
+            if (System.Environment.OSVersion.Platform == System.PlatformID.Win32NT) _pipe.WaitForPipeDrain(); // Windows only: elsewhere the flushed write is enough
             var responseLine= _rx.ReadLine();
             response = responseLine.DeserializeFully<object>();
         }

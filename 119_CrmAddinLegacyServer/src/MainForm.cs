@@ -97,7 +97,7 @@ public partial class MainForm : Form
     {
         var text = response.SerializeFully();
         _txRes.WriteLine(text);
-        _pipe.WaitForPipeDrain();
+        if (Environment.OSVersion.Platform == PlatformID.Win32NT) _pipe.WaitForPipeDrain(); // Windows only: elsewhere the flushed write is enough
     }
 
     private dbResult Configure(dbPacket existingConfig)

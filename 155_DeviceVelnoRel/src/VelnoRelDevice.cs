@@ -36,17 +36,17 @@ namespace Device.VelnoRel
                 {
                     actions &= ~CallAction.Mute;
                     actions &= ~CallAction.Unmute;
-                    actions &= ~CallAction.RecordMute;
+                    actions &= ~CallAction.RecordSuspend;
                 }
                 // A call already held cannot be held again, and a ringing call cannot be hung up.
                 if (CallState == CallState.Held)
                     actions &= ~CallAction.Hold;
-                if (CallState == CallState.Alerting)
+                if (CallState == CallState.Ringing)
                     actions &= ~CallAction.Hangup;
                 // Recording start and stop are never offered for these calls, whatever the base
                 // class allows.
-                actions &= ~CallAction.StartRecording;
-                actions &= ~CallAction.StopRecording;
+                actions &= ~CallAction.RecordResume;
+                actions &= ~CallAction.RecordSuspend;
                 return actions;
             }
         }

@@ -189,7 +189,7 @@ namespace Device.VelnoRel
                 // Each pass tries the next server address from the branding. The loop only ends by
                 // returning a result, by throwing an authentication failure, or by running out of
                 // addresses, which ends in the AggregateException below.
-                while (provider.MoveNext(forceReset: false))
+                while (provider.MoveNext(loop: false))
                 {
                     try
                     {
@@ -199,7 +199,7 @@ namespace Device.VelnoRel
                         // rebuilds a client from the stored values without calling the network.
                         if (accessToken.IsNullOrEmpty())
                         {
-                            rest = await RestClient.Authenticate(credentials.Username, credentials.Password, ClientId, ClientSecret, provider, () => Platform.Current.ShowInputDialog("Two Factor Authentication", "Please enter the code from your Authenticator application", ""));
+                            rest = await RestClient.Authenticate(credentials.Username, credentials.Password, ClientId, ClientSecret, provider, () => Platform.Current.ShowInputDialog("Two Factor Authentication", "Please enter the code from your Authenticator application"));
 
                             var platform = rest.StartupInfo;
 
@@ -240,7 +240,7 @@ namespace Device.VelnoRel
                         // other server is tried.
                         if (ex is InvalidOperationException)
                         {
-                            throw new AuthoritiveFailureException(AuthoritiveFailureException.FailureType.Credentials);
+                            throw new AuthoritiveFailureException(AuthoritiveFailureException.FailureType.Unauthorized, null);
                         }
                         // Subsequent tries do not use the token.
 
@@ -249,7 +249,7 @@ namespace Device.VelnoRel
                             // After any other failure, the stored token is ignored and a full
                             // login is done on the same server address. That login may show the
                             // two-factor prompt again.
-                            using (var rest = await RestClient.Authenticate(credentials.Username, credentials.Password, ClientId, ClientSecret, provider, () => Platform.Current.ShowInputDialog("Two Factor Authentication", "Please enter the code from your Authenticator application", "")))
+                            using (var rest = await RestClient.Authenticate(credentials.Username, credentials.Password, ClientId, ClientSecret, provider, () => Platform.Current.ShowInputDialog("Two Factor Authentication", "Please enter the code from your Authenticator application")))
                             {
                                 var platform = rest.StartupInfo;
 
@@ -269,7 +269,7 @@ namespace Device.VelnoRel
                         {
                             if (ex2 is InvalidOperationException)
                             {
-                                throw new AuthoritiveFailureException(AuthoritiveFailureException.FailureType.Credentials);
+                                throw new AuthoritiveFailureException(AuthoritiveFailureException.FailureType.Unauthorized, null);
                             }
 
                             // A 4xx response from the fresh login stops all retries and is
@@ -284,11 +284,11 @@ namespace Device.VelnoRel
                                 var martian = "Username or password is invalid. Please try again.";
                                 if (httpResponse.StatusCode == HttpStatusCode.Forbidden)
                                 {
-                                    throw new AuthoritiveFailureException(AuthoritiveFailureException.FailureType.Credentials, martian, ex2);
+                                    throw new AuthoritiveFailureException(AuthoritiveFailureException.FailureType.Unauthorized, martian, ex2);
                                 }
 
                                 //Other 400s? No credential update.
-                                throw new AuthoritiveFailureException(AuthoritiveFailureException.FailureType.Credentials, ex2);
+                                throw new AuthoritiveFailureException(AuthoritiveFailureException.FailureType.Unauthorized, ex2);
                             }
                             // Any other failure is recorded, and the loop moves on to the next
                             // server address.
@@ -449,7 +449,7 @@ namespace Device.VelnoRel
                             return new DeviceProfile(s.Aor)
                             {
                                 DeviceClass = DeviceClass.TeamsConnector,
-                                DeviceType = DeviceType.TeamsConnector,
+                                DeviceType = DeviceType.Teams,
                                 Username = credentials.Username
                             };
                         }
@@ -476,8 +476,8 @@ namespace Device.VelnoRel
                                 Port = port,
                                 Domain = s.SubscriberDomain,
                                 Extension = s.Aor.StripPrefix("sip:", StringComparison.OrdinalIgnoreCase).SplitLeft("@"),
-                                DeviceType = DeviceType.GenericSoftPhone,
-                                DeviceClass = DeviceClass.SoftPhone,
+                                DeviceType = DeviceType.Sip,
+                                DeviceClass = DeviceClass.Softphone,
                                 AccessToken = at,
                                 CustomData = { ["RemoveTelSuffix"] = bool.TrueString}
                             }.WithAudioInfo().WithNetworkInfo();
@@ -509,8 +509,8 @@ namespace Device.VelnoRel
                                 Port = ndpServer?.Port ?? 5060,
                                 Domain = devicesu[0].SubscriberDomain,
                                 Extension = devicesu[0].Aor.StripPrefix("sip:", StringComparison.OrdinalIgnoreCase).SplitLeft("@"),
-                                DeviceType = DeviceType.GenericSoftPhone,
-                                DeviceClass = DeviceClass.SoftPhone,
+                                DeviceType = DeviceType.Sip,
+                                DeviceClass = DeviceClass.Softphone,
                                 AccessToken = at,
                                 CustomData = { ["RemoveTelSuffix"] = bool.TrueString }
                             }.WithAudioInfo().WithNetworkInfo());
@@ -532,7 +532,7 @@ namespace Device.VelnoRel
                     Username = credentials.Username,
                     Password = credentials.Password,
                     Server = credentials.Server,
-                    DeviceType = DeviceType.Web,
+                    DeviceType = DeviceType.VelnoRel,
                     DeviceClass = DeviceClass.WebPortal,
                     Domain = rest.StartupInfo.Domain,
                     Extension = subscriber.User,

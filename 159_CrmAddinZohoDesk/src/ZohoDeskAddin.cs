@@ -152,7 +152,7 @@ namespace CrmAddin.ZohoDesk
 				ClientId = Settings.ClientId,
 				ClientSecret = Settings.ClientSecret,
 				GrantType = "authorization_code",
-				ResponseMethod = OAuthResponseMethod.QueryParameter,
+				ResponseMethod = OAuthResponseMethod.Query,
 				TokenEndpoint = new Uri(accountServer + "/oauth/v2/token"),
 				Tokens = tokens,
 				ExpiresInMilliseconds = false,
@@ -301,7 +301,7 @@ namespace CrmAddin.ZohoDesk
 				if (record is AddressBookRecord abr)
 				{
 					var url = GetPopUrl(abr);
-					actions.Add(new AddinAction(record, nameof(ShowRecord), AddinActionKind.RecordLink, url)
+					actions.Add(new AddinAction(record, nameof(ShowRecord), AddinActionKind.Default, url)
 					{
 						DisplayText = $"Show {abr.Type!.Name}",
 						ImageSet = GetImage(abr.Type!.Name!),
@@ -318,7 +318,7 @@ namespace CrmAddin.ZohoDesk
 					}
 					if (dept != null)
 					{
-						actions.Add(new AddinAction(record, $"CreatePhoneActivity", AddinActionKind.ObjectActivity)
+						actions.Add(new AddinAction(record, $"CreatePhoneActivity", AddinActionKind.CallAction)
 						{
 							DisplayText = $"Create Call for {dept.Name} department",
 							ImageSet = GetImage("Call"),
@@ -333,7 +333,7 @@ namespace CrmAddin.ZohoDesk
 					// department id carried in the action name.
 					foreach (var assDep in _me.AssociatedDepartments!)
 					{
-						actions.Add(new AddinAction(record, $"CreatePhoneActivityAndShow|{assDep.Id}", AddinActionKind.ObjectActivity)
+						actions.Add(new AddinAction(record, $"CreatePhoneActivityAndShow|{assDep.Id}", AddinActionKind.CallAction)
 						{
 							DisplayText = $"Create and show Call for {assDep.Name} department",
 							ImageSet = GetImage("Call"),
@@ -343,7 +343,7 @@ namespace CrmAddin.ZohoDesk
 				else if (record is ZohoDeskCallRecord zcr)
 				{
 					var url = GetPopUrl(record);
-					actions.Add(new AddinAction(record, nameof(ShowRecord), AddinActionKind.RecordLink, url)
+					actions.Add(new AddinAction(record, nameof(ShowRecord), AddinActionKind.Default, url)
 					{
 						DisplayText = $"Show Call",
 						ImageSet = GetImage("Call"),
@@ -354,7 +354,7 @@ namespace CrmAddin.ZohoDesk
 					if (rdr.Type is CrmRelatedRecordType crmr && crmr.SupportsShow)
 					{
 						var url = GetPopUrl(rdr);
-						actions.Add(new AddinAction(record, nameof(ShowRecord), AddinActionKind.RecordLink, url)
+						actions.Add(new AddinAction(record, nameof(ShowRecord), AddinActionKind.Default, url)
 						{
 							DisplayText = $"Show {rdr.Type.Name}",
 							ImageSet = rdr.Icon,
@@ -481,12 +481,12 @@ namespace CrmAddin.ZohoDesk
 
 			var call = new ZohoDeskCall
 			{
-				Subject = callActivity.Subject.Truncate(300, ellipse: true),
+				Subject = callActivity.Subject.Truncate(300, withEllipsis: true),
 				StartTime = callActivity.Start.ToString("yyyy-MM-ddTHH:mm:ss.fffZ"), // IS 8601 Format
-				Direction = callActivity.Direction == CallDirection.Outbound ? "outbound" : "inbound",
+				Direction = callActivity.Direction == CallDirection.Outgoing ? "outbound" : "inbound",
 				Duration = (int)callActivity.Duration.TotalSeconds,
 				Status = callActivity.Completed ? "Completed" : "In Progress",
-				Description = callActivity.Description.Truncate(65535, ellipse: true),
+				Description = callActivity.Description.Truncate(65535, withEllipsis: true),
 				ContactId = id,
 				DepartmentId = long.Parse(selectedDepartment),
 			};

@@ -30,9 +30,9 @@ namespace CrmAddin.CloudContacts
         private const string AddinDescription = "Cloud Contacts";
         public const string ConfigurationKey = "Configuration";
         // ReSharper disable once InconsistentNaming
-        public static readonly AddressBookFieldDescriptor Phone1 = new AddressBookFieldDescriptor("B6E09516-CCC0-42FD-9E62-25C29999B9D2",FieldType.Text, FieldWellKnownName.Telephone, "Phone 1", ++AddressBookFieldDescriptor.PhoneFields);
-        public static readonly AddressBookFieldDescriptor Phone2 = new AddressBookFieldDescriptor("0EB201BD-03B8-4E94-9B82-5C1FCACD20E8", FieldType.Text, FieldWellKnownName.Telephone,  "Phone 2", ++AddressBookFieldDescriptor.PhoneFields);
-        public static readonly AddressBookFieldDescriptor Phone3 = new AddressBookFieldDescriptor("E5940A1A-7188-467A-93F1-775E03011F85", FieldType.Text, FieldWellKnownName.Telephone, "Phone 3", ++AddressBookFieldDescriptor.PhoneFields);
+        public static readonly AddressBookFieldDescriptor Phone1 = new AddressBookFieldDescriptor("B6E09516-CCC0-42FD-9E62-25C29999B9D2",FieldType.Text, FieldWellKnownName.Phone, "Phone 1", ++AddressBookFieldDescriptor.PhoneFields);
+        public static readonly AddressBookFieldDescriptor Phone2 = new AddressBookFieldDescriptor("0EB201BD-03B8-4E94-9B82-5C1FCACD20E8", FieldType.Text, FieldWellKnownName.Phone,  "Phone 2", ++AddressBookFieldDescriptor.PhoneFields);
+        public static readonly AddressBookFieldDescriptor Phone3 = new AddressBookFieldDescriptor("E5940A1A-7188-467A-93F1-775E03011F85", FieldType.Text, FieldWellKnownName.Phone, "Phone 3", ++AddressBookFieldDescriptor.PhoneFields);
 
         private readonly AddressBookRecordType _publicContact;
         private readonly AddressBookRecordType _privateContact;
@@ -289,8 +289,8 @@ namespace CrmAddin.CloudContacts
         {
             return new[]
             {
-                new AddinAction(addinRecord, "ShowRecord", AddinActionKind.OpenWithBackgroundThreadById) {DisplayText = "Show Contact", ImageSet = null },
-                new AddinAction(addinRecord, "ShowRecordInEditMode", AddinActionKind.OpenWithBackgroundThreadById) {DisplayText = "Edit Contact", ImageSet = null }
+                new AddinAction(addinRecord, "ShowRecord", AddinActionKind.ApplicationToPerform) {DisplayText = "Show Contact", ImageSet = null },
+                new AddinAction(addinRecord, "ShowRecordInEditMode", AddinActionKind.ApplicationToPerform) {DisplayText = "Edit Contact", ImageSet = null }
             };
         }
 

@@ -1,6 +1,6 @@
 # Writes branding/<name>.json as <out>/<name>.resources in OptimizedResourceBranding's format (gzip of
-# BinaryWriter records: string key, bool isString, string value | int32 length + bytes); "*Image" values name a file.
-import gzip, json, os, shutil, struct, sys
+# BinaryWriter records: string key, bool isString, string value | int32 length + bytes); "*Image" (or "*Image2") values name a file.
+import gzip, json, os, re, shutil, struct, sys
 
 src, out = sys.argv[1], sys.argv[2]
 
@@ -15,7 +15,7 @@ for name in sorted(os.listdir(src)):
     if name.endswith('.json'):
         body = b''
         for key, value in json.load(open(os.path.join(src, name), encoding='utf-8')).items():
-            if key.endswith('Image'):
+            if re.search(r'Image\d*$', key):
                 data = open(os.path.join(src, value), 'rb').read()
                 body += text(key) + b'\x00' + struct.pack('<i', len(data)) + data
             else:

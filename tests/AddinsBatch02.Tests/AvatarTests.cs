@@ -52,7 +52,6 @@ namespace AddinsBatch02.Tests
 
             var bob = Profile("bob.peer@example.com");
             var alice = Profile("alice.owner@example.com");
-            IXRIRIX.Common.Logging.Logger.FlushAllTargets(); System.IO.File.Copy(System.IO.Path.Combine(_app.Home, "app.log"), "/tmp/w3ad/app2.log", true);
 
             Assert.Equal("image/png", bob.Photo.MimeType);
             Assert.NotEqual(Convert.ToBase64String(bob.Photo.Buffer), Convert.ToBase64String(alice.Photo.Buffer));

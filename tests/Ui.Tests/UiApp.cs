@@ -63,7 +63,8 @@ namespace Ui.Tests
             BrandingValueConverter.Current = IXRIRIX.Presentation.X.Misc.XBrandingConverter.Default;
             var resources = new[] { "X.", "Windows.", "" }.Select(s => (IBranding)new OptimizedResourceBranding(Path.Combine(bin, $"UC.Static.{s}Resources.resources"))).ToArray();
             ProgramBranding = new BrandingHub(resources);
-            SignedInBranding = new BrandingHub(new IBranding[] { new DictionaryBranding(App.BrandingValues) }.Concat(resources));
+            var signedIn = new Dictionary<string, object>(App.BrandingValues) { ["ProviderConfigurationString"] = nameof(ConfigStore) };
+            SignedInBranding = new BrandingHub(new IBranding[] { new DictionaryBranding(signedIn) }.Concat(resources));
             Branding.Load(ProgramBranding);
             AreaProvider.Initialize(new SqliteAreaProvider(Path.Combine(bin, "Areas.db")));
             Translator.Initialize(new SqliteTranslatorProvider(Path.Combine(bin, "Languages.db")));
@@ -118,6 +119,11 @@ namespace Ui.Tests
 
         // The newest view of type T, once its page has loaded.
         public T Loaded<T>() where T : BaseView
+        {
+            try { return Loaded0<T>(); } catch { DebugLog.Diagnose(this, OpenedViews()); throw; }
+        }
+
+        public T Loaded0<T>() where T : BaseView
         {
             T view = null;
             App.Until(() =>

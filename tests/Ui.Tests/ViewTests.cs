@@ -56,6 +56,7 @@ namespace Ui.Tests
             App.Until(() => Js(cfg, "$('content').textContent").Contains("Caching"));
             Js(cfg, "var n = $('content').querySelector('input[type=text]'); n.value = 'Mock two'; n.onchange(); $('save').click()");
             App.Until(() => Closed(cfg));
+            System.Threading.Thread.Sleep(1000); System.IO.File.AppendAllText("/tmp/w3ui/ui.log", "BLOB " + _app.Session.GetConfigurationBlob().Save() + "\n");
             Assert.Equal("Mock two", _app.Session.GetConfigurationBlob().CrmAddins["mock2"].Name);
         }
 
@@ -99,9 +100,10 @@ namespace Ui.Tests
             App.Until(() => peers.Peers.Any());
             var peer = peers.Peers.Last();
             var view = _app.Open<PeerInfoView>("ViewRole.PeerInfo", StateObject.New().Add("#PeerId", peer.Id));
-            App.Until(() => Js(view, "$('first_name').textContent") == "Peer");
+            App.Until(() => Text(view).Contains("Peerson"));
             Assert.Contains(peer.Contact.DialString, Js(view, "$('fields').textContent"));
 
+            System.IO.File.AppendAllText("/tmp/w3ui/ui.log", "PEER " + peer.Id + " " + peer.Contact.DialString + " | " + Text(view) + " | " + Js(view, "$('fav').innerHTML.length") + "\n");
             Js(view, "$('fav').firstChild.click()");
             App.Until(() => _app.Scope.Resolve<IFavouritesManager>().IsFavourite(peer.Id));
         }

@@ -11,37 +11,37 @@ namespace CrmAddin.Exchange.Descriptors
 		public static readonly AddressBookFieldDescriptor PrimaryPhone = new AddressBookFieldDescriptor(
 			"PrimaryPhone@Exchange",
 			FieldType.Phone,
-			FieldWellKnownName.PhoneBusiness,
+			FieldWellKnownName.Phone,
 			"Primary phone");
 
 		public static readonly AddressBookFieldDescriptor MobilePhone = new AddressBookFieldDescriptor(
 			"MobilePhone@Exchange",
 			FieldType.Phone,
-			FieldWellKnownName.PhoneBusiness,
+			FieldWellKnownName.Phone,
 			"Mobile phone");
 
 		public static readonly AddressBookFieldDescriptor BusinessPhone = new AddressBookFieldDescriptor(
 			"BusinessPhone@Exchange",
 			FieldType.Phone,
-			FieldWellKnownName.PhoneBusiness,
+			FieldWellKnownName.Phone,
 			"Business phone");
 
 		public static readonly AddressBookFieldDescriptor HomePhone = new AddressBookFieldDescriptor(
 			"HomePhone@Exchange",
 			FieldType.Phone,
-			FieldWellKnownName.PhoneBusiness,
+			FieldWellKnownName.Phone,
 			"Home phone");
 
 		public static readonly AddressBookFieldDescriptor BusinessPhone2 = new AddressBookFieldDescriptor(
 			"BusinessPhone2@Exchange",
 			FieldType.Phone,
-			FieldWellKnownName.PhoneBusiness,
+			FieldWellKnownName.Phone,
 			"Business phone 2");
 
 		public static readonly AddressBookFieldDescriptor HomePhone2 = new AddressBookFieldDescriptor(
 			"HomePhone2@Exchange",
 			FieldType.Phone,
-			FieldWellKnownName.PhoneBusiness,
+			FieldWellKnownName.Phone,
 			"Home phone 2");
 
 		/// <summary>
@@ -57,25 +57,25 @@ namespace CrmAddin.Exchange.Descriptors
 		public static readonly AddressBookFieldDescriptor OtherTelephone = new AddressBookFieldDescriptor(
 			"OtherTelephone@Exchange",
 			FieldType.Phone,
-			FieldWellKnownName.PhoneBusiness,
+			FieldWellKnownName.Phone,
 			"Other telephone");
 
 		public static readonly AddressBookFieldDescriptor Callback = new AddressBookFieldDescriptor(
 			"Callback@Exchange",
 			FieldType.Phone,
-			FieldWellKnownName.PhoneBusiness,
+			FieldWellKnownName.Phone,
 			"Callback");
 
 		public static readonly AddressBookFieldDescriptor CarPhone = new AddressBookFieldDescriptor(
 			"CarPhone@Exchange",
 			FieldType.Phone,
-			FieldWellKnownName.PhoneBusiness,
+			FieldWellKnownName.Phone,
 			"Car phone");
 
 		public static readonly AddressBookFieldDescriptor CompanyMainPhone = new AddressBookFieldDescriptor(
 			"CompanyMainPhone@Exchange",
 			FieldType.Phone,
-			FieldWellKnownName.PhoneBusiness,
+			FieldWellKnownName.Phone,
 			"Company main phone");
 
 		public static readonly AddressBookFieldDescriptor HomeFax = new AddressBookFieldDescriptor(
@@ -87,7 +87,7 @@ namespace CrmAddin.Exchange.Descriptors
 		public static readonly AddressBookFieldDescriptor Isdn = new AddressBookFieldDescriptor(
 			"Isdn@Exchange",
 			FieldType.Phone,
-			FieldWellKnownName.PhoneBusiness,
+			FieldWellKnownName.Phone,
 			"ISDN");
 
 		public static readonly AddressBookFieldDescriptor OtherFax = new AddressBookFieldDescriptor(
@@ -99,25 +99,25 @@ namespace CrmAddin.Exchange.Descriptors
 		public static readonly AddressBookFieldDescriptor Pager = new AddressBookFieldDescriptor(
 			"Pager@Exchange",
 			FieldType.Phone,
-			FieldWellKnownName.PhoneBusiness,
+			FieldWellKnownName.Phone,
 			"Pager");
 
 		public static readonly AddressBookFieldDescriptor RadioPhone = new AddressBookFieldDescriptor(
 			"RadioPhone@Exchange",
 			FieldType.Phone,
-			FieldWellKnownName.PhoneBusiness,
+			FieldWellKnownName.Phone,
 			"Radio phone");
 
 		public static readonly AddressBookFieldDescriptor Telex = new AddressBookFieldDescriptor(
 			"Telex@Exchange",
 			FieldType.Phone,
-			FieldWellKnownName.PhoneBusiness,
+			FieldWellKnownName.Phone,
 			"Telex");
 
 		public static readonly AddressBookFieldDescriptor TtyTddPhone = new AddressBookFieldDescriptor(
 			"TtyTddPhone@Exchange",
 			FieldType.Phone,
-			FieldWellKnownName.PhoneBusiness,
+			FieldWellKnownName.Phone,
 			"TTY TDD phone");
 
 	}

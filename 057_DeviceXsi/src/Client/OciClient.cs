@@ -76,7 +76,7 @@ namespace Device.Xsi.Client
 			_client = res.Item1;
 			_stream = res.Item2;
 
-			var reader = new ContinuousXmlReader(false);
+			var reader = new ContinuousXmlReader2();
 			// Every byte chunk is decoded with Encoding (ISO-8859-1 by default) and fed into one
 			// shared reader, which yields zero or more complete documents per chunk, so a reply
 			// split across reads is still parsed whole.

@@ -41,7 +41,7 @@ namespace Device.Xsi.Client
             return displayName;
         }
 
-        public static Peer ToPeer(this IXsiUserDetails s, IDevice device, bool isStatic, XsiImAddressField imAddress = XsiImAddressField.None)
+        public static Peer ToPeer(this IXsiUserDetails s, IDevice device, bool isStatic, XsiImAddressField imAddress = XsiImAddressField.EmailAddress)
         {
             // Email is the default IM address; ImId, Yahoo and UserId override it, even when the
             // chosen field is null.
@@ -49,10 +49,10 @@ namespace Device.Xsi.Client
 
             switch (imAddress)
             {
-                case XsiImAddressField.ImId:
+                case XsiImAddressField.ImpId:
                     impAddress = s.additionalDetails?.impId;
                     break;
-                case XsiImAddressField.Yahoo:
+                case XsiImAddressField.YahooId:
                     impAddress = s.additionalDetails?.yahooId;
                     break;
                 case XsiImAddressField.UserId:

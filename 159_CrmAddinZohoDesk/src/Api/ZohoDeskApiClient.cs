@@ -27,8 +27,8 @@ namespace CrmAddin.ZohoDesk.Api
     {
       // Cannot use the existing HttpClient since we don't have a token yet.
       using (var http = HttpClientFactory.Default.CreateHttpClient(handler => new HttpClientLoggingHandler2(handler,
-        requestLog => DataLogger.Log("ZohoDeskServerInfoClient", DataDirection.ToService, requestLog),
-        responseLog => DataLogger.Log("ZohoDeskServerInfoClient", DataDirection.FromService, responseLog))))
+        requestLog => DataLogger.Log("ZohoDeskServerInfoClient", DataDirection.Sent, requestLog),
+        responseLog => DataLogger.Log("ZohoDeskServerInfoClient", DataDirection.Received, responseLog))))
         return JObject.Parse(await http.GetStringAsync(@"https://accounts.zoho.com/oauth/serverinfo").ConfigureAwait(false));
     }
 

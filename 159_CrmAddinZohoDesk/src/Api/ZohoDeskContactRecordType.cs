@@ -27,24 +27,21 @@ namespace CrmAddin.ZohoDesk.Api
 
     protected override Dictionary<string, AddressBookFieldDescriptor> PropertyToDescriptorMap { get; } = new Dictionary<string, AddressBookFieldDescriptor>
     {
-      { nameof(AddressBookRecord.Title), AddressBookFieldDescriptor.Title },
-      { nameof(AddressBookRecord.FirstName), AddressBookFieldDescriptor.FirstName },
-      { nameof(AddressBookRecord.LastName), AddressBookFieldDescriptor.LastName },
-      { nameof(AddressBookRecord.WorkAddressHomeAddress), AddressBookFieldDescriptor.WorkAddressHomeAddress },
-      { nameof(AddressBookRecord.WorkAddressStreet), AddressBookFieldDescriptor.WorkAddressStreet },
-      { nameof(AddressBookRecord.WorkAddressCity), AddressBookFieldDescriptor.WorkAddressCity },
-      { nameof(AddressBookRecord.WorkAddressPostalCode), AddressBookFieldDescriptor.WorkAddressPostalCode },
-      { nameof(AddressBookRecord.WorkAddressState), AddressBookFieldDescriptor.WorkAddressState },
-      { nameof(AddressBookRecord.WorkAddressCountry), AddressBookFieldDescriptor.WorkAddressCountry },
-      { nameof(AddressBookRecord.BusinessTelephoneNumber), AddressBookFieldDescriptor.BusinessTelephoneNumber },
-      { nameof(AddressBookRecord.Business2TelephoneNumber), AddressBookFieldDescriptor.Business2TelephoneNumber },
-      { nameof(AddressBookRecord.Mobile), Mobile },
-      { nameof(AddressBookRecord.CompanyName), AddressBookFieldDescriptor.CompanyName },
-      { nameof(AddressBookRecord.Email1EmailAddress), AddressBookFieldDescriptor.Email1EmailAddress },
-      { nameof(AddressBookRecord.JobTitle), AddressBookFieldDescriptor.JobTitle },
-      { nameof(AddressBookRecord.Picture), AddressBookFieldDescriptor.Picture },
-      { nameof(AddressBookRecord.CreateDate), AddressBookFieldDescriptor.CreateDate },
-      { nameof(AddressBookRecord.ModifyDate), AddressBookFieldDescriptor.ModifyDate },
+      { "title", AddressBookFieldDescriptor.Title },
+      { "firstName", AddressBookFieldDescriptor.FirstName },
+      { "lastName", AddressBookFieldDescriptor.LastName },
+      { "mailingAddress", AddressBookFieldDescriptor.Address },
+      { "mailingStreet", AddressBookFieldDescriptor.Street },
+      { "mailingCity", AddressBookFieldDescriptor.City },
+      { "mailingZip", AddressBookFieldDescriptor.PostalCode },
+      { "mailingState", AddressBookFieldDescriptor.State },
+      { "mailingCountry", AddressBookFieldDescriptor.Country },
+      { "phone", AddressBookFieldDescriptor.Phone },
+      { "homephone", HomePhone },
+      { "mobile", Mobile },
+      { "account.accountName", AddressBookFieldDescriptor.CompanyName },
+      { "email", AddressBookFieldDescriptor.Email },
+      { "photoURL", AddressBookFieldDescriptor.Picture },
     };
 
     /// <summary>
@@ -52,6 +49,14 @@ namespace CrmAddin.ZohoDesk.Api
     /// from business phones.
     /// </summary>
     protected static readonly AddressBookFieldDescriptor Mobile = AddressBookFieldDescriptor.Phone.CloneWithNewName(@"Mobile");
+    protected static readonly AddressBookFieldDescriptor HomePhone = AddressBookFieldDescriptor.Phone.CloneWithNewName(@"Home phone");
+
+    // Fields holds the always-fetched fields plus the module's fields (apiName) from organizationFields.
+    internal ZohoDeskContactRecordType(ZohoDeskAddin addin, RelatedDataRecordType[] relatedTypes, JObject[] jfields)
+      : base(addin, "contacts", "Contact", true, false, relatedTypes)
+    {
+      Fields = AlwaysFields.Concat(jfields.Select(j => (string) j["apiName"])).Distinct().ToArray();
+    }
 
     protected override Dictionary<AddressBookFieldDescriptor, string> DescriptorToPropertyMap { get; } =
     new Dictionary<AddressBookFieldDescriptor, string>
@@ -59,23 +64,22 @@ namespace CrmAddin.ZohoDesk.Api
       { AddressBookFieldDescriptor.Title, "title" },
       { AddressBookFieldDescriptor.FirstName, "firstName" },
       { AddressBookFieldDescriptor.LastName, "lastName" },
-      { AddressBookFieldDescriptor.WorkAddressHomeAddress, "mailingAddress" },
-      { AddressBookFieldDescriptor.WorkAddressStreet, "mailingStreet" },
-      { AddressBookFieldDescriptor.WorkAddressCity, "mailingCity" },
-      { AddressBookFieldDescriptor.WorkAddressPostalCode, "mailingZip" },
-      { AddressBookFieldDescriptor.WorkAddressState, "mailingState" },
-      { AddressBookFieldDescriptor.WorkAddressCountry, "mailingCountry" },
-      { AddressBookFieldDescriptor.BusinessTelephoneNumber, "phone" },
-      { AddressBookFieldDescriptor.Business2TelephoneNumber, "homephone" },
+      { AddressBookFieldDescriptor.Address, "mailingAddress" },
+      { AddressBookFieldDescriptor.Street, "mailingStreet" },
+      { AddressBookFieldDescriptor.City, "mailingCity" },
+      { AddressBookFieldDescriptor.PostalCode, "mailingZip" },
+      { AddressBookFieldDescriptor.State, "mailingState" },
+      { AddressBookFieldDescriptor.Country, "mailingCountry" },
+      { AddressBookFieldDescriptor.Phone, "phone" },
+      { HomePhone, "homephone" },
       { Mobile, "mobile" },
-      { AddressBookFieldDescriptor.Email1EmailAddress, "email" },
+      { AddressBookFieldDescriptor.Email, "email" },
+      { AddressBookFieldDescriptor.CompanyName, "accountId" },
       { AddressBookFieldDescriptor.Picture, "photoURL" },
-      { AddressBookFieldDescriptor.CreateDate, "createdTime" },
-      { AddressBookFieldDescriptor.ModifyDate, "modifiedTime" },
     };
 
     protected override AddressBookFieldDescriptor[] RequiredDescriptors { get; } = {
-      AddressBookFieldDescriptor.FullName,
+      AddressBookFieldDescriptor.LastName,
     };
 
     public override async Task<IEnumerable<AddressBookRecord>> SearchAsync(SearchParameters searchParameters)

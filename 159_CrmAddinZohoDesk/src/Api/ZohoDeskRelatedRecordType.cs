@@ -13,7 +13,7 @@ namespace CrmAddin.ZohoDesk.Api
     public override object GetFieldValue(CrmRelatedRecordFieldDescriptor descriptor, JObject json)
     {
       // Every related type shows an icon looked up by its display name, whatever the JSON holds.
-      if (descriptor.WellKnownName == RelatedFieldWellKnownName.TypeIcon) return ZohoDeskAddin.GetImage(Name);
+      if (descriptor.WellKnownName == RelatedFieldWellKnownName.Icon) return ZohoDeskAddin.GetImage(Name);
       return base.GetFieldValue(descriptor, json);
     }
   }
@@ -22,13 +22,13 @@ namespace CrmAddin.ZohoDesk.Api
   {
     protected override CrmRelatedRecordFieldDescriptor[] Fields { get; } =
     {
-      new CrmRelatedRecordFieldDescriptor(RelatedFieldWellKnownName.PrimaryId, "Id", "webUrl"),
-      new CrmRelatedRecordFieldDescriptor(RelatedFieldWellKnownName.TypeIcon, "Icon", "Icon"),
-      new CrmRelatedRecordFieldDescriptor(RelatedFieldWellKnownName.PrimaryRecordDescription, "Subject", "subject"),
-      new CrmRelatedRecordFieldDescriptor(RelatedFieldWellKnownName.AdditionalInformation, "Due Date", "dueDate")
+      new CrmRelatedRecordFieldDescriptor(RelatedFieldWellKnownName.Id, "Id", "webUrl"),
+      new CrmRelatedRecordFieldDescriptor(RelatedFieldWellKnownName.Icon, "Icon", "Icon"),
+      new CrmRelatedRecordFieldDescriptor(RelatedFieldWellKnownName.Title, "Subject", "subject"),
+      new CrmRelatedRecordFieldDescriptor(RelatedFieldWellKnownName.DateTime, "Due Date", "dueDate")
     };
 
-    public ZohoDeskTicketType(ZohoDeskAddin addin) : base(addin, "tickets", "Ticket", RelatedDataKind.SupportData) { }
+    public ZohoDeskTicketType(ZohoDeskAddin addin) : base(addin, "tickets", "Ticket", RelatedDataKind.Activity) { }
   }
 
   class ZohoDeskProductType : ZohoDeskRelatedRecordType
@@ -39,12 +39,12 @@ namespace CrmAddin.ZohoDesk.Api
     public override bool SupportsShow => false;  
     protected override CrmRelatedRecordFieldDescriptor[] Fields { get; } =
     {
-      new CrmRelatedRecordFieldDescriptor(RelatedFieldWellKnownName.PrimaryId, "Id", "id"),
-      new CrmRelatedRecordFieldDescriptor(RelatedFieldWellKnownName.TypeIcon, "Icon", "Icon"),
-      new CrmRelatedRecordFieldDescriptor(RelatedFieldWellKnownName.PrimaryRecordDescription, "Name", "productName"),
-      new CrmRelatedRecordFieldDescriptor(RelatedFieldWellKnownName.SecondaryRecordDescription, "Code", "productCode"),
+      new CrmRelatedRecordFieldDescriptor(RelatedFieldWellKnownName.Id, "Id", "id"),
+      new CrmRelatedRecordFieldDescriptor(RelatedFieldWellKnownName.Icon, "Icon", "Icon"),
+      new CrmRelatedRecordFieldDescriptor(RelatedFieldWellKnownName.Title, "Name", "productName"),
+      new CrmRelatedRecordFieldDescriptor(RelatedFieldWellKnownName.Description, "Code", "productCode"),
     };
-    public ZohoDeskProductType(ZohoDeskAddin addin) : base(addin, "products", "Product", RelatedDataKind.ContactData) { }
+    public ZohoDeskProductType(ZohoDeskAddin addin) : base(addin, "products", "Product", RelatedDataKind.Child) { }
   }
 
   class ZohoDeskCommentType : ZohoDeskRelatedRecordType
@@ -52,12 +52,12 @@ namespace CrmAddin.ZohoDesk.Api
     public override bool SupportsShow => false;
     protected override CrmRelatedRecordFieldDescriptor[] Fields { get; } =
     {
-      new CrmRelatedRecordFieldDescriptor(RelatedFieldWellKnownName.PrimaryId, "Id", "id"),
-      new CrmRelatedRecordFieldDescriptor(RelatedFieldWellKnownName.TypeIcon, "Icon", "Icon"),
-      new CrmRelatedRecordFieldDescriptor(RelatedFieldWellKnownName.PrimaryRecordDescription, "Content", "content"),
-      new CrmRelatedRecordFieldDescriptor(RelatedFieldWellKnownName.AdditionalInformation, "Date/Time", "commentedTime")
+      new CrmRelatedRecordFieldDescriptor(RelatedFieldWellKnownName.Id, "Id", "id"),
+      new CrmRelatedRecordFieldDescriptor(RelatedFieldWellKnownName.Icon, "Icon", "Icon"),
+      new CrmRelatedRecordFieldDescriptor(RelatedFieldWellKnownName.Title, "Content", "content"),
+      new CrmRelatedRecordFieldDescriptor(RelatedFieldWellKnownName.DateTime, "Date/Time", "commentedTime")
     };
-    public ZohoDeskCommentType(ZohoDeskAddin addin) : base(addin, "comments", "Comment", RelatedDataKind.SupportData) { }
+    public ZohoDeskCommentType(ZohoDeskAddin addin) : base(addin, "comments", "Comment", RelatedDataKind.Activity) { }
 
     public override object GetFieldValue(CrmRelatedRecordFieldDescriptor descriptor, JObject json)
     {
@@ -78,17 +78,17 @@ namespace CrmAddin.ZohoDesk.Api
   {
     protected override CrmRelatedRecordFieldDescriptor[] Fields { get; } =
     {
-      new CrmRelatedRecordFieldDescriptor(RelatedFieldWellKnownName.PrimaryId, "Id", "webUrl"),
-      new CrmRelatedRecordFieldDescriptor(RelatedFieldWellKnownName.TypeIcon, "Icon", "Icon"),
-      new CrmRelatedRecordFieldDescriptor(RelatedFieldWellKnownName.PrimaryRecordDescription, "Name", @"firstName+lastName")
+      new CrmRelatedRecordFieldDescriptor(RelatedFieldWellKnownName.Id, "Id", "webUrl"),
+      new CrmRelatedRecordFieldDescriptor(RelatedFieldWellKnownName.Icon, "Icon", "Icon"),
+      new CrmRelatedRecordFieldDescriptor(RelatedFieldWellKnownName.Title, "Name", @"firstName+lastName")
     };
 
-    public ZohoDeskRelatedContactType(ZohoDeskAddin addin) : base(addin, "contacts", "Contact", RelatedDataKind.ContactData) { }
+    public ZohoDeskRelatedContactType(ZohoDeskAddin addin) : base(addin, "contacts", "Contact", RelatedDataKind.Child) { }
 
     public override object GetFieldValue(CrmRelatedRecordFieldDescriptor descriptor, JObject json)
     {
       // The name is built from first and last name, and a placeholder is used when both are blank.
-      if (descriptor.WellKnownName == RelatedFieldWellKnownName.PrimaryRecordDescription)
+      if (descriptor.WellKnownName == RelatedFieldWellKnownName.Title)
         return ((string) json["firstName"] + " " + (string) json["lastName"]).Trim().OrDefaultIfNullOrWhiteSpace(@"(unnamed contact)");
       return base.GetFieldValue(descriptor, json);
     }

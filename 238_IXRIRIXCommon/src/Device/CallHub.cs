@@ -15,10 +15,14 @@ namespace IXRIRIX.Common.Device
         private HookState _hookState = HookState.Unknown;
         private bool _isDnd;
 
-        public CallHub(ITelephonyFeature parent)
+        // ownerId names whose calls these are when they are not the device owner's (a monitored peer's).
+        public CallHub(ITelephonyFeature parent, string ownerId = null)
         {
             _parent = parent;
+            OwnerId = ownerId;
         }
+
+        public string OwnerId { get; }
 
         public event EventHandler<CallEventArgs> CallCreated;
         public event EventHandler<CallEventArgs> CallRemoved;

@@ -62,11 +62,11 @@ namespace IXRIRIX.Common.Extensions
             return dict;
         }
 
-        // Entries of source missing from other or holding another value there, and the reverse.
-        public static void Diff<TKey, TValue>(this Dictionary<TKey, TValue> source, Dictionary<TKey, TValue> other, out Dictionary<TKey, TValue> sourceMinusOther, out Dictionary<TKey, TValue> otherMinusSource)
+        // What other adds or changes against source, and the entries of source that other drops (ConfigurationBlob.MergeWith's updater and remover).
+        public static void Diff<TKey, TValue>(this Dictionary<TKey, TValue> source, Dictionary<TKey, TValue> other, out Dictionary<TKey, TValue> changed, out Dictionary<TKey, TValue> dropped)
         {
-            sourceMinusOther = Minus(source, other);
-            otherMinusSource = Minus(other, source);
+            changed = Minus(other, source);
+            dropped = source.ToEnumerableWithNullCheck().Where(kv => other == null || !other.ContainsKey(kv.Key)).ToDictionary(kv => kv.Key, kv => kv.Value);
         }
 
         private static Dictionary<TKey, TValue> Minus<TKey, TValue>(Dictionary<TKey, TValue> a, Dictionary<TKey, TValue> b) =>

@@ -112,10 +112,11 @@ namespace IXRIRIX.Common.Extensions
         // The item at index, or default when the list is shorter.
         public static T Optional<T>(this IList<T> source, int index) => source != null && index >= 0 && index < source.Count ? source[index] : default;
 
-        public static void Diff<T>(this HashSet<T> source, HashSet<T> other, out HashSet<T> sourceMinusOther, out HashSet<T> otherMinusSource)
+        // The items other adds to source, and those it drops (ConfigurationBlob.MergeWith's updater and remover).
+        public static void Diff<T>(this HashSet<T> source, HashSet<T> other, out HashSet<T> added, out HashSet<T> dropped)
         {
-            sourceMinusOther = new HashSet<T>(source.ToEnumerableWithNullCheck().Where(i => other == null || !other.Contains(i)));
-            otherMinusSource = new HashSet<T>(other.ToEnumerableWithNullCheck().Where(i => source == null || !source.Contains(i)));
+            added = new HashSet<T>(other.ToEnumerableWithNullCheck().Where(i => source == null || !source.Contains(i)));
+            dropped = new HashSet<T>(source.ToEnumerableWithNullCheck().Where(i => other == null || !other.Contains(i)));
         }
 
         public static bool ContainsAll(this IEnumerable<string> source, IEnumerable<string> values, StringComparison comparison) =>

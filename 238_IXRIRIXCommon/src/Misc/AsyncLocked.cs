@@ -43,14 +43,33 @@ namespace IXRIRIX.Common.Misc
                 _value = await update(_value);
         }
 
-        // The function returns the result and the object to keep.
-        public async Task<TResult> UpdateObjectForResult<TResult>(Func<T, Task<Tuple<TResult, T>>> update)
+        // The function returns the result and the object to keep; on failure onException (when given) gets the object
+        // and the error and returns the object to keep, and the error is rethrown.
+        public async Task<TResult> UpdateObjectForResult<TResult>(Func<T, Task<Tuple<TResult, T>>> update, Func<T, Exception, Task<T>> onException = null)
         {
             using (await _lock.WriterLockAsync())
             {
-                var r = await update(_value);
-                _value = r.Item2;
-                return r.Item1;
+                try
+                {
+                    var r = await update(_value);
+                    _value = r.Item2;
+                    return r.Item1;
+                }
+                catch (Exception ex) when (onException != null)
+                {
+                    _value = await onException(_value, ex);
+                    throw;
+                }
+            }
+        }
+
+        // Like ReaderLockForResult, under the writer lock (for changing the object in place).
+        public async Task<TResult> WriterLockForResult<TResult>(Func<T, Task<TResult>> func, bool throwIfNull = false)
+        {
+            using (await _lock.WriterLockAsync())
+            {
+                if (!CheckValue(throwIfNull)) return default;
+                return await func(_value);
             }
         }
 

@@ -23,6 +23,7 @@ namespace EmbedIO
 
         public Stream InputStream => _request.InputStream;
 
-        public bool IsWebSocketRequest => _request.IsWebSocketRequest;
+        // Mono's HttpListenerRequest never reports an upgrade, so the Upgrade header decides.
+        public bool IsWebSocketRequest => string.Equals(_request.Headers["Upgrade"], "websocket", StringComparison.OrdinalIgnoreCase);
     }
 }

@@ -4,8 +4,15 @@ using Newtonsoft.Json;
 
 namespace Device.CalneTo.Client.RestDTO
 {
-    // A response whose content no caller reads.
     public class ContactDto
     {
+        [JsonProperty("data")]
+        public ContactDataDto Data { get; set; }
+
+        public class ContactDataDto
+        {
+            [JsonProperty("contact")]
+            public ContactDataContactDto Contact { get; set; }
+        }
     }
 }

@@ -4,8 +4,15 @@ using Newtonsoft.Json;
 
 namespace Device.CalneTo.Client.RestDTO
 {
-    // A response whose content no caller reads.
     public class ContactSearchDto
     {
+        [JsonProperty("data")]
+        public ContactSearchDataDto Data { get; set; }
+
+        public class ContactSearchDataDto
+        {
+            [JsonProperty("contacts")]
+            public ContactDataContactDto[] Contact { get; set; }
+        }
     }
 }

@@ -11,5 +11,15 @@ namespace Device.CalneTo.Client.RestDTO
 
         [JsonProperty("message")]
         public string Message { get; set; }
+
+        [JsonProperty("messages")]
+        public ErrorMessagesDto Messages { get; set; }
+
+        // The messages of a refused save, by field.
+        public class ErrorMessagesDto
+        {
+            [JsonProperty("validation_exception")]
+            public Dictionary<string, string[]> ValidationException { get; set; }
+        }
     }
 }

@@ -4,8 +4,15 @@ using Newtonsoft.Json;
 
 namespace Device.CalneTo.Client.RestDTO
 {
-    // A response whose content no caller reads.
     public class GetAddressesDto
     {
+        [JsonProperty("data")]
+        public GetAddressesDataDto Data { get; set; }
+
+        public class GetAddressesDataDto
+        {
+            [JsonProperty("addresses")]
+            public ContactAddressDto[] Addresses { get; set; }
+        }
     }
 }

@@ -4,8 +4,15 @@ using Newtonsoft.Json;
 
 namespace Device.CalneTo.Client.RestDTO
 {
-    // A response whose content no caller reads.
     public class GetEmailsDto
     {
+        [JsonProperty("data")]
+        public GetEmailsDataDto Data { get; set; }
+
+        public class GetEmailsDataDto
+        {
+            [JsonProperty("emails")]
+            public ContactEmailDto[] Emails { get; set; }
+        }
     }
 }

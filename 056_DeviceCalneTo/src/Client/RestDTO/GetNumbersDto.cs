@@ -4,8 +4,15 @@ using Newtonsoft.Json;
 
 namespace Device.CalneTo.Client.RestDTO
 {
-    // A response whose content no caller reads.
     public class GetNumbersDto
     {
+        [JsonProperty("data")]
+        public GetNumbersDataDto Data { get; set; }
+
+        public class GetNumbersDataDto
+        {
+            [JsonProperty("numbers")]
+            public ContactNumberDto[] Numbers { get; set; }
+        }
     }
 }

@@ -118,7 +118,7 @@ namespace Device.Xsi.Client.Cti
         /// <summary>
         /// Keeps partial XML between reads, so Reset must run before a new connection reuses it.
         /// </summary>
-        private readonly ContinuousXmlReader _continuousXmlReader = new ContinuousXmlReader(false);
+        private readonly ContinuousXmlReader2 _continuousXmlReader = new ContinuousXmlReader2();
         private readonly XmlDispatcher _dispatcher = new XmlDispatcher();
         /// <summary>
         /// Serializes writes so that concurrent requests and acknowledgements cannot interleave
@@ -533,7 +533,7 @@ namespace Device.Xsi.Client.Cti
 	                        errorText = "This call center does not let agents set their availability.";
 	                    throw new UserFriendlyException(errorText, new XsiException(errorInfo)){Title = "Could not perform command"};
 	                } 
-                    throw new AuthoritiveFailureException(response.statusCode == 401 ? AuthoritiveFailureException.FailureType.Unauthorized : AuthoritiveFailureException.FailureType.Other);
+                    throw new AuthoritiveFailureException(response.statusCode == 401 ? AuthoritiveFailureException.FailureType.Unauthorized : AuthoritiveFailureException.FailureType.General, null);
 	            }
                 throw new BadStatusCodeException(response.statusCode);
             }

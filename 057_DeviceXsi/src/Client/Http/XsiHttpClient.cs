@@ -83,7 +83,7 @@ namespace Device.Xsi.Client.Http
                 }
             }
 
-            throw new AuthoritiveFailureException(AuthoritiveFailureException.FailureType.Other);
+            throw new AuthoritiveFailureException(AuthoritiveFailureException.FailureType.General, null);
         }
 
         private XsiHttpClient(string server, string eventsServer = null, string path = null)
@@ -534,7 +534,7 @@ namespace Device.Xsi.Client.Http
             return r.DeserializeFromXml(responseType);
         }
 
-        public async Task<TResponse> RequestAsAsync<TRequest, TResponse>(HttpMethod method, string type, string name, TRequest payload, bool auth = true, bool logRequest = true, bool logResponse = true)
+        public async Task<TResponse> RequestAsAsync<TRequest, TResponse>(HttpMethod method, string type, string name, TRequest payload = default, bool auth = true, bool logRequest = true, bool logResponse = true)
         {
             var strPayload = payload?.SerializeToXml();
             return (await RequestAsync(method, type, name, strPayload, auth, logRequest, logResponse)).DeserializeFromXml<TResponse>();
@@ -617,8 +617,8 @@ namespace Device.Xsi.Client.Http
                 if (hre != null)
                 {
                     throw new AuthoritiveFailureException(hre.StatusCode == HttpStatusCode.Unauthorized
-                        ? AuthoritiveFailureException.FailureType.AuthenticationFailure
-                        : AuthoritiveFailureException.FailureType.Other, e);
+                        ? AuthoritiveFailureException.FailureType.Unauthorized
+                        : AuthoritiveFailureException.FailureType.General, e);
                 }
 
                 throw;

@@ -26,11 +26,11 @@ namespace Device.VeldeDor
             {
                 var res = base.Actions;
                 res &= ~CallAction.Hangup;
-                res &= ~CallAction.Resume;
+                res &= ~CallAction.Unhold;
 
                 //only allow bridging when we're connected
                 if(CallState != CallState.Connected)
-                    res &= ~CallAction.Bridge;
+                    res &= ~CallAction.Conference;
 
                 return res;
             }

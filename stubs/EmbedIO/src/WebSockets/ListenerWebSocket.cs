@@ -1,4 +1,4 @@
-// Part of the EmbedIO stand-in: an IWebSocket over a System.Net.WebSockets.WebSocket accepted by HttpListener.
+// Part of the EmbedIO stand-in: an IWebSocket over a System.Net.WebSockets.WebSocket.
 using System;
 using System.Net.WebSockets;
 using System.Text;

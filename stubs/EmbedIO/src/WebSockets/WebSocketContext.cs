@@ -1,4 +1,4 @@
-// Part of the EmbedIO stand-in: an IWebSocketContext for a WebSocket accepted by HttpListener.
+// Part of the EmbedIO stand-in: an IWebSocketContext for an accepted WebSocket.
 using System;
 using System.Collections.Specialized;
 using System.Net.WebSockets;
@@ -7,12 +7,12 @@ namespace EmbedIO.WebSockets
 {
     internal sealed class WebSocketContext : IWebSocketContext
     {
-        public WebSocketContext(HttpListenerWebSocketContext context)
+        public WebSocketContext(Uri requestUri, NameValueCollection headers, WebSocket socket)
         {
             Id = Guid.NewGuid().ToString("N");
-            RequestUri = context.RequestUri;
-            Headers = context.Headers;
-            Socket = new ListenerWebSocket(context.WebSocket);
+            RequestUri = requestUri;
+            Headers = headers;
+            Socket = new ListenerWebSocket(socket);
         }
 
         public string Id { get; }

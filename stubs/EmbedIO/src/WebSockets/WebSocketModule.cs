@@ -1,8 +1,11 @@
-// Stand-in for EmbedIO.WebSockets.WebSocketModule: accepts WebSocket upgrades (HttpListenerContext.AcceptWebSocketAsync), keeps the connected clients and hands each whole message to the subclass.
+// Stand-in for EmbedIO.WebSockets.WebSocketModule: accepts WebSocket upgrades (under Mono, whose HttpListener has none, on the
+// connection's own stream), keeps the connected clients and hands each whole message to the subclass.
 using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
+using System.Reflection;
+using System.Security.Cryptography;
 using System.Net.WebSockets;
 using System.Text;
 using System.Threading;
@@ -69,9 +72,13 @@ namespace EmbedIO.WebSockets
             var httpContext = (ListenerHttpContext)context;
             // The watchdog keeps idle connections checked with pings; without it none are sent.
             var keepAlive = _enableConnectionWatchdog ? WebSocket.DefaultKeepAliveInterval : Timeout.InfiniteTimeSpan;
-            var accepted = await httpContext.ListenerContext.AcceptWebSocketAsync(null, keepAlive).ConfigureAwait(false);
+            var listenerContext = httpContext.ListenerContext;
+            var connection = Type.GetType("Mono.Runtime") != null ? Field(listenerContext, "cnc") : null;
+            var socket = connection != null
+                ? await AcceptOnConnectionAsync(connection, context.Request.Headers["Sec-WebSocket-Key"], keepAlive).ConfigureAwait(false)
+                : (await listenerContext.AcceptWebSocketAsync(null, keepAlive).ConfigureAwait(false)).WebSocket;
             httpContext.IsUpgraded = true;
-            var client = new WebSocketContext(accepted);
+            var client = new WebSocketContext(context.Request.Url, context.Request.Headers, socket);
             lock (_contexts)
             {
                 _contexts.Add(client);
@@ -91,8 +98,23 @@ namespace EmbedIO.WebSockets
                 }
 
                 client.Socket.Socket.Dispose();
+                // Mono's connection stream doesn't own its socket: the connection closes it.
+                connection?.GetType().GetMethod("CloseSocket", BindingFlags.Instance | BindingFlags.NonPublic).Invoke(connection, null);
                 Logger.Log(LogLevel.Debug, nameof(WebSocketModule), $"Client {client.Id} disconnected");
             }
+        }
+
+        private static object Field(object o, string name) => o.GetType().GetField(name, BindingFlags.Instance | BindingFlags.NonPublic).GetValue(o);
+
+        // The RFC 6455 handshake answered on Mono's HttpConnection stream, then Mono's own WebSocket (framing, masking, ping, close) over it.
+        private static async Task<WebSocket> AcceptOnConnectionAsync(object connection, string key, TimeSpan keepAlive)
+        {
+            var stream = (Stream)Field(connection, "stream");
+            var accept = Convert.ToBase64String(SHA1.Create().ComputeHash(Encoding.ASCII.GetBytes(key + "258EAFA5-E914-47DA-95CA-C5AB0DC85B11")));
+            var head = Encoding.ASCII.GetBytes("HTTP/1.1 101 Switching Protocols\r\nUpgrade: websocket\r\nConnection: Upgrade\r\nSec-WebSocket-Accept: " + accept + "\r\n\r\n");
+            await stream.WriteAsync(head, 0, head.Length).ConfigureAwait(false);
+            var create = typeof(WebSocket).GetMethod("CreateFromStream", new[] { typeof(Stream), typeof(bool), typeof(string), typeof(TimeSpan) });
+            return (WebSocket)create.Invoke(null, new object[] { stream, true, null, keepAlive });
         }
 
         private async Task ReceiveAsync(WebSocketContext client)

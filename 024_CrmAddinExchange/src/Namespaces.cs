@@ -1,0 +1,3 @@
+// Namespaces that files import without using any type from them (an empty namespace is not visible across assemblies).
+namespace CrmAddin.Exchange.Properties { }
+namespace IXRIRIX.Common.Threading { }

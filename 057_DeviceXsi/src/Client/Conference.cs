@@ -1,0 +1,12 @@
+namespace Device.Xsi.Client
+{
+    [System.CodeDom.Compiler.GeneratedCodeAttribute("xsd", "4.6.1055.0")]
+    [System.Diagnostics.DebuggerStepThroughAttribute()]
+    [System.Xml.Serialization.XmlTypeAttribute(Namespace="http://schema.broadsoft.com/xsi")]
+    [System.Xml.Serialization.XmlRootAttribute(Namespace="http://schema.broadsoft.com/xsi", IsNullable=false)]
+    public class Conference
+    {
+        [System.Xml.Serialization.XmlArrayItemAttribute("conferenceParticipant", IsNullable=false)]
+        public ConferenceParticipant[] conferenceParticipantList { get; set; }
+    }
+}

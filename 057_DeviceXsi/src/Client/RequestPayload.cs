@@ -1,0 +1,14 @@
+namespace Device.Xsi.Client
+{
+    [System.CodeDom.Compiler.GeneratedCodeAttribute("xsd", "4.6.1055.0")]
+    [System.Diagnostics.DebuggerStepThroughAttribute()]
+    [System.Xml.Serialization.XmlTypeAttribute(Namespace="http://schema.broadsoft.com/CTI")]
+    [System.Xml.Serialization.XmlRootAttribute(Namespace="http://schema.broadsoft.com/CTI", IsNullable=false)]
+    public class RequestPayload
+    {
+        public string uri { get; set; }
+        public string method { get; set; }
+        public string @params { get; set; }
+        public System.Xml.XmlElement payload { get; set; }
+    }
+}

@@ -1,0 +1,11 @@
+namespace Device.Xsi.Client
+{
+    [System.CodeDom.Compiler.GeneratedCodeAttribute("xsd", "4.6.1055.0")]
+    [System.Diagnostics.DebuggerStepThroughAttribute()]
+    [System.Xml.Serialization.XmlTypeAttribute(Namespace="http://schema.broadsoft.com/XspXMLInterface")]
+    [System.Xml.Serialization.XmlRootAttribute("keepalive", Namespace="http://schema.broadsoft.com/XspXMLInterface", IsNullable=false)]
+    public class keepalive
+    {
+        public string requestId { get; set; }
+    }
+}

@@ -1,0 +1,48 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using System.Text;
+using System.Xml;
+using System.Xml.Serialization;
+
+namespace IXRIRIX.Common.Extensions
+{
+    // The helpers the XSI client uses: schema objects to and from XML text/elements, URI joining, map reversal.
+    public static class XsiClientExtensions
+    {
+        private class Utf8StringWriter : StringWriter
+        {
+            public override Encoding Encoding => Encoding.UTF8;
+        }
+
+        public static string SerializeToXml(this object value, XmlSerializerNamespaces namespaces = null)
+        {
+            using (var writer = new Utf8StringWriter())
+            {
+                new XmlSerializer(value.GetType()).Serialize(writer, value, namespaces);
+                return writer.ToString();
+            }
+        }
+
+        public static XmlElement ToXmlElement(this object value)
+        {
+            var doc = new XmlDocument();
+            using (var writer = doc.CreateNavigator().AppendChild())
+            {
+                new XmlSerializer(value.GetType()).Serialize(writer, value);
+            }
+            return doc.DocumentElement;
+        }
+
+        public static T Deserialize<T>(this XmlElement element) => (T)element.Deserialize(typeof(T));
+
+        public static object Deserialize(this XmlElement element, Type type) => new XmlSerializer(type).Deserialize(new XmlNodeReader(element));
+
+        public static string GetLeftPart(this Uri uri) => uri.GetLeftPart(UriPartial.Authority);
+
+        public static Uri Append(this Uri uri, string pathAndQuery) => new Uri(uri.ToString().TrimEnd('/') + pathAndQuery);
+    
+        public static Dictionary<TValue, TKey> Reverse<TKey, TValue>(this Dictionary<TKey, TValue> map) => map.ToDictionary(p => p.Value, p => p.Key);
+    }
+}

@@ -1,0 +1,3 @@
+namespace Device.VelnoRel.Common
+{
+}

@@ -1,0 +1,1 @@
+namespace IXRIRIX.Common.CrmAddin.CommonRelatedRecordTypes { }

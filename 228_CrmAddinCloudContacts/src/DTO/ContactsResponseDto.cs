@@ -1,0 +1,7 @@
+namespace CrmAddin.CloudContacts.DTO
+{
+    public class ContactsResponseDto
+    {
+        public ContactDto[] Data { get; set; }
+    }
+}

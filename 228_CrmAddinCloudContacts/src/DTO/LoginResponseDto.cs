@@ -1,0 +1,7 @@
+namespace CrmAddin.CloudContacts.DTO
+{
+    public class LoginResponseDto
+    {
+        public string AccessToken { get; set; }
+    }
+}
