@@ -86,7 +86,7 @@ namespace Device.Xsi
 				    return _telephonyFeatures;
 			    case FeatureType.Peer:
 				    return _peerFeature;
-			    case FeatureType.History:
+			    case FeatureType.CallHistory:
 				    return _callHistoryFeature;
 			    case FeatureType.Agent:
 					return _agentFeature;
@@ -179,7 +179,7 @@ namespace Device.Xsi
 		    {
 				// The connection is dropped before the error is classified, so the holder is
 				// already null whether the loop ends or retries.
-				await DropConnection(HookState.Deleted | HookState.Disabled);
+				await DropConnection(HookState.Offline);
 
 				var unathorized = ex.FindException<BadStatusCodeException>();
 				var authoritative = ex.FindException<AuthoritiveFailureException>();
@@ -354,7 +354,7 @@ namespace Device.Xsi
 						OnSubscription = (subscr) => EnqueueSubscription(subscr),
 						OnChannelTerminated = cte => Task.Run(async () => //https://developers.broadsoft.com/documentation/developer/108159324?page=4#s-44bfb7d6-5bcb-4a98-9d73-f3d657f9fa75-LinkChannelRelease
 						{
-							await DropConnection(HookState.Deleted | HookState.Disabled);
+							await DropConnection(HookState.Offline);
 							ForceKeepAlive();
 						})
 					};
@@ -406,7 +406,7 @@ namespace Device.Xsi
 					// again, possibly on the next host.
 					var ch = await cti.AddChannelAsync(System.Guid.NewGuid().ToString(), ct);
 					newCti = new CtiXsiObject(cti, ch, info) { Profile = profile };
-					ReadyState(true, HookState.Actvive);
+					ReadyState(true, HookState.OnHook);
 				}
 				catch (Exception ex)
 				{
@@ -426,12 +426,12 @@ namespace Device.Xsi
 
 	    private void OnSent(object sender, CtiDataEventArgs e)
 	    {
-		    DataLogger.Log(DeviceType.ToString(), DataDirection.Out, e.Buffer, e.Encoding);
+		    DataLogger.Log(DeviceType.ToString(), DataDirection.Sent, e.Buffer, e.Encoding);
 	    }
 	    
 	    private void OnReceived(object sender, CtiDataEventArgs e)
 	    {
-		    DataLogger.Log(DeviceType.ToString(), DataDirection.In, e.Buffer, e.Encoding);
+		    DataLogger.Log(DeviceType.ToString(), DataDirection.Received, e.Buffer, e.Encoding);
 	    }
 		
 	    public override void Dispose()
@@ -551,12 +551,12 @@ namespace Device.Xsi
 					await Device.Cti.UpdateObjectForResultOnException(o => o.Client.Dial(FixNumberWithPlus(destination.DialString), localIds.Optional(0), localIds.Optional(1), FixNumberWithPlus(origin)), Device.XsiExceptionHandler);
 				//wait for callId
 					
-				return base.CallHub.UpdateCall(new CallUpdateInfo(info.callId, CallState.Initializing)
+				return base.CallHub.UpdateCall(new CallUpdateInfo(info.callId, CallState.Dialing)
 				{
-					Direction = CallDirection.Outbound,
+					Direction = CallDirection.Outgoing,
 					Called = Device.CreateContact(new ContactInfo(destination.DialString)),
 					Caller = Device.OwnerContactInt
-				}, UpdateCallAction.AutoStart);
+				}, UpdateCallAction.AddIfNotExists);
 			}
 
 		    public override async Task<Call> PickupCall(PreparedNumber destination, DialingEndpoint dialingEndpoint)
@@ -565,9 +565,9 @@ namespace Device.Xsi
 				    await Device.Cti.UpdateObjectForResultOnException(o =>
 						o.Client.DirectedCallPickup(FixNumberWithPlus(destination.DialString)), Device.XsiExceptionHandler);
 			    //wait for callId
-				return base.CallHub.UpdateCall(new CallUpdateInfo(info.callId, CallState.Answered)
+				return base.CallHub.UpdateCall(new CallUpdateInfo(info.callId, CallState.Connected)
 				{
-					Direction = CallDirection.Inbound
+					Direction = CallDirection.Incoming
 				});
 		    }
 
@@ -667,7 +667,7 @@ namespace Device.Xsi
 
 		    protected override Task<IXsiGroup> InnerFetchPeersPage(string userId, int start, int count)
 		    {
-			    return Device.Cti.UpdateObjectForResultOnException(async o =>
+			    return Device.Cti.UpdateObjectForResultOnException<IXsiGroup>(async o =>
 			    {
 				    var mode = Device.DirectoryMode;
 					// Only the Enterprise and Group directory modes are handled. Any other mode
@@ -682,7 +682,7 @@ namespace Device.Xsi
 
 		    protected override Task<IXsiGroup> InnerSearchPeers(SearchParameters p)
 		    {
-			    return Device.Cti.UpdateObjectForResultOnException(async o =>
+			    return Device.Cti.UpdateObjectForResultOnException<IXsiGroup>(async o =>
 			    {
 				    var mode = Device.DirectoryMode;
 				    // Offset, count and the filter built from the search parameters are passed on

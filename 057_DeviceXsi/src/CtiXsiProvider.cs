@@ -79,12 +79,12 @@ namespace Device.Xsi
 
 		private void OnSent(object? sender, CtiDataEventArgs e)
 		{
-			DataLogger.Log("CtiXsiProvider", DataDirection.Outgoing, e.Buffer, e.Encoding);
+			DataLogger.Log("CtiXsiProvider", DataDirection.Sent, e.Buffer, e.Encoding);
 		}
 
 		private void OnReceived(object? sender, CtiDataEventArgs e)
 		{
-			DataLogger.Log("CtiXsiProvider", DataDirection.Incoming, e.Buffer, e.Encoding);
+			DataLogger.Log("CtiXsiProvider", DataDirection.Received, e.Buffer, e.Encoding);
 		}
 	}
 }

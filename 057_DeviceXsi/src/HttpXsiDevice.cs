@@ -158,22 +158,22 @@ namespace Device.Xsi
                     Device.XsiExceptionHandler);
                 // The call is added to the hub as Connecting under the server's call id, before
                 // any event for it arrives.
-                return CallHub.UpdateCall(new CallUpdateInfo(info.callId, CallState.Connecting)
+                return CallHub.UpdateCall(new CallUpdateInfo(info.callId, CallState.Dialing)
                 {
-                    Direction = CallDirection.Outbound,
+                    Direction = CallDirection.Outgoing,
                     Called = Device.CreateContact(new ContactInfo(destination.DialString)),
                     Caller = Device.OwnerContactInt
-                }, UpdateCallAction.Add);
+                }, UpdateCallAction.AddIfNotExists);
             }
 
             public override async Task<Call> PickupCall(PreparedNumber destination, DialingEndpoint dialingEndpoint)
             {
                 var info = await Device.Xsi.UpdateObjectForResultOnException(o => o.Client.DirectedCallPickup(destination.DialString),
                     Device.XsiExceptionHandler);
-                return CallHub.UpdateCall(new CallUpdateInfo(info.callId, CallState.Prepared)
+                return CallHub.UpdateCall(new CallUpdateInfo(info.callId, CallState.Dialing)
                 {
-                    Direction = CallDirection.Pickup
-                }, UpdateCallAction.Add);
+                    Direction = CallDirection.Incoming
+                }, UpdateCallAction.AddIfNotExists);
             }
 
             protected override Task InnerAnswer(Call call, DialingEndpoint dialingEndpoint)
@@ -296,7 +296,7 @@ namespace Device.Xsi
                     if (mode == DirectoryMode.Enterprise)
                         dir = await client.GetEnterpriseDirectories(start, count,
                             DictionaryUtils.CreateStringDictionaryAndAdd("userId", userId));
-                    else if (mode == DirectoryMode.GroupPlusEnterprise)
+                    else if (mode == DirectoryMode.Group)
                         dir = await client.GetGroupDirectories(start, count,
                             DictionaryUtils.CreateStringDictionaryAndAdd("userId", userId));
                     else
@@ -320,7 +320,7 @@ namespace Device.Xsi
                     IXsiGroup dir;
                     // Searches always request pages of 50 entries, starting at the search offset.
                     if (mode == DirectoryMode.Enterprise) dir = await client.GetEnterpriseDirectories(p.Offset, 50, p.ToXsiFilter());
-                    else if (mode == DirectoryMode.GroupPlusEnterprise) dir = await client.GetGroupDirectories(p.Offset, 50, p.ToXsiFilter());
+                    else if (mode == DirectoryMode.Group) dir = await client.GetGroupDirectories(p.Offset, 50, p.ToXsiFilter());
                     else
                     {
                         throw new NotSupportedException(mode.ToString());
@@ -408,9 +408,9 @@ namespace Device.Xsi
             switch (type)
             {
                 case FeatureType.Telephony: return _telephonyFeature;
-                case FeatureType.Peers: return _peerFeature;
+                case FeatureType.Peer: return _peerFeature;
                 case FeatureType.CallHistory: return _callHistoryFeature;
-                case FeatureType.Acd: return _agentFeature;
+                case FeatureType.Agent: return _agentFeature;
             }
 
             return base.GetFeature(type);
@@ -485,7 +485,7 @@ namespace Device.Xsi
                 if (await Xsi.ReaderLockForResult(f => RefreshToken(info.AccessTokenProviderId)))
                 {
                     Logger.Debug(string.Concat(this.VerboseDescription(), " Dropping connection (refresh token)..."));
-                    await DropConnection(HookState.AwaitingTokenRefresh);
+                    await DropConnection(HookState.Offline);
                     Logger.Debug(string.Concat(this.VerboseDescription(), " Dropping connection (refresh token)... Done"));
                     ForceKeepAlive();
                 }
@@ -493,7 +493,7 @@ namespace Device.Xsi
             catch (Exception ex)
             {
                 Logger.Debug(string.Concat(this.VerboseDescription(), " Dropping connection..."));
-                await DropConnection(HookState.Error);
+                await DropConnection(HookState.Failed);
                 Logger.Debug(string.Concat(this.VerboseDescription(), " Dropping connection... Done"));
 
                 // A 401 counts as a rejected password, not a network fault. The password is erased
@@ -693,7 +693,7 @@ namespace Device.Xsi
                 channel.StateChanged += ChannelOnStateChanged;
 
                 HttpXsiObject xsi = new HttpXsiObject(xsiClient, channel, info) {Profile = profile};
-                ReadyState(true, HookState.Connected);
+                ReadyState(true, HookState.OnHook);
 
                 // The previous object is disposed only after its replacement is fully built. If
                 // the connect throws before this point, the old faulted object is left in place.
@@ -744,12 +744,12 @@ namespace Device.Xsi
 
         private void OnResponse(object sender, HttpDataEventArgs e)
         {
-            DataLogger.Log(DeviceType.ToString(), DataDirection.Response, e.Data);
+            DataLogger.Log(DeviceType.ToString(), DataDirection.Received, e.Data);
         }
 
         private void OnRequest(object sender, HttpDataEventArgs e)
         {
-            DataLogger.Log(DeviceType.ToString(), DataDirection.Request, e.Data);
+            DataLogger.Log(DeviceType.ToString(), DataDirection.Sent, e.Data);
         }
 
         /// <summary>

@@ -42,7 +42,7 @@ namespace Device.Xsi
 			{
 				if (!_clients.TryGetValue(key, out xsi))
 				{
-					var res = await XsiHttpClient.InitializeWith(callback, creds.Username, creds.Password, creds.AccessToken?.Value, creds.ServerOrDefault, Branding.Xsi.XsiEventsUrl.Value, Branding.Xsi.UserAgent, debugLevel: 2, path: creds.Path);
+					var res = await XsiHttpClient.InitializeWith(callback, creds.Username, creds.Password, creds.AccessToken?.Value, creds.ServerOrDefault, Branding.Xsi.XsiEventsUrl.Value, Branding.Xsi.UserAgent, maxRedirects: 2, path: creds.Path);
 					res.Item2.Request += OnRequest;
 					res.Item2.Response += OnResponse;
 					_clients[key] = res.Item2;
@@ -54,12 +54,12 @@ namespace Device.Xsi
 
 		private void OnResponse(object sender, Client.EventArgs.HttpDataEventArgs e)
 		{
-			DataLogger.Log("HttpXsiProvider", DataDirection.Rx, e.Data);
+			DataLogger.Log("HttpXsiProvider", DataDirection.Received, e.Data);
 		}
 
 		private void OnRequest(object sender, Client.EventArgs.HttpDataEventArgs e)
 		{
-			DataLogger.Log("HttpXsiProvider", DataDirection.Tx, e.Data);
+			DataLogger.Log("HttpXsiProvider", DataDirection.Sent, e.Data);
 		}
 
 		public override Task ChangePassword(LoginCredentials creds, string oldPassword, string newPassword)

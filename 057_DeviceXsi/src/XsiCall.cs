@@ -48,16 +48,16 @@ namespace Device.Xsi
 				if (!Branding.Xsi.AllowRemoteDeviceConsult.Value)
 				{
 					if (Aors.Any(a => a.Contains("RemoteOffice")))
-						actions &= ~CallAction.ConsultCall;
+						actions &= ~CallAction.TransferConsult;
 				}
 				if (!_allowSendDtmf)
 				{
-					actions &= ~CallAction.Dtmf;
+					actions &= ~CallAction.SendDigits;
 				}
-				if (actions.HasFlag(CallAction.ConsultCall)) 
-					actions |=  CallAction.DirectTransfer;
-				if (CallState == CallState.Released)
-					actions &= ~CallAction.DirectTransfer;
+				if (actions.HasFlag(CallAction.TransferConsult)) 
+					actions |=  CallAction.TransferBlind;
+				if (CallState == CallState.Disconnected)
+					actions &= ~CallAction.TransferBlind;
 				return actions;
 			}
 		}

@@ -9,6 +9,7 @@ using IXRIRIX.Common.Device.Features;
 using IXRIRIX.Common.Extensions;
 using IXRIRIX.Common.Logging;
 using IXRIRIX.Common.Misc;
+using IXRIRIX.Common.Utils;
 
 namespace Device.Xsi
 {

@@ -50,7 +50,7 @@ namespace Device.Xsi
             base.MakeInvalid(message);
             Info.UpdateFrom(new Dictionary<string, object>
             {
-                {"HookState", HookState.NotAvailable}
+                {"HookState", HookState.NoMonitor}
             });
         }
 

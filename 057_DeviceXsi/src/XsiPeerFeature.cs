@@ -4,6 +4,7 @@ using System.Threading.Tasks;
 using Device.Xsi.Client;
 using IXRIRIX.Common;
 using IXRIRIX.Common.Branding;
+using IXRIRIX.Common.Core;
 using IXRIRIX.Common.Device;
 using IXRIRIX.Common.Device.Features;
 
@@ -33,7 +34,7 @@ namespace Device.Xsi
             var peers = new List<Peer>();
             for (var start = 0; ; start += PageSize)
             {
-                var page = await InnerFetchPeersPage(Device.OwnerUserId, start, PageSize);
+                var page = await InnerFetchPeersPage(null, start, PageSize);
                 var users = page?.Users?.Count() ?? 0;
                 peers.AddRange(ToPeers(page));
                 if (users < PageSize || start + users >= page.TotalAvailableRecords) break;
@@ -41,7 +42,7 @@ namespace Device.Xsi
             return peers.ToArray();
         }
 
-        public override async Task<Peer> FetchPeerById(string id) => (await FetchPeers()).FirstOrDefault(p => p.Id == id);
+        public override async Task<Peer> FetchPeerById(string id) => ToPeers(await InnerFetchPeersPage(id, 0, 1)).FirstOrDefault();
 
         public override async Task<Peer[]> SearchPeers(SearchParameters p) => ToPeers(await InnerSearchPeers(p));
 

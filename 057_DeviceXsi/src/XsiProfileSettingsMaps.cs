@@ -433,8 +433,8 @@ namespace Device.Xsi
         /** SimultaneousRing **/
         public static readonly Dictionary<SimultaneousRing, SimultaneousRingSelection> SimultaneousRingToXsiMap = new()
         {
-            { SimultaneousRing.DontRing, SimultaneousRingSelection.DonotRingifonaCall },
-            { SimultaneousRing.Ring, SimultaneousRingSelection.RingforallIncomingCalls },
+            { SimultaneousRing.DoNotRingIfOnACall, SimultaneousRingSelection.DonotRingifonaCall },
+            { SimultaneousRing.RingForAllIncomingCalls, SimultaneousRingSelection.RingforallIncomingCalls },
         };
         /// <summary>
         /// Reverse mapping from server selection to application value, built from the map above, so

@@ -86,7 +86,7 @@ namespace CrmAddin.Goldmine
         /// </summary>
         internal static async Task AwaitPhotosAsync(AddressBookRecord abr)
         {
-            foreach (var field in abr.Fields.Where(f => f.Descriptor.FieldType == FieldType.RawImage))
+            foreach (var field in abr.Fields.Where(f => f.Descriptor.FieldType == FieldType.Image))
             {
                 if (field.Value is Task<RawImage> bitmapOperation)
                 {
@@ -137,7 +137,7 @@ namespace CrmAddin.Goldmine
         /// </summary>
         private static string BuildSql(SearchParameters searchParameters)
         {
-            var sql = new StringBuilder(Constants.Contact1RecordQuery);
+            var sql = new StringBuilder(Constants.SelectContact1);
 
             sql.Append("WHERE ");
 
@@ -237,12 +237,12 @@ namespace CrmAddin.Goldmine
                     if ("CONTACT1" != abr.Type.Id) return l.ToArray();
                     l.Add(new AddinAction(record, nameof(ShowRecord))
                         {DisplayText = "Show " + abr.Type.Name, ImageSet = ImageSet.FromResourcesOfCallingAssembly("GoldmineContact")});
-                    l.Add(new AddinAction(record, nameof(CreatePhoneActivity), AddinActionKind.RecordActivity)
+                    l.Add(new AddinAction(record, nameof(CreatePhoneActivity), AddinActionKind.CallAction)
                     {
                         DisplayText = $"Create phone activity",
                         ImageSet = ImageSet.FromResourcesOfCallingAssembly("GoldmineCall")
                     });
-                    l.Add(new AddinAction(record, nameof(CreatePhoneActivityAndShow), AddinActionKind.RecordActivity)
+                    l.Add(new AddinAction(record, AddinAction.CommonActions.CreatePhoneActivityAndShow, AddinActionKind.CallAction)
                     {
                         DisplayText = $"Create and show phone activity",
                         ImageSet = ImageSet.FromResourcesOfCallingAssembly("GoldmineCall")
@@ -281,12 +281,12 @@ namespace CrmAddin.Goldmine
             // subject.
             var codeType = "C";
             var subject = "Call";
-            if (CallDirection.Inbound == call.Direction)
+            if (CallDirection.Incoming == call.Direction)
             {
                 codeType = "CI";
                 subject = "Incoming call";
             }
-            else if (CallDirection.Outbound == call.Direction)
+            else if (CallDirection.Outgoing == call.Direction)
             {
                 codeType = "CO";
                 subject = "Outgoing call";

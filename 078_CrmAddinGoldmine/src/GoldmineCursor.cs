@@ -72,7 +72,7 @@ namespace CrmAddin.Goldmine
         private void CacheContactsAsync()
         {
             // Ordering by ACCOUNTNO gives the batched fetch a fixed order across the run.
-            var ds = _addin.ApiClient.Query(Constants.Contact1RecordQuery + " ORDER BY ACCOUNTNO");
+            var ds = _addin.ApiClient.Query(Constants.SelectContact1 + " ORDER BY ACCOUNTNO");
             try
             {
                 // The batch loop ends on cancel or when a fetch reports end of file; the finally
@@ -89,7 +89,7 @@ namespace CrmAddin.Goldmine
                             break;
 
                         var abr = _addin.Contact1RecordType.AbrFromContact(row);
-                        _operations.Add(new CursorOperation(CursorOperationType.Add, abr));
+                        _operations.Add(new CursorOperation(CursorOperationType.Added, abr));
                     }
 
                     if (rs.EndOfFile)

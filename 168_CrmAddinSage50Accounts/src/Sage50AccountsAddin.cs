@@ -153,7 +153,7 @@ namespace CrmAddin.Sage50Accounts
         /// </summary>
         internal static async Task AwaitPhotosAsync(AddressBookRecord abr)
         {
-            foreach (var field in abr.Fields.Where(f => f.Descriptor.FieldType == FieldType.Picture))
+            foreach (var field in abr.Fields.Where(f => f.Descriptor.FieldType == FieldType.Image))
             {
                 if (field.Value is Task<RawImage> img)
                 {
@@ -205,31 +205,31 @@ namespace CrmAddin.Sage50Accounts
                     }
 
                     if (rt.SupportsShowRecord)
-                        actions.Add(new AddinAction(record, nameof(ShowRecord), AddinActionKind.ShowRecord, null)
+                        actions.Add(new AddinAction(record, nameof(ShowRecord), AddinActionKind.Default, null)
                         {
                             DisplayText = "Show " + rt.Name,
                             ImageSet = GetImage(rt.Name),
                         });
 
                     if (rt.SupportsShowRecordInEditMode)
-                        actions.Add(new AddinAction(record, "ShowRecordInEditMode", AddinActionKind.ShowRecord, null)
+                        actions.Add(new AddinAction(record, "ShowRecordInEditMode", AddinActionKind.Default, null)
                         {
                             DisplayText = "Show " + rt.Name + " in edit mode",
                             ImageSet = GetImage(rt.Name),
                         });
 
                     if (rt.SupportsCreatePhoneActivity)
-                        actions.Add(new AddinAction(record, "CreatePhoneActivity", AddinActionKind.CreateActivity, null)
+                        actions.Add(new AddinAction(record, "CreatePhoneActivity", AddinActionKind.CallAction, null)
                         {
                             DisplayText = "Create phone activity", ImageSet = GetImage("Call")
                         });
                     if (rt.SupportsCreatePhoneActivityAndShow)
-                        actions.Add(new AddinAction(record, "CreatePhoneActivityAndShow", AddinActionKind.CreateActivity, null)
+                        actions.Add(new AddinAction(record, "CreatePhoneActivityAndShow", AddinActionKind.CallAction, null)
                         {
                             DisplayText = "Create and show phone activity", ImageSet = GetImage("Call")
                         });
                     if (rt.SupportsCreatePhoneActivityAndEdit)
-                        actions.Add(new AddinAction(record, "CreatePhoneActivityAndEdit", AddinActionKind.CreateActivity, null)
+                        actions.Add(new AddinAction(record, "CreatePhoneActivityAndEdit", AddinActionKind.CallAction, null)
                         {
                             DisplayText = "Create and edit phone activity", ImageSet = GetImage("Call")
                         });
@@ -275,8 +275,8 @@ namespace CrmAddin.Sage50Accounts
                 // The id is expected as "type:accountRef", for example "SALES:ABC001" giving type
                 // "SALES" and ref "ABC001". With no ':', IndexOf returns -1 and Substring throws,
                 // and the error is logged below.
-                string recordType = recId.Substring(0, recId.IndexOf(':')).ToUpperInvariant();
-                string recordId = recId.Substring(recId.IndexOf(':') + 1);
+                string recordType = recId.Substring(0, recId.IndexOf('/')).ToUpperInvariant();
+                string recordId = recId.Substring(recId.IndexOf('/') + 1);
                 Dialog dialog = null;
 
                 step = "creating dialog";

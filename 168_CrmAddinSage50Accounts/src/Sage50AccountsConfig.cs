@@ -156,14 +156,14 @@ namespace CrmAddin.Sage50Accounts
 			{
 				Enabled = true,
 				Label = "Driver version",
-				ListType = OptionList.OptionListType.DropDown,
+				ListType = OptionList.OptionListType.ComboBox,
 			};
 			PopulateDrivers();
 
 			_enabledEntityNames = new OptionList(Sage50AccountsAddin.SupportedRecordTypeNames)
             {
                 Label = "Entities",
-                ListType = OptionList.OptionListType.CheckBoxes
+                ListType = OptionList.OptionListType.Grid
             };
             _enabledEntityNames.SelectedValues = _currentSettings?.EnabledRecordTypeNames ?? Sage50AccountsAddin.SupportedRecordTypeNames;
 

@@ -18,9 +18,9 @@ namespace CrmAddin.UcServerContacts
         /// The three phone fields share the same well-known kind and are told apart only by their
         /// ids, which map to Telephone\Phone1..3 on the server.
         /// </summary>
-        public static readonly AddressBookFieldDescriptor Phone1 = new AddressBookFieldDescriptor("Phone1@UcServerContacts", FieldType.Phone, FieldWellKnownName.BusinessFixedLine, "Phone 1");
-        public static readonly AddressBookFieldDescriptor Phone2 = new AddressBookFieldDescriptor("Phone2@UcServerContacts", FieldType.Phone, FieldWellKnownName.BusinessFixedLine, "Phone 2");
-        public static readonly AddressBookFieldDescriptor Phone3 = new AddressBookFieldDescriptor("Phone3@UcServerContacts", FieldType.Phone, FieldWellKnownName.BusinessFixedLine, "Phone 3");
+        public static readonly AddressBookFieldDescriptor Phone1 = new AddressBookFieldDescriptor("Phone1@UcServerContacts", FieldType.Phone, FieldWellKnownName.Phone, "Phone 1");
+        public static readonly AddressBookFieldDescriptor Phone2 = new AddressBookFieldDescriptor("Phone2@UcServerContacts", FieldType.Phone, FieldWellKnownName.Phone, "Phone 2");
+        public static readonly AddressBookFieldDescriptor Phone3 = new AddressBookFieldDescriptor("Phone3@UcServerContacts", FieldType.Phone, FieldWellKnownName.Phone, "Phone 3");
 
         private readonly AddressBookRecordType _ucContactRecordType;
 

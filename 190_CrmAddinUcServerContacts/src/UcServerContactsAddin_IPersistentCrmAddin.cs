@@ -140,12 +140,12 @@ namespace CrmAddin.UcServerContacts
 
         private void ClientOnReceived(UcDataEventArgs e)
         {
-            DataLogger.Log("UcServerContacts", DataDirection.Receive, e.Buffer, Encoding.Default);
+            DataLogger.Log("UcServerContacts", DataDirection.Received, e.Buffer, Encoding.Default);
         }
 
         private void ClientOnSent(UcDataEventArgs e)
         {
-            DataLogger.Log("UcServerContacts", DataDirection.Send, e.Buffer, Encoding.Default);
+            DataLogger.Log("UcServerContacts", DataDirection.Sent, e.Buffer, Encoding.Default);
         }
     }
 }

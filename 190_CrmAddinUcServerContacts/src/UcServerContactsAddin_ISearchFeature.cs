@@ -106,7 +106,7 @@ namespace CrmAddin.UcServerContacts
             
             if (addressBookRecord.Id.IsNullOrEmpty())
             {
-                var id = result.Value("id");
+                var id = result.Value["id"];
                 return addressBookRecord.AssignId(id);
             }
             return addressBookRecord;
@@ -123,8 +123,8 @@ namespace CrmAddin.UcServerContacts
         {
             return new[]
             {
-                new AddinAction(addinRecord, nameof(ShowRecord), AddinActionKind.OpenUrl) {DisplayText = "Show Contact"},
-                new AddinAction(addinRecord, nameof(ShowRecordInEditMode), AddinActionKind.OpenUrl) {DisplayText = "Edit Contact"}
+                new AddinAction(addinRecord, nameof(AddinAction.CommonActions.ShowRecord), AddinActionKind.ApplicationToPerform) {DisplayText = "Show Contact"},
+                new AddinAction(addinRecord, nameof(AddinAction.CommonActions.ShowRecordInEditMode), AddinActionKind.ApplicationToPerform) {DisplayText = "Edit Contact"}
             };
         }
 

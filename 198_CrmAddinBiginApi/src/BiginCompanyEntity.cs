@@ -3,6 +3,7 @@ using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;
 using System.Collections.Generic;
 using IXRIRIX.Common.CrmAddin;
+using IXRIRIX.Common.Extensions;
 
 namespace CrmAddin.Bigin.Api
 {

@@ -6,6 +6,7 @@ namespace CrmAddin.Bigin.Api
   using System.Collections.Generic;
   using IXRIRIX.Common;
   using IXRIRIX.Common.CrmAddin;
+  using IXRIRIX.Common.Extensions;
 
   /// <summary>
   /// Null properties are left out of the serialized JSON, so unset contact fields are not sent as

@@ -15,14 +15,14 @@ namespace CrmAddin.Bigin.Api
     {
       new CrmRelatedRecordFieldDescriptor(RelatedFieldWellKnownName.Id, "Id", "id"),
       new CrmRelatedRecordFieldDescriptor(RelatedFieldWellKnownName.Title, "Agenda", "Call_Agenda"),
-      new CrmRelatedRecordFieldDescriptor(RelatedFieldWellKnownName.Content, "Description", "Description"),
-      new CrmRelatedRecordFieldDescriptor(RelatedFieldWellKnownName.Date, "Start", "Call_Start_Time"),
+      new CrmRelatedRecordFieldDescriptor(RelatedFieldWellKnownName.Description, "Description", "Description"),
+      new CrmRelatedRecordFieldDescriptor(RelatedFieldWellKnownName.DateTime, "Start", "Call_Start_Time"),
       new CrmRelatedRecordFieldDescriptor(RelatedFieldWellKnownName.Icon, "Icon", "Call"),
-      new CrmRelatedRecordFieldDescriptor(RelatedFieldWellKnownName.Additional, "Duration", "Call_Duration"),
-      new CrmRelatedRecordFieldDescriptor(RelatedFieldWellKnownName.Additional, "Type", "Call_Type"),
-      new CrmRelatedRecordFieldDescriptor(RelatedFieldWellKnownName.Additional, "Caller", "Caller_ID"),
-      new CrmRelatedRecordFieldDescriptor(RelatedFieldWellKnownName.Additional, "Dialled number", "Dialled_Number"),
-      new CrmRelatedRecordFieldDescriptor(RelatedFieldWellKnownName.Additional, "Status", "Call_Status"),
+      new CrmRelatedRecordFieldDescriptor(RelatedFieldWellKnownName.Other, "Duration", "Call_Duration"),
+      new CrmRelatedRecordFieldDescriptor(RelatedFieldWellKnownName.Other, "Type", "Call_Type"),
+      new CrmRelatedRecordFieldDescriptor(RelatedFieldWellKnownName.Other, "Caller", "Caller_ID"),
+      new CrmRelatedRecordFieldDescriptor(RelatedFieldWellKnownName.Other, "Dialled number", "Dialled_Number"),
+      new CrmRelatedRecordFieldDescriptor(RelatedFieldWellKnownName.Other, "Status", "Call_Status"),
     };
 
     /// <summary>

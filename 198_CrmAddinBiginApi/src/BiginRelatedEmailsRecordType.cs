@@ -17,8 +17,8 @@ namespace CrmAddin.Bigin.Api
     {
       new CrmRelatedRecordFieldDescriptor(RelatedFieldWellKnownName.Id, "Id", "message_id"),
       new CrmRelatedRecordFieldDescriptor(RelatedFieldWellKnownName.Title, "Subject", "subject"),
-      new CrmRelatedRecordFieldDescriptor(RelatedFieldWellKnownName.Content, "Description", "Placeholder"),
-      new CrmRelatedRecordFieldDescriptor(RelatedFieldWellKnownName.Date, "Sent", "time"),
+      new CrmRelatedRecordFieldDescriptor(RelatedFieldWellKnownName.Description, "Description", "Placeholder"),
+      new CrmRelatedRecordFieldDescriptor(RelatedFieldWellKnownName.DateTime, "Sent", "time"),
       new CrmRelatedRecordFieldDescriptor(RelatedFieldWellKnownName.Icon, "Icon", "Email")
     };
 
@@ -29,7 +29,7 @@ namespace CrmAddin.Bigin.Api
     {
       // The content is put together from the sender and recipients, so the descriptor's own
       // property is not read.
-      if (descriptor.WellKnownName == RelatedFieldWellKnownName.Content)
+      if (descriptor.WellKnownName == RelatedFieldWellKnownName.Description)
       {
         var from = (string) json.SelectToken("from.email");
         // Recipients are joined with "; ", so two addresses give "a@x; b@y" and no recipients give

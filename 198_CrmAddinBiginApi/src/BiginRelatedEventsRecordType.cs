@@ -13,11 +13,11 @@ namespace CrmAddin.Bigin.Api
     {
       new CrmRelatedRecordFieldDescriptor(RelatedFieldWellKnownName.Id, "Id", "id"),
       new CrmRelatedRecordFieldDescriptor(RelatedFieldWellKnownName.Title, "Title", "Event_Title"),
-      new CrmRelatedRecordFieldDescriptor(RelatedFieldWellKnownName.Content, "Description", "Description"),
-      new CrmRelatedRecordFieldDescriptor(RelatedFieldWellKnownName.Date, "Start", "Start_DateTime"),
+      new CrmRelatedRecordFieldDescriptor(RelatedFieldWellKnownName.Description, "Description", "Description"),
+      new CrmRelatedRecordFieldDescriptor(RelatedFieldWellKnownName.DateTime, "Start", "Start_DateTime"),
       new CrmRelatedRecordFieldDescriptor(RelatedFieldWellKnownName.Icon, "Icon", "Event"),
-      new CrmRelatedRecordFieldDescriptor(RelatedFieldWellKnownName.Additional, "All day", "All_day"),
-      new CrmRelatedRecordFieldDescriptor(RelatedFieldWellKnownName.Additional, "End", "End_DateTime"),
+      new CrmRelatedRecordFieldDescriptor(RelatedFieldWellKnownName.Other, "All day", "All_day"),
+      new CrmRelatedRecordFieldDescriptor(RelatedFieldWellKnownName.Other, "End", "End_DateTime"),
     };
 
     /// <summary>

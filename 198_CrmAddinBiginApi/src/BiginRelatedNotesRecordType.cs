@@ -14,8 +14,8 @@ namespace CrmAddin.Bigin.Api
     {
       new CrmRelatedRecordFieldDescriptor(RelatedFieldWellKnownName.Id, "Id", "id"),
       new CrmRelatedRecordFieldDescriptor(RelatedFieldWellKnownName.Title, "Title", "Note_Title"),
-      new CrmRelatedRecordFieldDescriptor(RelatedFieldWellKnownName.Content, "Content", "Note_Content"),
-      new CrmRelatedRecordFieldDescriptor(RelatedFieldWellKnownName.Date, "Modified", "Modified_Time"),
+      new CrmRelatedRecordFieldDescriptor(RelatedFieldWellKnownName.Description, "Content", "Note_Content"),
+      new CrmRelatedRecordFieldDescriptor(RelatedFieldWellKnownName.DateTime, "Modified", "Modified_Time"),
       new CrmRelatedRecordFieldDescriptor(RelatedFieldWellKnownName.Icon, "Icon", "Note")
     };
 

@@ -13,12 +13,12 @@ namespace CrmAddin.Bigin.Api
     {
       new CrmRelatedRecordFieldDescriptor(RelatedFieldWellKnownName.Id, "Id", "id"),
       new CrmRelatedRecordFieldDescriptor(RelatedFieldWellKnownName.Title, "Subject", "Subject"),
-      new CrmRelatedRecordFieldDescriptor(RelatedFieldWellKnownName.Content, "Description", "Description"),
-      new CrmRelatedRecordFieldDescriptor(RelatedFieldWellKnownName.Date, "Due", "Due_Date"),
+      new CrmRelatedRecordFieldDescriptor(RelatedFieldWellKnownName.Description, "Description", "Description"),
+      new CrmRelatedRecordFieldDescriptor(RelatedFieldWellKnownName.DateTime, "Due", "Due_Date"),
       new CrmRelatedRecordFieldDescriptor(RelatedFieldWellKnownName.Icon, "Icon", "Task"),
-      new CrmRelatedRecordFieldDescriptor(RelatedFieldWellKnownName.Additional, "Priority", "Priority"),
-      new CrmRelatedRecordFieldDescriptor(RelatedFieldWellKnownName.Additional, "Status", "Status"),
-      new CrmRelatedRecordFieldDescriptor(RelatedFieldWellKnownName.Additional, "Closed", "Closed_Time"),
+      new CrmRelatedRecordFieldDescriptor(RelatedFieldWellKnownName.Other, "Priority", "Priority"),
+      new CrmRelatedRecordFieldDescriptor(RelatedFieldWellKnownName.Other, "Status", "Status"),
+      new CrmRelatedRecordFieldDescriptor(RelatedFieldWellKnownName.Other, "Closed", "Closed_Time"),
     };
 
     /// <summary>

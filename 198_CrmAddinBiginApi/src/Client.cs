@@ -114,6 +114,12 @@ namespace CrmAddin.Bigin.Api
             return result.Data?.FirstOrDefault();
         }
 
+        // One page of a record's related list (fields as a comma list); null when the list is empty.
+        internal async Task<DataResponse> GetRelatedAsync(string module, string id, string relatedList, string fields, int page, int perPage)
+        {
+            return await SendOrThrowAsync<DataResponse>($"{module}/{id}/{relatedList}?fields={fields}&page={page}&per_page={perPage}").ConfigureAwait(false);
+        }
+
         internal async Task<DataResponse> GetListAsync(string module, int page = 1, int per_page = 200)
         {
             // An empty parse gives an encoding collection whose ToString yields

@@ -223,7 +223,7 @@ namespace CrmAddin.Hubspot
             _owners = new OptionList(Enumerable.Empty<Api.Types.Owner>())
             {
                 Label = "Owner of new records",
-                ListType = OptionList.OptionListType.DropDown
+                ListType = OptionList.OptionListType.ComboBox
             };
             _apiKey = new TextBox()
             {
@@ -282,13 +282,13 @@ namespace CrmAddin.Hubspot
             _useInefficientCompanyTelSearch = new OptionButton()
             {
                 Label = "Use exhaustive company search (slow)",
-                Type = OptionButton.OptionButtonType.Check,
+                Type = OptionButton.OptionButtonType.CheckBox,
                 Selected = _currentSettings?.UseInefficientCompanyTelSearch ?? true
             };
             _searchCustomPhoneNumbers = new OptionButton()
             {
                 Label = "Enable custom phone number properties",
-                Type = OptionButton.OptionButtonType.Check,
+                Type = OptionButton.OptionButtonType.CheckBox,
                 Selected = _currentSettings?.EnableCustomPhoneNumbers ?? false
             };
             _listObjects = new Button()
@@ -300,7 +300,7 @@ namespace CrmAddin.Hubspot
             _objects = new OptionList(objects: new[] { "Contacts", "Companies" })
             {
                 Label = "Objects",
-                ListType = OptionList.OptionListType.MultipleSelect,
+                ListType = OptionList.OptionListType.Grid,
             };
             // Both built-in record types start selected, matching the defaults LoadConfig uses
             // when no setting is stored.

@@ -47,17 +47,17 @@ namespace CrmAddin.Hubspot
             {
                 // Archived records changed since the last cache become deletes; on a first cache
                 // (MinValue) this pass is skipped because nothing was cached to remove.
-                foreach (var record in await entity.ListAsync(inclArchived: true, filterDateAbove: lastCache)
+                foreach (var record in await entity.ListAsync(archivedOnly: true, deletedSince: lastCache)
                     .ConfigureAwait(false))
                 {
-                    _operations!.Add(new CursorOperation(CursorOperationType.Delete, entity.GetAddressBookRecord(record)), _canceller!.Token);
+                    _operations!.Add(new CursorOperation(CursorOperationType.Deleted, entity.GetAddressBookRecord(record)), _canceller!.Token);
                 }
             }
 
             // Add any company names we don't already know about
             // Do this before adding contacts so that contacts can add the names of their companies if necessary
             var recordsWithCreatedDates =
-                (await entity.ListAsync(filterDateAbove: lastCache).ConfigureAwait(false))
+                (await entity.ListAsync(modifiedSince: lastCache).ConfigureAwait(false))
                 .Select(e => (record: entity.GetAddressBookRecord(e), createdAt: (DateTime)e["createdAt"]!))
                 .ToList();
             // Must finish before any Create or Update for this entity is queued, so consumers
@@ -70,7 +70,7 @@ namespace CrmAddin.Hubspot
             {
                 // A record created before the last cache was already cached, so it is an update;
                 // anything created since is new. On a full cache every record is a Create.
-                var action = createdAt < lastCache ? CursorOperationType.Update : CursorOperationType.Create;
+                var action = createdAt < lastCache ? CursorOperationType.Changed : CursorOperationType.Added;
                 _operations!.Add(new CursorOperation(action, record), _canceller!.Token);
             }
         }

@@ -200,7 +200,7 @@ namespace CrmAddin.Act
             {
                 // The show action is handled by DoAction, while the two call actions come through
                 // DoActivityAction.
-                actions.Add(new AddinAction(addinRecord, "ShowRecordInEditMode", AddinActionKind.AddActivity)
+                actions.Add(new AddinAction(addinRecord, "ShowRecordInEditMode", AddinActionKind.Default)
                 {
                     DisplayText = $"Show {typeName} in edit mode",
                     ImageSet = typeImages,
@@ -209,13 +209,13 @@ namespace CrmAddin.Act
 
             if (supportsCall)
             {
-                actions.Add(new AddinAction(addinRecord, "CreatePhoneActivity", AddinActionKind.PhoneCall)
+                actions.Add(new AddinAction(addinRecord, "CreatePhoneActivity", AddinActionKind.CallAction)
                 {
                     DisplayText = $"Create {Settings.CallActivityType}",
                     ImageSet = GetImage("Call"),
                 });
 
-                actions.Add(new AddinAction(addinRecord, "CreatePhoneActivityAndEdit", AddinActionKind.PhoneCall)
+                actions.Add(new AddinAction(addinRecord, "CreatePhoneActivityAndEdit", AddinActionKind.CallAction)
                 {
                     DisplayText = $"Create and edit {Settings.CallActivityType}",
                     ImageSet = GetImage("Call"),
@@ -246,9 +246,9 @@ namespace CrmAddin.Act
 
         public Task<AddressBookRecord[]> Search(SearchParameters search)
         {
-            const AddressBookRecordExtensions.NameMatchFlags contactFlags = AddressBookRecordExtensions.NameMatchFlags.CorrectedFirstLast |
-                                                                            AddressBookRecordExtensions.NameMatchFlags.NormalFirstLast;
-            const AddressBookRecordExtensions.NameMatchFlags companyFlags = AddressBookRecordExtensions.NameMatchFlags.Company;
+            const AddressBookRecordExtensions.NameMatchFlags contactFlags = AddressBookRecordExtensions.NameMatchFlags.PersonName |
+                                                                            AddressBookRecordExtensions.NameMatchFlags.PersonName;
+            const AddressBookRecordExtensions.NameMatchFlags companyFlags = AddressBookRecordExtensions.NameMatchFlags.CompanyName;
 
             var records = new List<AddressBookRecord>();
 
@@ -408,7 +408,7 @@ namespace CrmAddin.Act
                 }
 
                 // History
-                HistoryType acht = new HistoryType(call.Direction == CallDirection.In ?
+                HistoryType acht = new HistoryType(call.Direction == CallDirection.Incoming ?
                     SystemHistoryType.OpenPhoneCallIn : SystemHistoryType.OpenPhoneCallOut);
 
                 Logger.Debug("Creating history...");

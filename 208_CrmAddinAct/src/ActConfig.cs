@@ -42,7 +42,7 @@ namespace CrmAddin.Act
 			_password = new TextBox { Label = "Password", IsPassword = true };
 			_popTab = new OptionList(ActSettings.ContactTabs.Keys) { Label = "Pop to tab", ListType = OptionList.OptionListType.ComboBox };
 			_callActivityType = new OptionList(ActSettings.CallActivityTypes) { Label = "Call activity type", SelectedIndices = new[] { 0 } };
-			_entities = new OptionList(new[] { "Contacts", "Companies" }) { Label = "Entity types", ListType = OptionList.OptionListType.CheckList, SelectedIndices = new[] { 0, 1 } };
+			_entities = new OptionList(new[] { "Contacts", "Companies" }) { Label = "Entity types", ListType = OptionList.OptionListType.Grid, SelectedIndices = new[] { 0, 1 } };
 			_companyFields = new FieldMap(ActSettings.DefaultCompanyFieldMappings, ActSettings.CompanyColumns) { Label = "Company fields", Visible = false };
 			_companyFields.GuessMappings += (sender, e) => GuessMaps(_companyFields);
 			_contactFields = new FieldMap(ActSettings.DefaultContactFieldMappings, ActSettings.ContactColumns) { Label = "Contact fields", Visible = false };
@@ -202,17 +202,17 @@ namespace CrmAddin.Act
 			// The name checks are exact and ignore case, except WebAddress, which is matched as a
 			// suffix.
 			if (columnName.Equals("Name", StringComparison.OrdinalIgnoreCase) || columnName.Equals("CompanyName", StringComparison.OrdinalIgnoreCase))
-				return FieldWellKnownName.Name;
+				return FieldWellKnownName.CompanyName;
 			if (columnName.Equals("FullName", StringComparison.OrdinalIgnoreCase))
-				return FieldWellKnownName.FullName;
+				return FieldWellKnownName.ContactName;
 			if (columnName.Equals("Description", StringComparison.OrdinalIgnoreCase))
-				return FieldWellKnownName.Note;
+				return FieldWellKnownName.Notes;
 			if (columnName.Equals("Department", StringComparison.OrdinalIgnoreCase))
 				return FieldWellKnownName.Department;
 			if (columnName.Equals("JobTitle", StringComparison.OrdinalIgnoreCase))
 				return FieldWellKnownName.Title;
 			if (columnName.EndsWith("WebAddress", StringComparison.OrdinalIgnoreCase))
-				return FieldWellKnownName.WebSite;
+				return FieldWellKnownName.Website;
 			// Phone, Email, Address
 			var parts = columnName.Split('_');
 			if (parts.Length > 1)
@@ -233,12 +233,12 @@ namespace CrmAddin.Act
 					case "STATE":
 						return FieldWellKnownName.State;
 					case "POSTALCODE":
-						return FieldWellKnownName.ZipCode;
+						return FieldWellKnownName.PostalCode;
 					case "COUNTRYNAME":
 						return FieldWellKnownName.Country;
 				}
 
-			return FieldWellKnownName.NotHandled;
+			return FieldWellKnownName.Custom;
 		}
 
 		private void GuessMaps(FieldMap fieldMap)
@@ -260,15 +260,15 @@ namespace CrmAddin.Act
 
 						fieldMap.Mappings.Add(new FieldMap.Mapping() { ColumnName = columnName, DescriptorName = columnName, DescriptorTypeName = "Phone" });
 						break;
-					case FieldWellKnownName.FullName:
-					case FieldWellKnownName.Name:
-					case FieldWellKnownName.Note:
+					case FieldWellKnownName.ContactName:
+					case FieldWellKnownName.CompanyName:
+					case FieldWellKnownName.Notes:
 						// Splits the enum name at lower-to-upper boundaries to match the built-in
 						// descriptor name, e.g. FullName becomes "Full Name". These types only
 						// fill an existing built-in field and never add a custom row.
 						TryMapBuiltInField(unmappedFields, System.Text.RegularExpressions.Regex.Replace(guessedFieldType.ToString(), "([a-z])([A-Z])", "$1 $2", System.Text.RegularExpressions.RegexOptions.Compiled), columnName);
 						break;
-					case FieldWellKnownName.NotHandled:
+					case FieldWellKnownName.Custom:
 						break;
 					default:
 						fieldMap.Mappings.Add(new FieldMap.Mapping() { ColumnName = columnName, DescriptorName = columnName, DescriptorTypeName = System.Text.RegularExpressions.Regex.Replace(guessedFieldType.ToString(), "([a-z])([A-Z])", "$1 $2", System.Text.RegularExpressions.RegexOptions.Compiled) });

@@ -45,7 +45,7 @@ namespace CrmAddin.Act
                 if (rec == null)
                     break;
 
-                ops.Add(new CursorOperation(IXRIRIX.Common.CursorOperationType.Created, rec));
+                ops.Add(new CursorOperation(IXRIRIX.Common.CursorOperationType.Added, rec));
                 // A MaxPageSize of zero still allows one record per page, because the check runs
                 // after the add.
                 if (ops.Count >= _parameters.MaxPageSize)

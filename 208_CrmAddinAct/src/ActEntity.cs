@@ -29,7 +29,7 @@ namespace CrmAddin.Act
     private readonly AddressBookFieldDescriptor[] _addressFields;
     private readonly AddressBookFieldDescriptor[] _otherFields;
 
-    internal ActEntity(ActAddin addin, string tableName, string displayName, FieldMap.Mapping[] mappings, RelatedDataRecordType[] relatedTypes)
+    internal ActEntity(ActAddin addin, string tableName, string displayName, FieldMap.Mapping[] mappings, params RelatedDataRecordType[] relatedTypes)
       : base(addin, tableName, displayName, addin is IModifyFeature, false, relatedTypes, false)
     {
       _act = addin.Act;
@@ -40,7 +40,7 @@ namespace CrmAddin.Act
       // that field.
       foreach (FieldMap.Mapping mapping in mappings.Where(m => !string.IsNullOrEmpty(m.ColumnName)))
       {
-        FieldType type = FieldType.String;
+        FieldType type = FieldType.Text;
         // Spaces are removed before parsing, so a type name like "Postal Code" matches the enum
         // name PostalCode, ignoring case. Unknown names fall back to Undefined with a string type.
         if (Enum.TryParse(mapping.DescriptorTypeName.Replace(" ", ""), true, out FieldWellKnownName fwkn))
@@ -57,11 +57,11 @@ namespace CrmAddin.Act
               break;
 
             case FieldWellKnownName.Fax:
-              type = FieldType.Fax;
+              type = FieldType.Phone;
               break;
           }
         }
-        else fwkn = FieldWellKnownName.Undefined;
+        else fwkn = FieldWellKnownName.Custom;
         AddressBookFieldDescriptor fd = new AddressBookFieldDescriptor(
           mapping.ColumnName.ToUpperInvariant(),
           type,
@@ -206,7 +206,7 @@ namespace CrmAddin.Act
 
       // Names, addresses and emails match the whole term as given. Only the "other" terms are
       // wrapped in % for a contains match.
-      foreach (string name in search?.Names?.SelectNonEmptyAndTrim())
+      foreach (string name in search?.Names.SelectNonEmptyAndTrim())
       {
         var clauses = GetCriteriaForFields(_nameFields, name);
         criteria.AddRange(clauses);
@@ -215,7 +215,7 @@ namespace CrmAddin.Act
         lastIndex += clauses.Length;
       }
 
-      foreach (string addr in search?.Places?.SelectNonEmptyAndTrim())
+      foreach (string addr in search?.Places.SelectNonEmptyAndTrim())
       {
         var clauses = GetCriteriaForFields(_addressFields, addr);
         criteria.AddRange(clauses);
@@ -233,7 +233,7 @@ namespace CrmAddin.Act
         lastIndex += clauses.Length;
       }
 
-      foreach (string oth in search?.Others?.SelectNonEmptyAndTrim())
+      foreach (string oth in search?.Others.SelectNonEmptyAndTrim())
       {
         var clauses = GetCriteriaForFields(_otherFields, $"%{oth}%");
         criteria.AddRange(clauses);

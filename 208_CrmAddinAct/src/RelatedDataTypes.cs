@@ -38,7 +38,7 @@ namespace CrmAddin.Act
 
     internal override bool SupportsCallActivity => true;
     
-    public RelatedOpportunity(ActAddin addin) : base(addin, "TBL_OPPORTUNITY", "Opportunity", RelatedDataKind.CompanyOrContact)
+    public RelatedOpportunity(ActAddin addin) : base(addin, "TBL_OPPORTUNITY", "Opportunity", RelatedDataKind.Child)
     {
       _act = addin.Act;
     }
@@ -280,7 +280,7 @@ namespace CrmAddin.Act
     internal override bool SupportsShow => _canPop;
 
     public RelatedContact(ActAddin addin, string name, bool canPop) :
-      base(addin, "TBL_CONTACT", name, RelatedDataKind.CompanyOrContact)
+      base(addin, "TBL_CONTACT", name, RelatedDataKind.Child)
     {
       _act = addin.Act;
       _canPop = canPop;
@@ -321,7 +321,7 @@ namespace CrmAddin.Act
 
     internal override bool SupportsCallActivity => true;
 
-    public RelatedDivision(ActAddin addin) : base(addin, "TBL_COMPANY", "Division", RelatedDataKind.CompanyOrContact)
+    public RelatedDivision(ActAddin addin) : base(addin, "TBL_COMPANY", "Division", RelatedDataKind.Child)
     {
       _act = addin.Act;
     }

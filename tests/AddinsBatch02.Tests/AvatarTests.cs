@@ -2,12 +2,11 @@ using System;
 using System.Linq;
 using Addin.Avatar;
 using Addin.Avatar.X;
-using Autofac;
 using Domain.Tests;
 using IXRIRIX.Common;
 using IXRIRIX.Common.Contacts;
+using IXRIRIX.Common.Device;
 using IXRIRIX.Domain.Models;
-using IXRIRIX.Domain.Managers;
 using Xunit;
 
 namespace AddinsBatch02.Tests
@@ -23,8 +22,6 @@ namespace AddinsBatch02.Tests
             _app = app;
         }
 
-        private IPeerHubManager Peers => _app.Scope.Resolve<IPeerHubManager>();
-
         private XAvatarAddin Enable()
         {
             var addin = Addins.Get<XAvatarAddin>(_app, BaseAvatarAddin.AddinId);
@@ -35,14 +32,11 @@ namespace AddinsBatch02.Tests
             return addin;
         }
 
-        // The profile of a peer known under this e-mail address, fetched anew.
-        private PeerProfileModel Profile(string email)
+        // The profile the program's peer hub gives for a peer known under this e-mail address (null: none).
+        private PeerProfile Profile(string email)
         {
             var contact = ContactModel.FromContact(Contact.Create(new ContactInfo("01632960700", email)));
-            var peer = new PeerHubPeerModel(Guid.NewGuid().ToString("N"), contact, emailAddress: email);
-            Peers.EnqueuePeerProfile(peer, true);
-            App.Until(() => Peers.GetPeerProfile(peer) != null);
-            return Peers.GetPeerProfile(peer);
+            return _app.Session.PeerHub.FetchPeerProfile(new PeerHubPeerModel(Guid.NewGuid().ToString("N"), contact, emailAddress: email)).Result;
         }
 
         [Fact]
@@ -66,7 +60,7 @@ namespace AddinsBatch02.Tests
             var addin = Enable();
             try
             {
-                Assert.Null(Profile("nobody.here@example.com").Photo);
+                Assert.Null(Profile("nobody.here@example.com"));
             }
             finally
             {

@@ -121,7 +121,7 @@ namespace CrmBatch09.Tests
             contact.FirstName = "Noah";
             contact.LastName = last;
             contact.Email = "noah@brooks.example";
-            contact.SetValue(FieldWellKnownName.Phone, "+44 20 7946 0555");
+            contact.Phone = "+44 20 7946 0555";
 
             var saved = addin.Save(contact).Result;
 

@@ -49,7 +49,7 @@ namespace CrmDirectories.Tests
             Set(record, "Last name", last);
             Set(record, "Phone (work)", "+441134960444");
             Set(record, "E-mail (work)", "kim@knox.example");
-            Set(record, "City", "Leeds");
+            Set(record, "Town", "Leeds");
             var saved = addin.Save(record).Result;
             Assert.False(string.IsNullOrEmpty(saved.Id));
 

@@ -22,6 +22,8 @@ namespace Ui.Tests
                 IXRIRIX.Common.Platform.UiContext.Execute(() =>
                 {
                     Log("DIAG " + v.GetType().Name);
+                    try { Log("PAGE " + ((MyWebWindow.WinformsCef.CefBrowserControl)v.NativeWebWindow.Browser).EvaluateJavaScript("document.readyState + ' ' + document.body.innerHTML.length + ' ' + typeof ws")); } catch (System.Exception ex) { Log("PAGEX " + ex.Message); }
+                    try { v.GetType().GetMethod("OnLoaded", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).Invoke(v, new object[] { null }); } catch (System.Exception ex) { Log("ONLOADED " + ex); }
                     try { IXRIRIX.Common.X.Extensions.BrandingExtensions.ApplyBranding(v, null); } catch (System.Exception ex) { Log("BRANDING " + ex.GetType().Name);
                         foreach (var m in v.GetType().GetMethods(System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Public | System.Reflection.BindingFlags.Instance))
                             foreach (var prm in m.GetParameters())

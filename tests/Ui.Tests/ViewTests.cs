@@ -60,13 +60,14 @@ namespace Ui.Tests
             Assert.Equal("Mock two", _app.Session.GetConfigurationBlob().CrmAddins["mock2"].Name);
         }
 
-        // A call made on the demo device shows in the call history (tray entry); its call button dials the number again.
+        // A call taken on the demo device shows in the call history (tray entry); its call button dials the number back.
         [Fact]
-        public void CallHistoryShowsTheCallAndDialsItAgain()
+        public void CallHistoryShowsTheCallAndDialsItBack()
         {
             var hub = _app.Session.MergedCallHub;
-            hub.MakeCall("01632960777", null).Wait();
+            Demo.SimulateIncomingCall("01632960777");
             App.Until(() => Call("01632960777") != null);
+            hub.Answer(Call("01632960777")).Wait();
             hub.Hangup(Call("01632960777")).Wait();
             App.Until(() => Call("01632960777") == null);
 
@@ -74,7 +75,7 @@ namespace Ui.Tests
             var view = _app.Loaded<CallHistoryView>();
             App.Until(() => Js(view, "$('ch_list').textContent").Contains("01632960777"));
             Js(view, "document.querySelector('#ch_list [title=\"01632960777\"]').click()");
-            App.Until(() => Call("01632960777") != null);
+            App.Until(() => Call("01632960777")?.Direction == CallDirection.Outgoing);
             hub.Hangup(Call("01632960777")).Wait();
         }
 
@@ -92,20 +93,24 @@ namespace Ui.Tests
             _app.Session.MergedCallHub.Hangup(Call(peer.Contact.DialString)).Wait();
         }
 
-        // The colleague card (by role, with the peer as its state): name and fields; the favourite button marks the colleague.
+        // The colleague card (by role, with the peer as its state; nothing in the Windows program navigates to it): name and
+        // fields; the action button of the phone field calls the colleague.
         [Fact]
-        public void PeerInfoShowsTheColleagueAndMarksAFavourite()
+        public void PeerInfoShowsTheColleagueAndCallsThem()
         {
             var peers = _app.Scope.Resolve<IPeerHubManager>();
             App.Until(() => peers.Peers.Any());
             var peer = peers.Peers.Last();
+            var tel = peer.Contact.DialString;
             var view = _app.Open<PeerInfoView>("ViewRole.PeerInfo", StateObject.New().Add("#PeerId", peer.Id));
-            App.Until(() => Text(view).Contains("Peerson"));
-            Assert.Contains(peer.Contact.DialString, Js(view, "$('fields').textContent"));
+            App.Until(() => Js(view, "$('first_name').textContent + ' ' + $('last_name').textContent").Contains("Peer"));
+            App.Until(() => Js(view, "$('fields').textContent").Contains(tel));
 
-            System.IO.File.AppendAllText("/tmp/w3ui/ui.log", "PEER " + peer.Id + " " + peer.Contact.DialString + " | " + Text(view) + " | " + Js(view, "$('fav').innerHTML.length") + "\n");
-            Js(view, "$('fav').firstChild.click()");
-            App.Until(() => _app.Scope.Resolve<IFavouritesManager>().IsFavourite(peer.Id));
+            Js(view, $"[].filter.call(document.querySelectorAll('#fields .field'), function (r) {{ return r.textContent.indexOf('{tel}') >= 0; }})[0].querySelector('button').click()");
+            System.Threading.Thread.Sleep(2000);
+            System.IO.File.AppendAllText("/tmp/w3ui/ui.log", "CALLS " + string.Join(";", _app.Session.MergedCallHub.MergedCalls.Select(c => c.CalledContact?.DialString)) + " ERR " + string.Join(";", _app.Desktop.Errors) + "\n");
+            App.Until(() => Call(tel) != null);
+            _app.Session.MergedCallHub.Hangup(Call(tel)).Wait();
         }
 
         // The address book's Add contact button opens the form; the Mock add-in refuses to save, and its message is shown.
@@ -130,8 +135,11 @@ namespace Ui.Tests
             Tray();
             Demo.SimulateIncomingCall("0800223344");
             App.Until(() => Call("0800223344") != null);
+            _app.Session.MergedCallHub.Answer(Call("0800223344")).Wait();
             _app.Session.MergedCallHub.Hangup(Call("0800223344")).Wait();
 
+            System.Threading.Thread.Sleep(3000);
+            try { IXRIRIX.Common.Platform.UiContext.Execute(() => _app.Scope.Resolve<IXRIRIX.Common.Presentation.IViewFactory>().CreateView(typeof(DedupView))); } catch (System.Exception ex) { System.IO.File.AppendAllText("/tmp/w3ui/ui.log", "DEDUPX " + ex + "\n"); }
             var view = _app.Loaded<DedupView>();
             App.Until(() => Js(view, "$('ab_list').textContent").Contains("Debbie Smith"));
             Js(view, "[].filter.call(document.querySelectorAll('#ab_list .item'), function (r) { return r.textContent.indexOf('John Smith') >= 0; })[0].click()");

@@ -7,6 +7,9 @@ namespace Device.Xsi.Client
     {
         public string callId { get; set; }
         public string extTrackingId { get; set; }
+        public string personality { get; set; }
+        public string state { get; set; }
+        public PartyInformation remoteParty { get; set; }
         public object allowAnswer { get; set; }
         public long startTime { get; set; }
     }

@@ -9,7 +9,7 @@ namespace Device.Xsi.Client
         public bool active { get; set; }
         [System.Xml.Serialization.XmlIgnoreAttribute()]
         public bool activeSpecified { get; set; }
-        public string forwardToPhoneNumber { get; set; }
+        public Address forwardToPhoneNumber { get; set; }
         public int numberOfRings { get; set; }
         [System.Xml.Serialization.XmlIgnoreAttribute()]
         public bool numberOfRingsSpecified { get; set; }

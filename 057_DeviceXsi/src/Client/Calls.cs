@@ -3,7 +3,10 @@ namespace Device.Xsi.Client
     [System.CodeDom.Compiler.GeneratedCodeAttribute("xsd", "4.6.1055.0")]
     [System.Diagnostics.DebuggerStepThroughAttribute()]
     [System.Xml.Serialization.XmlTypeAttribute(Namespace="http://schema.broadsoft.com/xsi")]
+    [System.Xml.Serialization.XmlRootAttribute(Namespace="http://schema.broadsoft.com/xsi", IsNullable=false)]
     public class Calls
     {
+        [System.Xml.Serialization.XmlElementAttribute("call")]
+        public Call[] call { get; set; }
     }
 }

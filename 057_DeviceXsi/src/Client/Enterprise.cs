@@ -3,7 +3,17 @@ namespace Device.Xsi.Client
     [System.CodeDom.Compiler.GeneratedCodeAttribute("xsd", "4.6.1055.0")]
     [System.Diagnostics.DebuggerStepThroughAttribute()]
     [System.Xml.Serialization.XmlTypeAttribute(Namespace="http://schema.broadsoft.com/xsi")]
-    public class Enterprise
+    [System.Xml.Serialization.XmlRootAttribute(Namespace="http://schema.broadsoft.com/xsi", IsNullable=false)]
+    public class Enterprise : IXsiGroup
     {
+        public int startIndex { get; set; }
+        public int numberOfRecords { get; set; }
+        public int totalAvailableRecords { get; set; }
+        [System.Xml.Serialization.XmlArrayItemAttribute("directoryDetails", IsNullable=false)]
+        public UserAdditionalEnterpriseGroupDetails[] enterpriseDirectory { get; set; }
+        [System.Xml.Serialization.XmlIgnoreAttribute()]
+        public virtual UserAdditionalEnterpriseGroupDetails[] Users => enterpriseDirectory ?? new UserAdditionalEnterpriseGroupDetails[0];
+        int IXsiGroup.TotalAvailableRecords => totalAvailableRecords;
+        System.Collections.Generic.IEnumerable<IXsiUserDetails> IXsiGroup.Users => Users;
     }
 }

@@ -94,7 +94,7 @@ namespace Device.Xsi.Client
 					catch {
 					}
 				}
-			}, 1024), null);
+			}, 1024));
 		}
 
 		public Task<GenericResponseDto> GetUserServiceAssignmentList()

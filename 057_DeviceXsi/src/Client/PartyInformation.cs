@@ -5,5 +5,9 @@ namespace Device.Xsi.Client
     [System.Xml.Serialization.XmlTypeAttribute(Namespace="http://schema.broadsoft.com/xsi")]
     public class PartyInformation
     {
+        public string name { get; set; }
+        public string address { get; set; }
+        public string userId { get; set; }
+        public string callType { get; set; }
     }
 }

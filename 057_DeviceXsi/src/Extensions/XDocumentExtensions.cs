@@ -123,7 +123,7 @@ namespace Device.Xsi.Extensions
                         items.Add(
                             new DeviceProfile(deviceLinePort)
                             {
-                                DeviceType = DeviceType.XsiUcOneApp,
+                                DeviceType = DeviceType.UcOne,
                                 DeviceClass = DeviceClass.XsiUcOneDevice,
                                 Server = sip?.Element("proxy")?.Attribute("address")?.Value,
                                 Domain = sip?.Element("domain")?.Value,
@@ -144,7 +144,7 @@ namespace Device.Xsi.Extensions
                             new DeviceProfile(XmppId)
                             {
                                 DeviceClass = DeviceClass.XmppDevice,
-                                DeviceType = DeviceType.XmppStandalone,
+                                DeviceType = DeviceType.Xmpp,
                                 Server = xmpp.Element("domain")?.Value,
                                 Port = 5222,
                                 Username = xmppCred.Element("username")?.Value,

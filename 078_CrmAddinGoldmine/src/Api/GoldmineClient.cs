@@ -270,7 +270,7 @@ namespace CrmAddin.Goldmine.Api
 		/// <param name="notesHtml">The notes of the history item, as HTML. May be null</param>
 		/// <param name="isPrivate">True if the history item is to be marked private</param>
 		/// <returns>The History record ID/pseudo Recid of the new History item</returns>
-		internal string InsertHistory(string accountNum, string recType, TimeSpan duration, string historyRef, string notesHtml, bool isPrivate)
+		internal string InsertHistory(string accountNum, string recType, TimeSpan duration, string historyRef, string notesHtml, bool isPrivate = false)
 		{
 			// DS_InsertHistory seems to be a trimmed down operation than the GM Insert History UI operation, e.g. the "pending"
 			// flag is not exposed, so we call the UI.

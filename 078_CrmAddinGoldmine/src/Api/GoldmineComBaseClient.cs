@@ -135,11 +135,11 @@ namespace CrmAddin.Goldmine.Api
 			{
 				var commandXml = BuildCommand(method, data).ToString();
 				if (UcEnvironment.Verbose)
-					DataLogger.Log(Tag, DataDirection.Send, MaskPassword(commandXml));
+					DataLogger.Log(Tag, DataDirection.Sent, MaskPassword(commandXml));
 
 				string response = ExecuteCommand(commandXml);
 				if (UcEnvironment.Verbose)
-					DataLogger.Log(Tag, DataDirection.Receive, response);
+					DataLogger.Log(Tag, DataDirection.Received, response);
 
 				return XElement.Parse(response);
 			}

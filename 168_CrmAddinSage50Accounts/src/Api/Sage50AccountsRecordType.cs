@@ -7,7 +7,7 @@ namespace CrmAddin.Sage50Accounts.Api
     /// Shared mapping between ledger account columns and address-book fields for both ledgers.
     /// Records are keyed by ACCOUNT_REF.
     /// </summary>
-    internal abstract class Sage50AccountsRecordType : CrmRecordType
+    internal abstract partial class Sage50AccountsRecordType : CrmRecordType
     {
         /// <summary>
         /// These are clones of the standard descriptors under new names, so they stay distinct from

@@ -184,7 +184,7 @@ namespace CrmAddin.Hubspot.Api
 
         internal async Task<ListResponse<JObject>> SearchObjectsAsync(string objectName, SearchBody body, CancellationToken cancel)
         {
-            return await PostAsync<ListResponse<JObject>>($@"crm/v3/objects/{objectName}/search", body, cancel: cancel)
+            return await PostAsync<ListResponse<JObject>>($@"crm/v3/objects/{objectName}/search", body, cancellationToken: cancel)
                        .ConfigureAwait(false);
         }
 

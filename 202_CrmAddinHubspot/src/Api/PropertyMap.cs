@@ -144,7 +144,7 @@ namespace CrmAddin.Hubspot.Api
 				? AddressBookFieldDescriptor.Phone.ButWithName(property.Label)
 				: isPrimaryDisplayProperty
 				? AddressBookFieldDescriptor.CompanyName.ButWithName(property.Label)
-				: new(property.Name, id: property.Label);
+				: new(property.Name, IXRIRIX.Common.CrmAddin.FieldType.Text, FieldWellKnownName.Custom, property.Label);
 			return new(hubspotName, descriptor);
 		}
 	}

@@ -77,7 +77,8 @@ namespace IXRIRIX.Common.CrmAddin {
         LastName,
         Fax,
         AccountNumber,
-        MiddleName
+        MiddleName,
+        Mobile
     }
 }
 namespace IXRIRIX.Common.Core {

@@ -43,7 +43,7 @@ namespace IXRIRIX.Common.CrmAddin
             // Key the host uses for this item.
             public string Id { get; } = Guid.NewGuid().ToString("N");
             public object Value { get; }
-            public string Label { get; }
+            public string Label { get; set; }
             public OptionList Owner { get; internal set; }
 
             public bool Selected

@@ -18,7 +18,7 @@ namespace IXRIRIX.Common.CrmAddin
             Type = type;
         }
 
-        public RelatedDataRecord(RelatedDataRecordType type, string id, ImageSet icon, DateTime dateTime, string title, string description, Dictionary<string, object> fields) :
+        public RelatedDataRecord(RelatedDataRecordType type, string id, ImageSet icon, DateTime dateTime, string title, string description, Dictionary<string, object> fields = null) :
             this(type, id)
         {
             Type = type;

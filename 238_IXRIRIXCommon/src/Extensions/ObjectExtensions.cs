@@ -89,5 +89,9 @@ namespace IXRIRIX.Common.Extensions
             }
             return dst;
         }
+
+        // Drops every handler of the named field-like event.
+        public static void ClearEvents(this object obj, string eventName) =>
+            obj.GetType().GetField(eventName, BindingFlags.Instance | BindingFlags.NonPublic)?.SetValue(obj, null);
 }
 }

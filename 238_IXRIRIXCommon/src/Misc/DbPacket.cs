@@ -32,7 +32,7 @@ namespace IXRIRIX.Common.Misc
 
         public string OuterXml => XElement.ToString(SaveOptions.DisableFormatting);
 
-        public string GetString(string path, string defaultValue)
+        public string GetString(string path, string defaultValue = null)
         {
             var parts = path.Split('\\');
             var e = XElement;

@@ -19,6 +19,13 @@ namespace IXRIRIX.Common.Preferences
         public static void SetString(this IPreferences prefs, string key, string value, string tag) =>
             prefs.SetString(PreferencesKey.Tagged(key, tag), value);
 
+        // A key read or written under a tag, at revision limit.
+        public static string GetString(this IPreferences prefs, PreferencesKey key, string tag, int limit) =>
+            prefs.GetString(new PreferencesKey(key.Key, tag, limit));
+
+        public static void SetString(this IPreferences prefs, PreferencesKey key, string value, string tag, int limit) =>
+            prefs.SetString(new PreferencesKey(key.Key, tag, limit), value);
+
         public static string GetStringOrDefault(this IPreferences prefs, PreferencesKey key, string defaultValue = null) =>
             prefs.GetString(key) ?? defaultValue;
 

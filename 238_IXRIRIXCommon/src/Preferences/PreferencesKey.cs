@@ -34,6 +34,10 @@ namespace IXRIRIX.Common.Preferences
         /// </summary>
         public int Revision { get; }
 
+        public static PreferencesKey LoginAccessToken { get; } = "Login.AccessToken";
+
+        public static PreferencesKey LoginNewPassword { get; } = "Login.NewPassword";
+
         public static PreferencesKey Tagged(string key, string tag, int rev = 0)
         {
             return new PreferencesKey(key, tag, rev);

@@ -194,6 +194,8 @@ namespace StubServers.Crm
             if (s.User == null)
                 return (Failure("NotLoggedIn", "Not logged in"), null);
             var entity = (V("Entity") ?? "").ToUpperInvariant();
+            if (entity == "COMPANY")
+                return (UcServerDirectory.Handle(rq, command), null);
             XElement call = null;
             if (entity == "CONNECTION" && command != "MONITOR")
                 lock (Sync)

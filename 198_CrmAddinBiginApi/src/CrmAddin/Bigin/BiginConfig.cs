@@ -123,7 +123,7 @@ namespace CrmAddin.Bigin
             var moduleNames = BiginAddin.SupportedModules.Select(m => m.PluralName);
             // Every supported module is selected by default. LoadConfig then overwrites the
             // selection from the stored settings.
-            _enabledModuleNames = new OptionList(moduleNames) { Label = "Modules", ListType = OptionList.OptionListType.CheckBoxList, SelectedValues = moduleNames.ToArray() };
+            _enabledModuleNames = new OptionList(moduleNames) { Label = "Modules", ListType = OptionList.OptionListType.Grid, SelectedValues = moduleNames.ToArray() };
 
             // Add UI components to UI component collection
             _controls.Clear();
@@ -253,7 +253,7 @@ namespace CrmAddin.Bigin
                 _oauthClient.Tokens = _tokens;
                 // Requests go through AuthorizingHandler, which adds a Bearer token from
                 // _oauthClient. The API base comes from the token response's api_domain field.
-                var api = new BiginApiClient(HttpClientFactory.Default.CreateHttpClient(hch => new AuthorizingHandler(((BiginAddin)Addin).CreateLoggingHttpHandler(hch),
+                var api = new Client(HttpClientFactory.Default.CreateHttpClient(hch => new AuthorizingHandler(((BiginAddin)Addin).CreateLoggingHttpHandler(hch),
                         _oauthClient.RetryRequired, _oauthClient.GetAccessTokenAsync, "Bearer")),
                     (string)_oauthClient.Tokens.Json["api_domain"]);
                 var userInfo = await api.GetCurrentUserAsync().ConfigureAwait(true);

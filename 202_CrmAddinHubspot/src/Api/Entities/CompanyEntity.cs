@@ -25,7 +25,7 @@ namespace CrmAddin.Hubspot.Api.Entities
 				new PropertyMap("state", AddressBookFieldDescriptor.State),
 				new PropertyMap("zip", AddressBookFieldDescriptor.PostalCode),
 				new PropertyMap("country", AddressBookFieldDescriptor.Country),
-				new PropertyMap("address2", new AddressBookFieldDescriptor("street2", IXRIRIX.Common.CrmAddin.FieldType.String, IXRIRIX.Common.CrmAddin.FieldWellKnownName.Generic, "Street 2", AddressBookFieldDescriptor.Street.Ordinal)),
+				new PropertyMap("address2", new AddressBookFieldDescriptor("street2", IXRIRIX.Common.CrmAddin.FieldType.Text, IXRIRIX.Common.CrmAddin.FieldWellKnownName.Custom, "Street 2", AddressBookFieldDescriptor.Street.Ordinal)),
 				new PropertyMap("description", AddressBookFieldDescriptor.Notes),
 				new PropertyMap("name", AddressBookFieldDescriptor.CompanyName),
 				new PropertyMap("phone", AddressBookFieldDescriptor.Phone),

@@ -20,7 +20,7 @@ namespace CrmAddin.Hubspot.Api.Entities
 				new PropertyMap("mobilephone", AddressBookFieldDescriptor.Phone.ButWithName("Mobile")),
 				new PropertyMap("company", AddressBookFieldDescriptor.CompanyName),
 				new PropertyMap(NameFields, AddressBookFieldDescriptor.ContactName),
-				new PropertyMap("associatedcompanyid", new AddressBookFieldDescriptor("associatedcompanyid", IXRIRIX.Common.CrmAddin.FieldType.String, IXRIRIX.Common.CrmAddin.FieldWellKnownName.AddressBookRecordId, "Associated Company Id", int.MaxValue), true),
+				new PropertyMap("associatedcompanyid", new AddressBookFieldDescriptor("associatedcompanyid", IXRIRIX.Common.CrmAddin.FieldType.Text, IXRIRIX.Common.CrmAddin.FieldWellKnownName.Custom, "Associated Company Id", int.MaxValue), true),
 				new PropertyMap("email", AddressBookFieldDescriptor.Email),
 				new PropertyMap("jobtitle", AddressBookFieldDescriptor.JobTitle), 
 				new PropertyMap("message", AddressBookFieldDescriptor.Notes),

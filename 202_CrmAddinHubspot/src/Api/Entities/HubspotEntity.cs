@@ -88,7 +88,7 @@ namespace CrmAddin.Hubspot.Api.Entities
 
 			// Reverse and sort, so that longest numbers appear first
 			string[] valuesToCheck = tokens
-				.Reverse()
+				.AsEnumerable().Reverse()
 				.OrderByDescending(token => token.Length)
 				.ToArray();
 
@@ -236,7 +236,7 @@ namespace CrmAddin.Hubspot.Api.Entities
 				while (!cancel.IsCancellationRequested)
 				{
 					var searchResults = await Addin.Client
-						.SearchObjectsAsync<JObject>(ObjectName, searchObject, cancel)
+						.SearchObjectsAsync(ObjectName, searchObject, cancel)
 						.ConfigureAwait(false);
 
 					foreach (var result in searchResults.Results)

@@ -21,7 +21,7 @@ namespace CrmAddin.Hubspot.Api.RelatedEntities
 
 		internal override string Singular => "Company";
 
-		internal override RelatedDataKind Kind => RelatedDataKind.Regular;
+		internal override RelatedDataKind Kind => RelatedDataKind.Child;
 
 		internal override RelatedProperty[] Properties => new[]
 		{

@@ -20,7 +20,7 @@ namespace CrmAddin.Hubspot.Api.RelatedEntities
 
 		internal override string Singular => "Lead";
 
-		internal override RelatedDataKind Kind => RelatedDataKind.Regular;
+		internal override RelatedDataKind Kind => RelatedDataKind.Child;
 
 		internal override RelatedProperty[] Properties => new[]
 		{

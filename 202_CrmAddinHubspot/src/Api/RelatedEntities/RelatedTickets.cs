@@ -29,7 +29,7 @@ namespace CrmAddin.Hubspot.Api.RelatedEntities
 
 		internal override string Singular => "Ticket";
 
-		internal override RelatedDataKind Kind => RelatedDataKind.Regular;
+		internal override RelatedDataKind Kind => RelatedDataKind.Child;
 
 		internal override RelatedProperty[] Properties => new[]
 		{

@@ -16,7 +16,7 @@ using IXRIRIX.Common.OAuth;
 
 namespace Device.FenreRix
 {
-	[DeviceDescription("4psa", DeviceType = DeviceType.PhoneApp, Author = "Jane Roe")]
+	[DeviceDescription("4psa", DeviceType = DeviceType.FenreRix, Author = "Jane Roe")]
 	public partial class FenreRixDevice : DeviceBase, IDisposable
 	{
 		private readonly FenreRixTelephonyFeature _telephonyFeature;
@@ -26,14 +26,14 @@ namespace Device.FenreRix
 
 		/// <summary>
 		/// Status codes reported by the server for a call leg; any code not listed maps to
-		/// CallState.Invalid.
+		/// CallState.None.
 		/// </summary>
 		private static readonly Dictionary<string, CallState> StringToCallStateMap = new Dictionary<string, CallState>(StringComparer.OrdinalIgnoreCase)
 		{
-			{ "1", CallState.Inactive },
-			{ "2", CallState.Setup },
+			{ "1", CallState.Disconnected },
+			{ "2", CallState.Dialing },
 			{ "3", CallState.Connected },
-			{ "4", CallState.Alerting },
+			{ "4", CallState.Ringing },
 			{ "5", CallState.Held }
 		};
 
@@ -96,8 +96,8 @@ namespace Device.FenreRix
 				}
 
 				var callState = isCallHistory
-					? CallState.Invalid
-					: StringToCallStateMap.GetValueOrDefault(view.Status, CallState.Invalid);
+					? CallState.None
+					: StringToCallStateMap.GetValueOrDefault(view.Status, CallState.None);
 
 				var extensionOrdinal = view.Extension;
 				// Flow "2" marks an incoming call; every other flow is treated as outgoing.
@@ -105,13 +105,13 @@ namespace Device.FenreRix
 
 				// An alerting leg with flow "8" is reported as connected, and a held leg with a
 				// holder set is reported as held locally.
-				if (callState == CallState.Alerting && view.Flow == "8")
+				if (callState == CallState.Ringing && view.Flow == "8")
 				{
 					callState = CallState.Connected;
 				}
 				else if (callState == CallState.Held && !view.Holder.IsNullOrEmpty())
 				{
-					callState = CallState.LocalHeld;
+					callState = CallState.Held;
 				}
 
 				string source = view.Source.SafeIndex(0);
@@ -158,7 +158,7 @@ namespace Device.FenreRix
 			return null;
 		}
 
-		public FenreRixDevice() : base(DeviceType.PhoneApp)
+		public FenreRixDevice() : base(DeviceType.FenreRix)
 		{
 			_oauthParams = OAuthParams.FromBranding();
 			_telephonyFeature = new FenreRixTelephonyFeature(this);
@@ -205,7 +205,7 @@ namespace Device.FenreRix
 
 				// After a successful poll a hook state that is unset or off-hook is reset to
 				// on-hook.
-				if (_telephonyFeature.HookState == HookState.None || _telephonyFeature.HookState == HookState.OffHook)
+				if (_telephonyFeature.HookState == HookState.Unknown || _telephonyFeature.HookState == HookState.OffHook)
 				{
 					_telephonyFeature.HookState = HookState.OnHook;
 				}

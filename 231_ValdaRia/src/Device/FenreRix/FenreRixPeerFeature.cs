@@ -58,6 +58,12 @@ namespace Device.FenreRix
 
 				return Device.Client.ExecuteWithAccessToken(Proc);
 			}
+
+			public override async Task<Peer> FetchPeerById(string id) => (await FetchPeers()).FirstOrDefault(p => p.Id == id);
+
+			// The extensions list carries no presence to follow.
+			protected override Task<MonitorResult> InnerMonitorPeer(Peer peer) => Task.FromResult(MonitorResult.Invalid);
+			protected override Task InnerUnmonitorPeer(Peer peer) => Task.CompletedTask;
 		}
 	}
 }

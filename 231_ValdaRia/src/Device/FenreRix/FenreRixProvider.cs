@@ -15,6 +15,9 @@ namespace Device.FenreRix
     {
         public string Id => "FenreRixProvider";
 
+        // The account signs in through OAuth: its password is not changed from here.
+        public Task ChangePassword(LoginCredentials creds, string oldPassword, string newPassword) => throw new NotSupportedException();
+
         public const string Tag = "FenreRix";
 
         public async Task<LoginCredentials> ProvideCredentials(LoginCredentials creds, string providerId, bool auto)

@@ -28,7 +28,7 @@ namespace Device.FenreRix
 
 				// The first call returned by the server is registered as an outgoing call in
 				// setup, with the owner's internal contact as caller.
-				return CallHub.UpdateCall(new CallUpdateInfo(calls.First().Id, CallState.Setup)
+				return CallHub.UpdateCall(new CallUpdateInfo(calls.First().Id, CallState.Dialing)
 				{
 					Direction = CallDirection.Outgoing,
 					Called = Device.CreateContact(new ContactInfo(destination.DialString, null, null)),
@@ -57,6 +57,16 @@ namespace Device.FenreRix
 			/// Syncs the call hub with the server: calls that yield a view on the owner's extension
 			/// are updated, and every other known call is removed.
 			/// </summary>
+			// The phone-call API places and ends calls only.
+			public override Task<Call> FeatureCall(PreparedNumber destination, DialingEndpoint dialingEndpoint) => throw new NotSupportedException();
+			public override Task<Call> PickupCall(PreparedNumber destination, DialingEndpoint dialingEndpoint) => throw new NotSupportedException();
+			protected override Task InnerAnswer(Call call, DialingEndpoint dialingEndpoint) => throw new NotSupportedException();
+			public override Task Hold(Call call) => throw new NotSupportedException();
+			protected override Task InnerUnhold(Call call) => throw new NotSupportedException();
+			public override Task Deflect(Call call, PreparedNumber destination) => throw new NotSupportedException();
+			public override Task TransferComplete(Call heldcall, Call call) => throw new NotSupportedException();
+			public override Task Conference(Call heldcall, Call call) => throw new NotSupportedException();
+
 			public async Task ProcessPhoneCalls()
 			{
 				var phoneCallList = await Device.Client.GetSelfPhoneCalls();

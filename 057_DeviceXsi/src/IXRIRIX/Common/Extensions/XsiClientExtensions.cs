@@ -4,6 +4,7 @@ using System.IO;
 using System.Linq;
 using System.Text;
 using System.Xml;
+using System.Xml.Linq;
 using System.Xml.Serialization;
 
 namespace IXRIRIX.Common.Extensions
@@ -44,5 +45,28 @@ namespace IXRIRIX.Common.Extensions
         public static Uri Append(this Uri uri, string pathAndQuery) => new Uri(uri.ToString().TrimEnd('/') + pathAndQuery);
     
         public static Dictionary<TValue, TKey> Reverse<TKey, TValue>(this Dictionary<TKey, TValue> map) => map.ToDictionary(p => p.Value, p => p.Key);
+    
+        public static T[] ToArrayOrNullIfEmpty<T>(this IEnumerable<T> items)
+        {
+            var array = items?.ToArray();
+            return array == null || array.Length == 0 ? null : array;
+        }
+
+        public static XElement WithAttribute(this XElement element, XName name, object value)
+        {
+            element.SetAttributeValue(name, value);
+            return element;
+        }
+
+        public static XElement WithValue(this XElement element, object value)
+        {
+            element.SetValue(value ?? string.Empty);
+            return element;
+        }
+
+        // The document with its declaration.
+        public static string SaveToString(this XDocument doc) => (doc.Declaration != null ? doc.Declaration + Environment.NewLine : "") + doc;
+
+        public static XDocument ToXDocument(this XmlDocument doc) => XDocument.Parse(doc.OuterXml);
     }
 }

@@ -1,0 +1,16 @@
+namespace Device.Xsi.Client
+{
+    [System.CodeDom.Compiler.GeneratedCodeAttribute("xsd", "4.6.1055.0")]
+    [System.Diagnostics.DebuggerStepThroughAttribute()]
+    [System.Xml.Serialization.XmlTypeAttribute(Namespace="http://schema.broadsoft.com/xsi")]
+    [System.Xml.Serialization.XmlRootAttribute(Namespace="http://schema.broadsoft.com/xsi", IsNullable=false)]
+    public class DoNotDisturb
+    {
+        public bool active { get; set; }
+        [System.Xml.Serialization.XmlIgnoreAttribute()]
+        public bool activeSpecified { get; set; }
+        public bool ringSplash { get; set; }
+        [System.Xml.Serialization.XmlIgnoreAttribute()]
+        public bool ringSplashSpecified { get; set; }
+    }
+}

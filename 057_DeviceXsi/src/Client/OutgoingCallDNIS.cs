@@ -1,0 +1,11 @@
+namespace Device.Xsi.Client
+{
+    [System.CodeDom.Compiler.GeneratedCodeAttribute("xsd", "4.6.1055.0")]
+    [System.Diagnostics.DebuggerStepThroughAttribute()]
+    [System.Xml.Serialization.XmlTypeAttribute(Namespace="http://schema.broadsoft.com/xsi")]
+    public class OutgoingCallDNIS
+    {
+        public string serviceUserId { get; set; }
+        public string name { get; set; }
+    }
+}

@@ -1,0 +1,13 @@
+namespace Device.Xsi.Client
+{
+    [System.CodeDom.Compiler.GeneratedCodeAttribute("xsd", "4.6.1055.0")]
+    [System.Diagnostics.DebuggerStepThroughAttribute()]
+    [System.Xml.Serialization.XmlTypeAttribute(Namespace="http://schema.broadsoft.com/xsi")]
+    public class ServiceProvider
+    {
+        [System.Xml.Serialization.XmlAttributeAttribute()]
+        public bool isEnterprise { get; set; }
+        [System.Xml.Serialization.XmlTextAttribute()]
+        public string Value { get; set; }
+    }
+}

@@ -1,0 +1,7 @@
+namespace CrmAddin.Bigin.Api
+{
+    public class InsertResponse
+    {
+        public ZohoResult[] Data { get; set; }
+    }
+}

@@ -1,0 +1,7 @@
+namespace CrmAddin.Bigin.Api
+{
+    public class UsersResponse
+    {
+        public User[] Users { get; set; } = new User[0];
+    }
+}

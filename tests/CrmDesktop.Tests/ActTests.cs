@@ -1,0 +1,120 @@
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using Act.Framework;
+using Act.Framework.MutableEntities;
+using CrmAddin.Act;
+using Domain.Tests;
+using IXRIRIX.Common;
+using IXRIRIX.Common.Core;
+using IXRIRIX.Common.CrmAddin;
+using IXRIRIX.Common.Exceptions;
+using IXRIRIX.Common.Extensions;
+using IXRIRIX.Common.Localization;
+using Xunit;
+
+namespace CrmDesktop.Tests
+{
+    // Act! (208) through the Act! SDK stand-in (stubs/Act) on a database the test fills: caller lookup, search, a call
+    // logged as a history and listed in the related data, a new contact, and the pop through the Act! plug-in (007).
+    [Collection("App")]
+    public class ActTests
+    {
+        private const string Db = "/tmp/act/Contacts.pad";
+        private readonly ActAddin _addin;
+        private readonly ActFramework _act;
+
+        public ActTests(App app)
+        {
+            lock (ActFramework.Databases)
+            {
+                if (!ActFramework.Databases.ContainsKey(Db))
+                {
+                    var db = new Database();
+                    db.Users["Chris"] = "act-pw";
+                    ActFramework.Databases[Db] = db;
+                    var seed = new ActFramework();
+                    seed.LogOn(Db, "Chris", "act-pw");
+                    Add(seed.Contacts.CreateMutableEntity(), "TBL_CONTACT", ("FULLNAME", "Tim Holt"), ("COMPANYNAME", "Brook Farm"), ("BUSINESS_PHONE", "+44 20 7946 0101"), ("BUSINESS_EMAIL", "tim@brook.example"));
+                    Add(seed.Contacts.CreateMutableEntity(), "TBL_CONTACT", ("FULLNAME", "Sue Bell"), ("COMPANYNAME", "Abbey Bakery"), ("BUSINESS_PHONE", "+44 20 7946 0202"));
+                    Add(seed.Companies.CreateMutableEntity(), "TBL_COMPANY", ("NAME", "Brook Farm"), ("BUSINESS_PHONE", "+44 20 7946 0100"));
+                }
+            }
+            _act = new ActFramework();
+            _act.LogOn(Db, "Chris", "act-pw");
+            _addin = Crm.Create<ActAddin>(app, "act1");
+            Crm.Configure(app, _addin, new Dictionary<string, string> { ["Username"] = "Chris", ["Password"] = "act-pw" },
+                c => Crm.Control<FilePicker>(c, "Database").Value = Db);
+            _addin.Load(Crm.Storage(app, "act1")).Wait();
+        }
+
+        private static void Add(MutableEntity entity, string table, params (string Column, string Value)[] fields)
+        {
+            foreach (var f in fields)
+                entity.Fields[table + "." + f.Column, true] = f.Value;
+            entity.Update();
+        }
+
+        private AddressBookRecord[] Search(SearchParameters p)
+        {
+            p.Count = 10;
+            return _addin.Search(p).Result;
+        }
+
+        private static PhoneNumber Number(string tel) => AreaProvider.Default.CreateNumber(tel, AreaProvider.Default.FindAreaById(4420));
+
+        [Fact]
+        public void FindsTheCallerAndSearchesByName()
+        {
+            var caller = Search(new SearchParameters { TelephoneNumber = Number("020 7946 0101") });
+            var holt = Search(new SearchParameters { Names = new[] { "holt" } });
+            var brook = Search(new SearchParameters { Names = new[] { "brook" } });
+
+            var tim = Assert.Single(caller);
+            Assert.StartsWith("p{", tim.Id);
+            Assert.Equal("Tim Holt", tim.ContactName);
+            Assert.Equal("tim@brook.example", tim.Email);
+            Assert.Equal(tim.Id, Assert.Single(holt).Id);
+            Assert.Equal("Brook Farm", Assert.Single(brook).CompanyName);
+            Assert.StartsWith("c{", brook[0].Id);
+        }
+
+        [Fact]
+        public void LogsACallAsHistoryAndListsItAsRelatedData()
+        {
+            var tim = Search(new SearchParameters { TelephoneNumber = Number("020 7946 0101") }).Single();
+            var action = _addin.GetActions(tim).Single(a => a.Action == "CreatePhoneActivity");
+            var caller = "Tim " + Guid.NewGuid().ToString("N").Substring(0, 6);
+            var call = new CallActivityObject { Caller = new ActivityContact { DisplayName = caller, DisplayTel = "020 7946 0101" }, Called = new ActivityContact { DisplayName = "Chris" }, Start = DateTime.UtcNow, Duration = TimeSpan.FromMinutes(3), Direction = CallDirection.Incoming };
+
+            var history = (RelatedDataRecord)_addin.DoActivityAction(action, call).Result;
+            var related = _addin.GetRelatedData(tim, tim.Type.RelatedDataRecordTypes.Where(t => t.Name == "History").ToArray(), 0, 50).Result;
+
+            Assert.StartsWith("h{", history.Id);
+            Assert.Contains(related.Cast<RelatedDataRecord>(), r => r.Title == call.Subject && r.Title.Contains(caller) && r.Fields["Type"].Equals("Call Received"));
+        }
+
+        [Fact]
+        public void AddsAContact()
+        {
+            var name = "Marsh" + Guid.NewGuid().ToString("N").Substring(0, 6);
+            var record = _addin.CreateEmptyRecord("TBL_CONTACT");
+            record.SetValue(FieldWellKnownName.ContactName, "Nina " + name);
+            record.SetValue(FieldWellKnownName.Email, name + "@marsh.example");
+
+            var saved = _addin.Save(record).Result;
+            var found = Assert.Single(Search(new SearchParameters { Names = new[] { name } }));
+
+            Assert.Equal(saved.Id, found.Id);
+            Assert.Equal(name + "@marsh.example", found.Email);
+        }
+
+        [Fact]
+        public void RefusesACompanyWithoutAName()
+        {
+            var company = _addin.CreateEmptyRecord("TBL_COMPANY");
+
+            Assert.Equal("Company name is required.", Crm.Error(() => _addin.Save(company).Wait()).Message);
+        }
+    }
+}
