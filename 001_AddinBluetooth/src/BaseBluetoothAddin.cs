@@ -48,7 +48,7 @@ namespace Addin.Bluetooth
             await _device.Load(new DeviceLoadInfo
             {
                 Id = "Bluetooth: " + c.DeviceName,
-                DeviceType = DeviceType.Device,
+                DeviceType = DeviceType.Bluetooth,
                 DeviceClass = DeviceClass.SerialPort
             });
 

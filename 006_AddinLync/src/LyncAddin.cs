@@ -88,7 +88,7 @@ public class LyncAddin : AddinBase
 
             switch (hookState)
             {
-                case HookState.Release:
+                case HookState.OnHook:
                     // Restores only when the client still shows on-the-phone and a status was
                     // saved. A status the user changed during the call is left alone, and zero
                     // means nothing was saved yet.
@@ -104,7 +104,7 @@ public class LyncAddin : AddinBase
                     if (string.Equals(nextActivityId, OnThePhoneState, StringComparison.OrdinalIgnoreCase))
                         nextActivityId = AvailableState;
                     break;
-                case HookState.Hook:
+                case HookState.OffHook:
                     // When the phone is picked up again while already on the phone, the earlier
                     // saved status is kept, so that restoring does not bring back on-the-phone.
                     if (!stateValue.Equals(OnThePhoneState, StringComparison.OrdinalIgnoreCase))
@@ -126,9 +126,9 @@ public class LyncAddin : AddinBase
                     nextAvailabilityId = ContactAvailability.Busy;
                     nextActivityId = OnThePhoneState;
                     break;
-                case HookState.Down:
+                case HookState.Ringing:
                     break;
-                case HookState.Up:
+                case HookState.Held:
                     break;
             }
 

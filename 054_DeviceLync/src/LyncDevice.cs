@@ -5,6 +5,7 @@ using Microsoft.Lync.Model.Conversation.AudioVideo;
 using Microsoft.Lync.Model.Extensibility;
 using Nito.AsyncEx;
 using DialingEndpoint = IXRIRIX.Common.Device.DialingEndpoint;
+using Contact = Microsoft.Lync.Model.Contact;
 using System;
 using System.Collections.Generic;
 using System.Diagnostics;
@@ -40,17 +41,17 @@ namespace Device.Lync
         private static readonly Dictionary<ModalityState, CallState>
             ModalityState2CallStateMap = new Dictionary<ModalityState, CallState>
             {
-                {ModalityState.Connected, CallState.Answered},
-                {ModalityState.Disconnected, CallState.Idle},
-                {ModalityState.Invalid, CallState.Unknown},
-                {ModalityState.Connecting, CallState.Calling},
-                {ModalityState.Notified, CallState.Unknown},
-                {ModalityState.Undefined, CallState.Calling},
-                {ModalityState.Initializing, CallState.Unknown},
+                {ModalityState.Connected, CallState.Connected},
+                {ModalityState.Disconnected, CallState.Disconnected},
+                {ModalityState.Invalid, CallState.None},
+                {ModalityState.Connecting, CallState.Dialing},
+                {ModalityState.Notified, CallState.None},
+                {ModalityState.Undefined, CallState.Dialing},
+                {ModalityState.Initializing, CallState.None},
                 {ModalityState.RemotelyHeld, CallState.Held},
-                {ModalityState.LocallyHeld, CallState.Hold},
-                {ModalityState.LocallyBeingHeld, CallState.Hold},
-                {ModalityState.Resuming, CallState.Unknown}
+                {ModalityState.LocallyHeld, CallState.Held},
+                {ModalityState.LocallyBeingHeld, CallState.Held},
+                {ModalityState.Resuming, CallState.None}
             };
 
         private readonly AsyncLock _lyncLock = new AsyncLock();
@@ -103,7 +104,7 @@ namespace Device.Lync
                     var hostId = FindCallByConversation(cw.Conversation)?.HostId ?? NewId();
                     var call = CallHub.UpdateCall(new CallUpdateInfo(hostId, CallState.Dialing)
                     {
-                        Direction = CallDirection.Outbound,
+                        Direction = CallDirection.Outgoing,
                         Data = cw.Conversation
                     });
                     return call;
@@ -290,7 +291,7 @@ namespace Device.Lync
                 {
                     Caller = CreateContact(new ContactInfo(tel0, name0)),
                     Called = CreateContact(new ContactInfo(tel1, name1)),
-                    Direction = conversation.IsIncoming() ? CallDirection.Inbound : CallDirection.Outbound,
+                    Direction = conversation.IsIncoming() ? CallDirection.Incoming : CallDirection.Outgoing,
                     Data = conversation
                 }
             );
@@ -351,7 +352,7 @@ namespace Device.Lync
             {
                 // Any failure marks the device not ready and then rethrows, so the keep-alive
                 // caller still sees the error.
-                ReadyState(false, HookState.Absent);
+                ReadyState(false, HookState.Offline);
                 throw;
             }
         }
@@ -384,7 +385,7 @@ namespace Device.Lync
                 var client = LyncClient.GetClient(false);
                 if (client.State != ClientState.SignedIn)
                 {
-                    ReadyState(false, HookState.Missing);
+                    ReadyState(false, HookState.Offline);
                     return;
                 }
 
@@ -405,7 +406,7 @@ namespace Device.Lync
                 // _lync is assigned only after the handlers and existing conversations are set up;
                 // until then MakeCall and TransferBlind see null and return without acting.
                 _lync = new LyncObject(client, LyncClient.GetAutomation());
-                ReadyState(true, HookState.Sync);
+                ReadyState(true, HookState.OnHook);
             }
         }
 

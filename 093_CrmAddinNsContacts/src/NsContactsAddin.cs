@@ -247,8 +247,8 @@ namespace CrmAddin.NsContacts
         {
             return new[]
             {
-                new AddinAction(addinRecord, "ShowRecord", AddinActionKind.Start, null) {DisplayText = "Show Contact", ImageSet = null},
-                new AddinAction(addinRecord, "ShowRecordInEditMode", AddinActionKind.Start, null) {DisplayText = "Edit Contact", ImageSet = null}
+                new AddinAction(addinRecord, "ShowRecord", AddinActionKind.ApplicationToPerform, null) {DisplayText = "Show Contact", ImageSet = null},
+                new AddinAction(addinRecord, "ShowRecordInEditMode", AddinActionKind.ApplicationToPerform, null) {DisplayText = "Edit Contact", ImageSet = null}
             };
         }
 

@@ -56,7 +56,7 @@ namespace CrmAddin.NsContacts
                 // size of 100, the pages hold 100, 100 and 50, and the fourth call returns null.
                 foreach (var contact in customIds.Skip(_cursor).Take(_cursorParameters.MaxPageSize < 0 ? int.MaxValue : _cursorParameters.MaxPageSize))
                 {
-                    operations.Add(new CursorOperation(CursorOperationType.Update,contact.ToAddressBookRecord(_parent)));
+                    operations.Add(new CursorOperation(CursorOperationType.Changed,contact.ToAddressBookRecord(_parent)));
                     _cursor++;
                 }
                 return operations.ToArray();

@@ -3,6 +3,7 @@ using Addin.Dialing.X;
 using MyWebWindow;
 using IXRIRIX.Common;
 using IXRIRIX.Common.Addin;
+using IXRIRIX.Common.Addin.Dialing;
 using IXRIRIX.Common.Extensions;
 using IXRIRIX.Common.Platform;
 using IXRIRIX.Common.X.Addin;

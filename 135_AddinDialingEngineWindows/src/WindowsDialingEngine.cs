@@ -21,7 +21,8 @@ using IXRIRIX.Common.Misc;
 using IXRIRIX.Common.Platform;
 using IXRIRIX.Common.Windows.Native;
 using IXRIRIX.Domain.Models;
-using static Addin.Dialing.Configuration;
+using IXRIRIX.Common.Addin.Dialing;
+using static IXRIRIX.Common.Addin.Dialing.Configuration;
 
 namespace Addin.Dialing.Engine.Windows
 {
@@ -158,11 +159,11 @@ namespace Addin.Dialing.Engine.Windows
             {
                 case EventType.HookStateChanged:
                     // Hangup stays enabled in every hook state except Disconnected.
-                    var enabled = !(e.Event.Cast<HookStateChangedEventModel>().HookState == HookState.Disconnected);
+                    var enabled = !(e.Event.Cast<HookStateChangedEventModel>().HookState == HookState.Offline);
                     UiContext.Execute(() => { _focusDialingForm.IsHangupEnabled = enabled; });
                     break;
 
-                case EventType.DevicesChanged:
+                case EventType.DeviceConfigurationChanged:
                     UiContext.Execute(() =>
                         _focusDialingForm.IsHangupVisible = _addinHost.TelephonyDevices.ToEnumerableWithNullCheck().Any());
                     break;

@@ -15,7 +15,7 @@ using IXRIRIX.Common.Utils;
 using IXRIRIX.Common.Windows.Native.Hooks;
 using IXRIRIX.Common.Windows.Misc;
 using IXRIRIX.AddinHost;
-using IXRIRIX.AddinHost.Models.CallsChangedEventModel;
+using static IXRIRIX.AddinHost.Models.CallsChangedEventModel;
 using IXRIRIX.Domain.Constants;
 using IXRIRIX.Domain.Models;
 using IXRIRIX.Common.Windows.Native;
@@ -66,7 +66,7 @@ namespace IXRIRIX.Addins.Windows
                 }
 
                 return capability
-                    .EnumerateDevices(ActiveState.Active, AudioDeviceKind.Capture)
+                    .EnumerateDevices(ActiveState.Active, AudioDeviceKind.Input)
                     .FirstOrDefault(f => f.IsDefault);
             }
         }
@@ -152,8 +152,8 @@ namespace IXRIRIX.Addins.Windows
                     {
 
                         case CallState.Held:
-                        case CallState.Consulting:
-                        case CallState.WaitingForDial:
+                        case CallState.HeldXfer:
+                        case CallState.Dialtone:
 
                             // Held, consulting and waiting calls leave the lights as they are, so
                             // a held call does not clear the lights of another active call.
@@ -161,7 +161,7 @@ namespace IXRIRIX.Addins.Windows
 
                         // Ringing                    
                         case CallState.Ringing:
-                        case CallState.Offered:
+                        case CallState.Dialback:
 
 
                             device?.SetRing(true);
@@ -169,7 +169,7 @@ namespace IXRIRIX.Addins.Windows
                             continue;
 
                         case CallState.Dialing:
-                        case CallState.Talking:
+                        case CallState.Conferenced:
 
                             device?.SetOffHook(true);
 
@@ -182,7 +182,7 @@ namespace IXRIRIX.Addins.Windows
                             continue;
 
                         case CallState.Disconnected:
-                        case CallState.Idle:
+                        case CallState.None:
                             // Only Disconnected and Idle fall through to the shared code after the
                             // switch, which turns off both the hook and ring lights.
                             break;

@@ -12,7 +12,7 @@ using IXRIRIX.Common.Utils;
 using IXRIRIX.Common.Windows.Native.Hooks;
 using IXRIRIX.Common.Windows.Misc;
 using IXRIRIX.AddinHost;
-using IXRIRIX.AddinHost.Models.CallsChangedEventModel;
+using static IXRIRIX.AddinHost.Models.CallsChangedEventModel;
 using IXRIRIX.Domain.Constants;
 using IXRIRIX.Domain.Models;
 using IXRIRIX.Common.Windows.Native;

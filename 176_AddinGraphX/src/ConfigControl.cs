@@ -35,7 +35,7 @@ namespace Addin.Graph.X
             var betaText = useBeta ? " " + BetaText.Translate() : string.Empty;
 
             // Calling is offered unless telephony devices are excluded.
-            if (!excludedDevices.Contains(DeviceType.Telephony))
+            if (!excludedDevices.Contains(DeviceType.Teams))
             {
                 _allowCallsCheckBox = ContentElement.CreateWithNewId("CheckBox")
                                                     .WithTitle("Allow calls to be made", true)

@@ -241,12 +241,12 @@ namespace CrmAddin.XsiContacts
         {
             return new[]
             {
-                new AddinAction(addinRecord, "ShowRecord", AddinActionKind.Information)
+                new AddinAction(addinRecord, "ShowRecord", AddinActionKind.ApplicationToPerform)
                 {
                     DisplayText = "Show Contact",
                     ImageSet = null
                 },
-                new AddinAction(addinRecord, "ShowRecordInEditMode", AddinActionKind.Information)
+                new AddinAction(addinRecord, "ShowRecordInEditMode", AddinActionKind.ApplicationToPerform)
                 {
                     DisplayText = "Edit Contact",
                     ImageSet = null

@@ -77,7 +77,7 @@ namespace CrmAddin.XsiContacts
 
                     operations.AddRange(personal.entry
                         .ToEnumerableWithNullCheck()
-                        .Select(s => new CursorOperation(CursorOperationType.Create,
+                        .Select(s => new CursorOperation(CursorOperationType.Added,
                             XsiContactsAddin.CreateRecordFrom(s, _xsiContactsAddin.PersonalRecordType))));
 
                     // The offset moves by the count the service reports, not by the number of
@@ -92,20 +92,20 @@ namespace CrmAddin.XsiContacts
                     if (group.numberOfRecords == 0) _groupFinished = true;
                     operations.AddRange(group.commonPhoneEntry
                         .ToEnumerableWithNullCheck()
-                        .Select(s => new CursorOperation(CursorOperationType.Create,
+                        .Select(s => new CursorOperation(CursorOperationType.Added,
                             XsiContactsAddin.CreateRecordFrom(s, _xsiContactsAddin.GroupRecordType))));
 
                     _groupItemsFetched = _groupItemsFetched + group.numberOfRecords;
                 }
 
                 // The enterprise directory is read only in EnterpriseAndGroup mode.
-                if (_xsiContactsAddin.DirectoryMode == DirectoryMode.EnterpriseAndGroup && !_enterpriseFinished)
+                if (_xsiContactsAddin.DirectoryMode == DirectoryMode.Enterprise && !_enterpriseFinished)
                 {
                     var enterprise = await Enterprise(_enterpriseItemsFetched);
                     if (enterprise.numberOfRecords == 0) _enterpriseFinished = true;
                     operations.AddRange(enterprise.commonPhoneEntry
                         .ToEnumerableWithNullCheck()
-                        .Select(s => new CursorOperation(CursorOperationType.Create,
+                        .Select(s => new CursorOperation(CursorOperationType.Added,
                             XsiContactsAddin.CreateRecordFrom(s, _xsiContactsAddin.EnterpriseRecordType))));
                     _enterpriseItemsFetched = _enterpriseItemsFetched + enterprise.numberOfRecords;
                 }

@@ -4,6 +4,7 @@ using System.Windows.Forms;
 using IXRIRIX.Common;
 using IXRIRIX.Common.CrmAddin;
 using IXRIRIX.Common.Extensions;
+using DialogResult = System.Windows.Forms.DialogResult;
 
 namespace CrmAddins.Telleren
 {

@@ -26,6 +26,7 @@ using IXRIRIX.Common.Storage.Json;
 using IXRIRIX.Common.Windows.Extensions;
 using UC.CrmAddin.Default;
 using Logger = IXRIRIX.Common.Logging.Logger;
+using DialogResult = System.Windows.Forms.DialogResult;
 
 namespace CrmAddins.Telleren
 {
@@ -217,21 +218,21 @@ namespace CrmAddins.Telleren
 
           switch (op.OperationType)
           {
-            case CursorOperationType.Add:
+            case CursorOperationType.Added:
               addedPerContactType[op.AddressBookRecord.Type.Id]++;
               break;
 
-            case CursorOperationType.Change:
+            case CursorOperationType.Changed:
               changedPerContactType[op.AddressBookRecord.Type.Id]++;
               break;
 
-            case CursorOperationType.Remove:
+            case CursorOperationType.Deleted:
               deletedPerContactType[op.AddressBookRecord.Type.Id]++;
               break;
 
             // A reload means the following operations restate the full data set, so all per-type
             // counts restart from zero.
-            case CursorOperationType.Reload:
+            case CursorOperationType.Reset:
               foreach (var t in addedPerContactType.Keys)
               {
                 addedPerContactType[t] = 0;
@@ -394,11 +395,11 @@ namespace CrmAddins.Telleren
         // _searchItems.
         _searchResults = Array.Empty<TreeNode>();
 
-        if (op.OperationType == CursorOperationType.Reload)
+        if (op.OperationType == CursorOperationType.Reset)
         {
           _searchItems.Clear();
         }
-        else if (op.OperationType == CursorOperationType.Remove)
+        else if (op.OperationType == CursorOperationType.Deleted)
         {
           _searchItems.TryRemove(op.AddressBookRecord.Id, out _);
         }

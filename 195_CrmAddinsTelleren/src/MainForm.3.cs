@@ -32,14 +32,13 @@ using IXRIRIX.Presentation.Windows.Tests;
 using IXRIRIX.Extensibility.WebServer.Default;
 using IXRIRIX.AddinHost;
 using CrmAddin.Legacy;
-using OperatingMode = IXRIRIX.Common.OperatingMode;
+using Button = System.Windows.Forms.Button;
+using DialogResult = System.Windows.Forms.DialogResult;
 
 namespace CrmAddins.Telleren
 {
     partial class MainForm : Form
     {
-        readonly Dictionary<string, string> _cachedFeatures = new Dictionary<string, string>();
-
         private string GetOrAddFeatures(CrmAddinInfo addinInfo)
         {
             // The cache key is the add-in type's full name, or "" when the type is unknown. An
@@ -192,7 +191,7 @@ namespace CrmAddins.Telleren
                 {
                     LogEvent($"Getting addin actions...");
                     var timer = Stopwatch.StartNew();
-                    var actions = (_addin as IActionFeature).GetActions();
+                    var actions = (_addin as IActionFeature).GetActions(null);
                     timer.Stop();
                     LogEvent($"Got {actions?.Length} addin actions in {timer.Elapsed}", actions);
                 }
@@ -328,14 +327,14 @@ namespace CrmAddins.Telleren
                                 default:
                                     fieldDescriptor.Value = field.Value;
                                     break;
-                                case FieldType.Tel:
+                                case FieldType.Phone:
                                     // Blank telephone values are stored as null, while blank
                                     // strings become empty. The other field types take the edited
                                     // value as is.
-                                    fieldDescriptor.Value = string.IsNullOrWhiteSpace(field.Value) ? null : field.Value;
+                                    fieldDescriptor.Value = string.IsNullOrWhiteSpace(field.Value as string) ? null : field.Value;
                                     break;
-                                case FieldType.String:
-                                    fieldDescriptor.Value = string.IsNullOrWhiteSpace(field.Value) ? string.Empty : field.Value;
+                                case FieldType.Text:
+                                    fieldDescriptor.Value = string.IsNullOrWhiteSpace(field.Value as string) ? string.Empty : field.Value;
                                     break;
                             }
                         }
@@ -385,15 +384,15 @@ namespace CrmAddins.Telleren
                     return;
                 switch (abf.Descriptor.WellKnownName)
                 {
-                    case FieldWellKnownName.TelephoneNumber1:
-                    case FieldWellKnownName.TelephoneNumber3:
+                    case FieldWellKnownName.Phone:
+                    case FieldWellKnownName.Mobile:
                         textBoxFindWho.Text = value;
                         return;
                     case FieldWellKnownName.Email:
                         textBoxFindEmail.Text = value;
                         return;
                     default:
-                        if (abf.Descriptor.FieldType == FieldType.Tel)
+                        if (abf.Descriptor.FieldType == FieldType.Phone)
                         {
                             textBoxFindTel.Text = value;
                             return;

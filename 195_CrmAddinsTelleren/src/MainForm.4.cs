@@ -27,7 +27,10 @@ using UC.Crm.Interfaces.Setup;
 using UC.Crm.Setup;
 using IXRIRIX.Extensibility.WebServer.Default;
 using IXRIRIX.Localization;
-using static IXRIRIX.Common.CrmAddin.AddinConfigSettings;
+using IXRIRIX.Common.Windows.Extensions;
+using IXRIRIX.Domain;
+using Device.Demo;
+using DialogResult = System.Windows.Forms.DialogResult;
 
 namespace CrmAddins.Telleren
 {
@@ -46,7 +49,7 @@ namespace CrmAddins.Telleren
         InitBranding();
         Domain.Instance.Loader.AddinLoaded += AddinLoaded;
         Domain.Instance.Loader.AddinUnloaded += AddinUnloaded;
-        AddinConfigSettings currentAddinSettings = await this.AddinSettingsInput.GetOrCreateCrmAddinSettingsAsync(null);
+        TellerenSettings currentAddinSettings = await this.AddinSettingsInput.GetOrCreateCrmAddinSettingsAsync(null);
         await this.AddinSettingsInput.LoadSettingsAsync(currentAddinSettings);
         await this.AddinSettingsInput.StoreSettingsAsync();
         UploadSolutionPaths();
@@ -59,6 +62,34 @@ namespace CrmAddins.Telleren
       {
         this.Cursor = Cursors.Default;
       }
+    }
+
+    private TellerenSettingsInput _settingsInput;
+
+    private TellerenSettingsInput AddinSettingsInput => _settingsInput ??= new TellerenSettingsInput(Path.Combine(Path.GetTempPath(), "Integrator", "Telleren.json"), s => settings = s);
+
+    private void AddinLoaded(object sender, TimeSpan elapsed)
+    {
+      this.SmartInvoke(() => Text = $"CRM Addins Test App - {((ICrmAddin)sender).GetDescription()} ({((ICrmAddin)sender).Id}) loaded in {elapsed}");
+    }
+
+    private void AddinUnloaded(object sender, TimeSpan elapsed)
+    {
+      this.SmartInvoke(() => Text = $"CRM Addins Test App - {sender.GetType().FullName} unloaded in {elapsed}");
+    }
+
+    // Fills the add-in list with the add-ins found (installed and legacy) and makes the host the add-ins are created with.
+    private void UploadSolutionPaths()
+    {
+      _ucSession ??= new UcSession(Array.Empty<IXRIRIX.Common.Core.IProvider>(), _keyValueStorageFactory);
+      _addinHost ??= new DemoAddinHost(_ucSession);
+      _demo ??= new DemoDevice();
+      var addins = DiscoverAddins();
+      comboBoxAddin.AllItems = addins.Cast<object>().ToList();
+      comboBoxAddin.Enabled = true;
+      lblWait.Visible = false;
+      comboBoxAddin.Text = string.Empty;
+      comboBoxAddin.SelectedItem = addins.FirstOrDefault(IsLastSelectedAddin);
     }
 
     private async Task InitAreasAsync()
@@ -386,11 +417,6 @@ namespace CrmAddins.Telleren
         components.Dispose();
       }
       base.Dispose(disposing);
-    }
-
-    private record SearchResult(AddressBookRecord Abr, string SolutionFilePath)
-    {
-      public HashSet<TreeNode> Nodes { get; } = new(TreeNodeComparer.Instance);
     }
   }
 }

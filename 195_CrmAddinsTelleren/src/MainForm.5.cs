@@ -1073,7 +1073,7 @@ namespace CrmAddins.Telleren
             buttonDoAction.TabIndex = 106;
             buttonDoAction.Text = "do action";
             buttonDoAction.UseVisualStyleBackColor = true;
-            buttonDoAction.Click += new System.EventHandler(DoActionButton_Click);
+            buttonDoAction.Click += new System.EventHandler(button_AddinAction_ClickAsync);
             //
             // buttonGetActions
             //

@@ -98,7 +98,7 @@ namespace CrmAddins.Telleren
 
                 // Dispatch is by SpecialKind, not by action name; the name checks above only gate
                 // whether the add-in may run the action.
-                if (nAction?.SpecialKind == AddinActionKind.CallActivity)
+                if (nAction?.SpecialKind == AddinActionKind.CallAction)
                 {
                     var callObject = GetCallActivityData(action.Record);
 
@@ -122,7 +122,7 @@ namespace CrmAddins.Telleren
 
                     LogEvent($"Did action in {swDuration.Elapsed}", nAction);
                 }
-                else if (nAction?.SpecialKind == AddinActionKind.SimpleRecord)
+                else if (nAction?.SpecialKind == AddinActionKind.ApplicationToPerform)
                 {
                     // Only the two record-showing actions are handled locally; any other
                     // SimpleRecord action is reported as unsupported.

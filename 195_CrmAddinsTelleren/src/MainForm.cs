@@ -30,6 +30,8 @@ using IXRIRIX.Presentation.Utilities;
 using IXRIRIX.Presentation.Windows.Presenters;
 using CrmAddin.Legacy;
 using IXRIRIX.Localization;
+using Button = System.Windows.Forms.Button;
+using TextBox = System.Windows.Forms.TextBox;
 
 namespace CrmAddins.Telleren
 {
@@ -263,10 +265,10 @@ namespace CrmAddins.Telleren
                 sw.Stop();
                 Logger.Info($"Legacy addins enumeration took: {sw.Elapsed}.");
                 sw.Restart();
-                TypeEnumerator.Initialize();
+                TypeEnumerator2.Initialize();
                 // Plugins found by type enumeration are sorted by description and listed before
                 // the legacy ones, which keep their enumeration order.
-                var venuses = TypeEnumerator.CrmAddins.Select(s => s.Info).OrderBy(a => a.GetDescription()).AsEnumerable();
+                var venuses = TypeEnumerator2.CrmAddins.Select(s => s.Info).OrderBy(a => a.GetDescription()).AsEnumerable();
                 sw.Stop();
                 Logger.Info($"Venus addins enumeration took: {sw.Elapsed}.");
                 return venuses.Concat(legadonkies).ToArray();
@@ -436,7 +438,7 @@ namespace CrmAddins.Telleren
                     Stopwatch timer = Stopwatch.StartNew();
                     // Unload runs on a worker thread so a slow addin does not freeze the form;
                     // ConfigureAwait(true) returns to the UI thread for the control updates below.
-                    await Task.Run(() => _addin.Unload()).ConfigureAwait(true);
+                    await Task.Run(() => Domain.Instance.Loader.Unload(_addin)).ConfigureAwait(true);
                     LogEvent("Unloaded existing addin in " + timer.Elapsed);
                 }
                 catch (Exception err)
@@ -524,7 +526,7 @@ namespace CrmAddins.Telleren
                 buttonLoad.Enabled = false;
                 LogEvent("Loading addin...");
                 Stopwatch timer = Stopwatch.StartNew();
-                await _addin.Load(_keyValueStorageFactory.GetCrmAddinStorage(_addin.Id)).ConfigureAwait(true);
+                await Domain.Instance.Loader.Load(_addin, _keyValueStorageFactory.GetCrmAddinStorage(_addin.Id)).ConfigureAwait(true);
                 timer.Stop();
                 LogEvent("Loaded in " + timer.Elapsed, _addin);
                 // A searchable or cursor addin with no record types has nothing to query, so it is

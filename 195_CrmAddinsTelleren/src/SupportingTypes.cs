@@ -152,11 +152,9 @@ namespace CrmAddins.Telleren
 
                 // Not supported yet
                 case CallAction.Conference:
-                case CallAction.ReleaseSuspended:
-                case CallAction.StartDnd:
-                case CallAction.StopDnd:
-                case CallAction.Suspend:
-                case CallAction.Transfer:
+                case CallAction.RecordResume:
+                case CallAction.RecordSuspend:
+                case CallAction.TransferBlind:
                 default:
                     throw new NotImplementedException();
             }
@@ -235,7 +233,7 @@ namespace CrmAddins.Telleren
 
         public async Task Pickup(string dst)
         {
-            await _telephony.PickupCall(dst).ConfigureAwait(false);
+            await _telephony.PickupCall((PreparedNumber)dst, null).ConfigureAwait(false);
         }
 
         public Task<CrmAddinSearchResultModel[]> SearchCrm(SearchParametersModel sp, string addinId = null)

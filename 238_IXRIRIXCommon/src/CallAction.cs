@@ -26,6 +26,7 @@ namespace IXRIRIX.Common
         TransferToVoiceMail = 1 << 17,
         Pickup = 1 << 18,
         Park = 1 << 19,
-        Drop = 1 << 20
+        Drop = 1 << 20,
+        Swap = 1 << 21
     }
 }

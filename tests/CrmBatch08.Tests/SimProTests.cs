@@ -31,7 +31,8 @@ namespace CrmBatch08.Tests
             Crm.Configure(_app, addin, new Dictionary<string, string> { ["Access Token"] = "simpro-token-1", ["Subdomain"] = "acme" }, controls =>
             {
                 var company = Crm.Control<OptionList>(controls, "Company");
-                Assert.True(SpinWait.SpinUntil(() => company.Value != null, 5000));
+                // The page fills its companies in the background: reading them meanwhile may meet the list being changed.
+                Assert.True(SpinWait.SpinUntil(() => { try { return company.Value != null; } catch (InvalidOperationException) { return false; } }, 5000));
             });
             addin.Load(Crm.Storage(_app, id)).Wait();
             return addin;

@@ -24,7 +24,7 @@ namespace CrmDesktop.Tests
 
         public Sage50AccountsTests(App app)
         {
-            var ini = Path.Combine(Environment.GetEnvironmentVariable("HOME"), ".odbc.ini");
+            var ini = Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.UserProfile), ".odbc.ini");
             if (!File.Exists(ini) || !File.ReadAllText(ini).Contains("[Addins.Sage50]"))
                 File.AppendAllText(ini, "\n[Addins.Sage50]\nDriver=MariaDB Unicode\nServer=127.0.0.1\nDatabase=talradex\n");
             using (var cn = new OdbcConnection("DSN=Addins.Sage50;Uid=talradex;Pwd=talradex-pw"))

@@ -37,7 +37,7 @@ namespace CrmDirectories.Tests
 
         public static T Control<T>(BaseControl[] controls, string label) where T : BaseControl => controls.OfType<T>().Single(c => c.Label == label);
 
-        // Reads a whole cached sync through the add-in's cursor.
+        // Reads a whole cached sync through the add-in's cursor (an empty page or none ends it).
         public static List<CursorOperation> Sync(ICursorFeature addin)
         {
             var cursor = addin.GetCursor(new CursorParameters { StartFromTheBeginning = true });
@@ -45,7 +45,7 @@ namespace CrmDirectories.Tests
             using (var cts = new CancellationTokenSource(20000))
             {
                 CursorOperation[] page;
-                while ((page = cursor.MoveNext(cts.Token).Result).Length > 0)
+                while ((page = cursor.MoveNext(cts.Token).Result)?.Length > 0)
                     all.AddRange(page);
             }
             return all;

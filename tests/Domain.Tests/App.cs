@@ -55,11 +55,12 @@ namespace Domain.Tests
             UiThread();
             TypeEnumerator2.Initialize();
 
-            // As WinApp does: the callback factory and the built-in web server, which add-ins with a sign-in redirect use.
+            // As WinApp does: the callback factory, the built-in web server (add-ins with a sign-in redirect use it) and the named-pipes server.
             Root = Bootstrapper.BuildRootContainer(root =>
             {
                 root.RegisterType<IXRIRIX.Common.Windows.CrmAddins.WindowsCallbackFactory>().As<IXRIRIX.Common.CrmAddin.ICallbackFactory>().SingleInstance();
                 root.Register(ctx => IXRIRIX.Extensibility.WebServer.Embedio.EmbedioWebServer.FromBranding()).AsImplementedInterfaces().SingleInstance();
+                root.Register(c => new IXRIRIX.Extensibility.Pipes.NetFramework.NetFrameworkNamedPipesServer()).AsImplementedInterfaces().SingleInstance();
             });
             Scope = Root.BeginLifetimeScope(Bootstrapper.LifetimeScope, b => { Bootstrapper.RegisterScoped(b); b.RegisterInstance(this).As<IXRIRIX.Common.Application.IApplication>().ExternallyOwned(); });
             Session = Scope.Resolve<UcSession>();

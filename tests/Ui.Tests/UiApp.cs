@@ -120,11 +120,6 @@ namespace Ui.Tests
         // The newest view of type T, once its page has loaded.
         public T Loaded<T>() where T : BaseView
         {
-            try { return Loaded0<T>(); } catch { DebugLog.Diagnose(this, OpenedViews()); throw; }
-        }
-
-        public T Loaded0<T>() where T : BaseView
-        {
             T view = null;
             App.Until(() =>
             {

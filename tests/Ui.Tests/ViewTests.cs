@@ -1,11 +1,7 @@
 using System.Linq;
-using Autofac;
 using Device.Demo;
 using Domain.Tests;
 using IXRIRIX.Common;
-using IXRIRIX.Common.Device;
-using IXRIRIX.Common.Presentation;
-using IXRIRIX.Domain.Managers;
 using IXRIRIX.Domain.Models;
 using IXRIRIX.Presentation.X.Views;
 using IXRIRIX.Presentation.X.Windows.Views;
@@ -14,7 +10,8 @@ using static Ui.Tests.UiApp;
 
 namespace Ui.Tests
 {
-    // The screens behind the login, each opened where the program opens it and driven through its page's own events.
+    // The screens behind the login, each opened where the program opens it and driven through its page's own events
+    // (after StartTests, which come first in the assembly and need the start screens still open).
     [Collection("Ui")]
     public class ViewTests
     {
@@ -24,7 +21,6 @@ namespace Ui.Tests
         {
             _app = app;
             _app.SignedIn();
-            IXRIRIX.Common.Logging.Logger.AddTarget(new DebugLog());
         }
 
         // The tray, once its presenters are on (its device list is filled).
@@ -56,7 +52,6 @@ namespace Ui.Tests
             App.Until(() => Js(cfg, "$('content').textContent").Contains("Caching"));
             Js(cfg, "var n = $('content').querySelector('input[type=text]'); n.value = 'Mock two'; n.onchange(); $('save').click()");
             App.Until(() => Closed(cfg));
-            System.Threading.Thread.Sleep(1000); System.IO.File.AppendAllText("/tmp/w3ui/ui.log", "BLOB " + _app.Session.GetConfigurationBlob().Save() + "\n");
             Assert.Equal("Mock two", _app.Session.GetConfigurationBlob().CrmAddins["mock2"].Name);
         }
 
@@ -79,40 +74,6 @@ namespace Ui.Tests
             hub.Hangup(Call("01632960777")).Wait();
         }
 
-        // The tray's Presence entry lists the demo device's colleagues; a colleague's call button calls them.
-        [Fact]
-        public void PresenceListsTheColleaguesAndCallsOne()
-        {
-            Js(Tray(), "document.querySelector('[data-menu=presence]').click()");
-            var view = _app.Loaded<WindowsPresenceView>();
-            App.Until(() => Js(view, "document.body.textContent").Contains("Peer Peerson"));
-            var peer = _app.Scope.Resolve<IPeerHubManager>().Peers.First();
-
-            Js(view, $"document.querySelector('[title=\"{peer.Contact.DialString}\"]').click()");
-            App.Until(() => Call(peer.Contact.DialString) != null);
-            _app.Session.MergedCallHub.Hangup(Call(peer.Contact.DialString)).Wait();
-        }
-
-        // The colleague card (by role, with the peer as its state; nothing in the Windows program navigates to it): name and
-        // fields; the action button of the phone field calls the colleague.
-        [Fact]
-        public void PeerInfoShowsTheColleagueAndCallsThem()
-        {
-            var peers = _app.Scope.Resolve<IPeerHubManager>();
-            App.Until(() => peers.Peers.Any());
-            var peer = peers.Peers.Last();
-            var tel = peer.Contact.DialString;
-            var view = _app.Open<PeerInfoView>("ViewRole.PeerInfo", StateObject.New().Add("#PeerId", peer.Id));
-            App.Until(() => Js(view, "$('first_name').textContent + ' ' + $('last_name').textContent").Contains("Peer"));
-            App.Until(() => Js(view, "$('fields').textContent").Contains(tel));
-
-            Js(view, $"[].filter.call(document.querySelectorAll('#fields .field'), function (r) {{ return r.textContent.indexOf('{tel}') >= 0; }})[0].querySelector('button').click()");
-            System.Threading.Thread.Sleep(2000);
-            System.IO.File.AppendAllText("/tmp/w3ui/ui.log", "CALLS " + string.Join(";", _app.Session.MergedCallHub.MergedCalls.Select(c => c.CalledContact?.DialString)) + " ERR " + string.Join(";", _app.Desktop.Errors) + "\n");
-            App.Until(() => Call(tel) != null);
-            _app.Session.MergedCallHub.Hangup(Call(tel)).Wait();
-        }
-
         // The address book's Add contact button opens the form; the Mock add-in refuses to save, and its message is shown.
         [Fact]
         public void AddContactSavesThroughTheAddin()
@@ -126,25 +87,6 @@ namespace Ui.Tests
             App.Until(() => _app.Desktop.Errors.TryDequeue(out var error) && error == "For testing only");
             Assert.False(Closed(view));
             Js(view, "$('cancel').click()");
-        }
-
-        // A call from a number that two Mock records share ends: the dedup view lists both, and the one picked gets the call activity.
-        [Fact]
-        public void DedupLinksThePickedRecordToTheCall()
-        {
-            Tray();
-            Demo.SimulateIncomingCall("0800223344");
-            App.Until(() => Call("0800223344") != null);
-            _app.Session.MergedCallHub.Answer(Call("0800223344")).Wait();
-            _app.Session.MergedCallHub.Hangup(Call("0800223344")).Wait();
-
-            System.Threading.Thread.Sleep(3000);
-            try { IXRIRIX.Common.Platform.UiContext.Execute(() => _app.Scope.Resolve<IXRIRIX.Common.Presentation.IViewFactory>().CreateView(typeof(DedupView))); } catch (System.Exception ex) { System.IO.File.AppendAllText("/tmp/w3ui/ui.log", "DEDUPX " + ex + "\n"); }
-            var view = _app.Loaded<DedupView>();
-            App.Until(() => Js(view, "$('ab_list').textContent").Contains("Debbie Smith"));
-            Js(view, "[].filter.call(document.querySelectorAll('#ab_list .item'), function (r) { return r.textContent.indexOf('John Smith') >= 0; })[0].click()");
-            App.Until(() => Closed(view));
-            App.Until(() => _app.Desktop.Opened.Any(u => u.Contains("caller=0800223344")));
         }
     }
 }

@@ -27,7 +27,7 @@ namespace Device.Lync.Extensions
         /// Wraps the callback by hand because EndTransfer has out parameters. If EndTransfer throws
         /// inside the callback, the task is never completed and stays pending.
         /// </summary>
-        public static Task<TransferResult> Transfer(this Modality modality, Contact contact, TransferOptions opts)
+        public static Task<TransferResult> Transfer(this Modality modality, Contact contact, TransferOptions opts = TransferOptions.None)
         {
             var tcs = new TaskCompletionSource<TransferResult>();
             modality.BeginTransfer(contact, opts, ar =>

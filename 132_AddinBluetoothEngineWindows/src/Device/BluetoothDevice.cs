@@ -75,17 +75,17 @@ namespace Addin.Bluetooth.Engine.Windows.Device
 
         private void OnEndRead(object sender, EventArgs e)
         {
-            DataLogger.Log(DeviceType.ToString(), DataDirection.INCOMING, e.Buffer, e.Encoding);
+            DataLogger.Log(DeviceType.ToString(), DataDirection.Received, e.Buffer, e.Encoding);
         }
 
         private void OnBeginWrite(object sender, EventArgs e)
         {
-            DataLogger.Log(DeviceType.ToString(), DataDirection.OUTGOING, e.Buffer, e.Encoding);
+            DataLogger.Log(DeviceType.ToString(), DataDirection.Sent, e.Buffer, e.Encoding);
         }
 
         public override IFeature GetFeature(FeatureType type)
         {
-            if (type == FeatureType.TELEPHONY)
+            if (type == FeatureType.Telephony)
                 return _telephonyFeature;
 
             return null;
@@ -121,7 +121,7 @@ namespace Addin.Bluetooth.Engine.Windows.Device
                     // the call's key, so the phone's numbering must stay stable between polls.
                     CallHub.UpdateCall(
                          new CallUpdateInfo(entry.Index.ToString(), CallStatus2CallInfoStateMap.GetValueOrDefault(entry.Status)) {
-                             Direction = entry.IsOutgoing ? CallDirection.OUTGOING : CallDirection.INCOMING,
+                             Direction = entry.IsOutgoing ? CallDirection.Outgoing : CallDirection.Incoming,
                              IsCallerOwner = entry.IsOutgoing,
                              Caller = entry.IsOutgoing ? null : Device.CreateContact(new ContactInfo(entry.Number, name)),
                              IsCalledOwner = !entry.IsOutgoing,
@@ -301,7 +301,7 @@ namespace Addin.Bluetooth.Engine.Windows.Device
                         return;
                 }
 
-                _telephonyFeature.HookState = HookState.Unreachable;
+                _telephonyFeature.HookState = HookState.Offline;
                 so.ExceptionCount = 0;
 
                 await DropConnection();
@@ -349,10 +349,10 @@ namespace Addin.Bluetooth.Engine.Windows.Device
             {
                 [CallStatus.Active] = CallState.Connected,
                 [CallStatus.Held] = CallState.Held,
-                [CallStatus.Dialing] = CallState.MakingCall,
-                [CallStatus.Alerting] = CallState.Calling,
-                [CallStatus.Waiting] = CallState.IncomingCall,
-                [CallStatus.Incoming] = CallState.IncomingCall,
+                [CallStatus.Dialing] = CallState.Dialing,
+                [CallStatus.Alerting] = CallState.Ringback,
+                [CallStatus.Waiting] = CallState.Ringing,
+                [CallStatus.Incoming] = CallState.Ringing,
                 [CallStatus.CallHeld] = CallState.Held,
             };
     }

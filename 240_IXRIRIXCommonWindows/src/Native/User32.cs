@@ -16,5 +16,8 @@ namespace IXRIRIX.Common.Windows.Native
 
         [DllImport("user32.dll")]
         public static extern IntPtr GetParent(IntPtr hWnd);
+
+        [DllImport("user32.dll")]
+        public static extern bool GetLastInputInfo(ref LASTINPUTINFO plii);
     }
 }

@@ -6,5 +6,13 @@ namespace IXRIRIX.Common.Windows.Native
     {
         // Brings another program's window to the front.
         public static void FocusWindow(IntPtr handle) => new Window(handle).BringToFront();
+
+        // The clipboard's text; with copySelection the foreground program's selection is first copied to it (Ctrl+C).
+        public static string GetTextViaClipboard(bool copySelection = false)
+        {
+            if (copySelection)
+                System.Windows.Forms.SendKeys.SendWait("^c");
+            return IXRIRIX.Common.Platform.Platform.Current.GetTextFromClipboard();
+        }
     }
 }

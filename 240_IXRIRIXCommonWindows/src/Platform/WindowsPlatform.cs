@@ -102,7 +102,7 @@ namespace IXRIRIX.Common.Windows.Platform
             return key;
         }
 
-        public ICapability GetCapability(PlatformCapabilityKind kind) => kind == PlatformCapabilityKind.Network ? new WindowsNetworkCapability() : null;
+        public ICapability GetCapability(PlatformCapabilityKind kind) => kind == PlatformCapabilityKind.Network ? new WindowsNetworkCapability() : kind == PlatformCapabilityKind.Audio ? WindowsAudioCapability.Default : (ICapability)null;
 
         public void OpenUrlInBrowser(string url) => Process.Start(new ProcessStartInfo(url) { UseShellExecute = true });
 

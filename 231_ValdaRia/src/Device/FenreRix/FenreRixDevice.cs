@@ -114,8 +114,8 @@ namespace Device.FenreRix
 					callState = CallState.Held;
 				}
 
-				string source = view.Source.SafeIndex(0);
-				string destination = view.Destination.SafeIndex(0);
+				string source = view.Source.Optional(0);
+				string destination = view.Destination.Optional(0);
 
 				// A server-originated leg has no real source, so the owner's extension stands in
 				// as caller and the destination is cleared; a connected state here is reported as
@@ -271,7 +271,7 @@ namespace Device.FenreRix
 		/// </summary>
 		private async Task<AccessToken> TokenRefresher(AccessToken token)
 		{
-			return AccessToken.FromOAuthResult(await OAuthProvider.Default.RefreshToken(_oauthParams, token.RefreshToken));
+			return AccessToken.FromOAuthResult(await OAuthProvider.Default.RequestRefreshToken(_oauthParams, token.RefreshToken));
 		}
 
 		protected override Task InnerUnload(bool reset)

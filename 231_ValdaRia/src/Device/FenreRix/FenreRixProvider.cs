@@ -111,7 +111,7 @@ namespace Device.FenreRix
                             accessToken =
                                 AccessToken.FromOAuthResult(
                                     await OAuthProvider
-                                        .Default.RefreshToken(oauthParams, accessToken.RefreshToken)
+                                        .Default.RequestRefreshToken(oauthParams, accessToken.RefreshToken)
                                 );
                             // The refreshed tokens are saved only after the callback succeeds with
                             // them. A failed refresh or retry is logged and falls through to the
