@@ -91,6 +91,7 @@ namespace Domain.Tests
             { "GeneralParseDialingBoolean", "false" },
             { "GeneralAssistedDialingEnabledBoolean", "false" },
             { "GeneralUpdateEnabledBoolean", "false" },
+            { "GeneralSupportedAudioCodecsStringArray", "PCMU,PCMA,G722,G729,GSM,Opus" },
             { "PeerCacheTtlMillisecondsInteger", "0" },
             { "PeersFetchPeerDevicesStringArray", "Demo" },
             { "ProviderCredentialsString", "" },
