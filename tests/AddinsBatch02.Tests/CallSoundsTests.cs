@@ -24,6 +24,8 @@ namespace AddinsBatch02.Tests
         {
             var addin = Addins.Get<CallSoundsAddin>(_app, "CallSoundsAddin");
             Addins.Enable(_app, addin, new CallSoundsAddin.Configuration { OnRingingSound = ringingSound }.SerializeToJson());
+            // The add-in takes its new settings after the configuration update returns.
+            System.Threading.Thread.Sleep(1000);
             while (Endpoint.Told.TryDequeue(out _)) { }
             return addin;
         }

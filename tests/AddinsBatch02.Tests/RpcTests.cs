@@ -66,7 +66,7 @@ namespace AddinsBatch02.Tests
                 App.Until(() => Listed(events, "0800500031") != null);
                 var call = Listed(events, "0800500031");
                 Assert.Equal(CallDirection.Outgoing, call.Direction);
-                Assert.Contains(events, e => e is HookStateChangedResponseDto);
+                App.Until(() => events.Any(e => e is HookStateChangedResponseDto));
 
                 Send(() => client.Hangup(call.Id));
                 App.Until(() => _app.Call("0800500031") == null);
