@@ -60,6 +60,9 @@ namespace CrmBatch06.Tests
             var folders = config.Controls.OfType<TreeList>().First(t => t.Label == "Folders");
             for (var i = 0; i < 100 && state.Value == "Not authorized."; i++)
                 Thread.Sleep(100);
+            // Once signed in, the page lists the mailbox's folders.
+            for (var i = 0; i < 100 && state.Value != "Not authorized." && !folders.Nodes.Any(n => n.Path == "Contacts"); i++)
+                Thread.Sleep(100);
             if (folders.Nodes.Any(n => n.Path == "Contacts"))
                 folders.SelectNode("Contacts", true);
             config.SaveConfig(storage).Wait();
