@@ -3,6 +3,7 @@ using Device.Demo;
 using Domain.Tests;
 using IXRIRIX.Common;
 using IXRIRIX.Domain.Models;
+using IXRIRIX.Presentation.X.Fragments;
 using IXRIRIX.Presentation.X.Views;
 using IXRIRIX.Presentation.X.Windows.Views;
 using Xunit;
@@ -87,6 +88,18 @@ namespace Ui.Tests
             App.Until(() => _app.Desktop.Errors.TryDequeue(out var error) && error == "For testing only");
             Assert.False(Closed(view));
             Js(view, "$('cancel').click()");
+        }
+
+        // The tray's Presence entry opens the presence list; text typed in its search reaches the list, and Close closes it.
+        [Fact]
+        public void PresenceOpensFromTheTray()
+        {
+            Js(Tray(), "document.querySelector('[data-menu=presence]').click()");
+            var view = _app.Loaded<WindowsPresenceView>();
+            Js(view, "var s = $('pl_search'); s.value = 'Ada'; s.oninput()");
+            App.Until(() => view.Fragments.OfType<AdvancedPresenceListFragment>().Single().SearchText == "Ada");
+            Js(view, "$('close').click()");
+            App.Until(() => Closed(view));
         }
     }
 }

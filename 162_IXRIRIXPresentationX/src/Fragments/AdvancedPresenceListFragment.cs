@@ -195,7 +195,7 @@ namespace IXRIRIX.Presentation.X.Fragments
 
         private void LoadPeers()
         {
-            Parent.SendFromCSharp("presence_load_peers", _peers.ToEnumerableWithNullCheck()
+            Parent.SendFromCSharp("presence_load_peers", (object)_peers.ToEnumerableWithNullCheck()
                 .Select(s => PresenceHelper.PartialUpdater.CreateObject(s, null, this)).ToArray());
         }
 
