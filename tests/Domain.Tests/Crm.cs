@@ -3,13 +3,12 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Threading;
 using Autofac;
-using Domain.Tests;
 using IXRIRIX.Common;
 using IXRIRIX.Common.CrmAddin;
 using IXRIRIX.Common.Storage;
 using Xunit;
 
-namespace CrmDesktop.Tests
+namespace Domain.Tests
 {
     // The program's own joining of a CRM add-in: found by TypeEnumerator2, created by the Factory with its id, set up
     // through its settings page (CreateConfiguration, the user's entries, SaveConfig into its storage), then Load.
