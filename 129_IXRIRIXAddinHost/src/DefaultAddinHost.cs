@@ -376,11 +376,7 @@ namespace IXRIRIX.AddinHost
             var currentAvailability = _peerHubManager.Availability;
             try
             {
-                if (availability==Common.Availability.NoExternalCalls || currentAvailability.Availability == Common.Availability.NoExternalCalls)
-                {       //Cancel previously set call forwarding after leaving "Do not disturb - external callers only" presence state
-                        //or setting "Do not disturb - external callers only" presence state
-                    await _peerHubManager.SetMyAvailability(new AvailabilityPair(availability));
-                }
+                await _peerHubManager.SetMyAvailability(new AvailabilityPair(availability));
             }
             catch (Exception ex)
             {
