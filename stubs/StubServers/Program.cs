@@ -19,6 +19,7 @@ namespace StubServers
                 Licence.Listen(k, cert);
                 Crm.UcOne.Listen(k);
                 Crm.UcServer.Listen(k);
+                Crm.XsiCti.Listen(k);
             });
 
             var app = builder.Build();
