@@ -52,7 +52,7 @@ namespace Device.NewSip
 
                 // Merge is always removed here, before any state check, so a SIP call never offers
                 // it whatever the base class allows.
-                actions &= ~CallAction.Merge;
+                actions &= ~CallAction.Conference;
 
                 // Reject is added only while dialing and only when branding enables it;
                 // GetCustomCallActionsNames may then rename it from the same branding section.
@@ -63,22 +63,22 @@ namespace Device.NewSip
 
                 if (!IXRIRIX.Common.Branding.Branding.Sip.UseDeflect.Value)
                 {
-                    actions &= ~CallAction.AssistedTransferBegin;
+                    actions &= ~CallAction.TransferConsult;
                 }
 
-                if (base.CallState == CallState.Conference)
+                if (base.CallState == CallState.Conferenced)
                 {
-                    actions |= CallAction.UnMergeAll;
+                    actions |= CallAction.Drop;
                     // Exactly one of the two conference mute actions is offered, chosen by the
                     // current mute state.
-                    actions |= this.IsMuted ? CallAction.UnMuteConference : CallAction.MuteConference;
+                    actions |= this.IsMuted ? CallAction.Unmute : CallAction.Mute;
                 }
 
                 // Forward survives only in the conference state; every other state strips it even
                 // if the base class set it.
-                if (base.CallState != CallState.Conference)
+                if (base.CallState != CallState.Conferenced)
                 {
-                    actions &= ~CallAction.Forward;
+                    actions &= ~CallAction.Deflect;
                 }
 
                 return actions;

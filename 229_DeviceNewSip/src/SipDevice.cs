@@ -45,9 +45,9 @@ namespace Device.NewSip
 		private static readonly Dictionary<SipTransportType, TRANSPORT_TYPE> TransportMap =
 			new Dictionary<SipTransportType, TRANSPORT_TYPE>
 			{
-				{SipTransportType.Auto, TRANSPORT_TYPE.TRANSPORT_UDP},
-				{SipTransportType.TLS, TRANSPORT_TYPE.TRANSPORT_TLS},
-				{SipTransportType.TCP, TRANSPORT_TYPE.TRANSPORT_TCP}
+				{SipTransportType.Udp, TRANSPORT_TYPE.TRANSPORT_UDP},
+				{SipTransportType.Tls, TRANSPORT_TYPE.TRANSPORT_TLS},
+				{SipTransportType.Tcp, TRANSPORT_TYPE.TRANSPORT_TCP}
 			};
 
 		// Features
@@ -114,13 +114,13 @@ namespace Device.NewSip
 				case FeatureType.Audio:
 					return _audioFeature;
 
-				case FeatureType.PeerFeature:
+				case FeatureType.Peer:
 					return _peerFeature;
 
 				case FeatureType.Video:
 					return _videoFeature;
 
-				case FeatureType.NetworkFeature:
+				case FeatureType.Network:
 					return _networkFeature;
 			}
 
@@ -399,7 +399,7 @@ namespace Device.NewSip
 
 		private void OnSendingSignaling(object o, SignalingEventArgs e)
 		{
-			DataLogger.Log(DeviceType.ToString(), DataDirection.Outgoing, e.Signaling);
+			DataLogger.Log(DeviceType.ToString(), DataDirection.Sent, e.Signaling);
 
 			// Call-IDs of outgoing SUBSCRIBE requests are recorded so that only NOTIFYs belonging
 			// to this device's own subscriptions are accepted.
@@ -409,7 +409,7 @@ namespace Device.NewSip
 
 		private void OnReceivedSignaling(object o, SignalingEventArgs e)
 		{
-			DataLogger.Log(DeviceType.ToString(), DataDirection.Incoming, e.Signaling);
+			DataLogger.Log(DeviceType.ToString(), DataDirection.Received, e.Signaling);
 
 			if (e.Signaling.StartsWith("NOTIFY", StringComparison.OrdinalIgnoreCase))
 			{
@@ -429,6 +429,21 @@ namespace Device.NewSip
 			}
 		}
 
+		// A re-INVITE names the party now at the far end (e.g. after a transfer there); the call shows that party.
+		private void OnInviteUpdated(object o, InviteEventArgs e)
+		{
+			var hostId = e.SessionId.ToString();
+			var call = _telephonyFeature.CallHub.GetCallById(hostId);
+			var party = e.SipMessage?.AssertedIdentityContact ?? e.SipMessage?.FromContact;
+			if (call == null || party == null)
+				return;
+
+			var contact = CreateContact(new ContactInfo(GetTel(party.Address, StartupInfo), PassNames.Value ? party.Name : null));
+			_telephonyFeature.CallHub.UpdateCall(call.Direction == CallDirection.Incoming
+				? new CallUpdateInfo(hostId, CallState.Update) { Caller = contact }
+				: new CallUpdateInfo(hostId, CallState.Update) { Called = contact });
+		}
+
 		private void OnInviteClosed(object o, InviteClosedEventArgs e)
 		{
 			_telephonyFeature.CallHub.RemoveCallByHostId(e.SessionId.ToString());
@@ -442,7 +457,7 @@ namespace Device.NewSip
 		private void OnInviteFailure(object o, InviteFailureEventArgs e)
 		{
 			var hostId = e.SessionId.ToString();
-			_telephonyFeature.CallHub.UpdateCall(new CallUpdateInfo(hostId, CallState.Ended)
+			_telephonyFeature.CallHub.UpdateCall(new CallUpdateInfo(hostId, CallState.Disconnected)
 			{
 				IsCallerOwner = true, Sound = Sounds.Busy
 			});
@@ -497,7 +512,7 @@ namespace Device.NewSip
 			var callById = _telephonyFeature.CallHub.GetCallById(e.SessionId.ToString());
 			// Once early media has started, a late 180 or 100 response must not push the call back
 			// to the ringing or dialing state.
-			if (callById != null && callById.CallState == CallState.EarlyMedia)
+			if (callById != null && callById.CallState == CallState.Ringback)
 				return;
 
 			if (!PassNames.Value)
@@ -505,12 +520,12 @@ namespace Device.NewSip
 
 			var called = CreateContact(new ContactInfo(GetTel(to.Address, StartupInfo), name));
 			_telephonyFeature.CallHub.UpdateCall(
-				new CallUpdateInfo(e.SessionId.ToString(), CallState.Proceeding)
+				new CallUpdateInfo(e.SessionId.ToString(), CallState.Ringback)
 				{
 					IsCallerOwner = true,
 					Called = called,
 					Direction = CallDirection.Outgoing,
-					Sound = Sounds.Ring
+					Sound = Sounds.Ringback
 				});
 		}
 
@@ -534,7 +549,7 @@ namespace Device.NewSip
 
 			var called = CreateContact(new ContactInfo(GetTel(to.Address, StartupInfo), calleeName));
 			_telephonyFeature.CallHub.UpdateCall(
-				new CallUpdateInfo(e.SessionId.ToString(), CallState.Proceeding)
+				new CallUpdateInfo(e.SessionId.ToString(), CallState.Ringback)
 				{
 					IsCallerOwner = true,
 					Called = called,
@@ -545,7 +560,7 @@ namespace Device.NewSip
 		private void OnInviteTrying(object sender, InviteTryingEventArgs e)
 		{
 			var callById = _telephonyFeature.CallHub.GetCallById(e.SessionId.ToString());
-			if (callById != null && callById.CallState == CallState.EarlyMedia)
+			if (callById != null && callById.CallState == CallState.Ringback)
 				return;
 
 			_telephonyFeature.CallHub.UpdateCall(new CallUpdateInfo(e.SessionId.ToString(), CallState.Dialing)
@@ -561,13 +576,13 @@ namespace Device.NewSip
 
 			// A caller display name beginning with CLICKTODIAL marks a call triggered by this
 			// user. The other party is taken from the callee fields, and the call starts as
-			// Accepted instead of ringing.
+			// Dialback instead of ringing.
 			if (e.CallerDisplayName.ToUpper().StartsWith(ClickToDial))
 			{
 				telephone = GetTel(e.Callee, StartupInfo);
 				displayName = e.CalleeDisplayName;
 
-				state = CallState.Accepted;
+				state = CallState.Dialback;
 			}
 
 			var sid = e.SessionId.ToString();
@@ -584,7 +599,7 @@ namespace Device.NewSip
 					Caller = CreateContact(new ContactInfo(telephone, displayName)),
 					IsCalledOwner = true,
 					Direction = CallDirection.Incoming,
-					Sound = existsConnectedCall ? Sounds.MultilineRing : Sounds.InboundRing
+					Sound = existsConnectedCall ? Sounds.Waiting : Sounds.Ringing
 				});
 
 			// Obey AnswerAfter parameter and answer call after 0.25 seconds
@@ -595,7 +610,7 @@ namespace Device.NewSip
 				Task.Run(async () =>
 				{
 					await Task.Delay(250);
-					await _telephonyFeature.Answer(call);
+					await _telephonyFeature.Answer(call, null);
 				});
 			}
 		}
@@ -615,7 +630,7 @@ namespace Device.NewSip
 		private void OnRegisterSuccess(object sender, RegisterEventArgs e)
 		{
 			HandleRegisterMessage(e.SipMessage);
-			ReadyState(true, HookState.Idle);
+			ReadyState(true, HookState.OnHook);
 		}
 
 		private void HandleRegisterMessage(SipMessage sm)
@@ -662,7 +677,7 @@ namespace Device.NewSip
 			private int _proxyIndex;
 
 			private SipStartupInfo(DeviceLoadInfo info, Tuple<string, int>[] proxies,
-				SipTransportType defaultTransportType = SipTransportType.Auto, bool forceTransportType = false)
+				SipTransportType defaultTransportType = SipTransportType.Udp, bool forceTransportType = false)
 			{
 				_defaultTransportType = defaultTransportType;
 				_forceTransportType = forceTransportType;
@@ -703,17 +718,17 @@ namespace Device.NewSip
 
 				var response = await dns.Query(dnsName, QType.SRV);
 
-				var transportParsed = SipTransportType.Auto;
+				var transportParsed = SipTransportType.Udp;
 				// The transport is read from the SRV name itself. "_sip._udp.host" stays Auto,
 				// which maps to UDP.
 				if (dnsName.Contains("_tcp.", StringComparison.OrdinalIgnoreCase))
 				{
-					transportParsed = SipTransportType.TCP;
+					transportParsed = SipTransportType.Tcp;
 				}
 				else if (dnsName.Contains("_tls.", StringComparison.OrdinalIgnoreCase) ||
 				         dnsName.Contains("_sips.", StringComparison.OrdinalIgnoreCase))
 				{
-					transportParsed = SipTransportType.TLS;
+					transportParsed = SipTransportType.Tls;
 				}
 
 				var proxies = new List<Tuple<string, int>>();
@@ -963,7 +978,7 @@ namespace Device.NewSip
 					"trying" => HookState.Ringing,
 					"proceeding" or "early" => inbound ? HookState.Ringing : HookState.Busy,
 					"confirmed" => HookState.Busy,
-					"terminated" => HookState.Idle,
+					"terminated" => HookState.OnHook,
 					_ => HookState.Unknown
 				};
 
@@ -977,7 +992,7 @@ namespace Device.NewSip
 					// caller. It sets the DND state and no other party is recorded.
 					if (caller_name == "Do Not Disturb")
 					{
-						hookState = HookState.Dnd;
+						hookState = HookState.DoNotDisturb;
 					}
 					else
 					{
@@ -992,7 +1007,7 @@ namespace Device.NewSip
 					var tlf = Device.TelephonyFeature().Cast<SipTelephonyFeature>();
 					if (tlf != null)
 					{
-						tlf.CallHub.IsDnd = hookState == HookState.Dnd;
+						tlf.CallHub.IsDnd = hookState == HookState.DoNotDisturb;
 					}
 				}
 
@@ -1018,8 +1033,8 @@ namespace Device.NewSip
 					// Dialog unavailable, so we treat it as an idle status
 					var offBundle = new Bundle(new Dictionary<string, object>
 					{
-						{ nameof(HookState), HookState.Idle },
-						{ nameof(MonitoredPeer.OtherParty), null }
+						{ nameof(HookState), HookState.OnHook },
+						{ nameof(MonitoredPeer.BundleValues.OtherParty), null }
 					});
 
 					peer.Info.UpdateFrom(offBundle);
@@ -1029,7 +1044,7 @@ namespace Device.NewSip
 				var bundle = new Bundle(new Dictionary<string, object>
 				{
 					{ nameof(HookState), hookState },
-					{ nameof(MonitoredPeer.OtherParty), caller }
+					{ nameof(MonitoredPeer.BundleValues.OtherParty), caller }
 				});
 
 				peer.Info.UpdateFrom(bundle);
@@ -1052,7 +1067,7 @@ namespace Device.NewSip
 
 				var hookState = info.dialog.state.ToLower() switch
 				{
-					"terminated" => HookState.Idle,
+					"terminated" => HookState.OnHook,
 					"proceeding" => inbound ? HookState.Ringing : HookState.Busy,
 					"confirmed" => HookState.Busy,
 					_ => HookState.Unknown
@@ -1071,7 +1086,7 @@ namespace Device.NewSip
 				var state = new Bundle(new Dictionary<string, object>
 				{
 						{ nameof(HookState), hookState },
-						{ nameof(MonitoredPeer.OtherParty), caller }
+						{ nameof(MonitoredPeer.BundleValues.OtherParty), caller }
 				});
 
 				if (peer != null)
@@ -1158,9 +1173,9 @@ namespace Device.NewSip
 					// without early media. After that comes the inbound ring, unless the platform
 					// plays ringing itself. The branding switches can keep a selected sound
 					// silent.
-					if (CallHub.Calls.OfType<SipCall>().Any(a => a.CallState == CallState.Proceeding && !a.ExistsEarlyMedia))
+					if (CallHub.Calls.OfType<SipCall>().Any(a => a.CallState == CallState.Ringback && !a.ExistsEarlyMedia))
 					{
-						soundType = Sounds.Ring;
+						soundType = Sounds.Ringback;
 						playSound = Device.PlayRingbackBoolean.Value;
 					}
 					// If the SIP application can play telephony call signals itself, then
@@ -1169,7 +1184,7 @@ namespace Device.NewSip
 					{
 						if (CallHub.Calls.Any(a => a.CallState == CallState.Ringing))
 						{
-							soundType = Sounds.InboundRing;
+							soundType = Sounds.Ringing;
 							playSound = Device.PlayRingingBoolean.Value;
 						}
 					}
@@ -1200,7 +1215,7 @@ namespace Device.NewSip
 							// Ringback goes to the headset device. Other tones go to the ringer
 							// device. With no device chosen, the platform default output is used,
 							// and failing that the first active output.
-							var deviceId =  soundType == Sounds.Ring
+							var deviceId =  soundType == Sounds.Ringback
 								? selectedAudioInfo?.Headset?.Key
 								: selectedAudioInfo?.Ringer?.Key;
 
@@ -1252,7 +1267,7 @@ namespace Device.NewSip
 
 							try
 							{
-								sound = RawSound.GetStandardSoundFromBranding(soundType);
+								sound = audioCapability.GetStandardSound(soundType);
 
 								if (sound == null)
 								{
@@ -1440,9 +1455,9 @@ namespace Device.NewSip
 						client.MuteInput(false);
 						return Task.FromResult(true);
 					});
-					// CallState.Unknown updates only the mute flag and leaves the call's state
+					// CallState.Update updates only the mute flag and leaves the call's state
 					// unchanged.
-					CallHub.UpdateCall(new CallUpdateInfo(call.HostId, CallState.Unknown) { IsMuted = false });
+					CallHub.UpdateCall(new CallUpdateInfo(call.HostId, CallState.Update) { IsMuted = false });
 				});
 			}
 
@@ -1455,7 +1470,7 @@ namespace Device.NewSip
 						client.MuteInput(true);
 						return Task.FromResult(true);
 					});
-					CallHub.UpdateCall(new CallUpdateInfo(call.HostId, CallState.Unknown) { IsMuted = true });
+					CallHub.UpdateCall(new CallUpdateInfo(call.HostId, CallState.Update) { IsMuted = true });
 				});
 			}
 
@@ -1505,7 +1520,7 @@ namespace Device.NewSip
 					var hostCallId = client.TransferConsult(Convert.ToInt64(call.HostId), destination.DialString);
 					// The original call is marked as transfer-initiated. The new consultation leg
 					// is tracked as a separate outgoing call.
-					CallHub.UpdateCall(new CallUpdateInfo(call.HostId, CallState.TransferInitiated));
+					CallHub.UpdateCall(new CallUpdateInfo(call.HostId, CallState.HeldXfer));
 
 					return
 						Task.FromResult(CallHub.UpdateCall(new CallUpdateInfo(hostCallId.ToString(), CallState.Dialing)
@@ -1523,6 +1538,9 @@ namespace Device.NewSip
 					return Task.CompletedTask;
 				});
 			}
+
+			// A SIP call offers no merge (SipCall takes it away), so there is no conference to make.
+			public override Task Conference(Call heldcall, Call call) => throw new NotSupportedException();
 
 			private class PlayingSound : IDisposable
 			{

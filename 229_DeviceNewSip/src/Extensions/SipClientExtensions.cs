@@ -18,12 +18,12 @@ namespace Device.NewSip.Extensions
         private static readonly Dictionary<AudioCodecs, AUDIOCODEC_TYPE> AudioCodecsMap =
             new Dictionary<AudioCodecs, AUDIOCODEC_TYPE>
             {
-                { AudioCodecs.G711U, AUDIOCODEC_TYPE.AUDIOCODEC_PCMU }, // G.711 U-Law
-                { AudioCodecs.G711A, AUDIOCODEC_TYPE.AUDIOCODEC_PCMA }, // G.711 A-law
+                { AudioCodecs.PCMU, AUDIOCODEC_TYPE.AUDIOCODEC_PCMU }, // G.711 U-Law
+                { AudioCodecs.PCMA, AUDIOCODEC_TYPE.AUDIOCODEC_PCMA }, // G.711 A-law
                 { AudioCodecs.G729, AUDIOCODEC_TYPE.AUDIOCODEC_G729 },
                 { AudioCodecs.G722, AUDIOCODEC_TYPE.AUDIOCODEC_G722 },
                 { AudioCodecs.GSM, AUDIOCODEC_TYPE.AUDIOCODEC_GSM },
-                { AudioCodecs.OPUS, AUDIOCODEC_TYPE.AUDIOCODEC_OPUS },
+                { AudioCodecs.Opus, AUDIOCODEC_TYPE.AUDIOCODEC_OPUS },
             };
 
         /// <summary>
@@ -42,7 +42,7 @@ namespace Device.NewSip.Extensions
             }
             if (audio != null && playDevice < 0)
             {
-                var name = audio.EnumerateDevices(ActiveState.Active, AudioDeviceKind.Render).FirstOrDefault(f => f.IsDefault)?.Name;
+                var name = audio.EnumerateDevices(ActiveState.Active, AudioDeviceKind.Output).FirstOrDefault(f => f.IsDefault)?.Name;
                 if (name != null)
                 {
                     // Matching is by substring, ignoring case, because SIP device names may
@@ -59,7 +59,7 @@ namespace Device.NewSip.Extensions
             }
             if (audio != null && recDevice < 0)
             {
-                var name = audio.EnumerateDevices(ActiveState.Active, AudioDeviceKind.Capture).FirstOrDefault(f => f.IsDefault)?.Name;
+                var name = audio.EnumerateDevices(ActiveState.Active, AudioDeviceKind.Input).FirstOrDefault(f => f.IsDefault)?.Name;
                 if (name != null)
                 {
                     recDevice = sip.EnumerateRecordingDevices().FindIndex(f => f.Contains(name, StringComparison.OrdinalIgnoreCase));
@@ -76,9 +76,9 @@ namespace Device.NewSip.Extensions
             recDevice = Math.Max(0, recDevice);
             // Each filter is on unless explicitly Disabled, so Auto counts as enabled.
             sip.SetupAudio(playDevice, recDevice, codecs,
-                info.NoiseReduction != AutoState.Disabled,
-                info.EchoCancellation != AutoState.Disabled,
-                info.AutoGain != AutoState.Disabled);
+                info.NoiseReduction != NoiseReduction.None,
+                info.EchoCancellation != EchoCancellation.None,
+                info.AutoGain != AutoGain.None);
         }
     }
 }

@@ -1,4 +1,4 @@
-namespace Device.Sip.Client.EventArgs
+namespace Device.NewSip.Client.EventArgs
 {
     /// <summary>
     /// Signaling参数

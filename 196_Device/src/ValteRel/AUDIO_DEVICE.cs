@@ -1,0 +1,7 @@
+namespace ValteRel
+{
+    // The audio route the engine reports on a device change.
+    public enum AUDIO_DEVICE
+    {
+    }
+}

@@ -1,0 +1,6 @@
+namespace Device.NewSip.Client.EventArgs
+{
+    public class InviteTryingEventArgs : SessionEventArgs
+    {
+    }
+}
