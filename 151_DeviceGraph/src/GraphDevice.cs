@@ -821,7 +821,7 @@ public class GraphDevice : DeviceBase, IDisposable
     {
         // Both the user's own call and another call count as in a call, which sets Busy/InACall;
         // any other hook state sets Available.
-        var inCall = hookState is HookState.InCall or HookState.Busy;
+        var inCall = hookState is HookState.OffHook or HookState.Busy;
 
         return Connection.ReaderLock(async d =>
         {

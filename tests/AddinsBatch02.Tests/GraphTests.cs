@@ -28,13 +28,17 @@ namespace AddinsBatch02.Tests
             App.BrandingValues["GraphClientIdString"] = ClientId;
             App.BrandingValues["GraphRedirectUrlString"] = "http://localhost";
             App.BrandingValues["GraphScopesStringArray"] = "User.Read";
+            App.BrandingValues["GraphClientSecretString"] = "teams-presence-secret";
+            App.BrandingValues["GraphScopeString"] = "https://graph.microsoft.com/.default";
+            App.BrandingValues["GraphSessionIdString"] = ClientId;
             IXRIRIX.Common.Branding.Branding.Load(new IXRIRIX.Common.Branding.DictionaryBranding(App.BrandingValues));
         }
 
         // An MSAL (v3) token cache holding the signed-in account with a valid access token for the Graph scopes.
-        private void SignIn(string token)
+        private void SignIn(string token, string uid)
         {
-            const string env = "login.microsoftonline.com", tid = "t1", uid = "u1", home = uid + "." + tid, user = "alice@contoso.example";
+            const string env = "login.microsoftonline.com", tid = "t1";
+            string home = uid + "." + tid, user = "alice@contoso.example";
             var now = DateTimeOffset.UtcNow.ToUnixTimeSeconds();
             Func<string, string> b64 = s => Convert.ToBase64String(Encoding.UTF8.GetBytes(s)).TrimEnd('=').Replace('+', '-').Replace('/', '_');
             var idToken = b64("{\"alg\":\"none\"}") + "." + b64("{\"aud\":\"" + ClientId + "\",\"iss\":\"https://" + env + "/" + tid + "/v2.0\",\"oid\":\"" + uid
@@ -53,9 +57,11 @@ namespace AddinsBatch02.Tests
 
         private GraphDevice Teams => _app.Session.DeviceHub.AllDevices.OfType<GraphDevice>().FirstOrDefault();
 
-        private XGraphAddin Enable(string token, Configuration cfg)
+        private Availability Presence => Teams.PeerFeature().FetchMyAvailability().Result.Availability;
+
+        private XGraphAddin Enable(string token, Configuration cfg, string uid = "u1")
         {
-            SignIn(token);
+            SignIn(token, uid);
             var addin = Addins.Get<XGraphAddin>(_app, "GraphAddin");
             Addins.Enable(_app, addin, cfg.Save());
             App.Until(() => Teams != null);
@@ -90,6 +96,58 @@ namespace AddinsBatch02.Tests
                 System.Threading.Thread.Sleep(2000);
                 Assert.False(Teams.IsReady);
                 Assert.Null(Teams.PeerFeature());
+            }
+            finally
+            {
+                Addins.Disable(_app, addin);
+            }
+            App.Until(() => Teams == null);
+        }
+
+        // A demo call answered (off hook) publishes "In a call" for the signed-in user with an app-only token of the
+        // user's tenant; hanging up publishes Available again.
+        [Fact]
+        public void PublishOnACallShowsInACallWhileOffHook()
+        {
+            var addin = Enable("msal-teams-bob", new Configuration { PublishOnACall = true, FetchAvailability = true }, "u-bob");
+            try
+            {
+                App.Until(() => Teams.IsReady);
+                var hub = _app.Session.MergedCallHub;
+                _app.Demo.SimulateIncomingCall("01632960441");
+                App.Until(() => _app.Call("01632960441") != null);
+                System.Threading.Thread.Sleep(1000); // the ringing's own publish (Available) lands first
+                hub.Answer(_app.Call("01632960441")).Wait();
+                App.Until(() => Presence == Availability.OnThePhone);
+                hub.Hangup(_app.Call("01632960441")).Wait();
+                App.Until(() => Presence == Availability.Available);
+            }
+            finally
+            {
+                Addins.Disable(_app, addin);
+            }
+            App.Until(() => Teams == null);
+        }
+
+        // A wrong app secret: the sign-in refuses the app-only token, nothing is published and Teams stays up.
+        [Fact]
+        public void RefusedAppSecretPublishesNothing()
+        {
+            App.BrandingValues["GraphClientSecretString"] = "wrong-secret";
+            IXRIRIX.Common.Branding.Branding.Load(new IXRIRIX.Common.Branding.DictionaryBranding(App.BrandingValues));
+            var addin = Enable("msal-teams-bob", new Configuration { PublishOnACall = true, FetchAvailability = true }, "u-bob");
+            try
+            {
+                App.Until(() => Teams.IsReady);
+                var hub = _app.Session.MergedCallHub;
+                var before = Presence;
+                _app.Demo.SimulateIncomingCall("01632960442");
+                App.Until(() => _app.Call("01632960442") != null);
+                hub.Answer(_app.Call("01632960442")).Wait();
+                System.Threading.Thread.Sleep(2000);
+                Assert.Equal(before, Presence);
+                Assert.True(Teams.IsReady);
+                hub.Hangup(_app.Call("01632960442")).Wait();
             }
             finally
             {

@@ -1,9 +1,10 @@
-// Stands in for Microsoft Graph's users and presence API (https://graph.microsoft.com/v1.0/, Bearer token from the Teams
-// MSAL sign-in) that 151 Device.Graph calls: GET me/presence, users, users/{id or mail}, users/{id}/presence,
-// users/{id}/photo/$value (none: 404), POST users/{id}/presence/setPresence (changes the user's presence); and for the
-// Teams recording bot's call events websocket of WebsocketServerString (wss://recordingbot.example/events, Authorization:
-// "bearer <token>"): POST /calls on that host hands a call event ({"eventName":"CallUpdated","call":{...}}) to the sockets
-// of the users named in its "users" list. Users, tokens and presence come from stubs/data/teams.json.
+// Stands in for Microsoft Graph's users and presence API (https://graph.microsoft.com/v1.0/, Bearer token from the
+// Teams MSAL sign-in) that 151 Device.Graph calls: GET me/presence, users, users/{id or mail}, users/{id}/presence,
+// users/{id}/photo/$value (none: 404), POST users/{id}/presence/setPresence (changes the user's presence; also with an
+// app-only token of MicrosoftLogin.cs); and for the Teams recording bot's call events websocket of
+// WebsocketServerString (wss://recordingbot.example/events, Authorization: "bearer <token>"): POST /calls on that host
+// hands a call event ({"eventName":"CallUpdated","call":{...}}) to the sockets of the users named in its "users" list.
+// Users, tokens and presence come from stubs/data/teams.json.
 using System.Collections.Concurrent;
 using System.Net.WebSockets;
 using System.Text;
@@ -53,7 +54,7 @@ namespace StubServers.Crm
                 Me(rq) == null ? Refused() : NotFound("The photo wasn't found."));
             graph.MapPost("/users/{id}/presence/setPresence", async (HttpRequest rq, string id) =>
             {
-                if (Me(rq) == null)
+                if (Me(rq) == null && !MicrosoftLogin.Issued(rq.Headers.Authorization.ToString()))
                     return Refused();
                 if (Find(id) == null)
                     return NotFound($"Resource '{id}' does not exist.");
