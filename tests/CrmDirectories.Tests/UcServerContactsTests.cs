@@ -52,7 +52,7 @@ namespace CrmDirectories.Tests
                 Set(saved, "Company", "Knox Knits");
                 Set(saved, "Phone 2", "+447700900444");
                 addin.Save(saved).Wait();
-                var found = Assert.Single(addin.Search(new SearchParameters { Query = name }).Result);
+                var found = Assert.Single(addin.Search(new SearchParameters { Id = saved.Id }).Result);
                 Assert.Equal(saved.Id, found.Id);
                 Assert.Equal("Knox Knits", found.CompanyName);
                 Assert.Equal("+447700900444", found.GetValue<string>(UcServerContactsAddin.Phone2));

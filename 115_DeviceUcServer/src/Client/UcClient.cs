@@ -190,7 +190,7 @@ namespace Device.UcServer.Client
 
             var response = await ExecuteRequest(request, CancellationToken.None);
 
-            return response.SubPacket("Entities\\Entity");
+            return response;
         }
 
         public async Task<DbPacket> DeleteContact(string contactId)
