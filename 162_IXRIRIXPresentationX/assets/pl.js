@@ -8,6 +8,7 @@ pl.renderPeer = function (p) {
     row.appendChild(avatar(p.avatar, p.initials));
     main.appendChild(h('div', null, p.line1));
     if (p.line2Visible !== false) main.appendChild(h('div', 'sub', p.line2 || p.tel || ''));
+    main.onclick = function () { ws.callback('presence_peer_info', p.id); };
     row.appendChild(main);
     if (p.hookState && p.hookState.color) dot.style.background = p.hookState.color;
     row.appendChild(dot);

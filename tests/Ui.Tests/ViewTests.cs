@@ -101,5 +101,45 @@ namespace Ui.Tests
             Js(view, "$('close').click()");
             App.Until(() => Closed(view));
         }
+
+        // A peer's name in the presence list opens the peer's card; its Phone action dials the peer.
+        [Fact]
+        public void PeerInfoOpensFromThePresenceListAndDials()
+        {
+            Js(Tray(), "document.querySelector('[data-menu=presence]').click()");
+            var presence = _app.Loaded<WindowsPresenceView>();
+            App.Until(() => Js(presence, "!!document.querySelector('#pl_list .item .main')") == "true");
+            Js(presence, "document.querySelector('#pl_list .item .main').click()");
+
+            var view = _app.Loaded<PeerInfoView>();
+            App.Until(() => Js(view, "$('fields').textContent").Contains("Phone"));
+            var tel = view.Peer.DialString;
+            Js(view, "[].filter.call($('fields').children, function (r) { return r.querySelector('.cat').textContent == 'Phone'; })[0].querySelector('button').click()");
+            App.Until(() => Call(tel)?.Direction == CallDirection.Outgoing);
+            _app.Session.MergedCallHub.Hangup(Call(tel)).Wait();
+            Js(view, "$('close').querySelector('button').click()");
+            App.Until(() => Closed(view));
+            Js(presence, "$('close').click()");
+        }
+
+        // A call from a number that two of mock1's records carry ends: the tray brings the dedup view, which lists both;
+        // picking one logs the call activity that mock1 asks for on that record.
+        [Fact]
+        public void DedupPicksTheRecordForTheCallActivity()
+        {
+            Tray();
+            var hub = _app.Session.MergedCallHub;
+            Demo.SimulateIncomingCall("0800223344");
+            App.Until(() => Call("0800223344") != null);
+            hub.Answer(Call("0800223344")).Wait();
+            hub.Hangup(Call("0800223344")).Wait();
+
+            var view = _app.Loaded<DedupView>();
+            App.Until(() => Js(view, "$('ab_list').children.length") == "2");
+            Assert.DoesNotContain(_app.Desktop.Opened, u => u.Contains("caller=0800223344"));
+            Js(view, "$('ab_list').children[0].click()");
+            App.Until(() => Closed(view));
+            App.Until(() => _app.Desktop.Opened.Any(u => u.Contains("caller=0800223344")));
+        }
     }
 }

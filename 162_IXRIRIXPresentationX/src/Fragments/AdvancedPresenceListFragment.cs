@@ -295,6 +295,17 @@ namespace IXRIRIX.Presentation.X.Fragments
             }
         }
 
+        // The peer's card (the presence row's "show user").
+        [Callback("presence_peer_info")]
+        private void OnPeerInfo(EventData e)
+        {
+            var peer = FindPeer(e.Payload.ToString());
+            if (peer != null)
+            {
+                Action?.Invoke(this, FragmentActionEventArgs.Navigate("ViewRole.PeerInfo", StateObject.New(peer.Peer.Id).Add("#PeerHubPeerModel", peer.Peer)));
+            }
+        }
+
         [Callback("presence_open_url")]
         private void OnOpenUrl(EventData e)
         {

@@ -7,7 +7,7 @@ using IXRIRIX.Presentation.Services.EventBusMessages;
 
 namespace IXRIRIX.Presentation.X.Fragments
 {
-    // Turns the CRM messages of the event bus into navigation to the contact and add-contact views.
+    // Turns the CRM messages of the event bus into navigation to the contact, add-contact and dedup views.
     public class CommonEventBusFragment : BaseFragment, IEventBusFragment, ICommonActionsFragment
     {
         public event EventHandler<FragmentActionEventArgs> Action;
@@ -33,6 +33,13 @@ namespace IXRIRIX.Presentation.X.Fragments
                     Navigate("ViewRole.CrmContact", StateObject.New()
                         .Add("#CrmAddinId", m.RecordType.AddinId)
                         .Add("#CrmAddinTypeId", m.RecordType.RecordTypeId));
+                    return true;
+
+                // Several records of one add-in match the call: the user picks one in the dedup view.
+                case CrmActionEventBusMessage m when m.Action.IsMultiple:
+                    Navigate("ViewRole.AddressBookDedup", StateObject.New()
+                        .Add("#CrmAddinActionModel", m.Action)
+                        .Add("#CallSourceModel", m.Call));
                     return true;
 
                 default:

@@ -34,7 +34,7 @@ namespace IXRIRIX.Presentation.X.Views {
 	/// Restorable window whose instances are created manually rather than by the framework.
 	/// </summary>
 	[ViewBehaviour(ViewCreationMethod.SingleOfAState, Restorable = true)]
-	public class PeerInfoView : BaseView, IPeerInfoFragment, IHookStateThumbnailImageProfileProvider, ViewModelWithLifecycle.IOwner {
+	public class PeerInfoView : BaseView, IPeerInfoFragment, ICommonActionsFragment, IFavouritesAddRemoveFragment, IHookStateThumbnailImageProfileProvider, ViewModelWithLifecycle.IOwner {
 		/// <summary>
 		/// Shared by all instances so that a newly opened window can avoid landing exactly where
 		/// the previous one last sat.

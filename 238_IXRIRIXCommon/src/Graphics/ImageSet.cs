@@ -72,11 +72,12 @@ namespace IXRIRIX.Common.Graphics
 
         public ImageSet WithImage(UcSizeF size, RawImage image) => new ImageSet(_images.Concat(new[] { new Item(size, image) }));
 
-        // Smallest image at least as large as size, else the largest; fromPool is true when the size matches exactly.
+        // Smallest image at least as large as size, else the largest; fromPool is true when it is to be used as it is: the
+        // size matches exactly, or the set is empty (null).
         public RawImage GetClosest(UcSizeF size, out bool fromPool)
         {
-            fromPool = false;
-            if (_images.Count == 0) return null;
+            fromPool = _images.Count == 0;
+            if (fromPool) return null;
             var ordered = _images.Select(i => new { i.Image, S = i.ExactSizeOrApproximate }).OrderBy(o => o.S.Width * o.S.Height).ToList();
             var best = ordered.FirstOrDefault(o => o.S.Width >= size.Width && o.S.Height >= size.Height) ?? ordered.Last();
             fromPool = best.S.Width == size.Width && best.S.Height == size.Height;
