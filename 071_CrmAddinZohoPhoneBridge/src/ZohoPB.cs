@@ -390,7 +390,7 @@ namespace CrmAddin.ZohoPhoneBridge
 
         private void SynchronousEventHandler()
         {
-            while (!_events.IsCompleted)
+            while (_events?.IsCompleted == false)
             {
                 try
                 {
