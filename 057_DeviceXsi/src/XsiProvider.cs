@@ -53,6 +53,7 @@ namespace Device.Xsi
                     DeviceType = Id == "CtiXsiProvider" ? DeviceType.XsiCti : DeviceType.XsiHttp,
                     DeviceClass = DeviceClass.Multi,
                     Username = credentials.Username,
+                    Password = credentials.Password,
                     Server = credentials.ServerOrDefault,
                     Path = credentials.Path,
                     AccessToken = credentials.AccessToken,

@@ -1,5 +1,5 @@
 // Stands in for a BroadWorks Xtended Services Interface server (057 Device.Xsi, XSI-HTTP) on http://xsi.broadworks.example:
-// XSI-Actions (profile, group/enterprise directory, call logs, busy lamp field, user services, call control) and
+// XSI-Actions (profile with access devices and portal password, group/enterprise directory, call logs, busy lamp field, user services, call control) and
 // XSI-Events (a streaming event channel answered with heartbeats, subscriptions to a user's calls, event responses).
 // Users sign in with Basic auth; users, their call logs and services come from stubs/data/xsi.json and live in memory.
 // Calls between users of the store ring each other. POST /network/calls {"to","from"} stands for a call from the network
@@ -130,6 +130,18 @@ namespace StubServers.Crm
                 return Xml(X("Profile", X("details", X("userId", (string)u["userId"]), X("firstName", (string)u["firstName"]), X("lastName", (string)u["lastName"]), X("groupId", (string)u["groupId"]),
                     X("serviceProvider", new XAttribute("isEnterprise", "false"), "sp1"), X("number", (string)u["number"]), X("extension", (string)u["extension"])),
                     X("additionalDetails", X("emailAddress", (string)u["userId"]))));
+            });
+            actions.MapGet("/profile/device", (string user) => Xml(X("AccessDevices", (User(user)["devices"] as JsonArray ?? new JsonArray()).Select(d =>
+                X("accessDevice", X("deviceName", (string)d["deviceName"]), X("deviceLinePort", (string)d["deviceLinePort"]), X("deviceType", (string)d["deviceType"]))))));
+            // The portal password changes only when the old one is given right.
+            actions.MapPut("/profile/password/portal", async (string user, HttpRequest rq) =>
+            {
+                var body = await Body(rq);
+                var u = User(user);
+                if ((string)body.Element(Ns + "oldPassword") != (string)u["password"])
+                    return Results.Text(X("ErrorInfo", X("summary", "The old password is wrong."), X("summaryEnglish", "The old password is wrong."), X("errorCode", 4001)).ToString(), "application/xml", statusCode: 400);
+                u["password"] = (string)body.Element(Ns + "newPassword");
+                return Results.Ok();
             });
             // Criteria: "*" wildcards, "/i" ignores case; all must match unless searchCriteriaModeOr=True.
             actions.MapGet("/directories/{mode:regex(^(group|enterprise)$)}", (string mode, HttpRequest rq) =>
