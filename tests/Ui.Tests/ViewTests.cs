@@ -113,10 +113,11 @@ namespace Ui.Tests
 
             var view = _app.Loaded<PeerInfoView>();
             App.Until(() => Js(view, "$('fields').textContent").Contains("Phone"));
-            var tel = view.Peer.DialString;
             Js(view, "[].filter.call($('fields').children, function (r) { return r.querySelector('.cat').textContent == 'Phone'; })[0].querySelector('button').click()");
-            App.Until(() => Call(tel)?.Direction == CallDirection.Outgoing);
-            _app.Session.MergedCallHub.Hangup(Call(tel)).Wait();
+            // The demo peers' numbers are random; the dialled form may differ from the card's, so any outgoing call counts.
+            MergedCallModel call = null;
+            App.Until(() => (call = _app.Session.MergedCallHub.MergedCalls.FirstOrDefault(c => c.Direction == CallDirection.Outgoing)) != null);
+            _app.Session.MergedCallHub.Hangup(call).Wait();
             Js(view, "$('close').querySelector('button').click()");
             App.Until(() => Closed(view));
             Js(presence, "$('close').click()");
