@@ -3,7 +3,7 @@ using System.Collections.Generic;
 using System.Threading.Tasks;
 using IXRIRIX.Common.Core;
 
-namespace AddinsBatch02.Tests
+namespace Domain.Tests
 {
     // The configuration store that the branding names (in the product a profile server keeps it): kept in memory here, so
     // the settings the tests save reach the session's configuration and its ConfigurationUpdated listeners.

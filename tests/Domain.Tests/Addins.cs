@@ -1,6 +1,5 @@
 using System.Linq;
 using Autofac;
-using Domain.Tests;
 using IXRIRIX.Common;
 using IXRIRIX.Common.Addin;
 using IXRIRIX.Common.Core;
@@ -8,7 +7,7 @@ using IXRIRIX.Common.X.Addin;
 using IXRIRIX.Domain.Managers;
 using Xunit;
 
-namespace DevicesBatch03.Tests
+namespace Domain.Tests
 {
     // The program's own joining of an add-in: found by TypeEnumerator2, registered by the Bootstrapper, its settings page
     // saved into the configuration's add-in entry, which the AddinManager reads to Load it.
