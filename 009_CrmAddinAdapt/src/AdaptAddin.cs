@@ -168,27 +168,27 @@ namespace CrmAddin.Adapt
 					{
 						// The URL is computed when the action is built, so a later base URL change
 						// does not affect existing actions.
-						ret.Add(new AddinAction(record, "ShowRecord", AddinActionKind.ShowRecord, GetPopUrl(record)) { DisplayText = "Show " + addressBookRt.Name, ImageSet = GetImage(addressBookRt.Name) });
+						ret.Add(new AddinAction(record, "ShowRecord", AddinActionKind.Default, GetPopUrl(record)) { DisplayText = "Show " + addressBookRt.Name, ImageSet = GetImage(addressBookRt.Name) });
 					}
 
 					if (addressBookRt.SupportsCreatePhoneActivity)
 					{
-						ret.Add(new AddinAction(record, "CreatePhoneActivity", AddinActionKind.CreateActivity, null) { DisplayText = "Create phone activity", ImageSet = GetImage("Call") });
+						ret.Add(new AddinAction(record, "CreatePhoneActivity", AddinActionKind.CallAction, null) { DisplayText = "Create phone activity", ImageSet = GetImage("Call") });
 					}
 					if (addressBookRt.SupportsCreatePhoneActivityAndShow)
 					{
-						ret.Add(new AddinAction(record, "CreatePhoneActivityAndShow", AddinActionKind.CreateActivity, null) { DisplayText = "Create and show phone activity", ImageSet = GetImage("Call") });
+						ret.Add(new AddinAction(record, "CreatePhoneActivityAndShow", AddinActionKind.CallAction, null) { DisplayText = "Create and show phone activity", ImageSet = GetImage("Call") });
 					}
 					if (addressBookRt.SupportsCreatePhoneActivityAndEdit)
 					{
-						ret.Add(new AddinAction(record, "CreatePhoneActivityAndEdit", AddinActionKind.CreateActivity, null) { DisplayText = "Create and edit phone activity", ImageSet = GetImage("Call") });
+						ret.Add(new AddinAction(record, "CreatePhoneActivityAndEdit", AddinActionKind.CallAction, null) { DisplayText = "Create and edit phone activity", ImageSet = GetImage("Call") });
 					}
 				}
 				else if (record is RelatedDataRecord && ((RelatedDataRecord)record).Type is Api.AdaptRelatedDataType rdrt)
 				{
 					if (rdrt.SupportsShow)
 					{
-						ret.Add(new AddinAction(record, "ShowRecord", AddinActionKind.ShowRecord, GetPopUrl(record)) { DisplayText = "Show " + rdrt.Name, ImageSet = ((RelatedDataRecord)record).Icon });
+						ret.Add(new AddinAction(record, "ShowRecord", AddinActionKind.Default, GetPopUrl(record)) { DisplayText = "Show " + rdrt.Name, ImageSet = ((RelatedDataRecord)record).Icon });
 					}
 				}
 			}

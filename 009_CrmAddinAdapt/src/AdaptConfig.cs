@@ -124,7 +124,7 @@ namespace CrmAddin.Adapt
 			_enabledEntityNames = new OptionList(AdaptAddin.SupportedRecordTypeNames)
 			{
 				Label = "Entities",
-				ListType = OptionList.OptionListType.MultiSelect,
+				ListType = OptionList.OptionListType.Grid,
 				SelectedValues = _currentSettings?.EnabledRecordTypeNames ?? AdaptAddin.SupportedRecordTypeNames
 			};
 

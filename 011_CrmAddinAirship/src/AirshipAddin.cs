@@ -169,7 +169,7 @@ namespace CrmAddin.Airship
 
 					if (eet.SupportsCreatePhoneActivity)
 					{
-						actions.Add(new AddinAction(record, "CreatePhoneActivity", AddinActionKind.Phone, null)
+						actions.Add(new AddinAction(record, "CreatePhoneActivity", AddinActionKind.CallAction, null)
 						{
 							DisplayText = $"Create phone activity",
 							ImageSet = ImageSet.FromResourcesOfCallingAssembly("AirshipCall")
@@ -178,7 +178,7 @@ namespace CrmAddin.Airship
 
 					if (eet.SupportsCreatePhoneActivityAndShow)
 					{
-						actions.Add(new AddinAction(record, "CreatePhoneActivityAndShow", AddinActionKind.Phone, null)
+						actions.Add(new AddinAction(record, "CreatePhoneActivityAndShow", AddinActionKind.CallAction, null)
 						{
 							DisplayText = $"Create and show phone activity",
 							ImageSet = ImageSet.FromResourcesOfCallingAssembly("AirshipCall")
@@ -187,7 +187,7 @@ namespace CrmAddin.Airship
 
 					if (eet.SupportsCreatePhoneActivityAndEdit)
 					{
-						actions.Add(new AddinAction(record, "CreatePhoneActivityAndEdit", AddinActionKind.Phone, null)
+						actions.Add(new AddinAction(record, "CreatePhoneActivityAndEdit", AddinActionKind.CallAction, null)
 						{
 							DisplayText = $"Create and edit phone activity",
 							ImageSet = ImageSet.FromResourcesOfCallingAssembly("AirshipCall")
@@ -366,7 +366,7 @@ namespace CrmAddin.Airship
 			_AccountId = new TextBox { Label = "Account Id", Value = _currentSettings?.AccountId ?? "" };
 			_UnitId = new TextBox { Label = "Unit Id", Value = _currentSettings?.UnitId ?? "" };
 			_NewGroupName = new TextBox { Label = "Group Name", Value = _currentSettings?.NewGroupName ?? "" };
-			_enabledEntityNames = new OptionList(AirshipAddin.SupportedEntityTypes.Select(et => et.PluralName)) { Label = "Entities", ListType = OptionList.OptionListType.FixedMulti, SelectedValues = _currentSettings?.EnabledEntityTypeNames ?? AirshipAddin.SupportedEntityTypes.Select(et => et.PluralName).ToArray() };
+			_enabledEntityNames = new OptionList(AirshipAddin.SupportedEntityTypes.Select(et => et.PluralName)) { Label = "Entities", ListType = OptionList.OptionListType.Grid, SelectedValues = _currentSettings?.EnabledEntityTypeNames ?? AirshipAddin.SupportedEntityTypes.Select(et => et.PluralName).ToArray() };
 			_controls.Clear();
 			_controls.AddRange(new BaseControl[] { _Token, _AccountId, _UnitId, _NewGroupName, _enabledEntityNames });
 		}

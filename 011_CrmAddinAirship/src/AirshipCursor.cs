@@ -86,7 +86,7 @@ namespace CrmAddin.Airship
 				foreach (var entity in entities)
 				{
 					var ab = entityType.CreateAbrFromEntity(_addin, entity);
-					_operations.Add(new CursorOperation(CursorOperationType.Update, ab));
+					_operations.Add(new CursorOperation(CursorOperationType.Changed, ab));
 
 					if (_canceller.IsCancellationRequested)
 					{

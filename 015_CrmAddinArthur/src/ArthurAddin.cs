@@ -108,7 +108,7 @@ namespace CrmAddin.Arthur
                 ClientSecret = settings.ClientSecret,
                 GrantType = "authorization_code",
                 RedirectEndpoint = new Uri("https://www.localhost:10443/Arthur", UriKind.Absolute), // V2
-                ResponseMethod = OAuthResponseMethod.HttpPost,
+                ResponseMethod = OAuthResponseMethod.FormPost,
                 TokenEndpoint = new Uri("https://auth.arthuronline.co.uk/oauth/token"),         // V2
                 Tokens = string.IsNullOrEmpty(settings.OAuthTokens) ? null : new OAuthResult(null, JObject.Parse(settings.OAuthTokens), null),
             };
@@ -188,7 +188,7 @@ namespace CrmAddin.Arthur
                     }
                     if (rt.SupportsShowRecord)
                     {
-                        actions.Add(new AddinAction(record, "ShowRecord", AddinActionKind.Show, GetPopUrl(record, false))
+                        actions.Add(new AddinAction(record, "ShowRecord", AddinActionKind.Default, GetPopUrl(record, false))
                         {
                             DisplayText = "Show " + rt.Name,
                             ImageSet = GetImage(rt.Name),
@@ -196,7 +196,7 @@ namespace CrmAddin.Arthur
                     }
                     if (rt.SupportsShowRecordInEditMode)
                     {
-                        actions.Add(new AddinAction(record, "ShowRecordInEditMode", AddinActionKind.Show, GetPopUrl(record, editMode: true))
+                        actions.Add(new AddinAction(record, "ShowRecordInEditMode", AddinActionKind.Default, GetPopUrl(record, editMode: true))
                         {
                             DisplayText = "Show " + rt.Name + " in edit mode",
                             ImageSet = GetImage(rt.Name),
@@ -205,7 +205,7 @@ namespace CrmAddin.Arthur
 
                     if (rt.SupportsCreatePhoneActivity)
                     {
-                        actions.Add(new AddinAction(record, "CreatePhoneActivity", AddinActionKind.Other, null)
+                        actions.Add(new AddinAction(record, "CreatePhoneActivity", AddinActionKind.CallAction, null)
                         {
                             DisplayText = "Create phone activity",
                             ImageSet = GetImage("Call"),
@@ -218,7 +218,7 @@ namespace CrmAddin.Arthur
                     // reuse the record's own icon.
                     if (rdr.Type is ArthurRelatedDataType rdrType && rdrType.SupportsShow)
                     {
-                        actions.Add(new AddinAction(record, "ShowRecord", AddinActionKind.Show, GetPopUrl(record, false))
+                        actions.Add(new AddinAction(record, "ShowRecord", AddinActionKind.Default, GetPopUrl(record, false))
                         {
                             DisplayText = "Show " + rdrType.Name,
                             ImageSet = rdr.Icon,
@@ -387,10 +387,12 @@ namespace CrmAddin.Arthur
                 // fails here and no request is sent.
                 recType.EnsureRequiredFieldsAreSet(addressBookRecord);
                 var jobpayload = recType.GetJsonFromAddressBookRecord(addressBookRecord);
-                var companyId = "";
+                // New records go to the first configured company, as Load's check does.
+                var companyId = Settings.Companies.First().EntityId;
                 var response = await Client.CreateEntity(companyId, artType.EntityApiEndPoint, JObject.FromObject(jobpayload)).ConfigureAwait(false);
                 // The record is rebuilt from the API response, so the returned record carries the
-                // server-assigned id and values.
+                // server-assigned id and values; its id holds the company as the cursor's do.
+                response["data"]["CompanyEntityId"] = companyId;
                 addressBookRecord = recType.GetAddressBookRecordFromJson((JObject)response["data"]);
             }
             else

@@ -307,8 +307,8 @@ namespace CrmAddin.BusinessCentral
         {
             if (string.IsNullOrEmpty(addinRecord?.Id))
                 return null;
-            // Here the id is read as "entity/apiId"; an id without a '/' throws
-            // IndexOutOfRangeException on the next lines.
+            // Here the id is read as "entity/number/apiId" and the number, the record's key, goes
+            // into the bookmark; an id without a '/' throws IndexOutOfRangeException on the next lines.
             var idParts = addinRecord.Id.Split('/');
             var entity = idParts[0];
             var apiId = idParts[1];
@@ -320,15 +320,16 @@ namespace CrmAddin.BusinessCentral
             // The bookmark encoding takes both the API id and the entity, so the same id gives a
             // different bookmark per entity.
             var apiIdEncoded = BookmarkEncoder.EncodeBookmark(apiId, entity);
+            var company = Uri.EscapeDataString(Settings.CompanyName ?? "");
             // Unknown entities give null, which makes ShowRecord throw NotSupportedException.
             switch (entity)
             {
                 case "customers":
-                    return baseUrl + "?company=" + Settings.CompanyName + "&page=21&dc=0&bookmark=" + apiIdEncoded;
+                    return baseUrl + "?company=" + company + "&page=21&dc=0&bookmark=" + apiIdEncoded;
                 case "vendors":
-                    return baseUrl + "?company=" + Settings.CompanyName + "&page=26&dc=0&bookmark=" + apiIdEncoded;
+                    return baseUrl + "?company=" + company + "&page=26&dc=0&bookmark=" + apiIdEncoded;
                 case "contacts":
-                    return baseUrl + "?company="+ Settings.CompanyName + "&page=5050&dc=0&bookmark=" + apiIdEncoded;
+                    return baseUrl + "?company=" + company + "&page=5050&dc=0&bookmark=" + apiIdEncoded;
             }
             return null;
         }

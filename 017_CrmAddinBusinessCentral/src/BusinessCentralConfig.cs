@@ -51,6 +51,8 @@ namespace CrmAddin.BusinessCentral
             _currentSettings.OnPremiseBaseApiUrl = _onPremiseBaseApiUrl.Value;
             _currentSettings.OAuthTokens = _oauth?.Tokens?.Json?.ToString();
             _currentSettings.CompanyId = (string)_companies.Value;
+            // The record links name the company by its name.
+            _currentSettings.CompanyName = _companies.Text;
             _currentSettings.TenantGuid = (string)_tenants.Value;
 
             // An empty app URL field falls back to the public cloud app address; only null
@@ -159,7 +161,7 @@ namespace CrmAddin.BusinessCentral
 
             _authTypeCloud = new OptionButton
             {
-                Type = OptionButton.OptionButtonType.Cloud,
+                Type = OptionButton.OptionButtonType.Radio,
                 Label = "Online",
                 Selected = true,
                 SubordinateControls = new BaseControl[]
@@ -178,7 +180,7 @@ namespace CrmAddin.BusinessCentral
 
             _authTypeOnPremise = new OptionButton
             {
-                Type = OptionButton.OptionButtonType.Cloud,
+                Type = OptionButton.OptionButtonType.Radio,
                 Label = "On-premises (network credentials)",
                 Selected = false,
                 SubordinateControls = new IXRIRIX.Common.CrmAddin.TextBox[]
@@ -192,9 +194,9 @@ namespace CrmAddin.BusinessCentral
 
             _listTenants = new Button { Label = "List tenants" };
             _listTenants.Clicked += async (sender, e) => await PopulateTenants().ConfigureAwait(false);
-            _tenants = new OptionList(Enumerable.Empty<string>()) { Label = "Tenants", ListType = OptionList.OptionListType.Menu };
-            _companies = new OptionList(Enumerable.Empty<string>()) { Label = "Companies", ListType = OptionList.OptionListType.Menu };
-            _enabledEntityNames = new OptionList(BusinessCentralAddin.SupportedRecordTypeNames) { Label = "Entities", ListType = OptionList.OptionListType.Checklist };
+            _tenants = new OptionList(Enumerable.Empty<string>()) { Label = "Tenants", ListType = OptionList.OptionListType.ComboBox };
+            _companies = new OptionList(Enumerable.Empty<string>()) { Label = "Companies", ListType = OptionList.OptionListType.ComboBox };
+            _enabledEntityNames = new OptionList(BusinessCentralAddin.SupportedRecordTypeNames) { Label = "Entities", ListType = OptionList.OptionListType.Grid };
             // Settings are usually not loaded yet when this runs from the constructor, so the
             // default is all supported record types.
             _enabledEntityNames.SelectedValues = _currentSettings?.EnabledRecordTypeNames ?? BusinessCentralAddin.SupportedRecordTypeNames;

@@ -100,7 +100,7 @@ namespace CrmAddin.BusinessCentral
                 foreach (JObject record in page.Cast<JObject>())
                 {
                     var abr = rt.GetAddressBookRecordFromJson(record);
-                    _operations.Add(new CursorOperation(IXRIRIX.Common.CursorOperationType.Upsert, abr));
+                    _operations.Add(new CursorOperation(IXRIRIX.Common.CursorOperationType.Changed, abr));
                 }
 
                 if (page.Count < BusinessCentralSettings.ApiPageSize)

@@ -24,8 +24,8 @@ namespace CrmAddin.BusinessCentral
         /// Extra descriptors cloned from the stock Phone and Street fields under new names, so they
         /// keep the same field type.
         /// </summary>
-        public static AddressBookFieldDescriptor Mobile = Phone.CloneWithNewName("Mobile");
-        public static AddressBookFieldDescriptor Street2 = Street.CloneWithNewName("Street2");
+        public static AddressBookFieldDescriptor Mobile = AddressBookFieldDescriptor.Phone.CloneWithNewName("Mobile");
+        public static AddressBookFieldDescriptor Street2 = AddressBookFieldDescriptor.Street.CloneWithNewName("Street2");
 
         public BusinessCentralRecordType(
             ICrmAddin addin,

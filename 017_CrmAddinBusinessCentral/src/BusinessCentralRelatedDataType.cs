@@ -26,7 +26,7 @@ namespace CrmAddin.BusinessCentral
                 // "SalesOrders".
                 return BusinessCentralAddin.GetImage(Name.Replace(" ", ""));
             }
-            else if (descriptor.WellKnownName == RelatedFieldWellKnownName.Url)
+            else if (descriptor.WellKnownName == RelatedFieldWellKnownName.Id)
             {
                 // Link takes the form "{Name}/{CompanyEntityId}/{number}".
                 return string.Format("{0}/{1}/{2}", Name, json["CompanyEntityId"], base.GetFieldValue(descriptor, json));

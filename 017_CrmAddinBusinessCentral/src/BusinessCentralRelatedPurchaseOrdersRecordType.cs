@@ -14,18 +14,18 @@ namespace CrmAddin.BusinessCentral
         /// </summary>
         protected override CrmRelatedRecordFieldDescriptor[] Fields { get; } =
             {
-                new CrmRelatedRecordFieldDescriptor(RelatedFieldWellKnownName.Url, "Id", "number"),
+                new CrmRelatedRecordFieldDescriptor(RelatedFieldWellKnownName.Id, "Id", "number"),
                 new CrmRelatedRecordFieldDescriptor(RelatedFieldWellKnownName.Icon, "Placeholder", "Placeholder"),
-                new CrmRelatedRecordFieldDescriptor(RelatedFieldWellKnownName.Name, "Customer Name", "vendorName"),
-                new CrmRelatedRecordFieldDescriptor(RelatedFieldWellKnownName.Currency, "Total Amount Including Tax", "totalAmountIncludingTax"),
-                new CrmRelatedRecordFieldDescriptor(RelatedFieldWellKnownName.Date, "Order Date", "orderDate")
+                new CrmRelatedRecordFieldDescriptor(RelatedFieldWellKnownName.Title, "Customer Name", "vendorName"),
+                new CrmRelatedRecordFieldDescriptor(RelatedFieldWellKnownName.Other, "Total Amount Including Tax", "totalAmountIncludingTax"),
+                new CrmRelatedRecordFieldDescriptor(RelatedFieldWellKnownName.DateTime, "Order Date", "orderDate")
             };
 
         /// <summary>
         /// The Url field comes out as "Purchase Orders/{company}/{number}", and the icon is looked
         /// up as "PurchaseOrders".
         /// </summary>
-        internal BusinessCentralRelatedPurchaseOrdersRecordType(BusinessCentralAddin addin) : base(addin, "purchaseOrders", "Purchase Orders", RelatedDataKind.Html)
+        internal BusinessCentralRelatedPurchaseOrdersRecordType(BusinessCentralAddin addin) : base(addin, "purchaseOrders", "Purchase Orders", RelatedDataKind.Child)
         {
         }
     }

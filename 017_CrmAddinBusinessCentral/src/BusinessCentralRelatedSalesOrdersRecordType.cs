@@ -14,17 +14,17 @@ namespace CrmAddin.BusinessCentral
         /// </summary>
         protected override CrmRelatedRecordFieldDescriptor[] Fields { get; } =
             {
-                new CrmRelatedRecordFieldDescriptor(RelatedFieldWellKnownName.Url, "Id", "number"),
+                new CrmRelatedRecordFieldDescriptor(RelatedFieldWellKnownName.Id, "Id", "number"),
                 new CrmRelatedRecordFieldDescriptor(RelatedFieldWellKnownName.Icon, "Placeholder", "Placeholder"),
-                new CrmRelatedRecordFieldDescriptor(RelatedFieldWellKnownName.Name, "Customer Name", "customerName"),
-                new CrmRelatedRecordFieldDescriptor(RelatedFieldWellKnownName.Currency, "Total Amount Including Tax", "totalAmountIncludingTax"),
-                new CrmRelatedRecordFieldDescriptor(RelatedFieldWellKnownName.Date, "Order Date", "orderDate"),
+                new CrmRelatedRecordFieldDescriptor(RelatedFieldWellKnownName.Title, "Customer Name", "customerName"),
+                new CrmRelatedRecordFieldDescriptor(RelatedFieldWellKnownName.Other, "Total Amount Including Tax", "totalAmountIncludingTax"),
+                new CrmRelatedRecordFieldDescriptor(RelatedFieldWellKnownName.DateTime, "Order Date", "orderDate"),
             };
 
         /// <summary>
         /// Html kind; the Url field comes out as "Sales Orders/{company}/{number}".
         /// </summary>
-        internal BusinessCentralRelatedSalesOrdersRecordType(BusinessCentralAddin addin) : base(addin, "Sales", "Sales Orders", RelatedDataKind.Html)
+        internal BusinessCentralRelatedSalesOrdersRecordType(BusinessCentralAddin addin) : base(addin, "salesOrders", "Sales Orders", RelatedDataKind.Child)
         {
         }
     }

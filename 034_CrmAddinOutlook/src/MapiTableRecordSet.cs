@@ -39,8 +39,9 @@ namespace CrmAddin.Outlook
                     field = _fields(proptag);
                     value = field.Value;
                     // Convert.ToString turns a null field value into an empty string, so a missing
-                    // text value reads as empty rather than null.
-                    return Convert.ToString(value);
+                    // text value reads as empty rather than null (passed as object: a dynamic null
+                    // binds to Convert.ToString(string), which gives null).
+                    return Convert.ToString((object)value);
                 }
                 finally
                 {

@@ -80,7 +80,7 @@ namespace CrmAddin.Outlook
             // Related data type ids are "{DefaultMessageClass}#{Id}", for example
             // "IPM.Appointment#abc". GetFolderTypeAndId, GetActions and ShowRecord all split them
             // at the first '#'.
-            var relatedDataRecordTypes = _settings.RelatedDataFolders.Select(f => new RelatedDataRecordType(this, $"{f.DefaultMessageClass}#{f.Id}", f.Name, RelatedDataKind.Html)).ToArray();
+            var relatedDataRecordTypes = _settings.RelatedDataFolders.Select(f => new RelatedDataRecordType(this, $"{f.DefaultMessageClass}#{f.Id}", f.Name, RelatedDataKind.Activity)).ToArray();
             _contactItemRecordType = new AddressBookRecordType(this, RdoType.CONTACT.ToString(), "Contact", true, false, relatedDataRecordTypes);
             _addressEntryRecordType = new AddressBookRecordType(this, RdoType.EXCHANGEUSER.ToString(), "Address entry", false, false, relatedDataRecordTypes);
             RecordTypes = new[] { _contactItemRecordType, _addressEntryRecordType };
@@ -116,7 +116,7 @@ namespace CrmAddin.Outlook
                 else if (tmp[0].StartsWith("IPM.")) itemType = tmp[0].Substring(4); //Other mapi
                 else itemType = tmp[0]; //Other rdo
             }
-            return new[] { new AddinAction(addinRecord, "ShowRecordInEditMode", AddinActionKind.Primary) { DisplayText = "Show " + itemType + " in edit mode", ImageSet = ImageSet.FromResourcesOfCallingAssembly("Outlook" + itemType) } };
+            return new[] { new AddinAction(addinRecord, "ShowRecordInEditMode", AddinActionKind.Default) { DisplayText = "Show " + itemType + " in edit mode", ImageSet = ImageSet.FromResourcesOfCallingAssembly("Outlook" + itemType) } };
         }
 
         public Task DoAction(AddinAction action)

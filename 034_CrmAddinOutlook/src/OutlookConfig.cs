@@ -38,15 +38,15 @@ namespace CrmAddin.Outlook
 			}
 			_session = session;
 
-			_profile = new OptionList(Enumerable.Empty<OptionList>()) { Label = "Profile", ListType = OptionList.OptionListType.DropDown };
+			_profile = new OptionList(Enumerable.Empty<OptionList>()) { Label = "Profile", ListType = OptionList.OptionListType.ComboBox };
 			_profile.ItemSelectedChanged += ProfileSelected;
 
-			_store = new OptionList(Enumerable.Empty<OptionList>()) { Label = "Store", ListType = OptionList.OptionListType.DropDown, Enabled = false };
+			_store = new OptionList(Enumerable.Empty<OptionList>()) { Label = "Store", ListType = OptionList.OptionListType.ComboBox, Enabled = false };
 			_store.ItemSelectedChanged += StoreSelected;
 
 			_contactsFolder = new TextBox() { Label = "Contacts folder", IsLocked = true };
 
-			_relatedFolders = new OptionList(Enumerable.Empty<Common.Folder>()) { Enabled = false, Label = "Related data folders", ListType = OptionList.OptionListType.ListBox };
+			_relatedFolders = new OptionList(Enumerable.Empty<Common.Folder>()) { Enabled = false, Label = "Related data folders", ListType = OptionList.OptionListType.SelectionBox };
 			_relatedFolders.PropertyChanged += (sender, args) =>
 			{
 				if (args.PropertyName == nameof(OptionList.HighlightedItem))
@@ -112,7 +112,7 @@ namespace CrmAddin.Outlook
 			// Folders are compared by Id, so the same folder is never listed twice.
 			if (folder != null && !_relatedFolders.Items.Any(li => (li.Value as Common.Folder).Id == folder.Id))
 			{
-				_relatedFolders.Items.Add(new OptionList.ListItem(folder, _folders.SelectedNode.Path, select: true, owner: _relatedFolders));
+				_relatedFolders.Items.Add(new OptionList.ListItem(folder, _folders.SelectedNode.Path, selected: true, owner: _relatedFolders));
 				UpdateButtons();
 			}
 		}
@@ -272,7 +272,7 @@ namespace CrmAddin.Outlook
 				var folder = _session.LookForFolder((_store.Value as Store).Id, f.Id);
 				if(folder is not null)
 				{
-					_relatedFolders.Items.Add(new OptionList.ListItem(folder, folder.Name, select: true, owner: _relatedFolders));
+					_relatedFolders.Items.Add(new OptionList.ListItem(folder, folder.Name, selected: true, owner: _relatedFolders));
 				}
 			}
 		}

@@ -42,7 +42,7 @@ namespace CrmAddin.Outlook
                 // field.
                 if (img != null) img.Value = _addin.GetContactPicture(r);
 
-                rt.Add(new CursorOperation(CursorOperationType.Insert, x));
+                rt.Add(new CursorOperation(CursorOperationType.Added, x));
             }
 
             return Task.FromResult(rt.ToArray());

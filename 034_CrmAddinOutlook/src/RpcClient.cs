@@ -93,7 +93,7 @@ namespace CrmAddin.Outlook
                     {
                         var serializedRequest = JsonConvert.SerializeObject(request, JsonSettings);
                         _txReq.WriteLine(serializedRequest);
-                        _requestPipe.WaitForPipeDrain();
+                        if (Environment.OSVersion.Platform == PlatformID.Win32NT) _requestPipe.WaitForPipeDrain(); // Windows only: elsewhere the flushed write is enough
 
                         var response = _rxRes.ReadLine() ?? "{}";
                         var deserialized = JsonConvert.DeserializeObject(response, JsonSettings);

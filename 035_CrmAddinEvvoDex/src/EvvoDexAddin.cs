@@ -134,6 +134,10 @@ namespace CrmAddin.EvvoDex
         /// <inheritdoc/>
         public override Task Unload()
         {
+            // Detached first, then the queue completed, which ends the event thread.
+            if (_telephony != null)
+                _telephony.Event -= Telephony_Event;
+            _events?.CompleteAdding();
             return Task.CompletedTask;
         }
 

@@ -19,14 +19,14 @@ namespace CrmAddin.SharePointLists
             if (!System.Enum.TryParse(map.DescriptorTypeName.Replace(" ", ""), ignoreCase: true,
                     out FieldWellKnownName wkn))
             {
-                wkn = FieldWellKnownName.None;
+                wkn = FieldWellKnownName.Custom;
             }
 
             // Unmapped columns become plain string fields under the configured name, with
             // int.MaxValue as the final argument.
-            if (wkn == FieldWellKnownName.None)
+            if (wkn == FieldWellKnownName.Custom)
             {
-                return new AddressBookFieldDescriptor(map.ColumnName, FieldType.String, wkn,
+                return new AddressBookFieldDescriptor(map.ColumnName, FieldType.Text, wkn,
                     map.DescriptorName, int.MaxValue);
             }
 
@@ -37,8 +37,8 @@ namespace CrmAddin.SharePointLists
         }
 
         public SharePointListItem(SharePointListsAddin addin, Api.ColumnDefinition[] columns) : base(addin,
-            id: "SharePointListItem", name: "Item", isIndex: false, showInSearchGrid: false,
-            relatedDataRecordTypes: null, isTransientRecordType: false)
+            id: "SharePointListItem", name: "Item", canCreate: false, canShowInEditMode: false,
+            relatedDataRecordTypes: null, isResidential: false)
         {
             // Collects the descriptors whose list column is marked required, so the base type can
             // check them.

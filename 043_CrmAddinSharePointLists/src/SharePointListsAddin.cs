@@ -13,6 +13,7 @@ using IXRIRIX.Common.Graphics;
 using IXRIRIX.Common.Logging;
 using IXRIRIX.Common.Storage;
 using LogLevel = Microsoft.Identity.Client.LogLevel;
+using Logger = IXRIRIX.Common.Logging.Logger;
 
 namespace CrmAddin.SharePointLists
 {
@@ -26,6 +27,7 @@ namespace CrmAddin.SharePointLists
 
         internal SharePointListsSettings Settings { get; private set; }
         internal SharePointGraphClient Client { get; private set; }
+        internal IPublicClientApplication MsalApp { get; private set; }
 
         public SharePointListsAddin(string id) : base(id)
         {
@@ -45,7 +47,7 @@ namespace CrmAddin.SharePointLists
                 var result = ImageSet.FromResourcesOfCallingAssembly("SharePointLists" + key);
                 if (result == null || !result.Images.Any())
                 {
-                    result = ImageSet.FromResourcesOfCallingAssembly(resourceName: "SharePointListsAddin");
+                    result = ImageSet.FromResourcesOfCallingAssembly(name: "SharePointListsAddin");
                 }
 
                 return result;
@@ -64,8 +66,8 @@ namespace CrmAddin.SharePointLists
             await InitializeSettingsAsync(storage).ConfigureAwait(continueOnCapturedContext: false);
             await UpgradeSettingsAsync().ConfigureAwait(false);
 
-            IPublicClientApplication msalClient = BuildMsalApp(Settings);
-            Client = SharePointGraphClient.Create(this, msalClient, Settings.LoginHint);
+            MsalApp = BuildMsalApp(Settings);
+            Client = SharePointGraphClient.Create(this, MsalApp, Settings.LoginHint);
 
             // The list's web URL is the base for the view and edit form links; until Load reaches
             // this point _popUrl is null and no links are produced.
@@ -161,8 +163,8 @@ namespace CrmAddin.SharePointLists
                     {
                         // Each action carries its URL up front, so it is null if the record has no
                         // id or the list URL is unknown.
-                        actions.Add(new AddinAction(record, actionName: "ShowRecord",
-                            kind: AddinActionKind.Modern, addinWebUrl: GetPopUrl(record, editMode: false))
+                        actions.Add(new AddinAction(record, action: "ShowRecord",
+                            kind: AddinActionKind.Default, url: GetPopUrl(record, editMode: false))
                         {
                             DisplayText = "Show " + crmRecordType.Name,
                             ImageSet = GetImage(crmRecordType.Name)
@@ -171,8 +173,8 @@ namespace CrmAddin.SharePointLists
 
                     if (crmRecordType.SupportsShowRecordInEditMode)
                     {
-                        actions.Add(new AddinAction(record, actionName: "ShowRecordInEditMode",
-                            kind: AddinActionKind.Modern, addinWebUrl: GetPopUrl(record, editMode: true))
+                        actions.Add(new AddinAction(record, action: "ShowRecordInEditMode",
+                            kind: AddinActionKind.Default, url: GetPopUrl(record, editMode: true))
                         {
                             DisplayText = "Show " + crmRecordType.Name + " in edit mode",
                             ImageSet = GetImage(crmRecordType.Name)
@@ -215,7 +217,7 @@ namespace CrmAddin.SharePointLists
                 throw new System.NotSupportedException($@"Cannot determine url to show {addinRecord.GetType().Name} record with id {addinRecord.Id}");
             }
 
-            Platform.Platform.Current.OpenUrlInBrowser(popUrl);
+            IXRIRIX.Common.Platform.Platform.Current.OpenUrlInBrowser(popUrl);
             return Task.CompletedTask;
         }
 

@@ -10,6 +10,7 @@ using IXRIRIX.Common;
 using IXRIRIX.Common.CrmAddin;
 using IXRIRIX.Common.Logging;
 using IXRIRIX.Common.Storage;
+using Logger = IXRIRIX.Common.Logging.Logger;
 
 
 namespace CrmAddin.SharePointLists
@@ -107,7 +108,7 @@ namespace CrmAddin.SharePointLists
             _site = new OptionList(Enumerable.Empty<OptionList.ListItem>())
             {
                 Label = "Site",
-                ListType = OptionList.OptionListType.ListBox,
+                ListType = OptionList.OptionListType.SelectionBox,
                 Enabled = false
             };
             _site.ItemSelectedChanged += ListListsAsync;
@@ -115,7 +116,7 @@ namespace CrmAddin.SharePointLists
             _list = new OptionList(Enumerable.Empty<OptionList.ListItem>())
             {
                 Label = "List",
-                ListType = OptionList.OptionListType.ListBox,
+                ListType = OptionList.OptionListType.SelectionBox,
                 Enabled = false
             };
             _list.ItemSelectedChanged += ListColumnsAsync;
@@ -199,7 +200,7 @@ namespace CrmAddin.SharePointLists
 
                 switch (built)
                 {
-                    case FieldWellKnownName.TelephoneNumber1:
+                    case FieldWellKnownName.Phone:
                         // If Phone is already mapped, this column is added as a custom mapping
                         // rather than being dropped.
                         MapField(unmappedFields, "Phone", column.DisplayName, true);
@@ -213,18 +214,12 @@ namespace CrmAddin.SharePointLists
                     case FieldWellKnownName.LastName:
                     case FieldWellKnownName.CompanyName:
                     case FieldWellKnownName.Street:
-                    case FieldWellKnownName.CityAddress3:
-                    case FieldWellKnownName.StateProvinceAddress3:
-                    case FieldWellKnownName.CountryAddress3:
+                    case FieldWellKnownName.City:
+                    case FieldWellKnownName.State:
+                    case FieldWellKnownName.Country:
                     case FieldWellKnownName.JobTitle:
                     case FieldWellKnownName.Department:
-                    case FieldWellKnownName.ImageURL:
-                    case FieldWellKnownName.ThumbnailURL:
-                    case FieldWellKnownName.PictureId:
-                    case FieldWellKnownName.PictureURL:
-                    case FieldWellKnownName.PortraitId:
-                    case FieldWellKnownName.PortraitURL:
-                    case FieldWellKnownName.Source:
+                    case FieldWellKnownName.Picture:
                         MapField(unmappedFields, descriptorName, column.DisplayName);
                         break;
 
@@ -269,10 +264,10 @@ namespace CrmAddin.SharePointLists
 
             // special cases
             if (column.HyperlinkOrPicture != null)
-                return column.HyperlinkOrPicture.IsPicture ? FieldWellKnownName.PictureURL : FieldWellKnownName.ImageURL;
+                return FieldWellKnownName.Picture;
 
             // no automatic match
-            return FieldWellKnownName.None;
+            return FieldWellKnownName.Custom;
         }
 
         public override Task SaveConfig(IKeyValueStorage storage)

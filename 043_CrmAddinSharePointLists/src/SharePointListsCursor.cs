@@ -80,9 +80,9 @@ namespace CrmAddin.SharePointLists
 
         private async Task CacheListItemsAsync()
         {
-            // With no saved delta link this starts a full read of the list's items; otherwise it
-            // resumes from the last saved position.
-            string nextUrl = _addin.Settings.NextDeltaLink
+            // With no saved delta link, or when asked to start from the beginning, this starts a
+            // full read of the list's items; otherwise it resumes from the last saved position.
+            string nextUrl = (_parameters.StartFromTheBeginning ? null : _addin.Settings.NextDeltaLink)
                              ?? SharePointGraphClient.GetFirstListItemsDeltaUrl(_addin.Settings.SiteId,
                                  _addin.Settings.ListId);
 
@@ -117,13 +117,11 @@ namespace CrmAddin.SharePointLists
                     }
 
                     // A "deleted" marker with values makes this a Delete; anything else is an
-                    // AddOrUpdate. The callback given to Create queues extra AddOrUpdate records.
+                    // AddOrUpdate.
                     _operations.Add(new CursorOperation(item.Deleted != null && item.Deleted.HasValues
-                        ? CursorOperationType.Delete
-                        : CursorOperationType.AddOrUpdate,
-                        AddressBookRecord.Create(item, _addin.Settings.Columns, record =>
-                            _operations.Add(new CursorOperation(CursorOperationType.AddOrUpdate, record))
-                        )), _canceller.Token);
+                        ? CursorOperationType.Deleted
+                        : CursorOperationType.Changed,
+                        Record(item)), _canceller.Token);
                 }
                 // Only reached after the break above; a page with no "@removed" entry has emptied
                 // the queue, so this loop does nothing.
@@ -140,11 +138,9 @@ namespace CrmAddin.SharePointLists
                         continue;
                     }
                     _operations.Add(new CursorOperation(item.Deleted != null && item.Deleted.HasValues 
-                            ? CursorOperationType.Delete
-                            : CursorOperationType.AddOrUpdate,
-                        AddressBookRecord.Create(item, _addin.Settings.Columns, record =>
-                            _operations.Add(new CursorOperation(CursorOperationType.AddOrUpdate, record))
-                        )), _canceller.Token);
+                            ? CursorOperationType.Deleted
+                            : CursorOperationType.Changed,
+                        Record(item)), _canceller.Token);
                 }
 
                 // A delta link marks the last page; it is saved so the next cursor resumes from
@@ -161,6 +157,13 @@ namespace CrmAddin.SharePointLists
                 nextUrl = items.ODataNextLink;
             }
         }
+
+        /// <summary>
+        /// The record of a list item: the list's record type reads the item's fields (their "id"
+        /// and the mapped columns).
+        /// </summary>
+        private AddressBookRecord Record(ListItem item) =>
+            ((CrmRecordType)_addin.RecordTypes.Single()).GetAddressBookRecordFromJson(item.Fields);
 
         internal class SharePointListItem
         {

@@ -67,7 +67,7 @@ namespace CrmAddin.SugarCrm
             }
             catch (Exception e)
             {
-                e.Log();
+                e.Exception();
             }
             return Task.FromResult(true);
         }
@@ -213,7 +213,7 @@ namespace CrmAddin.SugarCrm
             }
             catch (Exception e)
             {
-                e.Log();
+                e.Exception();
             }
         }
 
@@ -246,7 +246,7 @@ namespace CrmAddin.SugarCrm
         /// the server metadata and the user's language strings. Only modules with a phone field and
         /// a name or full name field are returned.
         /// </summary>
-        internal static async Task<IEnumerable<Api.SugarCrmModule>> GetModulesAsync(HttpClient client, JObject me)
+        internal static async Task<IEnumerable<Api.SugarCrmModule>> GetModulesAsync(HttpClient client, JObject me = null)
         {
             me = me ?? await GetMeAsync(client).ConfigureAwait(false);
             var acls = me["acl"];
@@ -375,7 +375,7 @@ namespace CrmAddin.SugarCrm
                     // offered as a record type.
                     if (fields.Any(f => f.Properties.FieldType == FieldType.Phone))
                     {
-                        if (fields.Any(f => FieldWellKnownName.FullName == f.Properties.WellKnownName || FieldWellKnownName.Name == f.Properties.WellKnownName))
+                        if (fields.Any(f => FieldWellKnownName.ContactName == f.Properties.WellKnownName || FieldWellKnownName.CompanyName == f.Properties.WellKnownName))
                         {
                             var moduleToAdd = new Api.SugarCrmModule
                             {
@@ -385,14 +385,14 @@ namespace CrmAddin.SugarCrm
                                 LabelSingular = (string)langStrings.SelectToken("app_list_strings.moduleListSingular." + module.Name),
                                 CanModify = module.CanModify
                             };
-                            // Every email field is kept, but at most one of each other kind. The
-                            // order of these Concat calls is the order of module.Fields.
+                            // Every email and phone field is kept, but at most one of each other
+                            // kind. The order of these Concat calls is the order of module.Fields.
                             moduleToAdd.Fields.AddRange(
                                 fields.Where(f => f.Properties.WellKnownName == FieldWellKnownName.Email)
-                                    .Concat(fields.Where(f => f.Properties.WellKnownName == FieldWellKnownName.Name).Take(1))
-                                    .Concat(fields.Where(f => f.Properties.WellKnownName == FieldWellKnownName.FullName).Take(1))
-                                    .Concat(fields.Where(f => f.Properties.WellKnownName == FieldWellKnownName.Image).Take(1))
-                                    .Concat(fields.Where(f => f.Properties.WellKnownName == FieldWellKnownName.Company).Take(1))
+                                    .Concat(fields.Where(f => f.Properties.WellKnownName == FieldWellKnownName.CompanyName).Take(1))
+                                    .Concat(fields.Where(f => f.Properties.WellKnownName == FieldWellKnownName.ContactName).Take(1))
+                                    .Concat(fields.Where(f => f.Properties.WellKnownName == FieldWellKnownName.Picture).Take(1))
+                                    .Concat(fields.Where(f => f.Properties.FieldType == FieldType.Phone))
                                     .Concat(fields.Where(f => f.Properties.WellKnownName == FieldWellKnownName.LastName).Take(1))
                             );
                             result.Add(moduleToAdd);
@@ -653,14 +653,14 @@ namespace CrmAddin.SugarCrm
             {
                 // Other terms are matched only against company or account name fields. Modules
                 // without them ignore these terms.
-                if (module.Fields.Any(f => f.Properties.WellKnownName == FieldWellKnownName.Company || f.Properties.WellKnownName == FieldWellKnownName.AccountName))
+                if (module.Fields.Any(f => f.Properties.WellKnownName == FieldWellKnownName.CompanyName))
                 {
                     foreach (var other in search.Others.Where(o => !string.IsNullOrEmpty(o)))
                     {
                         filters.Add(
                             CreateOrGroup(
                                 module.Fields
-                                    .Where(f => f.Properties.WellKnownName == FieldWellKnownName.Company || f.Properties.WellKnownName == FieldWellKnownName.AccountName),
+                                    .Where(f => f.Properties.WellKnownName == FieldWellKnownName.CompanyName),
                                 other));
                     }
                 }
@@ -695,7 +695,7 @@ namespace CrmAddin.SugarCrm
                 object value = null;
                 switch (field.Properties.FieldType)
                 {
-                    case FieldType.Contact:
+                    case FieldType.Email:
                         var emails = record[field.Field]?.Select(f => f["email_address"]?.ToString()) ?? Enumerable.Empty<string>();
                         if (emails.Any())
                         {
@@ -762,18 +762,18 @@ namespace CrmAddin.SugarCrm
             TryGetPopUrl(record, true, out var showRecordInEditModeUrl);
             if (record is AddressBookRecord abr)
             {
-                result.Add(new AddinAction(record, "ShowRecord", AddinActionKind.ShowRecord, showRecordUrl) { DisplayText = "Show " + abr.Type.Name, ImageSet = ImageSet.FromResourcesOfCallingAssembly("SugarCrmAddin") });
-                result.Add(new AddinAction(record, "ShowRecordInEditMode", AddinActionKind.ShowRecord, showRecordInEditModeUrl) { DisplayText = "Show " + abr.Type.Name + " in edit mode", ImageSet = ImageSet.FromResourcesOfCallingAssembly("SugarCrmAddin") });
-                result.Add(new AddinAction(record, "CreatePhoneActivity", AddinActionKind.CreateActivity) { DisplayText = "Create Call", ImageSet = ImageSet.FromResourcesOfCallingAssembly("SugarCrmCall") });
-                result.Add(new AddinAction(record, "CreatePhoneActivityAndShow", AddinActionKind.CreateActivity) { DisplayText = "Create and show Call", ImageSet = ImageSet.FromResourcesOfCallingAssembly("SugarCrmCall") });
-                result.Add(new AddinAction(record, "CreatePhoneActivityAndEdit", AddinActionKind.CreateActivity) { DisplayText = "Create and show Call in edit mode", ImageSet = ImageSet.FromResourcesOfCallingAssembly("SugarCrmCall") });
+                result.Add(new AddinAction(record, "ShowRecord", AddinActionKind.Default, showRecordUrl) { DisplayText = "Show " + abr.Type.Name, ImageSet = ImageSet.FromResourcesOfCallingAssembly("SugarCrmAddin") });
+                result.Add(new AddinAction(record, "ShowRecordInEditMode", AddinActionKind.Default, showRecordInEditModeUrl) { DisplayText = "Show " + abr.Type.Name + " in edit mode", ImageSet = ImageSet.FromResourcesOfCallingAssembly("SugarCrmAddin") });
+                result.Add(new AddinAction(record, "CreatePhoneActivity", AddinActionKind.CallAction) { DisplayText = "Create Call", ImageSet = ImageSet.FromResourcesOfCallingAssembly("SugarCrmCall") });
+                result.Add(new AddinAction(record, "CreatePhoneActivityAndShow", AddinActionKind.CallAction) { DisplayText = "Create and show Call", ImageSet = ImageSet.FromResourcesOfCallingAssembly("SugarCrmCall") });
+                result.Add(new AddinAction(record, "CreatePhoneActivityAndEdit", AddinActionKind.CallAction) { DisplayText = "Create and show Call in edit mode", ImageSet = ImageSet.FromResourcesOfCallingAssembly("SugarCrmCall") });
             }
             else if (record is RelatedDataRecord rdr)
             {
                 // Falls back to the type id when the related module is not in the defaults.
                 var moduleLabel = (Api.DefaultRelatedModules.AllRelatedModules.FirstOrDefault(rm => rm.Name == rdr.Type?.Id)?.LabelSingular ?? rdr.Type.Id);
-                result.Add(new AddinAction(record, "ShowRecord", AddinActionKind.ShowRecord, showRecordUrl) { DisplayText = "Show " + moduleLabel, ImageSet = rdr.Icon });
-                result.Add(new AddinAction(record, "ShowRecordInEditMode", AddinActionKind.ShowRecord, showRecordInEditModeUrl) { DisplayText = "Show " + moduleLabel + " in edit mode", ImageSet = rdr.Icon });
+                result.Add(new AddinAction(record, "ShowRecord", AddinActionKind.Default, showRecordUrl) { DisplayText = "Show " + moduleLabel, ImageSet = rdr.Icon });
+                result.Add(new AddinAction(record, "ShowRecordInEditMode", AddinActionKind.Default, showRecordInEditModeUrl) { DisplayText = "Show " + moduleLabel + " in edit mode", ImageSet = rdr.Icon });
             }
 
             return result.ToArray();
@@ -867,7 +867,7 @@ namespace CrmAddin.SugarCrm
                     else if (field.Value != null)
                     {
                         // All email fields are collected into a single "email" array.
-                        if (field.Descriptor.FieldType == FieldType.Contact)
+                        if (field.Descriptor.FieldType == FieldType.Email)
                         {
                             var emailArray = postBody.Value<JArray>("email");
                             if (emailArray == null)
@@ -1113,7 +1113,7 @@ namespace CrmAddin.SugarCrm
             }
             else if (!string.IsNullOrEmpty(search.EmailAddress))
             {
-                var emailFields = relatedModule.Fields.Where(f => f.Properties.FieldType == FieldType.Contact);
+                var emailFields = relatedModule.Fields.Where(f => f.Properties.FieldType == FieldType.Email);
                 if (!emailFields.Any())
                 {
                     return Array.Empty<AddinRecord>();
@@ -1175,7 +1175,7 @@ namespace CrmAddin.SugarCrm
             }
             catch (Exception e)
             {
-                e.Log();
+                e.Exception();
                 return null;
             }
         }

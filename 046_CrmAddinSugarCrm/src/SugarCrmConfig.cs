@@ -95,8 +95,8 @@ namespace CrmAddin.SugarCrm
         private void ValidateConfig(object sender, EventArgs e)
         {
             // Requires at least two characters across username and password combined, e.g. one in
-            // each, and a site URL that parses as absolute.
-            _authorize.Enabled = _username.Value.Length + _password.Value.Length >= 2
+            // each (a box not filled in yet counts as empty), and a site URL that parses as absolute.
+            _authorize.Enabled = (_username.Value?.Length ?? 0) + (_password.Value?.Length ?? 0) >= 2
                                  && Uri.TryCreate(_siteUrl.Value, UriKind.Absolute, out var _);
         }
 
@@ -154,7 +154,7 @@ namespace CrmAddin.SugarCrm
             {
                 Enabled = false,
                 Label = "Modules",
-                ListType = OptionList.OptionListType.CheckList
+                ListType = OptionList.OptionListType.Grid
             };
             // With no saved modules, every default module starts checked.
             foreach (var item in _modules.Items)

@@ -34,7 +34,7 @@ namespace CrmAddin.SugarCrm {
                 tasks.Add(Task.Run(async () => {
                     var records = await _addin.GetRecordsAsync(module, _canceller.Token).ConfigureAwait(false);
                     foreach (var record in records) {
-                        _operations.Add(new CursorOperation(CursorOperationType.Cache, record));
+                        _operations.Add(new CursorOperation(CursorOperationType.Added, record));
                     }
                 }));
             }

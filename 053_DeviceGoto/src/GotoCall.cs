@@ -37,7 +37,7 @@ namespace Device.Goto
             => base.Actions &
                ~(CallAction.Hold | CallAction.ConferenceStart | CallAction.Conference | CallAction.TransferCancel |
                  CallAction.RecordResume | CallAction.RecordSuspend | CallAction.Unhold | CallAction.Pickup |
-                 CallAction.Pickup);
+                 CallAction.Answer | CallAction.Hangup | CallAction.Deflect | CallAction.TransferBlind | CallAction.TransferConsult);
 
         /// <summary>
         /// A payload that is not a StateObject leaves the leg set untouched; a null LegId would

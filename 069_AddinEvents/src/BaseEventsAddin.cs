@@ -279,13 +279,19 @@ namespace Addin.Events
 
         private void AddinHostOnEvent(object sender, AddinHostEventEventArgs e)
         {
-            _events?.Add(e.Event);
+            try
+            {
+                _events?.Add(e.Event);
+            }
+            catch (InvalidOperationException)
+            {
+                // Raised before Unload unsubscribed and arriving after CompleteAdding: dropped.
+            }
         }
 
         public override Task Unload()
         {
-            // Unsubscribe first, so no event is added after CompleteAdding. Adding after that
-            // point would throw.
+            // Unsubscribe first, so no new event is added after CompleteAdding.
             AddinHost.Event -= AddinHostOnEvent;
             _events?.CompleteAdding();
             return _task?.CancelAndWait(true) ?? Task.CompletedTask;

@@ -73,7 +73,7 @@ namespace CrmAddin.TempWorks
 
         private async Task CacheRecordTypeAsync(TempWorksRecordType rt)
         {
-            int page = 1;
+            int page = 0;
             var startTime = DateTime.Now;
             do
             {

@@ -165,7 +165,7 @@ namespace CrmAddin.GraphContacts
       if (record != null)
       {
         if (record is AddressBookRecord)
-          actions.Add(new AddinAction(record, "ShowRecord", AddinActionKind.Default) { DisplayText = "Show Contact", ImageSet = GetImage("Addin") });
+          actions.Add(new AddinAction(record, "ShowRecord", AddinActionKind.ApplicationToPerform) { DisplayText = "Show Contact", ImageSet = GetImage("Addin") });
         else if (record is RelatedDataRecord related)
         {
           // A related record's Id holds a value, a '|', and then the URL to open. An Id with no

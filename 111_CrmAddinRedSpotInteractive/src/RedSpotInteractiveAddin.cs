@@ -230,6 +230,7 @@ public sealed class RedSpotInteractiveAddin : CrmAddinBase
                     };
                     lCallsInProgress.Add(redSpotCall);
                 }
+                redSpotCall.Call = mergedCall;
 
                 //-------------------------------------------------------------------------
                 //Step 3: for all valid represent call state as Red Spot api. Compare to record, if state different fire event.
@@ -284,17 +285,16 @@ public sealed class RedSpotInteractiveAddin : CrmAddinBase
                     lCallsInProgress.RemoveWhere(x => x.CallId == mergedCall.Id);
                 }
             }
-            //-------------------------------------------------------------------------
-            //Step 4: for all calls that are stale, notify red spot call has ended
-            List<RedSpotInteractiveCall> lInvalidCalls = lCallsInProgress.Where(bgCall => !bgCall.IsValid).ToList();
+        }
+        //-------------------------------------------------------------------------
+        //Step 4: for all calls that are stale, notify red spot call has ended
+        List<RedSpotInteractiveCall> lInvalidCalls = lCallsInProgress.Where(bgCall => !bgCall.IsValid).ToList();
 
-            foreach (RedSpotInteractiveCall bCall in lInvalidCalls)
-            {
-                // The ended notification carries the data of the call currently being iterated,
-                // not that of the stale call.
-                await CallNotifyAsync("ended", mergedCall).ConfigureAwait(false);
-                lCallsInProgress.Remove(bCall);
-            }
+        foreach (RedSpotInteractiveCall bCall in lInvalidCalls)
+        {
+            // The ended notification carries the stale call's data as last seen.
+            await CallNotifyAsync("ended", bCall.Call).ConfigureAwait(false);
+            lCallsInProgress.Remove(bCall);
         }
     }
 
@@ -392,4 +392,5 @@ internal class RedSpotInteractiveCall
     /// </summary>
     public bool IsValid = true;
     public string LastStatus;
+    public MergedCallModel Call;
 }

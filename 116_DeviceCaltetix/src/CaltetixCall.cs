@@ -1,3 +1,4 @@
+using IXRIRIX.Common;
 using IXRIRIX.Common.Device;
 using IXRIRIX.Common.Device.Features;
 
@@ -8,5 +9,7 @@ namespace Device.Caltetix
         public CaltetixCall(ITelephonyFeature parent, CallUpdateInfo info) : base(parent, info)
         {
         }
+
+        public override CallAction Actions => base.Actions & ~(CallAction.Answer | CallAction.Deflect | CallAction.Unhold | CallAction.TransferCancel | CallAction.Conference);
     }
 }

@@ -40,7 +40,7 @@ internal static class Program
         
         using var logPipe = new NamedPipeClientStream(args[0] + "_log");
         logPipe.Connect();
-        Logger.AddTarget(new StreamLoggerTarget(logPipe));
+        Logger.AddTarget(new StreamLoggerTarget(logPipe, e => new LegacyLogEntry(e)));
 
         using var pipe = new NamedPipeClientStream(args[0]);
         _pipe = pipe;

@@ -12,10 +12,11 @@ namespace Device.Telepo
 		{
 			get
 			{
-				// Clears the deflect, transfer, conference, hold and unhold actions from whatever
-				// the base call offers, so the UI never offers them; the matching feature methods
-				// throw NotImplementedException.
+				// Clears the answer, deflect, transfer, conference, hold and unhold actions from
+				// whatever the base call offers, so the UI never offers them; the matching feature
+				// methods throw NotImplementedException.
 				return base.Actions &
+					~CallAction.Answer &
 					~CallAction.Deflect &
 					~CallAction.TransferComplete &
 					~CallAction.Conference &

@@ -140,6 +140,9 @@ namespace CrmAddin.Codas
 
         public override Task Unload()
         {
+            _eventHandler.CallChanged -= CallChanged;
+            _eventHandler.CallRemoved -= CallRemoved;
+            _eventHandler.Shutdown();
             return Task.CompletedTask;
         }
 
@@ -243,6 +246,10 @@ namespace CrmAddin.Codas
                     Logger.Trace($"Ignoring {callData.Direction}/{callData.CallState} call event because it does not match the configured filter '{Settings.Direction.Substring(0, 3)}/{Settings.Scope.Substring(0, 3)}/{string.Join("|", Settings.CallTypes.Select(ct => ct.Substring(0, 3)))}'.");
                     return;
                 }
+
+                // A call's ring is reported once, however many changes it goes through while ringing.
+                if (callData.CallState == CallState.Ringing && !_handledCallIds.Add(callData.Id))
+                    return;
 
                 var CODASEvent = "";
                 string CODASId = callData.Id;

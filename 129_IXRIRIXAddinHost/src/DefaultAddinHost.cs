@@ -51,6 +51,7 @@ namespace IXRIRIX.AddinHost
         private readonly INotificationManager _notificationManager;
         private readonly IProfileSettingsManager _profileSettingsManager;
         private readonly ICallHistoryManager _callHistoryManager;
+        private MergedCallModel[] _liveCalls = new MergedCallModel[0];
         private readonly IApplication _app;
         private readonly IEventBusService _eventBusService;
         private readonly AudioAdapter _audioAdapter;
@@ -183,13 +184,19 @@ namespace IXRIRIX.AddinHost
         void MergedCallHubOnMergedCallsChanged(object sender, System.EventArgs e)
         {
             var hub = sender.Cast<MergedCallHub>();
-            OnEvent(new CallsChangedEventModel()
-            {
-                Payload = new CallsChangedEventModel.CallsChangedModel()
+            // A call that has ended is handed on completed (as the CRM manager gets it) in its Disconnected state, the
+            // one end add-ins report from; one that left the hub without it is first handed on once more, completed,
+            // then the calls without it.
+            var calls = hub.MergedCalls.Select(s => s.CallState == CallState.Disconnected ? s.ToCompleted() : s).ToArray();
+            var ended = System.Threading.Interlocked.Exchange(ref _liveCalls, calls).Where(w => !w.Completed && calls.All(a => a.Id != w.Id)).Select(s => s.ToCompleted()).ToArray();
+            foreach (var list in ended.Any() ? new[] { calls.Concat(ended).ToArray(), calls } : new[] { calls })
+                OnEvent(new CallsChangedEventModel()
                 {
-                    Calls = hub.MergedCalls
-                }
-            });
+                    Payload = new CallsChangedEventModel.CallsChangedModel()
+                    {
+                        Calls = list
+                    }
+                });
         }
 
         private DeviceHub DeviceHub => _session.DeviceHub;

@@ -21,7 +21,7 @@ namespace Device.T2600Hz
         }
         public StateObject CurrentState { get; private set; } = null;
         public override CallAction Actions => base.Actions & ~CallAction.Answer & ~CallAction.RecordResume &
-            ~CallAction.Hold & ~CallAction.SendDigits & ~CallAction.Hangup & ~CallAction.Deflect & ~CallAction.TransferBlind & ~CallAction.TransferConsult;   // Remove unsupported actions
+            ~CallAction.Hold & ~CallAction.SendDigits & ~CallAction.Unhold & ~CallAction.Deflect & ~CallAction.TransferComplete & ~CallAction.TransferConsult;   // Remove unsupported actions
         public override UpdateResult Update(CallUpdateInfo info)
         {
             var res = base.Update(info);

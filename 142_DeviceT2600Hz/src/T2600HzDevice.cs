@@ -311,7 +311,7 @@ public class T2600HzDevice : DeviceBase {
 
         public override Task TransferBlind(Call call, PreparedNumber destination, DialingEndpoint dialingEndpoint) {
             return Device.Connection.ReaderLock(async r => {
-                await r.RestClient.TransferBlind(call.HostId, destination.DialString);
+                await r.RestClient.TransferBlind(((T2600HzCall)call).ConnectionIds.FirstOrDefault().Value, destination.DialString);
             });
         }
 

@@ -29,7 +29,8 @@ namespace Device.Zoom {
                & ~CallAction.Deflect
                & ~CallAction.SendDigits
                & ~CallAction.TransferToVoiceMail
-               & ~CallAction.Deflect;
+               & ~CallAction.Answer
+               & ~CallAction.Hold & ~CallAction.TransferBlind & ~CallAction.TransferConsult;
 
         #endregion
     }

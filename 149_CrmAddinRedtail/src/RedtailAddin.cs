@@ -195,7 +195,7 @@ namespace CrmAddin.Redtail
                             // the action carries the URL when it is built; records without an Id
                             // get a null URL.
                             var url = string.IsNullOrEmpty(abr.Id) ? null : Task.Run(() => GetPopUrlAsync(record)).ConfigureAwait(false).GetAwaiter().GetResult();
-                            list.Add(new AddinAction(record, "ShowRecord", AddinActionKind.Action, url)
+                            list.Add(new AddinAction(record, "ShowRecord", AddinActionKind.Default, url)
                             {
                                 DisplayText = "Show " + recType.Name,
                                 ImageSet = GetImage(recType.Name),
@@ -203,7 +203,7 @@ namespace CrmAddin.Redtail
                         }
                         if (recType.SupportsCreatePhoneActivity)
                         {
-                            list.Add(new AddinAction(record, "CreatePhoneActivity", AddinActionKind.Activity)
+                            list.Add(new AddinAction(record, "CreatePhoneActivity", AddinActionKind.CallAction)
                             {
                                 DisplayText = "Create phone activity",
                                 ImageSet = GetImage("Call"),
@@ -211,7 +211,7 @@ namespace CrmAddin.Redtail
                         }
                         if (recType.SupportsCreatePhoneActivityAndShow)
                         {
-                            list.Add(new AddinAction(record, "CreatePhoneActivityAndShow", AddinActionKind.Activity)
+                            list.Add(new AddinAction(record, "CreatePhoneActivityAndShow", AddinActionKind.CallAction)
                             {
                                 DisplayText = "Create and show phone activity",
                                 ImageSet = GetImage("Call"),
@@ -219,7 +219,7 @@ namespace CrmAddin.Redtail
                         }
                         if (recType.SupportsCreatePhoneActivityAndEdit)
                         {
-                            list.Add(new AddinAction(record, "CreatePhoneActivityAndEdit", AddinActionKind.Activity)
+                            list.Add(new AddinAction(record, "CreatePhoneActivityAndEdit", AddinActionKind.CallAction)
                             {
                                 DisplayText = "Create and edit phone activity",
                                 ImageSet = GetImage("Call"),
@@ -233,7 +233,7 @@ namespace CrmAddin.Redtail
                             var url = string.IsNullOrEmpty(record.Id)
                                 ? null
                                 : Task.Run(() => GetPopUrlAsync(record)).ConfigureAwait(false).GetAwaiter().GetResult();
-                            list.Add(new AddinAction(record, "ShowRecord", AddinActionKind.Action,
+                            list.Add(new AddinAction(record, "ShowRecord", AddinActionKind.Default,
                                 url)
                             {
                                 DisplayText = "Show phone activity",

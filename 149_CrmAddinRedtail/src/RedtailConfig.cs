@@ -60,9 +60,9 @@ namespace CrmAddin.Redtail
 
             _Password = new TextBox { Label = "Password", Value = _currentSettings?.Password ?? "", IsPassword = true };
 
-            _DevEnvironment = new OptionButton { Label = "Development Environment",Type=OptionButton.OptionButtonType.Checkbox };
+            _DevEnvironment = new OptionButton { Label = "Development Environment",Type=OptionButton.OptionButtonType.CheckBox };
 
-            _enabledEntityNames = new OptionList(RedtailAddin.SupportedRecordTypeNames) { Label = "Entities", ListType = OptionList.OptionListType.Checkbox, SelectedValues = _currentSettings?.EnabledRecordTypeNames ?? RedtailAddin.SupportedRecordTypeNames };
+            _enabledEntityNames = new OptionList(RedtailAddin.SupportedRecordTypeNames) { Label = "Entities", ListType = OptionList.OptionListType.Grid, SelectedValues = _currentSettings?.EnabledRecordTypeNames ?? RedtailAddin.SupportedRecordTypeNames };
 
             _controls.Clear();
             // _enabledEntityNames is not added to the visible controls, so its selection only

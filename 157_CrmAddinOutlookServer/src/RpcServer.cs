@@ -138,7 +138,7 @@ namespace CrmAddin.Outlook.Server
             {
                 var result = JsonConvert.SerializeObject(response,JsonSettings);
                 _txRes.WriteLine(result);
-                _pipe.WaitForPipeDrain();
+                if (Environment.OSVersion.Platform == PlatformID.Win32NT) _pipe.WaitForPipeDrain(); // Windows only: elsewhere the flushed write is enough
             }
         }
 

@@ -224,8 +224,8 @@ content.render = function (e) {
 
 // Fills the container with the sections.
 content.load = function (container, sections) {
+    // The controls of pages shown earlier stay known: saving reads every page the user opened.
     container.innerHTML = '';
-    content.ctl = {};
     (sections || []).forEach(function (s) {
         var sec = h('div', 'section');
         if (s.title) sec.appendChild(h('h3', null, s.title));

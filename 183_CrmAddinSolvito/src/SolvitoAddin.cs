@@ -63,7 +63,12 @@ namespace CrmAddin.Solvito
             }
         }
 
-        public override Task Unload() { return Task.CompletedTask; }
+        public override Task Unload()
+        {
+            _eventHandler.CallChanged -= CallChanged;
+            _eventHandler.Shutdown();
+            return Task.CompletedTask;
+        }
 
         private void CallChanged(object sender, MergedCallModel callData)
         {

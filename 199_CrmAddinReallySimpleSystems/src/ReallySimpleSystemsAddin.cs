@@ -160,21 +160,21 @@ namespace CrmAddin.ReallySimpleSystems
 
           // Actions are added only for features the entity type reports.
           if (entityType.SupportsShowRecord)
-            actions.Add(new AddinAction(record, nameof(ShowRecord), AddinActionKind.Record, null!)
+            actions.Add(new AddinAction(record, nameof(ShowRecord), AddinActionKind.Default, null!)
             {
               DisplayText = "Show " + abr.Type.Name,
               ImageSet = ImageSet.FromResourcesOfCallingAssembly(nameof(ReallySimpleSystems) + abr.Type.Name)
             });
           
           if (entityType.SupportsCreatePhoneActivity)
-            actions.Add(new AddinAction(record, nameof(CreatePhoneActivity), AddinActionKind.Activity, null!)
+            actions.Add(new AddinAction(record, nameof(CreatePhoneActivity), AddinActionKind.CallAction, null!)
             {
               DisplayText = "Create phone activity",
               ImageSet = ImageSet.FromResourcesOfCallingAssembly(nameof(ReallySimpleSystems) + "Call")
             });
 
           if (entityType.SupportsCreatePhoneActivityAndShow)
-            actions.Add(new AddinAction(record, nameof(CreatePhoneActivityAndShow), AddinActionKind.Activity, null!)
+            actions.Add(new AddinAction(record, AddinAction.CommonActions.CreatePhoneActivityAndShow, AddinActionKind.CallAction, null!)
             {
               DisplayText = "Create and show phone activity",
               ImageSet = ImageSet.FromResourcesOfCallingAssembly(nameof(ReallySimpleSystems) + "Call")
@@ -184,7 +184,7 @@ namespace CrmAddin.ReallySimpleSystems
         {
           // The activity's URL is passed as the action data, unlike record actions, which pass
           // null.
-          actions.Add(new AddinAction(record, nameof(ShowRecord), AddinActionKind.Record, GetPopUrl(record))
+          actions.Add(new AddinAction(record, nameof(ShowRecord), AddinActionKind.Default, GetPopUrl(record))
           {
             DisplayText = "Show phone activity",
             ImageSet = ImageSet.FromResourcesOfCallingAssembly(nameof(ReallySimpleSystems) + "Call")
@@ -320,6 +320,7 @@ namespace CrmAddin.ReallySimpleSystems
       var entity = entityType.CreateEntityFromAbr(addressBookRecord);
 
       string new_id = "";
+      string new_account_id = "";
 
       // If Contact
       if (entity is ContactsEntity contact) // if "contact" and not account in addressBookRecord, have to create some account for it.
@@ -331,7 +332,7 @@ namespace CrmAddin.ReallySimpleSystems
         string account_new_id = (string)jacc["record"]["id"]; // Get new Account id
 
         // update account id to contact.
-        contact.accountid = account_new_id;  //Set new accounts ID to contact
+        contact.accountid = new_account_id = account_new_id;  //Set new accounts ID to contact
         JObject joContactEntity = JObject.FromObject(contact);
         // The API rejects the AccountName field, so it is removed after serializing.
         joContactEntity.Remove("AccountName"); // Must delete "AccountName" from JSON object since REST API will produce errors
@@ -345,12 +346,12 @@ namespace CrmAddin.ReallySimpleSystems
         // New accounts are always owned by the user chosen in the settings.
         account.ownerID = Settings.UserId;
         var jcon = await Client.Create(entityType.ApiResource, JObject.FromObject(account)).ConfigureAwait(false); // Fetch JSON object with result
-        new_id = (string)jcon["record"]["id"];
+        new_id = new_account_id = (string)jcon["record"]["id"];
       }
 
-      // The id has the form "resource:id", such as "accounts:17"; if the entity is neither a
-      // contact nor an account, the id part is empty.
-      return addressBookRecord.AssignId($"{entityType.ApiResource}:{new_id}");  // The created ABR with assigned id from the CRM
+      // The id has the form of the records read (JSON with the record's and its account's ids), which showing the
+      // record and logging a call read.
+      return addressBookRecord.AssignId(AccountsEntityType.RecordId(new_id, new_account_id));  // The created ABR with assigned id from the CRM
     }
 
     /// <inheritdoc />

@@ -42,12 +42,12 @@ namespace CrmAddin.ReallySimpleSystems
       _Token = new TextBox { Label = "Token", Value = _currentSettings?.Token ?? "" };
 
       // Starts disabled and empty; it is filled from the API in the background after LoadConfig.
-      _users = new OptionList(Enumerable.Empty<string>()) { Enabled = false, Label = "User for new accounts", ListType = OptionList.OptionListType.List };
+      _users = new OptionList(Enumerable.Empty<string>()) { Enabled = false, Label = "User for new accounts", ListType = OptionList.OptionListType.ComboBox };
 
       _enabledEntityNames = new OptionList(ReallySimpleSystemsAddin.SupportedEntityTypes.Select(et => et.PluralName))
       {
         Label = "Entities",
-        ListType = OptionList.OptionListType.CheckList
+        ListType = OptionList.OptionListType.Grid
       };
       // With no stored list, every supported type is checked.
       _enabledEntityNames.SelectedValues = _currentSettings?.EnabledEntityTypeNames ?? ReallySimpleSystemsAddin.SupportedEntityTypes.Select(et => et.PluralName).ToArray();
@@ -118,11 +118,12 @@ namespace CrmAddin.ReallySimpleSystems
       });
 #pragma warning restore 4014
 
-      // A changed token rebuilds the add-in's client with its live settings and reloads the users.
+      // A changed token rebuilds the add-in's client with the page's settings (the add-in may not be loaded yet) and
+      // reloads the users.
       _Token.PropertyChanged += async (object sender, System.ComponentModel.PropertyChangedEventArgs e) =>
         {
-          addin.Settings.Token = _Token.Value;
-          addin.CreateClient(addin.Settings);
+          _currentSettings.Token = _Token.Value;
+          addin.CreateClient(_currentSettings);
           await RefreshUsersAsync().ConfigureAwait(true);
         };
     }
@@ -144,14 +145,14 @@ namespace CrmAddin.ReallySimpleSystems
         users = await addin.Client.ListAsync("users", 1, 100, cancellationTokenSource.Token).ConfigureAwait(false); // atm just getting first 100
         foreach (var user in users)
         {
-          _users.Items.Add(new OptionList.ListItem(item: (string)user["record"]["id"], display: (string)user["record"]["first"] + " " + (string)user["record"]["last"]));
+          _users.Items.Add(new OptionList.ListItem(value: (string)user["record"]["id"], label: (string)user["record"]["first"] + " " + (string)user["record"]["last"]));
         }
 
       }
       catch (Exception)
       {
         // On failure a placeholder item is shown instead of an empty list.
-        _users.Items.Add(new OptionList.ListItem(item: "Failed to get users", display: ""));
+        _users.Items.Add(new OptionList.ListItem(value: "Failed to get users", label: ""));
       }
       finally
       {

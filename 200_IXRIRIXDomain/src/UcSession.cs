@@ -560,6 +560,12 @@ namespace IXRIRIX.Domain
 
                 success = true;
             }
+            catch (AuthoritiveFailureException)
+            {
+                // Refused credentials end the login, as in LoadUserProfiles.
+                UcSessionCache.Remove("Licences");
+                throw;
+            }
             catch (Exception e)
             {
                 // With a dummy licence every error is swallowed, including the purchase marker.

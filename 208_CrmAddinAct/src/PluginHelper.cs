@@ -177,7 +177,7 @@ namespace CrmAddin.Act
       {
         if (_remote == null)
         {
-          var url = $"ipc://Daldevan.Act.Plugin.{Process.GetCurrentProcess().SessionId}/Plugin.Rem";
+          var url = $"ipc://Daldevan.Act.Plugin.{Process.GetCurrentProcess().SessionId}/Plugin.rem";
           try
           {
             var wellKnownType = RemotingConfiguration.IsWellKnownClientType(typeof(Remote));

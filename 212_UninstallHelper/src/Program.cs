@@ -66,9 +66,8 @@ namespace UninstallHelper
                     {
                         try
                         {
-                            // The index advances before the call, so a product that throws is
-                            // skipped and enumeration continues with the next index.
-                            var result = MsiEnumRelatedProducts(upgradeCode, 0, index++, sbProductCode);
+                            // A removed product leaves the list, so the next one takes its index.
+                            var result = MsiEnumRelatedProducts(upgradeCode, 0, index, sbProductCode);
 
                             // Any nonzero result, including the end of the list, ends enumeration
                             // for this upgrade code.
@@ -94,12 +93,12 @@ namespace UninstallHelper
                                 // is enumerated.
                                 process.WaitForExit();
                                 Log($"    Uninstall result: {process.ExitCode}");
+                                if (process.ExitCode != 0) index++;
                             }
                         }
                         catch (Exception ex)
                         {
-                            // The index logged here is already one past the product that failed.
-                            Log($"  Exception processing product {index} with code {sbProductCode}: {ex}");
+                            Log($"  Exception processing product {index++} with code {sbProductCode}: {ex}");
                         }
                     }
                 }

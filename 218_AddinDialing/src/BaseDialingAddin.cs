@@ -1,5 +1,7 @@
 using System.Collections.Generic;
+using System.IO;
 using System.Threading.Tasks;
+using System.Windows.Forms;
 using IXRIRIX.AddinHost;
 using IXRIRIX.Common.Addin;
 using IXRIRIX.Common.Addin.Dialing;
@@ -15,6 +17,9 @@ namespace Addin.Dialing
     {
         public const string AddinId = "DialingAddin";
         public const string AddinDescription = "Dialing";
+
+        // The screen-read form's Tesseract language data, next to the program.
+        public static readonly string TessDataFolder = Path.Combine(Path.GetDirectoryName(Application.ExecutablePath), "tessdata");
 
         private RunningTask _engineTask;
 

@@ -6,8 +6,6 @@ using System.Drawing.Imaging;
 using System.IO;
 using System.Linq;
 using System.Text.RegularExpressions;
-using IXRIRIX.AddinHost.Core;
-using IXRIRIX.AddinHost.Ex;
 using IXRIRIX.Common.Core;
 using IXRIRIX.Common.Extensions;
 using IXRIRIX.Common.Graphics.Default.Extensions;
@@ -53,7 +51,7 @@ public class Ocr : IDisposable
         }
         catch (Exception e)
         {
-            e.Log();
+            e.Exception();
         }
     }
     public class InterimResult

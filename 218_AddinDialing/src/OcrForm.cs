@@ -1,14 +1,17 @@
+extern alias windows;
 using System;
+using System.Threading;
 using System.Threading.Tasks;
 using System.Windows.Forms;
 using Addin.Dialing.Properties;
 using IXRIRIX.Common.Windows;
 using System.Drawing;
 using IXRIRIX.Common.Windows.Native;
-using IXRIRIX.Common.Windows.Utils;
-using IXRIRIX.Common.Windows.Controls;
-using IXRIRIX.Common.Windows.Extensions;
+using windows::IXRIRIX.Common.Windows.Utils;
+using windows::IXRIRIX.Common.Windows.Controls;
+using windows::IXRIRIX.Common.Windows.Extensions;
 using IXRIRIX.Common.Core;
+using IXRIRIX.Common.Platform;
 using IXRIRIX.Common.Graphics.Default.Extensions;
 
 namespace Addin.Dialing;
@@ -30,12 +33,14 @@ public class OcrForm : Form
     public OcrForm()
     {
         InitializeComponent();
-        _ocr = new Ocr(DialingAddin.TessDataFolder);
+        _ocr = new Ocr(BaseDialingAddin.TessDataFolder);
     }
 
-    public void StartCapture()
+    // Capture stops when the token is cancelled.
+    public void StartCapture(CancellationToken token = default)
     {
         ocrTimer.Enabled = true;
+        token.Register(() => UiContext.Execute(StopCapture));
     }
 
     public void StopCapture()
@@ -67,7 +72,7 @@ public class OcrForm : Form
                 Console.WriteLine($"Distance {distance}");
                 fontScalingLabel1.Visible = false;
                 User32.SetWindowPos(Handle, IntPtr.Zero, rect.Left, rect.Top, rect.Width, rect.Height,
-                    User32.SetWindowPosFlags.NoActivate | User32.SetWindowPosFlags.NoZOrder);
+                    User32.SetWindowPosFlags.SWP_NOACTIVATE | User32.SetWindowPosFlags.SWP_NOZORDER);
                 // The timer stays stopped while OCR is awaited so no second tick starts an
                 // overlapping pass. It restarts only after _lastLocation is updated.
                 ocrTimer.Stop();
@@ -87,7 +92,7 @@ public class OcrForm : Form
         var hState = User32.GetThreadDpiAwarenessContext();
         User32.SetThreadDpiAwarenessContext(-3);
         RECT rect = default;
-        User32.GetWindowRect(Handle, ref rect);
+        User32.GetWindowRect(Handle, out rect);
 
         var bounds = (Rectangle)rect;
         if (bounds.Width <= 0 || bounds.Height <= 0) return;

@@ -266,6 +266,12 @@ public static class Bootstrapper
             .As<IDiscoveryManager>()
             .SingleInstance();
 
+        // The older version's settings are imported from the manager's own subscriptions (discovery, peers, login).
+        builder.RegisterType<ImportV3Manager>()
+            .As<IImportV3Manager>()
+            .AutoActivate()
+            .SingleInstance();
+
         //
         // Providers
         //

@@ -65,7 +65,8 @@ namespace IXRIRIX.Common
 
         public static bool IsProductCodeStoredInPreferences => !Preferences.Preferences.Login.ProductCode.IsNullOrEmpty();
 
-        public static bool IsProductCodeKnown => !NewAccessCode && ChangingProductCode == null && !ProductCodeOrOverride.IsNullOrEmpty();
+        // A code from the command line is known once discovered (stored); until then the access code screen looks it up.
+        public static bool IsProductCodeKnown => !NewAccessCode && ChangingProductCode == null && !ProductCodeOrOverride.IsNullOrEmpty() && ProductCodeOrOverride == ProductCode;
 
         public static string ResolvedAccessCode => ChangingProductCode ?? ProductCodeOrOverride;
 

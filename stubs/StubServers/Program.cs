@@ -34,7 +34,7 @@ namespace StubServers
             });
             Discovery.Map(app, data);
             Profile.Map(app, data);
-            Updates.Map(app);
+            Updates.Map(app, data);
             // Each CRM stand-in (namespace StubServers.Crm, one file per CRM) maps its own routes.
             foreach (var crm in typeof(Program).Assembly.GetTypes().Where(t => t.Namespace == "StubServers.Crm"))
                 crm.GetMethod("Map", new[] { typeof(WebApplication), typeof(string) })?.Invoke(null, new object[] { app, data });

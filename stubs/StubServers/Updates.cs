@@ -1,6 +1,10 @@
 // Stands in for the update server (238 BaseDefaultVersionCheckerService, used by 124 XVersionCheckerService / 240):
-// GET UpgradeUrlString?ProductId&ProductCode&Major&Minor&Revision -> version XML. No release is published here,
-// so it answers with the caller's own version and no rules, which the code evaluates as "no update".
+// GET UpgradeUrlString?ProductId&ProductCode&Major&Minor&Revision -> the product's newest release as version XML (its
+// rules say which running revisions get it, and how); GET CrmInfoUrlString -> the CRM add-in list (JSON);
+// GET /files/{name} -> an installer. Releases, the add-in list and the installers come from stubs/data/updates.json and
+// stubs/data/updates/ (stubs/setup.sh builds the setup .exe there, signed).
+using System.Text.Json;
+using System.Text.Json.Nodes;
 using System.Xml.Linq;
 
 namespace StubServers
@@ -9,15 +13,31 @@ namespace StubServers
     {
         public const string Host = "upgrade.ixririx.com";
 
-        public static void Map(WebApplication app)
+        public static void Map(WebApplication app, string dataDir)
         {
-            app.MapGroup("").RequireHost(Host).MapGet("/version.xml", (string productId, decimal major, byte minor, ushort revision) =>
-                Results.Text(new XElement("Version",
-                    new XElement("Name", productId),
-                    new XElement("Major", major),
-                    new XElement("Minor", minor),
-                    new XElement("Revision", revision),
-                    new XElement("Rules")).ToString(), "application/xml"));
+            var data = JsonNode.Parse(File.ReadAllText(Path.Combine(dataDir, "updates.json")));
+            var host = app.MapGroup("").RequireHost(Host);
+
+            host.MapGet("/version.xml", (string productId) =>
+            {
+                var release = data["Products"].AsArray()
+                    .Where(p => string.Equals((string)p["Name"], productId, StringComparison.OrdinalIgnoreCase))
+                    .OrderByDescending(p => new Version((int)p["Major"], (int)p["Minor"], (int)p["Revision"])).FirstOrDefault();
+                if (release == null)
+                    return Results.NotFound();
+                return Results.Text(new XElement("Version",
+                    new[] { "Name", "Major", "Minor", "Revision", "UpdateUrl" }.Select(k => new XElement(k, release[k].ToString())),
+                    new XElement("Rules", release["Rules"].AsArray().Select(r => new XElement("Rule",
+                        new XAttribute("operator", (string)r["operator"]), new XAttribute("action", (string)r["action"]), (int)r["value"])))).ToString(), "application/xml");
+            });
+
+            host.MapGet("/crmaddins", () => Results.Text(new JsonObject { ["CrmAddin"] = data["CrmAddins"].DeepClone() }.ToJsonString(), "application/json"));
+
+            host.MapGet("/files/{name}", (string name) =>
+            {
+                var file = Path.Combine(dataDir, "updates", Path.GetFileName(name));
+                return File.Exists(file) ? Results.File(Path.GetFullPath(file), "application/octet-stream") : Results.NotFound();
+            });
         }
     }
 }

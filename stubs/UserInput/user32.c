@@ -1,5 +1,6 @@
 /* Stand-in for user32.dll's GetLastInputInfo (the inactivity add-in of 173) under Mono: the last input is the X server's
-   (DISPLAY) last keyboard or mouse event, from its screen-saver extension's idle time, on Mono's Environment.TickCount clock. */
+   (DISPLAY) last keyboard or mouse event, from its screen-saver extension's idle time, on Mono's Environment.TickCount clock.
+   Also the window calls that bring Act! to the front (007's plug-in, 208): every window is shown normally, not minimised. */
 #include <time.h>
 #include <X11/Xlib.h>
 #include <X11/extensions/scrnsaver.h>
@@ -21,5 +22,24 @@ int GetLastInputInfo(LASTINPUTINFO *plii)
         return 0;
     clock_gettime(CLOCK_MONOTONIC_COARSE, &now);
     plii->dwTime = (unsigned int)(now.tv_sec * 1000 + now.tv_nsec / 1000000 - info->idle);
+    return 1;
+}
+
+typedef struct { unsigned int length, flags, showCmd; int rest[8]; } WINDOWPLACEMENT;
+
+int GetWindowPlacement(void *hWnd, WINDOWPLACEMENT *placement)
+{
+    placement->flags = 0;
+    placement->showCmd = 1; /* SW_SHOWNORMAL */
+    return 1;
+}
+
+int IsIconic(void *hWnd)
+{
+    return 0;
+}
+
+int SetForegroundWindow(void *hWnd)
+{
     return 1;
 }

@@ -20,15 +20,15 @@ namespace AddinsBatch01.Tests
             _app = app;
         }
 
-        // Through its settings page: dial with F9, hang up with F12 (the test can't hold Ctrl or Shift down).
+        // Through its settings page: dial with F9, answer with F10, hang up with F12 (the test can't hold Ctrl or Shift down).
         private void Enable()
         {
             var addin = Addins.Get<WindowsXHotkeyAddin>(_app, BaseHotkeyAddin.AddinId);
-            Addins.Enable(_app, addin, new Configuration { MakeCallHotkey = "F9", HangupHotkey = "F12" }.Save());
+            Addins.Enable(_app, addin, new Configuration { MakeCallHotkey = "F9", AnswerHotkey = "F10", HangupHotkey = "F12" }.Save());
         }
 
         [Fact]
-        public void HotkeysDialTheSelectedNumberAndHangUp()
+        public void HotkeysDialTheSelectedNumberAnswerAndHangUp()
         {
             Enable();
             Platform.Current.CopyToClipboard("01632960551");
@@ -38,6 +38,13 @@ namespace AddinsBatch01.Tests
             Assert.Equal(CallDirection.Outgoing, _app.Call("01632960551").Direction);
             Assert.True(KeyboardHook.Press(Keys.F12));
             App.Until(() => _app.Call("01632960551") == null);
+
+            _app.Demo.SimulateIncomingCall("01632960552");
+            App.Until(() => _app.Call("01632960552")?.CallState == CallState.Ringing);
+            Assert.True(KeyboardHook.Press(Keys.F10));
+            App.Until(() => _app.Call("01632960552")?.CallState == CallState.Connected);
+            Assert.True(KeyboardHook.Press(Keys.F12));
+            App.Until(() => _app.Call("01632960552") == null);
 
             Assert.False(KeyboardHook.Press(Keys.F8));
         }

@@ -48,6 +48,8 @@ namespace AddinsBatch02.Tests
             Phone.Get(_app);
             var addin = Addins.Get<AudioConfigurationAddin>(_app, "AudioConfigurationAddin");
             Addins.Enable(_app, addin);
+            // The add-in manager loads it from the configuration change on its own thread; its Load only subscribes.
+            Thread.Sleep(1000);
             return addin;
         }
 

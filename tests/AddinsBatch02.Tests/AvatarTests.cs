@@ -54,6 +54,21 @@ namespace AddinsBatch02.Tests
             App.Until(() => _app.Session.DeviceHub.AllDevices.All(d => d.DeviceType != DeviceType.Gravatar));
         }
 
+        // Gravatar hashes the address trimmed and in lower case.
+        [Fact]
+        public void AnAddressWrittenInCapitalsGetsItsPicture()
+        {
+            var addin = Enable();
+            try
+            {
+                Assert.Equal("image/png", Profile("Bob.Peer@Example.com").Photo.MimeType);
+            }
+            finally
+            {
+                Addins.Disable(_app, addin);
+            }
+        }
+
         [Fact]
         public void AnAddressWithoutAPictureGetsNone()
         {

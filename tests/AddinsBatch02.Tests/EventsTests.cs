@@ -50,6 +50,36 @@ namespace AddinsBatch02.Tests
             Assert.DoesNotContain("http://crm.example/other", _app.Desktop.Opened);
         }
 
+        // Rules on how a call ended fire once it has: an answered call is Completed, an unanswered one Missed.
+        [Fact]
+        public void RulesOnEndedCallsFire()
+        {
+            var addin = Addins.Get<XEventsAddin>(_app, "EventsAddin");
+            Addins.Enable(_app, addin, new Configuration
+            {
+                Items =
+                {
+                    new Configuration.Item(new CallTrigger { CallState = CallStateMatch.Completed, CallDirection = CallDirectionMatch.All, CallScope = CallScopeMatch.All },
+                        new OpenWebPageActionInfo { Url = "http://crm.example/completed?tel={Call.RemoteTel}" }),
+                    new Configuration.Item(new CallTrigger { CallState = CallStateMatch.Missed, CallDirection = CallDirectionMatch.All, CallScope = CallScopeMatch.All },
+                        new OpenWebPageActionInfo { Url = "http://crm.example/missed?tel={Call.RemoteTel}" })
+                }
+            }.Save());
+            while (_app.Desktop.Opened.TryDequeue(out _)) { }
+
+            _app.Demo.SimulateIncomingCall("01632960501");
+            App.Until(() => _app.Call("01632960501")?.CallState == CallState.Ringing);
+            _app.Session.MergedCallHub.Answer(_app.Call("01632960501")).Wait();
+            _app.Session.MergedCallHub.Hangup(_app.Call("01632960501")).Wait();
+            App.Until(() => _app.Call("01632960501") == null);
+            _app.Demo.SimulateIncomingCall("01632960502");
+            App.Until(() => _app.Call("01632960502")?.CallState == CallState.Ringing);
+            _app.Session.MergedCallHub.Hangup(_app.Call("01632960502")).Wait();
+
+            App.Until(() => _app.Desktop.Opened.Contains("http://crm.example/missed?tel=01632960502"));
+            Assert.Equal(new[] { "http://crm.example/completed?tel=01632960501", "http://crm.example/missed?tel=01632960502" }, _app.Desktop.Opened);
+        }
+
         [Fact]
         public void RuleWithAMalformedAddressOpensNothing()
         {

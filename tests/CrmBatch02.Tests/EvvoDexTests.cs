@@ -29,22 +29,31 @@ namespace CrmBatch02.Tests
                 return JArray.Parse(http.GetStringAsync("http://127.0.0.1/evvodex/received?id=" + id).Result);
         }
 
+        private static void Inbound(BaseControl[] c)
+        {
+            c.Set("Server URL", "http://127.0.0.1/evvodex");
+            c.OfType<OptionList>().Single(o => o.Label == "Call direction").Value = "Inbound";
+            c.OfType<OptionList>().Single(o => o.Label == "Calls to pop automatically").SelectedValues = new object[] { "Ringing", "Connected", "Completed" };
+        }
+
+        // Rings a call and waits for its first state to arrive.
+        private IXRIRIX.Domain.Models.MergedCallModel Ring(string tel)
+        {
+            _app.Demo.SimulateIncomingCall(tel);
+            App.Until(() => _app.Call(tel)?.CallState == CallState.Ringing);
+            var call = _app.Call(tel);
+            App.Until(() => Received(call.Id).Count > 0);
+            return call;
+        }
+
         [Fact]
         public async Task SendsEachStateOfAnInboundCall()
         {
-            var addin = await Addins.Create<EvvoDexAddin>(_app, c =>
-            {
-                c.Set("Server URL", "http://127.0.0.1/evvodex");
-                c.OfType<OptionList>().Single(o => o.Label == "Call direction").Value = "Inbound";
-                c.OfType<OptionList>().Single(o => o.Label == "Calls to pop automatically").SelectedValues = new object[] { "Ringing", "Connected", "Completed" };
-            });
+            var addin = await Addins.Create<EvvoDexAddin>(_app, Inbound);
             var tel = "01632961" + new Random().Next(100, 999);
             try
             {
-                _app.Demo.SimulateIncomingCall(tel);
-                App.Until(() => _app.Call(tel)?.CallState == CallState.Ringing);
-                var call = _app.Call(tel);
-                App.Until(() => Received(call.Id).Count == 1);
+                var call = Ring(tel);
                 await _app.Session.MergedCallHub.Answer(call);
                 App.Until(() => Received(call.Id).Count == 2);
                 await _app.Session.MergedCallHub.Hangup(_app.Call(tel));
@@ -53,6 +62,27 @@ namespace CrmBatch02.Tests
                 var states = Received(call.Id);
                 Assert.Equal(new[] { "connecting_in", "connected", "closed" }, states.Select(s => (string)s["connection_status"]));
                 Assert.EndsWith(tel.Substring(1), (string)states[0]["phone"]);
+            }
+            finally
+            {
+                await addin.Unload();
+            }
+        }
+
+        // An unloaded add-in sends nothing more: only the loaded one's state arrives.
+        [Fact]
+        public async Task AnUnloadedAddinSendsNoMore()
+        {
+            await (await Addins.Create<EvvoDexAddin>(_app, Inbound)).Unload();
+            var addin = await Addins.Create<EvvoDexAddin>(_app, Inbound);
+            var tel = "01632961" + new Random().Next(100, 999);
+            try
+            {
+                var call = Ring(tel);
+                await Task.Delay(1500);
+                await _app.Session.MergedCallHub.Hangup(call);
+
+                Assert.Single(Received(call.Id));
             }
             finally
             {

@@ -48,6 +48,21 @@ namespace CrmBatch02.Tests
             Assert.Equal(new[] { "Drivers/d1", "Notes/n1", "Opportunities/o1", "Quotes/q1", "Quotes/q2" }, related.Select(r => r.Id).OrderBy(i => i));
         }
 
+        // A saved private individual is created as a relationship and found by its name.
+        [Fact]
+        public async Task SavesAPrivateIndividualAndFindsIt()
+        {
+            var addin = await Load("qv-key-1");
+            var last = "Oakes" + System.Guid.NewGuid().ToString("N").Substring(0, 6);
+            var record = addin.CreateEmptyRecord("Private Individual");
+            record.FirstName = "Tilly";
+            record.LastName = last;
+
+            await addin.Save(record);
+
+            Assert.Equal("Tilly " + last, (await addin.Search(new SearchParametersModel(last).ToSearchParameters(_app.Session.DeviceHub.Area))).Single(r => r.Id.StartsWith("relationship/")).ContactName);
+        }
+
         [Fact]
         public async Task AWrongApiKeyIsRefusedAtLoad()
         {

@@ -3,6 +3,7 @@ using System.Net;
 using CrmAddin.Street;
 using Domain.Tests;
 using IXRIRIX.Common.Exceptions;
+using IXRIRIX.Common.CrmAddin;
 using Xunit;
 
 namespace CrmBatch03.Tests
@@ -43,6 +44,19 @@ namespace CrmBatch03.Tests
             var records = Crm.Sync(addin);
 
             Assert.Equal(new[] { "Alice Barton", "Bob Carver", "Cara Dent", "Central Branch" }, records.Select(r => r.ContactName).OrderBy(n => n));
+        }
+
+        // A call is logged as a note on the caller.
+        [Fact]
+        public void LogsACallOnTheCaller()
+        {
+            var addin = Crm.Create<StreetAddin>(_app, "street4", ("Access token", "street-token-1"));
+            var caller = addin.Search(Crm.ByNumber("020 7123 4567")).Result.Single();
+            var call = new CallActivityObject { Start = System.DateTime.UtcNow.AddMinutes(-1), Duration = System.TimeSpan.FromMinutes(1), Direction = IXRIRIX.Common.CallDirection.Incoming };
+
+            var note = addin.DoActivityAction(addin.GetActions(caller).Single(a => a.Action == "CreatePhoneActivity"), call).Result;
+
+            Assert.False(string.IsNullOrEmpty(note.Id));
         }
 
         [Fact]

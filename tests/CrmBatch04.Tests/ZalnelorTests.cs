@@ -29,7 +29,7 @@ namespace CrmBatch04.Tests
                 _app.Demo.SimulateIncomingCall("01632960555");
                 App.Until(() => File.Exists(file) && File.ReadAllText(file).Trim().Length > 0);
 
-                Assert.Equal("01632960555", File.ReadAllText(file).Trim());
+                Assert.Equal("+441632960555", File.ReadAllText(file).Trim());
             }
             finally
             {

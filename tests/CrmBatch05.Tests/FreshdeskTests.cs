@@ -5,6 +5,7 @@ using CrmAddin.Freshdesk;
 using CrmAddin.Freshdesk.Api;
 using Domain.Tests;
 using IXRIRIX.Common.CrmAddin;
+using IXRIRIX.Common.Extensions;
 using Xunit;
 
 namespace CrmBatch05.Tests
@@ -60,6 +61,22 @@ namespace CrmBatch05.Tests
             Assert.Contains(after, t => t.Id == ticket.Id);
             Assert.Equal(before.Length + 1, after.Length);
             Assert.Contains(_app.Desktop.Opened, u => u.StartsWith("https://acme.freshdesk.com/") && u.Contains("801"));
+        }
+
+        // A contact saved through the add-in is created and comes with the seed contacts in the sync.
+        [Fact]
+        public void AddsAContactAndSyncs()
+        {
+            var addin = Loaded("freshdesk4");
+            var name = "Nora Grant" + Guid.NewGuid().ToString("N").Substring(0, 6);
+            var record = addin.CreateEmptyRecord(addin.RecordTypes.First().Id);
+            record.SetValue(FieldWellKnownName.ContactName, name);
+            record.SetValue(FieldWellKnownName.Email, "nora@" + Guid.NewGuid().ToString("N").Substring(0, 6) + ".example");
+
+            var saved = addin.Save(record).Result;
+            var ids = Crm.Sync(addin).Select(o => o.AddressBookRecord?.Id).ToList();
+
+            Assert.Subset(ids.ToHashSet(), new[] { saved.Id, "contacts/801", "contacts/802" }.ToHashSet());
         }
 
         [Fact]

@@ -1,16 +1,21 @@
+using System;
 using System.Collections.Generic;
 using System.Linq;
+using System.Net.Http;
+using System.Text;
 using CrmAddin.TempWorks;
 using Domain.Tests;
 using IXRIRIX.Common.Core;
 using IXRIRIX.Common.CrmAddin;
 using IXRIRIX.Common.Exceptions;
 using IXRIRIX.Common.Extensions;
+using Newtonsoft.Json.Linq;
 using Xunit;
 
 namespace CrmBatch05.Tests
 {
-    // TempWorks (090) against its stand-in (stubs/StubServers/Crm/TempWorks.cs): universal search by name and number, screen pop.
+    // TempWorks (090) against its stand-in (stubs/StubServers/Crm/TempWorks.cs): universal search by name and number, screen pop,
+    // the default (advanced) search for a caller and a call logged on them, the sync of every type.
     [Collection("App")]
     public class TempWorksTests
     {
@@ -21,11 +26,11 @@ namespace CrmBatch05.Tests
             _app = app;
         }
 
-        private TempWorksAddin Loaded(string id, string token)
+        private TempWorksAddin Loaded(string id, string token, string method = "Universal")
         {
             var addin = Crm.Create<TempWorksAddin>(_app, id);
             Crm.Configure(_app, addin, new Dictionary<string, string> { ["Account SID"] = "AC100", ["Auth Token"] = token, ["Subdomain"] = "acme" },
-                c => Crm.Control<OptionList>(c, "Live Search Method").Value = "Universal");
+                c => Crm.Control<OptionList>(c, "Live Search Method").Value = method);
             addin.Load(Crm.Storage(_app, id)).Wait();
             return addin;
         }
@@ -44,6 +49,33 @@ namespace CrmBatch05.Tests
             Assert.Equal("Carla", carla.FirstName);
             Assert.Equal("Walker", byNumber.Single().LastName);
             Assert.Contains("https://acme.ontempworks.com/contact/" + carla.Id, _app.Desktop.Opened);
+        }
+
+        [Fact]
+        public void FindsTheCallerAndLogsTheCallOnThem()
+        {
+            var addin = Loaded("tempworks3", "tw-token-1", "Advanced");
+            var caller = addin.Search(Crm.ByNumber("+1 612 555 0101", 1212)).Result.Single();
+            var name = "Carla " + Guid.NewGuid().ToString("N").Substring(0, 6);
+            var call = new CallActivityObject { Caller = new ActivityContact { DisplayName = name }, Start = DateTime.UtcNow, Duration = TimeSpan.FromMinutes(1) };
+
+            addin.DoActivityAction(addin.GetActions(caller).Single(a => a.Action == "CreatePhoneActivity"), call).Wait();
+
+            Assert.Equal(new[] { "Contact", "501" }, new[] { caller.Type.Id, caller.Id });
+            using (var http = new HttpClient())
+            {
+                http.DefaultRequestHeaders.Add("x-tw-token", Convert.ToBase64String(Encoding.UTF8.GetBytes("AC100:tw-token-1")));
+                var logged = JObject.Parse(http.GetStringAsync("https://api.ontempworks.com/contacts/501/messages").Result)["data"];
+                Assert.Single(logged, m => ((string)m["body"]).StartsWith("Phone Call : ") && ((string)m["body"]).Contains(name));
+            }
+        }
+
+        [Fact]
+        public void SyncsEveryType()
+        {
+            var records = Crm.Sync(Loaded("tempworks4", "tw-token-1")).Select(o => o.AddressBookRecord);
+
+            Assert.Equal(new[] { "Contact/501", "Contact/502", "Customer/701", "Employee/901" }, records.Select(r => r.Type.Id + "/" + r.Id).OrderBy(i => i));
         }
 
         [Fact]

@@ -27,24 +27,6 @@ namespace CrmBatch06.Tests
             _app = app;
         }
 
-        // An MSAL (v3) token cache holding the user's account with a valid access token for the contact scopes.
-        private static string TokenCache(string token)
-        {
-            const string env = "login.microsoftonline.com", tid = "t1", uid = "u1", home = uid + "." + tid, user = "alice@contoso.example";
-            var now = DateTimeOffset.UtcNow.ToUnixTimeSeconds();
-            Func<string, string> b64 = s => Convert.ToBase64String(Encoding.UTF8.GetBytes(s)).TrimEnd('=').Replace('+', '-').Replace('/', '_');
-            var idToken = b64("{\"alg\":\"none\"}") + "." + b64("{\"aud\":\"" + ClientId + "\",\"iss\":\"https://" + env + "/" + tid + "/v2.0\",\"oid\":\"" + uid
-                + "\",\"tid\":\"" + tid + "\",\"preferred_username\":\"" + user + "\",\"name\":\"Alice Adams\"}") + ".";
-            var common = "\"home_account_id\":\"" + home + "\",\"environment\":\"" + env + "\"";
-            return "{\"Account\":{\"a\":{" + common + ",\"realm\":\"" + tid + "\",\"local_account_id\":\"" + uid + "\",\"username\":\"" + user + "\",\"authority_type\":\"MSSTS\"}},"
-                + "\"IdToken\":{\"i\":{" + common + ",\"credential_type\":\"IdToken\",\"client_id\":\"" + ClientId + "\",\"realm\":\"" + tid + "\",\"secret\":\"" + idToken + "\"}},"
-                + "\"AccessToken\":{\"t\":{" + common + ",\"credential_type\":\"AccessToken\",\"client_id\":\"" + ClientId + "\",\"realm\":\"" + tid
-                + "\",\"target\":\"Contacts.ReadWrite Calendars.Read Mail.Read\",\"secret\":\"" + token + "\",\"cached_at\":\"" + now + "\",\"expires_on\":\"" + (now + 3600)
-                + "\",\"extended_expires_on\":\"" + (now + 3600) + "\"}},"
-                + "\"RefreshToken\":{\"r\":{" + common + ",\"credential_type\":\"RefreshToken\",\"client_id\":\"" + ClientId + "\",\"secret\":\"rt\"}},"
-                + "\"AppMetadata\":{\"m\":{\"environment\":\"" + env + "\",\"client_id\":\"" + ClientId + "\"}}}";
-        }
-
         // Signs in (token cache in the settings), opens the settings page, waits for its sign-in check, ticks the
         // Contacts folder, saves; returns the add-in and what the page said.
         private (GraphContactsAddin Addin, string State) Addin(string id, string token = "graph-alice")
@@ -52,7 +34,7 @@ namespace CrmBatch06.Tests
             var factory = _app.Scope.Resolve<IKeyValueStorageFactory>();
             factory.DeleteCrmAddinStorage(id).Wait();
             var storage = factory.GetCrmAddinStorage(id);
-            storage.SetString("config.json", new JObject { ["ClientId"] = ClientId, ["Token"] = Encoding.UTF8.GetBytes(TokenCache(token)) }.ToString()).Wait();
+            storage.SetString("config.json", new JObject { ["ClientId"] = ClientId, ["Token"] = Encoding.UTF8.GetBytes(MsalTokenCache.For(ClientId, token, "Contacts.ReadWrite Calendars.Read Mail.Read")) }.ToString()).Wait();
             var addin = (GraphContactsAddin)_app.Scope.Resolve<ICrmAddinFactory>().CreateCrmAddin(typeof(GraphContactsAddin), id);
             var config = addin.CreateConfiguration();
             config.LoadConfig(storage).Wait();
@@ -84,6 +66,18 @@ namespace CrmBatch06.Tests
             Assert.Equal("Northwind Traders", caller[0].CompanyName);
             Assert.Equal("Cara Holmes", Assert.Single(mobile).ContactName);
             Assert.Equal(new[] { "Anna Holm", "Cara Holmes" }, holm.Select(r => r.ContactName).OrderBy(n => n));
+        }
+
+        // Showing a contact is done by the program itself: the add-in's DoAction takes only related records.
+        [Fact]
+        public void ShowContactIsLeftToTheProgram()
+        {
+            var (addin, _) = Addin("graph4");
+            addin.Load(Crm.Storage(_app, "graph4")).Wait();
+
+            var anna = Assert.Single(addin.Search(Crm.ByNumber("+44 20 7946 0301")).Result);
+
+            Assert.Equal(AddinActionKind.ApplicationToPerform, Assert.Single(addin.GetActions(anna)).SpecialKind);
         }
 
         [Fact]

@@ -50,12 +50,36 @@ namespace CrmBatch06.Tests
             {
                 var id = InboundCall("01632960888");
                 App.Until(() => Received(id).Any(e => (string)e["callState"] != "Ringing"));
+                System.Threading.Thread.Sleep(1000);
                 var events = Received(id);
 
                 Assert.Equal("Ringing", (string)events[0]["callState"]);
                 Assert.All(events, e => Assert.Equal("01632960888", (string)e["callerPhoneNumber"]));
                 Assert.All(events, e => Assert.Equal("I", (string)e["direction"]));
-                Assert.Contains(events, e => new[] { "Disconnected", "ended" }.Contains((string)e["callState"]));
+                // The end is posted once.
+                Assert.Single(events, e => new[] { "Disconnected", "ended" }.Contains((string)e["callState"]));
+            }
+            finally
+            {
+                addin.Unload().Wait();
+            }
+        }
+
+        // A call rejected while ringing leaves the list without a Disconnected state: it is posted as ended, with its own data.
+        [Fact]
+        public void ARejectedCallIsPostedAsEnded()
+        {
+            var addin = Crm.Create<RedSpotInteractiveAddin>(_app, "rsi3", ("API endpoint", Qa), ("RSI client id", "rsi-client-1"), ("API token", "rsi-token-1"));
+            addin.Load(Crm.Storage(_app, "rsi3")).Wait();
+            try
+            {
+                _app.Demo.SimulateIncomingCall("01632960887");
+                App.Until(() => _app.Call("01632960887")?.CallState == CallState.Ringing);
+                var id = _app.Call("01632960887").Id;
+                _app.Session.MergedCallHub.Hangup(_app.Call("01632960887")).Wait();
+
+                App.Until(() => Received(id).Any(e => (string)e["callState"] == "ended"));
+                Assert.Equal("01632960887", (string)Received(id).Last()["callerPhoneNumber"]);
             }
             finally
             {

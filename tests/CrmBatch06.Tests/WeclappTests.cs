@@ -75,6 +75,22 @@ namespace CrmBatch06.Tests
             Assert.DoesNotContain("PERSON|party/id/3104", ids);
         }
 
+        // A saved contact's phone goes to weclapp's phone (not the mobile), and the number lookup asks the mobiles too.
+        [Fact]
+        public void FindsASavedContactsPhoneAndASeedMobileByNumber()
+        {
+            var addin = Addin("weclapp5");
+            var record = addin.CreateEmptyRecord("party");
+            record.SetValue(FieldWellKnownName.LastName, "Grant" + Guid.NewGuid().ToString("N").Substring(0, 6));
+            record.SetValue(FieldWellKnownName.Phone, "+49 40 5550177");
+
+            var saved = addin.Save(record).Result;
+
+            Assert.Equal("+49 40 5550177", saved.GetValue<string>(AddressBookFieldDescriptor.Phone));
+            Assert.Equal(saved.Id, Assert.Single(addin.Search(Crm.ByNumber("+49 40 5550177")).Result).Id);
+            Assert.Equal("PERSON|party/id/3102", Assert.Single(addin.Search(Crm.ByNumber("+49 170 5550199")).Result).Id);
+        }
+
         [Fact]
         public void AWrongTokenIsRefused()
         {

@@ -51,15 +51,22 @@ namespace CrmBatch07.Tests
             }
         }
 
-        [Fact]
-        public void StartsTheEventReporterForARingingAndAMissedCall()
+        // A script standing in for the event reporter: it writes its arguments, a line a start, to the file returned.
+        private string Reporter(string name, out string exe)
         {
-            var dir = Path.Combine(_app.Home, "codas");
+            var dir = Path.Combine(_app.Home, name);
             Directory.CreateDirectory(dir);
-            var exe = Path.Combine(dir, "cticmd");
+            exe = Path.Combine(dir, "cticmd");
             var seen = Path.Combine(dir, "events.txt");
             File.WriteAllText(exe, $"#!/bin/sh\necho \"$@\" >> '{seen}'\n");
             Process.Start("chmod", $"+x \"{exe}\"").WaitForExit();
+            return seen;
+        }
+
+        [Fact]
+        public void StartsTheEventReporterForARingingAndAMissedCall()
+        {
+            var seen = Reporter("codas", out var exe);
             var addin = Addin("codas2", reporter: exe);
             try
             {
@@ -75,6 +82,28 @@ namespace CrmBatch07.Tests
                 Assert.Contains("960443", lines.First());
                 Assert.StartsWith($"/inf:galnotec /ev:missed /dir:in /id:{call.Id} /caller:", lines.Single(l => l.Contains("/ev:missed")));
                 Assert.Contains(" /dur:", lines.Single(l => l.Contains("/ev:missed")));
+            }
+            finally
+            {
+                addin.Unload().Wait();
+            }
+        }
+
+        // An unloaded add-in starts the reporter no more: a ring starts it once, from the loaded one.
+        [Fact]
+        public void AnUnloadedAddinStartsNoReporter()
+        {
+            var seen = Reporter("codas4", out var exe);
+            Addin("codas4", reporter: exe).Unload().Wait();
+            var addin = Addin("codas5", reporter: exe);
+            try
+            {
+                _app.Demo.SimulateIncomingCall("01632960444");
+                App.Until(() => File.Exists(seen) && File.ReadAllText(seen).Contains("/ev:ring"));
+                System.Threading.Thread.Sleep(1500);
+                _app.Session.MergedCallHub.Hangup(_app.Call("01632960444")).Wait();
+
+                Assert.Single(File.ReadAllLines(seen), l => l.Contains("/ev:ring"));
             }
             finally
             {

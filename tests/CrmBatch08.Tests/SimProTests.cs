@@ -5,6 +5,7 @@ using System.Threading;
 using CrmAddin.SimPro;
 using Domain.Tests;
 using IXRIRIX.Common;
+using IXRIRIX.Common.Extensions;
 using IXRIRIX.Common.Core;
 using IXRIRIX.Common.CrmAddin;
 using IXRIRIX.Common.Localization;
@@ -83,6 +84,22 @@ namespace CrmBatch08.Tests
 
             Assert.Equal(saved.Id, Assert.Single(addin.Search(new SearchParameters { Names = new[] { last }, Count = 20 }).Result).Id);
             Assert.Subset(ids.ToHashSet(), new HashSet<string> { saved.Id, "contacts/11", "customers/companies/21", "customers/individuals/22", "employees/31", "contractors/32", "sites/41", "staff/31", "vendors/51" });
+        }
+
+        // A contact saved with its number as typed is found by that number, also after a call was noted on it.
+        [Fact]
+        public void FindsASavedContactByNumberAfterACallWasNoted()
+        {
+            var addin = Loaded("simpro5");
+            var record = addin.CreateEmptyRecord("Contact");
+            record.FirstName = "Tess";
+            record.LastName = "Nye" + Guid.NewGuid().ToString("N").Substring(0, 6);
+            record.SetValue(FieldWellKnownName.Phone, "+44 20 7946 0924");
+            var saved = addin.Save(record).Result;
+            var call = new CallActivityObject { Start = DateTime.UtcNow.AddMinutes(-1), Duration = TimeSpan.FromMinutes(1), Direction = CallDirection.Incoming };
+            addin.DoActivityAction(addin.GetActions(saved).First(a => a.Action == "CreatePhoneActivityAndShow"), call).Wait();
+
+            Assert.Equal(saved.Id, Assert.Single(addin.Search(ByNumber("+44 20 7946 0924")).Result).Id);
         }
 
         [Fact]

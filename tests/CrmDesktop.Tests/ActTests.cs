@@ -1,9 +1,16 @@
 using System;
+using System.Collections;
 using System.Collections.Generic;
+using System.Diagnostics;
+using System.IO;
 using System.Linq;
+using System.Runtime.Remoting.Channels;
+using System.Runtime.Remoting.Channels.Ipc;
 using Act.Framework;
 using Act.Framework.MutableEntities;
+using Act.UI;
 using CrmAddin.Act;
+using Daldevan.Act.Plugin;
 using Domain.Tests;
 using IXRIRIX.Common;
 using IXRIRIX.Common.Core;
@@ -97,16 +104,40 @@ namespace CrmDesktop.Tests
         [Fact]
         public void AddsAContact()
         {
-            var name = "Marsh" + Guid.NewGuid().ToString("N").Substring(0, 6);
-            var record = _addin.CreateEmptyRecord("TBL_CONTACT");
-            record.SetValue(FieldWellKnownName.ContactName, "Nina " + name);
-            record.SetValue(FieldWellKnownName.Email, name + "@marsh.example");
-
-            var saved = _addin.Save(record).Result;
-            var found = Assert.Single(Search(new SearchParameters { Names = new[] { name } }));
+            var (saved, found, email) = Crm.AddContact(_addin, _addin.CreateEmptyRecord("TBL_CONTACT"), _addin.Save);
 
             Assert.Equal(saved.Id, found.Id);
-            Assert.Equal(name + "@marsh.example", found.Email);
+            Assert.Equal(email, found.Email);
+        }
+
+        // Act! runs with the plug-in it loaded: the add-in's "show" pops the contact and the company in Act! through it.
+        [Fact]
+        public void PopsAContactAndACompanyThroughThePlugin()
+        {
+            var plugin = new ActPlugin();
+            plugin.OnLoad(new ActApplication(_act));
+            // Act! and the program share this process here: the program's IPC client channel takes a name beside the
+            // plug-in's server channel, and the plug-in's object is made (by a first call) before the program names its
+            // URL as a remote type, as in Act!'s own process.
+            if (ChannelServices.GetChannel("act client") == null)
+                ChannelServices.RegisterChannel(new IpcClientChannel(new Hashtable { ["name"] = "act client" }, null), false);
+            Assert.True(((Remote)Activator.GetObject(typeof(Remote), $"ipc://Daldevan.Act.Plugin.{Process.GetCurrentProcess().SessionId}/Plugin.rem")).IsRunning);
+            var act = Process.Start(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "Act!"), "60");
+            try
+            {
+                var tim = Search(new SearchParameters { Names = new[] { "holt" } }).Single();
+                var brook = Search(new SearchParameters { Names = new[] { "brook" } }).Single();
+                foreach (var record in new[] { tim, brook })
+                    _addin.DoAction(_addin.GetActions(record).Single(a => a.Action == "ShowRecordInEditMode")).Wait();
+
+                Assert.Contains("Contact " + Guid.Parse(tim.Id.Substring(1)), ActApplication.Shown);
+                Assert.Contains("Company " + Guid.Parse(brook.Id.Substring(1)), ActApplication.Shown);
+            }
+            finally
+            {
+                act.Kill();
+                plugin.OnUnLoad();
+            }
         }
 
         [Fact]

@@ -85,6 +85,33 @@ namespace DevicesBatch01.Tests
             }
         }
 
+        // A connected call offers what the platform's call control does (hangup, blind transfer); the transfer moves its channel.
+        [Fact]
+        public void ConnectedCallOffersHangupAndTransfer_TransferMovesTheChannel()
+        {
+            var auth = new T2600HzClient(null, null, Server).Authenticate("acme", "alice", "secret").Result;
+            var kazoo = Load(auth.AuthToken, auth.Data.OwnerId);
+            try
+            {
+                App.Until(() => kazoo.IsReady);
+                var phone = kazoo.TelephonyFeature();
+                var dest = "+4420" + DateTime.UtcNow.Ticks % 100000000;
+                phone.MakeCall(dest, phone.DialingEndpoints.Single()).Wait();
+                App.Until(() => Devices.CallTo(kazoo, dest)?.CallState == CallState.Dialing);
+                var call = Devices.CallTo(kazoo, dest);
+                Devices.Post(Network, "{\"call_id\":\"" + Channel(call) + "\",\"event\":\"CHANNEL_ANSWER\"}");
+                App.Until(() => call.CallState == CallState.Connected);
+                Assert.Equal(CallAction.Hangup | CallAction.TransferBlind, call.Actions & (CallAction.Hangup | CallAction.TransferBlind));
+
+                call.TransferBlind("203").Wait();
+                App.Until(() => phone.Calls.Length == 0);
+            }
+            finally
+            {
+                Devices.Unload(_app, kazoo);
+            }
+        }
+
         [Fact]
         public void WrongPasswordIsRefused_AndARefusedTokenLeavesTheDeviceFailed()
         {

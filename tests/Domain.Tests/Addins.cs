@@ -57,6 +57,11 @@ namespace Domain.Tests
             var cfg = app.Session.GetConfigurationBlob();
             cfg.Addins.Remove(addin.Id);
             app.Session.UpdateConfiguration(cfg).Wait();
+            // The manager applies a change later, reading the configuration then: a test that enables the add-in again at
+            // once could find it never unloaded (and not loaded anew). Wait until it has been taken out.
+            var loaded = (System.Collections.IDictionary)typeof(AddinManager).GetField("_loaded", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance)
+                .GetValue(app.Scope.Resolve<IAddinManager>());
+            App.Until(() => !loaded.Contains(addin.Id));
         }
     }
 }

@@ -75,8 +75,8 @@ namespace Domain.Tests
             .FirstOrDefault(f => (f.Direction == CallDirection.Incoming ? f.CallerContact : f.CalledContact)?.DialString == tel);
 
         // The branding keys the login and the managers read: the code's own offline SampleProvider gives the profile and
-        // licences (the licence check stays on), the demo device serves peers, and the initial configuration adds two Mock
-        // CRM add-ins, of which only mock1 asks for call activities.
+        // licences (the licence check stays on), the demo device serves and monitors peers, and the initial configuration
+        // adds two Mock CRM add-ins, of which only mock1 asks for call activities.
         public static readonly Dictionary<string, object> BrandingValues = new Dictionary<string, object>
         {
             { "PartnerIdString", "demo" },
@@ -94,11 +94,17 @@ namespace Domain.Tests
             { "GeneralSupportedAudioCodecsStringArray", "PCMU,PCMA,G722,G729,GSM,Opus" },
             { "PeerCacheTtlMillisecondsInteger", "0" },
             { "PeersFetchPeerDevicesStringArray", "Demo" },
+            { "PeersMonitorPeerDevicesStringArray", "Demo" },
             { "ProviderCredentialsString", "" },
             { "ProviderNotesString", "" },
             { "ProviderConfigurationString", "" },
             { "LicenseValidStringArray", "SampleProvider_L1" },
             { "LicenseToFeatureMap", "{\"LicensePacks\":{\"SampleProvider_L1\":{\"CrmAddins\":[\"CrmAddin.Mock.MockCrmAddin1\"]}}}" },
+            // The older version's settings are looked for in this folder (ImportV3Manager); it holds none unless a test puts one there.
+            { "ImportCrmConfigurationDirectoryStringArray", "Domain.Tests.V3." + Guid.NewGuid().ToString("N") },
+            { "DiscoveryUrlString", "https://discovery.ixririx.com/discovery" },
+            { "ImportCredentialsBoolean", "true" },
+            { "ImportEventsBoolean", "true" },
             { "InitialConfigString", "{\"CrmAddins\":{\"mock1\":{\"CrmAddinTypeId\":\"CrmAddin.Mock.MockCrmAddin1\",\"CreateActivityOnCallEnd\":true},"
                 + "\"mock2\":{\"CrmAddinTypeId\":\"CrmAddin.Mock.MockCrmAddin1\"}}}" },
         };

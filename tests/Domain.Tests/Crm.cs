@@ -5,6 +5,7 @@ using System.Threading;
 using Autofac;
 using IXRIRIX.Common;
 using IXRIRIX.Common.CrmAddin;
+using IXRIRIX.Common.Extensions;
 using IXRIRIX.Common.Storage;
 using Xunit;
 
@@ -48,6 +49,17 @@ namespace Domain.Tests
                     all.AddRange(page);
             }
             return all;
+        }
+
+        // Saves a new contact (a unique name and its email) in a new empty record, then finds it by that name.
+        public static (AddressBookRecord Saved, AddressBookRecord Found, string Email) AddContact(ISearchFeature addin, AddressBookRecord empty, Func<AddressBookRecord, System.Threading.Tasks.Task<AddressBookRecord>> save)
+        {
+            var name = "Marsh" + Guid.NewGuid().ToString("N").Substring(0, 6);
+            empty.SetValue(FieldWellKnownName.ContactName, "Nina " + name);
+            empty.SetValue(FieldWellKnownName.Email, name + "@marsh.example");
+
+            var saved = save(empty).Result;
+            return (saved, Assert.Single(addin.Search(new IXRIRIX.Common.Core.SearchParameters { Names = new[] { name }, Count = 10 }).Result), name + "@marsh.example");
         }
 
         public static Exception Error(Action a)

@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Concurrent;
+using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using System.Threading;
@@ -38,6 +39,7 @@ namespace Integrator.Tests
         public ILifetimeScope Scope;
         public readonly UcSession Session;
         public BrandingHub ProgramBranding, SignedInBranding;
+        private readonly IBranding[] _resources;
 
         public IntegratorApp()
         {
@@ -50,9 +52,9 @@ namespace Integrator.Tests
             Preferences.Initialize(new JsonFilePreferences(Path.Combine(Home, "settings.json")));
             // As Program: the resource brandings next to the exe.
             var bin = AppDomain.CurrentDomain.BaseDirectory;
-            var resources = new[] { "Windows.", "" }.Select(s => (IBranding)new OptimizedResourceBranding(Path.Combine(bin, $"UC.Static.{s}Resources.resources"))).ToArray();
+            var resources = _resources = new[] { "Windows.", "" }.Select(s => (IBranding)new OptimizedResourceBranding(Path.Combine(bin, $"UC.Static.{s}Resources.resources"))).ToArray();
             ProgramBranding = new BrandingHub(resources);
-            SignedInBranding = new BrandingHub(new IBranding[] { new DictionaryBranding(App.BrandingValues) }.Concat(resources));
+            SignedInBranding = Signing(App.BrandingValues);
             Branding.Load(ProgramBranding);
             AreaProvider.Initialize(new SqliteAreaProvider(Path.Combine(bin, "Areas.db")));
             Translator.Initialize(new SqliteTranslatorProvider(Path.Combine(bin, "Languages.db")));
@@ -85,6 +87,9 @@ namespace Integrator.Tests
             Session.Login(new LoginCredentials { Username = "alice", Password = "secret" }, false).Wait();
             App.Until(() => Session.DeviceHub.AllDevices.Any(d => d.IsReady));
         }
+
+        // The signed-in branding with these values (e.g. the profile providers that the login asks).
+        public BrandingHub Signing(IDictionary<string, object> values) => new BrandingHub(new IBranding[] { new DictionaryBranding(values) }.Concat(_resources));
 
         public Device.Demo.DemoDevice Demo => Session.DeviceHub.AllDevices.OfType<Device.Demo.DemoDevice>().FirstOrDefault();
 

@@ -4,6 +4,8 @@ using System.Reflection;
 using System.Windows.Forms;
 using Domain.Tests;
 using IXRIRIX.Common;
+using IXRIRIX.Common.Branding;
+using IXRIRIX.Common.Core;
 using IXRIRIX.Common.Device;
 using IXRIRIX.Common.Platform;
 using IXRIRIX.Common.Preferences;
@@ -119,6 +121,29 @@ namespace Integrator.Tests
 
             var contact = _app.Opened<ContactFormView>();
             App.Until(() => Ui(() => Find<Control>(contact).Any(c => c.Text.StartsWith("John Briggs"))));
+        }
+
+        // A profile's device: with 057's HTTP XSI provider giving the profile (the licences still the test's), the sign-in loads
+        // the user's XSI device (stubs/StubServers/Crm/Xsi.cs) beside the demo device.
+        [Fact]
+        public void F_SignInLoadsTheProfilesXsiDevice()
+        {
+            _app.Session.Logout().Wait();
+            Branding.Load(_app.Signing(new Dictionary<string, object>(App.BrandingValues)
+                { ["ProviderProfileStringArray"] = "HttpXsiProvider", ["XsiUserAgentString"] = "TalraDex" }));
+            try
+            {
+                _app.Session.Login(new LoginCredentials
+                    { Server = "http://xsi.broadworks.example/com.broadsoft.xsi-actions", Username = "dave@xsi.example", Password = "dave-pw" }, false).Wait();
+
+                IDevice xsi = null;
+                App.Until(() => (xsi = _app.Session.DeviceHub.AllDevices.FirstOrDefault(d => d.DeviceType == DeviceType.XsiHttp && d.IsReady)) != null);
+                Assert.Equal("Dave Dunn", xsi.OwnerContactInt.DisplayName);
+            }
+            finally
+            {
+                _app.Session.Logout().Wait();
+            }
         }
 
         // An incoming call from tel on the demo device, hung up unanswered; the demo device ids its calls by the second.

@@ -8,7 +8,7 @@ namespace SidePrograms.Tests
 {
     // 028's legacy add-ins through 119's server (CrmAddin.Legacy.Server.exe next to the program, here LegacyHost, which
     // joins them as the Telleren bench does) on the old add-in stand-in (stubs/LegacyAddins): "Legacy Addins" holds it
-    // signed with a test certificate, and an unsigned copy.
+    // signed with a test certificate, an unsigned copy and a signed copy changed after signing.
     public class LegacyAddinTests
     {
         private static readonly string Bin = AppDomain.CurrentDomain.BaseDirectory;
@@ -32,7 +32,7 @@ namespace SidePrograms.Tests
         }
 
         // The signed add-in, whose certificate the branding authorizes, is listed; created and loaded, it finds a contact by
-        // name, shows one by id and pages through all for the cache.
+        // name (and none for a name no one has), shows one by id and pages through all for the cache.
         [Fact]
         public void TheAuthorizedAddinSearchesShowsAndCaches()
         {
@@ -40,8 +40,17 @@ namespace SidePrograms.Tests
             Assert.Contains("addin: Sample contacts | " + Path.Combine(Bin, "Legacy Addins", "Addins.Sample.dll"), output);
             Assert.DoesNotContain("Addins.Unsigned.dll", output);
             Assert.Contains("search: 2 Alan Turing / Bletchley Park", output);
+            Assert.Contains("search nobody: 0", output);
             Assert.Contains("show: 3 Grace Hopper / Navy Labs", output);
             Assert.Contains("cache: 1,2,3", output);
+        }
+
+        // A signed add-in changed after signing is refused: its digest no longer matches its signature.
+        [Fact]
+        public void AnAddinChangedAfterSigningIsRefused()
+        {
+            Assert.DoesNotContain("Addins.Tampered.dll", Run(TestThumbprint));
+            Assert.Contains("Addins.Tampered.dll] Cannot consider legacy addin file as it is not code signed", File.ReadAllText(_log));
         }
 
         // The code-signature check stays in force: the unsigned copy is refused, and so is the signed one while the branding

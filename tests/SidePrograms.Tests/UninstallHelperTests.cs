@@ -48,6 +48,18 @@ namespace SidePrograms.Tests
             Assert.True(File.Exists(Path.Combine(_home, "v3remove-{AAAAAAAA-0000-0000-0000-000000000002}.log")));
         }
 
+        // Two products of one upgrade code: after the first is removed the second moves to index 0, and is removed too.
+        [Fact]
+        public void RemovesEveryProductOfAnUpgradeCode()
+        {
+            const string v3 = "{11111111-1111-1111-1111-111111111111}";
+            var (exit, log) = Run($"{v3} {{AAAAAAAA-0000-0000-0000-000000000001}}\n{v3} {{AAAAAAAA-0000-0000-0000-000000000002}}\n", v3);
+
+            Assert.Equal(0, exit);
+            Assert.Equal(2, log.Split('\n').Count(l => l.Contains("Uninstall result: 0")));
+            Assert.Equal("", File.ReadAllText(Path.Combine(_home, "products")).Trim());
+        }
+
         // Harmless mistakes: no argument ends with 160, and an upgrade code that is no GUID is refused by the installer.
         [Fact]
         public void MissingOrMalformedUpgradeCodesRemoveNothing()

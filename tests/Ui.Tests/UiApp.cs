@@ -44,6 +44,21 @@ namespace Ui.Tests
         public IContainer Root;
         public ILifetimeScope Scope;
         public readonly UcSession Session;
+        // Set once WinApp's loop has ended (Run returned).
+        public readonly ManualResetEventSlim Ended = new ManualResetEventSlim();
+
+        // One UI thread for every UiApp of the process, each app's loop in turn: under Mono every WindowsFormsSynchronizationContext
+        // posts to the thread that made the first one.
+        private static readonly BlockingCollection<Action> UiWork = new BlockingCollection<Action>();
+
+        static UiApp()
+        {
+            // Once: a new provider tells every view made so far, those of an ended app too.
+            Translator.Initialize(new SqliteTranslatorProvider(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "Languages.db")));
+            var ui = new Thread(() => { foreach (var work in UiWork.GetConsumingEnumerable()) work(); }) { IsBackground = true };
+            ui.SetApartmentState(ApartmentState.STA);
+            ui.Start();
+        }
 
         // The program's branding (as Program.LoadBranding) for the start screens; behind the login, Domain.Tests' values over it.
         public BrandingHub ProgramBranding, SignedInBranding;
@@ -67,14 +82,13 @@ namespace Ui.Tests
             SignedInBranding = new BrandingHub(new IBranding[] { new DictionaryBranding(signedIn) }.Concat(resources));
             Branding.Load(ProgramBranding);
             AreaProvider.Initialize(new SqliteAreaProvider(Path.Combine(bin, "Areas.db")));
-            Translator.Initialize(new SqliteTranslatorProvider(Path.Combine(bin, "Languages.db")));
             TypeEnumerator2.Initialize();
             MyWebWindow.Native.Platform.Initialize(Engine);
             IXRIRIX.Common.X.Resources.AddToPipeline(ResourceLocator.Pipeline);
             IXRIRIX.Presentation.X.Resources.AddToPipeline(ResourceLocator.Pipeline);
 
             var ready = new ManualResetEventSlim();
-            var ui = new Thread(() =>
+            UiWork.Add(() =>
             {
                 System.Windows.Forms.WindowsFormsSynchronizationContext.AutoInstall = false;
                 SynchronizationContext.SetSynchronizationContext(new System.Windows.Forms.WindowsFormsSynchronizationContext());
@@ -92,9 +106,12 @@ namespace Ui.Tests
                 });
                 ready.Set();
                 Scope.Resolve<WinApp>().Run();
-            }) { IsBackground = true };
-            ui.SetApartmentState(ApartmentState.STA);
-            ui.Start();
+                // A send that comes after the loop (a CRM search's late answer to the tray's call history) runs where it comes:
+                // under Mono it would wait for ever on the ended loop (seen in CI), and the test domain never unloaded.
+                SynchronizationContext.SetSynchronizationContext(null);
+                UiContext.Initialize();
+                Ended.Set();
+            });
             ready.Wait();
 
             Session = Scope.Resolve<UcSession>();
@@ -117,8 +134,8 @@ namespace Ui.Tests
             return Loaded<T>();
         }
 
-        // The newest view of type T, once its page has loaded.
-        public T Loaded<T>() where T : BaseView
+        // The newest view (or other web window) of type T, once its page has loaded.
+        public T Loaded<T>() where T : WebWindow
         {
             T view = null;
             App.Until(() =>
@@ -142,23 +159,29 @@ namespace Ui.Tests
         }
 
         // Runs a script in the view's page (jsdom) and returns its result as text.
-        public static string Js(BaseView view, string script) => ((CefBrowserControl)view.NativeWebWindow.Browser).EvaluateJavaScript(script);
+        public static string Js(WebWindow view, string script) => ((CefBrowserControl)view.NativeWebWindow.Browser).EvaluateJavaScript(script);
 
-        public static string Text(BaseView view) => Js(view, "document.body.textContent");
+        public static string Text(WebWindow view) => Js(view, "document.body.textContent");
 
         public void Dispose()
         {
-            UiContext.Execute(() => Scope.Resolve<WinApp>().End());
+            if (!Ended.IsSet)
+                UiContext.Execute(() => Scope.Resolve<WinApp>().End());
             Scope.Dispose();
             Root.Dispose();
+            // As Program's end: the views platform's teardown.
+            MyWebWindow.Native.Platform.Current?.Destroy();
             Directory.Delete(Home, true);
         }
     }
 
-    // The Windows platform with the desktop's browser and message boxes stood in for: what they are asked is kept.
+    // The Windows platform with the desktop's browser, message boxes and installer stood in for: what they are asked is kept.
     public class Desktop : App.BrowserStandIn, IXRIRIX.Common.Platform.IPlatform
     {
         public readonly ConcurrentQueue<string> Errors = new ConcurrentQueue<string>();
+        public readonly ConcurrentQueue<IXRIRIX.Common.Application.VersionResult> Installed = new ConcurrentQueue<IXRIRIX.Common.Application.VersionResult>();
+
+        void IXRIRIX.Common.Platform.IPlatform.InstallUpdates(IXRIRIX.Common.Application.VersionResult version) => Installed.Enqueue(version);
 
         Task IXRIRIX.Common.Platform.IPlatform.ShowError(string title, string message)
         {

@@ -1,11 +1,23 @@
+using System;
+using System.Collections.Generic;
 using System.Linq;
+using Autofac;
 using Device.Demo;
 using Domain.Tests;
 using IXRIRIX.Common;
+using IXRIRIX.Common.Branding;
+using IXRIRIX.Common.Core;
+using IXRIRIX.Common.CrmAddin;
+using IXRIRIX.Common.Device;
+using IXRIRIX.Common.Platform;
+using IXRIRIX.Common.Preferences;
+using IXRIRIX.Common.Storage;
+using IXRIRIX.Domain.Managers;
 using IXRIRIX.Domain.Models;
 using IXRIRIX.Presentation.X.Fragments;
 using IXRIRIX.Presentation.X.Views;
 using IXRIRIX.Presentation.X.Windows.Views;
+using Newtonsoft.Json.Linq;
 using Xunit;
 using static Ui.Tests.UiApp;
 
@@ -32,6 +44,15 @@ namespace Ui.Tests
             return tray;
         }
 
+        // The tray's Configuration entry opens the settings, once the menu lists the Mock integrations.
+        private ConfigView Configuration()
+        {
+            Js(Tray(), "document.querySelector('[data-menu=configuration]').click()");
+            var cfg = _app.Loaded<ConfigView>();
+            App.Until(() => Js(cfg, "!!$('mi_mock1') && !!$('mi_mock2')") == "true");
+            return cfg;
+        }
+
         private DemoDevice Demo => _app.Session.DeviceHub.AllDevices.OfType<DemoDevice>().First();
 
         private MergedCallModel Call(string tel) => _app.Session.MergedCallHub.MergedCalls
@@ -44,9 +65,7 @@ namespace Ui.Tests
         [Fact]
         public void ConfigurationRenamesAnIntegration()
         {
-            Js(Tray(), "document.querySelector('[data-menu=configuration]').click()");
-            var cfg = _app.Loaded<ConfigView>();
-            App.Until(() => Js(cfg, "!!$('mi_mock2')") == "true");
+            var cfg = Configuration();
             Assert.Contains("Add integration", Text(cfg));
 
             Js(cfg, "$('mi_mock2').click()");
@@ -56,7 +75,126 @@ namespace Ui.Tests
             Assert.Equal("Mock two", _app.Session.GetConfigurationBlob().CrmAddins["mock2"].Name);
         }
 
+        // Each page of the branding's configuration menu opens and loads; saving stores the settings and closes the screen.
+        // A SIP line (stand-in) brings the audio pages, which the menu lists for a SIP device only; the test's branding turns
+        // assisted dialing and updates on, as the program's does, and its initial configuration holds the call-sounds
+        // add-in, whose page the menu reaches.
+        [Fact]
+        public void ConfigurationPagesOpenAndSave()
+        {
+            var sip = new SipPhone.SipPhone();
+            _app.Session.DeviceHub.LoadDevice(sip, new DeviceLoadInfo { Id = "sip1", DeviceType = DeviceType.Sip }).Wait();
+            var initial = JObject.Parse((string)App.BrandingValues["InitialConfigString"]);
+            initial["Addins"] = new JObject { ["CallSoundsAddin"] = new JObject { ["Enabled"] = true, ["Configuration"] = "{\"OnRingingSound\":\"ring.wav\"}" } };
+            Branding.Load(new BrandingHub(new IBranding[] { new DictionaryBranding(new Dictionary<string, object>
+            {
+                { "GeneralAssistedDialingEnabledBoolean", "true" },
+                { "GeneralUpdateEnabledBoolean", "true" },
+                { "InitialConfigString", initial.ToString() },
+            }), _app.SignedInBranding }));
+            try
+            {
+                var cfg = Configuration();
+                Js(cfg, "$('mi_#Language').click()");
+                App.Until(() => Js(cfg, "$('content').textContent").Contains("Language"));
+                var ids = Js(cfg, "[].map.call(document.querySelectorAll('#menu .mi'), function (m) { return m.id; }).join(',')").Split(',');
+                Assert.Equal(25, ids.Length);
+                // The page shown (Language) is clicked last: a click on the selected item changes nothing.
+                foreach (var id in ids.Where(i => i != "mi_#Language").Concat(new[] { "mi_#Language" }))
+                {
+                    Js(cfg, "$('content').innerHTML = ''; $('" + id + "').click()");
+                    App.Until(() => Js(cfg, "$('content').children.length") != "0");
+                }
+                Assert.Empty(_app.Desktop.Errors);
+                Js(cfg, "$('save').click()");
+                App.Until(() => Closed(cfg));
+                // The pages save back what they loaded: call popups stay on, and so do the add-in's settings and the codecs.
+                var saved = _app.Session.GetConfigurationBlob();
+                Assert.Equal("True", saved.Items["ConfigurationItems.ShowPreviewForCallNotifications"]);
+                Assert.Contains("ring.wav", saved.Addins["CallSoundsAddin"].Configuration);
+                Assert.NotEmpty(Preferences.Default.GetStringArray("Audio.Codecs"));
+            }
+            finally
+            {
+                Branding.Load(_app.SignedInBranding);
+                sip.Unload().Wait();
+                _app.Session.DeviceHub.RemoveDevice(sip);
+            }
+        }
+
+        // The language page lists each language once; the language saved picks its phrases from Languages.db (the test
+        // gives the row: "License details" is "Licence details" in English).
+        [Fact]
+        public void ConfigurationLanguageChangesThePhrases()
+        {
+            var db = new SQLite.SQLiteConnection(System.IO.Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "Languages.db"));
+            db.Execute("insert into Dictionary (en, uk, us) values (?, ?, ?)", "License details", "Licence details", "License details");
+            var language = Preferences.Default.GetString("Misc.Language");
+            try
+            {
+                var cfg = Configuration();
+                Js(cfg, "$('mi_#Language').click()");
+                App.Until(() => Js(cfg, "!!$('content').querySelector('select')") == "true");
+                Assert.Equal("Auto detect,English,English (UK),English (US)", Js(cfg, "[].map.call($('content').querySelector('select').options, function (o) { return o.text; }).join()"));
+                Js(cfg, "var s = $('content').querySelector('select'); s.value = 'AmericanEnglish'; s.onchange(); $('save').click()");
+                App.Until(() => Closed(cfg));
+                cfg = Configuration();
+                Js(cfg, "var s = $('content').querySelector('select'); s.value = 'English'; s.onchange(); $('save').click()");
+                App.Until(() => Closed(cfg));
+
+                cfg = Configuration();
+                Js(cfg, "$('mi_#LicensingInfo').click()");
+                App.Until(() => Js(cfg, "$('content').textContent").Contains("Licence details"));
+                Js(cfg, "$('cancel').click()");
+                App.Until(() => Closed(cfg));
+            }
+            finally
+            {
+                db.Execute("delete from Dictionary where en = ?", "License details");
+                db.Dispose();
+                UiContext.Execute(() => Preferences.Default.SetString("Misc.Language", language));
+            }
+        }
+
+        // An integration's Help opens the branding's CRM help page for the add-in's type, in the user's language.
+        [Fact]
+        public void ConfigurationHelpOpensTheIntegrationsPage()
+        {
+            var cfg = Configuration();
+            Js(cfg, "$('mi_mock1').click()");
+            App.Until(() => Js(cfg, "$('help').hidden") == "false");
+            Js(cfg, "$('help').click()");
+            App.Until(() => _app.Desktop.Opened.Any(u => u.StartsWith("https://help.ixririx.com/crm/CrmAddin.Mock.MockCrmAddin1?key=") && u.EndsWith("&lang=en")));
+            Js(cfg, "$('cancel').click()");
+            App.Until(() => Closed(cfg));
+        }
+
+        // An integration's Test... button opens the test search: a record's number finds it, and its Show button opens it;
+        // a number that no record carries reports no results; an empty search lists the add-in's first records.
+        [Fact]
+        public void ConfigurationTestSearchFindsARecordByNumber()
+        {
+            var cfg = Configuration();
+            Js(cfg, "$('mi_mock1').click()");
+            App.Until(() => Js(cfg, "$('content').textContent").Contains("Test..."));
+            Js(cfg, "[].filter.call($('content').querySelectorAll('button'), function (b) { return b.textContent == 'Test...'; })[0].click()");
+
+            var search = _app.Loaded<TestSearchWindow>();
+            Js(search, "$('query').value = '07700900123'; $('search').click()");
+            App.Until(() => Js(search, "$('records').textContent").Contains("Sam Turner"));
+            Js(search, "document.querySelector('#records tbody button').click()");
+            App.Until(() => _app.Desktop.Opened.Contains("http://httpbin.org/anything/102"));
+            Js(search, "$('query').value = '02079460999'; $('search').click()");
+            App.Until(() => Js(search, "$('records').textContent").Contains("No results"));
+            Js(search, "$('query').value = ''; $('search').click()");
+            App.Until(() => Js(search, "$('records').textContent").Contains("Peter Hollins"));
+            UiContext.Execute(search.Close);
+            Js(cfg, "$('cancel').click()");
+            App.Until(() => Closed(cfg));
+        }
+
         // A call taken on the demo device shows in the call history (tray entry); its call button dials the number back.
+        // A call dialled out is listed under the number called.
         [Fact]
         public void CallHistoryShowsTheCallAndDialsItBack()
         {
@@ -66,10 +204,16 @@ namespace Ui.Tests
             hub.Answer(Call("01632960777")).Wait();
             hub.Hangup(Call("01632960777")).Wait();
             App.Until(() => Call("01632960777") == null);
+            System.Threading.Thread.Sleep(1000); // the demo device's call ids are the time to the second
+            hub.MakeCall("01632960778", null).Wait();
+            App.Until(() => Call("01632960778")?.CallState == CallState.Ringing);
+            hub.Hangup(Call("01632960778")).Wait();
+            App.Until(() => Call("01632960778") == null);
 
             Js(Tray(), "document.querySelector('[data-menu=call_history]').click()");
             var view = _app.Loaded<CallHistoryView>();
             App.Until(() => Js(view, "$('ch_list').textContent").Contains("01632960777"));
+            Assert.Contains("01632960778", Js(view, "$('ch_list').textContent"));
             Js(view, "document.querySelector('#ch_list [title=\"01632960777\"]').click()");
             App.Until(() => Call("01632960777")?.Direction == CallDirection.Outgoing);
             hub.Hangup(Call("01632960777")).Wait();
@@ -88,6 +232,59 @@ namespace Ui.Tests
             App.Until(() => _app.Desktop.Errors.TryDequeue(out var error) && error == "For testing only");
             Assert.False(Closed(view));
             Js(view, "$('cancel').click()");
+        }
+
+        // The address book's Add contact form with the type of this name chosen.
+        private AddContactView AddContact(string type)
+        {
+            Js(Tray(), "document.querySelector('[data-menu=address_book]').click()");
+            Js(_app.Loaded<AddressBookView>(), "$('ab_add').click()");
+            var view = _app.Loaded<AddContactView>();
+            var index = $"[].map.call($('type').options, function (o) {{ return o.text; }}).indexOf('{type}')";
+            App.Until(() => Js(view, index) != "-1");
+            Js(view, $"var t = $('type'); t.selectedIndex = {index}; t.onchange()");
+            return view;
+        }
+
+        // A type whose empty record offers ShowRecord (the Mock's Case) brings the form's "Save and show" button, not "Save and edit".
+        [Fact]
+        public void AddContactOffersSaveAndShow()
+        {
+            var view = AddContact("Mock addin #1 residential: Case");
+            App.Until(() => Js(view, "$('save_and_show').hidden") == "false");
+            Assert.Equal("true", Js(view, "$('save_and_edit').hidden"));
+            Js(view, "$('cancel').click()");
+        }
+
+        // With an Autotask integration added (its stand-in saves), "Save and edit" on a contact saves it in Autotask and
+        // opens the new contact for editing.
+        [Fact]
+        public void AddContactSaveAndEditOpensTheNewRecord()
+        {
+            _app.Scope.Resolve<IKeyValueStorageFactory>().GetCrmAddinStorage("autotask").SetString("config.json",
+                "{\"Username\":\"api7@acme.example\",\"Secret\":\"at-secret-1\",\"ImpersonateAs\":\"tom@acme.example\"}").Wait();
+            var cfg = _app.Session.GetConfigurationBlob();
+            cfg.CrmAddins["autotask"] = new ConfigurationBlob.CrmAddinBlob("CrmAddin.Autotask.AutotaskAddin");
+            _app.Session.UpdateConfiguration(cfg).Wait();
+            try
+            {
+                var view = AddContact("Autotask: Contact");
+                App.Until(() => Js(view, "$('save_and_edit').hidden") == "false");
+                var last = "Byron" + Guid.NewGuid().ToString("N").Substring(0, 6);
+                Js(view, $"$('name').value = 'Ada {last}'; $('company').value = 'Northwind Traders'; $('save_and_edit').click()");
+                App.Until(() => Closed(view));
+
+                var autotask = (ISearchFeature)_app.Scope.Resolve<ICrmAddinManager>().FindInstanceById("autotask");
+                var saved = Assert.Single(autotask.Search(new SearchParameters { Names = new[] { last }, Count = 5 }).Result);
+                Assert.Equal("Ada " + last, saved.ContactName);
+                App.Until(() => _app.Desktop.Opened.Contains("https://ww16.autotask.net/Autotask/AutotaskExtend/AutotaskCommand.aspx?Code=EditContact&ContactID="
+                    + saved.Id.Split(':')[1]));
+            }
+            finally
+            {
+                cfg.CrmAddins.Remove("autotask");
+                _app.Session.UpdateConfiguration(cfg).Wait();
+            }
         }
 
         // The tray's Presence entry opens the presence list; text typed in its search reaches the list, and Close closes it.
@@ -121,6 +318,57 @@ namespace Ui.Tests
             Js(view, "$('close').querySelector('button').click()");
             App.Until(() => Closed(view));
             Js(presence, "$('close').click()");
+        }
+
+        // A peer starred in the presence list is monitored on the demo device, whose peers go on hook, busy and do not
+        // disturb by turns: the starred row follows, its dot changing colour.
+        [Fact]
+        public void StarredPeersRowFollowsItsState()
+        {
+            Js(Tray(), "document.querySelector('[data-menu=presence]').click()");
+            var presence = _app.Loaded<WindowsPresenceView>();
+            App.Until(() => Js(presence, "!!document.querySelector('#pl_list .item button')") == "true");
+            Js(presence, "document.querySelector('#pl_list .item button').click()");
+            const string starred = "[].filter.call(document.querySelectorAll('#pl_list .item'), function (r) { return r.querySelector('button').textContent == '\u2605'; })[0]";
+            var colours = new System.Collections.Generic.HashSet<string>();
+            App.Until(() => colours.Add(Js(presence, "var r = " + starred + "; r ? r.querySelector('.dot').style.background : ''"))
+                && colours.Count(c => c != "") == 2, 60000);
+            Js(presence, starred + ".querySelector('button').click()");
+            App.Until(() => Js(presence, "!!" + starred) == "false");
+            Js(presence, "$('close').click()");
+        }
+
+        // A ringing call from a Mock record's number opens the popup with that record; its CRM action shows the record, its
+        // buttons answer and end the call, and it closes when the call ends.
+        [Fact]
+        public void IncomingCallPopupShowsTheCallersRecord()
+        {
+            Tray();
+            Demo.SimulateIncomingCall("07700900123");
+            var popup = _app.Loaded<WindowsNotificationView>();
+            App.Until(() => Js(popup, "$('cards').textContent").Contains("Sam Turner"));
+            App.Until(() => Js(popup, "!!document.querySelector('.contact button[title=\"Show Contact\"]')") == "true");
+            Js(popup, "document.querySelector('.contact button[title=\"Show Contact\"]').click()");
+            App.Until(() => _app.Desktop.Opened.Contains("http://httpbin.org/anything/102"));
+            Js(popup, "document.querySelector('.actions button[title=Answer]').click()");
+            App.Until(() => Call("07700900123")?.CallState == CallState.Connected);
+            App.Until(() => Js(popup, "!!document.querySelector('.actions button[title=Hangup]')") == "true");
+            Js(popup, "document.querySelector('.actions button[title=Hangup]').click()");
+            App.Until(() => Call("07700900123") == null);
+            App.Until(() => Closed(popup));
+        }
+
+        // A ringing call from a number no record carries shows the number and its area.
+        [Fact]
+        public void IncomingCallPopupShowsAnUnknownNumbersArea()
+        {
+            Tray();
+            Demo.SimulateIncomingCall("02079460321");
+            var popup = _app.Loaded<WindowsNotificationView>();
+            App.Until(() => Js(popup, "$('cards').textContent").Contains("London"));
+            Assert.Contains("7946", Js(popup, "document.querySelector('#cards .sub').textContent"));
+            _app.Session.MergedCallHub.Hangup(Call("02079460321")).Wait();
+            App.Until(() => Closed(popup));
         }
 
         // A call from a number that two of mock1's records carry ends: the tray brings the dedup view, which lists both;

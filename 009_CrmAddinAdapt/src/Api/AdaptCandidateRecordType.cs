@@ -17,6 +17,17 @@ namespace CrmAddin.Adapt.Api
         internal static string SingularName => "Candidate";
         internal static string PluralName => SingularName + "s";
 
+        internal AdaptCandidateRecordType(AdaptAddin addin)
+            : base(addin, SingularName, SingularName, relatedDataRecordTypes: new RelatedDataRecordType[]
+            {
+                new AdaptCandidateRelatedAssignmentRecordType(addin),
+                new AdaptCandidateRelatedReferenceRecordType(addin),
+                new AdaptCandidateRelatedEducationRecordType(addin),
+                new AdaptCandidateRelatedEmploymentRecordType(addin),
+            })
+        {
+        }
+
         public override bool SupportsCreatePhoneActivity => false;
         public override bool SupportsCreatePhoneActivityAndShow => false;
 
@@ -48,7 +59,7 @@ namespace CrmAddin.Adapt.Api
                 [new AddressBookFieldDescriptor(CrmFieldWellKnownName.PostalCode)] = "ADDRESS.POSTCODE"
             };
 
-        protected override List<DynamicDescriptorDefinition> DynamicDescriptorDefinitions { get; }
+        protected override List<DynamicDescriptorDefinition> DynamicDescriptorDefinitions { get; } = new List<DynamicDescriptorDefinition>();
 
         protected override AddressBookFieldDescriptor[] RequiredDescriptors { get; } =
             new[]

@@ -16,7 +16,7 @@ namespace CrmAddin.Adapt.Api
 
         public override object GetFieldValue(CrmRelatedRecordFieldDescriptor descriptor, JObject json)
         {
-            if (descriptor.WellKnownName == RelatedFieldWellKnownName.TypeImage)
+            if (descriptor.WellKnownName == RelatedFieldWellKnownName.Icon)
             {
                 return AdaptAddin.GetImage(Name.Replace(" ", ""));
             }
@@ -30,16 +30,16 @@ namespace CrmAddin.Adapt.Api
         protected override CrmRelatedRecordFieldDescriptor[] Fields { get; } =
         {
             new CrmRelatedRecordFieldDescriptor(RelatedFieldWellKnownName.Id, "Id", "id"),
-            new CrmRelatedRecordFieldDescriptor(RelatedFieldWellKnownName.TypeImage, "Placeholder", "Placeholder"),
-            new CrmRelatedRecordFieldDescriptor(RelatedFieldWellKnownName.TypeName, "Job Title", "ASSIG_GEN.JOB_TITLE"),
+            new CrmRelatedRecordFieldDescriptor(RelatedFieldWellKnownName.Icon, "Placeholder", "Placeholder"),
+            new CrmRelatedRecordFieldDescriptor(RelatedFieldWellKnownName.Title, "Job Title", "ASSIG_GEN.JOB_TITLE"),
             new CrmRelatedRecordFieldDescriptor(RelatedFieldWellKnownName.Description, "Notes", "ASSIG_GEN.NOTES"),
-            new CrmRelatedRecordFieldDescriptor(RelatedFieldWellKnownName.PeriodStart, "Start Date", "ASSIG_GEN.START_DT"),
+            new CrmRelatedRecordFieldDescriptor(RelatedFieldWellKnownName.DateTime, "Start Date", "ASSIG_GEN.START_DT"),
         };
 
         /// <summary>
         /// ":id" in the URL is the slot for the candidate's id.
         /// </summary>
-        internal AdaptCandidateRelatedAssignmentRecordType(AdaptAddin addin) : base(addin, "v1/assignments?candid=:id&INCLUDE=ASSIG_GEN", "Assignment", RelatedDataKind.OneToMany)
+        internal AdaptCandidateRelatedAssignmentRecordType(AdaptAddin addin) : base(addin, "v1/assignments?candid=:id&INCLUDE=ASSIG_GEN", "Assignment", RelatedDataKind.Child)
         { }
     }
 
@@ -48,15 +48,15 @@ namespace CrmAddin.Adapt.Api
         protected override CrmRelatedRecordFieldDescriptor[] Fields { get; } =
         {
             new CrmRelatedRecordFieldDescriptor(RelatedFieldWellKnownName.Id, "Id", "id"),
-            new CrmRelatedRecordFieldDescriptor(RelatedFieldWellKnownName.TypeImage, "Placeholder", "Placeholder"),
-            new CrmRelatedRecordFieldDescriptor(RelatedFieldWellKnownName.TypeName, "Contact", "REF_GENERAL.CONTACT"),
+            new CrmRelatedRecordFieldDescriptor(RelatedFieldWellKnownName.Icon, "Placeholder", "Placeholder"),
+            new CrmRelatedRecordFieldDescriptor(RelatedFieldWellKnownName.Title, "Contact", "REF_GENERAL.CONTACT"),
             new CrmRelatedRecordFieldDescriptor(RelatedFieldWellKnownName.Description, "Client", "REF_GENERAL.CLIENT")
         };
 
         /// <summary>
         /// References are fetched as a sub-resource of the candidate.
         /// </summary>
-        internal AdaptCandidateRelatedReferenceRecordType(AdaptAddin addin) : base(addin, "v1/candidates/:id/references?INCLUDE=REF_GENERAL", "Reference", RelatedDataKind.OneToMany)
+        internal AdaptCandidateRelatedReferenceRecordType(AdaptAddin addin) : base(addin, "v1/candidates/:id/references?INCLUDE=REF_GENERAL", "Reference", RelatedDataKind.Child)
         { }
     }
 }

@@ -13,18 +13,18 @@ namespace CrmAddin.Adapt.Api
         /// </summary>
         protected override CrmRelatedRecordFieldDescriptor[] Fields { get; } = new CrmRelatedRecordFieldDescriptor[]
         {
-            new CrmRelatedRecordFieldDescriptor(RelatedFieldWellKnownName.RecordId, "Id", "id"),
-            new CrmRelatedRecordFieldDescriptor(RelatedFieldWellKnownName.Placeholder, "Placeholder", "Placeholder"),
+            new CrmRelatedRecordFieldDescriptor(RelatedFieldWellKnownName.Id, "Id", "id"),
+            new CrmRelatedRecordFieldDescriptor(RelatedFieldWellKnownName.Icon, "Placeholder", "Placeholder"),
             new CrmRelatedRecordFieldDescriptor(RelatedFieldWellKnownName.Title, "Establishment", "EDU_GEN.ESTABLISH"),
             new CrmRelatedRecordFieldDescriptor(RelatedFieldWellKnownName.Description, "Qualification", "EDU_GEN.QUAL"),
-            new CrmRelatedRecordFieldDescriptor(RelatedFieldWellKnownName.Date, "From Date", "EDU_GEN.DATE_FROM")
+            new CrmRelatedRecordFieldDescriptor(RelatedFieldWellKnownName.DateTime, "From Date", "EDU_GEN.DATE_FROM")
         };
 
         /// <summary>
         /// The ":id" segment in the path is replaced by the record's id before fetching.
         /// </summary>
         internal AdaptCandidateRelatedEducationRecordType(AdaptAddin addin)
-            : base(addin, "v1/candidates/:id/educ-establishments?INCLUDE=EDU_GEN", "Education Establishment", RelatedDataKind.CandidateSummary)
+            : base(addin, "v1/candidates/:id/educ-establishments?INCLUDE=EDU_GEN", "Education Establishment", RelatedDataKind.Child)
         {
         }
     }

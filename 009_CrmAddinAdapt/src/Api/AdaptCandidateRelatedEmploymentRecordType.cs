@@ -13,19 +13,19 @@ namespace CrmAddin.Adapt.Api
         /// </summary>
         protected override CrmRelatedRecordFieldDescriptor[] Fields { get; } = new CrmRelatedRecordFieldDescriptor[]
         {
-            new CrmRelatedRecordFieldDescriptor(RelatedFieldWellKnownName.RecordId, "Id", "id"),
-            new CrmRelatedRecordFieldDescriptor(RelatedFieldWellKnownName.Placeholder, "Placeholder", "Placeholder"),
+            new CrmRelatedRecordFieldDescriptor(RelatedFieldWellKnownName.Id, "Id", "id"),
+            new CrmRelatedRecordFieldDescriptor(RelatedFieldWellKnownName.Icon, "Placeholder", "Placeholder"),
             new CrmRelatedRecordFieldDescriptor(RelatedFieldWellKnownName.Title, "Job Title", "ASSIG_GEN.JOB_TITLE"),
             new CrmRelatedRecordFieldDescriptor(RelatedFieldWellKnownName.Description, "Notes", "ASSIG_GEN.NOTES"),
-            new CrmRelatedRecordFieldDescriptor(RelatedFieldWellKnownName.Date, "End Date", "ASSIG_GEN.END_DT")
+            new CrmRelatedRecordFieldDescriptor(RelatedFieldWellKnownName.DateTime, "End Date", "ASSIG_GEN.END_DT")
         };
 
         /// <summary>
-        /// Uses the CandidateSummary kind like the education type, so both appear with candidate
+        /// Uses the same kind as the education type, so both appear with candidate
         /// records.
         /// </summary>
         internal AdaptCandidateRelatedEmploymentRecordType(AdaptAddin addin)
-            : base(addin, "v1/candidates/:id/prev-employments?INCLUDE=ASSIG_GEN", "Previous Employment", RelatedDataKind.CandidateSummary)
+            : base(addin, "v1/candidates/:id/prev-employments?INCLUDE=ASSIG_GEN", "Previous Employment", RelatedDataKind.Child)
         {
         }
     }

@@ -22,6 +22,12 @@ namespace CrmAddin.Adapt.Api
         internal static string SingularName => "Contact";
         internal static string PluralName => SingularName + "s";
 
+        internal AdaptContactRecordType(AdaptAddin addin)
+            : base(addin, SingularName, SingularName, relatedDataRecordTypes: new RelatedDataRecordType[] { new AdaptContactRelatedJobRecordType(addin) })
+        {
+            _adapt = addin;
+        }
+
         public override bool SupportsCreatePhoneActivity => false;
         public override bool SupportsCreatePhoneActivityAndShow => false;
 
@@ -55,7 +61,7 @@ namespace CrmAddin.Adapt.Api
                 [new AddressBookFieldDescriptor(CrmFieldWellKnownName.PostalCode)] = "ADDRESS.POSTCODE"
             };
 
-        protected override List<DynamicDescriptorDefinition> DynamicDescriptorDefinitions { get; }
+        protected override List<DynamicDescriptorDefinition> DynamicDescriptorDefinitions { get; } = new List<DynamicDescriptorDefinition>();
 
         protected override AddressBookFieldDescriptor[] RequiredDescriptors { get; } =
             new[]
@@ -86,8 +92,8 @@ namespace CrmAddin.Adapt.Api
             foreach (var searchTel in searchTels)
             {
                 var jsons = await _adapt.Client.ListContactsAsync(firstNames, lastName, searchParameters.Id, searchParameters.EmailAddress, searchTel).ConfigureAwait(false);
-                // Results from different phone formats are appended without removing duplicates.
-                records.AddRange(jsons.Take(searchParameters.Offset + searchParameters.Count).Select(json => GetAddressBookRecordFromJson(json)));
+                // A contact that another form of the number found already is not added again.
+                records.AddRange(jsons.Take(searchParameters.Offset + searchParameters.Count).Select(json => GetAddressBookRecordFromJson(json)).Where(abr => records.All(r => r.Id != abr.Id)).ToArray());
                 // Stops as soon as Offset+Count records are collected, which saves further
                 // requests.
                 if (records.Count >= (searchParameters.Offset + searchParameters.Count))

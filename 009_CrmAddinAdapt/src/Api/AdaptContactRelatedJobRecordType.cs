@@ -8,23 +8,23 @@ namespace CrmAddin.Adapt.Api
     internal class AdaptContactRelatedJobRecordType : AdaptRelatedDataType
     {
         /// <summary>
-        /// Unlike the candidate types, the Placeholder slot here carries the job type instead of a
+        /// Unlike the candidate types, the icon slot here carries the job type instead of a
         /// fixed value.
         /// </summary>
         protected override CrmRelatedRecordFieldDescriptor[] Fields { get; } = new CrmRelatedRecordFieldDescriptor[]
         {
-            new CrmRelatedRecordFieldDescriptor(RelatedFieldWellKnownName.RecordId, "Id", "id"),
-            new CrmRelatedRecordFieldDescriptor(RelatedFieldWellKnownName.Placeholder, "Type", "JOB_GEN.JOB_TYPE"),
+            new CrmRelatedRecordFieldDescriptor(RelatedFieldWellKnownName.Id, "Id", "id"),
+            new CrmRelatedRecordFieldDescriptor(RelatedFieldWellKnownName.Icon, "Type", "JOB_GEN.JOB_TYPE"),
             new CrmRelatedRecordFieldDescriptor(RelatedFieldWellKnownName.Title, "Title", "JOB_GEN.JOB_TITLE"),
             new CrmRelatedRecordFieldDescriptor(RelatedFieldWellKnownName.Description, "Comments/Notes", "JOB_GEN.COMM_NOTE_AW"),
-            new CrmRelatedRecordFieldDescriptor(RelatedFieldWellKnownName.Date, "Start Date", "JOB_GEN.START_DT")
+            new CrmRelatedRecordFieldDescriptor(RelatedFieldWellKnownName.DateTime, "Start Date", "JOB_GEN.START_DT")
         };
 
         /// <summary>
-        /// Contact jobs still pass RelatedDataKind.CandidateSummary, as the candidate types do.
+        /// Contact jobs still pass RelatedDataKind.Child, as the candidate types do.
         /// </summary>
         internal AdaptContactRelatedJobRecordType(AdaptAddin addin)
-            : base(addin, "v1/contacts/:id/jobs?INCLUDE=JOB_GEN", "Job", RelatedDataKind.CandidateSummary)
+            : base(addin, "v1/contacts/:id/jobs?INCLUDE=JOB_GEN", "Job", RelatedDataKind.Child)
         {
         }
     }

@@ -32,6 +32,10 @@ namespace CrmAddin.Arthur.Api
 		internal static AddressBookFieldDescriptor PhoneHome = AddressBookFieldDescriptor.Phone.CloneWithNewName("Home Phone");
 		internal static AddressBookFieldDescriptor PhoneMobile = AddressBookFieldDescriptor.Phone.CloneWithNewName("Mobile Phone");
 		internal static AddressBookFieldDescriptor Street2 = AddressBookFieldDescriptor.Street.CloneWithNewName("Street 2");
+		internal static AddressBookFieldDescriptor Email2 = AddressBookFieldDescriptor.Email.CloneWithNewName("Email 2");
+		internal static AddressBookFieldDescriptor IdField = new AddressBookFieldDescriptor("ArthurId", FieldType.Text, FieldWellKnownName.Custom, "Id");
+		internal static AddressBookFieldDescriptor CreatedAt = new AddressBookFieldDescriptor("ArthurCreatedAt", FieldType.Text, FieldWellKnownName.Custom, "Created At");
+		internal static AddressBookFieldDescriptor SearchField = new AddressBookFieldDescriptor("ArthurSearch", FieldType.Text, FieldWellKnownName.Custom, "Search");
 
 		public override string GetAbrIdFromJson(JObject json)
 		{

@@ -12,15 +12,15 @@ namespace CrmAddin.Arthur.Api
 		protected override CrmRelatedRecordFieldDescriptor[] Fields { get; } = 
 		{
 			new CrmRelatedRecordFieldDescriptor(RelatedFieldWellKnownName.Id, "Id", "id"),
-			new CrmRelatedRecordFieldDescriptor(RelatedFieldWellKnownName.SoqlId,"Placeholder","Placeholder"),
-			new CrmRelatedRecordFieldDescriptor(RelatedFieldWellKnownName.Name,"Title","title") ,
+			new CrmRelatedRecordFieldDescriptor(RelatedFieldWellKnownName.Icon,"Placeholder","Placeholder"),
+			new CrmRelatedRecordFieldDescriptor(RelatedFieldWellKnownName.Title,"Title","title") ,
 			new CrmRelatedRecordFieldDescriptor(RelatedFieldWellKnownName.Description, "Last Comment", "last_comment.message"),
-			new CrmRelatedRecordFieldDescriptor(RelatedFieldWellKnownName.Status, "Model", "model"),
-			new CrmRelatedRecordFieldDescriptor(RelatedFieldWellKnownName.ModifiedOn, "Created At", "created"),
+			new CrmRelatedRecordFieldDescriptor(RelatedFieldWellKnownName.Other, "Model", "model"),
+			new CrmRelatedRecordFieldDescriptor(RelatedFieldWellKnownName.DateTime, "Created At", "created"),
 		};
 
 		internal ArthurRelatedConversationRecordType(ArthurAddin addin)
-			: base(addin, ":id/conversations", "Conversation", RelatedDataKind.List)
+			: base(addin, ":id/conversations", "Conversation", RelatedDataKind.Child)
 		{
 		}
 	}
@@ -35,15 +35,15 @@ namespace CrmAddin.Arthur.Api
 		protected override CrmRelatedRecordFieldDescriptor[] Fields { get; } =
 		{
 			new CrmRelatedRecordFieldDescriptor(RelatedFieldWellKnownName.Id, "Id", "id"),
-			new CrmRelatedRecordFieldDescriptor(RelatedFieldWellKnownName.SoqlId,"Placeholder","Placeholder"),
-			new CrmRelatedRecordFieldDescriptor(RelatedFieldWellKnownName.Name,"Viewing Date","viewing_date"),
+			new CrmRelatedRecordFieldDescriptor(RelatedFieldWellKnownName.Icon,"Placeholder","Placeholder"),
+			new CrmRelatedRecordFieldDescriptor(RelatedFieldWellKnownName.Title,"Viewing Date","viewing_date"),
 			new CrmRelatedRecordFieldDescriptor(RelatedFieldWellKnownName.Description, "Notes", "notes"),
-			new CrmRelatedRecordFieldDescriptor(RelatedFieldWellKnownName.Status, "Viewing Status", "viewing_status"),
-			new CrmRelatedRecordFieldDescriptor(RelatedFieldWellKnownName.ModifiedOn, "Created At", "created"),
+			new CrmRelatedRecordFieldDescriptor(RelatedFieldWellKnownName.Other, "Viewing Status", "viewing_status"),
+			new CrmRelatedRecordFieldDescriptor(RelatedFieldWellKnownName.DateTime, "Created At", "created"),
 		};
 
 		internal ArthurRelatedViewingRecordType(ArthurAddin addin)
-			: base(addin, ":id/viewings", "Viewing", RelatedDataKind.Search)
+			: base(addin, ":id/viewings", "Viewing", RelatedDataKind.Child)
 		{
 		}
 	}
@@ -56,14 +56,14 @@ namespace CrmAddin.Arthur.Api
 		protected override CrmRelatedRecordFieldDescriptor[] Fields { get; } =
 		{
 			new CrmRelatedRecordFieldDescriptor(RelatedFieldWellKnownName.Id, "Id", "id"),
-			new CrmRelatedRecordFieldDescriptor(RelatedFieldWellKnownName.SoqlId,"Placeholder","Placeholder"),
-			new CrmRelatedRecordFieldDescriptor(RelatedFieldWellKnownName.Name,"Note Created By","created_by.full_name") ,
+			new CrmRelatedRecordFieldDescriptor(RelatedFieldWellKnownName.Icon,"Placeholder","Placeholder"),
+			new CrmRelatedRecordFieldDescriptor(RelatedFieldWellKnownName.Title,"Note Created By","created_by.full_name") ,
 			new CrmRelatedRecordFieldDescriptor(RelatedFieldWellKnownName.Description,"Content","content"),
-			new CrmRelatedRecordFieldDescriptor(RelatedFieldWellKnownName.ModifiedOn, "Created At", "created"),
+			new CrmRelatedRecordFieldDescriptor(RelatedFieldWellKnownName.DateTime, "Created At", "created"),
 		};
 
 		internal ArthurRelatedNoteRecordType(ArthurAddin addin)
-			: base(addin, ":id/notes", "Note", RelatedDataKind.List)
+			: base(addin, ":id/notes", "Note", RelatedDataKind.Child)
 		{
 		}
 	}
@@ -78,12 +78,12 @@ namespace CrmAddin.Arthur.Api
 		protected override CrmRelatedRecordFieldDescriptor[] Fields { get; } =
 		{
 			new CrmRelatedRecordFieldDescriptor(RelatedFieldWellKnownName.Id, "Id", "id"),
-			new CrmRelatedRecordFieldDescriptor(RelatedFieldWellKnownName.SoqlId,"Placeholder","Placeholder"),
-			new CrmRelatedRecordFieldDescriptor(RelatedFieldWellKnownName.Name, "Name", "name"),
+			new CrmRelatedRecordFieldDescriptor(RelatedFieldWellKnownName.Icon,"Placeholder","Placeholder"),
+			new CrmRelatedRecordFieldDescriptor(RelatedFieldWellKnownName.Title, "Name", "name"),
 		};
 
 		internal ArthurRelatedTagRecordType(ArthurAddin addin)
-			: base(addin, ":id/tags", "Tags", RelatedDataKind.Search)
+			: base(addin, ":id/tags", "Tags", RelatedDataKind.Child)
 		{
 		}
 	}
@@ -98,16 +98,16 @@ namespace CrmAddin.Arthur.Api
 		protected override CrmRelatedRecordFieldDescriptor[] Fields { get; } =
 		{
 			new CrmRelatedRecordFieldDescriptor(RelatedFieldWellKnownName.Id, "Id", "id"),
-			new CrmRelatedRecordFieldDescriptor(RelatedFieldWellKnownName.SoqlId,"Placeholder","Placeholder"),
-			new CrmRelatedRecordFieldDescriptor(RelatedFieldWellKnownName.Name, "Report Type", "report_type"),
+			new CrmRelatedRecordFieldDescriptor(RelatedFieldWellKnownName.Icon,"Placeholder","Placeholder"),
+			new CrmRelatedRecordFieldDescriptor(RelatedFieldWellKnownName.Title, "Report Type", "report_type"),
 			new CrmRelatedRecordFieldDescriptor(RelatedFieldWellKnownName.Description, "Credit Description", "credit_description"),
-			new CrmRelatedRecordFieldDescriptor(RelatedFieldWellKnownName.Status, "Credit Check Provider", "credit_check_provider"),
-			new CrmRelatedRecordFieldDescriptor(RelatedFieldWellKnownName.Status, "Credit Check Status", "credit_check_status"),
-			new CrmRelatedRecordFieldDescriptor(RelatedFieldWellKnownName.ModifiedOn, "Created At", "created"),
+			new CrmRelatedRecordFieldDescriptor(RelatedFieldWellKnownName.Other, "Credit Check Provider", "credit_check_provider"),
+			new CrmRelatedRecordFieldDescriptor(RelatedFieldWellKnownName.Other, "Credit Check Status", "credit_check_status"),
+			new CrmRelatedRecordFieldDescriptor(RelatedFieldWellKnownName.DateTime, "Created At", "created"),
 		};
 
 		internal ArthurRelatedCreditCheckRecordType(ArthurAddin addin)
-			: base(addin, ":id/credit_checks", "Credit Check", RelatedDataKind.Search)
+			: base(addin, ":id/credit_checks", "Credit Check", RelatedDataKind.Child)
 		{
 		}
 	}

@@ -21,9 +21,9 @@ namespace CrmAddin.Arthur.Api
 		/// </summary>
 		public override object GetFieldValue(CrmRelatedRecordFieldDescriptor descriptor, JObject json)
 		{
-			// The SoqlId slot carries the type's icon, looked up by Name with spaces removed, e.g.
+			// The Icon slot carries the type's icon, looked up by Name with spaces removed, e.g.
 			// "Credit Check" becomes "CreditCheck".
-			if (descriptor.WellKnownName == RelatedFieldWellKnownName.SoqlId)
+			if (descriptor.WellKnownName == RelatedFieldWellKnownName.Icon)
 			{
 				return ArthurAddin.GetImage(Name.Replace(" ", ""));
 			}

@@ -3,6 +3,7 @@ using Newtonsoft.Json.Linq;
 using IXRIRIX.Common;
 using IXRIRIX.Common.Core;
 using IXRIRIX.Common.CrmAddin;
+using IXRIRIX.Common.Extensions;
 using Newtonsoft.Json;
 
 namespace CrmAddin.Arthur.Api
@@ -19,6 +20,11 @@ namespace CrmAddin.Arthur.Api
 		/// An empty endpoint marks contacts as reached only through their parent company.
 		/// </summary>
 		public override string EntityApiEndPoint => "";
+
+		internal EntityContactRecordType(ArthurAddin addin)
+			: base(addin, "EntityContact", SingularName, false, null)
+		{
+		}
 		public override bool IsChildEntity => true;
 
 		/// <summary>
@@ -28,15 +34,15 @@ namespace CrmAddin.Arthur.Api
 		protected override Dictionary<string, AddressBookFieldDescriptor> PropertyToDescriptorMap { get; } =
 			new Dictionary<string, AddressBookFieldDescriptor>
 			{
-				{ "Id",AddressBookFieldDescriptor.Id},
+				{ "Id",IdField},
 				{ "CompanyDisplayName",AddressBookFieldDescriptor.CompanyName},
 				{ "DisplayName", AddressBookFieldDescriptor.ContactName},
 				{ "PrimaryEmailAddress",AddressBookFieldDescriptor.Email},
-				{ "SecondaryEmailAddress",AddressBookFieldDescriptor.Email2},
+				{ "SecondaryEmailAddress",Email2},
 				{ "MobilePhoneNumber",PhoneMobile},
 				{ "FullPostalAddress",AddressBookFieldDescriptor.Street},
 				{ "HomePhoneNumber",PhoneHome},
-				{ "CreatedAt", AddressBookFieldDescriptor.CreatedAt }
+				{ "CreatedAt", CreatedAt }
 			};
 
 		/// <summary>
@@ -50,7 +56,7 @@ namespace CrmAddin.Arthur.Api
 		/// </summary>
 		protected override AddressBookFieldDescriptor[] RequiredDescriptors { get; } =
 		{
-			AddressBookFieldDescriptor.Id,
+			IdField,
 			AddressBookFieldDescriptor.Email,
 			AddressBookFieldDescriptor.ContactName
 		};

@@ -3,6 +3,7 @@ using Newtonsoft.Json.Linq;
 using IXRIRIX.Common;
 using IXRIRIX.Common.Core;
 using IXRIRIX.Common.CrmAddin;
+using IXRIRIX.Common.Extensions;
 
 namespace CrmAddin.Arthur.Api
 {
@@ -16,13 +17,22 @@ namespace CrmAddin.Arthur.Api
 
 		public override string EntityApiEndPoint => "entities";
 
+		internal EntityRecordType(ArthurAddin addin)
+			: base(addin, "Entity", SingularName, false, new RelatedDataRecordType[]
+			{
+				new ArthurRelatedNoteRecordType(addin),
+				new ArthurRelatedTagRecordType(addin),
+			})
+		{
+		}
+
 		protected override Dictionary<string, AddressBookFieldDescriptor> PropertyToDescriptorMap { get; } =
 			new Dictionary<string, AddressBookFieldDescriptor>
 			{
-				{ "Id", AddressBookFieldDescriptor.Id},
-				{ "SearchString",AddressBookFieldDescriptor.Search},
+				{ "Id", IdField},
+				{ "SearchString",SearchField},
 				{ "DisplayName",AddressBookFieldDescriptor.CompanyName},
-				{ "CreatedAt", AddressBookFieldDescriptor.CreatedAt}
+				{ "CreatedAt", CreatedAt}
 			};
 
 		protected override Dictionary<AddressBookFieldDescriptor, string> DescriptorToPropertyMap =>
@@ -33,7 +43,7 @@ namespace CrmAddin.Arthur.Api
 		/// </summary>
 		protected override AddressBookFieldDescriptor[] RequiredDescriptors { get; } =
 		{
-			AddressBookFieldDescriptor.Id
+			IdField
 		};
 	}
 }

@@ -3,6 +3,7 @@ using Newtonsoft.Json.Linq;
 using IXRIRIX.Common;
 using IXRIRIX.Common.Core;
 using IXRIRIX.Common.CrmAddin;
+using IXRIRIX.Common.Extensions;
 
 namespace CrmAddin.Arthur.Api
 {
@@ -16,21 +17,36 @@ namespace CrmAddin.Arthur.Api
 
 		public override string EntityApiEndPoint => "tenants";
 
+		internal TenantRecordType(ArthurAddin addin)
+			: this(addin, "Tenant", SingularName, false, new RelatedDataRecordType[]
+			{
+				new ArthurRelatedNoteRecordType(addin),
+				new ArthurRelatedConversationRecordType(addin),
+				new ArthurRelatedTagRecordType(addin),
+			})
+		{
+		}
+
+		protected TenantRecordType(ArthurAddin addin, string id, string name, bool canCreate, RelatedDataRecordType[] relatedDataRecordTypes)
+			: base(addin, id, name, canCreate, relatedDataRecordTypes)
+		{
+		}
+
 		/// <summary>
 		/// Keep descriptors unique; the inverted map used for writing depends on it.
 		/// </summary>
 		protected override Dictionary<string, AddressBookFieldDescriptor> PropertyToDescriptorMap { get; } =
 			new Dictionary<string, AddressBookFieldDescriptor>
 			{
-				{ "Id",AddressBookFieldDescriptor.Id},
+				{ "Id",IdField},
                 { "CompanyDisplayName",AddressBookFieldDescriptor.CompanyName},
                 { "DisplayName", AddressBookFieldDescriptor.ContactName},
 				{ "PrimaryEmailAddress",AddressBookFieldDescriptor.Email},
-				{ "SecondaryEmailAddress",AddressBookFieldDescriptor.Email2},
+				{ "SecondaryEmailAddress",Email2},
 				{ "MobilePhoneNumber",PhoneMobile},
 				{ "FullPostalAddress",AddressBookFieldDescriptor.Street},
 				{ "HomePhoneNumber",PhoneHome},
-				{ "CreatedAt", AddressBookFieldDescriptor.CreatedAt }
+				{ "CreatedAt", CreatedAt }
 			};
 
 		protected override Dictionary<AddressBookFieldDescriptor, string> DescriptorToPropertyMap =>
@@ -41,7 +57,7 @@ namespace CrmAddin.Arthur.Api
 		/// </summary>
 		protected override AddressBookFieldDescriptor[] RequiredDescriptors { get; } =
 		{
-			AddressBookFieldDescriptor.Id,
+			IdField,
 			AddressBookFieldDescriptor.Email,
 			AddressBookFieldDescriptor.ContactName
 		};

@@ -8,6 +8,7 @@ namespace CrmAddin.SharePointLists.Api {
   using IXRIRIX.Common.CrmAddin;
   using IXRIRIX.Common.Logging;
   using IXRIRIX.Common.Networking;
+  using Logger = IXRIRIX.Common.Logging.Logger;
 
   /// <summary>
   /// Thin Graph client: GETs relative paths against v1.0 and reads camelCase JSON.

@@ -8,7 +8,7 @@ namespace CrmAddin.SugarCrm.Api
 {    
     public class SugarCrmModule
     {
-        private static readonly FieldWellKnownName[] _addressFieldWkns = new[] { FieldWellKnownName.Address, FieldWellKnownName.AddressCity, FieldWellKnownName.AddressCountry, FieldWellKnownName.AddressPostalCode, FieldWellKnownName.AddressState };
+        private static readonly FieldWellKnownName[] _addressFieldWkns = new[] { FieldWellKnownName.Address, FieldWellKnownName.City, FieldWellKnownName.Country, FieldWellKnownName.PostalCode, FieldWellKnownName.State };
 
         public bool Enabled { get; set; }
         public List<SugarCrmField> Fields { get; } = new List<SugarCrmField>(); // all fields regardless of Enabled & CanModify
@@ -28,7 +28,7 @@ namespace CrmAddin.SugarCrm.Api
         /// further e-mail fields are ignored.
         /// </summary>
         internal SugarCrmField EmailField => Fields.FirstOrDefault(f => f.Properties.FieldType == FieldType.Email);
-        internal IEnumerable<SugarCrmField> NameFields => Fields.Where(f => f.Properties.WellKnownName == FieldWellKnownName.FullName || f.Properties.WellKnownName == FieldWellKnownName.CompanyName);
+        internal IEnumerable<SugarCrmField> NameFields => Fields.Where(f => f.Properties.WellKnownName == FieldWellKnownName.ContactName || f.Properties.WellKnownName == FieldWellKnownName.CompanyName);
         /// <summary>
         /// Address matching covers the street, city, country, postal code and state well-known
         /// names listed in _addressFieldWkns; a field with any other well-known name is left out.

@@ -21,12 +21,12 @@ namespace CrmAddin.Weclapp.Api
 	{
 		internal static readonly string SingularName = WeclappConfig.ValuePartyContactLabelSingular;
 		internal static readonly string PluralName = WeclappConfig.ValuePartyContactLabelPlural;
-		internal static readonly AddressBookFieldDescriptor Fixed_Phone_2 = new AddressBookFieldDescriptor("Fixed Phone 2", FieldType.Text, FieldWellKnownName.Phone, "Fixed Phone 2", 2);
-		internal static readonly AddressBookFieldDescriptor Mobile_Phone = new AddressBookFieldDescriptor("MobilePhone", FieldType.Text, FieldWellKnownName.Phone, "MobilePhone", 1);
+		internal static readonly AddressBookFieldDescriptor Fixed_Phone_2 = new AddressBookFieldDescriptor("Fixed Phone 2", FieldType.Phone, FieldWellKnownName.Phone, "Fixed Phone 2", 2);
+		internal static readonly AddressBookFieldDescriptor Mobile_Phone = new AddressBookFieldDescriptor("MobilePhone", FieldType.Phone, FieldWellKnownName.Mobile, "MobilePhone", 1);
 		internal static readonly AddressBookFieldDescriptor Street_2 = new AddressBookFieldDescriptor("Street2", FieldType.Text, FieldWellKnownName.Street, "Street2", 2);
 		internal static readonly AddressBookFieldDescriptor Person_Company = new AddressBookFieldDescriptor("PartyType", FieldType.Text, FieldWellKnownName.ContactType, "PartyType", 1);
-		internal static readonly AddressBookFieldDescriptor Mobile_Phone_2 = new AddressBookFieldDescriptor("Mobile Phone 2", FieldType.Text, FieldWellKnownName.Phone, "Mobile Phone 2", 2);
-		internal static readonly AddressBookFieldDescriptor Home_Phone = new AddressBookFieldDescriptor("Home Phone", FieldType.Text, FieldWellKnownName.Phone, "Home Phone", 3);
+		internal static readonly AddressBookFieldDescriptor Mobile_Phone_2 = new AddressBookFieldDescriptor("Mobile Phone 2", FieldType.Phone, FieldWellKnownName.Mobile, "Mobile Phone 2", 2);
+		internal static readonly AddressBookFieldDescriptor Home_Phone = new AddressBookFieldDescriptor("Home Phone", FieldType.Phone, FieldWellKnownName.Phone, "Home Phone", 3);
 
 		private static readonly FieldWellKnownName[] NameFwkns = new[] { FieldWellKnownName.FirstName, FieldWellKnownName.LastName };
 		private static readonly FieldWellKnownName[] AddressFwkns = new[] { FieldWellKnownName.City, FieldWellKnownName.Country, FieldWellKnownName.PostalCode, FieldWellKnownName.State, FieldWellKnownName.Street, FieldWellKnownName.Street };

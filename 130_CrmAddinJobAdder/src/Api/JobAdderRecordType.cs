@@ -115,10 +115,13 @@ namespace CrmAddin.JobAdder.Api
 
         if (!abr.MatchesSearchParameters(searchParameters)) continue;
         // This skips a record that an earlier phone-format search already added, so each person
-        // appears once.
-        if (results.FirstOrDefault(x => x.Id == abr.Id) != null) continue;
+        // appears once (the searches run at once: the check and the add go together).
+        lock (results)
+        {
+          if (results.FirstOrDefault(x => x.Id == abr.Id) != null) continue;
 
-        results.Add(abr);
+          results.Add(abr);
+        }
       }
     }
 

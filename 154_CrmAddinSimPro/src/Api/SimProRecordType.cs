@@ -42,7 +42,8 @@ namespace CrmAddin.SimPro.Api
             return list.Cast<Newtonsoft.Json.Linq.JObject>().Select(GetAddressBookRecordFromJson).ToArray();
         }
 
-        // Filters the list on the mapped fields the search names (search=any: one of them must hold the value);
+        // Filters the list on the mapped fields the search names (search=any: one of them must hold the value; a number's
+        // digits with anything between them, as numbers are kept as typed);
         // the records that come back are matched again against the whole search.
         public override async Task<IEnumerable<AddressBookRecord>> SearchAsync(SearchParameters searchParameters)
         {
@@ -57,7 +58,7 @@ namespace CrmAddin.SimPro.Api
             foreach (var map in PropertyToDescriptorMap)
             {
                 var wkn = map.Value.WellKnownName;
-                var value = searchParameters.TelephoneNumber != null ? (map.Value.FieldType == FieldType.Phone ? searchParameters.TelephoneNumber.SearchDigits : null)
+                var value = searchParameters.TelephoneNumber != null ? (map.Value.FieldType == FieldType.Phone ? string.Join("%", searchParameters.TelephoneNumber.SearchDigits.ToCharArray()) : null)
                     : !string.IsNullOrEmpty(searchParameters.EmailAddress) ? (wkn == FieldWellKnownName.Email ? searchParameters.EmailAddress : null)
                     : AddressBookRecordExtensions.NameFieldNames.Contains(wkn) ? searchParameters.Names?.SelectNonEmptyAndTrim().FirstOrDefault() : null;
                 if (!string.IsNullOrEmpty(value))

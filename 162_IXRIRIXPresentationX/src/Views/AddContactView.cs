@@ -22,7 +22,7 @@ using IXRIRIX.Presentation.ViewModels;
 namespace IXRIRIX.Presentation.X.Views
 {
     [ViewBehaviour(ViewCreationMethod.SingleOfAType, ShowOnNavigate = false)]
-    public class AddContactView : BaseTranslatableView, IAddRecordFragment, IAddressBookRecordTypeListFragment
+    public class AddContactView : BaseTranslatableView, IAddRecordFragment, IAddressBookRecordTypeListFragment, ICrmAddinActionFragment
     {
         /// <summary>
         /// Untranslated title; OriginalTitle returns it so the window can be re-translated when the

@@ -36,8 +36,22 @@ namespace IXRIRIX.Presentation.X.Views
             NativeWebWindow.CenterScreen();
         }
 
-        public TestSearchWindow()
+        public TestSearchWindow() : base(new MyWebWindow.Native.NativeWindowConfiguration
         {
+            Minimizable = false,
+            Maximizable = false,
+            Frameless = false,
+            Resizable = true,
+            Title = "Test search".Translate(),
+            Size = new System.Drawing.Size(Width, Height).ScalingAware(),
+            ControlBox = true,
+            CloseOnEscape = true,
+            ShowInTaskbar = false,
+            ShowIcon = false,
+        })
+        {
+            this.ApplyBranding();
+            LoadHtmlFromResource("TestSearch.TestSearch.html");
         }
 
         public void SetLoading(bool loading = false)

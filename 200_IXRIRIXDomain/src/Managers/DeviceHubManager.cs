@@ -87,6 +87,8 @@ namespace IXRIRIX.Domain.Managers
                     DeviceType = DeviceType.Demo,
                     DeviceClass = DeviceClass.Softphone,
                     DeviceName = "Demo device",
+                    // The line its calls ring on (DemoTelephonyFeature's first endpoint), so a ringing call is on the preferred endpoint.
+                    DialingEndpoints = new[] { new DialingEndpointInfo("sip:1007@galnotec", "sip:1007@galnotec", null, DeviceClass.Softphone, true) },
                     OwnerName = user?.Name,
                     InternalTel = user?.InternalTel,
                     ExternalTel = user?.ExternalTel,

@@ -148,8 +148,9 @@ namespace IXRIRIX.Presentation.FragmentPresenters
 
         private void PeerManagerOnPeerInfoUpdated(object sender, PeerHubPeerInfoModelEventArgs e)
         {
-            // Only updates that touch AgentState rebuild the list. Other peer info changes are
-            // ignored here.
+            // Every row of the peer (favourite, always monitored, per call center) takes the new
+            // info; only updates that touch AgentState rebuild the list.
+            OnFragment(f => _peers.Where(w => w.Peer.Id == e.PeerInfo.Id).ForEach(w => w.UpdateFrom(e.PeerInfo)));
             if (e.UpdateResult != null && e.UpdateResult.Contains(nameof(PeerHubPeerInfoModel.AgentState)))
                 OnFragment(f => OnPeersChanged(f));
         }

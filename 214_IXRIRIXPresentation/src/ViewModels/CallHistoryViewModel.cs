@@ -63,9 +63,9 @@ namespace IXRIRIX.Presentation.ViewModels
             {
                 Caller = ContactViewModel.Unknown("Unknown caller", services, item);
             }
-            // Internal calls show the called party; other directions show the caller, which is
-            // never null.
-            Contact = item.Direction == CallDirection.Internal ? Called : Caller;
+            // Outgoing and internal calls show the called party; other directions show the caller,
+            // which is never null.
+            Contact = item.Direction == CallDirection.Outgoing || item.Direction == CallDirection.Internal ? Called : Caller;
 
             if (item.IsAnswered)
             {

@@ -99,8 +99,11 @@ namespace IXRIRIX.Presentation.X.Windows.Views
 			}
 		}
 
+		private readonly IViewPresenter _presenter;
+
 		public WindowsNotificationView(IViewPresenter presenter) : base(new NotificationForm())
 		{
+			_presenter = presenter;
 		}
 
 		private NotificationForm Form => (NotificationForm)NativeWebWindow;
@@ -166,6 +169,7 @@ namespace IXRIRIX.Presentation.X.Windows.Views
 				Form.Activated -= FormOnActivated;
 				Form.Deactivate -= FormOnDeactivate;
 			};
+			_presenter.View = this;
 		}
 
 		private void FormOnDeactivate(object sender, System.EventArgs e)

@@ -154,7 +154,8 @@ namespace TalraDex
         {
             _restartFlag = false;
 
-            Context?.ExitThread();
+            // On the UI thread: under Mono ExitThread ends only the calling thread's loop (Quit calls End from a pool thread).
+            IXRIRIX.Common.Platform.UiContext.Execute(() => Context?.ExitThread());
         }
 
         public bool Run()

@@ -133,12 +133,13 @@ namespace TalraDex
 
             // This runs on every navigation, including reuse, so a reused form gains an extra
             // subscription each time. Removal from the open set happens on handle destruction, not
-            // on close.
+            // on close, or on disposal for a form closed before it was shown (it never had a handle).
             NavigateToViewForm().HandleDestroyed += NavigateToViewFormOnHandleDestroyed;
 
             if (isNewView)
             {
                 _openedForms.Add(navigateToView);
+                NavigateToViewForm().Disposed += NavigateToViewFormOnHandleDestroyed;
             }
 
             if (isNewView)

@@ -23,6 +23,7 @@ namespace MyWebWindow.Winforms
         private readonly SynchronizationContext _uiContext;
         private readonly bool _gridResizable;
         private ContextMenuStrip _contextMenu;
+        private bool _closed;
 
         public event EventHandler Gone;
         public event EventHandler Appeared;
@@ -195,6 +196,7 @@ namespace MyWebWindow.Winforms
         protected override void OnFormClosed(FormClosedEventArgs e)
         {
             base.OnFormClosed(e);
+            _closed = true;
             Gone?.Invoke(this, EventArgs.Empty);
         }
 
@@ -240,6 +242,9 @@ namespace MyWebWindow.Winforms
 
         protected override void Dispose(bool disposing)
         {
+            // A window closed before it was ever shown has no handle: Form.Close only disposes it, with no FormClosed.
+            if (disposing && !_closed && !IsDisposed)
+                Gone?.Invoke(this, EventArgs.Empty);
             if (disposing)
                 Components.Dispose();
             base.Dispose(disposing);

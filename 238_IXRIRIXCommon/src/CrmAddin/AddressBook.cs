@@ -1,6 +1,7 @@
 #region Using Directives
 
 using System;
+using System.Collections.Generic;
 using IXRIRIX.Common.Extensions;
 
 #endregion
@@ -148,6 +149,32 @@ namespace IXRIRIX.Common.CrmAddin
             }
             Ordinal = ordinal;
         }
+
+        /// <summary>
+        /// A well-known CRM field read from the record's JSON at its own path (see
+        /// CrmRecordType.GetFieldValue); descriptors made for the same field share its id.
+        /// </summary>
+        public AddressBookFieldDescriptor(CrmFieldWellKnownName crmName, string name = null, string jsonPath = null)
+            : this("Crm" + crmName, CrmFields[crmName].Item1, CrmFields[crmName].Item2, name ?? crmName.ToString())
+        {
+            JsonPath = jsonPath;
+        }
+
+        private static readonly Dictionary<CrmFieldWellKnownName, (FieldType, FieldWellKnownName)> CrmFields = new Dictionary<CrmFieldWellKnownName, (FieldType, FieldWellKnownName)>
+        {
+            [CrmFieldWellKnownName.Id] = (FieldType.Text, FieldWellKnownName.Custom),
+            [CrmFieldWellKnownName.Timestamp] = (FieldType.DateTime, FieldWellKnownName.Custom),
+            [CrmFieldWellKnownName.FullName] = (FieldType.Text, FieldWellKnownName.ContactName),
+            [CrmFieldWellKnownName.GivenName] = (FieldType.Text, FieldWellKnownName.FirstName),
+            [CrmFieldWellKnownName.CompanyName] = (FieldType.Text, FieldWellKnownName.CompanyName),
+            [CrmFieldWellKnownName.EmailAddress] = (FieldType.Email, FieldWellKnownName.Email),
+            [CrmFieldWellKnownName.Telephone1] = (FieldType.Phone, FieldWellKnownName.Phone),
+            [CrmFieldWellKnownName.Telephone2] = (FieldType.Phone, FieldWellKnownName.Phone),
+            [CrmFieldWellKnownName.Telephone3] = (FieldType.Phone, FieldWellKnownName.Phone),
+            [CrmFieldWellKnownName.PostalCode] = (FieldType.Text, FieldWellKnownName.PostalCode),
+        };
+
+        public string JsonPath { get; }
 
         public string Id { get; }
         public FieldType FieldType { get; }

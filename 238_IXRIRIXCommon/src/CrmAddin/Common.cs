@@ -221,7 +221,8 @@ namespace IXRIRIX.Common.CrmAddin {
     }
     public enum RelatedDataKind {
         Child,
-        Activity
+        Activity,
+        Undefined
     }
 
     /// <summary>

@@ -170,8 +170,9 @@ namespace IXRIRIX.Common.CrmAddin
                     });
             }
 
-            // A plain path yields null when the token is absent.
-            return (string)json.SelectToken(property);
+            // A plain path yields null when the token is absent. A descriptor that carries its own
+            // JSON path is read there rather than at the property name.
+            return (string)json.SelectToken(descriptor.JsonPath ?? property);
         }
 
 

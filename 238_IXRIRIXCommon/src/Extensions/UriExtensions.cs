@@ -13,5 +13,8 @@ namespace IXRIRIX.Common.Extensions
             paths.CopyTo(parts, 1);
             return new Uri(UriUtils.CombineUri(parts));
         }
+
+        // The scheme and host (and port): "https://h:8443/a/b?c" gives "https://h:8443".
+        public static string GetLeftPart(this Uri uri) => uri.GetLeftPart(UriPartial.Authority);
     }
 }

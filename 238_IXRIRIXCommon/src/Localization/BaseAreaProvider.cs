@@ -42,7 +42,9 @@ namespace IXRIRIX.Common.Localization
             {
                 var digits = s.Substring(1);
                 valid = digits.Length > 0 && digits.All(char.IsDigit);
-                return digits;
+                // A trunk prefix written after the country code ("+46 (0)8...") is not dialled.
+                var trunk = GetCountries().FirstOrDefault(f => f.StdAccess.Length > 0 && digits.StartsWith(f.PhoneCode + f.StdAccess));
+                return trunk == null ? digits : digits.Remove(trunk.PhoneCode.Length, trunk.StdAccess.Length);
             }
             if (!s.All(char.IsDigit)) return s;
 
@@ -50,7 +52,7 @@ namespace IXRIRIX.Common.Localization
             if (country == null || country.Id == 0)
             {
                 valid = s.Length > 6;
-                return s;
+                return s.StartsWith("00") ? s.Substring(2) : s;
             }
             if (country.IntAccess.Length > 0 && s.StartsWith(country.IntAccess))
             {
@@ -62,11 +64,12 @@ namespace IXRIRIX.Common.Localization
                 valid = s.Length > country.StdAccess.Length;
                 return country.PhoneCode + s.Substring(country.StdAccess.Length);
             }
-            // No trunk prefix: a local subscriber number gets the area code, a shorter one is an extension.
+            // No trunk prefix: a local subscriber number gets the area code, a longer one holds it already, a shorter
+            // one is an extension.
             var max = country.RemainderMax > 0 ? country.RemainderMax : 15;
             if (s.Length < Math.Max(country.RemainderMin, 5)) return s;
             valid = true;
-            if (country.StdAccess.Length == 0 && s.Length > max - (formattingArea.Code?.Length ?? 0))
+            if (s.Length > max - (formattingArea.Code?.Length ?? 0))
                 return country.PhoneCode + s;
             return country.PhoneCode + (formattingArea.Code ?? "") + s;
         }

@@ -7,6 +7,7 @@ namespace IXRIRIX.Common.Localization
     {
         [Description("Auto detect")] AutoDetect = 0,
         [Description("English"), CultureName("en-GB")] English,
+        [Description("English (UK)"), CultureName("en-GB")] EnglishUK,
         [Description("English (US)"), CultureName("en-US")] AmericanEnglish,
         [Description("Français"), CultureName("fr-FR")] French,
         [Description("Deutsch"), CultureName("de-DE")] German,

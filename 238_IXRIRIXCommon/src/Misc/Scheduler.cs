@@ -11,6 +11,7 @@ namespace IXRIRIX.Common.Misc
     {
         private readonly SynchronizationContext _context;
         private readonly Dictionary<string, Timer> _timers = new Dictionary<string, Timer>();
+        private readonly Dictionary<string, Action> _actions = new Dictionary<string, Action>();
         private bool _disposed;
 
         public Scheduler() : this(null)
@@ -26,7 +27,7 @@ namespace IXRIRIX.Common.Misc
 
         public void ScheduleAction(TimeSpan delay, Action action, [CallerMemberName] string key = null) => ScheduleAction(key, delay, action);
 
-        // While a run for key is pending, a new call is merged into it; restart moves it to delay from now.
+        // While a run for key is pending, a new call is merged into it, its action the one that runs; restart moves it to delay from now.
         public void ScheduleAction(string key, TimeSpan delay, Action action, bool restart = false)
         {
             lock (_timers)
@@ -36,6 +37,7 @@ namespace IXRIRIX.Common.Misc
                     return;
                 }
 
+                _actions[key] = action;
                 if (_timers.TryGetValue(key, out var pending))
                 {
                     if (restart)
@@ -46,12 +48,13 @@ namespace IXRIRIX.Common.Misc
                     return;
                 }
 
-                _timers[key] = new Timer(_ => Run(key, action), null, delay, Timeout.InfiniteTimeSpan);
+                _timers[key] = new Timer(_ => Run(key), null, delay, Timeout.InfiniteTimeSpan);
             }
         }
 
-        private void Run(string key, Action action)
+        private void Run(string key)
         {
+            Action action;
             lock (_timers)
             {
                 if (_disposed || !_timers.TryGetValue(key, out var timer))
@@ -59,7 +62,9 @@ namespace IXRIRIX.Common.Misc
                     return;
                 }
 
+                action = _actions[key];
                 _timers.Remove(key);
+                _actions.Remove(key);
                 timer.Dispose();
             }
 
@@ -96,6 +101,7 @@ namespace IXRIRIX.Common.Misc
                 }
 
                 _timers.Clear();
+                _actions.Clear();
             }
         }
     }

@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
+using System.Security.Cryptography;
 using System.Security.Cryptography.X509Certificates;
 using System.Text.RegularExpressions;
 
@@ -10,13 +11,17 @@ namespace IXRIRIX.Common.Utils
     {
         private static readonly Regex PemBlock = new Regex("-----BEGIN CERTIFICATE-----(.*?)-----END CERTIFICATE-----", RegexOptions.Singleline);
 
-        // Thumbprint of the certificate that signed the file (Authenticode); false when it is unsigned.
+        // Thumbprint of the certificate that signed the file (Authenticode); false when it is unsigned or changed since.
         public static bool TryGetCertificateThumbrintFromFile(string file, out string thumbprint, out Exception exception)
         {
             thumbprint = null;
             exception = null;
             try
             {
+                // The file must be what was signed: under Mono, Mono.Security's Authenticode verifier compares its digest
+                // (reason 2: the digest does not match the signature).
+                if (Type.GetType("Mono.Runtime") != null && new Mono.Security.Authenticode.AuthenticodeDeformatter(file).Reason == 2)
+                    throw new CryptographicException("The file was changed after it was signed.");
                 using (var cert = new X509Certificate2(X509Certificate.CreateFromSignedFile(file)))
                     thumbprint = cert.Thumbprint;
                 return true;

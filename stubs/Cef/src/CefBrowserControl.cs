@@ -24,6 +24,8 @@ namespace MyWebWindow.WinformsCef
         private static readonly TimeSpan AnswerTimeout = TimeSpan.FromSeconds(5);
         private static readonly JsonSerializerSettings AsciiJson = new JsonSerializerSettings { StringEscapeHandling = StringEscapeHandling.EscapeNonAscii };
         private static readonly JsonSerializerSettings PlainJson = new JsonSerializerSettings { DateParseHandling = DateParseHandling.None };
+        // The page hosts started, ended by the platform's Destroy as the engine's shutdown ends its processes.
+        private static readonly ConcurrentBag<Process> Hosts = new ConcurrentBag<Process>();
 
         private readonly JsLogger _jsLogger;
         private readonly SynchronizationContext _uiContext;
@@ -56,6 +58,7 @@ namespace MyWebWindow.WinformsCef
             try
             {
                 _node = Process.Start(psi);
+                Hosts.Add(_node);
             }
             catch (Win32Exception e)
             {
@@ -144,6 +147,13 @@ namespace MyWebWindow.WinformsCef
         {
             Url = uri;
             Text = uri;
+        }
+
+        internal static void EndHosts()
+        {
+            foreach (var host in Hosts)
+                if (!host.HasExited)
+                    host.Kill();
         }
 
         protected override void Dispose(bool disposing)

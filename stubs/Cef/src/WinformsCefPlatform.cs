@@ -1,5 +1,5 @@
 // MyWebWindow's platform for WinForms windows with the CEF browser; it lives beside the browser stand-in because it
-// makes the browser control. The engine itself needs no start or shutdown here.
+// makes the browser control. The engine needs no start here; its shutdown (Destroy) ends the page hosts still running.
 using System.Collections.Generic;
 using System.Drawing;
 using System.Linq;
@@ -55,6 +55,7 @@ namespace MyWebWindow.WinformsCef
 
         public void Destroy()
         {
+            CefBrowserControl.EndHosts();
         }
     }
 }

@@ -1,5 +1,6 @@
 // Stand-in for the user32 calls of IXRIRIX.Common.Windows.Native.User32 that the dialing add-in makes: the clipboard's
-// change counter, a window's screen rectangle, and showing/placing the program's own floating bar.
+// change counter, a window's screen rectangle, showing/placing the program's own floating bar and screen-read window, and
+// the thread's DPI awareness (X has none per thread: setting it changes nothing).
 using System;
 using System.Drawing;
 using System.Windows.Forms;
@@ -17,6 +18,7 @@ namespace IXRIRIX.Common.Windows.Native
         {
             SWP_NOSIZE = 0x0001,
             SWP_NOMOVE = 0x0002,
+            SWP_NOZORDER = 0x0004,
             SWP_NOACTIVATE = 0x0010
         }
 
@@ -41,6 +43,10 @@ namespace IXRIRIX.Common.Windows.Native
             rect = bounds == null ? default : new RECT { Left = bounds.Value.Left, Top = bounds.Value.Top, Right = bounds.Value.Right, Bottom = bounds.Value.Bottom };
             return bounds != null;
         }
+
+        public static nint GetThreadDpiAwarenessContext() => IntPtr.Zero;
+
+        public static nint SetThreadDpiAwarenessContext(nint dpiContext) => IntPtr.Zero;
 
         public static bool ShowWindow(IntPtr hWnd, int nCmdShow)
         {

@@ -1,7 +1,7 @@
 // Stands in for the Freshdesk API v2 (https://{domain}.freshdesk.com/api/v2/, Basic auth with the API key as user name)
 // that 088 CrmAddin.Freshdesk calls: agents/me, contacts/autocomplete?term=, search/contacts?query="(f:"v" OR ...) AND
 // ..."&page= (phone/mobile by digits, email, active), contacts/{id}, companies/{id}, tickets?requester_id=|email=,
-// POST tickets and tickets/{id}/notes. Keys and records come from stubs/data/freshdesk.json; new tickets are added to it.
+// GET contacts?_updated_since=&state= (the sync's list), POST contacts, tickets and tickets/{id}/notes. Keys and records come from stubs/data/freshdesk.json; new tickets are added to it.
 using System.Text;
 using System.Text.Json.Nodes;
 using System.Text.RegularExpressions;
@@ -59,6 +59,29 @@ namespace StubServers.Crm
                     var requester = requester_id ?? (long?)Contacts().FirstOrDefault(c => string.Equals((string)c["email"], email, StringComparison.OrdinalIgnoreCase))?["id"];
                     return Results.Json(new JsonArray(data["tickets"].AsArray().Where(t => (long?)t["requester_id"] == requester)
                         .OrderByDescending(t => (string)t["updated_at"]).Select(t => t.DeepClone()).ToArray()));
+                }
+            });
+            // The contact list for a sync: contacts changed since _updated_since (in the state asked for), one page.
+            api.MapGet("/contacts", (HttpRequest request) =>
+            {
+                var since = DateTime.Parse(request.Query["_updated_since"], null, System.Globalization.DateTimeStyles.AdjustToUniversal);
+                var state = (string)request.Query["state"];
+                lock (sync)
+                    return Results.Json(new JsonArray(data["contacts"].AsArray().Where(c => DateTime.Parse((string)c["updated_at"], null, System.Globalization.DateTimeStyles.AdjustToUniversal) >= since
+                        && (state != "deleted" || (bool?)c["deleted"] == true)).Select(c => c.DeepClone()).ToArray()));
+            });
+            api.MapPost("/contacts", async (HttpRequest request) =>
+            {
+                var contact = (await JsonNode.ParseAsync(request.Body)).AsObject();
+                lock (sync)
+                {
+                    var contacts = data["contacts"].AsArray();
+                    contact["id"] = contacts.Select(c => (long)c["id"]).DefaultIfEmpty(0).Max() + 1;
+                    var now = DateTime.UtcNow.ToString("yyyy-MM-ddTHH:mm:ssZ");
+                    contact["created_at"] = now;
+                    contact["updated_at"] = now;
+                    contacts.Add(contact);
+                    return Results.Json(contact.DeepClone(), statusCode: 201);
                 }
             });
             api.MapPost("/tickets", async (HttpRequest request) =>

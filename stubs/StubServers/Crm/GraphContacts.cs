@@ -66,13 +66,13 @@ namespace StubServers.Crm
             }).RequireHost(Host);
         }
 
-        private static string User(JsonObject data, HttpRequest request)
+        internal static string User(JsonObject data, HttpRequest request)
         {
             var header = request.Headers.Authorization.ToString();
             return header.StartsWith("Bearer ") ? (string)data["tokens"][header.Substring(7)] : null;
         }
 
-        private static IResult Refused() =>
+        internal static IResult Refused() =>
             Results.Json(new JsonObject { ["error"] = new JsonObject { ["code"] = "InvalidAuthenticationToken", ["message"] = "Access token validation failure. Invalid audience." } }, statusCode: 401);
 
         private static IResult NotFound(string message) =>

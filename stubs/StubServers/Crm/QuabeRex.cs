@@ -1,6 +1,7 @@
 // Stands in for Quotevine Accelerate (036 CrmAddin.QuabeRex) at acme.quotevineapp.com, API v2 under /qvine/quotevine/api/v2
 // with the api-key header: GET ping, POST relationships/search (by mobile_number digits, relationship_name or email_address)
-// and GET relationships/{relationship_id}/{contacts|drivers|notes|opportunities|quotes}/. Store: stubs/data/quaberex.json.
+// GET relationships/{relationship_id}/{contacts|drivers|notes|opportunities|quotes}/, and POST relationships/ and
+// relationships/{relationship_id}/contacts/ (create, added to the store). Store: stubs/data/quaberex.json.
 using System.Text.Json.Nodes;
 
 namespace StubServers.Crm
@@ -36,6 +37,30 @@ namespace StubServers.Crm
                     return (JsonNode)copy;
                 });
                 return Results.Json(new JsonArray(list.ToArray()));
+            });
+            api.MapPost("/relationships", (JsonObject r) =>
+            {
+                lock (relationships)
+                {
+                    var id = (relationships.Max(x => int.Parse((string)x["relationship_id"])) + 1).ToString();
+                    r["relationship_id"] = id;
+                    r["relationship_id_hash"] = "h" + id;
+                    r["display_name"] = (string)r["registered_name"] ?? $"{r["forename"]} {r["surname"]}";
+                    relationships.Add(r);
+                    return Results.Json(r.DeepClone(), statusCode: 201);
+                }
+            });
+            api.MapPost("/relationships/{id}/contacts", (string id, JsonObject c) =>
+            {
+                lock (relationships)
+                {
+                    if (relationships.FirstOrDefault(x => (string)x["relationship_id"] == id) is not JsonObject r)
+                        return Results.Json(new JsonObject { ["message"] = "Relationship not found" }, statusCode: 404);
+                    var contacts = (r["contacts"] as JsonArray) ?? (JsonArray)(r["contacts"] = new JsonArray());
+                    c["contact_id"] = id + "-" + (contacts.Count + 1);
+                    contacts.Add(c);
+                    return Results.Json(c.DeepClone(), statusCode: 201);
+                }
             });
             api.MapGet("/relationships/{id}/{entity:regex(^(contacts|drivers|notes|opportunities|quotes)$)}", (string id, string entity) =>
             {

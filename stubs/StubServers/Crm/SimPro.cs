@@ -17,6 +17,8 @@ namespace StubServers.Crm
         public static void Map(WebApplication app, string dataDir)
         {
             var data = JsonNode.Parse(File.ReadAllText(Path.Combine(dataDir, "simpro.json"))).AsObject();
+            // Notes are kept apart from the records they are on, as the API does (a record does not list them).
+            var notes = new JsonArray();
             var api = app.MapGroup("/api/v1.0").RequireHost(Host).AddEndpointFilter(async (ctx, next) =>
                 ctx.HttpContext.Request.Headers.Authorization == "Bearer " + (string)data["accessToken"] ? await next(ctx)
                     : Results.Json(new JsonObject { ["errors"] = new JsonArray(new JsonObject { ["message"] = "Invalid access token" }) }, statusCode: 401));
@@ -62,7 +64,7 @@ namespace StubServers.Crm
                     var owner = list.FirstOrDefault(r => r["ID"].ToString() == id);
                     if (owner == null)
                         return Results.NotFound();
-                    ((owner["Notes"] as JsonArray) ?? (JsonArray)(owner["Notes"] = new JsonArray())).Add(record);
+                    notes.Add(new JsonObject { ["Owner"] = path.Trim('/'), ["Note"] = record.DeepClone() });
                 }
                 else
                     list.Add(record);

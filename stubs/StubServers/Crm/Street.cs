@@ -1,6 +1,6 @@
 // Stands in for the Street open API (045 CrmAddin.Street) at street.co.uk: GET /open-api/v1/{resource} (JSON:API pages
 // by page[number]/page[size], filtered by filter[email_address], filter[telephone_number] or filter[updated_from]) and
-// GET /open-api/v1/{resource}/{id}. The Bearer token must match; the records come from stubs/data/street.json.
+// GET /open-api/v1/{resource}/{id}, POST /open-api/v1/{resource} (a note or enquiry, added to the store). The Bearer token must match; the records come from stubs/data/street.json.
 using System.Text.Json.Nodes;
 
 namespace StubServers.Crm
@@ -34,6 +34,19 @@ namespace StubServers.Crm
             {
                 var item = Items(data, resource).FirstOrDefault(i => (string)i["id"] == id);
                 return item == null ? Results.NotFound() : Results.Json(new JsonObject { ["data"] = item.DeepClone() });
+            });
+
+            // A new record (a logged call's note, an enquiry) is kept in the store under a new id.
+            api.MapPost("/{resource}", (string resource, JsonObject body) =>
+            {
+                var item = body["data"].AsObject();
+                lock (data)
+                {
+                    var list = data[resource] as JsonArray ?? (JsonArray)(data[resource] = new JsonArray());
+                    item["id"] = resource + "-" + (list.Count + 1);
+                    list.Add(item.DeepClone());
+                }
+                return Results.Json(new JsonObject { ["data"] = item.DeepClone() }, statusCode: 201);
             });
         }
 

@@ -5,8 +5,12 @@
 // each answered by the reply with the request's cseq, while the account's calls move on through pushed call_info events.
 // POST /calls (a test standing in for the network) starts or moves on a call of an account. An ended call is added to
 // the account's xdr list. Accounts, extensions and earlier xdrs come from stubs/data/veldedor.json.
+// Its OAuth sign-in (216 BoomProvider): the sign-in page's form (POST /oauth/authorize, the account's login and password)
+// sends the browser on to the redirect URI with a code (or error=access_denied), POST /oauth/token exchanges the code for
+// a signed JWT naming the account, and GET /oauth/userinfo answers the token's account and its web login and password.
 using System.Collections.Concurrent;
 using System.Net.WebSockets;
+using System.Security.Cryptography;
 using System.Text;
 using System.Text.Json.Nodes;
 
@@ -70,6 +74,48 @@ namespace StubServers.Crm
                 }
                 return Push((string)call["i_account"], call);
             }
+
+            var codes = new ConcurrentDictionary<string, JsonObject>();
+            var tokens = new ConcurrentDictionary<string, JsonObject>();
+            string Base64Url(byte[] b) => Convert.ToBase64String(b).TrimEnd('=').Replace('+', '-').Replace('/', '_');
+            string Jwt(JsonObject account)
+            {
+                var body = Base64Url(Encoding.UTF8.GetBytes("{\"alg\":\"HS256\",\"typ\":\"JWT\"}")) + "." + Base64Url(Encoding.UTF8.GetBytes(new JsonObject
+                    { ["username"] = (string)account["login"], ["exp"] = DateTimeOffset.UtcNow.AddHours(1).ToUnixTimeSeconds() }.ToJsonString()));
+                return body + "." + Base64Url(HMACSHA256.HashData(Encoding.UTF8.GetBytes("veldedor-stand-in"), Encoding.UTF8.GetBytes(body)));
+            }
+
+            var oauth = app.MapGroup("/oauth").RequireHost(Host);
+            oauth.MapPost("/authorize", async (HttpRequest rq, string redirect_uri, string state) =>
+            {
+                var form = await rq.ReadFormAsync();
+                var account = accounts.FirstOrDefault(a => (string)a["login"] == form["username"] && (string)a["password"] == form["password"]);
+                var code = Guid.NewGuid().ToString("N");
+                if (account != null)
+                    codes[code] = account;
+                var query = (account != null ? "code=" + code : "error=access_denied") + "&state=" + Uri.EscapeDataString(state ?? "");
+                return Results.Redirect(redirect_uri + (redirect_uri.Contains('?') ? "&" : "?") + query);
+            });
+            oauth.MapPost("/token", async (HttpRequest rq) =>
+            {
+                var form = await rq.ReadFormAsync();
+                if (form["grant_type"] != "authorization_code" || !codes.TryRemove(form["code"].ToString(), out var account))
+                    return Results.Json(new JsonObject { ["error"] = "invalid_grant" }, statusCode: 400);
+                var token = Jwt(account);
+                tokens[token] = account;
+                return Results.Json(new JsonObject { ["access_token"] = token, ["token_type"] = "Bearer", ["expires_in"] = 3600 });
+            });
+            oauth.MapGet("/userinfo", (HttpRequest rq) =>
+            {
+                var auth = (string)rq.Headers.Authorization ?? "";
+                if (!auth.StartsWith("Bearer ") || !tokens.TryGetValue(auth[7..], out var account))
+                    return Results.Json(new JsonObject { ["error"] = "invalid_token" }, statusCode: 401);
+                return Results.Json(new JsonObject
+                {
+                    ["i_account"] = long.Parse((string)account["i_account"]), ["account_id"] = (string)account["id"],
+                    ["credentials"] = new JsonObject { ["webLogin"] = (string)account["login"], ["webPassword"] = (string)account["password"] }
+                });
+            });
 
             var rest = app.MapGroup("/rest").RequireHost(Host);
             rest.MapPost("/{service}/{method}", async (HttpRequest rq, string service, string method) =>

@@ -13,7 +13,7 @@ using IXRIRIX.Common.Storage;
 namespace LegacyHost
 {
     // LegacyHost <authorized thumbprints> <log file>: lists the legacy add-ins as the bench does, then creates the first,
-    // loads it, searches "turing", shows id 3 and reads the cache, printing what it got.
+    // loads it, searches "turing" and "nobody", shows id 3 and reads the cache, printing what it got.
     public static class Program
     {
         public static void Main(string[] args)
@@ -32,6 +32,7 @@ namespace LegacyHost
             var addin = new LegacyAddin("legacy-test", infos[0].Type, null);
             addin.Load(new MemoryKeyValueStorage()).Wait();
             Console.WriteLine("search: " + string.Join(", ", addin.Search(new SearchParameters { Names = new[] { "turing" }, Count = 10 }).Result.Select(Describe)));
+            Console.WriteLine("search nobody: " + addin.Search(new SearchParameters { Names = new[] { "nobody" }, Count = 10 }).Result.Length);
             Console.WriteLine("show: " + string.Join(", ", addin.Search(new SearchParameters { Id = "3" }).Result.Select(Describe)));
             var cursor = addin.GetCursor(new CursorParameters { MaxPageSize = 2, StartFromTheBeginning = true });
             var ids = new List<string>();

@@ -35,7 +35,7 @@ namespace Addin.Avatar.Devices.Gravatar
         {
             // The service addresses avatars by an MD5 hash of the e-mail, so raw addresses are not
             // placed in the URL.
-            var hash = HashUtils.Md5(email);
+            var hash = HashUtils.Md5(email?.Trim().ToLowerInvariant());
 
             var uriBuilder = new UriBuilder($"https://www.gravatar.com/avatar/{hash}");
             var query = HttpUtility.ParseQueryString(string.Empty);

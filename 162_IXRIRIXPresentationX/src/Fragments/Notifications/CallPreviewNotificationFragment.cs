@@ -14,7 +14,7 @@ namespace IXRIRIX.Presentation.X.Fragments.Notifications
     // The card of one call in the preview window: contact, endpoint, duration and call actions.
     public class CallPreviewNotificationFragment : BaseNotificationFragment<MergedCallNotificationViewModel>, ICallActionsFragment, ICrmAddinActionFragment
     {
-        private ContactViewModel _remote;
+        private ContactViewModel _contact;
 
         public CallPreviewNotificationFragment(BaseNotificationView view, MergedCallNotificationViewModel notification)
             : base(view, view, notification)
@@ -28,6 +28,9 @@ namespace IXRIRIX.Presentation.X.Fragments.Notifications
         public event EventHandler<CrmAddinActionViewModelEventArgs> PerformCrmAction;
 
         private MergedCallViewModel Call => Notification.Payload;
+
+        // The other party, whose CRM data the call's view model fills in: the caller of an incoming call, else the called.
+        private ContactViewModel Contact => Call.Direction == CallDirection.Incoming ? Call.Caller : Call.Called;
 
         internal static object CreateContact(ContactViewModel contact)
         {
@@ -43,6 +46,7 @@ namespace IXRIRIX.Presentation.X.Fragments.Notifications
                 initials = contact.Initials,
                 avatar = contact.Photo?.ToDataUri(),
                 department = contact.Department,
+                location = contact.TranslatedLocation,
                 notes = contact.AllNotes,
                 actions = contact.VisibleOrderedActions.Select(a => new
                 {
@@ -79,7 +83,7 @@ namespace IXRIRIX.Presentation.X.Fragments.Notifications
         {
             return new Dictionary<string, object>
             {
-                ["contact"] = CreateContact(Call.Remote),
+                ["contact"] = CreateContact(Contact),
                 ["endpoint"] = ShowEndpoint ? Call.EndpointName : null,
                 ["duration"] = Call.TranslatedDuration,
                 ["callState"] = Call.CallState.ToString(),
@@ -91,43 +95,50 @@ namespace IXRIRIX.Presentation.X.Fragments.Notifications
         {
             base.OnAddNotification();
             Call.PropertyChanged += CallOnPropertyChanged;
-            SetRemote(Call.Remote);
+            SetContact(Contact);
         }
 
         protected override void OnRemoveNotification()
         {
             Call.PropertyChanged -= CallOnPropertyChanged;
-            SetRemote(null);
+            SetContact(null);
             base.OnRemoveNotification();
         }
 
-        private void SetRemote(ContactViewModel remote)
+        private void SetContact(ContactViewModel contact)
         {
-            if (_remote != null)
+            // The CRM actions arrive in the contact's Actions list after its name, so their changes redraw the card too.
+            if (_contact != null)
             {
-                _remote.PropertyChanged -= RemoteOnPropertyChanged;
+                _contact.PropertyChanged -= ContactOnPropertyChanged;
+                _contact.Actions.CollectionChanged -= ContactOnPropertyChanged;
+                _contact.Actions.ItemPropertyChanged -= ContactOnPropertyChanged;
             }
 
-            _remote = remote;
+            _contact = contact;
 
-            if (_remote != null)
+            if (_contact != null)
             {
-                _remote.PropertyChanged += RemoteOnPropertyChanged;
+                _contact.PropertyChanged += ContactOnPropertyChanged;
+                _contact.Actions.CollectionChanged += ContactOnPropertyChanged;
+                _contact.Actions.ItemPropertyChanged += ContactOnPropertyChanged;
             }
         }
 
-        private void RemoteOnPropertyChanged(object sender, PropertyChangedEventArgs e)
+        private void ContactOnPropertyChanged(object sender, System.EventArgs e)
         {
-            UpdateNotification("contact", CreateContact(_remote));
+            UpdateNotification("contact", CreateContact(_contact));
         }
 
         private void CallOnPropertyChanged(object sender, PropertyChangedEventArgs e)
         {
             switch (e.PropertyName)
             {
-                case nameof(MergedCallViewModel.Remote):
-                    SetRemote(Call.Remote);
-                    UpdateNotification("contact", CreateContact(Call.Remote));
+                case nameof(MergedCallViewModel.Caller):
+                case nameof(MergedCallViewModel.Called):
+                case nameof(MergedCallViewModel.Direction):
+                    SetContact(Contact);
+                    UpdateNotification("contact", CreateContact(Contact));
                     break;
                 case nameof(MergedCallViewModel.EndpointName):
                     UpdateNotification("endpoint", ShowEndpoint ? Call.EndpointName : null);
@@ -162,7 +173,7 @@ namespace IXRIRIX.Presentation.X.Fragments.Notifications
 
         public override void HandleCrmAction(uint actionQuickId)
         {
-            var action = Call.Remote?.VisibleOrderedActions.FirstOrDefault(f => f.QuickId == actionQuickId);
+            var action = Contact?.VisibleOrderedActions.FirstOrDefault(f => f.QuickId == actionQuickId);
             if (action != null)
             {
                 PerformCrmAction?.Invoke(this, new CrmAddinActionViewModelEventArgs(action));

@@ -21,7 +21,6 @@ public class LanguageCfgFragmentPresenter : FragmentPresenter<ILanguageCfgFragme
 
     private static readonly Language[] AvailableLanguages =
     [
-        Language.AutoDetect,
         Language.AmericanEnglish
     ];
 
@@ -31,15 +30,14 @@ public class LanguageCfgFragmentPresenter : FragmentPresenter<ILanguageCfgFragme
 
         var lang = Preferences.Default.GetString((PreferencesKey)"Misc.Language").ToSafeEnum(Language.AutoDetect);
 
-        // The sorted list holds only the available languages. Auto is in that list, so it can
-        // appear twice once the fixed entries below are added.
+        // The sorted list holds only the available languages.
         var langs = EnumViewModel.FromEnum<Language>(language => AvailableLanguages.Contains(language))
             .OrderBy(o => o.TranslatedDescription)
             .ToList();
 
         // Inserts run in reverse order, giving the final head of Auto, English, EnglishUK,
         // followed by the sorted entries.
-        langs.Insert(0, new EnumViewModel(Language.English));
+        langs.Insert(0, new EnumViewModel(Language.EnglishUK));
         langs.Insert(0, new EnumViewModel(Language.English));
         langs.Insert(0, new EnumViewModel(Language.AutoDetect));
         

@@ -60,7 +60,8 @@ namespace IXRIRIX.Common.Core.Providers
 
         /// <summary>
         /// Follows at most maxRedirects requests, five by default. A 2xx returns the body, a 3xx
-        /// moves on to Location resolved against the current URI, and any other status throws.
+        /// moves on to Location resolved against the current URI, a 401 throws an Unauthorized AuthoritiveFailureException
+        /// and any other status throws.
         /// </summary>
         private async Task<string> GetStringWithRedirects(string url, string username, string password, int maxRedirects = 5)
         {
@@ -88,7 +89,10 @@ namespace IXRIRIX.Common.Core.Providers
                     current = location.IsAbsoluteUri ? location : new Uri(current, location);
                 } else
                 {
-                    throw new HttpResponseException(response.Headers, response.StatusCode, response.ReasonPhrase);
+                    var error = new HttpResponseException(response.Headers, response.StatusCode, response.ReasonPhrase);
+                    // Refused credentials are the server's answer, not a missing one.
+                    throw response.StatusCode == System.Net.HttpStatusCode.Unauthorized
+                        ? new AuthoritiveFailureException(AuthoritiveFailureException.FailureType.Unauthorized, error) : (Exception)error;
                 }
             }
 

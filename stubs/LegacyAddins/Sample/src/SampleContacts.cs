@@ -62,7 +62,7 @@ namespace Addins.Sample
             var entities = new dbPacket("Entities");
             foreach (var c in found)
                 entities.Append(Contact(c));
-            return new dbResult(entities.SubPackets.Any() ? "SUCCESS" : "NODATA", entities);
+            return entities.SubPackets.Any() ? new dbResult("SUCCESS", entities) : new dbResult("FAILURE", "NODATA", "No results");
         }
 
         public dbResult GetContactData(string type, string id)

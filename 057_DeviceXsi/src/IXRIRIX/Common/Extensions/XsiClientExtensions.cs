@@ -40,8 +40,6 @@ namespace IXRIRIX.Common.Extensions
 
         public static object Deserialize(this XmlElement element, Type type) => new XmlSerializer(type).Deserialize(new XmlNodeReader(element));
 
-        public static string GetLeftPart(this Uri uri) => uri.GetLeftPart(UriPartial.Authority);
-
         public static Uri Append(this Uri uri, string pathAndQuery) => new Uri(uri.ToString().TrimEnd('/') + pathAndQuery);
     
         public static Dictionary<TValue, TKey> Reverse<TKey, TValue>(this Dictionary<TKey, TValue> map) => map.ToDictionary(p => p.Value, p => p.Key);

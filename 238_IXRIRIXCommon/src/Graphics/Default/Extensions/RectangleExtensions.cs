@@ -14,6 +14,11 @@ namespace IXRIRIX.Common.Graphics.Default.Extensions
             return new RectangleF(rect.Left / factor.Width, rect.Top / factor.Height, rect.Width / factor.Width, rect.Height / factor.Height);
         }
 
+        public static Point GetCenter(this Rectangle rect)
+        {
+            return new Point(rect.Left + rect.Width / 2, rect.Top + rect.Height / 2);
+        }
+
         public static RectangleF Upscale(this Rectangle rect, SizeF factor)
         {
             return new RectangleF(rect.Left * factor.Width, rect.Top * factor.Height, rect.Width * factor.Width, rect.Height * factor.Height);

@@ -1,0 +1,2 @@
+// Namespaces that files import without using any type from them (an empty namespace is not visible across assemblies).
+namespace IXRIRIX.Common.Addin.Contacts { }
