@@ -108,8 +108,10 @@ namespace Ui.Tests
                 Scope.Resolve<WinApp>().Run();
                 // A send that comes after the loop (a CRM search's late answer to the tray's call history) runs where it comes:
                 // under Mono it would wait for ever on the ended loop (seen in CI), and the test domain never unloaded.
+                // One that came while the loop ended is answered here.
                 SynchronizationContext.SetSynchronizationContext(null);
                 UiContext.Initialize();
+                System.Windows.Forms.Application.DoEvents();
                 Ended.Set();
             });
             ready.Wait();
@@ -167,6 +169,8 @@ namespace Ui.Tests
         {
             if (!Ended.IsSet)
                 UiContext.Execute(() => Scope.Resolve<WinApp>().End());
+            // The domain's unload must not stop the UI thread before it has left the loop (a late send would then wait for ever).
+            Ended.Wait(TimeSpan.FromSeconds(10));
             Scope.Dispose();
             Root.Dispose();
             // As Program's end: the views platform's teardown.

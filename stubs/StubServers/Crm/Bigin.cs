@@ -17,7 +17,7 @@ namespace StubServers.Crm
             var api = app.MapGroup("/bigin/v1").RequireHost(ZohoCrm.ApiHost).AddEndpointFilter(async (ctx, next) =>
             {
                 var auth = ctx.HttpContext.Request.Headers.Authorization.ToString();
-                return ZohoCrm.Tokens.Contains(auth.Substring(auth.IndexOf(' ') + 1)) ? await next(ctx)
+                return ZohoCrm.Issued(auth) ? await next(ctx)
                     : Results.Json(new JsonObject { ["code"] = "INVALID_TOKEN", ["status"] = "error", ["message"] = "invalid oauth token", ["details"] = new JsonObject() }, statusCode: 401);
             });
             JsonArray Of(string module) => (modules[module] ??= new JsonArray()).AsArray();

@@ -92,7 +92,7 @@ namespace StubServers.Crm
             {
                 var term = (Term ?? "").Trim();
                 var digits = Digits(term);
-                bool Match(JsonNode p) => digits.Length > 5
+                bool Match(JsonNode p) => digits.Length > 5 && !term.Any(char.IsLetter)
                     ? Items(p, "Mobile", "Telephone", "WorkPhone").Any(c => Digits((string)c["Value"]).EndsWith(digits))
                     : term.Split(' ', StringSplitOptions.RemoveEmptyEntries).All(w =>
                         new[] { (string)p["FirstName"], (string)p["LastName"] }.Concat(Items(p, "Email").Select(c => (string)c["Value"]))

@@ -20,12 +20,19 @@ namespace StubServers.Crm
         // Access tokens issued so far; Zoho Recruit's stand-in accepts them too.
         internal static readonly HashSet<string> Tokens = new HashSet<string>();
 
+        // Whether an Authorization header carries an issued token: the other Zoho stand-ins ask while this one adds.
+        internal static bool Issued(string auth)
+        {
+            lock (Tokens)
+                return Tokens.Contains(auth.Substring(auth.IndexOf(' ') + 1));
+        }
+
         public static void Map(WebApplication app, string dataDir)
         {
             var data = JsonNode.Parse(File.ReadAllText(Path.Combine(dataDir, "zohocrm.json"))).AsObject();
             var codes = new Dictionary<string, string>();
             var tokens = Tokens;
-            var sync = new object();
+            var sync = Tokens;
 
             app.MapGet("/oauth/serverinfo", () => Results.Json(new JsonObject
             {

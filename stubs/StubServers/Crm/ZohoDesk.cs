@@ -20,7 +20,7 @@ namespace StubServers.Crm
             var api = app.MapGroup("/api/v1").RequireHost(Host).AddEndpointFilter(async (ctx, next) =>
             {
                 var auth = ctx.HttpContext.Request.Headers.Authorization.ToString();
-                return ZohoCrm.Tokens.Contains(auth.Substring(auth.IndexOf(' ') + 1)) ? await next(ctx)
+                return ZohoCrm.Issued(auth) ? await next(ctx)
                     : Results.Json(new JsonObject { ["errorCode"] = "INVALID_OAUTH", ["message"] = "The OAuth Token you provided is invalid." }, statusCode: 401);
             });
 
