@@ -59,7 +59,14 @@ namespace Ui.Tests
             return manager;
         }
 
-        private PUNWindow Window() => _app.Loaded<PUNWindow>();
+        // The update window once it is shown: it loads before it is shown modally, and a click before that (remind closes
+        // it) left the window disposed under ShowModal and the windows behind it disabled.
+        private PUNWindow Window()
+        {
+            var window = _app.Loaded<PUNWindow>();
+            App.Until(() => ((System.Windows.Forms.Form)window.NativeWebWindow).Visible);
+            return window;
+        }
 
         // 5.2.0.299 is offered 5.2.300 (optional); Download fetches the installer into the temp folder with its progress,
         // Install hands it to the platform and closes the window. The Windows platform's install of it (which ends its
@@ -164,6 +171,7 @@ namespace Ui.Tests
             Js(window, "$('remind').click()");
             App.Until(() => Closed(window));
             UiContext.Execute(() => cfg.Close());
+            App.Until(() => Closed(cfg));
         }
 
         private static bool Closed(MyWebWindow.WebWindow view) => (view.NativeWebWindow as System.Windows.Forms.Form)?.IsDisposed != false;

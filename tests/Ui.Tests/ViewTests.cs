@@ -98,14 +98,14 @@ namespace Ui.Tests
                 Js(cfg, "$('mi_#Language').click()");
                 App.Until(() => Js(cfg, "$('content').textContent").Contains("Language"));
                 var ids = Js(cfg, "[].map.call(document.querySelectorAll('#menu .mi'), function (m) { return m.id; }).join(',')").Split(',');
-                Assert.Equal(25, ids.Length);
+                Assert.True(ids.Length == 25, string.Join(",", ids));
                 // The page shown (Language) is clicked last: a click on the selected item changes nothing.
                 foreach (var id in ids.Where(i => i != "mi_#Language").Concat(new[] { "mi_#Language" }))
                 {
                     Js(cfg, "$('content').innerHTML = ''; $('" + id + "').click()");
                     App.Until(() => Js(cfg, "$('content').children.length") != "0");
                 }
-                Assert.Empty(_app.Desktop.Errors);
+                Assert.True(_app.Desktop.Errors.IsEmpty, string.Join("\n", _app.Desktop.Errors));
                 Js(cfg, "$('save').click()");
                 App.Until(() => Closed(cfg));
                 // The pages save back what they loaded: call popups stay on, and so do the add-in's settings and the codecs.
@@ -318,6 +318,7 @@ namespace Ui.Tests
             Js(view, "$('close').querySelector('button').click()");
             App.Until(() => Closed(view));
             Js(presence, "$('close').click()");
+            App.Until(() => Closed(presence));
         }
 
         // A peer starred in the presence list is monitored on the demo device, whose peers go on hook, busy and do not
@@ -336,6 +337,7 @@ namespace Ui.Tests
             Js(presence, starred + ".querySelector('button').click()");
             App.Until(() => Js(presence, "!!" + starred) == "false");
             Js(presence, "$('close').click()");
+            App.Until(() => Closed(presence));
         }
 
         // A ringing call from a Mock record's number opens the popup with that record; its CRM action shows the record, its
