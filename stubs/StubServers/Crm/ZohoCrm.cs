@@ -17,7 +17,7 @@ namespace StubServers.Crm
         public const string ServerInfoHost = "accounts.zoho.com";
         public const string AccountsHost = "accounts.zoho.eu";
         public const string ApiHost = "www.zohoapis.eu";
-        // Access tokens issued so far; Zoho Recruit's stand-in accepts them too.
+        // Access tokens issued so far; the Bigin, Recruit and Desk stand-ins accept them too.
         internal static readonly HashSet<string> Tokens = new HashSet<string>();
 
         // Whether an Authorization header carries an issued token: the other Zoho stand-ins ask while this one adds.
@@ -31,7 +31,6 @@ namespace StubServers.Crm
         {
             var data = JsonNode.Parse(File.ReadAllText(Path.Combine(dataDir, "zohocrm.json"))).AsObject();
             var codes = new Dictionary<string, string>();
-            var tokens = Tokens;
             var sync = Tokens;
 
             app.MapGet("/oauth/serverinfo", () => Results.Json(new JsonObject
@@ -61,7 +60,7 @@ namespace StubServers.Crm
                     if (!ok)
                         return Results.Json(new JsonObject { ["error"] = "invalid_code" });
                     var access = Guid.NewGuid().ToString("N");
-                    tokens.Add(access);
+                    Tokens.Add(access);
                     var answer = new JsonObject { ["access_token"] = access, ["api_domain"] = "https://" + ApiHost, ["token_type"] = "Bearer", ["expires_in"] = 3600 };
                     if (form["grant_type"] == "authorization_code")
                     {
@@ -76,10 +75,7 @@ namespace StubServers.Crm
             var api = app.MapGroup("/crm/v2").RequireHost(ApiHost).AddEndpointFilter(async (ctx, next) =>
             {
                 var auth = ctx.HttpContext.Request.Headers.Authorization.ToString();
-                bool known;
-                lock (sync)
-                    known = tokens.Contains(auth.Substring(auth.IndexOf(' ') + 1));
-                return known ? await next(ctx) : Results.Json(new JsonObject { ["code"] = "INVALID_TOKEN", ["status"] = "error", ["message"] = "invalid oauth token" }, statusCode: 401);
+                return Issued(auth) ? await next(ctx) : Results.Json(new JsonObject { ["code"] = "INVALID_TOKEN", ["status"] = "error", ["message"] = "invalid oauth token" }, statusCode: 401);
             });
             var modules = data["modules"].AsObject();
 
