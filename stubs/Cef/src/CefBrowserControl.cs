@@ -158,8 +158,11 @@ namespace MyWebWindow.WinformsCef
 
         protected override void Dispose(bool disposing)
         {
-            if (disposing && !_node.HasExited)
-                _node.Kill();
+            // A request under way (a click that closes the window) gets its answer before the page host ends.
+            if (disposing)
+                lock (_requestLock)
+                    if (!_node.HasExited)
+                        _node.Kill();
             base.Dispose(disposing);
         }
 
