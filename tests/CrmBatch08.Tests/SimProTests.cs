@@ -29,7 +29,10 @@ namespace CrmBatch08.Tests
         private SimProAddin Loaded(string id)
         {
             var addin = Crm.Create<SimProAddin>(_app, id);
-            Crm.Configure(_app, addin, new Dictionary<string, string> { ["Access Token"] = "simpro-token-1", ["Subdomain"] = "acme" }, controls =>
+            // The token and subdomain are saved first, and the page is opened again: its load then fills the companies
+            // alone (typed at once, they also start a fill, which a late start of the load's own could empty again).
+            Crm.Configure(_app, addin, new Dictionary<string, string> { ["Access Token"] = "simpro-token-1", ["Subdomain"] = "acme" });
+            Crm.Configure(_app, addin, new Dictionary<string, string>(), controls =>
             {
                 var company = Crm.Control<OptionList>(controls, "Company");
                 // The page fills its companies in the background: reading them meanwhile may meet the list being changed.
