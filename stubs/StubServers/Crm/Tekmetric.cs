@@ -130,7 +130,7 @@ namespace StubServers.Crm
         private static bool Matches(JsonObject c, string search)
         {
             var digits = new string(search.Where(char.IsDigit).ToArray());
-            if (digits.Length > 5 && c["phone"].AsArray().Any(p => new string(((string)p["number"]).Where(char.IsDigit).ToArray()).EndsWith(digits.Substring(digits.Length - 7))))
+            if (digits.Length > 6 && c["phone"].AsArray().Any(p => new string(((string)p["number"]).Where(char.IsDigit).ToArray()).EndsWith(digits.Substring(digits.Length - 7))))
                 return true;
             return new[] { "firstName", "lastName", "email" }.Any(f => ((string)c[f] ?? "").Contains(search, StringComparison.OrdinalIgnoreCase));
         }
