@@ -69,6 +69,7 @@ namespace DevicesBatch02.Tests
 
                 // A second call while the first is held, then the two are merged: both end for the user.
                 var c2 = tel.MakeCall("+442071000003", tel.DialingEndpoints[1]).Result;
+                App.Until(() => c2.CallState == CallState.Ringback);
                 Devices.Post(Events, Event("callEstablished", c2.HostId, "outgoing", "+442071000003", ""));
                 App.Until(() => c2.CallState == CallState.Connected);
                 tel.TransferComplete(c1, c2).Wait();
