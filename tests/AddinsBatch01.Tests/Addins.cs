@@ -16,12 +16,12 @@ namespace AddinsBatch01.Tests
     {
         private static bool _branded;
 
-        // A branding names the add-ins it ships and the configuration store; the harness's branding names neither yet.
+        // A branding names the add-ins it ships and the configuration provider (TalraDex's names UcServerProvider); the harness's branding names neither yet.
         private static void Brand(App app)
         {
             if (_branded) return;
             _branded = true;
-            App.BrandingValues["ProviderConfigurationString"] = nameof(ConfigStore);
+            App.BrandingValues["ProviderConfigurationString"] = Device.UcServer.UcServerProvider.ProviderId;
             foreach (var a in new[] { "Hotkey", "Bluetooth", "Busylight", "MeetingDetection", "Events", "SmartBusy", "CallSounds" })
                 App.BrandingValues["General" + a + "AddinEnabledBoolean"] = a == "Events" || a == "SmartBusy" || a == "CallSounds" ? "false" : "true";
             IXRIRIX.Common.Branding.Branding.Load(new IXRIRIX.Common.Branding.DictionaryBranding(App.BrandingValues));

@@ -78,7 +78,9 @@ namespace Ui.Tests
             BrandingValueConverter.Current = IXRIRIX.Presentation.X.Misc.XBrandingConverter.Default;
             var resources = new[] { "X.", "Windows.", "" }.Select(s => (IBranding)new OptimizedResourceBranding(Path.Combine(bin, $"UC.Static.{s}Resources.resources"))).ToArray();
             ProgramBranding = new BrandingHub(resources);
-            var signedIn = new Dictionary<string, object>(App.BrandingValues) { ["ProviderConfigurationString"] = nameof(ConfigStore) };
+            // The configuration provider is the one the program's branding names.
+            var signedIn = new Dictionary<string, object>(App.BrandingValues);
+            signedIn.Remove("ProviderConfigurationString");
             SignedInBranding = new BrandingHub(new IBranding[] { new DictionaryBranding(signedIn) }.Concat(resources));
             Branding.Load(ProgramBranding);
             AreaProvider.Initialize(new SqliteAreaProvider(Path.Combine(bin, "Areas.db")));
