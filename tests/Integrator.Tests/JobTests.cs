@@ -60,6 +60,17 @@ namespace Integrator.Tests
             Assert.False(_app.Session.IsLoggedIn);
         }
 
+        // A wrong password: the profile stand-in refuses it, and the login's status line says that the login was refused.
+        [Fact]
+        public void A3_AWrongPasswordIsRefusedOnTheLogin()
+        {
+            var login = _app.Opened<LoginView>();
+            UiContext.Execute(() => { login.Username = "alice@ixririx.com"; login.Password = "wrong"; login.Login(); });
+
+            App.Until(() => Ui(() => login.Controls["login"].Enabled));
+            Assert.Equal("Could not login: Unauthorized", Ui(() => login.Status));
+        }
+
         // Contact lookup: the address book view searches the Mock CRM add-in.
         [Fact]
         public void B_AddressBookFindsContactsInTheMockCrm()

@@ -2,6 +2,8 @@ using System;
 using System.Drawing;
 using System.Windows.Forms;
 using IXRIRIX.Common;
+using IXRIRIX.Common.Exceptions;
+using IXRIRIX.Common.Localization;
 using IXRIRIX.Common.Presentation;
 using IXRIRIX.Presentation.EventArgs;
 using IXRIRIX.Presentation.Fragments;
@@ -40,7 +42,8 @@ namespace IXRIRIX.Presentation.Windows.Views
                 Completed = ex => BeginInvoke((Action)(() =>
                 {
                     _login.Enabled = true;
-                    _status.Text = ex?.Message ?? "";
+                    // Refused credentials carry no message of their own: their failure is shown as TalraDex does.
+                    _status.Text = ex is AuthoritiveFailureException ae ? new TranslatedString("Could not login: <1>", ae.Failure) : ex?.Message ?? "";
                 }))
             });
         }
