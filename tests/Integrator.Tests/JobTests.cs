@@ -134,6 +134,21 @@ namespace Integrator.Tests
             App.Until(() => Ui(() => Find<Control>(contact).Any(c => c.Text.StartsWith("John Briggs"))));
         }
 
+        // An outgoing call's history row: the Mock CRM names the called contact after the row is shown, and its name link follows.
+        [Fact]
+        public void E2_OutgoingCallsRowFollowsTheContactFoundLater()
+        {
+            _app.SignedIn();
+            var view = _app.Open<CallHistoryFormView>("ViewRole.CallHistory");
+            var hub = _app.Session.MergedCallHub;
+            hub.MakeCall("0800443322", null).Wait();
+            App.Until(() => hub.MergedCalls.Any(c => c.CalledContact?.DialString == "0800443322"));
+            hub.Hangup(hub.MergedCalls.First(c => c.CalledContact?.DialString == "0800443322")).Wait();
+
+            App.Until(() => Ui(() => Find<CallHistoryItemControl>(view).Any(c => c.ViewModel?.Item.Tel == "0800443322"
+                && Find<LinkLabel>(c).Any(l => l.Text.StartsWith("Joe Bloggs")))));
+        }
+
         // A profile's device: with 057's HTTP XSI provider giving the profile (the licences still the test's), the sign-in loads
         // the user's XSI device (stubs/StubServers/Crm/Xsi.cs) beside the demo device.
         [Fact]

@@ -1,8 +1,10 @@
 using System;
+using System.ComponentModel;
 using System.Drawing;
 using System.Linq;
 using System.Windows.Forms;
 using IXRIRIX.Common.Graphics.Default.Extensions;
+using IXRIRIX.Common.Windows.Extensions;
 using IXRIRIX.Presentation.EventArgs;
 using IXRIRIX.Presentation.ViewModels;
 using IXRIRIX.Presentation.Windows.Utils;
@@ -56,14 +58,26 @@ namespace IXRIRIX.Presentation.Windows.Controls
             get => _viewModel;
             set
             {
+                if (_viewModel != null)
+                    _viewModel.PropertyChanged -= ViewModelOnPropertyChanged;
                 _viewModel = value;
-                _nameLabel.Text = value?.DisplayName;
-                _timeLabel.Text = value?.TranslatedDateTimeFormatted;
-                _statusPictureBox.Image = value?.CallStatusImage?.ToImage();
-                PopulationUtils.PopulateVPanelWithCrmActionsCombinedButton(_actionsPanel,
-                    value?.VisibleOrderedActions.ToArray() ?? new CrmAddinActionViewModel[0], BackColor, null, null,
-                    vm => ActionClicked?.Invoke(this, new CrmAddinActionViewModelEventArgs(vm)), _toolTip);
+                if (_viewModel != null)
+                    _viewModel.PropertyChanged += ViewModelOnPropertyChanged;
+                UpdateViewModel();
             }
+        }
+
+        private void ViewModelOnPropertyChanged(object sender, PropertyChangedEventArgs e) => this.Post(UpdateViewModel);
+
+        private void UpdateViewModel()
+        {
+            var value = _viewModel;
+            _nameLabel.Text = value?.DisplayName;
+            _timeLabel.Text = value?.TranslatedDateTimeFormatted;
+            _statusPictureBox.Image = value?.CallStatusImage?.ToImage();
+            PopulationUtils.PopulateVPanelWithCrmActionsCombinedButton(_actionsPanel,
+                value?.VisibleOrderedActions.ToArray() ?? new CrmAddinActionViewModel[0], BackColor, null, null,
+                vm => ActionClicked?.Invoke(this, new CrmAddinActionViewModelEventArgs(vm)), _toolTip);
         }
 
         private LinkLabel AddButton(string text, Func<EventHandler> handler)
