@@ -60,6 +60,17 @@ namespace Integrator.Tests
             Assert.False(_app.Session.IsLoggedIn);
         }
 
+        // A wrong password: the profile stand-in refuses it, and the login's status line says that the login was refused.
+        [Fact]
+        public void A3_AWrongPasswordIsRefusedOnTheLogin()
+        {
+            var login = _app.Opened<LoginView>();
+            UiContext.Execute(() => { login.Username = "alice@ixririx.com"; login.Password = "wrong"; login.Login(); });
+
+            App.Until(() => Ui(() => login.Controls["login"].Enabled));
+            Assert.Equal("Could not login: Unauthorized", Ui(() => login.Status));
+        }
+
         // Contact lookup: the address book view searches the Mock CRM add-in.
         [Fact]
         public void B_AddressBookFindsContactsInTheMockCrm()
@@ -121,6 +132,21 @@ namespace Integrator.Tests
 
             var contact = _app.Opened<ContactFormView>();
             App.Until(() => Ui(() => Find<Control>(contact).Any(c => c.Text.StartsWith("John Briggs"))));
+        }
+
+        // An outgoing call's history row: the Mock CRM names the called contact after the row is shown, and its name link follows.
+        [Fact]
+        public void E2_OutgoingCallsRowFollowsTheContactFoundLater()
+        {
+            _app.SignedIn();
+            var view = _app.Open<CallHistoryFormView>("ViewRole.CallHistory");
+            var hub = _app.Session.MergedCallHub;
+            hub.MakeCall("0800443322", null).Wait();
+            App.Until(() => hub.MergedCalls.Any(c => c.CalledContact?.DialString == "0800443322"));
+            hub.Hangup(hub.MergedCalls.First(c => c.CalledContact?.DialString == "0800443322")).Wait();
+
+            App.Until(() => Ui(() => Find<CallHistoryItemControl>(view).Any(c => c.ViewModel?.Item.Tel == "0800443322"
+                && Find<LinkLabel>(c).Any(l => l.Text.StartsWith("Joe Bloggs")))));
         }
 
         // A profile's device: with 057's HTTP XSI provider giving the profile (the licences still the test's), the sign-in loads
