@@ -122,6 +122,22 @@ namespace Ui.Tests
             }
         }
 
+        // "Prefer the edit action", ticked on the Actions page and saved, is in the configuration (then taken out again:
+        // it hides the records' plain Show actions).
+        [Fact]
+        public void ConfigurationActionsSavesPreferEditAction()
+        {
+            var cfg = Configuration();
+            Js(cfg, "$('mi_#Actions').click()");
+            App.Until(() => Js(cfg, "$('content').textContent").Contains("Prefer the edit action"));
+            Js(cfg, "var c = $('content').querySelector('input[type=checkbox]'); c.checked = true; c.onchange(); $('save').click()");
+            App.Until(() => Closed(cfg));
+            var saved = _app.Session.GetConfigurationBlob();
+            Assert.Equal("True", saved.Items["ConfigurationItems.PreferEditAction"]);
+            saved.Items.Remove("ConfigurationItems.PreferEditAction");
+            _app.Session.UpdateConfiguration(saved).Wait();
+        }
+
         // The language page lists each language once; the language saved picks its phrases from Languages.db (the test
         // gives the row: "License details" is "Licence details" in English).
         [Fact]
