@@ -14,7 +14,7 @@ namespace CrmBatch13.Tests
     // Business Central (017) on premises against its stand-in (stubs/StubServers/Crm/BusinessCentral.cs, data
     // stubs/data/businesscentral.json): the settings page lists the companies with the user's access key, then caller
     // lookup by number, search by name and a record link, a customer's sales orders, a new customer, the cached sync and
-    // a wrong access key.
+    // a wrong access key (refused on the settings page too).
     [Collection("App")]
     public class BusinessCentralTests
     {
@@ -26,15 +26,24 @@ namespace CrmBatch13.Tests
             _app = app;
         }
 
-        private BusinessCentralAddin Loaded(string id)
+        // The settings page on premises with the given access key: "List tenants" is clicked, then the companies list is read.
+        private BusinessCentralAddin Configured(string id, string key, Action<OptionList> companies)
         {
             var addin = Crm.Create<BusinessCentralAddin>(_app, id);
-            Crm.Configure(_app, addin, new Dictionary<string, string> { ["Username"] = "ADMIN", ["Access key / password"] = "bc-key-1", ["API URL"] = Server }, c =>
+            Crm.Configure(_app, addin, new Dictionary<string, string> { ["Username"] = "ADMIN", ["Access key / password"] = key, ["API URL"] = Server }, c =>
             {
                 Crm.Control<OptionButton>(c, "On-premises (network credentials)").Selected = true;
                 c.OfType<TextBox>().Last(t => t.Label == "App URL").Value = Server;
-                var companies = Crm.Control<OptionList>(c, "Companies");
                 Crm.Control<Button>(c, "List tenants").OnClick();
+                companies(Crm.Control<OptionList>(c, "Companies"));
+            });
+            return addin;
+        }
+
+        private BusinessCentralAddin Loaded(string id)
+        {
+            var addin = Configured(id, "bc-key-1", companies =>
+            {
                 App.Until(() => companies.Items.Count == 1);
                 companies.SelectedIndices = new[] { 0 };
             });
@@ -114,6 +123,16 @@ namespace CrmBatch13.Tests
             var error = Crm.Error(() => addin.Search(Lookup.ByName("Nora")).Wait());
 
             Assert.Contains("rejected the client credentials", error.Message);
+        }
+
+        [Fact]
+        public void ARefusedKeyIsShownInTheCompanyList()
+        {
+            Configured("bc6", "wrong", companies =>
+            {
+                App.Until(() => companies.Text != null);
+                Assert.StartsWith("Failed to get companies", companies.Text);
+            });
         }
     }
 }

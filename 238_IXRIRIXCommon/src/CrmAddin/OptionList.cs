@@ -111,11 +111,21 @@ namespace IXRIRIX.Common.CrmAddin
             set => SelectedValues = new[] { value };
         }
 
-        // The label of the (first) selected item; setting it selects the item with that label.
+        // The label of the (first) selected item; setting it selects the item with that label. A text that no item has
+        // (a message such as "N/A") is added as an item with no value, selected as it is added so that the page shows it.
         public string Text
         {
             get => Items.FirstOrDefault(i => i.Selected)?.Label;
-            set => Items.Where(i => i.Label == value).ToList().ForEach(i => i.Selected = true);
+            set
+            {
+                if (Items.All(i => i.Label != value))
+                {
+                    var item = new ListItem(null, value, true);
+                    Items.Add(item);
+                    OnItemSelectedChanged(item);
+                }
+                Items.Where(i => i.Label == value).ToList().ForEach(i => i.Selected = true);
+            }
         }
 
         // The item the user last clicked in a grid.
