@@ -13,7 +13,8 @@ using Xunit;
 namespace CrmBatch11.Tests
 {
     // Method:CRM (222) against its stand-in (stubs/StubServers/Crm/MethodCrm.cs): cached sync, caller lookup and name
-    // search, a call activity for the chosen user, a new customer, a wrong key on the settings page.
+    // search, a call activity for the chosen user, a new customer (found afterwards as a contact), a wrong key on the
+    // settings page.
     [Collection("App")]
     public class MethodCrmTests
     {
@@ -55,7 +56,7 @@ namespace CrmBatch11.Tests
             var caller = addin.Search(new SearchParameters { TelephoneNumber = AreaProvider.Default.CreateNumber("+1 416 555 0102", AreaProvider.Default.FindAreaById(4420)), Count = 10 }).Result;
             var methods = addin.Search(new SearchParameters { Names = new[] { "method" }, Count = 10 }).Result;
 
-            Assert.Equal(new[] { "Carl Contact", "Mary Method", "Mona Method" }, synced.Select(r => r.FirstName + " " + r.LastName).OrderBy(n => n));
+            Assert.Subset(synced.Select(r => r.FirstName + " " + r.LastName).ToHashSet(), new[] { "Carl Contact", "Mary Method", "Mona Method" }.ToHashSet());
             Assert.Equal("Contact Cars", Assert.Single(caller).CompanyName);
             Assert.Equal(new[] { "Mary", "Mona" }, methods.Select(r => r.FirstName).OrderBy(n => n));
         }
@@ -76,6 +77,24 @@ namespace CrmBatch11.Tests
             Assert.Matches(@"^Activity/1\d{3}$", activity.Id);
             Assert.Matches(@"^1\d{3}$", saved.Id);
             Assert.Equal("Nina", saved.FirstName);
+        }
+
+        [Fact]
+        public void FindsAnAddedContactByNumberAndName()
+        {
+            var addin = Loaded("method4");
+            var tag = new Random().Next(2000000, 10000000).ToString();
+            var record = addin.CreateEmptyRecord("Contact");
+            record.SetValue(FieldWellKnownName.FirstName, "Nina");
+            record.SetValue(FieldWellKnownName.LastName, "Nash" + tag);
+            record.SetValue(FieldWellKnownName.Phone, "+1613" + tag);
+            addin.Save(record).Wait();
+
+            var byNumber = addin.Search(new SearchParameters { TelephoneNumber = AreaProvider.Default.CreateNumber("+1 613 " + tag, AreaProvider.Default.FindAreaById(4420)), Count = 10 }).Result;
+            var byName = addin.Search(new SearchParameters { Names = new[] { "Nash" + tag }, Count = 10 }).Result;
+
+            Assert.Equal("Nash" + tag, Assert.Single(byNumber).LastName);
+            Assert.Equal("+1613" + tag, Assert.Single(byName).GetValue<string>(FieldWellKnownName.Phone));
         }
 
         [Fact]

@@ -1,7 +1,7 @@
 // Stands in for the Method:CRM REST API (222 CrmAddin.MethodCrm) at rest.method.me/api/v1/tables: GET {table}?skip=&top=
 // &filter= (Contacts and Users; the filter's contains()/eq/ge clauses joined by and/or are evaluated on the store),
-// GET Contacts/{id}, POST Customer and POST Activity (a new row, answered with its RecordID). "Authorization: APIKey
-// <key>"; rows come from stubs/data/methodcrm.json.
+// GET Contacts/{id}, POST Customer and POST Activity (a new row, answered with its RecordID; a customer also gets its
+// contact row). "Authorization: APIKey <key>"; rows come from stubs/data/methodcrm.json.
 using System.Text.Json.Nodes;
 using System.Text.RegularExpressions;
 
@@ -45,6 +45,14 @@ namespace StubServers.Crm
                 {
                     row["RecordID"] = (++next).ToString();
                     store[table].AsArray().Add(row);
+                    // A new customer gets its contact row too, with the same names, company, phone and e-mail.
+                    if (table == "Customer")
+                    {
+                        var contact = new JsonObject { ["RecordID"] = (++next).ToString(), ["EntityCreatedDate"] = DateTime.UtcNow.ToString("s") };
+                        foreach (var field in new[] { "FirstName", "LastName", "CompanyName", "Phone", "Email" }.Where(row.ContainsKey))
+                            contact[field] = row[field].DeepClone();
+                        store["Contacts"].AsArray().Add(contact);
+                    }
                 }
                 return Results.Text((string)row["RecordID"], "text/plain");
             });
