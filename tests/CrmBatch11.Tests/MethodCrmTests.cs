@@ -67,32 +67,21 @@ namespace CrmBatch11.Tests
             var addin = Loaded("method2");
             var mona = addin.Search(new SearchParameters { Names = new[] { "mona" }, Count = 10 }).Result.Single();
             var call = new CallActivityObject { Caller = new ActivityContact { DisplayTel = "+1 416 555 0101" }, Start = DateTime.Now, Direction = CallDirection.Incoming };
-            var record = addin.CreateEmptyRecord("Contact");
-            record.SetValue(FieldWellKnownName.FirstName, "Nina");
-            record.SetValue(FieldWellKnownName.LastName, "New");
-
-            var activity = addin.DoActivityAction(addin.GetActions(mona).Single(a => a.Action == "CreatePhoneActivity"), call).Result;
-            var saved = addin.Save(record).Result;
-
-            Assert.Matches(@"^Activity/1\d{3}$", activity.Id);
-            Assert.Matches(@"^1\d{3}$", saved.Id);
-            Assert.Equal("Nina", saved.FirstName);
-        }
-
-        [Fact]
-        public void FindsAnAddedContactByNumberAndName()
-        {
-            var addin = Loaded("method4");
             var tag = new Random().Next(2000000, 10000000).ToString();
             var record = addin.CreateEmptyRecord("Contact");
             record.SetValue(FieldWellKnownName.FirstName, "Nina");
             record.SetValue(FieldWellKnownName.LastName, "Nash" + tag);
             record.SetValue(FieldWellKnownName.Phone, "+1613" + tag);
-            addin.Save(record).Wait();
 
+            var activity = addin.DoActivityAction(addin.GetActions(mona).Single(a => a.Action == "CreatePhoneActivity"), call).Result;
+            var saved = addin.Save(record).Result;
+            // The new customer is found afterwards as a contact, by number and by name.
             var byNumber = addin.Search(new SearchParameters { TelephoneNumber = AreaProvider.Default.CreateNumber("+1 613 " + tag, AreaProvider.Default.FindAreaById(4420)), Count = 10 }).Result;
             var byName = addin.Search(new SearchParameters { Names = new[] { "Nash" + tag }, Count = 10 }).Result;
 
+            Assert.Matches(@"^Activity/1\d{3}$", activity.Id);
+            Assert.Matches(@"^1\d{3}$", saved.Id);
+            Assert.Equal("Nina", saved.FirstName);
             Assert.Equal("Nash" + tag, Assert.Single(byNumber).LastName);
             Assert.Equal("+1613" + tag, Assert.Single(byName).GetValue<string>(FieldWellKnownName.Phone));
         }

@@ -112,13 +112,14 @@ namespace IXRIRIX.Common.CrmAddin
         }
 
         // The label of the (first) selected item; setting it selects the item with that label. A text that no item has
-        // (a message such as "N/A") is added as an item with no value, selected as it is added so that the page shows it.
+        // (a message such as "N/A") is added as an item with no value, selected as it is added so that the page shows it;
+        // an empty text adds none.
         public string Text
         {
             get => Items.FirstOrDefault(i => i.Selected)?.Label;
             set
             {
-                if (Items.All(i => i.Label != value))
+                if (!string.IsNullOrEmpty(value) && Items.All(i => i.Label != value))
                 {
                     var item = new ListItem(null, value, true);
                     Items.Add(item);
