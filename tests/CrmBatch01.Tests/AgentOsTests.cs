@@ -27,9 +27,10 @@ namespace CrmBatch01.Tests
             {
                 if (key == "agentos-key-1")
                 {
-                    Crm.Control<Button>(c, "List branches").OnClick();
+                    var button = Crm.Control<Button>(c, "List branches");
+                    button.OnClick();
                     var branches = Crm.Control<OptionList>(c, "Branches");
-                    App.Until(() => branches.Items.Count == 2 || c.OfType<Tip>().Any(t => !string.IsNullOrEmpty(t.Value)));
+                    App.Until(() => button.Enabled);
                     Assert.Equal("", string.Join("", c.OfType<Tip>().Select(t => t.Value)));
                     branches.Items.ToList().ForEach(i => i.Selected = true);
                 }

@@ -35,7 +35,7 @@ namespace CrmBatch04.Tests
             Control("Client secret").Value = "vp-secret";
             Control("URL").Value = Url;
             var database = (OptionList)Control("Database");
-            Until(() => database.Items.Count > 0);
+            Until(() => database.Items.Count == 2);
             database.Text = "ACME_PROD";
             Control("Username").Value = "admin";
             Control("Password").Value = password;

@@ -32,8 +32,9 @@ namespace CrmBatch04.Tests
             config.Controls.First(c => c.Label == "API key").Value = key;
             var types = (OptionList)config.Controls.First(c => c.Label == "Record types");
             var error = config.Controls.OfType<Tip>().Single();
-            ((Button)config.Controls.First(c => c.Label == "List record types")).OnClick();
-            App.Until(() => types.Items.Count == 3 || !string.IsNullOrEmpty((string)error.Value));
+            var button = (Button)config.Controls.First(c => c.Label == "List record types");
+            button.OnClick();
+            App.Until(() => button.Enabled);
             if (types.Items.Count == 3)
             {
                 types.SelectedValues = new object[] { "People", "Organisations" };

@@ -93,7 +93,7 @@ namespace CrmBatch05.Tests
             var good = addin.CreateConfiguration();
             good.LoadConfig(Crm.Storage(_app, "carerix4")).Wait();
             var types = (OptionList)good.Controls.First(c => c.Label == "Note type for activities");
-            for (var i = 0; i < 100 && types.Items.Count == 0; i++)
+            for (var i = 0; i < 100 && !(types.Enabled && types.Items.Count > 0); i++)
                 Thread.Sleep(100);
 
             var bad = addin.CreateConfiguration();

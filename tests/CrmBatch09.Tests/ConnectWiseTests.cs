@@ -35,7 +35,7 @@ namespace CrmBatch09.Tests
             {
                 Crm.Control<Button>(controls, "List members").OnClick();
                 var lists = new[] { "Members", "Status Types", "Activity Types" }.Select(l => Crm.Control<OptionList>(controls, l)).ToArray();
-                SpinWait.SpinUntil(() => lists.All(l => l.Items.Count > 0) || privateKey != "priv-key-1", 5000);
+                SpinWait.SpinUntil(() => lists.All(l => l.Enabled) || privateKey != "priv-key-1", 5000);
                 if (lists.All(l => l.Items.Count > 0))
                 {
                     lists[0].Value = "7";

@@ -40,7 +40,7 @@ namespace CrmBatch11.Tests
                     return;
                 c.OfType<Button>().Single(b => b.Label == "Populate options").OnClick();
                 var watch = Stopwatch.StartNew();
-                while (Crm.Control<OptionList>(c, "Email type").Items.Count == 0 && watch.ElapsedMilliseconds < 10000)
+                while (Crm.Control<OptionList>(c, "Email type").Items.Count < 2 && watch.ElapsedMilliseconds < 10000)
                     Thread.Sleep(50);
                 Crm.Control<OptionList>(c, "Inbound call category").Value = "11";
                 Crm.Control<OptionList>(c, "Outbound call category").Value = "12";

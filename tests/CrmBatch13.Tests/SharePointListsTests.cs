@@ -37,7 +37,7 @@ namespace CrmBatch13.Tests
             {
                 var state = c.OfType<Tip>().Single();
                 var map = c.OfType<FieldMap>().Single();
-                App.Until(() => map.DatabaseColumns.Contains("Business Phone") || state.Value.StartsWith("Could not") || state.Value.StartsWith("Error"));
+                App.Until(() => map.DatabaseColumns.Contains("Business Phone") && map.Enabled || state.Value.StartsWith("Could not") || state.Value.StartsWith("Error"));
                 foreach (var (field, column) in new[] { ("Contact Name", "Full name"), ("Company Name", "Company"), ("Phone", "Business Phone"), ("Email", "Email"), ("City", "City"), ("Notes", "Notes") })
                     map.Mappings.Single(m => m.DescriptorName == field).ColumnName = column;
                 said = state.Value;
