@@ -125,7 +125,8 @@ namespace IXRIRIX.Common.CrmAddin
                     Items.Add(item);
                     OnItemSelectedChanged(item);
                 }
-                Items.Where(i => i.Label == value).ToList().ForEach(i => i.Selected = true);
+                else
+                    Items.Where(i => i.Label == value).ToList().ForEach(i => i.Selected = true);
             }
         }
 
