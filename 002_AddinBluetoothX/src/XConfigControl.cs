@@ -71,7 +71,7 @@ namespace Addin.Bluetooth.X
         {
             // Values loaded here may be set before the scan ends, so the saved device name can be
             // assigned before it appears in the list.
-            var c = Configuration.Load(config);
+            var c = (string.IsNullOrEmpty(config) ? null : Configuration.Load(config)) ?? new Configuration();
             _enabledCheckBox.UpdateValue(c.Enabled);
             _devicesComboBox.UpdateValue(c.DeviceName);
         }
