@@ -191,18 +191,17 @@ namespace CrmAddin.Acumatica
                 // Records is a lazy query, so it is enumerated here and again at ToArray. Photo
                 // fields are replaced on the records produced here, so the photos only survive if
                 // both passes return the same record instances.
-                await Task.WhenAll(records.Select(abr =>
+                await Task.WhenAll(records.Select(async abr =>
                 {
-                    // This catch only sees exceptions thrown while starting AwaitPhotosAsync. A
-                    // photo task that faults later makes Task.WhenAll throw.
+                    // This catch sees exceptions from starting AwaitPhotosAsync and from photo
+                    // tasks that fault later, so one failed photo does not fail the search.
                     try
                     {
-                        return AwaitPhotosAsync(abr);
+                        await AwaitPhotosAsync(abr).ConfigureAwait(false);
                     }
                     catch (Exception ex)
                     {
                         Logger.Exception(ex);
-                        return Task.CompletedTask;
                     }
                 })).ConfigureAwait(false);
             }

@@ -158,17 +158,19 @@ namespace CrmAddin.Otys
       var records = results.SelectMany(rec => rec).Skip(searchParameters.Offset).Take(searchParameters.Count);
       if (searchParameters.WithPictures)
       {
-        await Task.WhenAll(records.Select(abr => {
-          // This catch only sees exceptions thrown before AwaitPhotosAsync returns its task. A
-          // failure while awaiting an image surfaces from WhenAll.
+        await Task.WhenAll(records.Select(async abr => {
+          // This catch also sees a failure while awaiting an image, so one failed photo does not
+          // fail the search.
           try
           {
-            return AwaitPhotosAsync(abr);
+            await AwaitPhotosAsync(abr).ConfigureAwait(false);
           }
           catch (Exception exc)
           {
             Logger.Exception(exc, nameof(Search));
-            return Task.CompletedTask;
+            // The failed photo is left out, not kept as its faulted task.
+            foreach (var field in abr.Fields.Where(f => f.Value is Task<RawImage>))
+              field.Value = null;
           }
         })).ConfigureAwait(false);
       }

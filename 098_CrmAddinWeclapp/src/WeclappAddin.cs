@@ -191,18 +191,20 @@ namespace CrmAddin.Weclapp
             // Add pictures to addresses if requested.
             if (searchParameters.WithPictures)
             {
-                // The try/catch only covers exceptions thrown synchronously while starting the
-                // wait. A failing download still faults WhenAll, and the search fails with it.
-                await Task.WhenAll(records.Select(abr =>
+                // The try/catch also covers a failing download, so the search does not fail
+                // with it.
+                await Task.WhenAll(records.Select(async abr =>
                 {
                     try
                     {
-                        return AwaitPhotosAsync(abr);
+                        await AwaitPhotosAsync(abr).ConfigureAwait(false);
                     }
                     catch (Exception err)
                     {
                         Logger.Exception(err);
-                        return Task.CompletedTask;
+                        // The failed photo is left out, not kept as its faulted task.
+                        foreach (var field in abr.Fields.Where(f => f.Value is Task<RawImage>))
+                            field.Value = null;
                     }
                 })).ConfigureAwait(false);
             }

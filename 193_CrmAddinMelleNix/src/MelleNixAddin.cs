@@ -218,20 +218,22 @@ namespace CrmAddin.MelleNix
             // applied again to the merged list. Example: Offset 10, Count 10 and 12 returned rows
             // leaves only rows 10 and 11.
             var records = results.ToArray().AsEnumerable().Skip(searchParameters.Offset).Take(searchParameters.Count);
-            // The try/catch only catches synchronous throws; a photo task that faults later still
-            // faults Task.WhenAll.
+            // The try/catch also catches a photo task that faults later, so it does not fault
+            // Task.WhenAll.
             if (searchParameters.WithPictures)
             {
-                await Task.WhenAll(records.Select(abr =>
+                await Task.WhenAll(records.Select(async abr =>
                 {
                     try
                     {
-                        return AwaitPhotosAsync(abr);
+                        await AwaitPhotosAsync(abr).ConfigureAwait(false);
                     }
                     catch (Exception ex)
                     {
                         Logger.Exception(ex, nameof(Search));
-                        return Task.CompletedTask;
+                        // The failed photo is left out, not kept as its faulted task.
+                        foreach (var field in abr.Fields.Where(f => f.Value is Task<RawImage>))
+                            field.Value = null;
                     }
                 })).ConfigureAwait(false);
             }
