@@ -52,13 +52,14 @@ namespace CrmAddin.Adapt
 
         internal async Task LogOnAsync()
         {
-            // Only the caller that wins both the flag and the semaphore logs on. The others wait
-            // for that logon instead of starting one of their own.
-            if (Interlocked.CompareExchange(ref _loggingOn, 1, 0) != 0 || !_loggedOn.Wait(0))
+            // Only the caller that wins the flag logs on, taking the semaphore once any waiter has
+            // released it. The others wait for that logon instead of starting one of their own.
+            if (Interlocked.CompareExchange(ref _loggingOn, 1, 0) != 0)
             {
                 await WaitUntilLoggedOnAsync().ConfigureAwait(false);
                 return;
             }
+            await _loggedOn.WaitAsync().ConfigureAwait(false);
 
             try
             {
