@@ -37,9 +37,9 @@ namespace CrmAddin.AgentOs
         private void StartCacheTasks()
         {
             // Selecting the tasks starts them at once, so every record type is fetched
-            // concurrently; the cast yields null for any record type that is not a person type.
-            var tasks = new List<Task>(_addin.RecordTypes.Select(
-                rt => CacheRecordsAsync(rt as AgentOsPersonRecordType)));
+            // concurrently; record types that are not person types are skipped.
+            var tasks = new List<Task>(_addin.RecordTypes.OfType<AgentOsPersonRecordType>().Select(
+                rt => CacheRecordsAsync(rt)));
             Task.Run(async () =>
             {
                 try
