@@ -72,7 +72,7 @@ namespace CrmAddin.Airship
 			await UpgradeSettingsAsync().ConfigureAwait(false);
 
 			// Determine what entity types are ACTIVE
-			EnabledEntityTypes = SupportedEntityTypes.Where(et => Settings.EnabledEntityTypeNames.Contains(et.PluralName)).ToArray();
+			EnabledEntityTypes = SupportedEntityTypes.Where(et => Settings.EnabledEntityTypeNames == null || Settings.EnabledEntityTypeNames.Contains(et.PluralName)).ToArray();
 
 			// Advertise Address Book Record Types
 			RecordTypes = EnabledEntityTypes.Select(et => new AddressBookRecordType(this, et.ApiResource, et.SingularName, et.SupportsCreate, false));
