@@ -24,6 +24,7 @@ namespace CrmAddin.Airship
 		private readonly CursorParameters _parameters;
 		private BlockingCollection<CursorOperation> _operations;
 		private CancellationTokenSource _canceller;
+		private volatile Exception _fetchError;
 		AirshipAddin _addin;
 		int _ApiPagesize = 100;
 
@@ -55,6 +56,7 @@ namespace CrmAddin.Airship
 				}
 				catch (AggregateException ex)
 				{
+					_fetchError = ex;
 					foreach (var innerEx in ex.Flatten().InnerExceptions)
 					{
 						Logger.Exception(innerEx, "StartCacheTasks");
@@ -62,6 +64,8 @@ namespace CrmAddin.Airship
 				}
 				catch (Exception ex)
 				{
+					if (!(ex is OperationCanceledException))
+						_fetchError = ex;
 					Logger.Exception(ex, "StartCacheTasks");
 				}
 				finally
@@ -108,11 +112,13 @@ namespace CrmAddin.Airship
 			// A cancel from any caller also stops the background fetches.
 			cancel.Register(() =>
 			{
-				_canceller.Cancel();
+				_canceller?.Cancel();
 			});
 
 			if (_operations.IsCompleted)
-				return Task.FromResult(Array.Empty<CursorOperation>());
+				return _fetchError != null
+					? Task.FromException<CursorOperation[]>(_fetchError)
+					: Task.FromResult(Array.Empty<CursorOperation>());
 
 			var operations = new List<CursorOperation>();
 			// A negative MaxPageSize gives batches of one operation.
@@ -128,6 +134,8 @@ namespace CrmAddin.Airship
 				catch (InvalidOperationException) { break; }
 			}
 
+			if (operations.Count == 0 && _fetchError != null)
+				return Task.FromException<CursorOperation[]>(_fetchError);
 			return Task.FromResult(operations.ToArray());
 		}
 

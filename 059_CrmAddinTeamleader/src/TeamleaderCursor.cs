@@ -21,6 +21,8 @@ namespace CrmAddin.Teamleader
 
 		private BlockingCollection<CursorOperation> _operations;
 
+		private Exception _cacheError;
+
 		public TeamleaderCursor(TeamleaderAddin addin, CursorParameters parameters)
 		{
 			_addin = addin;
@@ -56,6 +58,7 @@ namespace CrmAddin.Teamleader
 				}
 				catch (AggregateException ex)
 				{
+					_cacheError = ex;
 					foreach (var iex in ex.Flatten().InnerExceptions)
 					{
 						Logger.Exception(iex);
@@ -63,11 +66,12 @@ namespace CrmAddin.Teamleader
 				}
 				catch (Exception ex)
 				{
+					_cacheError = ex;
 					Logger.Exception(ex);
 				}
 				finally
 				{
-					// Force all calls to MoveNext to return
+					// Force all calls to MoveNext to return; a failure is then reported by MoveNext
 					_operations.CompleteAdding();
 
 					Logger.Trace("");
@@ -230,6 +234,8 @@ namespace CrmAddin.Teamleader
 			if (_operations.IsCompleted)
 			{
 				// The cursor is now done
+				if (_cacheError != null)
+					return Task.FromException<CursorOperation[]>(_cacheError);
 				return Task.FromResult(Array.Empty<CursorOperation>());
 			}
 
@@ -253,6 +259,9 @@ namespace CrmAddin.Teamleader
 				}
 			}
 
+			// A failure that ended the queue while this call waited is reported here.
+			if (list.Count == 0 && _cacheError != null)
+				return Task.FromException<CursorOperation[]>(_cacheError);
 			return Task.FromResult(list.ToArray());
 		}
 

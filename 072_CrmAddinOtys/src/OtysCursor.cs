@@ -22,6 +22,7 @@ namespace CrmAddin.Otys
 		private int ApiPageSize = 100;
 		private BlockingCollection<CursorOperation> _operations;
 		private CancellationTokenSource _canceller;
+		private Exception _cacheError;
 
 		public OtysCursor(OtysAddin addin, CursorParameters parameters)
 		{
@@ -46,17 +47,19 @@ namespace CrmAddin.Otys
 				}
 				catch (AggregateException ex)
 				{
+					_cacheError = ex;
 					foreach (var error in ex.Flatten().InnerExceptions)
 						Logger.Exception(error);
 				}
 				catch (Exception ex)
 				{
+					_cacheError = ex;
 					Logger.Exception(ex);
 				}
 				finally
 				{
 					// Completing the queue in finally releases any waiting Take, even after a
-					// failure, so MoveNext always ends.
+					// failure, so MoveNext always ends, and then reports the failure.
 					_operations.CompleteAdding();
 				}
 			});
@@ -93,6 +96,8 @@ namespace CrmAddin.Otys
 			cancel.Register(()=> _canceller?.Cancel());
 			if(_operations.IsCompleted)
 			{
+				if (_cacheError != null)
+					return Task.FromException<CursorOperation[]>(_cacheError);
 				return Task.FromResult(Array.Empty<CursorOperation>());
 			}
 			var results = new List<CursorOperation>();
@@ -114,6 +119,9 @@ namespace CrmAddin.Otys
 					break;
 				}
 			}
+			// A failure that ended the queue while this call waited is reported here.
+			if (results.Count == 0 && _cacheError != null)
+				return Task.FromException<CursorOperation[]>(_cacheError);
 			return Task.FromResult(results.ToArray());
 		}
 

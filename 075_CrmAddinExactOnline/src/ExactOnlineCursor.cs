@@ -23,6 +23,7 @@ namespace CrmAddin.ExactOnline
         private readonly CursorParameters _parameters;
         private BlockingCollection<CursorOperation> _operations;
         private CancellationTokenSource _canceller;
+        private Exception _syncError;
 
         public ExactOnlineCursor(ExactOnlineAddin addin, CursorParameters parameters)
         {
@@ -68,8 +69,8 @@ namespace CrmAddin.ExactOnline
             }
             tasks.Add(SyncDeleted());
 
-            // Failures in any sync loop are logged rather than rethrown; CompleteAdding in finally
-            // always runs so MoveNext never waits forever on an abandoned queue.
+            // Failures in any sync loop are logged and then reported by MoveNext; CompleteAdding in
+            // finally always runs so MoveNext never waits forever on an abandoned queue.
             Task.Run(async () =>
             {
                 var whenAll = Task.WhenAll(tasks);
@@ -77,8 +78,9 @@ namespace CrmAddin.ExactOnline
                 {
                     await whenAll.ConfigureAwait(false);
                 }
-                catch (Exception)
+                catch (Exception ex)
                 {
+                    _syncError = whenAll.Exception ?? ex;
                     foreach (var exception in whenAll.Exception?.Flatten().InnerExceptions ?? Enumerable.Empty<Exception>())
                     {
                         Logger.Exception(exception);
@@ -253,6 +255,10 @@ namespace CrmAddin.ExactOnline
 
             if (_operations.IsCompleted)
             {
+                if (_syncError != null)
+                {
+                    return Task.FromException<CursorOperation[]>(_syncError);
+                }
                 return Task.FromResult(new CursorOperation[0]);
             }
 
@@ -278,6 +284,11 @@ namespace CrmAddin.ExactOnline
                 }
             }
 
+            // A failure that ended the queue while this call waited is reported here.
+            if (result.Count == 0 && _syncError != null)
+            {
+                return Task.FromException<CursorOperation[]>(_syncError);
+            }
             return Task.FromResult(result.ToArray());
         }
 
