@@ -233,7 +233,7 @@ namespace CrmAddin.Apex27
                 {
                     user_id = 0,
                     outbound = call.Direction != CallDirection.Incoming,
-                    called = call.Start.ToString("yyyy-MM-dd HH:mm:ss"),
+                    called = call.Start.ToString("yyyy-MM-dd HH:mm:ss", System.Globalization.CultureInfo.InvariantCulture),
                     body = call.Subject,
                     email_contact_onward_route = false
                 };

@@ -232,7 +232,7 @@ namespace CrmAddin.AlveNia
             var activityMetas = new
             {
                 crm_id = call.CallId,
-                start = call.Start.ToUniversalTime().ToString("yyyy-MM-ddTHH:mm:ssZ"),
+                start = call.Start.ToUniversalTime().ToString("yyyy-MM-ddTHH:mm:ssZ", System.Globalization.CultureInfo.InvariantCulture),
                 completed = call.Completed,
                 duration = (int)call.Duration.TotalSeconds,
                 subject = call.Subject,

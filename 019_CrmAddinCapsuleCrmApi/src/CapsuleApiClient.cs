@@ -210,7 +210,7 @@ namespace CrmAddin.CapsuleCrm.Api
 			query["perPage"] = perPage.ToString();
 			query["page"] = page.ToString();
 			// The time is formatted with a literal Z, so sinceUtc must already be in UTC.
-			query["since"] = sinceUtc.ToString("yyyy-MM-ddTHH:mm:ssZ");
+			query["since"] = sinceUtc.ToString("yyyy-MM-ddTHH:mm:ssZ", System.Globalization.CultureInfo.InvariantCulture);
 
 			var response = await GetApiResponse<JObject[]>("parties" + (deleted ? "/deleted" : "") + "?" + query.XamarinSafeQueryToString(), timeoutMilliseconds: timeoutMilliseconds).ConfigureAwait(false);
 			return response;

@@ -268,7 +268,7 @@ namespace CrmAddin.CargasEnergy
 				UserName = Settings.Username,
 				Subject = call.Subject,
 				CustomerID = actualId,
-				CarranceNoteDateTime = call.Start.ToString("yyyy-MM-ddTHH:mm:ss.fffZ"),
+				CarranceNoteDateTime = call.Start.ToString("yyyy-MM-ddTHH:mm:ss.fffZ", System.Globalization.CultureInfo.InvariantCulture),
 				CarranceNoteType = "Phone Call"
 			};
 			var retCustomerNoteRes = await Client.CreateEntity("CreateCustomerNote", JObject.FromObject(newContactNoteParam)).ConfigureAwait(false);

@@ -395,7 +395,7 @@ namespace CrmAddin.QuabeRex
                         {
                             dynamic payload = new JObject();
                             // The start time is sent as local wall-clock time without an offset.
-                            payload.call_date = legacyCallData.Call.StartTimeUtc.ToLocalTime().ToString("yyyy-MM-dd HH:mm:ss");
+                            payload.call_date = legacyCallData.Call.StartTimeUtc.ToLocalTime().ToString("yyyy-MM-dd HH:mm:ss", System.Globalization.CultureInfo.InvariantCulture);
                             // Ring and hold durations are omitted from the payload when zero,
                             // rather than sent as 0.
                             if (legacyCallData.DurationRinging != TimeSpan.Zero)

@@ -359,8 +359,8 @@ namespace CrmAddin.Otys
       // carries the record Id unchanged, including any prefix before '/'.
       var parameters = new {
           name = call.Subject,
-          date = call.Start.ToString("yyyyMMdd"),
-          time = call.Start.ToString("HH:mm:ss"),
+          date = call.Start.ToString("yyyyMMdd", System.Globalization.CultureInfo.InvariantCulture),
+          time = call.Start.ToString("HH:mm:ss", System.Globalization.CultureInfo.InvariantCulture),
           note = "",
           activityType = "",
           reminder = false,

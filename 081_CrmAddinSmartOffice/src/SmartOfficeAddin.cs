@@ -322,8 +322,8 @@ namespace CrmAddin.SmartOffice
                 new XElement("ContactID", contactId),
                 new XElement("Subject", call.Subject),
                 new XElement("ActivityType", "2"),
-                new XElement("Date", call.Start.ToLocalTime().ToString("yyyy-MM-dd HH:mm:ss")),
-                new XElement("EndDate", call.Start.Add(call.Duration).ToLocalTime().ToLocalTime().ToString("yyyy-MM-dd HH:mm:ss")),
+                new XElement("Date", call.Start.ToLocalTime().ToString("yyyy-MM-dd HH:mm:ss", System.Globalization.CultureInfo.InvariantCulture)),
+                new XElement("EndDate", call.Start.Add(call.Duration).ToLocalTime().ToLocalTime().ToString("yyyy-MM-dd HH:mm:ss", System.Globalization.CultureInfo.InvariantCulture)),
                 new XElement("ToDo", "0"),
                 new XElement("ActivityStatus", "2"));
 

@@ -46,7 +46,7 @@ namespace CrmAddin.Topdesk
             }
 
             if (modifiedSince != default(DateTime))
-                queryString["query"] = string.Format("modificationDate=ge={0:yyyy-MM-ddTHH:mm:ssZ}", modifiedSince);
+                queryString["query"] = string.Format(CultureInfo.InvariantCulture, "modificationDate=ge={0:yyyy-MM-ddTHH:mm:ssZ}", modifiedSince);
 
             JArray responseModelsJson = await base.GetAsync<JArray>(string.Format("{0}?{1}", resource, queryString)).ConfigureAwait(false);
             return responseModelsJson;

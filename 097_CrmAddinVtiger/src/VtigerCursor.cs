@@ -33,7 +33,7 @@ namespace CrmAddin.Vtiger
                 var operations = new List<CursorOperation>();
                 if (_addin.Settings.UseQueryForCaching || !_addin.Client.SupportsSync)
                 {
-                    var where = _parameters.StartFromTheBeginning ? "" : $" WHERE modifiedtime >= '{_parameters.From:yyyy-MM-dd HH:mm:ss}'";
+                    var where = _parameters.StartFromTheBeginning ? "" : FormattableString.Invariant($" WHERE modifiedtime >= '{_parameters.From:yyyy-MM-dd HH:mm:ss}'");
                     var page = await _addin.Client.QueryAsync($"SELECT * FROM {type.Id}{where} LIMIT {_offset}, 100;").ConfigureAwait(false);
                     _offset += page.Length;
                     if (page.Length < 100)

@@ -344,7 +344,7 @@ public sealed class RedSpotInteractiveAddin : CrmAddinBase
             var jsonContent = new
             {
                 callId = callData.Id,
-                date = callData.StartTimeUtc.ToString("yyyy-MM-dd"),
+                date = callData.StartTimeUtc.ToString("yyyy-MM-dd", System.Globalization.CultureInfo.InvariantCulture),
                 length = (int)callData.Duration.TotalSeconds,
                 callState = apiCallState,
                 ActivitySubject = CallSubject(callData),

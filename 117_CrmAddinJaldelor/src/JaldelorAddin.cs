@@ -185,7 +185,7 @@ namespace CrmAddin.Jaldelor
                 if (!string.IsNullOrEmpty(dataToSend))
                 {
                     Logger.Debug("Sending call#" + hostCall.Id + " update...");
-                    await _client.GetAsync($"panas_events?{dataToSend}&timestamp={DateTimeOffset.UtcNow:yyyy-MM-ddTHH:mm:ss.fffZ}").ConfigureAwait(false);
+                    await _client.GetAsync(FormattableString.Invariant($"panas_events?{dataToSend}&timestamp={DateTimeOffset.UtcNow:yyyy-MM-ddTHH:mm:ss.fffZ}")).ConfigureAwait(false);
                 }
             }
             catch (Exception ex)

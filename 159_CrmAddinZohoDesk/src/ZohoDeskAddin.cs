@@ -482,7 +482,7 @@ namespace CrmAddin.ZohoDesk
 			var call = new ZohoDeskCall
 			{
 				Subject = callActivity.Subject.Truncate(300, withEllipsis: true),
-				StartTime = callActivity.Start.ToString("yyyy-MM-ddTHH:mm:ss.fffZ"), // IS 8601 Format
+				StartTime = callActivity.Start.ToString("yyyy-MM-ddTHH:mm:ss.fffZ", System.Globalization.CultureInfo.InvariantCulture), // IS 8601 Format
 				Direction = callActivity.Direction == CallDirection.Outgoing ? "outbound" : "inbound",
 				Duration = (int)callActivity.Duration.TotalSeconds,
 				Status = callActivity.Completed ? "Completed" : "In Progress",

@@ -94,7 +94,7 @@ namespace CrmAddin.Tekmetric
 
             var kind = deleted ? "deletedDateStart" : "updatedDateStart";
             // Formatted as UTC with a literal Z, e.g. 2024-03-01T08:15:00Z.
-            var date = _addin.Settings.LastCacheUtc.ToString("yyyy-MM-dd'T'HH:mm:ss'Z'");
+            var date = _addin.Settings.LastCacheUtc.ToString("yyyy-MM-dd'T'HH:mm:ss'Z'", CultureInfo.InvariantCulture);
 
             var page = 0;
             while (_canceller?.IsCancellationRequested != true)

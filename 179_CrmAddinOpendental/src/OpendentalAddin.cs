@@ -279,7 +279,7 @@ namespace CrmAddin.Opendental
             var callObj = new
             {
                 PatNum = recordId,
-                DateTimeEntry = call.Start.ToString("yyyy-MM-dd HH:mm:ss"),
+                DateTimeEntry = call.Start.ToString("yyyy-MM-dd HH:mm:ss", System.Globalization.CultureInfo.InvariantCulture),
                 CommType = "Phone",
                 SentOrReceived = call.Direction == CallDirection.Outgoing ? "Sent" : "Received",
                 Note = call.Subject,

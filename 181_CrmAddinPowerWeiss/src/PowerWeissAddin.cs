@@ -145,7 +145,7 @@ namespace CrmAddin.PowerWeiss
                 string line = callData.Id + ",";
                 // Start time is converted to local time as, for example, 05/03/2024 14:07:09.
                 line += callData.StartTimeUtc.ToLocalTime()
-                               .ToString("dd/MM/yyyy HH:mm:ss") + ",";
+                               .ToString("dd/MM/yyyy HH:mm:ss", System.Globalization.CultureInfo.InvariantCulture) + ",";
                 line += callData.RemoteParty.Number.Tel + ",";
                 line += callData.Direction == CallDirection.Outgoing
                             ? "OUTGOING" : "INCOMING";

@@ -253,7 +253,7 @@ namespace CrmAddin.LeadSquared
                 LeadId = text,
                 ActivityEvent = Settings.NewActivityType,
                 Tombstone = call.Description,
-                CreatedOn = call.Start.ToUniversalTime().ToString("yyyy-MM-dd HH:mm:ss")
+                CreatedOn = call.Start.ToUniversalTime().ToString("yyyy-MM-dd HH:mm:ss", System.Globalization.CultureInfo.InvariantCulture)
             };
             string id = (string)(await Client.CreateEntity("ProspectActivity.svc/Create", JObject.FromObject(json)).ConfigureAwait(continueOnCapturedContext: false))["Message"]["Id"];
             return new ActivityRecord(this, id);

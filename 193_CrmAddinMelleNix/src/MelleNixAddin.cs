@@ -350,7 +350,7 @@ namespace CrmAddin.MelleNix
                 subject = call.Description,
                 description = call.Description,
                 direction = "incoming",
-                start_time = call.Start.ToUniversalTime().ToString("yyyy-MM-ddTHH:mm:ssZ"),
+                start_time = call.Start.ToUniversalTime().ToString("yyyy-MM-ddTHH:mm:ssZ", System.Globalization.CultureInfo.InvariantCulture),
                 completed = true,
                 duration = (int)call.Duration.TotalSeconds,
                 record = new

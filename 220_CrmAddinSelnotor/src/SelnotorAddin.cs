@@ -164,8 +164,8 @@ namespace CrmAddin.Selnotor
                     ActiveCall = hostCall.Direction == IXRIRIX.Common.CallDirection.Outgoing,
                     Dial = ConfiguredExtensionNumber,
                     Phone = tel,
-                    DateFrom = localStart.ToString("yyyy-MM-dd"),
-                    TimeFrom = localStart.ToString("HH:mm:ss")
+                    DateFrom = localStart.ToString("yyyy-MM-dd", System.Globalization.CultureInfo.InvariantCulture),
+                    TimeFrom = localStart.ToString("HH:mm:ss", System.Globalization.CultureInfo.InvariantCulture)
                 };
 
                 if (removeCall || hostCall.CallState == IXRIRIX.Common.CallState.Disconnected || hostCall.CallState == IXRIRIX.Common.CallState.Disconnected)
@@ -174,8 +174,8 @@ namespace CrmAddin.Selnotor
                     // The end is derived as start plus duration, converted to local time the same
                     // way as the start.
                     var localEnd = new DateTimeOffset((hostCall.StartTimeUtc + hostCall.Duration).ToLocalTime());
-                    untermCall.DateTo = localEnd.ToString("yyyy-MM-dd");
-                    untermCall.TimeTo = localEnd.ToString("HH:mm:ss");
+                    untermCall.DateTo = localEnd.ToString("yyyy-MM-dd", System.Globalization.CultureInfo.InvariantCulture);
+                    untermCall.TimeTo = localEnd.ToString("HH:mm:ss", System.Globalization.CultureInfo.InvariantCulture);
                 }
 
                 // The call counts as received if any of its legs was answered.

@@ -270,7 +270,7 @@ namespace CrmAddin.MethodCrm
                 Complete = call.Direction == CallDirection.Outgoing ? "2" : "1",
                 Status = call.Completed ? 3 : 2,
                 Subject = call.Subject,
-                DateScheduled = call.Start.ToString("yyyy-MM-ddTHH:mm:ss"),
+                DateScheduled = call.Start.ToString("yyyy-MM-ddTHH:mm:ss", System.Globalization.CultureInfo.InvariantCulture),
             };
             var id = await Client.CreateEntity("Activity", JObject.FromObject(act)).ConfigureAwait(false);
             return new Api.ActivityRecordType(this, id);

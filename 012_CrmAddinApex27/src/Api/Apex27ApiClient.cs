@@ -33,7 +33,7 @@ namespace CrmAddin.Apex27.Api
             if (pageNumber != 0)
                 qs["page"] = Convert.ToString(pageNumber);
             if (default != minDtsUpdated)
-                qs["minDtsUpdated"] = minDtsUpdated.ToString("yyyy-MM-dd HH:mm:ss");
+                qs["minDtsUpdated"] = minDtsUpdated.ToString("yyyy-MM-dd HH:mm:ss", System.Globalization.CultureInfo.InvariantCulture);
             return await GetAsync<JArray>($"{entityEndPoint}?{qs}").ConfigureAwait(false);
         }
 

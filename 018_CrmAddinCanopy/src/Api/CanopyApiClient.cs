@@ -41,7 +41,7 @@ namespace CrmAddin.Canopy.Api
             var queryString = HttpUtility.ParseQueryString("");
             // The timestamp is formatted with a literal 'Z' and no conversion, so updatedAfter
             // must already be UTC.
-            queryString["updated_at"] = updatedAfter.ToString("yyyy-MM-ddTHH:mm:ss.fffZ");
+            queryString["updated_at"] = updatedAfter.ToString("yyyy-MM-ddTHH:mm:ss.fffZ", System.Globalization.CultureInfo.InvariantCulture);
             queryString["next_cursor"] = nextCursor;
             queryString["limit"] = Convert.ToString(pageSize);
 

@@ -34,7 +34,7 @@ namespace CrmAddin.ModMed.Api
             if (pageNumber != 0) query["page"] = Convert.ToString(pageNumber);
             // The time is written with a literal Z and no conversion, so it must already be UTC;
             // "ge" makes the bound inclusive.
-            if (lastUpdatedSince != default) query["_lastUpdated"] = "ge" + lastUpdatedSince.ToString("yyyy-MM-ddTHH:mm:ssZ");
+            if (lastUpdatedSince != default) query["_lastUpdated"] = "ge" + lastUpdatedSince.ToString("yyyy-MM-ddTHH:mm:ssZ", System.Globalization.CultureInfo.InvariantCulture);
 
             return await GetAsync<Newtonsoft.Json.Linq.JObject>($"{resource}?{query}").ConfigureAwait(false);
         }
@@ -42,7 +42,7 @@ namespace CrmAddin.ModMed.Api
         internal async Task<Newtonsoft.Json.Linq.JObject> GetRelatedDataAsync(string resource, DateTime lastUpdatedSince,string patientId)
         {
             var query = HttpUtility.ParseQueryString("");
-            if (lastUpdatedSince != default) query["_lastUpdated"] = "ge" + lastUpdatedSince.ToString("yyyy-MM-ddTHH:mm:ssZ");
+            if (lastUpdatedSince != default) query["_lastUpdated"] = "ge" + lastUpdatedSince.ToString("yyyy-MM-ddTHH:mm:ssZ", System.Globalization.CultureInfo.InvariantCulture);
             // A null patient ID leaves the filter out and returns data for all patients.
             if (patientId != null) query["patient"] = Convert.ToString(patientId);
             return await GetAsync<Newtonsoft.Json.Linq.JObject>($"{resource}?{query}").ConfigureAwait(false);

@@ -51,7 +51,7 @@ namespace CrmAddin.Street.Api
             {
                 // The Z suffix is literal, so modifiedSince must already be in UTC. MinValue also
                 // equals default, so a full resync sends no date filter at all.
-                qs["filter[updated_from]"] = modifiedSince.ToString("yyyy-MM-ddTHH:mm:ssZ");
+                qs["filter[updated_from]"] = modifiedSince.ToString("yyyy-MM-ddTHH:mm:ssZ", CultureInfo.InvariantCulture);
             }
 
             return await GetAsync<JObject>($"{resource}?{qs}", _headers).ConfigureAwait(false);

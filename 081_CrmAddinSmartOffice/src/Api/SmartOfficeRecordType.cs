@@ -230,7 +230,7 @@ namespace CrmAddin.SmartOffice.Api
 			xSearch.Add(xCondition);
 
 			if (HasModifiedOnField)
-				SmartOfficeXmlHelpers.AddCondition(xCondition, "ModifiedOn", "gt", modifiedSince.ToString("yyyy-MM-dd HH:mm:ss"));
+				SmartOfficeXmlHelpers.AddCondition(xCondition, "ModifiedOn", "gt", modifiedSince.ToString("yyyy-MM-dd HH:mm:ss", System.Globalization.CultureInfo.InvariantCulture));
 
 			return await addin.Client.PostAsync("send", request.ToString());
 		}

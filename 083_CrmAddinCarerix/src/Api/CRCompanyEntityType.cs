@@ -143,7 +143,7 @@ namespace CrmAddin.Carerix.Api
             // bound is given, not for DateTime.MinValue.
             return (await ((CarerixAddin)addin).Client
                     .ListAsync(this.ApiResource, Fields,
-                        $"modificationDate > (NSCalendarDate)'{modifiedAfterUtc:yyyy-MM-dd HH:mm:ss} +0000'", start,
+                        FormattableString.Invariant($"modificationDate > (NSCalendarDate)'{modifiedAfterUtc:yyyy-MM-dd HH:mm:ss} +0000'"), start,
                         count, includeDeleted: DateTime.MinValue < modifiedAfterUtc).ConfigureAwait(false))
                 .Select(x => this.Deserialize(x));
         }

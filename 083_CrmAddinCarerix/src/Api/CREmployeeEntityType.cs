@@ -108,7 +108,7 @@ namespace CrmAddin.Carerix.Api
 		{
 			// The time is formatted as UTC with an explicit +0000 offset. The last argument is
 			// true only when a real cutoff date is given.
-			var list = await ((CarerixAddin)addin).Client.ListAsync(ApiResource, Fields, $"modificationDate > (NSCalendarDate)'{modifiedAfterUtc:yyyy-MM-dd HH:mm:ss} +0000'", start, count, DateTime.MinValue < modifiedAfterUtc).ConfigureAwait(false);
+			var list = await ((CarerixAddin)addin).Client.ListAsync(ApiResource, Fields, FormattableString.Invariant($"modificationDate > (NSCalendarDate)'{modifiedAfterUtc:yyyy-MM-dd HH:mm:ss} +0000'"), start, count, DateTime.MinValue < modifiedAfterUtc).ConfigureAwait(false);
 			return list.Select(x => Deserialize(x));
 		}
 

@@ -40,7 +40,7 @@ namespace CrmAddin.JobAdder.Api
             var queryParameters = HttpUtility.ParseQueryString("");
             // Sent as UTC ISO text with milliseconds and a Z suffix; the value is formatted as
             // given, without converting to UTC.
-            queryParameters["updatedAt"] = modifiedSince.ToString("yyyy-MM-ddTHH:mm:ss.fffZ");
+            queryParameters["updatedAt"] = modifiedSince.ToString("yyyy-MM-ddTHH:mm:ss.fffZ", System.Globalization.CultureInfo.InvariantCulture);
             // Page numbers start at 1: page 3 with size 100 gives Offset 200.
             queryParameters["Offset"] = Convert.ToString(pageSize * (pageNo - 1));
             queryParameters["Limit"] = Convert.ToString(pageSize);

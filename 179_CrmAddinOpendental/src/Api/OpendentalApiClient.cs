@@ -69,7 +69,7 @@ namespace CrmAddin.Opendental.Api
             // the query.
             var dictionary = HttpUtility.ParseQueryString(string.Empty);
             // The timestamp is formatted without a zone, so the server reads it as given.
-            dictionary["DateTStamp"] = modifiedSince.ToString("yyyy-MM-dd HH:mm:ss");
+            dictionary["DateTStamp"] = modifiedSince.ToString("yyyy-MM-dd HH:mm:ss", System.Globalization.CultureInfo.InvariantCulture);
             // Example: pageSize 100 and pageNo 3 give Offset 200.
             dictionary["Offset"] = Convert.ToString((pageSize * (pageNo - 1)));
             dictionary["Limit"] = Convert.ToString(pageSize);

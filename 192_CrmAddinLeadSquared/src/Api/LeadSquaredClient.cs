@@ -73,7 +73,7 @@ namespace CrmAddin.LeadSquared.Api
         {
             var payload = new
             {
-                Parameter = new { LookupName = "ModifiedOn", LookupValue = modifiedSince.ToString("yyyy-MM-dd HH:mm:ss"), SqlOperator = ">" },
+                Parameter = new { LookupName = "ModifiedOn", LookupValue = modifiedSince.ToString("yyyy-MM-dd HH:mm:ss", System.Globalization.CultureInfo.InvariantCulture), SqlOperator = ">" },
                 Columns = new { Include_CSV = "ProspectID, CreatedOn, ModifiedOn, "+string.Join(",", fieldList) },
                 Sorting = new { ColumnName = "CreatedOn", Direction = "1" },
                 Paging = new { PageIndex = pageNo, PageSize }

@@ -306,7 +306,7 @@ namespace CrmAddin.MethodCrm.Api
             {
                 // Only records whose EntityCreatedDate is on or after the given time are returned.
                 // The time is written without a zone suffix.
-                query["filter"] = string.Format("EntityCreatedDate ge '{0:yyyy-MM-ddTHH:mm:ss}'", modifiedSince);
+                query["filter"] = string.Format(System.Globalization.CultureInfo.InvariantCulture, "EntityCreatedDate ge '{0:yyyy-MM-ddTHH:mm:ss}'", modifiedSince);
             }
             return await GetAsync<JObject>($"{tableName}?{query}")
                        .ConfigureAwait(false);

@@ -33,7 +33,7 @@ namespace CrmAddin.Itris.Api
             // The format string writes the local clock value with a literal Z and no UTC
             // conversion, so callers must pass a UTC time for the filter to mean what the server
             // expects; fff keeps milliseconds.
-            var path = $"{entityEndPoint}?page={page}&from={modifiedOnFrom.ToString("yyyy-MM-ddTHH:mm:ss.fffZ")}";
+            var path = $"{entityEndPoint}?page={page}&from={modifiedOnFrom.ToString("yyyy-MM-ddTHH:mm:ss.fffZ", System.Globalization.CultureInfo.InvariantCulture)}";
             return await GetAsync<JObject>(path).ConfigureAwait(false);
         }
 

@@ -146,7 +146,7 @@ namespace CrmAddin.Bigin
             {
                 Subject = call.Subject.Truncate(255),
                 Description = call.Description,
-                Call_Start_Time = call.Start.ToUniversalTime().ToString("yyyy-MM-dd'T'HH:mm:ss'+00:00'"),
+                Call_Start_Time = call.Start.ToUniversalTime().ToString("yyyy-MM-dd'T'HH:mm:ss'+00:00'", System.Globalization.CultureInfo.InvariantCulture),
                 Call_Duration = $"{(int)call.Duration.TotalMinutes:00}:{call.Duration.Seconds:00}",
                 Call_Type = outgoing ? "Outbound" : "Inbound",
                 Who_Id = new Lookup { Id = BiginEntityType.ApiId(abr.Id) },
