@@ -23,6 +23,8 @@ namespace CrmAddin.Apex27
         private BlockingCollection<CursorOperation> _operations;
         private CancellationTokenSource _canceller;
         private readonly Apex27Addin _addin;
+        private DateTime _cacheStartUtc;
+        private volatile Exception _cacheError;
 
         public Apex27Cursor(Apex27Addin addin, CursorParameters parameters)
         {
@@ -60,6 +62,7 @@ namespace CrmAddin.Apex27
 
         private void StartCacheTasks(DateTime fromUtc)
         {
+            _cacheStartUtc = DateTime.UtcNow;
             // The tasks start here, one per record type, all sharing the same fromUtc cutoff.
             var tasks = new List<Task>(_addin.RecordTypes.Select(rt => CacheRecordTypeAsync(rt as Apex27RecordType, fromUtc)));
 
@@ -68,24 +71,27 @@ namespace CrmAddin.Apex27
                 try
                 {
                     await Task.WhenAll(tasks).ConfigureAwait(false);
-                    // Settings are saved only when every record type finished; on any failure the
-                    // new LastCacheUtc is not persisted, so the next cursor covers the same
-                    // interval again.
+                    // LastCacheUtc moves to the time the cache tasks started, and is saved, only
+                    // when every record type finished; on any failure the next cursor covers the
+                    // same interval again.
+                    _addin.Settings.LastCacheUtc = _cacheStartUtc;
                     await _addin.Settings.Save().ConfigureAwait(false);
                 }
                 catch (AggregateException aex)
                 {
+                    _cacheError = aex;
                     foreach (var exception in aex.Flatten().InnerExceptions)
                         Logger.Exception(exception);
                 }
                 catch (Exception roex)
                 {
+                    _cacheError = roex;
                     Logger.Exception(roex);
                 }
                 finally
                 {
-                    // Completing the collection in finally is what lets MoveNext return an empty
-                    // batch; without it a consumer would block forever after a failure.
+                    // Completing the collection in finally is what lets MoveNext end, with the
+                    // failure if there was one; without it a consumer would block forever.
                     _operations.CompleteAdding();
                 }
             });
@@ -125,16 +131,16 @@ namespace CrmAddin.Apex27
                 }
                 catch (IXRIRIX.Common.Exceptions.HttpResponseException hrx)
                 {
-                    // Unauthorized aborts the whole cache; any other HTTP error is logged and the
-                    // same page is retried on the next loop pass.
+                    // Unauthorized aborts the whole cache; any other HTTP error is logged and then
+                    // also aborts it, so the next cursor covers the same interval again.
                     if (hrx.StatusCode == System.Net.HttpStatusCode.Unauthorized)
                         throw;
                     Logger.Exception(hrx);
+                    throw;
                 }
             }
-            // Each record type writes this on finishing, so the saved value is the finish time of
-            // the last type to complete.
-            _addin.Settings.LastCacheUtc = DateTime.UtcNow;
+            if (_canceller?.IsCancellationRequested != false)
+                throw new OperationCanceledException();
             Logger.Debug($"Cache {rt.Id} started at {cacheStart}, finished at {DateTime.Now}.");
         }
 
@@ -158,7 +164,9 @@ namespace CrmAddin.Apex27
             // call.
             cancel.Register(() => _canceller?.Cancel());
             if (_operations.IsCompleted)
-                return Task.FromResult(Array.Empty<CursorOperation>());
+                return _cacheError != null
+                    ? Task.FromException<CursorOperation[]>(_cacheError)
+                    : Task.FromResult(Array.Empty<CursorOperation>());
 
             var results = new List<CursorOperation>();
             // A negative MaxPageSize means use CursorPageSize, so each batch holds at most 25
@@ -179,6 +187,8 @@ namespace CrmAddin.Apex27
                     break;
                 }
             }
+            if (results.Count == 0 && _cacheError != null)
+                return Task.FromException<CursorOperation[]>(_cacheError);
             return Task.FromResult(results.ToArray());
         }
 
