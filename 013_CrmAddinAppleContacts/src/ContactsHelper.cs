@@ -87,6 +87,7 @@ public static class ContactsHelper
         if (person != null && person.OrganizationName.Length > 0) result.SetValue(FieldWellKnownName.CompanyName, person.OrganizationName);
         if (person != null && person.DepartmentName.Length > 0) result.SetValue(FieldWellKnownName.Department, person.DepartmentName);
         if (person != null && person.JobTitle.Length > 0) result.SetValue(FieldWellKnownName.JobTitle, person.JobTitle);
+        if (person != null && person.IsKeyAvailable(CNContactKey.Note) && !string.IsNullOrEmpty(person.Note)) result.SetValue(FieldWellKnownName.Notes, person.Note);
         if (firstPostalAddress != null && firstPostalAddress.Value.Street.Length > 0) result.SetValue(FieldWellKnownName.Street, firstPostalAddress.Value.Street);
         if (firstPostalAddress != null && firstPostalAddress.Value.City.Length > 0) result.SetValue(FieldWellKnownName.City, firstPostalAddress.Value.City);
         if (firstPostalAddress != null && firstPostalAddress.Value.State.Length > 0) result.SetValue(FieldWellKnownName.State, firstPostalAddress.Value.State);
@@ -112,6 +113,12 @@ public static class ContactsHelper
         {
             var address = result.Fields.FirstOrDefault(f => f.Descriptor.Id.Equals(webAddress.Value.GetHashCode().ToString(), StringComparison.Ordinal));
             if (address != null) address.Value = string.IsNullOrEmpty(webAddress.Value?.ToString()) ? "" : webAddress.Value.ToString();
+        }
+
+        foreach (var postalAddress in person.PostalAddresses)
+        {
+            var address = result.Fields.FirstOrDefault(f => f.Descriptor.Id.Equals(postalAddress.Value.GetHashCode().ToString(), StringComparison.Ordinal));
+            if (address != null) address.Value = postalAddress.Value == null ? "" : CNPostalAddressFormatter.GetStringFrom(postalAddress.Value, CNPostalAddressFormatterStyle.MailingAddress) ?? "";
         }
 
         // The photo is read only when the caller asked for it and the image key was fetched, so
