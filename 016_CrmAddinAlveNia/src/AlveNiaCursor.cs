@@ -26,6 +26,7 @@ namespace CrmAddin.AlveNia
 
         private BlockingCollection<CursorOperation> _operations;
         private CancellationTokenSource _canceller;
+        private volatile Exception _loadError;
 
         public AlveNiaCursor(AlveNiaAddin addin, CursorParameters parameters)
         {
@@ -54,15 +55,17 @@ namespace CrmAddin.AlveNia
                 {
                     foreach (var ex in ae.Flatten().InnerExceptions)
                         Logger.Exception(ex);
+                    _loadError = ae;
                 }
                 catch (Exception ex)
                 {
                     Logger.Exception(ex);
+                    _loadError = ex;
                 }
                 finally
                 {
                     // The queue is always marked complete, even on failure, so MoveNext stops
-                    // blocking and then returns empty pages.
+                    // blocking; after a failure it then reports the error instead of empty pages.
                     _operations.CompleteAdding();
                 }
             });
@@ -92,7 +95,12 @@ namespace CrmAddin.AlveNia
             });
 
             if (_operations.IsCompleted)
+            {
+                var error = _loadError;
+                if (error != null)
+                    return Task.FromException<CursorOperation[]>(error);
                 return Task.FromResult(Array.Empty<CursorOperation>());
+            }
 
             var retOps = new List<CursorOperation>();
 
@@ -115,6 +123,8 @@ namespace CrmAddin.AlveNia
                 }
             }
 
+            if (retOps.Count == 0 && _loadError != null)
+                return Task.FromException<CursorOperation[]>(_loadError);
             return Task.FromResult(retOps.ToArray());
         }
 
