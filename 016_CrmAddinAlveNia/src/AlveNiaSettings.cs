@@ -21,7 +21,7 @@ namespace CrmAddin.AlveNia
 
         internal static async Task<AlveNiaSettings> LoadAsync(IKeyValueStorage storage)
         {
-            // Without a stored file the defaults are returned with no storage attached.
+            // Without a stored file the defaults are returned with the storage attached.
             if (await storage.HasKey("config.json").ConfigureAwait(false))
             {
                 var aggSettings = JObject.Parse(await storage.GetString("config.json").ConfigureAwait(false)).ToObject<AlveNiaSettings>();
@@ -29,7 +29,7 @@ namespace CrmAddin.AlveNia
                 return aggSettings;
             }
 
-            return new AlveNiaSettings();
+            return new AlveNiaSettings { Storage = storage };
         }
 
         public string ApiToken { get; set; }
