@@ -39,6 +39,7 @@ namespace CrmAddin.BusinessCentral
         private OAuthClient _oauth;
         private BusinessCentralSettings _currentSettings;
         private BusinessCentralClient _client;
+        private string _tenantsError;
 
         public override BaseControl[] Controls => _controls.ToArray();
 
@@ -264,6 +265,7 @@ namespace CrmAddin.BusinessCentral
                 _cancelAuth.Visible = false;
                 _authorize.Visible = true;
                 _authCanceller.Dispose();
+                _authCanceller = null;
             }
         }
         private void CancelAuth_Clicked(object sender, EventArgs e)
@@ -301,6 +303,8 @@ namespace CrmAddin.BusinessCentral
             try
             {
                 await PopulateTenants().ConfigureAwait(false);
+                if (_tenantsError != null)
+                    return "Not authorized. Error: " + _tenantsError;
                 return "Authorized";
             }
             catch (Exception ex)
@@ -332,6 +336,7 @@ namespace CrmAddin.BusinessCentral
         /// </summary>
         private async Task PopulateTenants()
         {
+            _tenantsError = null;
             var client = InitClient();
             if (_authTypeOnPremise.Selected)
             {
@@ -374,7 +379,7 @@ namespace CrmAddin.BusinessCentral
                     else
                         _tenants.Text = "N/A";
                 }
-                catch (HttpResponseException v) { var hex = v; Logger.Error("Failed to get tenants " + hex.Message); _tenants.Text = "Failed to get tenants " + hex.Message; }
+                catch (HttpResponseException v) { var hex = v; Logger.Error("Failed to get tenants " + hex.Message); _tenants.Text = "Failed to get tenants " + hex.Message; _tenantsError = hex.Message; }
             }
         }
 
