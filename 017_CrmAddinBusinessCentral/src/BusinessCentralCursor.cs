@@ -55,6 +55,7 @@ namespace CrmAddin.BusinessCentral
         private void StartCacheTasks(DateTime fromUtc)
         {
             // All record types are fetched at the same time into one shared queue.
+            var startedUtc = DateTime.UtcNow;
             var tasks = new List<Task>(_addin.RecordTypes.Select(rt => CacheRecordTypeAsync(rt as BusinessCentralRecordType, fromUtc)));
 
             Task.Run(async () =>
@@ -62,6 +63,11 @@ namespace CrmAddin.BusinessCentral
                 try
                 {
                     await Task.WhenAll(tasks).ConfigureAwait(false);
+                    // The saved time is when fetching began, and only moves once every page was read.
+                    if (_canceller?.IsCancellationRequested == false)
+                    {
+                        _addin.Settings.LastCacheUtc = startedUtc;
+                    }
                     await _addin.Settings.Save().ConfigureAwait(false);
                 }
                 catch (AggregateException ae)
@@ -110,9 +116,7 @@ namespace CrmAddin.BusinessCentral
                 }
             }
 
-            // Each record type sets this after finishing, so the last one to finish decides the
-            // saved time.
-            _addin.Settings.LastCacheUtc = DateTime.UtcNow;
+            // The saved time is set once all record types have finished.
         }
 
         public Task<CursorOperation[]> MoveNext(CancellationToken cancel)
