@@ -85,6 +85,7 @@ namespace CrmAddin.Canopy
 
     private async Task CacheRecordTypeAsync(CrmRecordType rt, DateTime modifiedSinceUtc)
     {
+      var startUtc = DateTime.UtcNow;
       // An empty cursor asks the API for the first page.
       string nextCursor = "";
       while (_canceller?.IsCancellationRequested != true)
@@ -108,16 +109,19 @@ namespace CrmAddin.Canopy
           }
           _operations.Add(new CursorOperation(opType, rec));
         }
-        // A page shorter than 100 items, or an empty cursor, marks the last page. A null
-        // next_cursor does not stop the loop by itself.
-        if(page.Count < 100 || nextCursor == "")
+        // A page shorter than 100 items, or an empty or null cursor, marks the last page.
+        if(page.Count < 100 || string.IsNullOrEmpty(nextCursor))
         {
           break;
         }
       }
+      if(_canceller?.IsCancellationRequested != false)
+      {
+        return;
+      }
       // Only reached once every page was read; a failure leaves the old timestamp, so the next run
       // fetches the same range again.
-      _addin.Settings.LastCacheUtc = DateTime.UtcNow;
+      _addin.Settings.LastCacheUtc = startUtc;
     }
 
     private static CursorOperationType GetOperationType(JObject obj, DateTime modifiedSinceUtc)
