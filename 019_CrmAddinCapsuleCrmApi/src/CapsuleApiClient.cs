@@ -34,7 +34,7 @@ namespace CrmAddin.CapsuleCrm.Api
 			if (_rateLimitReset > DateTimeOffset.UtcNow)
 			{
 				var delay = _rateLimitReset - DateTimeOffset.UtcNow;
-				if (delay.TotalMilliseconds > timeoutMilliseconds)
+				if (timeoutMilliseconds != -1 && delay.TotalMilliseconds > timeoutMilliseconds)
 				{
 					Logger.Error($"[{method} {uri}] Refusing to issue API requests until rate-limit is reset at {_rateLimitReset}.");
 					throw new UserFriendlyException($"API rate limit has been exceeded. Try again after {_rateLimitReset.LocalDateTime:R}.");
@@ -64,7 +64,7 @@ namespace CrmAddin.CapsuleCrm.Api
 				await Task.Delay(retryAfter, cts.Token).ConfigureAwait(false);
 				// The retry re-enters the pre-send check, so it also honours _rateLimitReset
 				// before sending again.
-				return await GetApiResponse<T>(uri, content).ConfigureAwait(false);
+				return await GetApiResponse<T>(uri, content, timeoutMilliseconds).ConfigureAwait(false);
 			}
 
 			// Only the first Link header value is kept for paging.
@@ -95,7 +95,7 @@ namespace CrmAddin.CapsuleCrm.Api
 		{
 			// This follows the link whose rel is "next". It returns null when there are no more
 			// pages.
-			var url = response.Links?.FirstOrDefault(link => link.Parameters.Any(p => p.Item1 == "rel" && p.Item2 == "next")).Url;
+			var url = response.Links?.FirstOrDefault(link => link.Parameters.Any(p => p.Item1 == "rel" && p.Item2 == "next"))?.Url;
 			return string.IsNullOrEmpty(url) ? null : await GetApiResponse<JObject[]>(url!, timeoutMilliseconds: timeoutMilliseconds).ConfigureAwait(false);
 		}
 
