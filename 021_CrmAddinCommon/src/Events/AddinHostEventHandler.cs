@@ -142,7 +142,7 @@ namespace CrmAddin.Common.Events
 						OtherEvent(this, evt.Event);
 					}
 				}
-				catch (Exception e) when (e is InvalidOperationException || e is OperationCanceledException) { break; }
+				catch (Exception e) when (_eventQueue.IsCompleted && (e is InvalidOperationException || e is OperationCanceledException)) { break; }
 				catch (Exception e) { Logger.Exception(e); }
 			}
 		}
