@@ -68,7 +68,7 @@ namespace CrmAddin.Common
 			// A plus is kept only when it is the very first character; later plus signs are
 			// dropped with the other non-digits.
 			int at = (formattedTel[0] == '+') && allowLeadingPlus ? 1 : 0;
-			return new string(formattedTel.Substring(at).Where(ch => char.IsDigit(ch)).ToArray());
+			return (at == 1 ? "+" : string.Empty) + new string(formattedTel.Substring(at).Where(ch => char.IsDigit(ch)).ToArray());
 		}
 	}
 }
