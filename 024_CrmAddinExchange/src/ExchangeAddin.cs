@@ -238,7 +238,7 @@ namespace CrmAddin.Exchange
                 // call.
                 _ewsClient.Credentials = new OAuthCredentials("a.b.c");
                 // Without a configured URL, OAuth mode uses the Microsoft 365 EWS endpoint.
-                _ewsClient.Url = new Uri(_config.EwsUrl ?? Office365EwsUrl);
+                _ewsClient.Url = new Uri(string.IsNullOrEmpty(_config.EwsUrl) ? Office365EwsUrl : _config.EwsUrl);
             }
         }
 
@@ -431,7 +431,7 @@ namespace CrmAddin.Exchange
 
             // Binding with this property set loads the e-mail, attachment, body and website
             // properties that the code below reads or replaces.
-            contact = await Contact.Bind(_ewsClient, id, new PropertySet(propList)).ConfigureAwait(false);
+            contact = await Contact.Bind(_ewsClient, id, new PropertySet(BasePropertySet.FirstClassProperties, propList.ToArray())).ConfigureAwait(false);
 
             // An empty name, company, phone number, note or address field leaves the stored value
             // unchanged. Empty e-mail, website, category and picture fields remove the stored
