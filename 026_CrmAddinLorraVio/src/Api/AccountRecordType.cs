@@ -130,7 +130,7 @@ namespace CrmAddin.LorraVio.Api
         public override string GetAbrIdFromJson(JObject json)
         {
             string id = (string)json[IdProperty];
-            string locationId = (string)json["locations"]?[0]["id"];
+            string locationId = (string)json["locations"]?.FirstOrDefault()?["id"];
             if (id == null)
                 return null;
             return string.Format(IdFormat, id, locationId, null);
@@ -160,7 +160,7 @@ namespace CrmAddin.LorraVio.Api
                 {
                     // Each trimmed name is a separate account-name query, all run at the same
                     // time.
-                    var path = EntityApiEndPoint + "?Filter.AccountName=" + name;
+                    var path = EntityApiEndPoint + "?Filter.AccountName=" + Uri.EscapeDataString(name);
                     tasks.Add(GetResults(searchParameters, results, path));
                 }
 
