@@ -46,6 +46,17 @@ namespace CrmBatch02.Tests
             Assert.Empty(await addin.Search(Addins.Number("020 7946 9999")));
         }
 
+        // An e-mail address with a plus is sent encoded, so the lookup finds its contact.
+        [Fact]
+        public async Task FindsAContactByAnEmailWithAPlus()
+        {
+            var addin = await Load();
+
+            var petra = (await addin.Search(Addins.Query("petra+ops@harbour.example"))).Single();
+
+            Assert.Equal("Contact/C3/L1/A1", petra.Id);
+        }
+
         [Fact]
         public async Task SyncsContactsAndAccountsAndAddsAContact()
         {

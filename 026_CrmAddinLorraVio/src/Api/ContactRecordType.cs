@@ -110,7 +110,7 @@ namespace CrmAddin.LorraVio.Api
 
                 if (!string.IsNullOrWhiteSpace(searchParameters.EmailAddress))
                 {
-                    var path = EntityApiEndPoint + "?Filter.Email=" + searchParameters.EmailAddress;
+                    var path = EntityApiEndPoint + "?Filter.Email=" + Uri.EscapeDataString(searchParameters.EmailAddress);
                     tasks.Add(GetResults(searchParameters, results, path));
 
                 }
@@ -119,23 +119,23 @@ namespace CrmAddin.LorraVio.Api
                 // each name as account, first and last name.
                 if (searchParameters.Names?.Length == 2)
                 {
-                    string path = EntityApiEndPoint + "?Filter.FirstName=" + searchParameters.Names[0];
+                    string path = EntityApiEndPoint + "?Filter.FirstName=" + Uri.EscapeDataString(searchParameters.Names[0] ?? string.Empty);
                     tasks.Add(GetResults(searchParameters, results, path));
 
-                    path = EntityApiEndPoint + "?Filter.LastName=" + searchParameters.Names[1];
+                    path = EntityApiEndPoint + "?Filter.LastName=" + Uri.EscapeDataString(searchParameters.Names[1] ?? string.Empty);
                     tasks.Add(GetResults(searchParameters, results, path));
                 }
                 else
                 {
                     foreach (var name in searchParameters.Names.SelectNonEmptyAndTrim())
                     {
-                        var path = EntityApiEndPoint + "?Filter.AccountName=" + name;
+                        var path = EntityApiEndPoint + "?Filter.AccountName=" + Uri.EscapeDataString(name);
                         tasks.Add(GetResults(searchParameters, results, path));
 
-                        path = EntityApiEndPoint + "?Filter.FirstName=" + name;
+                        path = EntityApiEndPoint + "?Filter.FirstName=" + Uri.EscapeDataString(name);
                         tasks.Add(GetResults(searchParameters, results, path));
 
-                        path = EntityApiEndPoint + "?Filter.LastName=" + name;
+                        path = EntityApiEndPoint + "?Filter.LastName=" + Uri.EscapeDataString(name);
                         tasks.Add(GetResults(searchParameters, results, path));
                     }
                 }
