@@ -42,8 +42,11 @@ namespace CrmAddin.LorraVio.Api
                 if (!abr.MatchesSearchParameters(searchParameters))
                     continue;
 
-                if (results.FirstOrDefault(x => x.Id == abr.Id) == null)
-                    results.Add(abr);
+                lock (results)
+                {
+                    if (results.FirstOrDefault(x => x.Id == abr.Id) == null)
+                        results.Add(abr);
+                }
             }
         }
     }
