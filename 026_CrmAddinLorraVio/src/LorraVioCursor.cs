@@ -24,6 +24,7 @@ namespace CrmAddin.LorraVio
         private readonly CursorParameters _parameters;
         private BlockingCollection<CursorOperation> _operations;
         private CancellationTokenSource _canceller;
+        private volatile Exception _cacheError;
         private readonly LorraVioAddin _addin;
 
         public LorraVioCursor(LorraVioAddin addin, CursorParameters parameters)
@@ -69,6 +70,7 @@ namespace CrmAddin.LorraVio
         /// </summary>
         private void StartCacheTasks(DateTime fromUtc)
         {
+            var startUtc = DateTime.UtcNow;
             var tasks = new List<Task>(_addin.RecordTypes.Select(rt => CacheRecordTypeAsync(rt as LorraVioRecordType, fromUtc)));
 
 
@@ -77,12 +79,17 @@ namespace CrmAddin.LorraVio
                 try
                 {
                     await Task.WhenAll(tasks).ConfigureAwait(false);
-                    // Settings are saved only when every type finished without an exception, so a
-                    // failed run keeps the old LastCacheUtc and retries the same range next time.
+                    // Settings are saved only when every type finished without an exception and
+                    // was not cancelled, so such a run keeps the old LastCacheUtc and retries the
+                    // same range next time.
+                    if (_canceller?.IsCancellationRequested != false)
+                        return;
+                    _addin.Settings.LastCacheUtc = startUtc;
                     await _addin.Settings.Save().ConfigureAwait(false);
                 }
                 catch (AggregateException ae)
                 {
+                    _cacheError = ae;
                     foreach (var e in ae.Flatten().InnerExceptions)
                     {
                         Logger.Exception(e);
@@ -90,12 +97,13 @@ namespace CrmAddin.LorraVio
                 }
                 catch (Exception x)
                 {
+                    _cacheError = x;
                     Logger.Exception(x);
                 }
                 finally
                 {
-                    // Closing the queue in finally lets MoveNext return an empty page instead of
-                    // blocking forever, even after a failure.
+                    // Closing the queue in finally lets MoveNext end instead of blocking forever;
+                    // after a failure it then reports the error.
                     _operations.CompleteAdding();
                 }
             });
@@ -139,14 +147,12 @@ namespace CrmAddin.LorraVio
                 }
                 catch (HttpResponseException x) when (x.StatusCode != System.Net.HttpStatusCode.Unauthorized)
                 {
-                    // Any other HTTP error is logged and the same page is requested again; an
+                    // Any other HTTP error is logged and ends this type's download; an
                     // Unauthorized error ends the whole download.
                     Logger.Exception(x);
+                    throw;
                 }
 
-            // Each type sets this when it finishes, so the last one to finish decides the saved
-            // value.
-            _addin.Settings.LastCacheUtc = DateTime.UtcNow;
             Logger.Debug($"Cache {rt.Id} started at {start}, finished at {DateTime.Now}.");
         }
 
@@ -169,7 +175,9 @@ namespace CrmAddin.LorraVio
             cancel.Register(() => _canceller?.Cancel());
 
             if (_operations.IsCompleted)
-                return Task.FromResult(Array.Empty<CursorOperation>());
+                return _cacheError != null
+                    ? Task.FromException<CursorOperation[]>(_cacheError)
+                    : Task.FromResult(Array.Empty<CursorOperation>());
 
             var list = new List<CursorOperation>();
             // A negative MaxPageSize means no limit: the loop takes items until the queue is
@@ -188,6 +196,8 @@ namespace CrmAddin.LorraVio
                 }
             }
 
+            if (list.Count == 0 && _cacheError != null)
+                return Task.FromException<CursorOperation[]>(_cacheError);
             return Task.FromResult(list.ToArray());
         }
 
