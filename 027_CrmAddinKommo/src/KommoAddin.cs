@@ -216,22 +216,30 @@ namespace CrmAddin.Kommo
 					.SelectMany(abr => abr.GetFields(FieldWellKnownName.CompanyName))
 					.Where(f => f.Value is Task<JObject>);
 
-				// WhenAll throws on the first faulted lookup and skips the loop below, so a single
-				// failure leaves every company field holding a Task. The outer catch only logs it.
-				await Task.WhenAll(fields.Select(f => f.Value as Task<JObject>)).ConfigureAwait(false);
+				// WhenAll throws when a lookup faults. The failure is handled per field in the loop
+				// below, so the other company names are still filled in.
+				try
+				{
+					await Task.WhenAll(fields.Select(f => f.Value as Task<JObject>)).ConfigureAwait(false);
+				}
+				catch (Exception)
+				{
+					// Faulted lookups are logged per field below.
+				}
 
 				foreach (var f in fields)
 				{
 					try
 					{
 						// Result does not block here because every task has already completed. A
-						// faulted task throws, and that field keeps its Task value.
+						// faulted task throws, and that field is cleared.
 						var jo = ((Task<JObject>)f.Value).Result;
 						f.Value = (string)jo["name"];
 					}
 					catch (Exception ex)
 					{
 						Logger.Error($"Cannot get company name of a contact: {ex}.");
+						f.Value = null;
 					}
 				}
 			}
