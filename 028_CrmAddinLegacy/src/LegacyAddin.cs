@@ -104,8 +104,7 @@ namespace CrmAddin.Legacy
         private void SynchronousEventHandler()
         {
             // Take blocks until an item arrives; it throws InvalidOperationException after
-            // completion, or ObjectDisposedException once the queue is disposed, which is not
-            // caught here.
+            // completion, or ObjectDisposedException once the queue is disposed; both end the loop.
             while (!_events.IsCompleted)
             {
                 try
@@ -118,7 +117,7 @@ namespace CrmAddin.Legacy
                     if (e.Event is HookStateChangedEventModel h)
                         _shim.HookStateEvent(h);
                 }
-                catch (Exception x) when (x is InvalidOperationException || x is OperationCanceledException)
+                catch (Exception x) when (x is InvalidOperationException || x is OperationCanceledException || x is ObjectDisposedException)
                 {
                     break;
                 }
@@ -197,6 +196,7 @@ namespace CrmAddin.Legacy
                     if (AddinHost != null)
                         AddinHost.Event -= Host_Event;
                     _shim?.Dispose();
+                    _events?.CompleteAdding();
                     _events?.Dispose();
                 }
 
