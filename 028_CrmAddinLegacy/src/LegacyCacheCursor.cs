@@ -45,7 +45,9 @@ namespace CrmAddin.Legacy
             }
             catch
             {
+                _cacheFinished = true;
                 _shim.CacheStop();
+                throw;
             }
 
             return Task.FromResult(ops.ToArray());

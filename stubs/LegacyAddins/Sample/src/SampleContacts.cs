@@ -85,7 +85,12 @@ namespace Addins.Sample
         public dbResult CacheRecord()
         {
             if (_cursor < 0 || _cursor >= Contacts.Length)
-                return new dbResult("NODATA");
+            {
+                // The last record has been read: Eof 1 ends the cache.
+                var end = new dbResult("SUCCESS");
+                end.set_Value("Eof", null, "1");
+                return end;
+            }
             var result = new dbResult("SUCCESS");
             foreach (var field in Contact(Contacts[_cursor++]).SubPackets)
                 result.Append(field);
