@@ -200,16 +200,18 @@ namespace CrmAddin.Mindbody
             }
         }
 
-        internal static Task TryAwaitPhotosAsync(AddressBookRecord abr)
+        internal static async Task TryAwaitPhotosAsync(AddressBookRecord abr)
         {
             try
             {
-                return AwaitPhotosAsync(abr);
+                await AwaitPhotosAsync(abr).ConfigureAwait(false);
             }
             catch (Exception ex)
             {
                 Logger.Exception(ex);
-                return Task.CompletedTask;
+                // The failed photo is left out, not kept as its faulted task.
+                foreach (var field in abr.Fields.Where(f => f.Value is Task<RawImage>))
+                    field.Value = null;
             }
         }
 
