@@ -64,6 +64,7 @@ namespace CrmBatch02.Tests
 
             Assert.Equal(new[] { "Ken Okamoto", "Luis Reyes", "Grace Ada Okafor" }.OrderBy(n => n), records.Select(r => r.ContactName).OrderBy(n => n));
             Assert.Equal("33431", records.Single(r => r.Id == "Patient/p-7001").PostalCode);
+            Assert.Equal("400 Pine St", records.Single(r => r.Id == "Patient/p-7001").Street);
         }
 
         [Fact]

@@ -40,7 +40,7 @@ namespace CrmAddin.ModMed.Api
         {
             new DynamicDescriptorDefinition() { AbfdIdExpression = "Phone_@(path:{use})", AbfValueExpression = "@(path:{value})", Selector = "$.telecom[?(@.['system'] == 'phone')]", BaseDescriptor = Phone},
             new DynamicDescriptorDefinition() { AbfdIdExpression = "Email", AbfValueExpression = "@(path:{value})", Selector = "$.telecom[?(@.['system'] == 'email')]", BaseDescriptor = Email},
-            new DynamicDescriptorDefinition() { AbfdIdExpression = "Address@(path:{use})Street", AbfValueExpression = "@(path:{line})", Selector = "$.address[*][0]", BaseDescriptor = Street},
+            new DynamicDescriptorDefinition() { AbfdIdExpression = "Address@(path:{use})Street", AbfValueExpression = "@(path:{line[0]})", Selector = "$.address[*]", BaseDescriptor = Street},
             new DynamicDescriptorDefinition() { AbfdIdExpression = "Address@(path:{use})City", AbfValueExpression = "@(path:{city})", Selector ="$.address[*]", BaseDescriptor = City},
             new DynamicDescriptorDefinition() { AbfdIdExpression = "Address@(path:{use})State", AbfValueExpression = "@(path:{state})", Selector = "$.address[*]", BaseDescriptor = State},
             new DynamicDescriptorDefinition() { AbfdIdExpression = "Address@(path:{use})PostalCode", AbfValueExpression = "@(path:{postalCode})", Selector = "$.address[*]", BaseDescriptor = PostalCode},
