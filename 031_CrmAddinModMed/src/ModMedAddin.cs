@@ -231,8 +231,9 @@ namespace CrmAddin.ModMed
 			//appt
 			if (addinRecord is RelatedDataRecord)
 			{
-				// ApptPopUrl is not checked for empty, unlike PopUrl; a null value makes
-				// string.Format throw.
+				// Like PopUrl, an empty ApptPopUrl yields no url.
+				if (string.IsNullOrEmpty(Settings.ApptPopUrl))
+					return null;
 				return string.Format(Settings.ApptPopUrl, remoteAppId);
 			}
 			return null;
