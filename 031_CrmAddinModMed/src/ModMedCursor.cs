@@ -24,6 +24,7 @@ namespace CrmAddin.ModMed
         /// Cancellation token used to stop retrieving all objects
         /// </summary>
         private CancellationTokenSource _canceller;
+        private Exception _cacheError;
 
         /// <summary>
         /// Queue of outstanding operations to be returned
@@ -106,10 +107,12 @@ namespace CrmAddin.ModMed
                     }
                     catch (AggregateException ex)
                     {
+                        _cacheError = ex;
                         foreach (var inner in ex.Flatten().InnerExceptions) Logger.Exception(inner);
                     }
                     catch (Exception ex)
                     {
+                        _cacheError = ex;
                         Logger.Exception(ex);
                     }
                     finally
@@ -159,19 +162,23 @@ namespace CrmAddin.ModMed
                     if (items.Count < pageSize)
                         break;
 
-                    // The page number only advances on success, so a failed request is retried for
-                    // the same page until cancelled.
+                    // The page number only advances on success; a failed request ends the run
+                    // without a new cache time.
                     ++page;
                 }
                 catch (HttpResponseException ex) when (ex.StatusCode != HttpStatusCode.Unauthorized)
                 {
-                    // Must be an access problem for a type or individual item, log and continue
+                    // Must be an access problem for a type or individual item, log and fail the run
                     Logger.Exception(ex);
+                    throw;
                 }
             }
 
+            if (_canceller?.IsCancellationRequested != false)
+                throw new OperationCanceledException();
+
             // Update cache time
-            _addin.Settings.LastCacheUtc = DateTime.UtcNow;
+            _addin.Settings.LastCacheUtc = start.ToUniversalTime();
 
             // Log
             Logger.Debug($"Cache {rt.Id} started at {start}, finished at {DateTime.Now}.");
@@ -205,7 +212,9 @@ namespace CrmAddin.ModMed
             // Once the queue is drained and completed, an empty array tells the caller there is
             // nothing more.
             if (_operations.IsCompleted)
-                return Task.FromResult(new CursorOperation[0]);
+                return _cacheError != null
+                    ? Task.FromException<CursorOperation[]>(_cacheError)
+                    : Task.FromResult(new CursorOperation[0]);
 
             List<CursorOperation> opList = new List<CursorOperation>();
             // A negative MaxPageSize falls back to 50; zero returns an empty batch without reading
@@ -229,6 +238,8 @@ namespace CrmAddin.ModMed
                 }
             }
  
+            if (opList.Count == 0 && _cacheError != null)
+                return Task.FromException<CursorOperation[]>(_cacheError);
             return Task.FromResult(opList.ToArray());
         }
 
