@@ -133,6 +133,7 @@ namespace CrmAddin.NetSuite
 			{
 				basic = new SuiteTalk.ContactSearchBasic
 				{
+					internalIdNumber = search.basic.internalIdNumber,
 					phone = search.basic.phone,
 					customFieldList = search.basic.customFieldList,
 					email = search.basic.email,
@@ -282,8 +283,8 @@ namespace CrmAddin.NetSuite
 			// name, and a clone of each is narrowed to the first name. With one name, both use the
 			// same word. The result doubles the count, for example 1 + N custom fields becomes 2 ×
 			// (1 + N) searches.
-			var firstname = SuiteTalkClient.Contains(search.Names?.First());
-			var lastname = SuiteTalkClient.Contains(search.Names?.Last());
+			var firstname = SuiteTalkClient.Contains(search.Names?.FirstOrDefault());
+			var lastname = SuiteTalkClient.Contains(search.Names?.LastOrDefault());
 			if (firstname != null)
 			{
 				// The clones are taken before lastName is set, so the first-name searches do not
