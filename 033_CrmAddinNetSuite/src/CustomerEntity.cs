@@ -115,8 +115,7 @@ namespace CrmAddin.NetSuite
 
         /// <summary>
         /// Copies only the criteria that GetCriteria sets, keeping the fields shared by reference,
-        /// so a clone differs from its source only in fields assigned to it afterwards;
-        /// internalIdNumber is not carried over.
+        /// so a clone differs from its source only in fields assigned to it afterwards.
         /// </summary>
         private static SuiteTalk.CustomerSearch CloneSearch(SuiteTalk.CustomerSearch search)
         {
@@ -124,6 +123,7 @@ namespace CrmAddin.NetSuite
             {
                 basic = new SuiteTalk.CustomerSearchBasic
                 {
+                    internalIdNumber = search.basic.internalIdNumber,
                     phone = search.basic.phone,
                     customFieldList = search.basic.customFieldList,
                     email = search.basic.email,
@@ -271,8 +271,8 @@ namespace CrmAddin.NetSuite
 
             // First and last name come from the first and last entries of Names, so a single name
             // is searched as both; with no names both are null and this block is skipped.
-            var firstname = SuiteTalkClient.Contains(search.Names?.First());
-            var lastname = SuiteTalkClient.Contains(search.Names?.Last());
+            var firstname = SuiteTalkClient.Contains(search.Names?.FirstOrDefault());
+            var lastname = SuiteTalkClient.Contains(search.Names?.LastOrDefault());
             // The whole name list, joined by spaces, is matched against the company name on the
             // existing searches, while the clones try first name and last name separately; the set
             // doubles twice before the three groups are combined.
