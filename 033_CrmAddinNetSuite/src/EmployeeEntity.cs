@@ -127,6 +127,7 @@ namespace CrmAddin.NetSuite
             {
                 basic = new SuiteTalk.EmployeeSearchBasic
                 {
+                    internalIdNumber = search.basic.internalIdNumber,
                     phone = search.basic.phone,
                     email = search.basic.email,
                     comments = search.basic.comments,
@@ -262,8 +263,8 @@ namespace CrmAddin.NetSuite
                 searches[0].basic.phone = SuiteTalkClient.Contains(tel);
             }
 
-            var firstname = SuiteTalkClient.Contains(search.Names?.First());
-            var lastname = SuiteTalkClient.Contains(search.Names?.Last());
+            var firstname = SuiteTalkClient.Contains(search.Names?.FirstOrDefault());
+            var lastname = SuiteTalkClient.Contains(search.Names?.LastOrDefault());
             var fullname = SuiteTalkClient.Contains(string.Join(" ", search.Names?.Where(n => !string.IsNullOrWhiteSpace(n)) ?? Enumerable.Empty<string>()));
             // Everything below runs for every search built so far, including the phone clones, so
             // the count triples. With one base search and 3 custom fields there are 4 searches,
