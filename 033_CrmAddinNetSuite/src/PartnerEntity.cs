@@ -112,6 +112,7 @@ namespace CrmAddin.NetSuite
             {
                 basic = new PartnerSearchBasic
                 {
+                    internalIdNumber = search.basic.internalIdNumber,
                     phone = search.basic.phone,
                     email = search.basic.email,
                     comments = search.basic.comments,
@@ -230,8 +231,8 @@ namespace CrmAddin.NetSuite
                 // custom-field searches do not also require the standard phone field to match.
                 searches[0].basic.phone = SuiteTalkClient.Contains(tel);
             }
-            var firstname = SuiteTalkClient.Contains(search.Names?.First());
-            var lastname = SuiteTalkClient.Contains(search.Names?.Last());
+            var firstname = SuiteTalkClient.Contains(search.Names?.FirstOrDefault());
+            var lastname = SuiteTalkClient.Contains(search.Names?.LastOrDefault());
             var name = SuiteTalkClient.Contains(string.Join(" ", search.Names ?? Enumerable.Empty<string>()));
             // Names fan out into three variants of every existing search: the originals match the
             // entity ID against the full joined name, and the clones match the first name against
@@ -325,7 +326,7 @@ namespace CrmAddin.NetSuite
                 }).ToArray(),
                 email = FindFieldValue(record.Fields, AddressBookFieldDescriptor.Email),
                 firstName = firstname,
-                homePhone = isPerson ? null : FindFieldValue(record.Fields, HomePhone),
+                homePhone = isPerson ? FindFieldValue(record.Fields, HomePhone) : null,
                 internalId = record.Id,
                 image = imageHash == null ? null : new RecordRef
                 {
