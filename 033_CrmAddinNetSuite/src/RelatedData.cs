@@ -185,7 +185,7 @@ namespace CrmAddin.NetSuite
 						criteria = new CustomerSearch
 						{
 							parentCustomerJoin = relatedEntity is CustomerEntity ? new CustomerSearchBasic { internalIdNumber = SuiteTalkClient.StringEqualsLong(internalId) } : null,
-							contactJoin = relatedEntity is ContactEntity ? new ContactSearchBasic { internalIdNumber = SuiteTalkClient.StringEqualsLong(internalId) } : null,
+							contactJoin = relatedEntity is ContactEntity ? new ContactSearchBasic { internalIdNumber = SuiteTalkClient.StringEqualsLong(contactInternalId) } : null,
 							partnerJoin = relatedEntity is PartnerEntity ? new PartnerSearchBasic { internalIdNumber = SuiteTalkClient.StringEqualsLong(internalId) } : null,
 						}
 					};
