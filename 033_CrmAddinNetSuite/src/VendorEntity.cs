@@ -123,6 +123,7 @@ namespace CrmAddin.NetSuite
             {
                 basic = new VendorSearchBasic
                 {
+                    internalIdNumber = search.basic.internalIdNumber,
                     phone = search.basic.phone,
                     email = search.basic.email,
                     comments = search.basic.comments,
