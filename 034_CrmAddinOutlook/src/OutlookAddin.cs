@@ -353,9 +353,13 @@ namespace CrmAddin.Outlook
 
                 if (DialogResult.Yes == result)
                 {
+                    recurringAppointment.Display(false);
+                }
+                else if (DialogResult.No == result)
+                {
                     item.Display(false);
                 }
-                return DialogResult.Cancel != result;
+                return true;
             }
             finally
             {
@@ -377,7 +381,7 @@ namespace CrmAddin.Outlook
                 {
                     excp = exceptions[i];
                     exceptionItem = excp.Item;
-                    Logger.Trace($"Appointment exception {i} StartDateTime = {excp.StartDateTime}, Item.Start = {exceptionItem.Start}.");
+                    Logger.Trace($"Appointment exception {i} StartDateTime = {excp.StartDateTime}, Item.Start = {exceptionItem?.Start}.");
                     // The start has to match the requested DateTime exactly; a start that differs
                     // only by its seconds is not a match.
                     if (exceptionItem != null && exceptionItem.Start == startDate)
