@@ -250,6 +250,7 @@ namespace CrmAddin.Outlook
 				_error.Value = "";
 				// Clear the previous store's tree before loading the newly selected one.
 				_folders.ClearNodes();
+				_relatedFolders.Items.Clear();
 				await AddFolders(e.Item.Label).ConfigureAwait(true);
 				_folders.Enabled = true;
 				// An Id not found in this store yields null, which leaves the field empty.
