@@ -37,8 +37,8 @@ namespace CrmAddin.EvvoDex
         private HttpClient _client;
         private BlockingCollection<AddinHostEventEventArgs> _events;
         /// <summary>
-        /// Placeholders in order: server URL, call id, CLI, DNIS, status. Values are inserted
-        /// as-is, without URL escaping.
+        /// Placeholders in order: server URL, call id, CLI, DNIS, status. CLI and DNIS are
+        /// URL escaped before insertion.
         /// </summary>
         private const string C_POP_PATH = "{0}/?id={1}&phone={2}&cti_line={3}&connection_status={4}";
         /// <summary>
@@ -246,7 +246,7 @@ namespace CrmAddin.EvvoDex
                             // that status is not retried.
                             tcall.LastStatus = status;
 
-                            string url = string.Format(C_POP_PATH, Settings.ServerUrl, callData.Id, CLI, DNIS, status);
+                            string url = string.Format(C_POP_PATH, Settings.ServerUrl, callData.Id, Uri.EscapeDataString(CLI ?? ""), Uri.EscapeDataString(DNIS ?? ""), status);
 
                             // Only a thrown exception is logged. Non-success HTTP status codes are
                             // ignored.

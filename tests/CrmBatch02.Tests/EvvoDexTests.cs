@@ -62,6 +62,7 @@ namespace CrmBatch02.Tests
                 var states = Received(call.Id);
                 Assert.Equal(new[] { "connecting_in", "connected", "closed" }, states.Select(s => (string)s["connection_status"]));
                 Assert.EndsWith(tel.Substring(1), (string)states[0]["phone"]);
+                Assert.StartsWith("+", (string)states[0]["phone"]);
             }
             finally
             {
