@@ -161,6 +161,8 @@ namespace CrmAddin.QuabeRex
 
         public override Task Unload()
         {
+            if (_telephony != null) _telephony.Event -= Telephony_Event;
+            _events?.CompleteAdding();
             return Task.CompletedTask;
         }
 
