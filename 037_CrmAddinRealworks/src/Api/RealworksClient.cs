@@ -109,7 +109,7 @@ namespace CrmAddin.Realworks.Api
                 if (newStatus == RealworksCallStatus.Connected) connected = true;
             }
 
-            string localParty = _host.OwnerContactInt?.DialString.OrDefaultIfNullOrEmpty(call.LocalParty?.DialString);
+            string localParty = (_host.OwnerContactInt?.DialString).OrDefaultIfNullOrEmpty(call.LocalParty?.DialString);
             if (string.IsNullOrEmpty(localParty))
             {
                 Logger.Warning("Host has no internal owner contact number, and call has no local party number.");
