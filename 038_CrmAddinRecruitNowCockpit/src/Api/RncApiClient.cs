@@ -139,10 +139,19 @@ namespace CrmAddin.RecruitNowCockpit.Api
         {
             var sb = new StringBuilder();
 
-            // This assumes the body is JSON; a non-JSON body makes Parse throw here.
-            var examClsResponse = JObject.Parse(hrx.Content);
+            // A body that is not a JSON object leaves the caller to its generic handling.
+            JObject examClsResponse;
+            try
+            {
+                examClsResponse = JObject.Parse(hrx.Content);
+            }
+            catch (Newtonsoft.Json.JsonException)
+            {
+                apiException = null;
+                return false;
+            }
             var title = (string) examClsResponse["title"];
-            var errors = (JObject) examClsResponse["errors"];
+            var errors = examClsResponse["errors"] as JObject;
             var totalErrorCount = 0;
             if (errors != null)
                 foreach (var kvp in errors)
