@@ -58,7 +58,7 @@ namespace CrmAddin.RecruitNowCockpit
             await InitializeSettingsAsync(storage).ConfigureAwait(false);
             await UpgradeSettingsAsync().ConfigureAwait(false);
             // An empty EnabledRecordTypeNames array makes the client use all supported type names,
-            // but RecordTypes is built below from the same empty array and ends up empty.
+            // and RecordTypes below uses all supported type names in that case as well.
             Client = await CreateApiClientAsync(RecruitNowCockpitSettings.GetApiUri(Settings.Url), Settings.ApiKey, Settings.EnabledRecordTypeNames).ConfigureAwait(false);
             // Owner and department are matched by name, ignoring case. When nothing matches, the
             // id stays null and new records are sent without it.
@@ -67,7 +67,7 @@ namespace CrmAddin.RecruitNowCockpit
             // This is a lazy query. It is evaluated again every time RecordTypes is enumerated, so
             // each Search or action pass builds new record type instances. Names not in the three
             // known types are dropped.
-            RecordTypes = Settings.EnabledRecordTypeNames.Select(etn =>
+            RecordTypes = (Settings.EnabledRecordTypeNames.Length > 0 ? Settings.EnabledRecordTypeNames : SupportedRecordTypeNames).Select(etn =>
             {
                 if (etn.Equals("Contacts", StringComparison.OrdinalIgnoreCase))
                     return (RncRecordType)new RncCompanyContactRecordType(this);
