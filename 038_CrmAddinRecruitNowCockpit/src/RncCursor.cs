@@ -23,6 +23,8 @@ namespace CrmAddin.RecruitNowCockpit
 
 		private CancellationTokenSource _canceller;
 
+		private volatile Exception _cacheFailure;
+
 		private readonly RecruitNowCockpitAddin _addin;
 
 		/// <summary>
@@ -54,6 +56,7 @@ namespace CrmAddin.RecruitNowCockpit
 				}
 				catch (AggregateException ae)
 				{
+					_cacheFailure = ae;
 					foreach (var unwrapped in ae.Flatten().InnerExceptions)
 					{
 						Logger.Exception(unwrapped);
@@ -61,6 +64,7 @@ namespace CrmAddin.RecruitNowCockpit
 				}
 				catch (Exception ex)
 				{
+					_cacheFailure = ex;
 					Logger.Exception(ex);
 				}
 				finally
@@ -108,6 +112,10 @@ namespace CrmAddin.RecruitNowCockpit
 
 			if (_operations.IsCompleted)
 			{
+				if (_cacheFailure != null)
+				{
+					return Task.FromException<CursorOperation[]>(_cacheFailure);
+				}
 				return Task.FromResult(Array.Empty<CursorOperation>());
 			}
 
@@ -128,6 +136,8 @@ namespace CrmAddin.RecruitNowCockpit
 				}
 			}
 
+			if (ops.Count == 0 && _cacheFailure != null)
+				return Task.FromException<CursorOperation[]>(_cacheFailure);
 			return Task.FromResult(ops.ToArray());
 		}
 
