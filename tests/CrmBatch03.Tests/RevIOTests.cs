@@ -35,6 +35,16 @@ namespace CrmBatch03.Tests
         }
 
         [Fact]
+        public void FindsARecordAgainByItsId()
+        {
+            var addin = Addin("revio5");
+
+            var jack = addin.Search(new IXRIRIX.Common.Core.SearchParameters { Id = "Customer:502;Contact:12", Count = 1 }).Result;
+
+            Assert.Equal("Jack Turner", jack.Single().ContactName);
+        }
+
+        [Fact]
         public void ShowsTheRecordAndLogsACallNote()
         {
             var addin = Addin("revio2");

@@ -105,7 +105,7 @@ namespace CrmAddin.RevIO.Api
             // An ID search ignores every other criterion and returns at most one record.
             if (!searchParameters.Id.IsNullOrEmpty())
             {
-                var jContact = await addin.Client.GetCustomerAsync(searchParameters.Id).ConfigureAwait(false);
+                var jContact = await addin.Client.GetCustomerAsync(Uri.EscapeDataString(GetContactIdFromAbrId(searchParameters.Id))).ConfigureAwait(false);
                 if (jContact == null)
                 {
                     // No match gives an empty array rather than null, so callers can enumerate the
@@ -130,6 +130,17 @@ namespace CrmAddin.RevIO.Api
                 await Task.WhenAll(tasks).ConfigureAwait(false);
                 return results.ToArray();
             }
+        }
+
+        /// <summary>
+        /// Contacts are fetched by contact_id, so "Customer:12;Contact:7" gives "7". Any other id is
+        /// used as it stands.
+        /// </summary>
+        private static string GetContactIdFromAbrId(string abrId)
+        {
+            const string marker = ";Contact:";
+            int start = abrId.IndexOf(marker, StringComparison.Ordinal);
+            return start < 0 ? abrId : abrId.Substring(start + marker.Length);
         }
 
         /// <summary>
