@@ -161,22 +161,21 @@ namespace CrmAddin.RevIO
                 .SelectMany(rec => rec)
                 .Skip(searchParameters.Offset)
                 .Take(searchParameters.Count);
-            // The catch only handles exceptions thrown synchronously when the task is started. A
-            // task that faults later still makes WhenAll throw.
+            // The catch logs any photo task that faults, so one failed photo does not make WhenAll
+            // throw.
             if (searchParameters.WithPictures)
             {
                 // Awaiting the photos fills in the image fields, and the ToArray below returns
                 // those same record objects.
-                await Task.WhenAll(records.Select(abr =>
+                await Task.WhenAll(records.Select(async abr =>
                 {
                     try
                     {
-                        return AwaitPhotosAsync(abr);
+                        await AwaitPhotosAsync(abr).ConfigureAwait(false);
                     }
                     catch (Exception ex)
                     {
                         Logger.Exception(ex);
-                        return Task.CompletedTask;
                     }
                 })).ConfigureAwait(false);
             }
