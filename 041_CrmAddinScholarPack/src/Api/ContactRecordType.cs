@@ -22,8 +22,8 @@ namespace CrmAddin.ScholarPack.Api
         public override string EntityApiEndPoint => "students/contacts/";
 
         /// <summary>
-        /// Both "county" and "country" map to County; either value in a record lands in the same
-        /// field, so which one wins depends on the order the base class walks the properties.
+        /// "county" maps to County and "country" maps to Country, so each value in a record lands
+        /// in its own field.
         /// </summary>
         protected override Dictionary<string, AddressBookFieldDescriptor> PropertyToDescriptorMap { get; } = new Dictionary<string, AddressBookFieldDescriptor>()
         {
@@ -34,7 +34,7 @@ namespace CrmAddin.ScholarPack.Api
             ["town"] = AddressBookFieldDescriptor.City,
             ["locality"] = AddressBookFieldDescriptor.State,
             ["county"] = AddressBookFieldDescriptor.County,
-            ["country"] = AddressBookFieldDescriptor.County,
+            ["country"] = AddressBookFieldDescriptor.Country,
             ["post_town"] = PostTown,
             ["postcode"] = AddressBookFieldDescriptor.PostalCode,
             ["email"] = AddressBookFieldDescriptor.Email,
