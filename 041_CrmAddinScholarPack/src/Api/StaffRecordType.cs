@@ -32,7 +32,7 @@ namespace CrmAddin.ScholarPack.Api
             ["town"] = AddressBookFieldDescriptor.City,
             ["locality"] = AddressBookFieldDescriptor.State,
             ["county"] = AddressBookFieldDescriptor.County,
-            ["country"] = AddressBookFieldDescriptor.County,
+            ["country"] = AddressBookFieldDescriptor.Country,
             ["post_town"] = PostTown,
             ["postcode"] = AddressBookFieldDescriptor.PostalCode,
             ["email_address"] = AddressBookFieldDescriptor.Email,
