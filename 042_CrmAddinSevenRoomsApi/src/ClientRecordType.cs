@@ -89,19 +89,19 @@ namespace CrmAddin.SevenRooms.Api
             var query = "";
             if (searchParameters.TelephoneNumber != null)
             {
-                query += "&phone=" + searchParameters.TelephoneNumber.Tel;
+                query += "&phone=" + Uri.EscapeDataString(searchParameters.TelephoneNumber.Tel ?? "");
             }
 
             if (searchParameters.Names?.Any() == true)
             {
-                // Several names are joined with spaces, so "Ann" and "Lee" are sent as "name=Ann
-                // Lee".
-                query += "&name=" + String.Join(" ", searchParameters.Names);
+                // Several names are joined with spaces, so "Ann" and "Lee" are sent as the name
+                // "Ann Lee".
+                query += "&name=" + Uri.EscapeDataString(String.Join(" ", searchParameters.Names));
             }
 
             if (!String.IsNullOrEmpty(searchParameters.EmailAddress))
             {
-                query += "&email=" + searchParameters.EmailAddress;
+                query += "&email=" + Uri.EscapeDataString(searchParameters.EmailAddress);
             }
 
             // Results are capped at 400 per search.
