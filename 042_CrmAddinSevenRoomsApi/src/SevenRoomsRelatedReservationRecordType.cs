@@ -13,7 +13,7 @@ namespace CrmAddin.SevenRooms.Api
             new CrmRelatedRecordFieldDescriptor(RelatedFieldWellKnownName.Id, "Id", "id"),
             new CrmRelatedRecordFieldDescriptor(RelatedFieldWellKnownName.Placeholder, "Placeholder", "Placeholder"),
             new CrmRelatedRecordFieldDescriptor(RelatedFieldWellKnownName.Title, "Title", "title"),
-            new CrmRelatedRecordFieldDescriptor(RelatedFieldWellKnownName.Title, "Description", "notes"),
+            new CrmRelatedRecordFieldDescriptor(RelatedFieldWellKnownName.Description, "Description", "notes"),
             new CrmRelatedRecordFieldDescriptor(RelatedFieldWellKnownName.CreatedAt, "Created At", "real_datetime_of_slot"),
         };
 
