@@ -162,7 +162,7 @@ namespace CrmAddin.SharePointLists
                         {
                             var m = _columns.Mappings.FirstOrDefault(mapping => mapping.DescriptorName == map.DescriptorName);
                             if (m == null)
-                                _columns.Mappings.Add(map);
+                                _columns.Mappings.Add(CopyMapping(map));
                             else {
                                 m.ColumnName = map.ColumnName;
                                 m.DescriptorTypeName = map.DescriptorTypeName;
@@ -191,7 +191,7 @@ namespace CrmAddin.SharePointLists
 
             // List columns whose display name is already used by a mapping (case-insensitive) are
             // skipped, so guessing never maps one column twice.
-            foreach (var column in _selectedListColumns.Where(c => !_columns.Mappings.Any(m => c.DisplayName.Equals(m.ColumnName, StringComparison.OrdinalIgnoreCase))))
+            foreach (var column in (_selectedListColumns ?? Array.Empty<ColumnDefinition>()).Where(c => !_columns.Mappings.Any(m => c.DisplayName.Equals(m.ColumnName, StringComparison.OrdinalIgnoreCase))))
             {
                 var built = GuessFieldWellKnownName(column);
                 // Splits the enum name at lower-to-upper boundaries, e.g. "JobTitle" becomes "Job
@@ -302,7 +302,7 @@ namespace CrmAddin.SharePointLists
                     }
                 }
             }
-            _currentSettings.Columns = columns;
+            _currentSettings.Columns = columns.Select(CopyMapping).ToArray();
             // Clearing NextDeltaLink makes the next sync start from the beginning. This happens on
             // any change to client id, site, list or column mappings, because data cached for the
             // old source or mapping would no longer match.
@@ -312,6 +312,11 @@ namespace CrmAddin.SharePointLists
                 _currentSettings.NextDeltaLink = null;
             }
             return _currentSettings.SaveTo(storage);
+        }
+
+        private static FieldMap.Mapping CopyMapping(FieldMap.Mapping map)
+        {
+            return new FieldMap.Mapping { Custom = map.Custom, ColumnName = map.ColumnName, DescriptorName = map.DescriptorName, DescriptorTypeName = map.DescriptorTypeName };
         }
 
         public override async Task LoadConfig(IKeyValueStorage storage)
