@@ -19,7 +19,7 @@ namespace CrmAddin.SmeProfessional
 
         /// <summary>
         /// When config.json exists, the stored Storage is attached so that Save works; otherwise
-        /// defaults come back with a null Storage, and Save then throws.
+        /// defaults come back with the same Storage attached, so Save works for them too.
         /// </summary>
         internal static async Task<SmeProfessionalSettings> LoadAsync(IKeyValueStorage storage)
         {
@@ -32,7 +32,7 @@ namespace CrmAddin.SmeProfessional
                 return settings;
             }
 
-            return new SmeProfessionalSettings();
+            return new SmeProfessionalSettings { Storage = storage };
         }
 
         /// <summary>
