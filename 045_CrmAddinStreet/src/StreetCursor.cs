@@ -28,6 +28,8 @@ namespace CrmAddin.Street
 
         private readonly StreetAddin _addin;
 
+        private DateTime _cacheStartUtc;
+
         public StreetCursor(StreetAddin addin, CursorParameters parameters)
         {
             _addin      = addin;
@@ -75,6 +77,8 @@ namespace CrmAddin.Street
         /// </summary>
         private void StartCacheTasks(DateTime fromUtc)
         {
+            _cacheStartUtc = DateTime.UtcNow;
+
             // Every record type must be a StreetRecordType; any other type becomes null here and
             // fails on its first endpoint lookup.
             var tasks = new List<Task>(_addin.RecordTypes.Select(rt => CacheRecordTypeAsync(rt as StreetRecordType, fromUtc)));
@@ -89,6 +93,7 @@ namespace CrmAddin.Street
                          }
                          catch (AggregateException ae) 
                          {
+                            _addin.Settings.LastCacheUtc = fromUtc;
                             foreach (var ex in ae.Flatten().InnerExceptions)
                             {
                                 Logger.Exception(ex);
@@ -96,6 +101,7 @@ namespace CrmAddin.Street
                          }
                          catch (Exception ex)
                          {
+                             _addin.Settings.LastCacheUtc = fromUtc;
                              Logger.Exception(ex);
                          }
                          finally
@@ -108,8 +114,8 @@ namespace CrmAddin.Street
 
         /// <summary>
         /// Pages through one record type from page 1 until a page holds fewer than ApiPageSize
-        /// items or the cursor is cancelled. Each task writes LastCacheUtc on finishing, so the
-        /// last task to finish sets the saved value.
+        /// items or the cursor is cancelled. Each task writes the shared start time to LastCacheUtc
+        /// on finishing; a cancelled task throws instead.
         /// </summary>
         private async Task CacheRecordTypeAsync(StreetRecordType rt, DateTime modifiedSinceUtc)
         {
@@ -147,7 +153,9 @@ namespace CrmAddin.Street
                 if (((JArray) resp["data"]).Count < StreetSettings.ApiPageSize) break;
             }
 
-            _addin.Settings.LastCacheUtc = DateTime.UtcNow;
+            if (_canceller?.IsCancellationRequested != false) throw new OperationCanceledException();
+
+            _addin.Settings.LastCacheUtc = _cacheStartUtc;
         }
 
         /// <summary>
