@@ -65,17 +65,24 @@ namespace CrmAddin.SugarCrm
             {
                 _siteUrl.Value = _currentSettings.SiteUrl;
 
-                _ = Task.Run(async () =>
+                UiContext.Execute(async () =>
                 {
                     // Runs without blocking LoadConfig. Stored tokens are re-checked against the
                     // saved site, and settings saved with Version below 4 also get their modules
                     // fetched again once the check passes.
-                    if (await CheckTokensAsync(new OAuthResult(null, JObject.Parse(_currentSettings.Tokens))) && _currentSettings.Version < 4)
+                    try
                     {
-                        // Make sure we have sepcial REST format for modules
-                        _modState.Value = "Modules need to be refreshed, please wait...";
+                        if (await CheckTokensAsync(new OAuthResult(null, JObject.Parse(_currentSettings.Tokens))) && _currentSettings.Version < 4)
+                        {
+                            // Make sure we have sepcial REST format for modules
+                            _modState.Value = "Modules need to be refreshed, please wait...";
 
-                        await RefreshModulesAsync();
+                            await RefreshModulesAsync();
+                        }
+                    }
+                    catch (Exception ex)
+                    {
+                        Logger.Exception(ex);
                     }
                 });
             }
@@ -176,7 +183,7 @@ namespace CrmAddin.SugarCrm
             {
                 // Only modules already in the saved settings are updated, matched by exact ordinal
                 // name. A checked item with no saved counterpart changes nothing.
-                var inConfig = _currentSettings.Modules.FirstOrDefault(m => m.Name.Equals(module.Name, StringComparison.Ordinal));
+                var inConfig = _currentSettings.Modules?.FirstOrDefault(m => m.Name.Equals(module.Name, StringComparison.Ordinal));
                 if (inConfig != null)
                 {
                     inConfig.Enabled = e.Item.Selected;
