@@ -24,7 +24,7 @@ namespace CrmAddin.SuiteCrm.Api
             // terminating with a "~"
             if (response[response.Length - 1] != '}')
             {
-                response = response.Substring(0, response.LastIndexOf('}'));
+                response = response.Substring(0, response.LastIndexOf('}') + 1);
             }
             var errorRoot = JObject.Parse(response);
 
