@@ -99,7 +99,7 @@ namespace CrmAddin.SuiteCrm.RecordTypes
                 if (!searchParameters.Id.StartsWith($"{Id}/")) return Enumerable.Empty<AddressBookRecord>();
                 try
                 {
-                    var suiteCrmRecord = await addin.Client.GetRecordAsync($"{searchParameters.Id}?{query}").ConfigureAwait(false);
+                    var suiteCrmRecord = await addin.Client.GetRecordAsync($"{searchParameters.Id}?{query.XamarinSafeQueryToString()}").ConfigureAwait(false);
                     suiteCrmRecord.Attributes["id"] = suiteCrmRecord.Id;
                     return new[] { GetAddressBookRecordFromJson(suiteCrmRecord.Attributes) };
                 }
