@@ -4,6 +4,7 @@ using Newtonsoft.Json.Linq;
 using System;
 using System.Collections.Concurrent;
 using System.Collections.Generic;
+using System.Globalization;
 using System.Linq;
 using System.Net.Http;
 using System.Threading.Tasks;
@@ -276,7 +277,7 @@ namespace CrmAddin.SuiteCrm
 			var sc = new SuiteCrmCall()
 			{
 				Description = call.Description,
-				DateStart = call.Start.ToString("yyyy-MM-dd HH:mm:ss"),
+				DateStart = call.Start.ToString("yyyy-MM-dd HH:mm:ss", CultureInfo.InvariantCulture),
 				DurationHours = !call.Completed ? null : (int?)call.Duration.TotalHours,
 				DurationMinutes = !call.Completed ? null : (int?)call.Duration.Minutes,
 				Direction = call.Direction switch

@@ -57,7 +57,7 @@ namespace CrmAddin.SuiteCrm
             query["page[size]"] = (_parameters.MaxPageSize > 0 ? _parameters.MaxPageSize : SuiteCrmSettings.CachePageSize).ToString();
             query["page[number]"] = "1";
             if (!_parameters.StartFromTheBeginning && _parameters.From > DateTime.MinValue)
-                query["filter[date_modified][GT]"] = _parameters.From.ToUniversalTime().ToString("yyyy-MM-dd HH:mm:ss");
+                query["filter[date_modified][GT]"] = _parameters.From.ToUniversalTime().ToString("yyyy-MM-dd HH:mm:ss", System.Globalization.CultureInfo.InvariantCulture);
             return $"module/{type.Id}?{query.XamarinSafeQueryToString()}";
         }
     }
