@@ -350,8 +350,7 @@ namespace CrmAddin.VinSolutions {
                 var toNumber = "";
                 // Uses the first contact phone that is exactly 10 characters; if none qualifies,
                 // toNumber keeps the last number seen (possibly empty or the wrong length), and
-                // the Direction switch below still copies it, bypassing the 10-digit fallback
-                // above.
+                // the Direction switch below then leaves the numbers from the call in place.
                 foreach (var phoneNumber in contact["ContactInformation"]["Phones"])
                 {
                     toNumber = (string)phoneNumber["Number"];
@@ -372,15 +371,15 @@ namespace CrmAddin.VinSolutions {
                 {
                     case CallDirection.Incoming:
                         Logger.Debug("Direction is Incoming, so setting callerFrom to " + toNumber);
-                        callerFrom = toNumber;
+                        if (!string.IsNullOrEmpty(toNumber) && toNumber.Length == 10) callerFrom = toNumber;
                         break;
                     case CallDirection.Outgoing:
                         Logger.Debug("Direction is Outgoing, so setting callerTo to " + toNumber);
-                        callerTo = toNumber;
+                        if (!string.IsNullOrEmpty(toNumber) && toNumber.Length == 10) callerTo = toNumber;
                         break;
                     default:
                         Logger.Debug("Direction is neither incoming nor outgoing, so setting callerTo to " + toNumber);
-                        callerTo = toNumber;
+                        if (!string.IsNullOrEmpty(toNumber) && toNumber.Length == 10) callerTo = toNumber;
                         break;
                 }
             }
