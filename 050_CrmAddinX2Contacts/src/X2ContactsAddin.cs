@@ -113,7 +113,7 @@ namespace CrmAddin.X2Contacts {
                 .ToDictionary(d => d.Key, d => d.v);
             // Only the first address is mapped, which matches Save, where only address index 0 is
             // edited.
-            var address = c?.Addresses.FirstOrDefault();
+            var address = c?.Addresses?.FirstOrDefault();
 
             return new AddressBookRecord(
                 addin.DefaultRecordType, c?.ContactId, new AddressBookField(AddressBookFieldDescriptor.Title, c?.Title),
@@ -128,6 +128,8 @@ namespace CrmAddin.X2Contacts {
                 new AddressBookField(PrivateNumberDescriptor, typed.GetValueOrDefault(PrivateNumberDescriptor)),
                 new AddressBookField(OtherNumberDescriptor, typed.GetValueOrDefault(OtherNumberDescriptor)),
                 new AddressBookField(WorkEmailDescriptor, typedEmail.GetValueOrDefault(WorkEmailDescriptor)),
+                new AddressBookField(PrivateEmailDescriptor, typedEmail.GetValueOrDefault(PrivateEmailDescriptor)),
+                new AddressBookField(OtherEmailDescriptor, typedEmail.GetValueOrDefault(OtherEmailDescriptor)),
                 new AddressBookField(AddressBookFieldDescriptor.Website, c?.Website),
                 new AddressBookField(AddressBookFieldDescriptor.CompanyName, c?.Company),
                 new AddressBookField(AddressBookFieldDescriptor.Building, address?.Number),
@@ -278,6 +280,7 @@ namespace CrmAddin.X2Contacts {
                     }
                     else if (index >= 0) {
                         await _restClient.DeleteNumber(a.Id, index);
+                        numbers = numbers.Where((n, i) => i != index).ToArray();
                     }
                 }
 
@@ -298,6 +301,7 @@ namespace CrmAddin.X2Contacts {
                         }
                     } else if (index >= 0) {
                         await _restClient.DeleteEmail(a.Id, index);
+                        emails = emails.Where((n, i) => i != index).ToArray();
                     }
                 }
 

@@ -67,6 +67,30 @@ namespace CrmDirectories.Tests
             Assert.Empty(addin.Search(new SearchParameters { Query = last, Count = 10 }).Result);
         }
 
+        // A contact read back and saved keeps its private e-mail; clearing its work number while changing its mobile
+        // one changes the right entries, though the work number's removal moves the mobile one up the list.
+        [Fact]
+        public void ClearingOneNumberWhileChangingALaterOne_KeepsTheRestOfTheContact()
+        {
+            var addin = Load("key-alice");
+            var last = "Lund" + Guid.NewGuid().ToString("N").Substring(0, 6);
+            var record = addin.CreateEmptyRecord("#X2_Contact");
+            Set(record, "Last name", last);
+            Set(record, "Phone (work)", "+441134960666");
+            Set(record, "Phone (mobile)", "+447700900666");
+            Set(record, "E-mail (private)", "lund@home.example");
+            addin.Save(record).Wait();
+
+            var found = Assert.Single(addin.Search(new SearchParameters { Query = last, Count = 10 }).Result);
+            Set(found, "Phone (work)", null);
+            Set(found, "Phone (mobile)", "+447700900777");
+            addin.Save(found).Wait();
+            found = Assert.Single(addin.Search(new SearchParameters { Query = last, Count = 10 }).Result);
+            Assert.Equal(new[] { "+447700900777" }, found.TelephoneNumbers.Where(t => !string.IsNullOrEmpty(t)).ToArray());
+            Assert.Equal("lund@home.example", found.Fields.Single(f => f.Descriptor.Name == "E-mail (private)").Value);
+            addin.Delete(found).Wait();
+        }
+
         [Fact]
         public void RefusedApiKeyFailsTheLoad_AndAContactWithNoNameIsRefusedWithTheServerMessage()
         {
