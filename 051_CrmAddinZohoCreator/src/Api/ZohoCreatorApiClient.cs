@@ -146,7 +146,7 @@ namespace CrmAddin.ZohoCreator.Api
                 // A successful HTTP status can still hold a service error; only code 3000 counts
                 // as success.
                 if (result.Code != 3000)
-                    throw new ZCApiException(response.StatusCode, result.Code, result.ErrorMessage);
+                    throw new ZCApiException(response.StatusCode, result.Code, result.ErrorMessage, null);
 
                 // The cursor for the next page comes back in a response header; null means there
                 // are no more pages.
@@ -181,7 +181,7 @@ namespace CrmAddin.ZohoCreator.Api
 
             // The service can report failure inside an HTTP 200 body, so the code is checked here.
             if (3000 != response.Code)
-                throw new ZCApiException(HttpStatusCode.OK, response.Code, response.ErrorMessage);
+                throw new ZCApiException(HttpStatusCode.OK, response.Code, response.ErrorMessage, null);
 
             return response.Data;
         }
@@ -200,7 +200,7 @@ namespace CrmAddin.ZohoCreator.Api
 
                 // Code 3190 is also accepted as success alongside 3000.
                 if (result.Code != 3000 && result.Code != 3190)
-                    throw new ZCApiException(HttpStatusCode.OK, result.Code, result.ErrorMessage);
+                    throw new ZCApiException(HttpStatusCode.OK, result.Code, result.ErrorMessage, null);
 
                 return result.Data;
             }
