@@ -160,7 +160,7 @@ namespace CrmAddin.ZohoCreator
             }
 
             // This drops the trailing "&&" left by the last criteria group.
-            var query = criteria.ToString(0, criteria.Length - 2);
+            var query = criteria.Length >= 2 ? criteria.ToString(0, criteria.Length - 2) : null;
             var skipped = 0;
             var cursor = "";
             // The page size grows with the records needed. Count plus Offset of 150 uses 200, 300
