@@ -13,8 +13,8 @@ namespace CrmAddin.ZohoCreator
 
         internal static async Task<ZohoCreatorSettings> LoadAsync(IKeyValueStorage storage)
         {
-            // Settings created without a stored file have no Storage, so Save on them throws
-            // ArgumentNullException.
+            // Settings created without a stored file keep the given storage, so Save on them
+            // can persist them.
             if (await storage.HasKey("config.json").ConfigureAwait(false))
             {
                 var json = JObject.Parse(await storage.GetString("config.json").ConfigureAwait(false));
@@ -23,7 +23,7 @@ namespace CrmAddin.ZohoCreator
                 return settings;
             }
 
-            return new ZohoCreatorSettings();
+            return new ZohoCreatorSettings { Storage = storage };
         }
 
         [JsonProperty(DefaultValueHandling = DefaultValueHandling.IgnoreAndPopulate)]
