@@ -144,12 +144,13 @@ namespace Torderel.Sdd.Data.ClientPlugIn
                 catch (OutOfMemoryException)
                 {
                     // OutOfMemoryException is rethrown. Every other deserialization failure goes
-                    // to a handler that does nothing.
+                    // to the handler and is then thrown wrapped in an InvalidOperationException.
                     throw;
                 }
                 catch (Exception ex)
                 {
                     this.HandleResponseDeserializationException(ex);
+                    throw new InvalidOperationException("The server response could not be deserialized.", ex);
                 }
 
                 // A response carrying the server engine identifier means the session is being shut
