@@ -1,6 +1,7 @@
 using Microsoft.Lync.Model;
 using Microsoft.Lync.Model.Conversation;
 using Microsoft.Lync.Model.Conversation.AudioVideo;
+using System;
 using System.Collections.Generic;
 using System.Threading.Tasks;
 
@@ -25,15 +26,22 @@ namespace Device.Lync.Extensions
 
         /// <summary>
         /// Wraps the callback by hand because EndTransfer has out parameters. If EndTransfer throws
-        /// inside the callback, the task is never completed and stays pending.
+        /// inside the callback, the task is faulted with that exception.
         /// </summary>
         public static Task<TransferResult> Transfer(this Modality modality, Contact contact, TransferOptions opts = TransferOptions.None)
         {
             var tcs = new TaskCompletionSource<TransferResult>();
             modality.BeginTransfer(contact, opts, ar =>
             {
-                modality.EndTransfer(out var targetState, out var contextProperties, ar);
-                tcs.SetResult(new TransferResult(targetState, contextProperties));
+                try
+                {
+                    modality.EndTransfer(out var targetState, out var contextProperties, ar);
+                    tcs.SetResult(new TransferResult(targetState, contextProperties));
+                }
+                catch (Exception ex)
+                {
+                    tcs.SetException(ex);
+                }
             }, null);
             return tcs.Task;
         }
