@@ -366,7 +366,33 @@ namespace Device.Lync
         {
             using (await _lyncLock.LockAsync())
             {
+                DetachLync(_lync);
                 _lync = null;
+            }
+        }
+
+        private void ConversationManager_ConversationAdded(object sender, ConversationManagerEventArgs e) =>
+            OnConversationAdded(e.Conversation);
+
+        private void ConversationManager_ConversationRemoved(object sender, ConversationManagerEventArgs e) =>
+            OnConversationRemoved(e.Conversation);
+
+        private void DetachLync(LyncObject lync)
+        {
+            if (lync == null)
+            {
+                return;
+            }
+
+            var cm = lync.Client.ConversationManager;
+            cm.ConversationAdded -= ConversationManager_ConversationAdded;
+            cm.ConversationRemoved -= ConversationManager_ConversationRemoved;
+            foreach (var conversation in cm.Conversations)
+            {
+                if (conversation.Modalities.TryGetValue(ModalityTypes.AudioVideo, out var avModality))
+                {
+                    avModality.ModalityStateChanged -= AvModality_ModalityStateChanged;
+                }
             }
         }
 
@@ -392,8 +418,8 @@ namespace Device.Lync
                 UpdateOwnerFromContact(client);
 
                 var cm = client.ConversationManager;
-                cm.ConversationAdded += (sender, e) => { OnConversationAdded(e.Conversation); };
-                cm.ConversationRemoved += (sender, e) => { OnConversationRemoved(e.Conversation); };
+                cm.ConversationAdded += ConversationManager_ConversationAdded;
+                cm.ConversationRemoved += ConversationManager_ConversationRemoved;
 
                 // Conversations that existed before the handlers were attached raise no
                 // ConversationAdded event, so they are replayed here to bring them into the call
