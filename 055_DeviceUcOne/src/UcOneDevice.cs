@@ -58,6 +58,10 @@ namespace Device.UcOne
 			{
 				await Die();
 			}
+			catch (Exception ex)
+			{
+				Logger.Debug("UcOne disconnect after sign-out failed: " + ex);
+			}
 			finally
 			{
 				// Readiness is cleared even if tearing down the connection throws.
@@ -211,9 +215,9 @@ namespace Device.UcOne
 					// The interceptor is registered before Connect so a registration reply
 					// arriving immediately is not routed to the action mapper and lost.
 					var icp = CreateInterceptor<RegistrationNotificationDto>();
-					await hub.Connect();
 					try
 					{
+						await hub.Connect();
 						// Waits at most ConnectWaitTimeout (10000 ms) for the registration reply;
 						// an explicit refusal aborts the connect.
 						var result_ = (RegistrationNotificationDto) await icp.Task.GetResultWithin(ConnectWaitTimeout, CancellationToken.None);
@@ -384,9 +388,9 @@ namespace Device.UcOne
 					// Created before StartCommunication so the new-call notification it triggers
 					// cannot slip past; the wait is bounded by MakeCallWaitTimeout (10000 ms).
 					var icp = Device.CreateInterceptor<NewCallNotificationDto>();
-					await uc.Api("StartCommunication", Parameters.BeginAdd("addr", HttpUtility.UrlEncode(destination.DialString)).ThenAdd("type","VoIPCall"));
 					try
 					{
+						await uc.Api("StartCommunication", Parameters.BeginAdd("addr", HttpUtility.UrlEncode(destination.DialString)).ThenAdd("type","VoIPCall"));
 						var newCallResult = (NewCallNotificationDto) await icp.Task.GetResultWithin(MakeCallWaitTimeout, CancellationToken.None);
 						return Device.UpdateCallFromParameters(newCallResult.Parameters);
 					}
