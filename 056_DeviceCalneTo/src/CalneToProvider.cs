@@ -37,9 +37,9 @@ namespace Device.CalneTo
 		{
 			try
 			{
-				// Cache and lock key combine username and server, so the same user on two servers
-				// gets separate entries.
-				var key = credentials.Username + "_" + credentials.Server;
+				// Cache and lock key combine username, server and password, so the same user on two
+				// servers gets separate entries and a cached user is only returned for the same password.
+				var key = credentials.Username + "_" + credentials.Server + "_" + credentials.Password;
 				// The per-key lock makes concurrent callers for the same user wait, so only the
 				// first one hits the REST API and the rest read the cached result.
 				using (await _lock.LockAsync(key))

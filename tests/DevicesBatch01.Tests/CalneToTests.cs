@@ -4,8 +4,10 @@ using Device.CalneTo.Client;
 using Device.CalneTo.Client.Exceptions;
 using Domain.Tests;
 using IXRIRIX.Common;
+using IXRIRIX.Common.Core;
 using IXRIRIX.Common.Device;
 using IXRIRIX.Common.Device.Features;
+using IXRIRIX.Common.Exceptions;
 using IXRIRIX.Common.Networking;
 using IXRIRIX.Common.Networking.SocketIo;
 using Xunit;
@@ -82,6 +84,24 @@ namespace DevicesBatch01.Tests
             finally
             {
                 Devices.Unload(_app, calneTo);
+            }
+        }
+
+        // The profiles a sign-in fetched are not handed out again for the same user and server on another API key.
+        [Fact]
+        public void AWrongApiKeyAfterASignInIsRefused()
+        {
+            LoginCredentials Creds(string apiKey) => new LoginCredentials { Username = "alice", Password = apiKey, Server = Server };
+            Devices.Brand("ProviderProfileStringArray", "CalneToProvider");
+            try
+            {
+                Assert.NotEmpty(_app.Session.ProviderHub.GetDeviceProfilesMerged(Creds("key-alice")).Result);
+                var refused = Assert.Throws<AggregateException>(() => _app.Session.ProviderHub.GetDeviceProfilesMerged(Creds("wrong-key")).Result);
+                Assert.IsType<AuthoritiveFailureException>(refused.InnerException);
+            }
+            finally
+            {
+                Devices.Brand("ProviderProfileStringArray", IXRIRIX.Domain.Sample.SampleProvider.ProviderId);
             }
         }
 
