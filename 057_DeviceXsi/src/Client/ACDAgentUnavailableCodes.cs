@@ -85,7 +85,7 @@ namespace Device.Xsi.Client {
         }
 
         public XsiBreakReasonInfo[] ToBreakReasons() {
-            if (!enableAgentUnavailableCodes) return new XsiBreakReasonInfo[0];
+            if (!enableAgentUnavailableCodes || unavailableCodes == null) return new XsiBreakReasonInfo[0];
             return unavailableCodes
                 .Where(w => w.active)
                 .Select(s => new XsiBreakReasonInfo(s))
