@@ -7,7 +7,7 @@ namespace Device.Xsi.Client.Cti
     /// <summary>
     /// Builds request descriptions for the call-control interface. Each path is the actions or
     /// events root, then "v2.0", then the resource. Arguments are placed into the path and query
-    /// unescaped, except the origin address in DialRequest.
+    /// unescaped, except the dial, transfer and origin addresses and the DTMF digits.
     /// </summary>
     internal static class CtiRequests
     {
@@ -121,41 +121,40 @@ namespace Device.Xsi.Client.Cti
         }
 
         /// <summary>
-        /// The address is put into the query unescaped, so characters such as '&amp;' or '+' would
-        /// change the query string.
+        /// The address is URL-encoded before it is put into the query.
         /// </summary>
         internal static BlindTransferRequest BlindTransferRequest(string actions, string userId, string callId, string address)
         {
             return new BlindTransferRequest
             {
-                uri = $"/{actions}/v2.0/user/{userId}/calls/{callId}/BlindTransfer?address={address}",
+                uri = $"/{actions}/v2.0/user/{userId}/calls/{callId}/BlindTransfer?address={HttpUtility.UrlEncode(address)}",
                 method = "PUT",
                 @params = ""
             };
         }
 
         /// <summary>
-        /// The digits are sent as the PlayDTMF query value without escaping.
+        /// The digits are sent as the URL-encoded PlayDTMF query value.
         /// </summary>
         internal static TransmitDTMFRequest TransmitDtmfRequest(string actions, string userId, string callId, string digits)
         {
             return new TransmitDTMFRequest
             {
-                uri = $"/{actions}/v2.0/user/{userId}/calls/{callId}/TransmitDTMF?PlayDTMF={digits}",
+                uri = $"/{actions}/v2.0/user/{userId}/calls/{callId}/TransmitDTMF?PlayDTMF={HttpUtility.UrlEncode(digits)}",
                 method = "PUT",
                 @params = ""
             };
         }
 
         /// <summary>
-        /// When location is given, it and locationAddress go in as given. Only when location is
+        /// When location is given, it goes in as given and locationAddress URL-encoded. Only when location is
         /// empty does a non-empty origin make the dial use the BroadworksAnywhere location. Only
-        /// that origin is URL-encoded. When both are empty, only the address is sent.
+        /// that origin, the locationAddress and the address are URL-encoded. When both are empty, only the address is sent.
         /// </summary>
         internal static DialRequest DialRequest(string actions, string userId, string address, string location, string locationAddress, string origin)
         {
-            string uri = $"/{actions}/v2.0/user/{userId}/calls/new?address={address}";
-            if (!location.IsNullOrEmpty()) uri += $"&location={location}&locationAddress={locationAddress}";
+            string uri = $"/{actions}/v2.0/user/{userId}/calls/new?address={HttpUtility.UrlEncode(address)}";
+            if (!location.IsNullOrEmpty()) uri += $"&location={location}&locationAddress={HttpUtility.UrlEncode(locationAddress)}";
             else if (!string.IsNullOrEmpty(origin))
                 uri += $"&location=BroadworksAnywhere&locationAddress={HttpUtility.UrlEncode(origin)}";
           
