@@ -321,7 +321,7 @@ namespace Device.Xsi.Client.Http
 
         public Task TransmitDtmf(string callId, string dtmf)
         {
-            return RequestAsync(HttpMethod.Put, Actions, $"user/{Username}/calls/{callId}/TransmitDTMF?PlayDTMF={dtmf}");
+            return RequestAsync(HttpMethod.Put, Actions, $"user/{Username}/calls/{callId}/TransmitDTMF?PlayDTMF={System.Web.HttpUtility.UrlEncode(dtmf)}");
         }
 
         public Task Hangup(string callId)
@@ -588,7 +588,7 @@ namespace Device.Xsi.Client.Http
                         {
                             var ex = new HttpResponseException(response.StatusCode, content);
 
-                            if (400 <= statusCode && statusCode < 500 && !string.IsNullOrEmpty(content))
+                            if (400 <= statusCode && statusCode < 500 && response.StatusCode != HttpStatusCode.Unauthorized && !string.IsNullOrEmpty(content))
                             {
                                 var errorInfo = content.DeserializeFromXml<ErrorInfo>();
                                 var errorText = errorInfo.summary.SafeTrim() + $"\n\nError: {errorInfo.errorCode}";
