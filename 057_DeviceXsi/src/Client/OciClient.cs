@@ -166,10 +166,15 @@ namespace Device.Xsi.Client
 				else {
 					var nonce = res.Command.Element("nonce").Value;
 
-					// The reply to the older login is not checked for a failure element, unlike
+					// The reply to the older login is checked for a failure element, like
 					// the version 22 path.
 					var auth = await SendOciCommandAndWait(Requests.Login14Sp4, DictionaryUtils.CreateStringDictionaryAndAdd("userId", User)
 						.AddInline("signedPassword", HashPassword(Password, nonce)));
+
+					failure = auth.Command.XPathSelectElement("commandData/User/Failure");
+					if (failure != null) {
+						throw new OciException(failure.GetAttributeValue("failureCause"));
+					}
 				}
 			}
 		}
