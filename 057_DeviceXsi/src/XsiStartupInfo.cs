@@ -50,14 +50,14 @@ namespace Device.Xsi
                 Secure = sec;
                 // Port, security and paths still come from the parsed URL even when hosts come
                 // from DNS, so every resolved host shares them.
-                Hosts = dns ?? new[] { hos };
+                Hosts = dns != null && dns.Length > 0 ? dns : new[] { hos };
                 Port = pos;
             }
 
             public string GetNextHost()
             {
                 // Wraps back to the first host once all have been tried; with one host it always
-                // returns that host. An empty DNS result would make the indexing throw.
+                // returns that host. An empty DNS result leaves the parsed host as the only entry.
                 if (_hostIndex >= Hosts.Length) _hostIndex = 0;
                 var host = Hosts[_hostIndex];
                 _hostIndex++;
