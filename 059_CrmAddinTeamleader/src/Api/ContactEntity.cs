@@ -137,7 +137,7 @@ namespace CrmAddin.Teamleader.Api
 			var givenWords = search.Others?.Where(o => !string.IsNullOrWhiteSpace(o)) ?? Enumerable.Empty<string>();
 			// Tags are split into words, and every given word must appear among them, ignoring
 			// case.
-			var words = Tags.SelectMany(t => t.Split(' '));
+			var words = Tags?.SelectMany(t => t.Split(' ')) ?? Enumerable.Empty<string>();
 
 			if (givenWords.Any() && !words.ContainsAll(givenWords, StringComparison.OrdinalIgnoreCase))
 				return false;
