@@ -19,9 +19,9 @@ namespace CrmAddin.Teamleader.Api {
         public override object ReadJson(JsonReader reader, Type objectType, object existingValue, JsonSerializer serializer)
         {
             string dateStr = reader?.Value as string;
-            // A null or non-string token, or an unparsable string, is read as default(DateTime)
-            // instead of throwing.
-            if (dateStr == null) return default(DateTime);
+            // A null or non-string token, or an unparsable string, is read as the default value
+            // of the target type instead of throwing.
+            if (dateStr == null) return objectType == typeof(DateTimeOffset) ? (object)default(DateTimeOffset) : default(DateTime);
 
             // DateTimeOffset is tried first so that any offset in the text is kept.
             if (DateTimeOffset.TryParse(dateStr, out var dateTimeOffset))
@@ -29,7 +29,7 @@ namespace CrmAddin.Teamleader.Api {
             if (DateTime.TryParse(dateStr, out var dateTime))
                 return dateTime;
 
-            return default(DateTime);
+            return objectType == typeof(DateTimeOffset) ? (object)default(DateTimeOffset) : default(DateTime);
         }
 
         public override bool CanConvert(Type objectType) => objectType == typeof(DateTimeOffset) || objectType == typeof(DateTime);
