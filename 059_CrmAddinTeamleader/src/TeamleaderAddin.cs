@@ -246,9 +246,9 @@ namespace CrmAddin.Teamleader
 
             if (searchParameters.WithPictures)
             {
-                // The try/catch only catches exceptions thrown while starting AwaitPhotosAsync. A
-                // faulted photo task still fails the Task.WhenAll call.
-                await Task.WhenAll(abrs.Select(abr => { try { return AwaitPhotosAsync(abr); } catch (Exception ex) { Logger.Exception(ex); return Task.CompletedTask; } })).ConfigureAwait(false);
+                // The try/catch logs a failed photo load for a record, and the other records are
+                // still returned.
+                await Task.WhenAll(abrs.Select(async abr => { try { await AwaitPhotosAsync(abr).ConfigureAwait(false); } catch (Exception ex) { Logger.Exception(ex); } })).ConfigureAwait(false);
             }
 
             return abrs;
