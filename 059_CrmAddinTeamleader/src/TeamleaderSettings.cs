@@ -60,6 +60,9 @@ namespace CrmAddin.Teamleader
 			if (storage == null)
 				throw new ArgumentNullException(nameof(storage));
 
+			if (Storage == null)
+				Storage = storage;
+
 			var serializer = JsonSerializer.CreateDefault();
 			var obj = JObject.FromObject(this, serializer);
 			var json = obj.ToString();
