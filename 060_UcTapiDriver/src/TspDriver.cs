@@ -114,12 +114,19 @@ namespace UcTapiDriver {
 			IntPtr ptr = new IntPtr(lpAddressCaps);
 			int totalSize = Marshal.ReadInt32(ptr);
 
-			Tapi.LINEADDRESSCAPS addressCaps = Marshal.PtrToStructure<Tapi.LINEADDRESSCAPS>(ptr);
-			addressCaps.dwNeededSize = Marshal.SizeOf<LINEADDRESSCAPS>(addressCaps);
-
 			if (totalSize < 228) {
 				return ErrorOutput("-TSPI_lineGetAddressCaps()", (int)LINEERR.STRUCTURETOOSMALL);
 			}
+
+			int neededSize = Marshal.SizeOf<LINEADDRESSCAPS>();
+			if (totalSize < neededSize) {
+				Marshal.WriteInt32(ptr, 4, neededSize);
+				DebugOutput("-TSPI_lineGetAddressCaps(NeededSize)");
+				return unchecked((int)Tapi.LINEERR.NONE);
+			}
+
+			Tapi.LINEADDRESSCAPS addressCaps = Marshal.PtrToStructure<Tapi.LINEADDRESSCAPS>(ptr);
+			addressCaps.dwNeededSize = neededSize;
 
 			addressCaps.dwAddressSharing = LINEADDRESSSHARING.PRIVATE;
 			addressCaps.dwCallInfoStates = LINECALLINFOSTATE.APPSPECIFIC
