@@ -158,7 +158,7 @@ namespace CrmAddin.Mock
                 Username,
                 Password,
                 SelectedTreePath = _tree.SelectedNode?.Path,
-                SelectedTreeVal = (int?)_tree.SelectedNode?.Value,
+                SelectedTreeVal = _tree.SelectedNode?.Value as int?,
             }).ToString();
             // The key must match the one LoadConfig reads.
             await storage.SetString("config.json", json).ConfigureAwait(false);
