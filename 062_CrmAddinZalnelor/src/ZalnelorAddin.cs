@@ -209,6 +209,7 @@ namespace CrmAddin.Zalnelor
             catch (Exception e1)
             {
                 Logger.Exception(e1, "Failed to write to " + filePath);
+                _mergedCallIdWritten.TryRemove(e.Id, out var _);
             }
         }
 
