@@ -42,10 +42,10 @@ namespace Addin.Avatar
                     // replaces an existing device.
                     if (_device == null || _device != null && Email != null && _device.LoadInfo.Email != Email)
                     {
-                        // UnloadDevice also unsubscribes this handler, and LoadGravatar does not
-                        // subscribe again, so after this reload later contact or profile changes
-                        // are no longer seen.
+                        // UnloadDevice also unsubscribes this handler, so it is subscribed again
+                        // here to keep seeing later contact or profile changes.
                         await UnloadDevice();
+                        _addinHost.Event += AddinHostOnEvent;
                         await LoadGravatar();
                     }
                 });
