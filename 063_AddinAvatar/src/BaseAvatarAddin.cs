@@ -38,9 +38,10 @@ namespace Addin.Avatar
                     if (_device == null ||
                         (_device != null && Email != null && _device.LoadInfo.Email != Email))
                     {
-                        // UnloadDevice also unsubscribes this handler, so after it runs no further
-                        // events are handled.
+                        // UnloadDevice also unsubscribes this handler, so it is subscribed again
+                        // afterwards to keep handling events.
                         await UnloadDevice();
+                        _addinHost.Event += AddinHostOnEvent;
                         await LoadGravatar();
                     }
                 });

@@ -32,7 +32,7 @@ namespace CrmAddin.Selnotor
     {
         private const string AddinDescription = "selnoTor";
         private readonly IAddinHost _host;
-        private readonly AddinHostEventHandler _events;
+        private AddinHostEventHandler _events;
         /// <summary>
         /// Caches one image set per record type name. When no "Selnotor{type}" resources exist,
         /// the generic "SelnotorAddin" set is used, and that fallback is cached too, so it is
@@ -63,7 +63,6 @@ namespace CrmAddin.Selnotor
         public SelnotorAddin(string id, IAddinHost host) : base(id)
         {
             _host = host;
-            _events = new AddinHostEventHandler(Description, host);
         }
 
         public override ICrmConfiguration CreateConfiguration()
@@ -91,6 +90,7 @@ namespace CrmAddin.Selnotor
             // Start with no tracked calls, so the redundancy check below does not compare against
             // a previous load.
             _calls.Clear();
+            _events = new AddinHostEventHandler(Description, _host);
             _events.CallChanged += Events_CallChanged;
             _events.CallRemoved += Events_CallRemoved;
         }
@@ -231,7 +231,7 @@ namespace CrmAddin.Selnotor
 
         public override Task Unload()
         {
-            _events.Shutdown();
+            _events?.Shutdown();
             _calls.Clear();
             return Task.CompletedTask;
         }
