@@ -20,6 +20,7 @@ namespace CrmAddin.HousecallPro
 		private BlockingCollection<CursorOperation> _operations;
 		private CancellationTokenSource _canceller;
 		private readonly HousecallProAddin _addin;
+		private Exception _cacheError;
 
 		public HousecallProCursor(HousecallProAddin addin, CursorParameters parameters)
 		{
@@ -47,6 +48,7 @@ namespace CrmAddin.HousecallPro
 				// Aggregate those together as well as any exception this task encountered.
 				catch (AggregateException agx)
 				{
+					_cacheError = agx.Flatten();
 					foreach (var x in agx.Flatten().InnerExceptions)
 					{
 						Logger.Exception(x);
@@ -54,6 +56,7 @@ namespace CrmAddin.HousecallPro
 				}
 				catch (Exception x)
 				{
+					_cacheError = x;
 					Logger.Exception(x);
 				}
 				finally
@@ -97,6 +100,10 @@ namespace CrmAddin.HousecallPro
 			
 			if (_operations.IsCompleted)
 			{
+				if (_cacheError != null)
+				{
+					return Task.FromException<CursorOperation[]>(_cacheError);
+				}
 				return Task.FromResult(Array.Empty<CursorOperation>());
 			}
 			
@@ -119,6 +126,8 @@ namespace CrmAddin.HousecallPro
 					break;
 				}
 			}
+			if (OpsToTake.Count == 0 && _cacheError != null)
+				return Task.FromException<CursorOperation[]>(_cacheError);
 			return Task.FromResult(OpsToTake.ToArray());
 		}
 
