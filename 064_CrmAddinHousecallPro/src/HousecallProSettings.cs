@@ -36,8 +36,8 @@ namespace CrmAddin.HousecallPro
 				setting.Storage = storage;
 				return setting;
 			}
-			// A fresh instance has no Storage; Save throws until one is given through SaveTo.
-			return new HousecallProSettings();
+			// A fresh instance keeps the given storage so Save can persist it.
+			return new HousecallProSettings { Storage = storage };
 		}
 
 		internal IKeyValueStorage Storage { get; private set; }
