@@ -70,12 +70,12 @@ namespace CrmAddin.Vantagepoint.Api
             var addressBookRecords = new List<AddressBookRecord>();
             if (!string.IsNullOrEmpty(searchParameters.Id))
             {
-                // An Id without a colon leaves only one element, so id[1] throws.
+                // An Id without a colon leaves only one element and is not fetched.
                 var id = searchParameters.Id.Split(':');
                 // The Id is rebuilt from IdFormat and the part after the first colon, and fetched
                 // only when the rebuilt text equals the given Id. Other Ids still return at once
                 // with an empty list rather than falling through to a filtered search.
-                if (string.Format(IdFormat, id[1]).Equals(searchParameters.Id))
+                if (id.Length > 1 && string.Format(IdFormat, id[1]).Equals(searchParameters.Id))
                 {
                     var result = await _client.GetRecordAsync($"{Id}/{id[1]}").ConfigureAwait(false);
                     addressBookRecords.Add(GetAddressBookRecordFromJson((JObject)result[0]));
