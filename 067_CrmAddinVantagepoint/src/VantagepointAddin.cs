@@ -195,16 +195,15 @@ namespace CrmAddin.Vantagepoint
                 // Photo loading only runs for the records left after paging, so skipped records
                 // never cost a photo request.
                 await Task
-                    .WhenAll(records.Select(abr =>
+                    .WhenAll(records.Select(async abr =>
                     {
                         try
                         {
-                            return AwaitPhotosAsync(abr);
+                            await AwaitPhotosAsync(abr).ConfigureAwait(false);
                         }
                         catch (Exception e)
                         {
                             Logger.Exception(e);
-                            return Task.CompletedTask;
                         }
                     })).ConfigureAwait(false);
             }
@@ -259,7 +258,7 @@ namespace CrmAddin.Vantagepoint
                         {
                             // With StdAccess "0", the run "030123" becomes "30123", so the trunk
                             // prefix does not keep stored numbers without it from matching.
-                            if (arr.Substring(index, length).StartsWith(searchTel.Area?.Country?.StdAccess))
+                            if (!string.IsNullOrEmpty(searchTel.Area?.Country?.StdAccess) && arr.Substring(index, length).StartsWith(searchTel.Area.Country.StdAccess))
                             {
                                 index += searchTel.Area?.Country?.StdAccess?.Length ?? 0;
                                 length -= searchTel.Area?.Country?.StdAccess?.Length ?? 0;
