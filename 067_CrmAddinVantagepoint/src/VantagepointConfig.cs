@@ -127,6 +127,8 @@ namespace CrmAddin.Vantagepoint
             try
             {
                 _currentSettings.OAuthTokens = null;
+                _oauth?.Dispose();
+                _oauth = null;
                 _currentSettings.ConnectedUser = null;
                 _currentSettings.ConnectedDatabase = null;
                 _database.Enabled = true;
@@ -161,8 +163,8 @@ namespace CrmAddin.Vantagepoint
                     {
                         var dbs = await VantagepointApiClient.TryListDatabasesAsync(uri).ConfigureAwait(true);
                         var items = (JArray) dbs["Databases"];
-                        // Items are added without clearing earlier ones, so each URL change adds
-                        // to the list.
+                        // Earlier items are cleared so the list shows only this server's databases.
+                        _database.Items.Clear();
                         foreach (var db in items.Select((JToken token) => (string)token))
                             _database.Items.Add(new OptionList.ListItem(db, db, false, _database));
                     }
