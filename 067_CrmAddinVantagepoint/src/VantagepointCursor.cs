@@ -48,7 +48,7 @@ namespace CrmAddin.Vantagepoint
 
         void StartCacheTasks()
         {
-            var tasks = new List<Task>(_addin.RecordTypes
+            var tasks = new List<Task<Action>>(_addin.RecordTypes
                 .Select(rt => CacheRecordsAsync((VantagepointRecordType) rt)));
 
             // Cache photos and complete cursor!
@@ -58,9 +58,14 @@ namespace CrmAddin.Vantagepoint
                 {
                     // Photos are downloaded only after every record type finishes, because
                     // DownloadPhotos stops further additions to the photo queue.
-                    await Task.WhenAll(tasks).ConfigureAwait(false);
+                    var setCacheTimes = await Task.WhenAll(tasks).ConfigureAwait(false);
                     await DownloadPhotos().ConfigureAwait(false);
-                    await _addin.Settings.Save().ConfigureAwait(false);
+                    if (!(_canceller?.IsCancellationRequested ?? true))
+                    {
+                        foreach (var setCacheTime in setCacheTimes)
+                            setCacheTime();
+                        await _addin.Settings.Save().ConfigureAwait(false);
+                    }
                 }
                 catch (AggregateException ex)
                 {
@@ -81,10 +86,11 @@ namespace CrmAddin.Vantagepoint
         }
 
         /// <summary>
-        /// Pages through records changed after this type's last cache time, then saves the newest
-        /// ModDate seen as the next starting point.
+        /// Pages through records changed after this type's last cache time, then returns what sets
+        /// the newest ModDate seen as the next starting point, once the held-back photo records are
+        /// added too.
         /// </summary>
-        async Task CacheRecordsAsync(VantagepointRecordType recordType)
+        async Task<Action> CacheRecordsAsync(VantagepointRecordType recordType)
         {
             var after = recordType is VantagepointFirmRecordType ? _addin.Settings.LastFirmCache :
                 recordType is VantagepointEmployeeRecordType ? _addin.Settings.LastEmployeeCache :
@@ -123,11 +129,11 @@ namespace CrmAddin.Vantagepoint
             }
 
             if (recordType is VantagepointFirmRecordType)
-                _addin.Settings.LastFirmCache = newestModDate;
+                return () => _addin.Settings.LastFirmCache = newestModDate;
             else if (recordType is VantagepointEmployeeRecordType)
-                _addin.Settings.LastEmployeeCache = newestModDate;
+                return () => _addin.Settings.LastEmployeeCache = newestModDate;
             else
-                _addin.Settings.LastContactCache = newestModDate;
+                return () => _addin.Settings.LastContactCache = newestModDate;
         }
 
         async Task GetPhotoAndAddOpAsync(CursorOperation cop)
@@ -148,9 +154,12 @@ namespace CrmAddin.Vantagepoint
             }
             catch (Exception ex)
             {
-                // A record whose photo download fails is logged and left out of the operations
-                // entirely.
+                // A record whose photo download fails is logged and added without its photo.
                 Logger.Warning($"Failed to download photo for {cop.AddressBookRecord?.Id}: {ex}");
+                var photoField = cop.AddressBookRecord?.GetFields(FieldWellKnownName.Picture).FirstOrDefault();
+                if (photoField != null)
+                    photoField.Value = null;
+                _operations.Add(cop);
             }
         }
 
