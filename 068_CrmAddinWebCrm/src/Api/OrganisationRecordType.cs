@@ -137,7 +137,9 @@ namespace CrmAddin.WebCrm.Api
                     query.AppendFormat("(OrganisationWww LIKE '%{0}%' OR OrganisationComment LIKE '%{0}%') AND ", othersQuery);
             }
             // Every filter ends with " AND ", so the last one is cut off. With no filters the
-            // query ends in " WHERE" with nothing after it.
+            // filter "1 = 1" is added, which matches every row.
+            if (query.ToString().EndsWith(" WHERE "))
+                query.Append("1 = 1");
             return query.ToString(query.Length - 5, 5) == " AND " ? query.Remove(query.Length - 5, 5) : query;
         }
     }

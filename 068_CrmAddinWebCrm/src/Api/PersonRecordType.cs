@@ -137,6 +137,9 @@ namespace CrmAddin.WebCrm.Api
                 if (othersQuery.Length > 0)
                     query.AppendFormat("(PersonTitle LIKE '%{0}%' OR PersonComment LIKE '%{0}%') AND ", othersQuery);
             }
+            // With no filters the filter "1 = 1" is added, which matches every row.
+            if (query.ToString().EndsWith(" WHERE "))
+                query.Append("1 = 1");
             return query.ToString(query.Length - 5, 5) == " AND " ? query.Remove(query.Length - 5, 5) : query;
         }
     }
