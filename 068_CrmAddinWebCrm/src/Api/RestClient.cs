@@ -60,10 +60,11 @@ namespace CrmAddin.WebCrm.Api
 
         /// <summary>
         /// A request with no content is sent as GET and one with content as POST. A 401 forces a
-        /// new token and tries again with no limit, so a server that keeps answering 401 keeps it
-        /// retrying.
+        /// new token and tries again once; a second 401 is reported like any other error.
         /// </summary>
-        private async Task<T> RetryableSend<T>(string resource, object postContent = null)
+        private Task<T> RetryableSend<T>(string resource, object postContent = null) => RetryableSend<T>(resource, postContent, true);
+
+        private async Task<T> RetryableSend<T>(string resource, object postContent, bool retryUnauthorized)
         {
             await UpdateAccessTokenAsync().ConfigureAwait(false);
             try
@@ -72,11 +73,11 @@ namespace CrmAddin.WebCrm.Api
             }
             catch (HttpResponseException e)
             {
-                if (HttpStatusCode.Unauthorized == e.StatusCode)
+                if (HttpStatusCode.Unauthorized == e.StatusCode && retryUnauthorized)
                 {
                     Logger.Info("Unauthorized. Refreshing access token.");
                     await UpdateAccessTokenAsync(force: true).ConfigureAwait(false);
-                    return await RetryableSend<T>(resource, postContent).ConfigureAwait(false);
+                    return await RetryableSend<T>(resource, postContent, false).ConfigureAwait(false);
                 }
                 try
                 {
