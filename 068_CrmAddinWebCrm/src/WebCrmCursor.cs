@@ -20,6 +20,7 @@ namespace CrmAddin.WebCrm
 
 		private readonly WebCrmAddin _addin;
 		private readonly DateTime _startUtc;
+		private readonly DateTime _cacheUtc;
 
 		public WebCrmCursor(WebCrmAddin addin, CursorParameters parameters)
 		{
@@ -51,10 +52,9 @@ namespace CrmAddin.WebCrm
 				_startUtc = DateTime.MinValue;
 			}
 
-			// LastCacheUtc is taken before fetching so records changed during the fetch are picked
+			// The cache time is taken before fetching so records changed during the fetch are picked
 			// up again next time rather than missed.
-			if (_startUtc == DateTime.MinValue) _addin.Settings.LastCacheResetUtc = DateTime.UtcNow;
-			_addin.Settings.LastCacheUtc = DateTime.UtcNow;
+			_cacheUtc = DateTime.UtcNow;
 
 			StartCacheTasks();
 		}
@@ -69,6 +69,9 @@ namespace CrmAddin.WebCrm
 				{
 					// Update last cache date.
 					await Task.WhenAll(tasks).ConfigureAwait(false);
+					if (_canceller?.IsCancellationRequested != false) return;
+					if (_startUtc == DateTime.MinValue) _addin.Settings.LastCacheResetUtc = _cacheUtc;
+					_addin.Settings.LastCacheUtc = _cacheUtc;
 					// The updated timestamps are saved only when every type finished; on failure
 					// the next cursor starts from the previous point.
 					await _addin.Settings.Save().ConfigureAwait(false);
