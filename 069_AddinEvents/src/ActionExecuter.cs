@@ -30,7 +30,7 @@ namespace Addin.Events
         {
             void openWebPage(OpenWebPageActionInfo openWebPageAction)
             {
-                var url = ParseParameters(openWebPageAction.Url, addin.AddinHost, obj);
+                var url = ParseUrl(openWebPageAction.Url, addin.AddinHost, obj);
                 // A URL that is still not absolute after the placeholders are filled is skipped
                 // without an error. A value such as a bare host name therefore opens nothing.
                 if (Uri.TryCreate(url, UriKind.Absolute, out var uri))
@@ -54,7 +54,7 @@ namespace Addin.Events
             {
                 try
                 {
-                    var requestUri = ParseParameters(runWebServiceAction.Endpoint, addin.AddinHost, obj);
+                    var requestUri = ParseUrl(runWebServiceAction.Endpoint, addin.AddinHost, obj);
                     Logger.Debug($"RunWebServiceActionInfo {requestUri}");
                     // The HttpClient is one lazy instance shared by every action of this add-in,
                     // and Dispose releases it. The response is disposed right after logging.
@@ -152,6 +152,15 @@ namespace Addin.Events
         {
             var str = parameters.ToStringEmptyIfNull();
             return str.ReplaceAll(GetParameterValues(host, obj));
+        }
+
+        /// <summary>
+        /// Like ParseParameters, but each inserted value is escaped as URL data.
+        /// </summary>
+        private static string ParseUrl(string parameters, IAddinHost host, CalculatedActionObject obj)
+        {
+            var str = parameters.ToStringEmptyIfNull();
+            return str.ReplaceAll(GetParameterValues(host, obj).ToDictionary(p => p.Key, p => Uri.EscapeDataString(p.Value.ToStringEmptyIfNull())));
         }
 
         /// <summary>
