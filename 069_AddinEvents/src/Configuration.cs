@@ -1,6 +1,7 @@
 using System.Collections.Generic;
 using Newtonsoft.Json;
 using Newtonsoft.Json.Converters;
+using Newtonsoft.Json.Serialization;
 
 namespace Addin.Events
 {
@@ -31,8 +32,39 @@ namespace Addin.Events
         public static readonly JsonSerializerSettings SerializerSettings = new JsonSerializerSettings
         {
             Formatting = Formatting.Indented,
-            TypeNameHandling = TypeNameHandling.All
+            TypeNameHandling = TypeNameHandling.All,
+            SerializationBinder = new AllowedTypesBinder()
         };
+
+        private sealed class AllowedTypesBinder : DefaultSerializationBinder
+        {
+            public override System.Type BindToType(string assemblyName, string typeName)
+            {
+                var type = base.BindToType(assemblyName, typeName);
+                if (!IsAllowed(type))
+                    throw new JsonSerializationException("Type not allowed: " + typeName);
+                return type;
+            }
+
+            private static bool IsAllowed(System.Type type)
+            {
+                if (type.IsArray)
+                    return IsAllowed(type.GetElementType());
+                if (type.IsGenericType)
+                {
+                    var definition = type.GetGenericTypeDefinition();
+                    if (definition.Namespace != "System.Collections.Generic" && definition != typeof(System.Nullable<>) && definition.Assembly != typeof(Configuration).Assembly)
+                        return false;
+                    foreach (var argument in type.GetGenericArguments())
+                        if (!IsAllowed(argument))
+                            return false;
+                    return true;
+                }
+                return type.IsPrimitive || type.IsEnum || type == typeof(string) || type == typeof(decimal)
+                    || type == typeof(System.DateTime) || type == typeof(System.TimeSpan) || type == typeof(System.Guid)
+                    || type.Assembly == typeof(Configuration).Assembly;
+            }
+        }
 
         static Configuration()
         {
