@@ -118,6 +118,7 @@ namespace CrmAddin.Aptify
         {
 	        if (_telephony != null)
 	        {
+		        _telephony.Event -= Telephony_Event;
 		        // Marking complete makes Take throw once empty, which ends the consumer loop.
 		        _events?.CompleteAdding();
 		        _events?.Clear();

@@ -83,7 +83,11 @@ namespace CrmAddin.RenmeRo
             }
         }
 
-        public override Task Unload() => Task.CompletedTask;
+        public override Task Unload()
+        {
+            _eventHandler?.Shutdown();
+            return Task.CompletedTask;
+        }
 
         #endregion Overrides of CrmAddinBase
 

@@ -44,6 +44,7 @@ namespace Addin.Blynclight
                     _reconnectTimer = null;
                 }
 
+                _addinHost.Event -= AddinHostOnEvent;
                 SimpleState = "Unloaded";
                 AttachedState = AttachedState.Detached;
             });

@@ -553,6 +553,7 @@ namespace CrmAddin.ZohoPhoneBridge
 
             if (null != _telephony)
             {
+                _telephony.Event -= Telephony_Event;
                 _events?.CompleteAdding();
                 _events?.Clear();
             }

@@ -134,6 +134,7 @@ public sealed class RedSpotInteractiveAddin : CrmAddinBase
     {
         if (_telephony is not null)
         {
+            _telephony.Event -= Telephony_Event;
             // Completing the queue ends the consumer loop after it drains; the clear then discards
             // any events still waiting.
             _events?.CompleteAdding();

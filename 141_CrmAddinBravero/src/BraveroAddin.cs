@@ -132,6 +132,8 @@ namespace CrmAddin.Bravero
 
         public override Task Unload()
         {
+            if (_telephony != null) _telephony.Event -= Telephony_Event;
+            _events?.CompleteAdding();
             return Task.CompletedTask;
         }
 

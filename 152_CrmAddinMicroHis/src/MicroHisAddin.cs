@@ -235,6 +235,7 @@ namespace CrmAddin.MicroHis
         {
             if (_telephony != null)
             {
+                _telephony.Event -= Telephony_Event;
                 _events?.CompleteAdding();
                 _events?.Clear();
             }

@@ -232,7 +232,11 @@ namespace IXRIRIX.Addins.Windows
                 _audioCap.ConfigurationChanged -= CapOnConfigurationChanged;
             }
 
-            UiContext.Execute(() => { device?.Disconnect(); });
+            UiContext.Execute(() =>
+            {
+                _addinHost.Event -= AddinHostOnEvent;
+                device?.Disconnect();
+            });
             return Task.CompletedTask;
         }
 

@@ -84,6 +84,7 @@ namespace CrmAddin.BakaGlass
         {
             if (_telephony != null)
             {
+                _telephony.Event -= Telephony_Event;
                 _events?.CompleteAdding();
                 _events?.Clear();
             }

@@ -50,6 +50,25 @@ namespace AddinsBatch02.Tests
         }
 
         [Fact]
+        public void UnloadedLightNoLongerFollowsTheCalls()
+        {
+            var addin = Addins.Get<XBlynclightAddin>(_app, BaseBlynclightAddin.AddinId);
+            Addins.Enable(_app, addin);
+            App.Until(() => addin.AttachedState == AttachedState.Attached);
+            Addins.Disable(_app, addin);
+            App.Until(() => addin.SimpleState == "Unloaded");
+            while (BlynclightController.Told.TryDequeue(out _)) { }
+
+            _app.Demo.SimulateIncomingCall("01632960419");
+            App.Until(() => _app.Call("01632960419") != null);
+            System.Threading.Thread.Sleep(1000);
+            _app.Session.MergedCallHub.Hangup(_app.Call("01632960419")).Wait();
+            App.Until(() => _app.Call("01632960419") == null);
+
+            Assert.Null(Lamp);
+        }
+
+        [Fact]
         public void UnpluggedLightIsLeftAloneUntilItIsPluggedIn()
         {
             var addin = Addins.Get<XBlynclightAddin>(_app, BaseBlynclightAddin.AddinId);
