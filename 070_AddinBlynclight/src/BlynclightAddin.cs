@@ -59,8 +59,9 @@ namespace Addin.Blynclight
                 }
 
                 SimpleState = "Unloaded";
-                // Unload does not remove the host event handler, so hook state changes can still
-                // reach the lamp after this point.
+                // Unload removes the host event handler, so hook state changes no longer reach
+                // the lamp after this point.
+                _addinHost.Event -= AddinHostOnEvent;
                 AttachedState = AttachedState.Detached;
             });
 
