@@ -37,7 +37,8 @@ namespace CrmAddin.Otys.Api
                     photoFileName = 1,
                     PhoneNumbers = 1
                 },
-                website = 1
+                website = 1,
+                Addresses = 1
             };
         }
 
