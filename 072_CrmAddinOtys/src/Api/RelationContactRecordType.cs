@@ -30,7 +30,8 @@ namespace CrmAddin.Otys.Api
                     lastName = 1,
                     emailPrimary = 1,
                     photoFileName = 1,
-                    PhoneNumbers = 1
+                    PhoneNumbers = 1,
+                    AddressPrimary = 1
                 }
             };
         }
