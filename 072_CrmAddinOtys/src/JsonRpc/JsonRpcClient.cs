@@ -127,10 +127,18 @@ namespace CrmAddin.Otys.JsonRpc
                 // query.
                 using (var response = await _http.GetAsync($"{url}&sessionId={_token}"))
                 {
+                    // An error answer, such as a missing photo, gives no photo rather than failing
+                    // the search or sync that asked for it.
+                    if (!response.IsSuccessStatusCode)
+                        return null;
                     return new RawImage(await response.Content.ReadAsByteArrayAsync());
                 }
             }
             catch (WebException e)
+            {
+                throw new OtysException("Failed to download photo.", e);
+            }
+            catch (HttpRequestException e)
             {
                 throw new OtysException("Failed to download photo.", e);
             }
