@@ -38,8 +38,7 @@ namespace CrmAddin.Otys
 
         internal static async Task<OtysSettings> LoadAsync(IKeyValueStorage storage)
         {
-            // With no saved file the defaults are returned, and Storage stays null until a caller
-            // assigns one.
+            // With no saved file the defaults are returned, bound to the given storage.
             if (await storage.HasKey("config.json").ConfigureAwait(false))
             {
                 var json = JObject.Parse(await storage.GetString("config.json").ConfigureAwait(false));
@@ -48,7 +47,7 @@ namespace CrmAddin.Otys
                 settings.Storage = storage;
                 return settings;
             }
-            return new OtysSettings();
+            return new OtysSettings { Storage = storage };
         }
 
         /// <summary>
