@@ -47,9 +47,9 @@ namespace CrmAddin.ExactOnline
 			_currentSettings.ClientSecret = _clientSecretTextBox.Value;
 			_currentSettings.Server = _serverList.Text;
 			_currentSettings.Tokens = _tokens?.Json?.ToString();
-			// This is a lazy query over the list items. Each Except and the stored
-			// EnabledEntityTypeNames re-read the current selection rather than a snapshot.
-			var enabledEntityTypeNames = _entityTypes.Items.Where( li => li.Selected ).Select( li => li.Value as string );
+			// This is a snapshot of the current selection, so each Except and the stored
+			// EnabledEntityTypeNames keep the values read at save time.
+			var enabledEntityTypeNames = _entityTypes.Items.Where( li => li.Selected ).Select( li => li.Value as string ).ToList();
 			// A type that was enabled and is now unchecked sets LastDivisionMoveDate to
 			// DateTime.MaxValue. Both comparisons read the old EnabledEntityTypeNames, so it must
 			// stay unassigned until after them.
@@ -63,9 +63,9 @@ namespace CrmAddin.ExactOnline
 			{
 				_currentSettings.AccountsTimestamp = 0;	// force a full reload
 			}
-			// This throws if no division is selected, since FirstOrDefault returns null and .Code
-			// is then read.
-			_currentSettings.DivisionCode = ( _division.SelectedValues.FirstOrDefault() as Types.Division ).Code;
+			// If no division is selected, FirstOrDefault returns null and the saved DivisionCode
+			// is kept.
+			_currentSettings.DivisionCode = ( _division.SelectedValues.FirstOrDefault() as Types.Division )?.Code ?? _currentSettings.DivisionCode;
 			_currentSettings.EnabledEntityTypeNames = enabledEntityTypeNames;
 
 			return _currentSettings.SaveTo( storage );
