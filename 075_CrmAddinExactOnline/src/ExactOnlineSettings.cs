@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.ComponentModel;
 using System.Linq;
 using System.Threading.Tasks;
 using Newtonsoft.Json;
@@ -48,9 +49,10 @@ namespace CrmAddin.ExactOnline
         public string ClientSecret { get; set; }
 
         /// <summary>
-        /// A file lacking Version deserializes as CurrentVersion through this default, so it is
-        /// never treated as version 1.
+        /// A file lacking Version deserializes as version 1 through this default, so it is
+        /// migrated; new objects start at CurrentVersion.
         /// </summary>
+        [DefaultValue(1)]
         [JsonProperty(DefaultValueHandling = DefaultValueHandling.Populate)]
         public int Version { get; set; } = CurrentVersion;
 
