@@ -222,6 +222,8 @@ namespace CrmAddin.ExactOnline
             {
                 Logger.Warning("Cannot determine if daily API rate limit was exceeded.");
             }
+            Logger.Warning("API rate limit exceeded but cannot determine reset time. Delaying for 1 minute");
+            await Task.Delay(60000).ConfigureAwait(false);
         }
 
         /// <summary>
