@@ -184,7 +184,7 @@ namespace CrmAddin.ExactOnline
 				var oap = new OAuthParams
 				{
 					ClientId = _clientIdTextBox.Value,
-					AuthorizeUri = _serverList.Text + "/api/oauth2/auth",
+					AuthorizeUri = _serverList.Text.TrimEnd( '/' ) + "/api/oauth2/auth",
 					ResponseType = "code",
 					RedirectUri = "https://callback.example:21049/ExactOnline/",
 					CustomParams = new Dictionary<string, string> { ["force_login"] = "1" }
@@ -224,7 +224,7 @@ namespace CrmAddin.ExactOnline
 				GrantType = "authorization_code",
 				RedirectEndpoint = new Uri( "https://callback.example:21049/ExactOnline/" ),
 				ResponseMethod = OAuthResponseMethod.Query,
-				TokenEndpoint = new Uri( _serverList.Text + "/api/oauth2/token" )
+				TokenEndpoint = new Uri( _serverList.Text.TrimEnd( '/' ) + "/api/oauth2/token" )
 			} )
 			{
 				_tokens = await oauthClient.AuthorizeAsync( cancel ).ConfigureAwait( true );
@@ -237,7 +237,7 @@ namespace CrmAddin.ExactOnline
 
 		private async Task CheckTokensAndListDivisionsAsync()
 		{
-			var tokenEndpoint = new Uri( _serverList.Text + "/api/oauth2/token" );
+			var tokenEndpoint = new Uri( _serverList.Text.TrimEnd( '/' ) + "/api/oauth2/token" );
 			using ( var oauthClient = new OAuthClient( Addin.GetDescription(), Addin.GetIcons(), ( hrm, ct ) => Task.FromResult( hrm.StatusCode == System.Net.HttpStatusCode.Unauthorized ) )
 			{
 				ClientId = _clientIdTextBox.Value,
@@ -265,7 +265,7 @@ namespace CrmAddin.ExactOnline
 				};
 				using ( var restClient = HttpClientFactory.Default.CreateHttpClient( innerHandler => new AuthorizingHandler( ( Addin as ExactOnlineAddin ).CreateLoggingHttpHandler( innerHandler ), oauthClient.RetryRequired, oauthClient.GetAccessTokenAsync, "Bearer" ) ) )
 				{
-					restClient.BaseAddress = new Uri( _serverList.Text + "/api/v1/" );
+					restClient.BaseAddress = new Uri( _serverList.Text.TrimEnd( '/' ) + "/api/v1/" );
 					restClient.DefaultRequestHeaders.Accept.Add( new MediaTypeWithQualityHeaderValue( "application/json" ) );
 
 					var ok = Newtonsoft.Json.Linq.JObject.Parse( await restClient.GetStringAsync( "current/Me" ).ConfigureAwait( true ) );

@@ -81,9 +81,8 @@ namespace CrmAddin.ExactOnline
             _restClient = HttpClientFactory.Default.CreateHttpClient(hch =>
                 new AuthorizingHandler(addin.CreateLoggingHttpHandler(hch)
                     , _oauth.RetryRequired, _oauth.GetAccessTokenAsync, "Bearer"));
-            // Unlike the token endpoint, no trailing slash is trimmed here, so a server ending in
-            // "/" yields "//api/v1/".
-            _restClient.BaseAddress = new Uri(server + "/api/v1/");
+            // As for the token endpoint, a slash is added only when the server lacks one.
+            _restClient.BaseAddress = new Uri(server + (server.EndsWith("/", StringComparison.Ordinal) ? "" : "/") + "api/v1/");
             _restClient.DefaultRequestHeaders.Accept.Add(new MediaTypeWithQualityHeaderValue("application/json"));
             // Raises the per-host connection cap so concurrent requests to the API host are not
             // queued behind the default limit.

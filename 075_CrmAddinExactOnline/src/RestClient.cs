@@ -48,8 +48,7 @@ namespace CrmAddin.ExactOnline
         private RestClient(ExactOnlineAddin addin, string server, string clientId, string clientSecret, string tokensRaw, Func<string, Task> refreshedTokensAsync)
         {
             _tokens = new OAuthResult(null, Newtonsoft.Json.Linq.JObject.Parse(tokensRaw), null);
-            // Adds a slash only when needed. The API base address below appends "/api/v1/" without
-            // that check, so a server ending in "/" yields a double slash there.
+            // Adds a slash only when needed. The API base address below uses the same check.
             var oauthUrl = new Uri(server + (server.EndsWith("/", StringComparison.Ordinal) ? "" : "/") + "api/oauth2/token");
             _oauth = new OAuthClient(addin.GetDescription(), addin.GetIcons(),
                 (hrm, ct) => Task.FromResult(hrm.StatusCode == System.Net.HttpStatusCode.Unauthorized))
@@ -70,7 +69,7 @@ namespace CrmAddin.ExactOnline
             // client, so Send needs no retry loop of its own for authorization.
             _restClient = HttpClientFactory.Default.CreateHttpClient((hch) => new AuthorizingHandler(addin.CreateLoggingHttpHandler(hch),
                 _oauth.RetryRequired, _oauth.GetAccessTokenAsync, "Bearer"));
-            _restClient.BaseAddress = new Uri(server + "/api/v1/");
+            _restClient.BaseAddress = new Uri(server + (server.EndsWith("/", StringComparison.Ordinal) ? "" : "/") + "api/v1/");
             _restClient.DefaultRequestHeaders.Accept.Add(new MediaTypeWithQualityHeaderValue("application/json"));
             // Raises the per-host connection cap for the API host; the setting is process-wide for
             // that service point.
@@ -155,7 +154,7 @@ namespace CrmAddin.ExactOnline
             // https://support.exactonline.com/community/s/knowledge-base#All-All-DNO-Content-ekb-rate-limit
             var minuteRemainingFound = TryGetHeaderValue(headers, "X-RateLimit-Minutely-Remaining", out int minutelyRemainingValue);
             // A missing or unparsable minutely header only logs, then falls through to the daily
-            // check; if neither header is usable, the request is resent at once.
+            // check; if neither header gives a wait, the request is resent after 1 minute.
             if (minuteRemainingFound is true)
             {
                 if (minutelyRemainingValue == 0)
@@ -203,6 +202,9 @@ namespace CrmAddin.ExactOnline
                 }
             }
             else Logger.Warning("Cannot determine if daily API rate limit was exceeded.");
+
+            Logger.Warning("API rate limit exceeded but cannot determine reset time. Delaying for 1 minute");
+            await Task.Delay(60000).ConfigureAwait(false);
         }
 
         internal async Task<Types.CommNote> CreateCommNote(Types.CommNote note)
