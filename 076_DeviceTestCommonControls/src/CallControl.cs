@@ -170,6 +170,7 @@ namespace DeviceTestCommon.Controls
         /// </summary>
         private void OnError(Exception obj)
         {
+            this.SmartInvoke(() => MessageBox.Show(this, obj.Message, "Error", MessageBoxButtons.OK, MessageBoxIcon.Error));
         }
 
         public bool ShowCallDetails

@@ -1,6 +1,7 @@
 using System;
 using System.Linq;
 using System.Reflection;
+using System.Threading.Tasks;
 using System.Windows.Forms;
 using Domain.Tests;
 using DeviceTestCommon.Controls;
@@ -58,14 +59,18 @@ namespace SidePrograms.Tests
             App.Until(() => Calls().Length == 0);
         }
 
-        // Harmless mistake: Answer with no call selected answers nothing; the ringing call keeps ringing.
+        // Harmless mistake: Answer with no call selected answers nothing and says so in an error box; the ringing call keeps ringing.
         [Fact]
         public void AnswerWithoutASelectedCallAnswersNothing()
         {
             var call = _app.Demo.SimulateIncomingCall("+3120555" + new Random().Next(1000, 9999));
             App.Until(() => Calls().Contains(call));
             UiContext.Execute(() => Find<ListBox>("lCalls").ClearSelected());
-            Click("bAnswer");
+            var click = UiContext.ExecuteUiNonblockingAsync(() => { Click("bAnswer"); return Task.CompletedTask; });
+            Form box = null;
+            App.Until(() => (box = Application.OpenForms.Cast<Form>().FirstOrDefault(f => f.Text == "Error")) != null);
+            box.BeginInvoke(new Action(box.Close));
+            click.Wait();
             Assert.Equal(CallState.Ringing, call.CallState);
 
             UiContext.Execute(() => Find<ListBox>("lCalls").SelectedIndex = 0);
