@@ -133,7 +133,7 @@ namespace CrmAddin.Goldmine
         
         /// <summary>
         /// Every condition ends in " AND " and the tail is trimmed at the end; with no conditions
-        /// the text ends in "WHERE " because only a trailing " AND " is removed.
+        /// the trailing "WHERE " is removed as well.
         /// </summary>
         private static string BuildSql(SearchParameters searchParameters)
         {
@@ -201,6 +201,10 @@ namespace CrmAddin.Goldmine
             // remove last AND if it was added
             if (sql.ToString(sql.Length - 5, 5) == " AND ") 
                 sql.Remove(sql.Length - 5, 5);
+
+            // remove WHERE if no condition was added
+            if (sql.ToString(sql.Length - 6, 6) == "WHERE ")
+                sql.Remove(sql.Length - 6, 6);
 
             return sql.ToString();
         }
@@ -299,6 +303,8 @@ namespace CrmAddin.Goldmine
             // subject goes back to "Call", e.g. "Incoming call" (13) plus a 70-character suffix.
             if(subject.Length + oc.Length > 80)
                 subject = "Call";
+            else
+                subject += oc;
             
             var (accountNo, _) = ParseJsonId(record.Id);
             
