@@ -23,6 +23,8 @@ namespace CrmAddin.Goldmine
         
         private CancellationTokenSource _canceller;
 
+        private Exception _cacheError;
+
         private readonly GoldmineAddin _addin;
 
         /// <summary>
@@ -51,6 +53,7 @@ namespace CrmAddin.Goldmine
                 }
                 catch (AggregateException ae)
                 {
+                    _cacheError = ae;
                     foreach (var e in ae.Flatten().InnerExceptions)
                     {
                         Logger.Exception(e);
@@ -58,12 +61,13 @@ namespace CrmAddin.Goldmine
                 }
                 catch (Exception ex)
                 {
+                    _cacheError = ex;
                     Logger.Exception(ex);
                 }
                 finally
                 {
                     // Completing the collection in every case lets MoveNext end once the queue is
-                    // drained, even after an error.
+                    // drained, even after an error, which it then reports.
                     _operations.CompleteAdding();
                 }
             });
@@ -77,7 +81,7 @@ namespace CrmAddin.Goldmine
             {
                 // The batch loop ends on cancel or when a fetch reports end of file; the finally
                 // block always closes the dataset.
-                while (_canceller?.IsCancellationRequested != true)
+                while (!(_canceller?.IsCancellationRequested ?? true))
                 {
                     var rs = _addin.ApiClient.Fetch(ds, 100);
 
@@ -108,7 +112,9 @@ namespace CrmAddin.Goldmine
             cancel.Register(() => _canceller?.Cancel());
             
             if (_operations.IsCompleted)
-                return Task.FromResult(Array.Empty<CursorOperation>());
+                return _cacheError != null
+                    ? Task.FromException<CursorOperation[]>(_cacheError)
+                    : Task.FromResult(Array.Empty<CursorOperation>());
             
             var ops = new List<CursorOperation>();
 
@@ -130,6 +136,10 @@ namespace CrmAddin.Goldmine
                     break;
                 }
             }
+
+            // A failure that ended the queue while this call waited is reported here.
+            if (ops.Count == 0 && _cacheError != null)
+                return Task.FromException<CursorOperation[]>(_cacheError);
 
             return Task.FromResult(ops.ToArray());
         }
