@@ -40,7 +40,7 @@ namespace CrmAddin.Workbooks.Api
             // The product name is URL-encoded and its backslashes and quotes are escaped so it
             // fits inside a User-Agent comment.
             var venusProductName = HttpUtility.UrlEncode(Branding.Current?.TryGetStringOrDefault("ProductNameString",
-                venusAssemblyName.Name))
+                venusAssemblyName.Name) ?? venusAssemblyName.Name)
                 .Replace("\\", "\\\\")
                 .Replace("\"", "\\\"");
 
@@ -443,6 +443,7 @@ namespace CrmAddin.Workbooks.Api
                 if (MaybeSessionExpired(resp.Failures))
                 {
                     await LoginAsync().ConfigureAwait(false);
+                    q["_authenticity_token"] = LoginInfo.AuthenticityToken;
 
                     resp = await PutAsync<PutResponse>($"{controllerPath}.api", q).ConfigureAwait(false);
                 }
