@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Concurrent;
 using System.Collections.Generic;
+using System.Globalization;
 using System.Linq;
 using System.Net.Http;
 using System.Threading.Tasks;
@@ -330,8 +331,8 @@ namespace CrmAddin.Workbooks
 			var parentRecType = (WorkbooksRecordType)record.Type;
 			var recordInfo = new
 			{
-				start_date = call.Start.ToString("ddd MMM dd HH:mm:ss UTC yyyy"),
-				end_date = call.Completed ? (call.Start + call.Duration).ToString("ddd MMM dd HH:mm:ss UTC yyyy") : (string)null,
+				start_date = call.Start.ToString("ddd MMM dd HH:mm:ss UTC yyyy", CultureInfo.InvariantCulture),
+				end_date = call.Completed ? (call.Start + call.Duration).ToString("ddd MMM dd HH:mm:ss UTC yyyy", CultureInfo.InvariantCulture) : (string)null,
 				object_manager = parentRecType.Metadata.ClassName,
 				description = call.Description.Replace(Environment.NewLine, "<br/>" + Environment.NewLine),
 				duration = (long)call.Duration.TotalSeconds,
