@@ -24,6 +24,8 @@ namespace CrmAddin.Workbooks
         CancellationTokenSource _canceller;
         readonly WorkbooksAddin _addin;
         readonly object _settingsWriter = new object();
+        readonly Dictionary<string, CacheInfo> _pendingCacheInfo = new Dictionary<string, CacheInfo>();
+        Exception _cacheError;
 
         public WorkbooksCursor(WorkbooksAddin addin, CursorParameters parameters)
         {
@@ -47,8 +49,9 @@ namespace CrmAddin.Workbooks
             var tasks = new List<Task>(_addin.RecordTypes.Select(
                 (AddressBookRecordType rt) => CacheRecordsAsync((WorkbooksRecordType)rt)));
 
-            // Progress is saved only after every record type finishes; CompleteAdding runs even on
-            // failure so MoveNext stops blocking.
+            // Settings are saved once every record type finishes, and positions are committed when
+            // MoveNext drains the queue; CompleteAdding runs even on failure so MoveNext stops blocking
+            // and then reports the failure.
             Task.Run(async () =>
             {
                 try
@@ -58,11 +61,13 @@ namespace CrmAddin.Workbooks
                 }
                 catch (AggregateException aex)
                 {
+                    _cacheError = aex;
                     foreach (Exception ex in aex.Flatten().InnerExceptions)
                         Logger.Exception(ex);
                 }
                 catch (Exception ex)
                 {
+                    _cacheError = ex;
                     Logger.Exception(ex);
                 }
                 finally
@@ -213,7 +218,7 @@ namespace CrmAddin.Workbooks
             // shared dictionary.
             lock (_settingsWriter)
             {
-                _addin.Settings.CacheInfo[recordType.Id] = new CacheInfo
+                _pendingCacheInfo[recordType.Id] = new CacheInfo
                 {
                     LastUpdatedAtUtc = lastUpdatedAtValue,
                     RecordIds = listOfIdsUpdatedAtLastValue.ToArray()
@@ -226,7 +231,7 @@ namespace CrmAddin.Workbooks
             // Each call registers again, so any caller token cancels the background caching too.
             cancel.Register(() => { _canceller?.Cancel(); });
             if (_operations.IsCompleted)
-                return Task.FromResult(new CursorOperation[] { });
+                return _cacheError != null ? Task.FromException<CursorOperation[]>(_cacheError) : CommitPositionsAsync(new CursorOperation[] { });
             var list = new List<CursorOperation>();
             // A negative MaxPageSize means a page of 100.
             while (list.Count < (_parameters.MaxPageSize < 0 ? 100 : _parameters.MaxPageSize))
@@ -248,7 +253,37 @@ namespace CrmAddin.Workbooks
                     break;
                 }
             }
-            return Task.FromResult(list.ToArray());
+            var page = list.ToArray();
+            // A failure that ended the queue while this call waited is reported here.
+            if (page.Length == 0 && _cacheError != null)
+                return Task.FromException<CursorOperation[]>(_cacheError);
+            if (_operations.IsCompleted)
+                return CommitPositionsAsync(page);
+            return Task.FromResult(page);
+        }
+
+        async Task<CursorOperation[]> CommitPositionsAsync(CursorOperation[] page)
+        {
+            bool changed;
+            lock (_settingsWriter)
+            {
+                changed = _pendingCacheInfo.Count > 0;
+                foreach (var kvp in _pendingCacheInfo)
+                    _addin.Settings.CacheInfo[kvp.Key] = kvp.Value;
+                _pendingCacheInfo.Clear();
+            }
+            if (changed)
+            {
+                try
+                {
+                    await _addin.Settings.Save().ConfigureAwait(false);
+                }
+                catch (Exception ex)
+                {
+                    Logger.Exception(ex);
+                }
+            }
+            return page;
         }
 
         public void Dispose()
