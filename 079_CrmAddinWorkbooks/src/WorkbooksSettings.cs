@@ -88,6 +88,7 @@ namespace CrmAddin.Workbooks
         {
             // Throws here rather than lose settings without a sign.
             if (storage == null) throw new ArgumentNullException(nameof(storage));
+            Storage = storage;
             var ser = JsonSerializer.CreateDefault();
 
             return storage.SetString(
