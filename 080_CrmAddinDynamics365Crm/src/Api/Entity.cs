@@ -420,7 +420,14 @@ namespace CrmAddin.Dynamics365Crm.Api
                     filter.AppendFormat(CultureInfo.InvariantCulture, "contains({0}, @place{1}) or ", fieldName, index);
                 }
                 query["@place" + (index++)] = "'%" + name?.Replace("'", "''") + "%'";
-                filter.Remove(filter.Length - 4, 4).Append(") and ");
+                if (filter.ToString().EndsWith(") or ", StringComparison.Ordinal))
+                {
+                    filter.Remove(filter.Length - 4, 4).Append(") and ");
+                }
+                else
+                {
+                    filter.Remove(filter.Length - 1, 1);
+                }
             }
         }
 
@@ -449,11 +456,15 @@ namespace CrmAddin.Dynamics365Crm.Api
                 filter.AppendFormat(CultureInfo.InvariantCulture, "contains({0}, @email) or ", name);
 
             }
-            // With no e-mail attributes, the "(" appended above stays open. Only the non-empty
-            // case is closed here.
+            // With no e-mail attributes, the lone "(" appended above is removed. Otherwise the
+            // group is closed here.
             if (filter.ToString().EndsWith(") or ", StringComparison.Ordinal))
             {
                 filter.Remove(filter.Length - 4, 4).Append(") and ");
+            }
+            else
+            {
+                filter.Remove(filter.Length - 1, 1);
             }
             query["@email"] = "'%"+ emailAddress.Replace("'", "''") + "%'";
         }
@@ -490,9 +501,15 @@ namespace CrmAddin.Dynamics365Crm.Api
             }
 
             // Cuts the trailing "or " and the space before it. If no phone attribute is enabled
-            // for search, this cuts the "(" and the three characters before it instead, which
-            // leaves a broken filter.
-            filter.Remove(filter.Length - 4, 4).Append(") and ");
+            // for search, only the lone "(" is removed.
+            if (names.Any())
+            {
+                filter.Remove(filter.Length - 4, 4).Append(") and ");
+            }
+            else
+            {
+                filter.Remove(filter.Length - 1, 1);
+            }
             query["@tel"] = "'" + processing + "'";
         }
 
