@@ -316,6 +316,15 @@ namespace CrmAddin.Dynamics365Crm
 			catch (TaskCanceledException ex)
 			{
 				Logger.Exception(ex);
+				_appModule.Enabled = true;
+				_organisation.Enabled = true;
+			}
+			catch (Exception ex)
+			{
+				Logger.Exception(ex);
+				_tip.Value = ex.Message;
+				_appModule.Enabled = true;
+				_organisation.Enabled = true;
 			}
 		}
 
@@ -363,11 +372,11 @@ namespace CrmAddin.Dynamics365Crm
 					// for the saved organization.
 					Organisation_ItemSelectedChanged(this, new OptionList.ListItemChangedEventArgs(_organisation.Items[_organisation.SelectedIndices[0]]));
 				}
-				else
+				else if (_organisation.Items.Count > 0)
 				{
 					// Selecting the first organization is expected to raise ItemSelectedChanged,
-					// which builds the client and loads app modules. An empty list leaves the
-					// index out of range.
+					// which builds the client and loads app modules. An empty list selects
+					// nothing.
 					_organisation.SelectedIndices = new int[1];
 				}
 			}
