@@ -68,12 +68,14 @@ namespace CrmBatch05.Tests
             var record = addin.CreateEmptyRecord("Contact");
             record.SetValue(FieldWellKnownName.FirstName, "Paula");
             record.SetValue(FieldWellKnownName.LastName, last);
+            record.SetValue(FieldWellKnownName.Website, "https://grant.example");
 
             var saved = addin.Save(record).Result;
             var ids = Crm.Sync(addin).Select(o => o.AddressBookRecord?.Id).ToList();
 
             Assert.Matches(@"^Contact/\d+$", saved.Id);
             Assert.Equal(saved.Id, Assert.Single(addin.Search(Crm.ByName(last)).Result).Id);
+            Assert.Equal("https://grant.example", addin.Search(Crm.ByName(last)).Result.Single().Website);
             Assert.Subset(ids.ToHashSet(), new[] { saved.Id, "Contact/1001", "Contact/1002", "AgentContact/2001" }.ToHashSet());
         }
 

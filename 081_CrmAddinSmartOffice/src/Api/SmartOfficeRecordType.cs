@@ -125,7 +125,7 @@ namespace CrmAddin.SmartOffice.Api
 			{
 				AbfdIdExpression = "WebAddress_@(path:{WebAddressType})",
 				AbfValueExpression = "@(path:{Address})",
-				Selector = "WebAddresses/WebAddress[WebAddressType=0]",
+				Selector = "WebAddresses/WebAddress[WebAddressType=0 or WebAddressType=2]",
 				BaseDescriptor = AddressBookFieldDescriptor.Website
 			}
 		};
