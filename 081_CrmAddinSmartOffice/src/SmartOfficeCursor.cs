@@ -21,6 +21,7 @@ namespace CrmAddin.SmartOffice
 		private BlockingCollection<CursorOperation> _operations;
 		private CancellationTokenSource _canceller;
 		private readonly SmartOfficeAddin _addin;
+		private Exception _cacheError;
 
 		public SmartOfficeCursor( SmartOfficeAddin addin, CursorParameters parameters )
 		{
@@ -64,23 +65,31 @@ namespace CrmAddin.SmartOffice
 		{
 			// One task per record type, all started at once; each shares the same modified-since
 			// time and the one operation queue.
+			var cacheStartUtc = DateTime.UtcNow;
 			var tasks = new List<Task>( _addin.RecordTypes.Select( ( rt ) =>
 			{
 				return CacheRecordTypeAsync( rt as Api.SmartOfficeRecordType, modifiedSinceUtc );
 			} ) );
 
 			// Settings are saved only after every record type finished; CompleteAdding runs even
-			// on failure, so MoveNext never waits forever.
+			// on failure, so MoveNext never waits forever and then reports the failure.
 			Task.Run( async () =>
 			{
 				try
 				{
 					await Task.WhenAll( tasks ).ConfigureAwait( false );
 
+					/// Successful end of iteration - so record the time for the next iteration
+					if( false == _canceller?.IsCancellationRequested )
+					{
+						_addin.Settings.LastCacheUtc = cacheStartUtc;
+					}
+
 					await _addin.Settings.Save().ConfigureAwait( false );
 				}
 				catch( AggregateException ex )
 				{
+					_cacheError = ex;
 					foreach( var x in ex.Flatten().InnerExceptions )
 					{
 						Logger.Exception( x );
@@ -88,6 +97,7 @@ namespace CrmAddin.SmartOffice
 				}
 				catch( Exception ex )
 				{
+					_cacheError = ex;
 					Logger.Exception( ex );
 				}
 				finally
@@ -179,9 +189,6 @@ namespace CrmAddin.SmartOffice
 			}
 
 			Logger.Debug( $"Cache {rt.Id} started at {dtStart}, finished at {DateTime.Now}. {totalRecords} records." );
-
-			/// Successful end of iteration - so record the time for the next iteration
-			_addin.Settings.LastCacheUtc = DateTime.UtcNow;
 		}
 
 		/// <summary>
@@ -190,7 +197,7 @@ namespace CrmAddin.SmartOffice
 		/// </summary>
 		private static CursorOperationType GetOperationType( XElement obj, DateTime modifiedSinceUtc )
 		{
-			if( ( ( obj.Element( "CreatedOn" ) != null ) ? Convert.ToDateTime( obj.Element( "CreatedDateTime" ).Value ).ToUniversalTime() : DateTime.MinValue ) > modifiedSinceUtc )
+			if( ( ( obj.Element( "CreatedDateTime" ) != null ) ? Convert.ToDateTime( obj.Element( "CreatedDateTime" ).Value ).ToUniversalTime() : DateTime.MinValue ) > modifiedSinceUtc )
 			{
 				return CursorOperationType.Added;
 			}
@@ -210,6 +217,10 @@ namespace CrmAddin.SmartOffice
 
 			if( _operations.IsCompleted )
 			{
+				if( null != _cacheError )
+				{
+					return Task.FromException<CursorOperation[]>( _cacheError );
+				}
 				return Task.FromResult( Array.Empty<CursorOperation>() );
 			}
 
@@ -232,6 +243,12 @@ namespace CrmAddin.SmartOffice
 					// completed and the queue is empty, so the partial page is returned.
 					break;
 				}
+			}
+
+			// A failure that ended the queue while this call waited is reported here.
+			if( 0 == results.Count && null != _cacheError )
+			{
+				return Task.FromException<CursorOperation[]>( _cacheError );
 			}
 
 			return Task.FromResult( results.ToArray() );
