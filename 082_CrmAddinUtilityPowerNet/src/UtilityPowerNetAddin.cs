@@ -190,18 +190,22 @@ namespace CrmAddin.UtilityPowerNet
                                               </calldata>";
 
 
-                        TcpClient client = new TcpClient();
-                        Logger.Debug(string.Format("connecting to : {0} Port : {1}", Settings.Host, Settings.Port));
-                        client.Connect(Settings.Host, Settings.Port);
-                        Logger.Debug(string.Format("connected to : {0} Port : {1}", Settings.Host, Settings.Port));
+                        using (TcpClient client = new TcpClient())
+                        {
+                            Logger.Debug(string.Format("connecting to : {0} Port : {1}", Settings.Host, Settings.Port));
+                            client.Connect(Settings.Host, Settings.Port);
+                            Logger.Debug(string.Format("connected to : {0} Port : {1}", Settings.Host, Settings.Port));
 
-                        Logger.Debug("writing packet " + sCallEvent);
+                            Logger.Debug("writing packet " + sCallEvent);
 
-                        NetworkStream stream = client.GetStream();
-                        // ASCII turns any character outside 0-127 into '?'.
-                        Byte[] data = System.Text.Encoding.ASCII.GetBytes(sCallEvent);
-                        stream.Write(data, 0, data.Length);
-                        stream.Flush();
+                            using (NetworkStream stream = client.GetStream())
+                            {
+                                // ASCII turns any character outside 0-127 into '?'.
+                                Byte[] data = System.Text.Encoding.ASCII.GetBytes(sCallEvent);
+                                stream.Write(data, 0, data.Length);
+                                stream.Flush();
+                            }
+                        }
 
                         Logger.Debug("writing packet complete");
                     }

@@ -71,6 +71,8 @@ namespace CrmBatch05.Tests
                         break;
                     text.Append(Encoding.ASCII.GetString(buffer, 0, n));
                 }
+                // The add-in closes its connection once the packet is sent.
+                Assert.Equal(0, stream.Read(buffer, 0, buffer.Length));
                 return text.ToString();
             }
         }
