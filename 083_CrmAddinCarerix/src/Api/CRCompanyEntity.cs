@@ -71,9 +71,9 @@ namespace CrmAddin.Carerix.Api
         internal CRCompanyEntity(AddressBookRecord record)
         {
             SetId(record.Id);
-            // Splits Building on spaces: "12 b" gives number "12" and suffix "b"; parts past the
-            // second are dropped. A record with no Building value would throw here.
-            var level1 = record.GetValue<string>(AddressBookFieldDescriptor.Building).Split(' ');
+            // Splits Building at the first space: "12 b c" gives number "12" and suffix "b c". A
+            // record with no Building value gives an empty number and suffix.
+            var level1 = (record.GetValue<string>(AddressBookFieldDescriptor.Building) ?? "").Split(new[] { ' ' }, 2);
             VisitNumber = level1.Length > 0 ? level1[0] : "";
             VisitNumberSuffix = level1.Length > 1 ? level1[1] : "";
             VisitStreet = record.GetValue<string>(AddressBookFieldDescriptor.Street);
