@@ -125,9 +125,11 @@ namespace CrmAddin.Carerix.Api
             // deleted.
             result.Deleted = "1" == (string)xml.Element("deleted");
             // Timestamps are read as invariant-culture local times of the API time zone, tagged
-            // with its base offset only, so daylight saving is not applied.
-            result.ModificationDate = new DateTimeOffset(DateTime.Parse((string)xml.Element("modificationDate"), CultureInfo.InvariantCulture), ApiTimeZone.BaseUtcOffset);
-            result.CreationDate = new DateTimeOffset(DateTime.Parse((string)xml.Element("creationDate"), CultureInfo.InvariantCulture), ApiTimeZone.BaseUtcOffset);
+            // with its offset at that moment, so daylight saving is applied.
+            var modificationDate = DateTime.Parse((string)xml.Element("modificationDate"), CultureInfo.InvariantCulture);
+            var creationDate = DateTime.Parse((string)xml.Element("creationDate"), CultureInfo.InvariantCulture);
+            result.ModificationDate = new DateTimeOffset(modificationDate, ApiTimeZone.GetUtcOffset(modificationDate));
+            result.CreationDate = new DateTimeOffset(creationDate, ApiTimeZone.GetUtcOffset(creationDate));
             result.SetId((string)xml.Attribute("id"));
             return result;
         }
@@ -161,8 +163,8 @@ namespace CrmAddin.Carerix.Api
             }
 
             var qualifier = BuildQualifier(searchParameters);
-            // The capacity doubles as the target: pages are fetched until Offset + Count matches
-            // are held. The full list is returned, so applying the offset is left to the caller.
+            // The target is Offset + Count: pages are fetched until that many matches are held.
+            // The full list is returned, so applying the offset is left to the caller.
             var cache = new List<CRCompanyEntity>(searchParameters.Offset + searchParameters.Count);
             var start = 0;
             var count = searchParameters.Offset + searchParameters.Count;
@@ -171,7 +173,7 @@ namespace CrmAddin.Carerix.Api
                 : Fields.Except(new[] {"attachments.toTypeNode.tag"}).ToArray();
             // Each page asks for the full target size. Example: Offset 10, Count 5 requests 15 per
             // page at start 0, 15, 30 until a short page arrives.
-            while (cache.Count < cache.Capacity)
+            while (cache.Count < count)
             {
                 var result = await ((CarerixAddin)addin).Client
                     .ListAsync(this.ApiResource, wantedFields, qualifier, start, count,
