@@ -97,10 +97,10 @@ namespace CrmAddin.Carerix.Api
         internal CREmployeeEntity(AddressBookRecord record)
         {
             SetId(record.Id);
-            // Throws when the Building value is null. Only the first two space-separated parts are
-            // kept, so "12 A B" loses "B".
-            var buildingInfo = record.GetValue<string>(AddressBookFieldDescriptor.Building)
-                .Split(' ');
+            // A missing Building value is read as empty. Everything after the first space is kept
+            // as the suffix, so "12 A B" gives "12" and "A B".
+            var buildingInfo = (record.GetValue<string>(AddressBookFieldDescriptor.Building) ?? "")
+                .Split(new[] { ' ' }, 2);
             HomeNumber = buildingInfo.Length == 0 ? "" : buildingInfo[0];
             HomeNumberSuffix = buildingInfo.Length > 1 ? buildingInfo[1] : ""; 
             HomeStreet = record.GetValue<string>(AddressBookFieldDescriptor.Street);
