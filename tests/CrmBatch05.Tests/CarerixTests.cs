@@ -85,6 +85,28 @@ namespace CrmBatch05.Tests
             Assert.Subset(ids.ToHashSet(), new[] { saved.Id, "1", "2", "10", "11", "20" }.ToHashSet());
         }
 
+        // A new candidate keeps the e-mail address, job title and whole house number it was saved with.
+        [Fact]
+        public void AddsACandidateWithItsEmailAndJobTitle()
+        {
+            var addin = Addin("carerix5");
+            var name = "Grant" + Guid.NewGuid().ToString("N").Substring(0, 6);
+            var record = addin.CreateEmptyRecord("CREmployee");
+            record.SetValue(FieldWellKnownName.FirstName, "Tess");
+            record.SetValue(FieldWellKnownName.LastName, name);
+            record.SetValue(FieldWellKnownName.Email, "tess@mail.example");
+            record.SetValue(FieldWellKnownName.JobTitle, "Planner");
+            record.SetValue(FieldWellKnownName.Building, "12 A B");
+
+            var saved = addin.Save(record).Result;
+            var found = Assert.Single(addin.Search(Crm.ByName(name)).Result);
+
+            Assert.Equal(saved.Id, found.Id);
+            Assert.Equal("tess@mail.example", found.Email);
+            Assert.Equal("Planner", found.JobTitle);
+            Assert.Equal("12 A B", found.GetValue<string>(FieldWellKnownName.Building));
+        }
+
         [Fact]
         public void SettingsPageListsNoteTypesAndTellsAWrongToken()
         {

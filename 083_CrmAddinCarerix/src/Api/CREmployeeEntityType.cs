@@ -46,6 +46,8 @@ namespace CrmAddin.Carerix.Api
 				xmlRoot.Add(new XElement("homePostalCode", crmEntity.HomePostalCode));
 				xmlRoot.Add(new XElement("firstName", crmEntity.FirstName));
 				xmlRoot.Add(new XElement("lastName", crmEntity.LastName));
+				xmlRoot.Add(new XElement("jobTitle", crmEntity.JobTitle));
+				xmlRoot.Add(new XElement("homeEmailAddress", crmEntity.HomeEmailAddress));
 				xmlRoot.Add(new XElement("notes", crmEntity.Notes));
 				xmlRoot.Add(new XElement("faxNumber", crmEntity.FaxNumber));
 				xmlRoot.Add(new XElement("phoneNumber", crmEntity.PhoneNumber));
@@ -90,10 +92,13 @@ namespace CrmAddin.Carerix.Api
 				PhoneNumberBusiness = (string)xml.Element("phoneNumberBusiness"),
 				FaxNumberBusiness = (string)xml.Element("faxNumberBusiness"),
 				Photo = image,
-				Deleted = "1" == (string)xml.Element("deleted"),
-				ModificationDate = new DateTimeOffset(DateTime.Parse((string)xml.Element("modificationDate"), CultureInfo.InvariantCulture), CxRestClient.ApiTimeZone.BaseUtcOffset),
-				CreationDate = new DateTimeOffset(DateTime.Parse((string)xml.Element("creationDate"), CultureInfo.InvariantCulture), CxRestClient.ApiTimeZone.BaseUtcOffset)
+				Deleted = "1" == (string)xml.Element("deleted")
 			};
+			// Local times of the API time zone, tagged with its offset at that moment.
+			var modificationDate = DateTime.Parse((string)xml.Element("modificationDate"), CultureInfo.InvariantCulture);
+			var creationDate = DateTime.Parse((string)xml.Element("creationDate"), CultureInfo.InvariantCulture);
+			entity.ModificationDate = new DateTimeOffset(modificationDate, CxRestClient.ApiTimeZone.GetUtcOffset(modificationDate));
+			entity.CreationDate = new DateTimeOffset(creationDate, CxRestClient.ApiTimeZone.GetUtcOffset(creationDate));
 			// The id comes from the root's attribute, not from a child element.
 			entity.SetId((string)xml.Attribute("id"));
 			return entity;
@@ -123,17 +128,17 @@ namespace CrmAddin.Carerix.Api
 			// see: http://devcentral.carerix.com/content/en/Queries.html
 			// also: http://devcentral.carerix.com/content/en/WBDs/CREmployee.html
 			string qualifier = BuildQualifier(searchParameters);
-			// Capacity doubles as the loop target, so with Offset 20 and Count 10 up to 30 matches
+			// The loop target is Offset + Count, so with Offset 20 and Count 10 up to 30 matches
 			// are gathered. Skipping the first Offset of them is left to the caller.
 			var crmEntities = new List<CREmployeeEntity>(searchParameters.Offset + searchParameters.Count);
 			int start = 0;
 			int count = searchParameters.Offset + searchParameters.Count;
 			// The photo field is left out unless pictures are wanted.
 			var wantedFields = searchParameters.WithPictures ? Fields : Fields.Except(new[] { "photo" }).ToArray();
-			// Pages of count records are fetched until the filtered list fills its capacity of
-			// Offset + Count. A short page ends the loop, so a page of exactly count records
+			// Pages of count records are fetched until the filtered list holds Offset + Count
+			// records. A short page ends the loop, so a page of exactly count records
 			// always costs one more request.
-			while(crmEntities.Count < crmEntities.Capacity)
+			while(crmEntities.Count < count)
 			{
 				var employees = await ((CarerixAddin)addin).Client.ListAsync(ApiResource, wantedFields, qualifier, start, count, false).ConfigureAwait(false);
 				// The server-side "like" on wildcard-separated digits also matches digits split by
