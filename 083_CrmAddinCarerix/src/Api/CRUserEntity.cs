@@ -89,9 +89,9 @@ namespace CrmAddin.Carerix.Api
 		internal CRUserEntity(AddressBookRecord record) // create from abr
 		{
 			SetId(record.Id);
-			// The first two space-separated parts become the number and suffix; any further parts
-			// are dropped. If Building is null, Split throws.
-			var visitAddress = record.GetValue<string>(AddressBookFieldDescriptor.Building).Split(' ');
+			// The first space-separated part becomes the number and the rest the suffix. A null
+			// Building is treated as empty.
+			var visitAddress = (record.GetValue<string>(AddressBookFieldDescriptor.Building) ?? "").Split(new[] { ' ' }, 2);
 			VisitNumber = (visitAddress.Length > 0) ? visitAddress[0] : "";
 			VisitNumberSuffix = (visitAddress.Length > 1) ? visitAddress[1] : "";
 			VisitStreet = record.GetValue<string>(AddressBookFieldDescriptor.Street);
