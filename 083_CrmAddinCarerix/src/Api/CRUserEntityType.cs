@@ -124,11 +124,13 @@ namespace CrmAddin.Carerix.Api {
 			};
 			// Only the literal "1" counts as deleted.
 			entity.Deleted = "1" == (string)xml.Element("deleted");
-			// The API returns local times with no offset. The fixed base offset of the API time
-			// zone is applied, so daylight saving is not taken into account. A missing date makes
+			// The API returns local times with no offset. The offset of the API time zone at
+			// that moment is applied, so daylight saving is taken into account. A missing date makes
 			// DateTime.Parse throw.
-			entity.ModificationDate = new DateTimeOffset(DateTime.Parse((string)xml.Element("modificationDate"), CultureInfo.InvariantCulture), CxRestClient.ApiTimeZone.BaseUtcOffset);
-			entity.CreationDate = new DateTimeOffset(DateTime.Parse((string)xml.Element("creationDate"), CultureInfo.InvariantCulture), CxRestClient.ApiTimeZone.BaseUtcOffset);
+			var modificationDate = DateTime.Parse((string)xml.Element("modificationDate"), CultureInfo.InvariantCulture);
+			var creationDate = DateTime.Parse((string)xml.Element("creationDate"), CultureInfo.InvariantCulture);
+			entity.ModificationDate = new DateTimeOffset(modificationDate, CxRestClient.ApiTimeZone.GetUtcOffset(modificationDate));
+			entity.CreationDate = new DateTimeOffset(creationDate, CxRestClient.ApiTimeZone.GetUtcOffset(creationDate));
 			entity.SetId((string)xml.Attribute("id"));
 			return entity;
 		}
@@ -162,9 +164,9 @@ namespace CrmAddin.Carerix.Api {
 			// Each page asks for the whole Offset + Count window. If local filtering drops
 			// records, the next page starts that many rows further on.
 			var count = searchParameters.Offset + searchParameters.Count;
-			// The list's capacity is fixed at Offset + Count, so the loop ends once that many
-			// phone-matching records are collected. It also ends when a page comes back short.
-			while (entities.Count < entities.Capacity) { // exit condition: all requested entities gotten
+			// The loop ends once Offset + Count phone-matching records are collected. It also
+			// ends when a page comes back short.
+			while (entities.Count < count) { // exit condition: all requested entities gotten
 				var data = await (addin as CarerixAddin)!.Client.ListAsync(ApiResource, wantedFields, qualifier, start, count).ConfigureAwait(false);
 				var xml = data.ToArray();
 				// The server-side phone pattern lets anything sit between digits, so it can
