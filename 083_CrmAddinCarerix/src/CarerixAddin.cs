@@ -158,19 +158,17 @@ namespace CrmAddin.Carerix
             var records = crmEntities.Select(e => GetAbrFromCrmEntity(e)).ToArray();
 
             if (searchParameters.WithPictures)
-                await Task.WhenAll(records.Select(abr =>
+                await Task.WhenAll(records.Select(async abr =>
                 {
-                    // This catch only covers exceptions thrown before AwaitPhotosAsync returns its
-                    // task; a fault raised while awaiting a picture still surfaces from
-                    // Task.WhenAll.
+                    // This catch also covers a fault raised while awaiting a picture, so one
+                    // record's failed picture is logged and does not fail the whole search.
                     try
                     {
-                        return AwaitPhotosAsync(abr);
+                        await AwaitPhotosAsync(abr).ConfigureAwait(false);
                     }
                     catch (Exception e)
                     {
                         Logger.Exception(e);
-                        return Task.CompletedTask;
                     }
                 })).ConfigureAwait(false);
 
