@@ -21,6 +21,7 @@ namespace CrmAddin.Carerix
         private readonly CarerixAddin _addin;
         private BlockingCollection<CursorOperation> _operations;
         private CancellationTokenSource _canceller;
+        private Exception _cacheError;
 
         public CarerixCursor(CarerixAddin addin, CursorParameters parameters)
         {
@@ -50,12 +51,22 @@ namespace CrmAddin.Carerix
                   try
                   {
                       await Task.WhenAll(tasks).ConfigureAwait(false);
+                      if (_canceller.IsCancellationRequested)
+                      {
+                          // A cancelled run keeps the earlier mark, so records not yet delivered
+                          // come again next time.
+                          _addin.Settings.LastCacheUtc = fromUtc;
+                          return;
+                      }
                       // The advanced LastCacheUtc is saved only if every entity type finished
                       // without error.
                       await _addin.Settings.Save().ConfigureAwait(false);
                   }
                   catch (AggregateException age)
                   {
+                      // A failed run keeps the earlier mark too, and MoveNext reports the failure.
+                      _addin.Settings.LastCacheUtc = fromUtc;
+                      _cacheError = age;
                       foreach (var e in age.Flatten().InnerExceptions)
                       {
                           Logger.Exception(e, nameof(StartCacheTasks));
@@ -63,12 +74,14 @@ namespace CrmAddin.Carerix
                   }
                   catch (Exception ex)
                   {
+                      _addin.Settings.LastCacheUtc = fromUtc;
+                      _cacheError = ex;
                       Logger.Exception(ex, nameof(StartCacheTasks));
                   }
                   finally
                   {
                       // Always completes the queue, even on failure, so MoveNext stops waiting and
-                      // returns an empty page.
+                      // returns an empty page or the failure.
                       _operations.CompleteAdding();
                   }
               });
@@ -79,6 +92,7 @@ namespace CrmAddin.Carerix
             var start = 0;
             // Pages of 500; a page shorter than that is taken as the last one.
             var count = 500;
+            var runStartUtc = DateTime.UtcNow;
             while (!_canceller.IsCancellationRequested)
             {
                 var page = await entityType.ListAsync(_addin, modifiedSinceUtc, start, count, _canceller.Token).ConfigureAwait(false);
@@ -106,9 +120,9 @@ namespace CrmAddin.Carerix
                         break;
                     }
                 }
-                // Set after each page, so a run stopped partway still moves the mark forward in
-                // memory.
-                _addin.Settings.LastCacheUtc = DateTime.UtcNow;
+                // Set after each page to the time the run began querying; a cancelled run restores
+                // the earlier mark.
+                _addin.Settings.LastCacheUtc = runStartUtc;
                 if (count > page.Count())
                 {
                     break;
@@ -160,6 +174,8 @@ namespace CrmAddin.Carerix
             cancel.Register(() => _canceller.Cancel());
             if (_operations.IsCompleted)
             {
+                if (_cacheError != null)
+                    return Task.FromException<CursorOperation[]>(_cacheError);
                 return Task.FromResult(Array.Empty<CursorOperation>());
             }
             var list = new List<CursorOperation>();
@@ -181,6 +197,9 @@ namespace CrmAddin.Carerix
                     break;
                 }
             }
+            // A failure that ended the queue while this call waited is reported here.
+            if (list.Count == 0 && _cacheError != null)
+                return Task.FromException<CursorOperation[]>(_cacheError);
             return Task.FromResult(list.ToArray());
         }
 

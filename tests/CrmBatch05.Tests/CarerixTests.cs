@@ -107,6 +107,19 @@ namespace CrmBatch05.Tests
             Assert.Equal("12 A B", found.GetValue<string>(FieldWellKnownName.Building));
         }
 
+        // A sync the server refuses, here for a revoked token, ends with that error rather than as an empty success.
+        [Fact]
+        public void ARefusedSyncEndsWithTheError()
+        {
+            var addin = Crm.Create<CarerixAddin>(_app, "carerix6");
+            Crm.Configure(_app, addin, new Dictionary<string, string> { ["System name"] = "acme", ["Application access token"] = "revoked" });
+            addin.Load(Crm.Storage(_app, "carerix6")).Wait();
+
+            var error = Crm.Error(() => Crm.Sync(addin));
+
+            Assert.Contains("401", error.Message);
+        }
+
         [Fact]
         public void SettingsPageListsNoteTypesAndTellsAWrongToken()
         {
