@@ -21,12 +21,11 @@ namespace CrmAddin.Carerix
             {
                 var json = await storage.GetString("config.json").ConfigureAwait(false);
                 var result = JObject.Parse(json).ToObject<CarerixSettings>();
-                // Storage is set only on this path; a new instance has none, so Save throws until
-                // SaveTo is used.
+                // Storage is kept so Save writes back to the same place; a new instance gets it too.
                 result._storage = storage;
                 return result;
             }
-            return new CarerixSettings();
+            return new CarerixSettings { _storage = storage };
         }
         private IKeyValueStorage _storage;
 
