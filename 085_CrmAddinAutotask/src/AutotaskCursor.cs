@@ -55,6 +55,7 @@ namespace CrmAddin.Autotask
             }
 
             var tasks = new List<Task>();
+            var previousCacheDates = new List<DateTime>();
             foreach (var entity in _addin.Settings.Entities)
             {
                 // A fresh cache starts its 30-day window now.
@@ -66,6 +67,7 @@ namespace CrmAddin.Autotask
                 entity.LastCacheUtc = DateTime.UtcNow;
 
                 tasks.Add(AddOperationsAsync(entity.Name, lastCacheUtc));
+                previousCacheDates.Add(lastCacheUtc);
             }
             // Dates are saved when the sync starts, not when it finishes.
             _addin.Settings.Save();
@@ -80,10 +82,12 @@ namespace CrmAddin.Autotask
                 {
                     foreach (var ex in aggEx.Flatten().InnerExceptions)
                         Logger.Exception(ex, nameof(StartCacheTasks));
+                    RestoreFailedCacheDates(tasks, previousCacheDates);
                 }
                 catch (Exception ex)
                 {
                     Logger.Exception(ex, nameof(StartCacheTasks));
+                    RestoreFailedCacheDates(tasks, previousCacheDates);
                 }
                 finally
                 {
@@ -92,6 +96,25 @@ namespace CrmAddin.Autotask
                     _operations.CompleteAdding();
                 }
             }, _canceller.Token);
+        }
+
+        /// <summary>
+        /// Puts back the previous cache date of every entity whose query failed, so the next sync
+        /// fetches its records again.
+        /// </summary>
+        private void RestoreFailedCacheDates(List<Task> tasks, List<DateTime> previousCacheDates)
+        {
+            var entities = _addin.Settings.Entities.ToList();
+            var restored = false;
+            for (var i = 0; i < tasks.Count; i++)
+            {
+                if (!tasks[i].IsFaulted)
+                    continue;
+                entities[i].LastCacheUtc = previousCacheDates[i];
+                restored = true;
+            }
+            if (restored)
+                _addin.Settings.Save();
         }
 
         private async Task AddOperationsAsync(string entityName, DateTime modifiedSinceUtc)

@@ -230,6 +230,10 @@ namespace CrmAddin.Zendesk
             catch (Exception e)
             {
                 Logger.Exception(e);
+                // The end time stamped before fetching is put back, so the next sync fetches
+                // these users again.
+                _addin.Settings.LastCacheEndTime = _startUtc;
+                await _addin.Settings.Save().ConfigureAwait(false);
             }
         }
 
@@ -303,6 +307,10 @@ namespace CrmAddin.Zendesk
             catch (Exception e)
             {
                 Logger.Exception(e);
+                // The end time stamped before fetching is put back, so the next sync fetches
+                // these users again.
+                _addin.Settings.LastCacheEndTime = _startUtc;
+                await _addin.Settings.Save().ConfigureAwait(false);
             }
 
         }

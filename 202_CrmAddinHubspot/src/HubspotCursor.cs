@@ -76,6 +76,25 @@ namespace CrmAddin.Hubspot
         }
 
         /// <summary>
+        /// Stamps the entity's cache date with the start time before fetching, and puts the
+        /// previous date back when the fetch fails, so the next run fetches its records again.
+        /// </summary>
+        private async Task StampAndAddOperationsAsync(HubspotEntity entity, DateTimeOffset lastCache, Action<DateTimeOffset> setLastCache)
+        {
+            setLastCache(DateTimeOffset.UtcNow);
+            try
+            {
+                await AddOperationsAsync(entity, lastCache).ConfigureAwait(false);
+            }
+            catch
+            {
+                setLastCache(lastCache);
+                await _addin.Settings.Save().ConfigureAwait(false);
+                throw;
+            }
+        }
+
+        /// <summary>
         /// Decides between an incremental and a full cache, starts one producer task per enabled
         /// entity and saves the new cache times before any of them finish.
         /// </summary>
@@ -106,16 +125,14 @@ namespace CrmAddin.Hubspot
 
             if (_addin.Settings.Companies)
             {
-                tasks.Add(AddOperationsAsync(_addin.Company, _addin.Settings.LastCompanyCache));
-                // Stamped when the work starts, not when it succeeds, so a failed pass is not
-                // retried from the older date on the next run.
-                _addin.Settings.LastCompanyCache = DateTimeOffset.UtcNow;
+                // Stamped when the work starts, so records changed during the pass are fetched
+                // again; a failed pass puts the older date back.
+                tasks.Add(StampAndAddOperationsAsync(_addin.Company, _addin.Settings.LastCompanyCache, lastCache => _addin.Settings.LastCompanyCache = lastCache));
             }
 
             if (_addin.Settings.Contacts)
             {
-                tasks.Add(AddOperationsAsync(_addin.Contact, _addin.Settings.LastContactCache));
-                _addin.Settings.LastContactCache = DateTimeOffset.UtcNow;
+                tasks.Add(StampAndAddOperationsAsync(_addin.Contact, _addin.Settings.LastContactCache, lastCache => _addin.Settings.LastContactCache = lastCache));
             }
 
             foreach (var entity in _addin.CustomObjects)
@@ -123,8 +140,7 @@ namespace CrmAddin.Hubspot
                 var correspondingSettingsObject = _addin.Settings.CustomObjects?.FirstOrDefault(co => co.FullyQualifiedName == entity.ObjectName);
                 if (correspondingSettingsObject != null)
                 {
-                    tasks.Add(AddOperationsAsync(entity, correspondingSettingsObject.LastCache));
-                    correspondingSettingsObject.LastCache = DateTimeOffset.UtcNow;
+                    tasks.Add(StampAndAddOperationsAsync(entity, correspondingSettingsObject.LastCache, lastCache => correspondingSettingsObject.LastCache = lastCache));
                 }
                 else
                 {
