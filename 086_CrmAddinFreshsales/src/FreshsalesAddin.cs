@@ -325,7 +325,7 @@ namespace CrmAddin.Freshsales
             // returns -1.
             if (addinRecord is AddressBookRecord abr &&
                 abr.Type is FreshsalesRecordType recordType &&
-                abr.Id?.Length > abr.Id.IndexOf('/') + 1)
+                abr.Id != null && abr.Id.Length > abr.Id.IndexOf('/') + 1)
             {
                 var result = Settings.PopBaseUrl.AddSuffix("/", StringComparison.OrdinalIgnoreCase)
                        + recordType.PopPath + "/"

@@ -69,9 +69,11 @@ namespace CrmBatch05.Tests
             record.SetValue(FieldWellKnownName.LastName, name);
             record.SetValue(FieldWellKnownName.CompanyName, "Contoso Ltd");
 
+            var unsavedShow = addin.GetActions(record).Single(a => a.Action == "ShowRecord");
             var saved = addin.Save(record).Result;
             var ids = Crm.Sync(addin).Select(o => o.AddressBookRecord?.Id).ToList();
 
+            Assert.Null(unsavedShow.Url);
             Assert.Equal("Contoso Ltd", saved.CompanyName);
             Assert.Equal(saved.Id, Assert.Single(addin.Search(Crm.ByName(name)).Result).Id);
             Assert.Subset(ids.ToHashSet(), new[] { saved.Id, "contacts/200", "contacts/201", "sales_accounts/100", "sales_accounts/101" }.ToHashSet());
