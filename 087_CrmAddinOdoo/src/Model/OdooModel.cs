@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Globalization;
 using System.Linq;
 using System.Reflection;
 using System.Threading;
@@ -87,6 +88,9 @@ namespace CrmAddin.Odoo.Model
             var criteria = new List<Criterion>();
             // With ActiveOnly set, the listing is limited to records whose active flag is true.
             if (odoo.Settings.ActiveOnly) criteria.Add(new Comparison("active", "=", true));
+            if (modifiedAfterUtc > DateTime.MinValue)
+                criteria.Add(new Comparison("write_date", ">",
+                    modifiedAfterUtc.ToString("yyyy-MM-dd HH:mm:ss", CultureInfo.InvariantCulture)));
 
             // A count of -1 is sent as a null limit, which means no limit. Results are ordered by
             // id so that start and count page through a fixed order.
