@@ -33,7 +33,7 @@ namespace CrmAddin.Odoo.Model
             var hasText = HtmlHelper.TryGetTextFromHtml(Body, out var text);
             return new RelatedDataRecord(
                             rdrt,
-                            OdooAddin.AssembleId(nameof(RelatedActivity), Id),
+                            OdooAddin.AssembleId(nameof(RelatedMessage), Id),
                             GetIcon(),
                             Date,
                             Subject,
