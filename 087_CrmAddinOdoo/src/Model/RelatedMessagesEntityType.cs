@@ -34,10 +34,11 @@ namespace CrmAddin.Odoo.Model
                     new Comparison("date", ">=", from), 
                     new Comparison("date", "<=", to) });
 
-            // The model name must be non-empty for this to apply, yet only res_id is compared, so
-            // messages on another model sharing that id also match.
+            // The model name must be non-empty for this to apply, and both model and res_id are
+            // compared.
             if (!string.IsNullOrEmpty(model) && recId != 0)
                 crits.AddRange(new Comparison[] {
+                    new Comparison("model", Comparison.EqualsTo, model),
                     new Comparison("res_id", Comparison.EqualsTo, recId) });
 
             return crits.ToArray();
