@@ -250,16 +250,15 @@ namespace CrmAddin.Odoo
             if (searchParameters.WithPictures)
             {
                 // process each photo
-                await Task.WhenAll(records.Select(abr =>
+                await Task.WhenAll(records.Select(async abr =>
                 {
                     try
                     {
-                        return AwaitPhotosAsync(abr);
+                        await AwaitPhotosAsync(abr).ConfigureAwait(false);
                     }
                     catch (Exception ex)
                     {
                         Logger.Exception(ex);
-                        return Task.CompletedTask;
                     }
                 })).ConfigureAwait(false);
             }
@@ -475,7 +474,7 @@ namespace CrmAddin.Odoo
             var (_, recordId) = ParseId(record.Id!);
             var message = new
             {
-                date = call.Start.ToLocalTime().ToString("yyyy-MM-dd HH:mm:ss", CultureInfo.InvariantCulture),
+                date = call.Start.ToUniversalTime().ToString("yyyy-MM-dd HH:mm:ss", CultureInfo.InvariantCulture),
                 body = "<p><span class=\"fa fa-phone fa-fw\"></span><span>" + subject + "</span><div class=\"o_mail_note_title\"><strong>Details:</strong></div><div><p>" + body + "</p></div>",
                 model = type,
                 res_id = recordId,
