@@ -65,7 +65,7 @@ namespace CrmAddin.Odoo
         {
             // A null storage yields fresh defaults that have no backing storage, so a later
             // parameterless Save on them would fail.
-            _currentSettings = storage == null ? new OdooSettings() : await OdooSettings.LoadAsync(storage).ConfigureAwait(false);
+            _currentSettings = storage == null ? new OdooSettings() : await OdooSettings.LoadAsync(storage).ConfigureAwait(true);
             _url.Value = _currentSettings.Url;
             _database.Value = _currentSettings.Database;
             _username.Value = _currentSettings.Username;
