@@ -18,7 +18,7 @@ namespace CrmAddin.Odoo
         internal static async Task<OdooSettings> LoadAsync(IKeyValueStorage storage)
         {
             if (!await storage.HasKey(FileName).ConfigureAwait(false))
-                return new OdooSettings();
+                return new OdooSettings { _storage = storage };
             var json = await storage.GetString(FileName).ConfigureAwait(false);
             // Settings loaded from storage remember it, so Save() can write back without a storage
             // argument.
