@@ -263,7 +263,8 @@ namespace CrmAddin.Freshdesk.Api
 
             // Drops the trailing separator left by the last appended term; with no terms this
             // removes the one appended after the state filter.
-            if (query.ToString(query.Length - termSeparatorLength, termSeparatorLength)
+            if (query.Length >= termSeparatorLength
+                && query.ToString(query.Length - termSeparatorLength, termSeparatorLength)
                 == termSeparator)
             {
                 query = query.Remove(query.Length - termSeparatorLength, termSeparatorLength);
