@@ -29,9 +29,22 @@ namespace CrmAddin.Freshdesk.Api
 
 		protected override bool TryGetApiSpecificException(HttpResponseException hrx, out Exception apiException)
 		{
-			// Every HTTP error is reported as FreshdeskException; the body must deserialize as
-			// FreshdeskApiErrorResponse, and if it does not, the JSON exception escapes from here.
-			apiException = new FreshdeskException(JsonConvert.DeserializeObject<FreshdeskApiErrorResponse>(hrx.Content), hrx);
+			// An HTTP error is reported as FreshdeskException when the body deserializes as
+			// FreshdeskApiErrorResponse; otherwise the original HTTP error is left to the caller.
+			FreshdeskApiErrorResponse errorResponse = null;
+			try
+			{
+				if (!string.IsNullOrWhiteSpace(hrx.Content)) errorResponse = JsonConvert.DeserializeObject<FreshdeskApiErrorResponse>(hrx.Content);
+			}
+			catch (JsonException)
+			{
+			}
+			if (errorResponse == null)
+			{
+				apiException = null;
+				return false;
+			}
+			apiException = new FreshdeskException(errorResponse, hrx);
 			return true;
 		}
 

@@ -79,7 +79,7 @@ namespace IXRIRIX.Common.Networking
 
                     var body = response.Content == null ? null : await response.Content.ReadAsStringAsync().ConfigureAwait(false);
                     var hrx = new HttpResponseException(response.Headers, response.StatusCode, body);
-                    if (TryGetApiSpecificException(hrx, out var apiException) && apiException != null)
+                    if (TryGetApiException(hrx, out var apiException))
                         throw apiException;
                     throw hrx;
                 }
@@ -95,7 +95,7 @@ namespace IXRIRIX.Common.Networking
             if (!response.IsSuccessStatusCode)
             {
                 var hrx = new HttpResponseException(response.Headers, response.StatusCode, response.Content == null ? null : await response.Content.ReadAsStringAsync().ConfigureAwait(false));
-                throw TryGetApiSpecificException(hrx, out var apiException) && apiException != null ? apiException : hrx;
+                throw TryGetApiException(hrx, out var apiException) ? apiException : hrx;
             }
             if (typeof(T) == typeof(byte[]))
                 return (T)(object)await response.Content.ReadAsByteArrayAsync().ConfigureAwait(false);
@@ -107,6 +107,21 @@ namespace IXRIRIX.Common.Networking
             if (typeof(JToken).IsAssignableFrom(typeof(T)))
                 return (T)(object)JToken.Parse(text);
             return JsonConvert.DeserializeObject<T>(text);
+        }
+
+        // The API's own exception for an error response; a body that its mapping can't read (empty,
+        // an HTML error page) leaves the HTTP error as it is.
+        private bool TryGetApiException(HttpResponseException hrx, out Exception apiException)
+        {
+            try
+            {
+                return TryGetApiSpecificException(hrx, out apiException) && apiException != null;
+            }
+            catch (Exception)
+            {
+                apiException = null;
+                return false;
+            }
         }
 
         // Maps an error response to the API's own exception type; none by default.
