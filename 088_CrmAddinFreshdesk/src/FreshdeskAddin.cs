@@ -146,16 +146,15 @@ namespace CrmAddin.Freshdesk
 			var records = results.SelectMany(rec => rec).Skip(searchParameters.Offset).Take(searchParameters.Count);
 
 			if (searchParameters.WithPictures)
-				await Task.WhenAll(records.Select(abr =>
+				await Task.WhenAll(records.Select(async abr =>
 				{
 					try
 					{
-						return AwaitPhotosAsync(abr);
+						await AwaitPhotosAsync(abr).ConfigureAwait(false);
 					}
 					catch (Exception ex)
 					{
 						Logger.Exception(ex);
-						return Task.CompletedTask;
 					}
 				})).ConfigureAwait(false);
 
