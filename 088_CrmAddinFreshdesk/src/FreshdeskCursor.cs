@@ -56,6 +56,7 @@ namespace CrmAddin.Freshdesk
         {
             // Deleted and current contacts are listed concurrently. Both use the same
             // LastCacheUtc, so only changes since the last successful pass are fetched.
+            var startUtc = DateTime.UtcNow;
             var tasks = new List<Task>
                         {
                             CacheContacts("deleted"),
@@ -71,7 +72,7 @@ namespace CrmAddin.Freshdesk
                         // The timestamp is advanced and saved only when both listings succeed.
                         // After a failure the old value stays, and the next pass repeats the same
                         // range.
-                        _addin.Settings.LastCacheUtc = DateTime.UtcNow;
+                        _addin.Settings.LastCacheUtc = startUtc;
                         await _addin.Settings.Save().ConfigureAwait(false);
                     }
                     catch (AggregateException ex)
@@ -231,6 +232,16 @@ namespace CrmAddin.Freshdesk
                     Logger.Debug($"Waiting for {_pendingCompanyIds.Count} more company names...");
                     await _getCompanyNames.ConfigureAwait(false);
                 }
+                // Operations whose company never appeared in the listing are emitted without a
+                // company name.
+                foreach (var parked in _pendingCompanyIds.Values)
+                {
+                    foreach (var parkedOp in parked)
+                    {
+                        _operations.Add(parkedOp, _canceller.Token);
+                    }
+                }
+                _pendingCompanyIds.Clear();
                 Logger.Debug("Finished listing updated contacts.");
             }
         }
@@ -283,7 +294,8 @@ namespace CrmAddin.Freshdesk
             _operations = null;
             _canceller?.Dispose();
             _canceller = null;
-            _getCompanyNames?.Dispose();
+            if (_getCompanyNames?.IsCompleted == true)
+                _getCompanyNames.Dispose();
             _getCompanyNames = null;
         }
     }
