@@ -75,7 +75,7 @@ namespace CrmAddin.ZohoCrm
 			const string misoFormat = "yyyy-MM-ddTHH:mm:sszzz";
 			const string soql = "select Start_DateTime, End_DateTime, Event_Title from Events "
 				+ "where Start_DateTime >= '{0:" + misoFormat + "}' and End_DateTime <= '{1:" + misoFormat + "}' ";
-			var query = string.Format(soql, start, end);
+			var query = string.Format(CultureInfo.InvariantCulture, soql, start, end);
 			IEnumerable<AppointmentRecord> results = Enumerable.Empty<AppointmentRecord>();
 			int offset = 0;
 			while (true)
@@ -249,7 +249,7 @@ namespace CrmAddin.ZohoCrm
 			// The API expects records wrapped in a "data" array, even for a single insert.
 			JObject createObject = new JObject(new JProperty("data", new JArray(jo)));
 
-			using (var content = new StringContent(createObject.ToString(), Encoding.Default, "application/json"))
+			using (var content = new StringContent(createObject.ToString(), Encoding.UTF8, "application/json"))
 			{
 				var response = await _http.PostAsync("crm/v2/" + addressBookRecord.Type.Id, content).ConfigureAwait(false);
 
@@ -274,8 +274,10 @@ namespace CrmAddin.ZohoCrm
 		internal async Task<RawImage> GetPictureAsync(string moduleName, string id)
 		{
 			var picture = await _http.GetAsync("crm/v2/" + moduleName + "/" + id + "/photo").ConfigureAwait(false);
-			// Reads the media type straight from the response, so a response without a
-			// Content-Type header throws.
+			picture.EnsureSuccessStatusCode();
+			// A response without a Content-Type header carries no image, so null is returned.
+			if (picture.Content?.Headers.ContentType == null)
+				return null;
 			return new RawImage(await picture.Content.ReadAsByteArrayAsync().ConfigureAwait(false), picture.Content.Headers.ContentType.MediaType);
 		}
 
