@@ -610,7 +610,7 @@ namespace CrmAddin.ZohoCrm
                 Description = callActivity.Description,
                 CallDuration = callActivity.Duration is TimeSpan d ? $"{(int)d.TotalMinutes}:{d.Seconds}" : null,
                 CallDurationInSeconds = (int)(callActivity.Duration as TimeSpan?)?.TotalSeconds,
-                CallStartTime = callActivity.Start.ToLocalTime().ToString("yyyy-MM-ddTHH:mm:sszzz", CultureInfo.CurrentCulture),
+                CallStartTime = callActivity.Start.ToLocalTime().ToString("yyyy-MM-ddTHH:mm:sszzz", CultureInfo.InvariantCulture),
                 CallType = callActivity.Direction == CallDirection.Incoming ? "Inbound" : (callActivity.Direction == CallDirection.Outgoing ? "Outbound" : (callActivity.CausesActivity == CausesActivityContact.Called ? "Outbound" : "Inbound")),
                 Module = abr.Type.Id,
                 WhatId = abr.Type.Id.Equals("Contacts", StringComparison.Ordinal) ? null : new ZohoId { Id = abr.Id },
