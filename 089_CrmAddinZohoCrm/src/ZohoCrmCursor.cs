@@ -18,6 +18,7 @@ namespace CrmAddin.ZohoCrm
         private readonly CursorParameters _parameters;
         private BlockingCollection<CursorOperation> _operations;
         private CancellationTokenSource _canceller;
+        private Exception _loadError;
         private readonly ZohoCrmAddin _addin;
 
         public ZohoCrmCursor(ZohoCrmAddin addin, CursorParameters parameters)
@@ -49,14 +50,19 @@ namespace CrmAddin.ZohoCrm
 
             // Marking the queue complete once all modules finish lets Take end with
             // InvalidOperationException instead of blocking forever.
-            Task.WhenAll(tasks).ContinueWith((t) => { _operations.CompleteAdding();}, TaskScheduler.Default);
+            Task.WhenAll(tasks).ContinueWith((t) => { _loadError = t.Exception; _operations.CompleteAdding();}, TaskScheduler.Default);
         }
 
         public Task<CursorOperation[]> MoveNext(CancellationToken cancel)
         {
-            cancel.Register(()=> _canceller.Cancel());
+            var registration = cancel.Register(()=> _canceller?.Cancel());
             if (_operations.IsCompleted)
+            {
+                registration.Dispose();
+                if (_loadError != null)
+                    return Task.FromException<CursorOperation[]>(_loadError);
                 return Task.FromResult(new CursorOperation[0]);
+            }
 
             var result = new List<CursorOperation>();
 
@@ -75,6 +81,9 @@ namespace CrmAddin.ZohoCrm
                 catch (InvalidOperationException) { break; }
             }
 
+            registration.Dispose();
+            if (result.Count == 0 && _loadError != null)
+                return Task.FromException<CursorOperation[]>(_loadError);
             return Task.FromResult(result.ToArray());
         }
 
