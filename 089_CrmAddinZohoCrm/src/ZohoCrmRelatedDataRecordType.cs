@@ -40,9 +40,9 @@ namespace CrmAddin.ZohoCrm
 			var date = string.IsNullOrEmpty (DateField) ? null : (DateTime?)((JToken)json).SelectToken (DateField);
 			var title = string.IsNullOrEmpty (TitleField) ? null : (string)((JToken)json).SelectToken (TitleField);
 			var description = string.IsNullOrEmpty (DescriptionField) ? null : (string)((JToken)json).SelectToken (DescriptionField);
-			// Every listed field must be present in the JSON; a missing path gives a null token
-			// here.
-			var fields = Fields.Select (f => new KeyValuePair<string, object> (f, ((JToken)json).SelectToken (f).Value<object> ())).ToDictionary (kvp => kvp.Key, kvp => kvp.Value);
+			// A listed field may be absent from the JSON; a missing path gives a null token
+			// here, which leaves that field empty.
+			var fields = Fields.Select (f => new KeyValuePair<string, object> (f, ((JToken)json).SelectToken (f)?.Value<object> ())).ToDictionary (kvp => kvp.Key, kvp => kvp.Value);
 			var activityType = ((string)((JToken)json).SelectToken ("Activity_Type")).OrDefaultIfNullOrEmpty (PopTab);
 			if (!string.IsNullOrEmpty (activityType))
 				activityType += "/";
