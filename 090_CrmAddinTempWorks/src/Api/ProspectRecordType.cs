@@ -47,10 +47,10 @@ namespace CrmAddin.TempWorks.Api
         };
 
         /// <summary>
-        /// The base constructor is given the name and label "Employee", as built from
-        /// nameof(EmployeeRecordType).
+        /// The base constructor is given the name and label "Prospect", as built from
+        /// nameof(ProspectRecordType).
         /// </summary>
-        public ProspectRecordType(ICrmAddin addin) : base(addin, nameof(EmployeeRecordType).Replace("RecordType", ""), "Employee", true) { }
+        public ProspectRecordType(ICrmAddin addin) : base(addin, nameof(ProspectRecordType).Replace("RecordType", ""), SingularName, true) { }
     
     }
 }
