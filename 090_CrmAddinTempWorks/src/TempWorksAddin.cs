@@ -160,9 +160,9 @@ namespace CrmAddin.TempWorks
             
             if (Settings.SearchMethod == TempWorksSettings.SearchMethodEnum.Universal)
             {
-                // The query is inserted as is, without URL encoding, so characters such as '&' or
-                // '#' change the request.
-                string searchString = $"Search/Universal?searchString={searchParameters.Query}";
+                // The query is URL encoded, so characters such as '&' or '#' stay part of the
+                // search text.
+                string searchString = $"Search/Universal?searchString={Uri.EscapeDataString(searchParameters.Query ?? string.Empty)}";
                 var response = await Client.UniveralSearchAsync(searchString).ConfigureAwait(false);
                 foreach (TempWorksRecordType recordType in RecordTypes)
                 {
@@ -190,18 +190,17 @@ namespace CrmAddin.TempWorks
 
             if (searchParameters.WithPictures)
             {
-                // The try only catches exceptions thrown synchronously when starting the task; a
-                // faulted photo task still fails the WhenAll and the whole search.
-                await Task.WhenAll(records.Select(abr =>
+                // Each photo task is awaited inside the try, so a faulted photo task is logged and
+                // does not fail the whole search.
+                await Task.WhenAll(records.Select(async abr =>
                 {
                     try
                     {
-                        return AwaitPhotosAsync(abr);
+                        await AwaitPhotosAsync(abr).ConfigureAwait(false);
                     }
                     catch (Exception ex)
                     {
                         Logger.Exception(ex);
-                        return Task.CompletedTask;
                     }
                 })).ConfigureAwait(false);
             }
