@@ -93,11 +93,11 @@ namespace CrmAddin.TempWorks
                 catch (IXRIRIX.Common.Exceptions.HttpResponseException ex)
                 {
                     // An unauthorized response ends this record type's load and fails WhenAll.
-                    // Other HTTP errors are logged and the same page is requested again until
-                    // cancellation, because page is only advanced after a successful call.
+                    // Other HTTP errors are logged and also end this record type's load.
                     if (ex.StatusCode == HttpStatusCode.Unauthorized) // Invalid Token
                         throw;
                     Logger.Exception(ex);
+                    throw;
                 }
 
             }

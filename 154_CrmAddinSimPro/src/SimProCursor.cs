@@ -103,8 +103,7 @@ namespace CrmAddin.SimPro
                 {
                     //get a page of records for present record type
                     var parts = await rt.ListAsync(page, apiPageSize).ConfigureAwait(false);
-                    // The page number moves on only after a successful fetch, so a page that fails
-                    // with a logged error is asked for again on the next pass.
+                    // The page number moves on only after a successful fetch.
                     page++;
 
                     foreach (var p in parts)
@@ -119,11 +118,12 @@ namespace CrmAddin.SimPro
                 catch (HttpResponseException e)
                 {
                     // An unauthorized response is rethrown so that this type stops; other HTTP
-                    // errors are logged and the loop goes on.
+                    // errors are logged and also stop this type.
                     if (e.StatusCode == System.Net.HttpStatusCode.Unauthorized)
                         throw;
 
                     Logger.Exception(e);
+                    throw;
                 }
             }
             Logger.Trace($"Cache {rt.Id} started at {start}, finished at {DateTime.Now}.");

@@ -116,8 +116,8 @@ namespace CrmAddin.Itris
             // Local time, used only for the debug timing message.
             var cacheStarted = DateTime.Now;
 
-            // Each failing page except an Unauthorized one is logged and requested again with the
-            // same index; the loop ends on a short page or on cancellation.
+            // A failing page ends this record type's load, after logging unless it is
+            // Unauthorized; the loop ends on a short page or on cancellation.
             while (_canceller?.IsCancellationRequested != true)
             {
                 try
@@ -175,6 +175,7 @@ namespace CrmAddin.Itris
                         throw;
 
                     Logger.Exception(ex, nameof(CacheRecordTypeAsync));
+                    throw;
                 }
             }
 
