@@ -93,7 +93,7 @@ namespace CrmAddin.Topdesk
             // Update lastcacheutc at beginning to keep track of cache even if not all records are read.
             // worst case is loss of info in case of crash
             _addin.Settings.LastCacheUtc[rt.Id] = modifiedSinceUtc;
-            DateTime last = DateTime.MinValue;
+            DateTime last = modifiedSinceUtc;
             int pageNum = 0;
             while (_canceller?.IsCancellationRequested != true)
             {
@@ -125,8 +125,9 @@ namespace CrmAddin.Topdesk
                 }
             }
             // Stores the newest modification seen, not the current time. If cancelled or no
-            // records came back, this is DateTime.MinValue, so the next run reads everything
-            // again.
+            // records came back, the previous cache time is kept.
+            if (_canceller?.IsCancellationRequested != false)
+                return;
             _addin.Settings.LastCacheUtc[rt.Id] = last;
         }
 

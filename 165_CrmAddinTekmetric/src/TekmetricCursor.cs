@@ -90,7 +90,7 @@ namespace CrmAddin.Tekmetric
 
         private async Task<DateTime> CacheCustomersAsync(bool deleted)
         {
-            var newest = default(DateTime);
+            var newest = _addin.Settings.LastCacheUtc;
 
             var kind = deleted ? "deletedDateStart" : "updatedDateStart";
             // Formatted as UTC with a literal Z, e.g. 2024-03-01T08:15:00Z.
