@@ -39,7 +39,20 @@ namespace CrmAddin.Simplicate.Api
 			}
 
 			// Otherwise the body is read as JSON, and each error message becomes one line.
-			var errors = JObject.Parse(hrx.Content)["errors"].ToObject<JObject[]>();
+			JObject[] errors;
+			try
+			{
+				errors = JObject.Parse(hrx.Content)["errors"]?.ToObject<JObject[]>();
+			}
+			catch (Exception)
+			{
+				errors = null;
+			}
+			if (errors == null)
+			{
+				apiException = null;
+				return false;
+			}
 			apiException = new UserFriendlyException(string.Join("\r\n", errors.Select(j => ((string)j["message"]).AddSuffix(".", StringComparison.OrdinalIgnoreCase))), hrx);
 
 			return true;
