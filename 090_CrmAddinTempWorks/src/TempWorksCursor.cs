@@ -24,6 +24,7 @@ namespace CrmAddin.TempWorks
         private BlockingCollection<CursorOperation> _operations;
         private int apiPageSize = 10000;
         private CancellationTokenSource _canceller;
+        private Exception _cacheError;
 
         public TempWorksCursor(TempWorksAddin addin,CursorParameters parameters)
         {
@@ -51,6 +52,7 @@ namespace CrmAddin.TempWorks
 
                 catch (AggregateException ae)
                 {
+                    _cacheError = ae;
                     foreach (var ex in ae.Flatten().InnerExceptions)
                     {
                         Logger.Exception(ex);
@@ -59,6 +61,7 @@ namespace CrmAddin.TempWorks
                 }
                 catch (Exception exception)
                 {
+                    _cacheError = exception;
                     Logger.Exception(exception);
                 }
                 finally
@@ -112,6 +115,8 @@ namespace CrmAddin.TempWorks
             cancel.Register(() => _canceller?.Cancel());
             if (_operations.IsCompleted)
             {
+                if (_cacheError != null)
+                    return Task.FromException<CursorOperation[]>(_cacheError);
                 return Task.FromResult(Array.Empty<CursorOperation>());
             }
 
@@ -131,6 +136,8 @@ namespace CrmAddin.TempWorks
                 }
             }
 
+            if (ops.Count == 0 && _cacheError != null)
+                return Task.FromException<CursorOperation[]>(_cacheError);
             return Task.FromResult(ops.ToArray());
         }
 

@@ -58,6 +58,7 @@ namespace CrmAddin.Simplicate
 			// employees only if they are returned *after* the persons
 			// but there is no guarantee for that.
 			var simplicateRecordTypes = _addin.RecordTypes.Cast<SimplicateRecordType>();
+			var cacheStartUtc = DateTime.UtcNow;
 			Task cacheEmployees = null;
 			if (simplicateRecordTypes.Any(rt => rt is SimplicateEmployeeRecordType))
 			{
@@ -83,8 +84,10 @@ namespace CrmAddin.Simplicate
 					// employees are done.
 					await Task.WhenAll(simplicateRecordTypes.Select(rt => CacheRecordsAsync(rt))).ConfigureAwait(false);
 					// The timestamp is stored only on success; after a failure the next run
-					// fetches from the earlier time again.
-					_addin.Settings.LastCacheUtc = DateTime.UtcNow;
+					// fetches from the earlier time again, and likewise after a cancelled run.
+					if (_canceller?.IsCancellationRequested ?? true)
+						return;
+					_addin.Settings.LastCacheUtc = cacheStartUtc;
 					await _addin.Settings.Save().ConfigureAwait(false);
 				}
 				catch (AggregateException ex)

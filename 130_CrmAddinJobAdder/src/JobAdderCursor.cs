@@ -49,12 +49,17 @@ namespace CrmAddin.JobAdder
         {
             // The tasks start here, one per record kind, and all write into the shared queue, so
             // operations from different kinds interleave.
+            var cacheStartUtc = DateTime.UtcNow;
             var tasks = new List<Task>(_addin.RecordTypes.Select(rt => CacheRecordTypeAsync(rt as Api.JobAdderRecordType, fromUtc)));
             _ = Task.Run(async () =>
             {
                 try
                 {
                     await Task.WhenAll(tasks).ContinueOnAnyContext();
+                    // The time the fetch started is stored once every kind is done, so records
+                    // changed during the sync are fetched again; a cancelled sync stores nothing.
+                    if (_canceller?.IsCancellationRequested == false)
+                        _addin.Settings.LastCacheUtc = cacheStartUtc;
                     await _addin.Settings.Save().ContinueOnAnyContext();
                 }
                 catch(AggregateException ex)
@@ -111,10 +116,6 @@ namespace CrmAddin.JobAdder
                     break;
                 }
             }
-
-            // Set as each kind finishes, so the saved time is that of the last kind done; Save
-            // runs only when all kinds succeed.
-            _addin.Settings.LastCacheUtc = DateTime.UtcNow;
         }
 
         /// <summary>

@@ -28,6 +28,7 @@ namespace CrmAddin.SimPro
         /// </summary>
         private BlockingCollection<CursorOperation> _operations;
         private CancellationTokenSource _canceller;
+        private Exception _cacheError;
         private readonly SimProAddin _addin;
         /// <summary>
         /// Number of records asked for per request; a page shorter than this ends paging for that
@@ -71,6 +72,7 @@ namespace CrmAddin.SimPro
                 }
                 catch (AggregateException e)
                 {
+                    _cacheError = e;
                     foreach (var ex in e.Flatten().InnerExceptions)
                     {
                         Logger.Exception(ex);
@@ -78,6 +80,7 @@ namespace CrmAddin.SimPro
                 }
                 catch (Exception e)
                 {
+                    _cacheError = e;
                     Logger.Exception(e);
                 }
                 finally
@@ -143,7 +146,9 @@ namespace CrmAddin.SimPro
             });
 
             if (_operations.IsCompleted)
-                return Task.FromResult(Array.Empty<CursorOperation>());
+                return _cacheError != null
+                    ? Task.FromException<CursorOperation[]>(_cacheError)
+                    : Task.FromResult(Array.Empty<CursorOperation>());
 
             List<CursorOperation> ops = new List<CursorOperation>();
             // A negative MaxPageSize is treated as a batch size of 1.
@@ -166,6 +171,8 @@ namespace CrmAddin.SimPro
             }
 
 
+            if (ops.Count == 0 && _cacheError != null)
+                return Task.FromException<CursorOperation[]>(_cacheError);
             return Task.FromResult(ops.ToArray());
         }
 

@@ -70,6 +70,7 @@ namespace CrmAddin.Opendental
         private void StartCacheTasks(DateTime fromUtc)
         {
             // List of all cache tasks
+            var cacheStartUtc = DateTime.UtcNow;
             var tasks = new List<Task>(
                 _addin.RecordTypes.Select(rt => CacheRecordTypeAsync(rt as OpendentalRecordType, fromUtc)));
 
@@ -78,6 +79,11 @@ namespace CrmAddin.Opendental
                 try
                 {
                     await Task.WhenAll(tasks).ConfigureAwait(false);
+
+                    // The time the fetch started is stored, so records changed during the sync
+                    // are fetched again; a cancelled sync stores nothing.
+                    if (_canceller?.IsCancellationRequested == false)
+                        _addin.Settings.LastCacheUtc = cacheStartUtc;
 
                     // Save the settings after syncing complete
                     await _addin.Settings.Save().ConfigureAwait(false);
@@ -171,10 +177,6 @@ namespace CrmAddin.Opendental
                     break;
                 }
             }
-
-            // Each type writes this on completion, so the saved value is the time the last type
-            // finished.
-            _addin.Settings.LastCacheUtc = DateTime.UtcNow;
         }
 
         /// <summary>

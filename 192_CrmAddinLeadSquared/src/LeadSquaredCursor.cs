@@ -64,6 +64,7 @@ namespace CrmAddin.LeadSquared
         {
             // Each record type is cast to LeadRecordType; a type of any other kind becomes null
             // and its task fails on first use.
+            var cacheStartUtc = DateTime.UtcNow;
             var tasks = new List<Task>(_addin.RecordTypes.Select(rt => CacheRecordTypeAsync(rt as Api.LeadRecordType, fromUtc)));
             Task.Run(async () =>
                      {
@@ -73,6 +74,10 @@ namespace CrmAddin.LeadSquared
                              // task throws, the save is skipped and the next cursor refetches from
                              // the earlier timestamp.
                              await Task.WhenAll(tasks).ConfigureAwait(false);
+                             // The time the fetch started is stored, so leads modified during
+                             // the sync are fetched again; a cancelled sync stores nothing.
+                             if (_canceller?.IsCancellationRequested == false)
+                                 _addin.Settings.LastCacheUtc = cacheStartUtc;
                              await _addin.Settings.Save().ConfigureAwait(false);
                          }
                          catch (AggregateException exs)
@@ -117,10 +122,6 @@ namespace CrmAddin.LeadSquared
                     break;
                 }
             }
-
-            // The timestamp is taken after paging ends, so leads modified during the sync may be
-            // skipped on the next incremental run.
-            _addin.Settings.LastCacheUtc = DateTime.UtcNow;
         }
 
         private static CursorOperationType GetOperationType(JObject obj, DateTime modifiedSinceUtc)

@@ -57,6 +57,7 @@ namespace CrmAddin.MethodCrm
 
 		private void StartCacheTasks(DateTime fromUtc)
 		{
+			var cacheStartUtc = DateTime.UtcNow;
 			List<Task> tasks = new
 				List<Task>(_addin.RecordTypes.Select(rt => CacheRecordTypeAsync(rt as ContactRecordType, fromUtc)));
 
@@ -67,6 +68,11 @@ namespace CrmAddin.MethodCrm
 				try
 				{
 					await Task.WhenAll(tasks).ConfigureAwait(false);
+					// Note the LastCacheUtc AFTER everything has done well, as we don't want to cache
+					// anything if we didn't make it to the end. It is the time the fetch started, so
+					// records changed during the sync are fetched again.
+					if (_canceller?.IsCancellationRequested == false)
+						_addin.Settings.LastCacheUtc = cacheStartUtc;
 					await _addin.Settings.Save().ConfigureAwait(false);
 				}
 				catch (AggregateException ex)
@@ -122,9 +128,6 @@ namespace CrmAddin.MethodCrm
 				if (records.Count < apiPageSize)
 					break;
 			}
-			// Note the LastCacheUtc AFTER everything has done well, as we don't want to cache
-			// anything if we didn't make it to the end.
-			_addin.Settings.LastCacheUtc = DateTime.UtcNow;
 		}
 
 		public Task<CursorOperation[]> MoveNext(CancellationToken cancel)

@@ -66,6 +66,7 @@ namespace CrmAddin.HighLevel
         {
             // Start the background cache
 
+            var cacheStartUtc = DateTime.UtcNow;
             var tasks = new List<Task>(_addin.RecordTypes.Select(rt => CacheRecordTypeAsync(rt as Api.ContactRecordType, fromUtc)));
             Task.Run(async () =>
             {
@@ -74,6 +75,11 @@ namespace CrmAddin.HighLevel
                     // Settings are saved only after every record type has finished, so a failed
                     // run keeps the old cache times.
                     await Task.WhenAll(tasks).ConfigureAwait(false);
+
+                    // The time the fetch started is stored, so contacts changed during the sync
+                    // are fetched again; a cancelled sync stores nothing.
+                    if (_canceller?.IsCancellationRequested == false)
+                        _addin.Settings.LastCacheUtc = cacheStartUtc;
 
                     await _addin.Settings.Save().ConfigureAwait(false);
                 }
@@ -141,8 +147,6 @@ namespace CrmAddin.HighLevel
             }
 
             Logger.Trace($"CacheRecordTypeAsync Type {rt.Id} Started at {dtStart} Finished at {DateTime.Now}");
-            // With several record types, the last one to finish sets this time.
-            _addin.Settings.LastCacheUtc = DateTime.UtcNow;
         }
 
         /// <summary>

@@ -24,6 +24,7 @@ namespace CrmAddin.Itris
         private readonly CursorParameters _parameters;
         private BlockingCollection<CursorOperation> _operations;
         private CancellationTokenSource _canceller;
+        private Exception _cacheError;
 
         private readonly ItrisAddin _addin;
 
@@ -74,19 +75,23 @@ namespace CrmAddin.Itris
             {
                 // The Select is materialised here, so every record type starts fetching at once,
                 // all from the same fromUtc.
+                var cacheStartUtc = DateTime.UtcNow;
                 var tasks = new List<Task>(_addin.RecordTypes.Select(rt => CacheRecordTypeAsync(rt as ItrisRecordType, fromUtc)));
 
                 Task.Run(async () =>
                 {
                     try
                     {
-                        // Settings are saved only when every record type finishes; if one fails,
-                        // the LastCacheUtc values already written in memory are not persisted.
+                        // Settings are saved only when every record type finishes. LastCacheUtc
+                        // becomes the time the fetch started, unless the sync was cancelled.
                         await Task.WhenAll(tasks).ConfigureAwait(continueOnCapturedContext: false);
+                        if (_canceller?.IsCancellationRequested == false)
+                            _addin.Settings.LastCacheUtc = cacheStartUtc;
                         await _addin.Settings.Save().ConfigureAwait(continueOnCapturedContext: false);
                     }
                     catch (AggregateException ex)
                     {
+                        _cacheError = ex;
                         foreach (var inner in ex.Flatten().InnerExceptions)
                         {
                             Logger.Exception(inner, nameof(StartCacheTasks));
@@ -94,6 +99,7 @@ namespace CrmAddin.Itris
                     }
                     catch (Exception ex)
                     {
+                        _cacheError = ex;
                         Logger.Exception(ex, nameof(StartCacheTasks));
                     }
                     finally
@@ -179,9 +185,6 @@ namespace CrmAddin.Itris
                 }
             }
 
-            // Shared by every record type and written as each one finishes, so the last type to
-            // finish sets it.
-            _addin.Settings.LastCacheUtc = DateTime.UtcNow;
             Logger.Debug($"Cache {rt.Id} started at {cacheStarted}, finished at {DateTime.Now}.", nameof(CacheRecordTypeAsync));
         }
 
@@ -209,6 +212,8 @@ namespace CrmAddin.Itris
 
             if (_operations.IsCompleted)
             {
+                if (_cacheError != null)
+                    return Task.FromException<CursorOperation[]>(_cacheError);
                 return Task.FromResult(Array.Empty<CursorOperation>());
             }
 
@@ -232,6 +237,8 @@ namespace CrmAddin.Itris
                 }
             }
 
+            if (result.Count == 0 && _cacheError != null)
+                return Task.FromException<CursorOperation[]>(_cacheError);
             return Task.FromResult(result.ToArray());
         }
 
