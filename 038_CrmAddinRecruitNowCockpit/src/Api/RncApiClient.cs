@@ -139,17 +139,9 @@ namespace CrmAddin.RecruitNowCockpit.Api
         {
             var sb = new StringBuilder();
 
-            // A body that is not a JSON object leaves the caller to its generic handling.
-            JObject examClsResponse;
-            try
-            {
-                examClsResponse = JObject.Parse(hrx.Content);
-            }
-            catch (Newtonsoft.Json.JsonException)
-            {
-                apiException = null;
-                return false;
-            }
+            // A body that is not a JSON object throws here, and the base class then leaves the
+            // HTTP error to the caller's generic handling.
+            var examClsResponse = JObject.Parse(hrx.Content);
             var title = (string) examClsResponse["title"];
             var errors = examClsResponse["errors"] as JObject;
             var totalErrorCount = 0;

@@ -30,15 +30,9 @@ namespace CrmAddin.Freshdesk.Api
 		protected override bool TryGetApiSpecificException(HttpResponseException hrx, out Exception apiException)
 		{
 			// An HTTP error is reported as FreshdeskException when the body deserializes as
-			// FreshdeskApiErrorResponse; otherwise the original HTTP error is left to the caller.
-			FreshdeskApiErrorResponse errorResponse = null;
-			try
-			{
-				if (!string.IsNullOrWhiteSpace(hrx.Content)) errorResponse = JsonConvert.DeserializeObject<FreshdeskApiErrorResponse>(hrx.Content);
-			}
-			catch (JsonException)
-			{
-			}
+			// FreshdeskApiErrorResponse; otherwise (an empty body, or one that isn't JSON, which
+			// throws here and is caught by the base class) the original HTTP error is left to the caller.
+			var errorResponse = JsonConvert.DeserializeObject<FreshdeskApiErrorResponse>(hrx.Content);
 			if (errorResponse == null)
 			{
 				apiException = null;

@@ -38,16 +38,9 @@ namespace CrmAddin.Simplicate.Api
 				return true;
 			}
 
-			// Otherwise the body is read as JSON, and each error message becomes one line.
-			JObject[] errors;
-			try
-			{
-				errors = JObject.Parse(hrx.Content)["errors"]?.ToObject<JObject[]>();
-			}
-			catch (Exception)
-			{
-				errors = null;
-			}
+			// Otherwise the body is read as JSON, and each error message becomes one line. A body
+			// that isn't JSON throws here, and the base class then leaves the HTTP error as it is.
+			var errors = JObject.Parse(hrx.Content)["errors"]?.ToObject<JObject[]>();
 			if (errors == null)
 			{
 				apiException = null;
