@@ -41,7 +41,7 @@ namespace CrmAddin.Simplicate
 		internal static async Task<SimplicateSettings> LoadAsync(IKeyValueStorage storage)
 		{
 			if (!await storage.HasKey("config.json").ConfigureAwait(false))
-				return new SimplicateSettings();
+				return new SimplicateSettings { Storage = storage };
 
 			var json = await storage.GetString("config.json").ConfigureAwait(false);
 			var settings = JObject.Parse(json).ToObject<SimplicateSettings>();
