@@ -97,9 +97,10 @@ namespace CrmAddin.Gripp
                 if (value.Type == JTokenType.Object)
                 {
                     var tzi = GetTimeZoneInfo((string)value["timezone"]);
-                    // Uses the zone's base offset, so daylight saving is not applied: a summer
-                    // 10:00 in a zone at UTC+1 becomes 09:00 UTC, not 08:00.
-                    var utcValue = new DateTimeOffset((DateTime)value["date"], tzi.BaseUtcOffset);
+                    // Uses the zone's offset at that date, so daylight saving is applied: a summer
+                    // 10:00 in a zone at UTC+1 with daylight saving becomes 08:00 UTC.
+                    var date = (DateTime)value["date"];
+                    var utcValue = new DateTimeOffset(date, tzi.GetUtcOffset(date));
                     return utcValue.UtcDateTime;
                 }
             }
