@@ -290,7 +290,7 @@ namespace CrmAddin.GraphContacts.Api
                             cts?.Dispose();
                         }
                     });
-                }, cancel);
+                }, cancel).ContinueWith(_ => { tcs.TrySetCanceled(); }, TaskContinuationOptions.OnlyOnCanceled);
 
                 auth = await tcs.Task.ConfigureAwait(false);
             }
