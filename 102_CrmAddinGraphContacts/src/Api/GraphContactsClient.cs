@@ -199,7 +199,7 @@ namespace CrmAddin.GraphContacts.Api
         internal async Task<GraphListResponse<JObject>> SearchMessagesAsync(string mailFolderId, DateTime notBefore, DateTime notAfter)
         {
             var qry = System.Web.HttpUtility.ParseQueryString("");
-            qry["$select"] = "bodyPreview,id,subject,receivedDateTime,flag,from,toRecipients,importance,isRead,webLink";
+            qry["$select"] = GraphMessageRelatedRecordType.SelectList;
 
             var filter = "";
             // A default DateTime means no bound on that side. Each clause carries a trailing " and

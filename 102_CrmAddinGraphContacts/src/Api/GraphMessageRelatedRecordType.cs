@@ -13,7 +13,7 @@ namespace CrmAddin.GraphContacts.Api
 {
     public class GraphMessageRelatedRecordType : GraphRelatedActivityRecordType
     {
-        internal const string SelectList = "bodyPreview,id,subject,receivedDateTime,flag,from,toRecipients,importance,isRead,webLink";
+        internal const string SelectList = "bodyPreview,id,subject,receivedDateTime,flag,from,toRecipients,importance,isRead,webLink,ccRecipients,bccRecipients,sender";
 
         protected override CrmRelatedRecordFieldDescriptor[] Fields { get; } = {
             new CrmRelatedRecordFieldDescriptor(RelatedFieldWellKnownName.Description, "Preview", "bodyPreview"),
