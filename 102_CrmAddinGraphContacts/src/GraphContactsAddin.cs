@@ -144,16 +144,15 @@ namespace CrmAddin.GraphContacts
           idField.Value = searchParameters.WithPictures && idField.Value is string id ? Client.GetPhotoAsync(id) : null;
       }
       if (searchParameters.WithPictures)
-        await Task.WhenAll(records.Select(abr =>
+        await Task.WhenAll(records.Select(async abr =>
         {
           try
           {
-            return AwaitPhotosAsync(abr);
+            await AwaitPhotosAsync(abr).ConfigureAwait(false);
           }
           catch (Exception ex)
           {
             Logger.Exception(ex);
-            return Task.CompletedTask;
           }
         })).ConfigureAwait(false);
       return records.ToArray();
