@@ -651,7 +651,7 @@ namespace CrmAddin.Generic.GenericDB
             if (parsedUri.IsAbsoluteUri && !parsedUri.IsFile)
                 Platform.Current.OpenUrlInBrowser(uri);
             else
-                Process.Start(new ProcessStartInfo(uri) { UseShellExecute = false });
+                Process.Start(new ProcessStartInfo(uri) { UseShellExecute = true });
 
             return Task.CompletedTask;
         }
