@@ -232,6 +232,7 @@ namespace CrmAddin.Generic.GenericDB
             _caseInsensitiveLikeExpr.Value = _currentSettings.CaseInsensitiveLike;
             _popUri.Value = _currentSettings.PopUri;
             _query.Value = _currentSettings.Query;
+            var savedFields = _currentSettings.Fields;
             if (!string.IsNullOrEmpty(_currentSettings.ConnectionString))
             {
                 // Tables are only listed when there is a connection string, because an empty one
@@ -240,18 +241,14 @@ namespace CrmAddin.Generic.GenericDB
             }
             if (!string.IsNullOrEmpty(_currentSettings.Query))
             {
-                // Listing fields is started without being awaited, so LoadConfig returns before
-                // the columns arrive and the mapping loop below runs against the field map as it
-                // stands now.
-                Task.Run(async () =>
-                {
-                    await ListFieldsAsync().ConfigureAwait(true);
-                });
+                // Listing fields is awaited, so the columns arrive before the mapping loop below
+                // runs against the field map.
+                await ListFieldsAsync().ConfigureAwait(true);
             }
             // Only saved mappings that name a real column are restored; "(none)" and blank entries
             // are skipped so they cannot overwrite a built-in mapping. Known descriptors get their
             // column back, unknown ones are added as extra mappings.
-            foreach (var map in (_currentSettings.Fields ?? new FieldMap.Mapping[0]).Where(map => !string.IsNullOrEmpty(map.ColumnName) && !"(none)".Equals(map.ColumnName, StringComparison.OrdinalIgnoreCase)))
+            foreach (var map in (savedFields ?? new FieldMap.Mapping[0]).Where(map => !string.IsNullOrEmpty(map.ColumnName) && !"(none)".Equals(map.ColumnName, StringComparison.OrdinalIgnoreCase)))
             {
                 var fromFields = _fields.Mappings.FirstOrDefault(m => m.DescriptorName == map.DescriptorName);
                 if (fromFields == null)
