@@ -39,7 +39,7 @@ namespace Addin.Api
         /// </summary>
         public KeyValuePair<string, DateTime>? TryRefresh(string oldToken)
         {
-            if (_tokens.TryRemove(oldToken, out _))
+            if (_tokens.TryRemove(oldToken, out var expiration) && expiration >= DateTime.UtcNow)
             {
                 return Issue();
             }
