@@ -339,7 +339,7 @@ namespace CrmAddin.Ldap
             if (places.Any())
             {
                 if (AppendIfExist(filter, AddressDescriptors, places))
-                    processedFields++;
+                    processedFields += places.Count();
                 else
                     return ""; // Invalid
             }
@@ -348,7 +348,7 @@ namespace CrmAddin.Ldap
             if (names.Any())
             {
                 if (AppendIfExist(filter, NameDescriptors, names))
-                    processedFields++;
+                    processedFields += names.Count();
                 else
                     return ""; // Invalid
             }

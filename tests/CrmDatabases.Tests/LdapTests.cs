@@ -94,6 +94,7 @@ namespace CrmDatabases.Tests
             {
                 var caller = addin.Search(Query("020 7946 0101")).Result.Single();
                 var whit = addin.Search(Query("Whit")).Result.Select(r => r.CompanyName).OrderBy(n => n).ToArray();
+                var fullName = addin.Search(Query("Ian Whitmore")).Result.Single();
                 var byMail = addin.Search(Query("olga@ashdown.example")).Result.Single();
                 var byDn = addin.Search(new SearchParameters { Id = caller.Id, Count = 1 }).Result.Single();
                 var synced = Crm.Sync(addin).Select(o => o.AddressBookRecord.ContactName).Where(n => n != null).OrderBy(n => n).ToArray();
@@ -102,6 +103,7 @@ namespace CrmDatabases.Tests
                 Assert.Equal("Whitby Bakery", caller.CompanyName);
                 Assert.Equal("Hannah", caller.FirstName);
                 Assert.Equal(new[] { "Whitby Bakery", "Whitmore Tools" }, whit);
+                Assert.Equal("Ian Whitmore", fullName.ContactName);
                 Assert.Equal("Olga Ash", byMail.ContactName);
                 Assert.Equal("Hannah Whitlock", byDn.ContactName);
                 Assert.Equal(new[] { "Hannah Whitlock", "Ian Whitmore", "Olga Ash" }, synced);
