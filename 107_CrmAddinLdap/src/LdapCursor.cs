@@ -34,6 +34,7 @@ namespace CrmAddin.Ldap
         }
 
         private void StartCacheTasks() {
+            var operations = _operations;
             Task.Run(async() => {
                 try {
                     await CacheEntriesAsync().ConfigureAwait(false);
@@ -52,7 +53,11 @@ namespace CrmAddin.Ldap
                 finally {
                     // Always runs, so a failed or cancelled load still lets MoveNext see
                     // IsCompleted and stop blocking.
-                    _operations.CompleteAdding();
+                    try {
+                        operations.CompleteAdding();
+                    }
+                    catch(ObjectDisposedException) {
+                    }
                 }
             });
         }
@@ -62,7 +67,7 @@ namespace CrmAddin.Ldap
             byte[] cookie = null;
             // Pages until the server returns no cookie. Once Dispose has cleared _canceller, the
             // null check ends the loop.
-            while(_canceller?.IsCancellationRequested != true) {
+            while(_canceller?.IsCancellationRequested == false) {
                 var (results, nextCookie) = await _addin.Ldap.DoPagedSearchAsync(_addin.Settings.SearchBase, _addin.Settings.SearchScope, filter
                     , PageSize
                     , true
@@ -111,6 +116,7 @@ namespace CrmAddin.Ldap
         }
 
         public void Dispose() {
+            _canceller?.Cancel();
             _operations?.Dispose();   
             _operations = null;
             _canceller?.Dispose();
