@@ -21,7 +21,7 @@ namespace CrmAddin.Ldap
                 result.Storage = storage;
                 return result;
             }
-            return new LdapSettings();
+            return new LdapSettings { Storage = storage };
         }
 
 
