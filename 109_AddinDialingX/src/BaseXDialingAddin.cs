@@ -3,7 +3,7 @@ using IXRIRIX.AddinHost;
 
 namespace Addin.Dialing.X
 {
-    public abstract class BaseXDialingAddin : BaseDialingAddin
+    public abstract partial class BaseXDialingAddin : BaseDialingAddin
     {
         protected BaseXDialingAddin(IAddinHost addinHost, IDialingAddinEngine engine) : base(addinHost, engine)
         {
