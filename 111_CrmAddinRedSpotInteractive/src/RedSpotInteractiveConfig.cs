@@ -52,7 +52,8 @@ public class RedSpotInteractiveConfig : CrmConfiguration
 
         // Fields are filled from storage after creation, replacing the empty defaults set when the
         // controls were built.
-        _apiUrl.Value = _currentSettings.ApiUrl;
+        if (!string.IsNullOrEmpty(_currentSettings.ApiUrl))
+            _apiUrl.Value = _currentSettings.ApiUrl;
         _ClientId.Value = _currentSettings.ClientId;
         _apiToken.Value = _currentSettings.ApiToken;
     }

@@ -88,6 +88,15 @@ namespace CrmBatch06.Tests
         }
 
         [Fact]
+        public void NewSettingsKeepTheProductionEndpoint()
+        {
+            Crm.Create<RedSpotInteractiveAddin>(_app, "rsi4", ("RSI client id", "rsi-client-1"), ("API token", "rsi-token-1"));
+
+            var saved = JObject.Parse(Crm.Storage(_app, "rsi4").GetString("config.json").Result);
+            Assert.Equal("https://portal.redspotinteractive.com/api/mongado/call", (string)saved["ApiUrl"]);
+        }
+
+        [Fact]
         public void AWrongTokenGetsNothingRecorded()
         {
             var addin = Crm.Create<RedSpotInteractiveAddin>(_app, "rsi2", ("API endpoint", Qa), ("RSI client id", "rsi-client-1"), ("API token", "wrong"));
