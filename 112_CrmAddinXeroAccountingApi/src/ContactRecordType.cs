@@ -41,7 +41,7 @@ namespace CrmAddin.Xero.Accounting.Api
             { "Addresses[0].AddressLine4",              Line_4 },
             { "Addresses[0].City",                      AddressBookFieldDescriptor.City },
             { "Addresses[0].Region",                    AddressBookFieldDescriptor.State },
-            { "Addresses[0].Postalcode",                AddressBookFieldDescriptor.PostalCode },
+            { "Addresses[0].PostalCode",                AddressBookFieldDescriptor.PostalCode },
             { "Addresses[0].Country",                   AddressBookFieldDescriptor.Country },
             { "Name",                                   AddressBookFieldDescriptor.CompanyName },
             { "FirstName",                              AddressBookFieldDescriptor.FirstName },
@@ -61,7 +61,7 @@ namespace CrmAddin.Xero.Accounting.Api
             { Line_4,                                   "Addresses[0].AddressLine4" },
             { AddressBookFieldDescriptor.City,          "Addresses[0].City" },
             { AddressBookFieldDescriptor.State,         "Addresses[0].Region" },
-            { AddressBookFieldDescriptor.PostalCode,    "Addresses[0].Postalcode" },
+            { AddressBookFieldDescriptor.PostalCode,    "Addresses[0].PostalCode" },
             { AddressBookFieldDescriptor.Country,       "Addresses[0].Country" },
             { AddressBookFieldDescriptor.CompanyName,   "Name" },
             { AddressBookFieldDescriptor.FirstName,     "FirstName" },
@@ -279,7 +279,7 @@ namespace CrmAddin.Xero.Accounting.Api
                     continue;
                 var phone = new JObject(new JProperty("PhoneType", pp.Name));
                 var tn = _xero.ParseNumber(value);
-                if (tn.IsValid)
+                if (tn != null && tn.IsValid)
                 {
                     // A number with no known country gives just "+", which the length check keeps
                     // out of the request.

@@ -44,6 +44,7 @@ namespace CrmBatch06.Tests
 
             Assert.Equal("Kestrel Print Ltd", mara.CompanyName);
             Assert.Equal("York", mara.City);
+            Assert.Equal("YO1 7AA", mara.PostalCode);
             Assert.Equal(new[] { "Kestrel Cafe", "Kestrel Print Ltd" }, kents.Select(r => r.CompanyName).OrderBy(n => n));
             Assert.Equal("Osprey Tiles", inHull.CompanyName);
             Assert.Contains("https://go.xero.com/Contacts/View/3b1c0000-0000-4000-8000-0000000000a1", _app.Desktop.Opened);
@@ -70,12 +71,14 @@ namespace CrmBatch06.Tests
             record.SetValue(FieldWellKnownName.CompanyName, name);
             record.SetValue(FieldWellKnownName.Email, "shop@heron.example");
             record.SetValue(FieldWellKnownName.City, "Whitby");
+            record.SetValue(FieldWellKnownName.PostalCode, "YO21 1PN");
 
             var saved = addin.Save(record).Result;
 
             var found = addin.Search(new IXRIRIX.Common.Core.SearchParameters { Id = saved.Id, Count = 1 }).Result.Single();
             Assert.Equal(name, found.CompanyName);
             Assert.Equal("Whitby", found.City);
+            Assert.Equal("YO21 1PN", found.PostalCode);
             Assert.Equal(name, addin.Search(new IXRIRIX.Common.Core.SearchParameters { EmailAddress = "shop@heron.example", Count = 50 }).Result.Select(r => r.CompanyName).Last());
         }
 
