@@ -38,9 +38,6 @@ namespace CrmAddin.ServiceTitan.Api
             {
                 // Indexing requires a token entry for Resource to already exist in the settings.
                 var exportResult = await _client.ExportAsync(ApiPath, Resource, _settings.ContinuationTokens[Resource], cancel).ConfigureAwait(false);
-                // Stored before the page is processed, so a cancel partway through the page still
-                // moves the saved token forward.
-                _settings.ContinuationTokens[Resource] = exportResult.ContinueFrom;
                 foreach (var et in exportResult.Data)
                 {
                     if (cancel.IsCancellationRequested)
@@ -56,6 +53,13 @@ namespace CrmAddin.ServiceTitan.Api
                         ops.Add(new CursorOperation(CursorOperationType.Changed, GetAddressBookRecordFromJson(et)), cancel);
                     }
                 }
+                // Stored only once the whole page is queued, so a cancel partway through the page
+                // leaves the saved token where it was.
+                if (cancel.IsCancellationRequested)
+                {
+                    break;
+                }
+                _settings.ContinuationTokens[Resource] = exportResult.ContinueFrom;
                 if (!exportResult.HasMore)
                 {
                     break;
