@@ -309,9 +309,6 @@ namespace CrmAddin.ServiceTitan.Api
             {
                 Logger.Info($"Exporting {_resource} modified since {continuationToken}...");
                 var exportResult = await _client.ExportAsync(_apiPath, _resource, continuationToken, cancel).ConfigureAwait(false);
-                // Updated before the page is processed, so after a cancel the returned token may
-                // already be past records that were never queued.
-                continuationToken = exportResult.ContinueFrom;
                 foreach (var et in exportResult.Data)
                 {
                     if (cancel.IsCancellationRequested)
@@ -329,6 +326,13 @@ namespace CrmAddin.ServiceTitan.Api
                         modifiedResources.Add(et);
                     }
                 }
+                if (cancel.IsCancellationRequested)
+                {
+                    break;
+                }
+                // Updated only once the whole page is queued, so a cancel partway through the page
+                // leaves the token where it was.
+                continuationToken = exportResult.ContinueFrom;
                 if (!exportResult.HasMore)
                 {
                     break;

@@ -134,10 +134,6 @@ namespace CrmAddin.ServiceTitan.Api
 
                 var response = await _client.ExportAsync("settings/v2", _resource, continuationToken, cancel).ConfigureAwait(false);
 
-                // The token advances on every page, so a later page, or the next run, resumes
-                // after this one.
-                continuationToken = response.ContinueFrom;
-
                 foreach (var json in response.Data)
                 {
                     if (cancel.IsCancellationRequested) break;
@@ -157,6 +153,12 @@ namespace CrmAddin.ServiceTitan.Api
                     changed++;
                     operations.Add(new CursorOperation(CursorOperationType.Changed, GetAddressBookRecordFromJson(json)), cancel);
                 }
+
+                if (cancel.IsCancellationRequested) break;
+
+                // The token advances on every fully queued page, so a later page, or the next run,
+                // resumes after this one.
+                continuationToken = response.ContinueFrom;
 
                 if (!response.HasMore) break;
             }
