@@ -57,8 +57,8 @@ namespace CrmAddin.ServiceTitan.Api
         };
 
         /// <summary>
-        /// Contact fields map outgoing to bare names, not to their "contactInfo." paths, so they
-        /// are written at the top level of the JSON.
+        /// Contact fields map outgoing to their "contactInfo." paths, so they are written inside
+        /// the contact info of the JSON.
         /// </summary>
         protected override Dictionary<AddressBookFieldDescriptor, string> DescriptorToPropertyMap { get; } = new Dictionary<AddressBookFieldDescriptor, string>
         {
@@ -70,11 +70,11 @@ namespace CrmAddin.ServiceTitan.Api
             { AddressBookFieldDescriptor.Country, "address.country" },
             { AddressBookFieldDescriptor.CompanyName, "name" },
             { AddressBookFieldDescriptor.Notes, "memo" },
-            { AddressBookFieldDescriptor.FirstName, "firstName" },
-            { AddressBookFieldDescriptor.LastName, "lastName" },
-            { AddressBookFieldDescriptor.Phone, "phone" },
-            { AddressBookFieldDescriptor.Email, "email" },
-            { AddressBookFieldDescriptor.Fax, "fax" },
+            { AddressBookFieldDescriptor.FirstName, "contactInfo.firstName" },
+            { AddressBookFieldDescriptor.LastName, "contactInfo.lastName" },
+            { AddressBookFieldDescriptor.Phone, "contactInfo.phone" },
+            { AddressBookFieldDescriptor.Email, "contactInfo.email" },
+            { AddressBookFieldDescriptor.Fax, "contactInfo.fax" },
         };
 
         // Cached only: these records are found through the cache, not searched live.
@@ -95,6 +95,7 @@ namespace CrmAddin.ServiceTitan.Api
             // directory.
             var lastCache = DateTime.Parse(continuationToken, CultureInfo.InvariantCulture, DateTimeStyles.RoundtripKind);
             var page = 1;
+            var runStart = DateTime.UtcNow;
 
             while (!cancel.IsCancellationRequested)
             {
@@ -140,12 +141,12 @@ namespace CrmAddin.ServiceTitan.Api
                 page++;
             }
 
-            // The next start is the time the run ends rather than a server token, so anything
+            // The next start is the time the run began rather than a server token, so anything
             // changed while paging is fetched again next run.
-            var next = DateTime.UtcNow.ToString("O");
+            var next = cancel.IsCancellationRequested ? continuationToken : runStart.ToString("O");
             Logger.Info($"Finished caching vendors. Added: {added}; Changed: {changed}; Deleted: {deleted}. Next cache will start from {next}.");
 
-            //note that there is another check in the loop to stop when canceled -- we don't need to repeat the check here.
+            //note that when canceled, the next run starts again from this run's starting token.
             return next;
         }
 

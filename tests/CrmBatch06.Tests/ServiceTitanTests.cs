@@ -98,6 +98,21 @@ namespace CrmBatch06.Tests
         }
 
         [Fact]
+        public void AddsAVendorWithItsContact()
+        {
+            var addin = Addin("servicetitan7");
+            var record = addin.CreateEmptyRecord("vendors");
+            record.SetValue(FieldWellKnownName.CompanyName, "Birch Supply " + Guid.NewGuid().ToString("N").Substring(0, 6));
+            record.SetValue(FieldWellKnownName.FirstName, "Nia");
+            record.SetValue(FieldWellKnownName.Email, "nia@birch.example");
+
+            var saved = addin.Save(record).Result;
+
+            Assert.Equal("Nia", saved.FirstName);
+            Assert.Equal("nia@birch.example", saved.Email);
+        }
+
+        [Fact]
         public void ASearchWithNothingToFindByOrAWrongSecretIsRefused()
         {
             var addin = Addin("servicetitan5");
