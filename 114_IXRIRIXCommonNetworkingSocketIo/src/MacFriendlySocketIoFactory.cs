@@ -71,8 +71,8 @@ namespace IXRIRIX.Common.Networking.SocketIo
 				}
 
 				State = WebSocketState.Connecting;
-				await _client.OpenAsync();
-				State = WebSocketState.Open;
+				var opened = await _client.OpenAsync();
+				State = opened && State != WebSocketState.Aborted ? WebSocketState.Open : WebSocketState.Aborted;
 				_rx.Start(ReceiveAsync);
 			}
 
