@@ -39,6 +39,8 @@ namespace Device.UcServer.Client
 
         private readonly ContinuousXmlReader2 _continuousXmlReader = new ContinuousXmlReader2();
 
+        private readonly Decoder _utf8Decoder = Encoding.UTF8.GetDecoder();
+
         private readonly ConcurrentDictionary<string, TaskCompletionSource<DbPacket>> _pendingRequests =
             new ConcurrentDictionary<string, TaskCompletionSource<DbPacket>>();
 
@@ -546,6 +548,7 @@ namespace Device.UcServer.Client
         public async Task Connect()
         {
             _continuousXmlReader.Reset();
+            _utf8Decoder.Reset();
 
             var factory = TcpClientFactory.Default;
             var res = await factory.Connect(Host, Port, TimeSpan.FromSeconds(10));
@@ -586,7 +589,9 @@ namespace Device.UcServer.Client
 
             Received?.Invoke(this, new UcDataEventArgs(bytesDup));
 
-            var str = Encoding.UTF8.GetString(bytesDup);
+            var chars = new char[Encoding.UTF8.GetMaxCharCount(bytesRead)];
+            var charCount = _utf8Decoder.GetChars(bytesDup, 0, bytesRead, chars, 0);
+            var str = new string(chars, 0, charCount);
 
             foreach (var xd in _continuousXmlReader.Append(str)) OnDocument(xd);
 
