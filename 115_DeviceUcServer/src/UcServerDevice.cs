@@ -650,7 +650,7 @@ namespace Device.UcServer
                     if (sNumber.Length == 0)
                         throw new InvalidOperationException("No destination provided");
 
-                    var rsp = uc.SendCommand(Device._deviceData.Id, "MakeCall", "", "Destination", sNumber, "NewConnectionId", sNewId, "", null, "", null);
+                    var rsp = await uc.SendCommand(Device._deviceData.Id, "MakeCall", "", "Destination", sNumber, "NewConnectionId", sNewId, "", null, "", null);
                     // The call starts as Initializing and outgoing, with only the dialled number
                     // as the called party; server events fill in the rest.
                     var ci = new CallUpdateInfo(sNewId, CallState.Dialing)
@@ -675,7 +675,7 @@ namespace Device.UcServer
                     if (sNumber.Length == 0)
                         throw new InvalidOperationException("No destination provided");
 
-                    var rsp = uc.SendCommand(Device._deviceData.Id, "Pickup", "", "Destination", sNumber, "", null, "", null, "", null);
+                    var rsp = await uc.SendCommand(Device._deviceData.Id, "Pickup", "", "Destination", sNumber, "", null, "", null, "", null);
                     return null;
                 }
             }
