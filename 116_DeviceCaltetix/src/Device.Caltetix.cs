@@ -246,7 +246,19 @@ namespace Device.Caltetix
             try
             {
                 // Replacing the connection with null is how the connection is dropped.
-                await Connection.UpdateObject(async o => { return null; });
+                await Connection.UpdateObject(async o =>
+                {
+                    try
+                    {
+                        await (o?.DeleteSubscription() ?? Task.CompletedTask);
+                    }
+                    catch
+                    {
+                        // ignored
+                    }
+
+                    return null;
+                });
             }
             finally
             {
@@ -455,8 +467,8 @@ namespace Device.Caltetix
                     Caller = caller,
                     Called = called,
                     EndpointReplace = endpointId,
-                    IsCallerOwner = callerNr == Device.OwnerContactExt.Tel,
-                    IsCalledOwner = calledNr == Device.OwnerContactExt.Tel
+                    IsCallerOwner = callerNr == Device.OwnerContactInt.Tel,
+                    IsCalledOwner = calledNr == Device.OwnerContactInt.Tel
                 };
 
                 CallHub.UpdateCall(ev);

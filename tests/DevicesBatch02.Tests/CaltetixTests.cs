@@ -64,6 +64,7 @@ namespace DevicesBatch02.Tests
                 App.Until(() => Devices.CallTo(dev, "202")?.CallState == CallState.Ringback);
                 Devices.Post(Events, Event("callEstablished", c1.HostId, "outgoing", "202", "Bob Brown"));
                 App.Until(() => c1.CallState == CallState.Connected);
+                Assert.Equal("Alice Adams", c1.CallerContact.DisplayName);
                 Devices.Post(Events, Event("callHeld", c1.HostId, "outgoing", "202", "Bob Brown"));
                 App.Until(() => c1.CallState == CallState.Held);
 
@@ -79,6 +80,7 @@ namespace DevicesBatch02.Tests
                 Devices.Post(Events, Event("ringing", "in1", "incoming", "+447700900123", "Dan Dee"));
                 App.Until(() => Devices.CallTo(dev, "+447700900123")?.CallState == CallState.Ringing);
                 Assert.Equal(CallDirection.Incoming, Devices.CallTo(dev, "+447700900123").Direction);
+                Assert.Equal("Alice Adams", Devices.CallTo(dev, "+447700900123").CalledContact.DisplayName);
                 Devices.Post(Events, Event("callEstablished", "in1", "incoming", "+447700900123", "Dan Dee"));
                 App.Until(() => Devices.CallTo(dev, "+447700900123")?.CallState == CallState.Connected);
                 tel.TransferBlind(Devices.CallTo(dev, "+447700900123"), "202", null).Wait();
