@@ -137,7 +137,7 @@ namespace IXRIRIX.Common.CrmAddin.Persistence.DataAccess
                 offsetStr = $"OFFSET {offset}";
             }
 
-            var countStr = "";
+            var countStr = offset > 0 ? "LIMIT -1" : "";
             if (count > 0)
             {
                 countStr = $"LIMIT {count}";
