@@ -30,13 +30,13 @@ namespace CrmAddin.SurveyBooker
         public override async Task SaveConfig(IKeyValueStorage storage)
         {
             this._currentSettings.Host = this._host.Value;
-            if (this._currentSettings.Host.StartsWith("http://", System.StringComparison.OrdinalIgnoreCase) ||
-                this._currentSettings.Host.StartsWith("https://", System.StringComparison.OrdinalIgnoreCase))
+            if (this._currentSettings.Host?.StartsWith("http://", System.StringComparison.OrdinalIgnoreCase) == true ||
+                this._currentSettings.Host?.StartsWith("https://", System.StringComparison.OrdinalIgnoreCase) == true)
             {
                 this._currentSettings.Host = this._currentSettings.Host.Substring(this._currentSettings.Host.IndexOf("://") + 3);
             }
 
-            this._currentSettings.Host = this._currentSettings.Host.TrimEnd('/');
+            this._currentSettings.Host = this._currentSettings.Host?.TrimEnd('/');
             this._currentSettings.ApiKey = this._apiKey.Value;
             this._currentSettings.Sandbox = this._sandbox.Selected;
 

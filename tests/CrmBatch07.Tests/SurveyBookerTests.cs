@@ -69,6 +69,17 @@ namespace CrmBatch07.Tests
             Assert.Contains(addin.Search(Crm.ByNumber("+44 161 496 0077")).Result, r => r.ContactName == "Nina New");
         }
 
+        // A first save that leaves the host box empty still keeps the other settings.
+        [Fact]
+        public void SavesASetupWithoutAHost()
+        {
+            var addin = Crm.Create<SurveyBookerAddin>(_app, "surveybooker4", ("API key", "sb-key-1"));
+            var config = addin.CreateConfiguration();
+            config.LoadConfig(Crm.Storage(_app, "surveybooker4")).Wait();
+
+            Assert.Equal("sb-key-1", config.Controls.First(c => c.Label == "API key").Value);
+        }
+
         [Fact]
         public void AWrongApiKeyFailsTheLoadWithItsMessage()
         {
