@@ -136,14 +136,14 @@ namespace CrmAddin.Torvevo
                     searchTerm = string.Join(" ", searchParameters.Others.Where(w => !string.IsNullOrWhiteSpace(w)));
                 }
 
-                // Pages of 25 are fetched until at least 25 filtered matches are collected or a
-                // short page shows the data has run out.
+                // Pages of 25 are fetched until enough filtered matches for the requested offset
+                // and count are collected or a short page shows the data has run out.
                 int page = 1;
                 int perPage = 25;
                 int numResults = 0;
                 // Results that fail the local match check are dropped, so more pages may be
-                // needed; a single pass can overshoot 25.
-                while (results.Count < perPage) {
+                // needed; a single pass can overshoot the requested amount.
+                while (results.Count < (long)searchParameters.Offset + searchParameters.Count) {
                     // Min and max dates make the search ignore the date range.
                     var result = await ApiClient.SearchLeadsAsync(DateTime.MinValue, DateTime.MaxValue, searchTerm, "p-oc", page++, perPage).ConfigureAwait(false);
                     numResults = result.Records.Length;
@@ -157,8 +157,8 @@ namespace CrmAddin.Torvevo
                 }
             }
 
-            // Offset and Count apply only to the gathered matches; a large offset can go past what
-            // was fetched and return nothing.
+            // Offset and Count apply only to the gathered matches; an offset past all matches
+            // returns nothing.
             return results.Skip(searchParameters.Offset).Take(searchParameters.Count).ToArray();
         }
 
