@@ -237,6 +237,7 @@ namespace Device.Telepo
 				{
 					Logger.Exception(e);
 					wsClient.Dispose();
+					restClient.Dispose();
 					throw;
 				}
 
@@ -386,7 +387,7 @@ namespace Device.Telepo
 					string device = TelepoDesktopDeviceType;
 					CallRemoteListDto remoteList = await o.RestClient.GetCallRemoteList();
 
-					bool HasDesktopDevice = remoteList.Devices.Device.Any(d => d.DeviceType.Equals(TelepoDesktopDeviceType, StringComparison.OrdinalIgnoreCase));
+					bool HasDesktopDevice = remoteList.Devices.Device.ToEnumerableWithNullCheck().Any(d => d.DeviceType.Equals(TelepoDesktopDeviceType, StringComparison.OrdinalIgnoreCase));
 
 					if (!HasDesktopDevice)
 					{
