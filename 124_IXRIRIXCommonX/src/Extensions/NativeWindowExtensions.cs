@@ -62,9 +62,9 @@ namespace IXRIRIX.Common.X.Extensions
 				}
 				else
 				{
-					// A point outside every screen falls back to the primary screen, which may be
-					// null when none is marked primary.
-					screen = primaryScreen;
+					// A point outside every screen falls back to the primary screen, or the first
+					// screen when none is marked primary.
+					screen = primaryScreen ?? screens.First();
 				}
 			}
 
