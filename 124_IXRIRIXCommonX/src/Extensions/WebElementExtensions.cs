@@ -27,9 +27,8 @@ namespace IXRIRIX.Common.X.Extensions
 		public static bool IsVisible(this WebElement we,
 			string className = "hidden")
 		{
-			// Returns true when the hiding class is present, which is the opposite of what the
-			// name suggests.
-			return we.Classes.Contains(className, StringComparer.OrdinalIgnoreCase);
+			// Returns true when the hiding class is absent.
+			return !we.Classes.Contains(className, StringComparer.OrdinalIgnoreCase);
 		}
 	}
 }
