@@ -35,7 +35,7 @@ namespace IXRIRIX.Common.X.Extensions
 				{
 					await UiContext.ExecuteUiNonblockingAsync(() =>
 					{
-						string currentUrl = wnd.NativeWebWindow.Browser.Url;
+						string currentUrl = wnd?.NativeWebWindow.Browser.Url;
 						if (wnd != null && currentUrl != null && currentUrl != prevUrl)
 						{
 							prevUrl = currentUrl;
