@@ -31,7 +31,7 @@ namespace IXRIRIX.Common.X.Misc
             // The method name is sent as the first argument to the plugin function, followed by
             // the caller's parameters.
             var args = new[] { name }.Concat(parameters);
-            new JsExpression("$", Selector).DotMethod(DxClass, name, args.ToArray()).Invoke(Parent);
+            new JsExpression("$", Selector).DotMethod(DxClass, args.ToArray()).Invoke(Parent);
         }
 
         public void SetValue(object value) => SetOption("value", value);
