@@ -74,9 +74,6 @@ namespace CrmAddin.FuseMetrix
             RecordTypes = new[] { new Api.FuseMetrixContactRecordType(this) };
 
             InitializeClient();
-
-            // TEST
-            await Client.SearchAsync("", "").ConfigureAwait(false);
         }
         internal FuseMetrixSettings Settings { get; private set; }
         internal Api.FuseMetrixApiClient Client { get; private set; }

@@ -41,9 +41,10 @@ namespace CrmBatch07.Tests
         }
 
         [Fact]
-        public void ARefusedLoginFailsTheLoad()
+        public void ARefusedLoginFailsTheSearch()
         {
-            var error = Crm.Error(() => Addin("fusemetrix2", "wrong"));
+            var addin = Addin("fusemetrix2", "wrong");
+            var error = Crm.Error(() => addin.Search(Crm.ByName("Marsh")).Wait());
             Assert.Equal(401, (int)Assert.IsType<HttpResponseException>(error).StatusCode);
         }
     }
