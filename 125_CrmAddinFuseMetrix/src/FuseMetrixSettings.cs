@@ -48,6 +48,11 @@ namespace CrmAddin.FuseMetrix
         {
             get
             {
+                if (Subdomain == null)
+                {
+                    return null;
+                }
+
                 var subdomain = Subdomain.Substring(0, (Subdomain + @"/").IndexOf('/'));
                 var url = "https://" + subdomain + ".fusemetrix.com/ws/";
 
