@@ -94,9 +94,16 @@ namespace CrmAddin.Codas
 
 
             Client = new CodasClient(httpClient, Settings.Url);
-            // A fixed sample search runs at load time. Any exception from the API stops Load
-            // before the call event handlers below are attached.
-            await Client.SearchAsync("01234").ConfigureAwait(false);
+            // A fixed sample search runs at load time. Any exception from the API is logged, and
+            // Load carries on to attach the call event handlers below.
+            try
+            {
+                await Client.SearchAsync("01234").ConfigureAwait(false);
+            }
+            catch (Exception ex)
+            {
+                Logger.Exception(ex);
+            }
             // The set must exist before CallRemoved can fire, since that handler dereferences it.
             _handledCallIds = new ConcurrentHashSet<string>();
             _eventHandler = new AddinHostEventHandler(Description, _host);
@@ -271,8 +278,8 @@ namespace CrmAddin.Codas
 
 
 
-                // States other than Ringing, Connected and Completed leave the event string empty,
-                // but the reporter is still started.
+                // States other than Ringing, Connected and Completed are not reported, and the
+                // reporter is not started.
                 switch (callData.CallState)
                 {
                     case CallState.Ringing:
@@ -293,6 +300,8 @@ namespace CrmAddin.Codas
                             CODASEvent = string.Format(Codas_Params, "missed", CODASDirection, CODASId) + CODASTelNo + @" /dur:" + callData.Duration.TotalSeconds.ToString();
                         }
                         break;
+                    default:
+                        return;
                 }
                 if (Settings.AddLogParam)
                 {

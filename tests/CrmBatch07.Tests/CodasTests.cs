@@ -111,12 +111,21 @@ namespace CrmBatch07.Tests
             }
         }
 
+        // A refused key fails the search, not the load, so the call events are still reported.
         [Fact]
-        public void AWrongApiKeyIsRefusedAtLoad()
+        public void AWrongApiKeyFailsTheSearchNotTheLoad()
         {
-            var error = Crm.Error(() => Addin("codas3", "wrong"));
+            var addin = Addin("codas3", "wrong");
+            try
+            {
+                var error = Crm.Error(() => addin.Search(Crm.ByNumber("01632 960441")).Wait());
 
-            Assert.Equal(HttpStatusCode.Unauthorized, Assert.IsType<HttpResponseException>(error).StatusCode);
+                Assert.Equal(HttpStatusCode.Unauthorized, Assert.IsType<HttpResponseException>(error).StatusCode);
+            }
+            finally
+            {
+                addin.Unload().Wait();
+            }
         }
     }
 }
