@@ -20,9 +20,9 @@ namespace CrmAddin.Gorgias.Api {
 		   await GetAsync<JObject>($"customers/{id}/").ConfigureAwait(false);
 
 		internal async Task<JObject> ListAsync(string cursor, int limit, CancellationToken cancellationToken) {
-			// The cursor is inserted unescaped and the cancellation token is not forwarded to the
+			// The cursor is escaped for the query string; the cancellation token is not forwarded to the
 			// request.
-			var result = await GetAsync<JObject>($"customers?cursor={cursor}&limit={limit}").ConfigureAwait(false);
+			var result = await GetAsync<JObject>($"customers?cursor={Uri.EscapeDataString(cursor ?? "")}&limit={limit}").ConfigureAwait(false);
 			return result;
 		}
 		/// <summary>
