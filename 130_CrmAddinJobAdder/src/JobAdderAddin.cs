@@ -108,15 +108,15 @@ namespace CrmAddin.JobAdder
             // in every case because GetPopUrl builds its host from it.
             oauth.TokensChanged += (sender, e) =>
             {
+                // The token response carries the account instance, which becomes the subdomain of
+                // every browser link.
+                settings.Instance = (string)oauth.Tokens?.Json?["instance"];
+
                 if (settings.Storage != null)
                 {
                     settings.OAuthTokens = oauth.Tokens?.Json?.ToString();
                     settings.Save();
                 }
-
-                // The token response carries the account instance, which becomes the subdomain of
-                // every browser link.
-                settings.Instance = (string)oauth.Tokens?.Json?["instance"];
             };
 
             return oauth;
@@ -219,19 +219,17 @@ namespace CrmAddin.JobAdder
                 StartGetPhotosAsync(records);
 
                 // immediately await the tasks
-                await Task.WhenAll(records.Select(abr =>
+                await Task.WhenAll(records.Select(async abr =>
                 {
-                    // This catch only covers exceptions thrown before AwaitPhotosAsync returns its
-                    // task; a failed download faults the task and makes WhenAll throw.
+                    // A failed photo download is logged and ignored for that record.
                     try
                     {
-                        return AwaitPhotosAsync(abr);
+                        await AwaitPhotosAsync(abr).ConfigureAwait(false);
                     }
                     catch (Exception ex)
                     {
                         // ignore exception
                         Logger.Exception(ex);
-                        return Task.CompletedTask;
                     }
                 })).ConfigureAwait(false);
             }
@@ -344,10 +342,9 @@ namespace CrmAddin.JobAdder
                 }
             }
 
-            // Activity records always link to the candidates page, whatever entity the note was
-            // created on.
+            // Activity records link to the page of the entity the note was created on.
             if (addinRecord is ActivityRecord)
-                return "https://" + Settings.Instance + ".jobadder.com/candidates/" + entityId + "?tab=2&activityView=Note&submissionView=Submission";
+                return "https://" + Settings.Instance + ".jobadder.com/" + entityName + "/" + entityId + "?tab=2&activityView=Note&submissionView=Submission";
 
             if (addinRecord is RelatedDataRecord)
             {

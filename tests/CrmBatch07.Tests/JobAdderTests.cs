@@ -119,6 +119,15 @@ namespace CrmBatch07.Tests
                 .All(n => synced.Any(r => r.ContactName == n)));
         }
 
+        // The renewed sign-in's instance is stored, so the links of a later start keep their host.
+        [Fact]
+        public void StoresTheInstanceOfTheRenewedSignIn()
+        {
+            Loaded("jad5", "ja-rt-signed-in");
+
+            App.Until(() => (string)JObject.Parse(Crm.Storage(_app, "jad5").GetString("config.json").Result)["Instance"] == "acme");
+        }
+
         [Fact]
         public void ARefusedRenewalFailsTheLoad()
         {
