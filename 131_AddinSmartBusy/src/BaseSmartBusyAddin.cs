@@ -42,6 +42,7 @@ namespace Addin.SmartBusy
             if (_smartBusyLogic.IsEnabled && _smartBusyLogic.IsValid)
             {
                 Analyst.Current.TrackEvent("Addin.SmartBusy", null);
+                _host.Event -= HostOnEvent;
                 _host.Event += HostOnEvent;
                 // Applies the current availability at once, so the line state matches presence
                 // without waiting for the next change event.
