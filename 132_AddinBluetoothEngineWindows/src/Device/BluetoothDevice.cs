@@ -63,7 +63,15 @@ namespace Addin.Bluetooth.Engine.Windows.Device
                 conn.Sent += OnBeginWrite;
                 conn.Received += OnEndRead;
                 Logger.Debug($"Device {deviceName} was found. Establishing connection");
-                await conn.EstablishAsync();
+                try {
+                    await conn.EstablishAsync();
+                }
+                catch {
+                    conn.Sent -= OnBeginWrite;
+                    conn.Received -= OnEndRead;
+                    conn.Dispose();
+                    throw;
+                }
                 Logger.Debug("Connection established!");
 
                 // Assigned only after EstablishAsync succeeds. If it throws, _connection stays
