@@ -280,8 +280,15 @@ namespace Addin.Dialing.Engine.Windows
                             {
                                 var f = sender.Cast<Form>();
                                 var n = f.Tag.Cast<PhoneNumber>();
-                                await _addinHost.MakeCall(n.DialString).ConfigureAwait(true);
-                                f.Close();
+                                try
+                                {
+                                    await _addinHost.MakeCall(n.DialString).ConfigureAwait(true);
+                                    f.Close();
+                                }
+                                catch (Exception ex)
+                                {
+                                    Logger.Exception(ex);
+                                }
                             };
                         }
 
