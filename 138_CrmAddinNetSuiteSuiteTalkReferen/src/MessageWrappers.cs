@@ -24,10 +24,10 @@ namespace CrmAddin.NetSuite.SuiteTalkReference.SuiteTalk_2020_1 {
         [MessageHeaderAttribute(Namespace="urn:messages_2020_1.platform.webservices.netsuite.com")]
         public CrmAddin.NetSuite.SuiteTalkReference.SuiteTalk_2020_1.SearchPreferences searchPreferences;
         
-        [MessageBodyMemberAttribute(Namespace="urn:messages_2020_1.platform.webservices.netsuite.com")]
+        [MessageBodyMemberAttribute(Namespace="urn:messages_2020_1.platform.webservices.netsuite.com", Order=0)]
         public string searchId;
         
-        [MessageBodyMemberAttribute(Namespace="urn:messages_2020_1.platform.webservices.netsuite.com")]
+        [MessageBodyMemberAttribute(Namespace="urn:messages_2020_1.platform.webservices.netsuite.com", Order=1)]
         public int pageIndex;
         
         public searchMoreWithIdRequest() {
@@ -296,7 +296,7 @@ namespace CrmAddin.NetSuite.SuiteTalkReference.SuiteTalk_2020_1 {
         [XmlElementAttribute("baseRef")]
         public CrmAddin.NetSuite.SuiteTalkReference.SuiteTalk_2020_1.BaseRef[] baseRef;
         
-        [MessageBodyMemberAttribute(Namespace="urn:messages_2020_1.platform.webservices.netsuite.com")]
+        [MessageBodyMemberAttribute(Namespace="urn:messages_2020_1.platform.webservices.netsuite.com", Order=1)]
         public CrmAddin.NetSuite.SuiteTalkReference.SuiteTalk_2020_1.DeletionReason deletionReason;
         
         public deleteListRequest() {
