@@ -284,7 +284,7 @@ namespace CrmAddin.ActCloud
                     , new
                     {
                         description = call.Description.Replace("\r\n", "<br/>"),
-                        _ = call.Subject,
+                        regarding = call.Subject,
                         callDuration = "" + call.Duration,
                         startDateTime = call.Start,
                         endDateTime = call.Start + call.Duration,
