@@ -217,8 +217,14 @@ public class T2600HzDevice : DeviceBase {
             return FetchProfile();
         }
 
-        public override Task<PeerProfile> FetchPeerProfile(Peer peer) {
-            return FetchProfile(peer.Id);
+        public override async Task<PeerProfile> FetchPeerProfile(Peer peer) {
+            var userId = await Device.Connection.ReaderLockForResult(async r => {
+                var getUsersResponse = await r.RestClient.GetUsers();
+                return getUsersResponse.Users.ToEnumerableWithNullCheck()
+                    .FirstOrDefault(s => s.PresenceId + "@" + r.SipDomain == peer.Id)?.Id;
+            });
+            if (userId == null) return null;
+            return await FetchProfile(userId);
         }
 
         private async Task<PeerProfile> FetchProfile(string userId = null) {
@@ -251,7 +257,7 @@ public class T2600HzDevice : DeviceBase {
                 return getCdrsResponse.Cdrs.Select(s => {
                         var callerIdName = s.CallerIdName;
                         // The same name-blanking rule is applied as for live call events.
-                        if (s.CallerIdName == "unknown" || s.CallerIdNumber.EndsWith(callerIdName)) callerIdName = "";
+                        if (s.CallerIdName == "unknown" || callerIdName.IsNullOrEmpty() || (s.CallerIdNumber?.EndsWith(callerIdName) ?? false)) callerIdName = "";
 
                         return new CallHistoryItem(this, s.Id) {
                             Direction = s.Direction?.Equals("inbound", StringComparison.OrdinalIgnoreCase) ?? false
@@ -416,10 +422,10 @@ public class T2600HzDevice : DeviceBase {
             // A name that is "unknown" or merely repeats the tail of the number is blanked. For
             // example, number "+15551234" with name "1234" gives an empty name. An already empty
             // name stays empty because EndsWith("") is true.
-            if (callerIdName == "unknown" || callerIdNum.EndsWith(callerIdName)) callerIdName = "";
+            if (callerIdName == "unknown" || callerIdName.IsNullOrEmpty() || (callerIdNum?.EndsWith(callerIdName) ?? false)) callerIdName = "";
             // The far-side name is always empty at this point, because it is set only from the
             // fixed default above.
-            if (otherLegName == "unknown" || otherLegNum.EndsWith(otherLegName)) otherLegName = "";
+            if (otherLegName == "unknown" || (otherLegNum?.EndsWith(otherLegName) ?? false)) otherLegName = "";
 
             var callerContact = Device.CreateContact(new ContactInfo(callerIdNum, callerIdName));
             var otherLegContact =
