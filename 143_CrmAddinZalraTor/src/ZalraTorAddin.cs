@@ -156,8 +156,8 @@ namespace CrmAddin.ZalraTor
 
 
 		/// <summary>
-		/// Maps host call states onto the service's states; states with no mapping, such as
-		/// connected calls, are not reported.
+		/// Maps host call states onto the service's states; states with no mapping are not
+		/// reported.
 		/// </summary>
 		private void CallChanged(object sender, MergedCallModel e)
 		{
@@ -184,9 +184,13 @@ namespace CrmAddin.ZalraTor
 						state = CallStat.Idle;
 						break;
 
-					// Ringing and dialing are both reported as Connected.
+					// Ringing and dialing are both reported as Offering.
 					case CallState.Ringing:
 					case CallState.Dialing:
+						state = CallStat.Offering;
+						break;
+
+					case CallState.Connected:
 						state = CallStat.Connected;
 						break;
 

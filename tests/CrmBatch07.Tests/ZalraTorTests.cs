@@ -45,7 +45,7 @@ namespace CrmBatch07.Tests
                 App.Until(() => Received().Any(e => Mine(e) && (string)e["call_stat"] == "Idle"));
 
                 var sent = Received().Where(Mine).ToArray();
-                Assert.Equal("incomingCallEvent|Connected|inbound|number", $"{sent[0]["cmd"]}|{sent[0]["call_stat"]}|{sent[0]["call_type"]}|{sent[0]["from_type"]}");
+                Assert.Equal("incomingCallEvent|Offering|inbound|number", $"{sent[0]["cmd"]}|{sent[0]["call_stat"]}|{sent[0]["call_type"]}|{sent[0]["from_type"]}");
                 Assert.EndsWith("1632960512", (string)sent[0]["from_number"]);
                 Assert.Equal("ext", (string)sent[0]["to_type"]);
                 Assert.Equal("MDC_FutureCLIManager_v6", (string)sent[0]["app_name"]);
