@@ -130,7 +130,8 @@ namespace CrmAddin.ServiceM8
                 {
                     // Jobs whose company is not in the cache are left out, and their contacts end
                     // up with no company.
-                    if(_clientNames.TryGetValue((string)job["company_uuid"], out string name))
+                    if((string)job["company_uuid"] is string companyUuid
+                       && _clientNames.TryGetValue(companyUuid, out string name))
                     {
                         jobIdToClientName[(string)job["uuid"]] = name;
                     }
