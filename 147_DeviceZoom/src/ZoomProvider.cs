@@ -50,7 +50,7 @@ namespace Device.Zoom {
         /// </summary>
         public Task<UserProfile> GetUserProfile(LoginCredentials credentials) {
             return OAuthFlow.ExecuteWithOAuthTokenFromPreferences(async token => {
-                using(var z = new ZoomClient(credentials.AccessToken)) {
+                using(var z = new ZoomClient(token)) {
                     var usr = await z.GetUser("me");
 
                     Client.DTO.PhoneUserSettingsDto res = null;
