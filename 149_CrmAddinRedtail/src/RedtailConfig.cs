@@ -65,9 +65,9 @@ namespace CrmAddin.Redtail
             _enabledEntityNames = new OptionList(RedtailAddin.SupportedRecordTypeNames) { Label = "Entities", ListType = OptionList.OptionListType.Grid, SelectedValues = _currentSettings?.EnabledRecordTypeNames ?? RedtailAddin.SupportedRecordTypeNames };
 
             _controls.Clear();
-            // _enabledEntityNames is not added to the visible controls, so its selection only
-            // changes through LoadConfig.
-            _controls.AddRange(new BaseControl[] { _Username, _Password, _DevEnvironment });
+            // _enabledEntityNames is added to the visible controls, so the user can change its
+            // selection.
+            _controls.AddRange(new BaseControl[] { _Username, _Password, _DevEnvironment, _enabledEntityNames });
 
         }
 
