@@ -702,7 +702,7 @@ namespace CrmAddin.Access
         private async Task<string> GetTableName()
         {
             using (var conn = await OpenConnection().ConfigureAwait(false))
-            using (var command = new OleDbCommand(Settings.Query, conn))
+            using (var command = new OleDbCommand(Settings.Query?.Replace("###FILTER###", "1=1"), conn))
             using (var reader = await command.ExecuteReaderAsync(CommandBehavior.CloseConnection | CommandBehavior.KeyInfo | CommandBehavior.SchemaOnly))
             using (var schema = reader.GetSchemaTable())
             {

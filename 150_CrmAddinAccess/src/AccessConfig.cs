@@ -295,7 +295,7 @@ namespace CrmAddin.Access
 					// "(none)" is always the first column choice. SaveConfig and GuessMaps treat a
 					// mapping to it the same as an empty one.
 					this._fields.DatabaseColumns.Add("(none)");
-					using (var cmd = new OleDbCommand(this._query.Value, this._connection))
+					using (var cmd = new OleDbCommand(this._query.Value.Replace("###FILTER###", "1=1"), this._connection))
 					using (var rdr = cmd.ExecuteReader(CommandBehavior.SchemaOnly | CommandBehavior.KeyInfo))
 					{
 						if (!this._updatingQuery)
@@ -347,7 +347,7 @@ namespace CrmAddin.Access
 			DataTable table;
 			try
 			{
-				using (var adapter = new OleDbDataAdapter(this._query.Value, this._connection))
+				using (var adapter = new OleDbDataAdapter(this._query.Value?.Replace("###FILTER###", "1=1"), this._connection))
 				{
 					table = new DataTable();
 					// Fetches at most the first 100 rows, starting at row 0.

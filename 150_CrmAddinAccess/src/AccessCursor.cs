@@ -53,7 +53,7 @@ namespace CrmAddin.Access
             {
                 _c = await _addin.OpenConnection().ConfigureAwait(false);
 
-                _data = new OleDbDataAdapter(_addin.Settings.Query, _c);
+                _data = new OleDbDataAdapter(_addin.Settings.Query?.Replace("###FILTER###", "1=1"), _c);
                 _data.FillError += DataFillError;
             }
 
