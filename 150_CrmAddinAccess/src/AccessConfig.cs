@@ -505,7 +505,7 @@ namespace CrmAddin.Access
 							// procedures of type 2 are added.
 							if (-1 == name.IndexOf("~sq_", StringComparison.Ordinal))
 							{
-								if ((int)row["PROCEDURE_TYPE"] == 2)
+								if (Convert.ToInt32(row["PROCEDURE_TYPE"]) == 2)
 								{
 									tables.Add(name);
 								}
@@ -804,6 +804,7 @@ namespace CrmAddin.Access
 				{
 					this._connection?.Dispose();
 					this._connection = null;
+					this.CloseAccess();
 					if (!(this._sampleForm?.IsDisposed ?? true))
 					{
 						this._sampleForm?.Dispose();
