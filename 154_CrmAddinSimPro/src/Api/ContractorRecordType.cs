@@ -52,9 +52,9 @@ namespace CrmAddin.SimPro.Api
         protected override List<DynamicDescriptorDefinition> DynamicDescriptorDefinitions { get; } = new List<DynamicDescriptorDefinition>() { };
 
         /// <summary>
-        /// Only the contact name is required, since a contractor is a company rather than a person.
+        /// Only the company name is required, since a contractor is a company rather than a person.
         /// </summary>
-        protected override AddressBookFieldDescriptor[] RequiredDescriptors { get; } = new AddressBookFieldDescriptor[] { AddressBookFieldDescriptor.ContactName };
+        protected override AddressBookFieldDescriptor[] RequiredDescriptors { get; } = new AddressBookFieldDescriptor[] { AddressBookFieldDescriptor.CompanyName };
 
         public ContractorRecordType(ICrmAddin addin) : base(addin, SingularName, SingularName, false)
         {
