@@ -105,6 +105,20 @@ namespace CrmBatch08.Tests
             Assert.Equal(saved.Id, Assert.Single(addin.Search(ByNumber("+44 20 7946 0924")).Result).Id);
         }
 
+        // A customer company needs only its company name, the one name field it has.
+        [Fact]
+        public void AddsACustomerCompany()
+        {
+            var addin = Loaded("simpro6");
+            var record = addin.CreateEmptyRecord("CustomerCompany");
+            record.CompanyName = "Kiln " + Guid.NewGuid().ToString("N").Substring(0, 6);
+
+            var saved = addin.Save(record).Result;
+
+            Assert.StartsWith("customers/companies/", saved.Id);
+            Assert.Equal(record.CompanyName, saved.CompanyName);
+        }
+
         [Fact]
         public void AContactWithoutANameIsNotSent()
         {

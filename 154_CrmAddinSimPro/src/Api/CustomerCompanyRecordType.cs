@@ -59,9 +59,9 @@ namespace CrmAddin.SimPro.Api
         protected override List<DynamicDescriptorDefinition> DynamicDescriptorDefinitions { get; } = new List<DynamicDescriptorDefinition>() { };
 
         /// <summary>
-        /// FirstName and LastName are required even though no field of this type maps to them.
+        /// CompanyName is required, as it is the name field this type maps.
         /// </summary>
-        protected override AddressBookFieldDescriptor[] RequiredDescriptors { get; } = new AddressBookFieldDescriptor[] { AddressBookFieldDescriptor.FirstName, AddressBookFieldDescriptor.LastName };
+        protected override AddressBookFieldDescriptor[] RequiredDescriptors { get; } = new AddressBookFieldDescriptor[] { AddressBookFieldDescriptor.CompanyName };
 
         public CustomerCompanyRecordType(ICrmAddin addin) : base(addin, SingularName, SingularName, true)
         {
