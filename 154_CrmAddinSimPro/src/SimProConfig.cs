@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.ComponentModel;
 using System.Linq;
+using System.Threading;
 using System.Threading.Tasks;
 using Newtonsoft.Json.Linq;
 using IXRIRIX.Common.CrmAddin;
@@ -32,6 +33,11 @@ namespace CrmAddin.SimPro
         /// Last company list fetched from the server; it is replaced on each refresh.
         /// </summary>
         private JArray companies;
+
+        /// <summary>
+        /// Ensures only one company refresh updates the list at a time.
+        /// </summary>
+        private readonly SemaphoreSlim _refreshLock = new SemaphoreSlim(1, 1);
 
         /// <inheritdoc />
         public override BaseControl[] Controls => this._controls.ToArray();
@@ -152,6 +158,7 @@ namespace CrmAddin.SimPro
 
             var addin = Addin as SimProAddin;
 
+            await this._refreshLock.WaitAsync().ConfigureAwait(false);
             try
             {
 
@@ -172,13 +179,14 @@ namespace CrmAddin.SimPro
                         this._Companies));
                 }
             }
-            catch(Exception)
+            catch(Exception ex)
             {
+                Logger.Exception(ex);
                 // On failure a single entry with the failure text is shown instead of an empty
                 // list.
                 this._Companies.Items.Add(new OptionList.ListItem(
-                        "Failed to get companies",
                         "",
+                        "Failed to get companies",
                         false,
                         this._Companies));
             }
@@ -187,6 +195,7 @@ namespace CrmAddin.SimPro
                 // The list is re-enabled in every case, so the user can still pick or retry after
                 // an error.
                 this._Companies.Enabled = true;
+                this._refreshLock.Release();
             }
         }
 
