@@ -164,14 +164,13 @@ namespace Device.VelnoRel.Client
         public static async Task<List<string>> ResolveDns(string baseUri, string dnsServer)
         {
             var query = new Resolver(dnsServer, 53);
+            var initialUrl = new Uri(baseUri);
 
-            // Queries using the dnsServer argument as the record name as well as the server.
-            var dnsResponse = await query.Query(dnsServer, QType.SRV, QClass.IN);
+            // Queries the dnsServer argument for the SRV records of the base URI's host.
+            var dnsResponse = await query.Query(initialUrl.Host, QType.SRV, QClass.IN);
 
             if (string.IsNullOrEmpty(dnsResponse.Error) && dnsResponse.RecordsSRV.Any())
             {
-                var initialUrl = new Uri(baseUri);
-
                 var rrs = dnsResponse.RecordsSRV;
 
                 return
