@@ -432,9 +432,9 @@ namespace Device.VelnoRel
 
                     apiResult.AddRange(devices.Where(w => w.SubscriberName.ToString() == subscriber.User).Select(s =>
                     {
-                        // ToLower throws if UserAgent is null, so devices that belong to this
-                        // subscriber are expected to have a user agent.
-                        var ua = s.UserAgent.ToLower();
+                        // A missing user agent is treated as an empty one, so such devices go
+                        // straight to the softphone check below.
+                        var ua = s.UserAgent?.ToLower() ?? "";
                         if (ua.StartsWith(VelnoRelVideoUserAgent, StringComparison.OrdinalIgnoreCase))
                         {
                             // Video devices are removed from the dialing endpoints and then still
@@ -505,8 +505,8 @@ namespace Device.VelnoRel
                             {
                                 Username = devicesu[0].AorUser,
                                 Password = devicesu[0].AuthenticationKey,
-                                Server = ndpServer?.Hostname ?? proxy,
-                                Port = ndpServer?.Port ?? 5060,
+                                Server = proxy,
+                                Port = port,
                                 Domain = devicesu[0].SubscriberDomain,
                                 Extension = devicesu[0].Aor.StripPrefix("sip:", StringComparison.OrdinalIgnoreCase).SplitLeft("@"),
                                 DeviceType = DeviceType.Sip,
