@@ -28,9 +28,18 @@ namespace CrmAddin.AeronaDental.Api
         protected override bool TryGetApiSpecificException(HttpResponseException hrx, out Exception apiException)
         {
             // Always returns true, so every HTTP error surfaces as an AeronaDentalException whose
-            // Status comes from the wrapped response. The body is expected to be JSON with a
-            // "message" field.
-            var message = (string)JObject.Parse(hrx.Content)["message"];
+            // Status comes from the wrapped response. The "message" field of a JSON body is used
+            // when present; otherwise the wrapped exception's message is used.
+            string message = null;
+            try
+            {
+                message = (string)JObject.Parse(hrx.Content)["message"];
+            }
+            catch
+            {
+            }
+            if (string.IsNullOrEmpty(message))
+                message = hrx.Message;
             apiException = new AeronaDentalException(message.AddSuffix("."),
                 hrx);
             return true;
