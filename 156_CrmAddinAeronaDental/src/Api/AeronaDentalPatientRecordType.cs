@@ -122,7 +122,7 @@ namespace CrmAddin.AeronaDental.Api
             // ConcurrentBag keeps no order, so records are sorted again before the page is cut.
             return
                 abRecords
-                .OrderBy(abr => abr.Id)
+                .OrderBy(abr => abr.Id.Length).ThenBy(abr => abr.Id, StringComparer.Ordinal)
                 .Skip(searchParameters.Offset).Take(searchParameters.Count)
                 .ToArray();
         }
