@@ -341,9 +341,9 @@ namespace CrmAddin.Zendesk.Sell
             string contactTel = "";
             if (call.CausesActivity != CausesActivityContact.Unknown)
             {
-                // The number logged is that of the other party, so a Called cause takes the
-                // caller's number and otherwise the called number.
-                contactTel = (call.CausesActivity == CausesActivityContact.Called ? call.Caller.DisplayTel : call.Called.DisplayTel);
+                // The number logged is that of the contact that caused the activity, so a Called
+                // cause takes the called number and otherwise the caller's number.
+                contactTel = (call.CausesActivity == CausesActivityContact.Called ? call.Called.DisplayTel : call.Caller.DisplayTel);
             } else
             {
                 Logger.Warning("The contact that caused the call activity was not specified. Attempting to calculate phone number from call direction.");
