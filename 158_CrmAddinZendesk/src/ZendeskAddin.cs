@@ -272,14 +272,14 @@ namespace CrmAddin.Zendesk
             // In "SlowSearch" mode wel have to filter at the client since Zendesk's matching gets too loose otherwise
             // even when we prohibit fuzzy matches.
             int perPage = Settings.SlowSearch ? 100 : Math.Max(100, search.Count);
-            // Page index is derived from the offset, so the offset is taken to be a whole multiple
-            // of search.Count; e.g. Offset 40, Count 20 gives page 2. A zero Count would throw
-            // here when SlowSearch is off.
-            int page = Settings.SlowSearch ? 0 : (search.Offset / search.Count);
+            // Page index is derived from the offset and the page size, and the first page is 1; e.g.
+            // Offset 240, perPage 100 gives page 3, and the remaining matches before the offset are
+            // skipped on the client.
+            int page = Settings.SlowSearch ? 1 : (search.Offset / perPage) + 1;
             // Records on the pages being jumped over count as already skipped; e.g. perPage 100,
-            // page 2 gives 200. SlowSearch starts at page 0 and skips matches one by one on the
+            // page 3 gives 200. SlowSearch starts at page 1 and skips matches one by one on the
             // client instead.
-            int skipped = Settings.SlowSearch ? 0 : (perPage * page);
+            int skipped = Settings.SlowSearch ? 0 : (perPage * (page - 1));
             var results = await Client.SearchAsync(query, perPage, page).ConfigureAwait(false);
             // Filter out some records. Most notably appean to be organizations and groups (i.e., Zendesk will hyphenate-match first and last name to groups and organizations)
             while (records.Count < search.Count)

@@ -48,6 +48,18 @@ namespace CrmBatch08.Tests
             Assert.Equal(new[] { "7001", "7003" }, ann.Select(r => r.Id).OrderBy(i => i).ToArray());
         }
 
+        // The offset counts matches, so the second page of one holds the other match.
+        [Fact]
+        public void PagesThroughMatchesByOffset()
+        {
+            var addin = Loaded("zendesk5");
+
+            var first = addin.Search(new SearchParameters { Names = new[] { "ann" }, Count = 1 }).Result;
+            var second = addin.Search(new SearchParameters { Names = new[] { "ann" }, Count = 1, Offset = 1 }).Result;
+
+            Assert.Equal(new[] { "7001", "7003" }, first.Concat(second).Select(r => r.Id).OrderBy(i => i).ToArray());
+        }
+
         [Fact]
         public void ShowsUserAndLogsACallAsATicket()
         {
