@@ -21,8 +21,8 @@ namespace CrmAddin.Zendesk
         {
             ZendeskSettings settings;
 
-            // With no stored document, the defaults are returned and no storage is attached, so
-            // Save on that instance passes null to SaveTo and throws.
+            // With no stored document, the defaults are returned with the storage attached, so
+            // Save on that instance writes a new document.
             if (await storage.HasKey("config.json").ConfigureAwait(false))
             {
                 settings = JObject.Parse(await storage.GetString("config.json").ConfigureAwait(false))
@@ -33,6 +33,7 @@ namespace CrmAddin.Zendesk
             else
             {
                 settings = new ZendeskSettings();
+                settings._storage = storage;
             }
 
             return settings;
