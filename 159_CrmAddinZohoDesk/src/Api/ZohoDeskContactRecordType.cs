@@ -136,9 +136,9 @@ namespace CrmAddin.ZohoDesk.Api
             }
           }
           from += 100;
-          // Stops when the total reported by the server is covered by the next page. For example,
-          // with Count 150 and from 100, 150 <= 200 stops before fetching the rest.
-          if (r.Count <= (from + 100)) break;
+          // Stops when the total reported by the server is covered by the pages fetched so far. For
+          // example, with Count 150 and from 200, 150 <= 200 stops after the second page.
+          if (r.Count <= from) break;
           if (results.Count >= (searchParameters.Offset + searchParameters.Count)) break;
         }
       });
