@@ -263,17 +263,16 @@ namespace CrmAddin.ZohoDesk
 			{
 				// The query is deferred, so photos are awaited on the same ordered, paged records
 				// that are returned below.
-				await Task.WhenAll(records.Select(abr =>
+				await Task.WhenAll(records.Select(async abr =>
 				{
 					try
 					{
-						return AwaitPhotosAsync(abr);
+						await AwaitPhotosAsync(abr).ConfigureAwait(false);
 					}
 					catch (Exception ex)
 					{
 						Logger.Exception(ex);
 					}
-					return Task.CompletedTask;
 				}));
 			}
 			return records.ToArray();
@@ -473,9 +472,9 @@ namespace CrmAddin.ZohoDesk
 
 			var actionParts = addinAction.Action.Split('|');
 			// An action named "CreatePhoneActivityAndShow|<departmentId>" picks the department;
-			// the plain action falls back to the configured department, then to the agent's first
-			// department.
-			var selectedDepartment = actionParts.Length > 1 ? actionParts[1] : Settings!.DepartmentIdForAutomaticCallLogs;
+			// the plain action uses the configured department if the agent belongs to it, otherwise
+			// the agent's first department.
+			var selectedDepartment = actionParts.Length > 1 ? actionParts[1] : _me!.AssociatedDepartments!.FirstOrDefault(d => d.Id == Settings!.DepartmentIdForAutomaticCallLogs)?.Id;
 			if (string.IsNullOrEmpty(selectedDepartment))
 				selectedDepartment = _me!.AssociatedDepartments!.First().Id;
 
