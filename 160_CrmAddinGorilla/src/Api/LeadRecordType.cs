@@ -59,12 +59,11 @@ namespace CrmAddin.Gorilla.Api
         };
 
         /// <summary>
-        /// These required descriptors are never mapped from lead JSON, so whether a lead passes
-        /// validation depends on how the base class treats missing required fields.
+        /// The lead name, stored as the company name, is the required descriptor and is mapped
+        /// from the "name" property of the lead JSON.
         /// </summary>
         protected override AddressBookFieldDescriptor[] RequiredDescriptors { get; } = {
-            AddressBookFieldDescriptor.FirstName,
-            AddressBookFieldDescriptor.LastName
+            AddressBookFieldDescriptor.CompanyName
         };
 
         public LeadRecordType(GorillaAddin addin) : base(addin, "Lead", "Lead", false)
