@@ -208,6 +208,7 @@ namespace Addin.CallSounds
             // released.
             _task?.Cancel();
             _events?.Dispose();
+            UcEnvironment.SipDisableRingingSound = false;
             return Task.CompletedTask;
         }
 

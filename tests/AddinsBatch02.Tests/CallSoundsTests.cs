@@ -65,6 +65,19 @@ namespace AddinsBatch02.Tests
         }
 
         [Fact]
+        public void DisablingTheAddinGivesThePhoneItsOwnRingBack()
+        {
+            var wav = Path.Combine(_app.Home, "ring.wav");
+            File.WriteAllBytes(wav, new byte[] { 0x52, 0x49, 0x46, 0x46, 36, 0, 0, 0, 0x57, 0x41, 0x56, 0x45 });
+            var addin = Enable(wav);
+            App.Until(() => UcEnvironment.SipDisableRingingSound);
+
+            Addins.Disable(_app, addin);
+
+            App.Until(() => !UcEnvironment.SipDisableRingingSound);
+        }
+
+        [Fact]
         public void MissingSoundFilePlaysNothingAndKeepsThePhonesOwnRing()
         {
             var addin = Enable(Path.Combine(_app.Home, "no-such-ring.wav"));
