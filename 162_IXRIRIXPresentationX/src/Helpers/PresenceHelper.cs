@@ -53,7 +53,7 @@ namespace IXRIRIX.Presentation.X.Helpers
             .With(w => w.Line1, (vm, res) => res["line1"] = vm.Line1)
             .With(w => w.TranslatedLine2, (vm, res) => res["line2"] = vm.TranslatedLine2)
             .WithState(w => w.HasAvailability, (state, model, res) => res["line2Visible"] = model.HasAvailability || !state.ShowTel)
-            .With(w => w.IsInFavourites, (vm, res) => res["isFavourite"] = vm.IsFavourite || vm.IsFavourite)
+            .With(w => w.IsInFavourites, (vm, res) => res["isFavourite"] = vm.IsFavourite || vm.IsInFavourites)
             .With(w => w.CanPickup, (vm, res) => res["canPickup"] = vm.CanPickup)
             .With(w => w.CanMakeCall, (vm, res) => res["canMakeCall"] = vm.CanMakeCall)
             .With(w => w.IsTeamsEnabled, (vm, res) => res["showTeams"] = vm.IsTeamsEnabled && !vm.TeamsUrl.IsNullOrEmpty())
