@@ -264,6 +264,7 @@ namespace IXRIRIX.Presentation.X.Views
             // id is ignored.
             if (_fragments.TryRemove(vm.QuickId, out var fragment))
             {
+                fragment.HideNotification();
                 RaiseFragmentRemoved(fragment);                
             }
 
