@@ -230,10 +230,9 @@ namespace IXRIRIX.Presentation.X.Views
 
         public void ApplyCaps(ISet<AppCap> caps)
         {
-            // Every capability in the set is keyed, and its flag is true only when its enum value
-            // is above zero. HandleCapReady can later overwrite a single flag, and caps that are
-            // absent read as false.
-            _caps = caps.ToDictionary(d => d, d => d > 0);
+            // Every capability in the set is keyed, and its flag is true. HandleCapReady can
+            // later overwrite a single flag, and caps that are absent read as false.
+            _caps = caps.ToDictionary(d => d, d => true);
             UpdateVisibleItems();
         }
 
