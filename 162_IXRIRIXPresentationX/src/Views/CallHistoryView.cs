@@ -16,7 +16,7 @@ using MyWebWindow.Native;
 namespace IXRIRIX.Presentation.X.Views
 {
     [ViewBehaviour( ViewCreationMethod.SingleOfAType, Restorable = true )]
-    public class CallHistoryView : BaseTranslatableView
+    public partial class CallHistoryView : BaseTranslatableView
     {
         private readonly IViewPresenter _presenter;
         private readonly CallHistoryFragment _callHistoryFragment;
