@@ -102,11 +102,11 @@ namespace IXRIRIX.Presentation.X.Views
 
 			_presenter.View = this;
 
-			// This raises the login with isAuto false even though it is triggered by auto sign-in
+			// This raises the login with isAuto true because it is triggered by auto sign-in
 			// or partner mode.
 			if (DoNotShowTheForm)
 			{
-				RaisePerformLogin(isAuto: false);
+				RaisePerformLogin(isAuto: true);
 			}
 		}
 
