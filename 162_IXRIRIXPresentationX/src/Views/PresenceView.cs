@@ -32,7 +32,7 @@ namespace IXRIRIX.Presentation.X.Views {
 	/// Created automatically by the framework and restorable.
 	/// </summary>
 	[ViewBehaviour(ViewCreationMethod.SingleOfAType, Restorable = true)]
-	public class PresenceView : BaseTranslatableView, IOwnerContactFragment {
+	public partial class PresenceView : BaseTranslatableView, IOwnerContactFragment {
 		private readonly IViewPresenter _presenter;
 
 		private const string Title = "Presence";
