@@ -28,9 +28,9 @@ namespace CrmAddin.Tekmetric
 				settings.Storage = storage;
 				return settings;
 			}
-			// A fresh instance has a null Storage, so Save throws until SaveTo is used with a
-			// storage.
-			return new TekmetricSettings();
+			// A fresh instance is given the same storage, so Save writes to it like a loaded
+			// instance.
+			return new TekmetricSettings { Storage = storage };
 		}
 		#endregion
 
