@@ -99,7 +99,7 @@ namespace CrmAddin.ZohoRecruit
 
             // Older settings list modules with an Enabled flag; their enabled plural names become
             // the selection.
-            if (_currentSettings.Modules != null)
+            if (_currentSettings.Modules != null && _currentSettings.Version < 2)
             {
                 _currentSettings.EnabledModuleNames = _currentSettings.Modules.Where(m => m.Enabled).Select(m => m.PluralName).ToArray();
             }
@@ -146,7 +146,7 @@ namespace CrmAddin.ZohoRecruit
                 }
                 // The accounts server depends on the stored location, so authorization goes to the
                 // data centre used before.
-                var accounts = await ZohoRecruitAddin.GetAccountServerAsync(_currentSettings.Location).ConfigureAwait(false);
+                var accounts = await ZohoRecruitAddin.GetAccountServerAsync(_currentSettings.Location).ConfigureAwait(true);
                 var oauthResult = await OAuthProvider.Default.PerformOAuth(Addin.GetDescription(), Addin.GetIcons(), new OAuthParams
                 {
                     AuthorizeUri = accounts + "/oauth/v2/auth",
