@@ -19,6 +19,7 @@ namespace CrmAddin.ZohoRecruit
         private BlockingCollection<CursorOperation> _operations;
         private CancellationTokenSource _canceller;
         private readonly ZohoRecruitAddin _addin;
+        private volatile Exception _loadError;
 
         public ZohoRecruitCursor(ZohoRecruitAddin addin, CursorParameters parameters)
         {
@@ -50,6 +51,7 @@ namespace CrmAddin.ZohoRecruit
             // blocking and paging ends.
             Task.WhenAll(tasks).ContinueWith(t =>
             {
+                _loadError = t.Exception;
                 _operations.CompleteAdding();
             }, TaskScheduler.Default);
         }
@@ -64,6 +66,8 @@ namespace CrmAddin.ZohoRecruit
 
             if (_operations.IsCompleted)
             {
+                if (_loadError != null)
+                    return Task.FromException<CursorOperation[]>(_loadError);
                 return Task.FromResult(Array.Empty<CursorOperation>());
             }
 
@@ -84,6 +88,9 @@ namespace CrmAddin.ZohoRecruit
                 }
             }
 
+            // The loaders may have ended while Take waited; a failure then still reaches the caller.
+            if (operations.Count == 0 && _loadError != null)
+                return Task.FromException<CursorOperation[]>(_loadError);
             return Task.FromResult(operations.ToArray());
         }
 
