@@ -169,9 +169,10 @@ namespace CrmAddin.ZohoRecruit
                     if (++i >= 10)
                         break;
                 }
-                // Removes the trailing "or". If no field matched, the string is empty and this
-                // throws.
-                sb.Remove(sb.Length - 2, 2);
+                // Removes the trailing "or". If no field matched, the string is empty and is left
+                // as it is.
+                if (i > 0)
+                    sb.Remove(sb.Length - 2, 2);
                 if (i > 1)
                 {
                     // Brackets are added only when there is more than one term.
@@ -181,7 +182,8 @@ namespace CrmAddin.ZohoRecruit
 
             if (!string.IsNullOrEmpty(location))
             {
-                if (!string.IsNullOrEmpty(keywords))
+                var hasNames = sb.Length > 0;
+                if (hasNames)
                 {
                     // Opens the outer bracket and adds "and" before the place group; the matching
                     // close comes at the end.
@@ -196,7 +198,7 @@ namespace CrmAddin.ZohoRecruit
                         break;
                 }
                 sb.Remove(sb.Length - 2, 2).Append(')');
-                if (!string.IsNullOrEmpty(keywords))
+                if (hasNames)
                 {
                     sb.Append(')');
                 }
