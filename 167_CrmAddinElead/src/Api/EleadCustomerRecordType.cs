@@ -33,7 +33,7 @@ namespace CrmAddin.Elead.Api
       /// </summary>
       private AddressBookRecord CreateAddressBookRecord(JToken customerJson)
       {
-         string id = (string)(customerJson as JValue);
+         string id = (string)customerJson["id"];
          // Empty parts become null and the result is trimmed, so one missing name leaves no stray
          // space and two missing names give an empty string.
          var name = $"{((string)customerJson["firstName"]).ToNullIfEmpty()} {((string) customerJson["lastName"]).ToNullIfEmpty()}".Trim();
@@ -95,9 +95,9 @@ namespace CrmAddin.Elead.Api
          var ov = (JObject)addressBookRecord.OriginalValue;
          ov["firstName"] = addressBookRecord.FirstName;
          ov["lastName"] = addressBookRecord.LastName;
-         // Needs a phones array with at least one entry. The ranking matches the display name, so
-         // the formatted number goes to the entry that is shown.
-         var phone = ov["phones"]
+         // Without phone entries no formatted number is written. The ranking matches the display
+         // name, so the formatted number goes to the entry that is shown.
+         var phone = ov["phones"]?
             .Values<JObject>()
             .Select(p =>
             {
@@ -107,8 +107,12 @@ namespace CrmAddin.Elead.Api
             .OrderByDescending(t => t.HasAreaCode)
             .ThenBy(t => t.PhonePreference)
             .Select(t => t.Value)
-            .First();
-         phone["formattedNumber"] = addressBookRecord.Phone;       
+            .FirstOrDefault();
+         if (phone != null)
+         {
+            phone["formattedNumber"] = addressBookRecord.Phone;
+         }
+         
          // A blank e-mail leaves any stored e-mail untouched.
          if(String.IsNullOrWhiteSpace(addressBookRecord.Email) == false)
          {
@@ -199,7 +203,7 @@ namespace CrmAddin.Elead.Api
                {
                   return Array.Empty<AddressBookRecord>();
                }
-               else if(int.TryParse(phoneNumber, out var pn) == false)
+               else if(phoneNumber == null || phoneNumber.All(char.IsDigit))
                {
                   return Array.Empty<AddressBookRecord>();
                }
