@@ -16,6 +16,11 @@ namespace CrmAddin.Sage50Accounts.Api
         public static AddressBookFieldDescriptor Street2 = AddressBookFieldDescriptor.Street.CloneWithNewName("Street 2");
         public static AddressBookFieldDescriptor PhoneOther = AddressBookFieldDescriptor.Phone.CloneWithNewName("Other");
         public static AddressBookFieldDescriptor PhoneDelivery = AddressBookFieldDescriptor.Phone.CloneWithNewName("Delivery");
+        public static AddressBookFieldDescriptor StreetDelivery = AddressBookFieldDescriptor.Street.CloneWithNewName("Delivery Street");
+        public static AddressBookFieldDescriptor Street2Delivery = AddressBookFieldDescriptor.Street.CloneWithNewName("Delivery Street 2");
+        public static AddressBookFieldDescriptor CityDelivery = AddressBookFieldDescriptor.City.CloneWithNewName("Delivery City");
+        public static AddressBookFieldDescriptor StateDelivery = AddressBookFieldDescriptor.State.CloneWithNewName("Delivery State");
+        public static AddressBookFieldDescriptor PostalCodeDelivery = AddressBookFieldDescriptor.PostalCode.CloneWithNewName("Delivery Postal Code");
 
         /// <summary>
         /// The ACCOUNT_REF value fills {0}. For example, a sales account "A001" gets the id
@@ -25,8 +30,8 @@ namespace CrmAddin.Sage50Accounts.Api
         protected override string IdProperty => "ACCOUNT_REF";
 
         /// <summary>
-        /// The main and delivery address columns both map onto the same Street, City, State and
-        /// PostalCode descriptors. Only the delivery phone has a field of its own.
+        /// The main address columns map onto the Street, City, State and PostalCode descriptors.
+        /// The delivery address and delivery phone have fields of their own.
         /// </summary>
         protected override Dictionary<string, AddressBookFieldDescriptor> PropertyToDescriptorMap { get; } = new Dictionary<string, AddressBookFieldDescriptor>()
         {
@@ -47,11 +52,11 @@ namespace CrmAddin.Sage50Accounts.Api
             { "TELEPHONE_2", PhoneOther },
 
             // Contact card > Delivery:
-            { "DEL_ADDRESS_1", AddressBookFieldDescriptor.Street },
-            { "DEL_ADDRESS_2", Street2 },
-            { "DEL_ADDRESS_3", AddressBookFieldDescriptor.City },
-            { "DEL_ADDRESS_4", AddressBookFieldDescriptor.State },
-            { "DEL_ADDRESS_5", AddressBookFieldDescriptor.PostalCode },
+            { "DEL_ADDRESS_1", StreetDelivery },
+            { "DEL_ADDRESS_2", Street2Delivery },
+            { "DEL_ADDRESS_3", CityDelivery },
+            { "DEL_ADDRESS_4", StateDelivery },
+            { "DEL_ADDRESS_5", PostalCodeDelivery },
             { "DEL_TELEPHONE", PhoneDelivery },
 
             // Contact card > General:
@@ -79,11 +84,11 @@ namespace CrmAddin.Sage50Accounts.Api
                 [AddressBookFieldDescriptor.Phone] = "TELEPHONE",
                 [PhoneOther] = "TELEPHONE_2",
 
-                [AddressBookFieldDescriptor.Street] = "DEL_ADDRESS_1",
-                [Street2] = "DEL_ADDRESS_2",
-                [AddressBookFieldDescriptor.City] = "DEL_ADDRESS_3",
-                [AddressBookFieldDescriptor.State] = "DEL_ADDRESS_4",
-                [AddressBookFieldDescriptor.PostalCode] = "DEL_ADDRESS_5",
+                [StreetDelivery] = "DEL_ADDRESS_1",
+                [Street2Delivery] = "DEL_ADDRESS_2",
+                [CityDelivery] = "DEL_ADDRESS_3",
+                [StateDelivery] = "DEL_ADDRESS_4",
+                [PostalCodeDelivery] = "DEL_ADDRESS_5",
                 [PhoneDelivery] = "DEL_TELEPHONE",
 
                 [AddressBookFieldDescriptor.Email] = "E_MAIL",
