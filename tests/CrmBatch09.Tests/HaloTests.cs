@@ -77,6 +77,17 @@ namespace CrmBatch09.Tests
         }
 
         [Fact]
+        public void ANameSearchEndsWhenTheServerMatchesMoreThanTheNames()
+        {
+            var addin = Loaded<HaloPsaAddin>("halo5");
+
+            // Every user's e-mail address holds "example", which the server matches and the name match doesn't.
+            var search = addin.Search(new SearchParameters { Names = new[] { "example" }, Count = 1 });
+
+            Assert.True(search.Wait(TimeSpan.FromSeconds(30)), "search still running");
+        }
+
+        [Fact]
         public void AnUnknownRefreshTokenFailsTheLoad()
         {
             var error = Crm.Error(() => Loaded<HaloPsaAddin>("halo4", "stale"));

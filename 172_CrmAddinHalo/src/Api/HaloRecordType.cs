@@ -136,12 +136,12 @@ namespace CrmAddin.Halo.Api
 								// the server match can be looser than the configured name rule.
 								if (abr.MatchesSearchParameters(searchParameters, NameMatchFlags))
 								{
-									results.Add(abr);
+									results.TryAdd(abr);
 								}
 							}
 						}
 						// A page shorter than the page size is taken as the last one.
-						if ((long)response["record_count"] < pageSize)
+						if (((JArray)response[ListResponseDataProperty]).Count < pageSize)
 						{
 							break;
 						}

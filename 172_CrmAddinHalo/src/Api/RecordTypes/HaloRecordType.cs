@@ -104,10 +104,10 @@ namespace CrmAddin.Halo.Api.RecordTypes
 							if (halo.Settings.GetAllData) extraDataTasks.Add(GetExtraDataAndAddAsync(record, results, searchParameters));
 							else results.Add(record);
 						}
-						else if (record.MatchesSearchParameters(searchParameters, NameMatchFlags)) results.Add(record);
+						else if (record.MatchesSearchParameters(searchParameters, NameMatchFlags)) results.TryAdd(record);
 					}
-					// A record_count below the page size ends paging.
-					if ((long)jobj["record_count"] < pageSize) break;
+					// A page shorter than the page size ends paging.
+					if (((JArray)jobj[ListResponseDataProperty]).Count < pageSize) break;
 				}
 				await Task.WhenAll(extraDataTasks).ConfigureAwait(false);
 				return results.Skip(searchParameters.Offset).Take(searchParameters.Count).Select(abr => abr).ToArray();
