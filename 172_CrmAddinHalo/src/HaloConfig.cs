@@ -128,9 +128,9 @@ namespace CrmAddin.Halo
 			_enabledEntityNames.SelectedValues = _currentSettings?.EnabledRecordTypeNames ?? HaloAddin.SupportedRecordTypeNames;
 			_getAllData = new OptionButton { Label = "Get all data (slower)" };
 			_controls.Clear();
-			// The cancel button is not in this list; only its Visible flag changes during
+			// The cancel button is in this list but hidden; only its Visible flag changes during
 			// authorization.
-			_controls.AddRange(new BaseControl[] { _apiUrl, _authUrl, _tenant, _clientId, _authorize, _state, _enabledEntityNames, _getAllData, });
+			_controls.AddRange(new BaseControl[] { _apiUrl, _authUrl, _tenant, _clientId, _authorize, _cancelAuth, _state, _enabledEntityNames, _getAllData, });
 		}
 
 		private void ConfigChanged(object sender, System.ComponentModel.PropertyChangedEventArgs e)

@@ -58,9 +58,9 @@ namespace CrmAddin.Halo
 			this._getAllData = new OptionButton { Label = "Get all data (slower)" };
 
 			this._controls.Clear();
-			// This order is the order the controls are shown in. The cancel button is left out of
-			// the list.
-			this._controls.AddRange(new BaseControl[] { this._apiUrl, this._authUrl, this._tenant, this._clientId, this._authorize, this._state,
+			// This order is the order the controls are shown in. The cancel button is in the list
+			// but hidden until authorization starts.
+			this._controls.AddRange(new BaseControl[] { this._apiUrl, this._authUrl, this._tenant, this._clientId, this._authorize, this._cancelAuth, this._state,
 				this._enabledEntityNames, this._getAllData });
 		}
 
