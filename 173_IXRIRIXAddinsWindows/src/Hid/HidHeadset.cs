@@ -61,6 +61,7 @@ namespace IXRIRIX.Addins.Windows.Hid
                 device = null;
             }
 
+            _selectedDevicePath = "";
             var hidDevices = HIDDevice.EnumerateConnectedDevices();
 
             foreach (var d in hidDevices)
@@ -71,8 +72,8 @@ namespace IXRIRIX.Addins.Windows.Hid
 
                 if (d.UsagePage == HidConstants.HIDUsagePage.Telephony)
                 {
-                    // _selectedDevicePath is never cleared, so if no telephony device is found
-                    // now, the path from an earlier run still counts as selected.
+                    // _selectedDevicePath is cleared before enumerating, so a path from an earlier
+                    // run never counts as selected.
                     _selectedDevicePath = d.devicePath;
                 }
             }
