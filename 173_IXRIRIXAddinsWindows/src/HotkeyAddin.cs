@@ -101,8 +101,14 @@ namespace IXRIRIX.Addins.Windows
             UiContext.ExecuteUiNonblockingAsync(() =>
             {
                 _keyboardHook!.KeyDown -= OnKeyDown;
-                a();
-                _keyboardHook.KeyDown += OnKeyDown;
+                try
+                {
+                    a();
+                }
+                finally
+                {
+                    _keyboardHook.KeyDown += OnKeyDown;
+                }
                 return Task.FromResult(true);
             });
         }
