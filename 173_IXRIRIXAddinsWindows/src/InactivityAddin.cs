@@ -64,7 +64,7 @@ namespace IXRIRIX.Addins.Windows
             {
                 // Both values are in milliseconds since boot. For example, TickCount 125000 minus
                 // dwTime 5000 gives an idle time of 120 seconds.
-                return TimeSpan.FromMilliseconds(Environment.TickCount - info.dwTime);
+                return TimeSpan.FromMilliseconds(unchecked((uint)Environment.TickCount - info.dwTime));
             }
             return null;
         }
@@ -87,10 +87,18 @@ namespace IXRIRIX.Addins.Windows
 
                         // On becoming idle, the availability returned by the host is stored, and
                         // that value is what gets restored when activity resumes.
-                        var changedAvailability = await _addinHost.ChangeAvailability(_currentState ? _activeAvailbility : Availability.Away);
-                        if (!_currentState)
+                        try
                         {
-                            _activeAvailbility = changedAvailability;
+                            var changedAvailability = await _addinHost.ChangeAvailability(_currentState ? _activeAvailbility : Availability.Away);
+                            if (!_currentState)
+                            {
+                                _activeAvailbility = changedAvailability;
+                            }
+                        }
+                        catch (Exception ex)
+                        {
+                            _currentState = !state;
+                            Logger.Trace("ChangeAvailability failed: " + ex);
                         }
                     }
                 }
