@@ -40,13 +40,17 @@ namespace CrmAddin.Trengo
             // rejected before the action name is looked at.
             if (!(call is CallActivityObject callActivity) || !(addinAction?.Record is AddressBookRecord record)) throw new NotSupportedException();
 
-            // The AndEdit action offered by GetActivityActions has no branch here and falls
+            // Every action offered by GetActivityActions has a branch here; any other name falls
             // through to NotSupportedException.
             if ("CreatePhoneActivity".Equals(addinAction?.Action, StringComparison.Ordinal))
             {
                 return CreatePhoneActivityAsync(record, callActivity, false);
             }
             else if ("CreatePhoneActivityAndShow".Equals(addinAction?.Action, StringComparison.Ordinal))
+            {
+                return CreatePhoneActivityAsync(record, callActivity, true);
+            }
+            else if ("CreatePhoneActivityAndEdit".Equals(addinAction?.Action, StringComparison.Ordinal))
             {
                 return CreatePhoneActivityAsync(record, callActivity, true);
             }
