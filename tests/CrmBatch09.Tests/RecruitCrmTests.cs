@@ -63,6 +63,18 @@ namespace CrmBatch09.Tests
             Assert.Contains(synced, r => r.Id == "contacts:cont-1" && r.CompanyName == "Byte Ltd");
         }
 
+        // A contact found live shows its company's name, as the synced one does.
+        [Fact]
+        public void AContactFoundByNumberShowsItsCompanyName()
+        {
+            var (addin, _) = Configured("recruit3", "recruit-token-1");
+            addin.Load(Crm.Storage(_app, "recruit3")).Wait();
+
+            var found = addin.Search(new SearchParameters { TelephoneNumber = AreaProvider.Default.CreateNumber("+441134960301", AreaProvider.Default.FindAreaById(4420)), Count = 10 }).Result;
+
+            Assert.Equal("Byte Ltd", Assert.Single(found, r => r.Id == "contacts:cont-1").CompanyName);
+        }
+
         [Fact]
         public void AWrongTokenIsReportedOnTheSettingsPage()
         {

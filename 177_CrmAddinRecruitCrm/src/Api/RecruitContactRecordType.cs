@@ -101,7 +101,7 @@ namespace CrmAddin.RecruitCrm.Api
 				if ( resp.Data.Length > 0 )
 				{
 					// When several companies match the slug, the first one wins.
-					return (slug, (string)resp.Data[0]["name"]);
+					return (slug, (string)resp.Data[0]["company_name"]);
 				}
 			}
 			catch ( Exception ex )
