@@ -83,7 +83,7 @@ namespace CrmAddin.RecruitCrm.Api
 			// is swapped for "+". For example, with prefix "00", "00441234" becomes "+441234".
 			if ( searchParameters.TelephoneNumber?.International == true && phoneNumber != null )
 			{
-				if ( phoneNumber.StartsWith( searchParameters.TelephoneNumber?.FormattingArea?.Country?.IntAccess ) )
+				if ( searchParameters.TelephoneNumber.FormattingArea?.Country?.IntAccess != null && phoneNumber.StartsWith( searchParameters.TelephoneNumber.FormattingArea.Country.IntAccess ) )
 				{
 					phoneNumber = "+" + phoneNumber.Substring( searchParameters.TelephoneNumber.FormattingArea.Country.IntAccess.Length );
 				}
