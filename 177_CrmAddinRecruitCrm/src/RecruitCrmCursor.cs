@@ -28,6 +28,7 @@ namespace CrmAddin.RecruitCrm
 		private BlockingCollection<CursorOperation> _operations;
 		private CancellationTokenSource _canceller;
 		private Task _queuedPictureDownloader;
+		private Task _cacheTask;
 
 		public RecruitCrmCursor(RecruitCrmAddin addin, CursorParameters parameters)
 		{
@@ -43,7 +44,7 @@ namespace CrmAddin.RecruitCrm
 		private void StartCacheTasks()
 		{
 			_queuedPictureDownloader = ProcessPictureDownloadQueueAsync();
-			Task.Run(async () =>
+			_cacheTask = Task.Run(async () =>
 			{
 				try
 				{
@@ -196,6 +197,15 @@ namespace CrmAddin.RecruitCrm
 
 		public void Dispose()
 		{
+			_canceller?.Cancel();
+			var pending = new[] { _cacheTask, _queuedPictureDownloader }
+				.Where(t => t != null && !t.IsCompleted).ToArray();
+			if (pending.Length > 0)
+			{
+				// Releases resources once the background work has stopped.
+				Task.WhenAll(pending).ContinueWith(_ => Dispose());
+				return;
+			}
 			_operations?.Dispose();
 			_operations = null;
 			_canceller?.Dispose();
