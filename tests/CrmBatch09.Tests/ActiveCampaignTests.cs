@@ -46,6 +46,18 @@ namespace CrmBatch09.Tests
             Assert.Contains("https://acme.activehosted.com/app/contacts/2", _app.Desktop.Opened);
         }
 
+        // The second page of name matches holds the match after the first one.
+        [Fact]
+        public void ASecondPageOfNameMatchesHoldsTheRest()
+        {
+            var addin = Loaded("activecampaign3", "ac-token-1");
+
+            var rest = addin.Search(new SearchParameters { Names = new[] { "archer" }, Offset = 1, Count = 10 });
+
+            Assert.True(rest.Wait(System.TimeSpan.FromSeconds(20)));
+            Assert.Single(rest.Result);
+        }
+
         [Fact]
         public void SyncsAllContacts()
         {

@@ -75,7 +75,7 @@ namespace CrmAddin.ActiveCampaign.Api
         searchTerm = $@"%{name}%";
       }
       var limit = searchParameters.Count;
-      var offset = searchParameters.Offset;
+      var offset = 0;
 
       // Server results are checked again locally. The first Offset matches are skipped and only
       // later matches are kept.
