@@ -98,6 +98,8 @@ namespace CrmAddin.Salesforce.OpenCti
                 new AddressBookRecordType(this, SalesforceAccount, "Account", true),
                 new AddressBookRecordType(this, SalesforceLead, "Lead", true)
             };
+            _sForce.MessageReceived -= HandleMessageFromSForce;
+            _sForce.MessageReceived += HandleMessageFromSForce;
             //Test Websocket Connection
             TestConnection();
         }
@@ -121,6 +123,7 @@ namespace CrmAddin.Salesforce.OpenCti
         ///<inheritdoc/>
         public override Task Unload()
         {
+            _sForce.MessageReceived -= HandleMessageFromSForce;
             return Task.CompletedTask;
         }
         /// <summary>
