@@ -191,9 +191,9 @@ namespace IXRIRIX.Presentation.Windows.Fragments
                     _callHistory.ItemPropertyChanged += CallHistoryOnItemPropertyChanged;
                 }
 
-                // Assigning a new history does not rebuild the groups or swap the empty label.
-                // Those only happen on a collection or item change.
-                tileControl1.ReorganizeControls(immediate: false);
+                // Assigning a new history rebuilds the groups and swaps the empty label as a
+                // collection change does.
+                CallHistoryOnCollectionChanged(this, null);
             }
         }
 
@@ -233,7 +233,7 @@ namespace IXRIRIX.Presentation.Windows.Fragments
             // sorted newest first by DateTime. The anonymous SortDate is built but never used for
             // ordering. The result replaces the whole array, so the expanded or collapsed state of
             // every group is reset.
-            _groupedViewModels = _callHistory.GroupBy(g => g.GroupNameForSorting).Select(s => new { Key = s.Key, Title = s.First().TranslatedGroupName, Values = s.OrderByDescending(o => o.DateTime), SortDate = s.First().DateTime }).OrderBy(o => o.Key).Select(s => new GroupState<CallHistoryViewModel>(s.Values.First().GroupName, s.Title, s.Values)).ToArray();
+            _groupedViewModels = _callHistory.ToEnumerableWithNullCheck().GroupBy(g => g.GroupNameForSorting).Select(s => new { Key = s.Key, Title = s.First().TranslatedGroupName, Values = s.OrderByDescending(o => o.DateTime), SortDate = s.First().DateTime }).OrderBy(o => o.Key).Select(s => new GroupState<CallHistoryViewModel>(s.Values.First().GroupName, s.Title, s.Values)).ToArray();
         }
 
         private void tileControl1_VirtualModeCreateControl(object sender, TileControl.VirtualModeControlEventArgs e)
@@ -257,11 +257,11 @@ namespace IXRIRIX.Presentation.Windows.Fragments
             // Call back is offered only when no call is connected and the contact is known. A null
             // Contact counts as unknown, so the button stays hidden.
             c.ShowMakeCall = _connectedCall == null && !(vm.Contact?.IsUnknown ?? true);
-            // Consult, transfer and conference follow the capabilities of the connected call, not
-            // the history entry. With no connected call all three are hidden.
-            c.ShowConsult = _connectedCall?.CanTransferConsult == true;
-            c.ShowTransfer = _connectedCall?.CanTransferBlind == true;
-            c.ShowConferenceStart = _connectedCall?.CanConferenceStart == true;
+            // Consult, transfer and conference follow the capabilities of the connected call and
+            // need a contact on the entry. With no connected call all three are hidden.
+            c.ShowConsult = vm.Contact != null && _connectedCall?.CanTransferConsult == true;
+            c.ShowTransfer = vm.Contact != null && _connectedCall?.CanTransferBlind == true;
+            c.ShowConferenceStart = vm.Contact != null && _connectedCall?.CanConferenceStart == true;
 
             c.ViewModel = vm;
             c.Tag = vm;
