@@ -212,6 +212,7 @@ namespace IXRIRIX.Presentation.Windows.Fragments
                 if (c is IFragment f)
                 {
                     FragmentRemoved?.Invoke(this, new FragmentEventArgs(f, null));
+                    _notAttached.Remove(f);
                 }
 
                 (c as IDisposable)?.Dispose();
@@ -290,6 +291,7 @@ namespace IXRIRIX.Presentation.Windows.Fragments
                 this.participantsTableLayoutPanel.RemoveRow(row);
             }
 
+            _notAttached.Remove(ctrl);
             ctrl.Dispose();
 
             ToggleParticipantsSeparator();
@@ -356,7 +358,7 @@ namespace IXRIRIX.Presentation.Windows.Fragments
                 var group = viewModel.AcdGroup ?? viewModel.Local;
                 // Number and name are joined with a space, and empty parts are skipped. For
                 // example, "200" and "Sales" give "200 Sales", and "200" with no name gives "200".
-                this.localContactLabel.Text = String.Join(" ", new [] {group.Number, group?.Name}.WhereIsNotNullOrEmpty());
+                this.localContactLabel.Text = String.Join(" ", new [] {group?.Number, group?.Name}.WhereIsNotNullOrEmpty());
             }
 
             // A call without an ACD group uses the non-ACD colours, and a call with one uses the
