@@ -76,8 +76,8 @@ namespace CrmAddin.Belnono
         {
             await InitializeSettingsAsync(storage).ConfigureAwait(false);
             await UpgradeSettingsAsync().ConfigureAwait(false);
-            // This query is lazy. ContactRecordType and OrganizationRecordType are only assigned
-            // when RecordTypes is enumerated, and a new instance is created on each enumeration.
+            // This query is evaluated once here, so ContactRecordType and OrganizationRecordType
+            // are assigned a single instance each before Load returns.
             // Names that match neither type are dropped.
             RecordTypes = Settings.EnabledRecordTypeNames.Select<string, CrmRecordType>(etn =>
             {
@@ -94,7 +94,7 @@ namespace CrmAddin.Belnono
                 }
 
                 return null;
-            }).Where(rt => rt != null);
+            }).Where(rt => rt != null).ToArray();
             await InitializeClientAsync().ConfigureAwait(false);
         }
 

@@ -42,7 +42,6 @@ namespace CrmBatch09.Tests
         {
             var addin = Configured("belnono1", "belnono-app-1");
             addin.Load(Crm.Storage(_app, "belnono1")).Wait();
-            addin.RecordTypes.ToList(); // the host lists the record types once loaded (they are made then)
 
             var caller = addin.Search(new SearchParameters { TelephoneNumber = AreaProvider.Default.CreateNumber("+31655550103", null), Count = 10, WithPictures = true }).Result;
             var orgs = addin.Search(new SearchParameters { Names = new[] { "maan" }, Count = 10 }).Result;
