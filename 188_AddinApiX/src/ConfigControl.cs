@@ -139,7 +139,8 @@ namespace Addin.Api.X
 
                 // Takes a snapshot, because the loop removes entries from the same dictionary and
                 // changing it while enumerating it directly would throw.
-                var addinApplications = preferences.Applications.Values.ToArray();
+                var addinApplications = preferences.Applications?.Values.ToArray();
+                if (addinApplications != null)
                 foreach (var addinApplication in addinApplications)
                 {
                     // Rows that are unchecked or missing from the grid delete the application from
