@@ -15,7 +15,7 @@ namespace CrmAddin.QuickBooksOnline
         #region Load and save
         internal static async Task<QuickBooksOnlineSettings> LoadAsync(IKeyValueStorage storage)
         {
-            // A missing key gives defaults with no Storage set, so Save on that object throws.
+            // A missing key gives defaults that still save to the given storage.
             if (await storage.HasKey(ConfigFileName).ConfigureAwait(false))
             {
                 var content = await storage.GetString(ConfigFileName).ConfigureAwait(false);
@@ -26,7 +26,7 @@ namespace CrmAddin.QuickBooksOnline
                 settings.Storage = storage;
                 return settings;
             }
-            return new QuickBooksOnlineSettings();
+            return new QuickBooksOnlineSettings { Storage = storage };
         }
 
         internal Task Save()
