@@ -42,7 +42,8 @@ namespace CrmAddin.XsiContacts
                 // Null signals the end once every directory is exhausted, and the live client is
                 // released at that point. The enterprise flag is set only when that directory is
                 // actually paged, so its mode matters here.
-                if (_personalFinished && _groupFinished && _enterpriseFinished)
+                if (_personalFinished && _groupFinished &&
+                    (_enterpriseFinished || _xsiContactsAddin.DirectoryMode != DirectoryMode.Enterprise))
                 {
                     _cti?.Dispose();
                     _cti = null;
@@ -98,7 +99,7 @@ namespace CrmAddin.XsiContacts
                     _groupItemsFetched = _groupItemsFetched + group.numberOfRecords;
                 }
 
-                // The enterprise directory is read only in EnterpriseAndGroup mode.
+                // The enterprise directory is read only in Enterprise mode.
                 if (_xsiContactsAddin.DirectoryMode == DirectoryMode.Enterprise && !_enterpriseFinished)
                 {
                     var enterprise = await Enterprise(_enterpriseItemsFetched);
