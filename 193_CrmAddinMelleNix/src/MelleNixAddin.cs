@@ -214,10 +214,9 @@ namespace CrmAddin.MelleNix
                 }
             }
 
-            // The service call already received Count and Offset, and the same skip/take is
-            // applied again to the merged list. Example: Offset 10, Count 10 and 12 returned rows
-            // leaves only rows 10 and 11.
-            var records = results.ToArray().AsEnumerable().Skip(searchParameters.Offset).Take(searchParameters.Count);
+            // The service call already received Count and Offset, so the merged list is only
+            // capped at Count here.
+            var records = results.ToArray().AsEnumerable().Take(searchParameters.Count);
             // The try/catch also catches a photo task that faults later, so it does not fault
             // Task.WhenAll.
             if (searchParameters.WithPictures)
