@@ -35,9 +35,9 @@ namespace CrmAddin.Merlin
             _addin = addin;
             _rt = _addin.RecordTypes.First();
             _parameters = parameters;
-            // Only a negative page size is defaulted; zero passes through, and then the first page
-            // already counts as the last.
-            if (0 > _parameters.MaxPageSize)
+            // A page size of zero or less is defaulted, as Fill would otherwise read all rows at
+            // once.
+            if (0 >= _parameters.MaxPageSize)
             {
                 Logger.Trace($"Defaulting to 1000 operations per page");
                 _parameters.MaxPageSize = 1000;
