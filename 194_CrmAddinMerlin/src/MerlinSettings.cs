@@ -49,6 +49,7 @@ namespace CrmAddin.Merlin
             {
                 throw new ArgumentNullException(nameof(storage));
             }
+            Storage = storage;
             var serializer = JsonSerializer.CreateDefault();
             var jsonString = JObject.FromObject(this, serializer).ToString(Formatting.Indented);
             return storage.SetString("config.json", jsonString);
