@@ -637,12 +637,19 @@ namespace CrmAddins.Telleren
 
         private async void DeleteInstanceConfigButton_Click(object sender, EventArgs e)
         {
-            string instanceId = (SelectedInstanceComboBox.SelectedItem as InstanceInfo).Id;
-            // Deletes the instance's stored key-value data first and then its settings entry. The
-            // class selection handler then runs again to refresh the instance list.
-            await _keyValueStorageFactory.DeleteCrmAddinStorage(instanceId).ConfigureAwait(true);
-            await settings.DeleteInstance(instanceId).ConfigureAwait(true);
-            SelectedAddinClassComboBox_SelectedIndexChanged(sender, e);
+            try
+            {
+                string instanceId = (SelectedInstanceComboBox.SelectedItem as InstanceInfo).Id;
+                // Deletes the instance's stored key-value data first and then its settings entry. The
+                // class selection handler then runs again to refresh the instance list.
+                await _keyValueStorageFactory.DeleteCrmAddinStorage(instanceId).ConfigureAwait(true);
+                await settings.DeleteInstance(instanceId).ConfigureAwait(true);
+                SelectedAddinClassComboBox_SelectedIndexChanged(sender, e);
+            }
+            catch (Exception ex)
+            {
+                LogEvent("Delete instance config failed", ex);
+            }
         }
     }
 }
