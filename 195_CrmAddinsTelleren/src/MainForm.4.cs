@@ -363,7 +363,7 @@ namespace CrmAddins.Telleren
           LogTreeView.SelectedNode = node;
           node.FirstNode?.EnsureVisible();
           LogTreeView.SelectedNode = node.FirstNode ?? LogTreeView.SelectedNode;
-          node.FirstNode.Expand();
+          node.FirstNode?.Expand();
 
           if (node.LastNode is TreeNode lastNode)
           {
