@@ -430,6 +430,11 @@ namespace CrmAddins.Telleren
 
         private async void UnloadExisting()
         {
+            await UnloadExistingAsync().ConfigureAwait(true);
+        }
+
+        private async Task UnloadExistingAsync()
+        {
             if (_addin != null)
             {
                 try
@@ -461,11 +466,9 @@ namespace CrmAddins.Telleren
         {
             try
             {
-                // UnloadExisting is async void and is not awaited, so its unload runs on a worker
-                // thread while creation continues below; its trailing UI updates run later on the
-                // UI thread and re-enable the same controls this line disables, and it clears
-                // _addin, which can happen after the new instance is assigned.
-                UnloadExisting();
+                // The existing instance is fully unloaded, and its UI updates applied, before
+                // creation continues below.
+                await UnloadExistingAsync().ConfigureAwait(true);
                 CreateAddinButton.Enabled = SelectedInstanceComboBox.Enabled = MyTelComboBox.Enabled = SelectedAddinClassComboBox.Enabled = false;
                 string instanceId = SelectedInstanceComboBox.Text;
                 AddinInfo addinSettings = settings[SelectedAddinClassComboBox.Text];
@@ -490,7 +493,7 @@ namespace CrmAddins.Telleren
                 _addinHost.Area = AreaProvider.Default.CreateArea(MyTelComboBox.Text);
                 if (textBoxAssembly.Text == typeof(LegacyAddin).Assembly.Location)
                 {
-                    CrmAddinInfo selected = comboBoxAddin.SelectedItem as CrmAddinInfo;
+                    CrmAddinInfo selected = comboBoxAddin.AllItems.Cast<CrmAddinInfo>().First(i => i.Type.IsLegacy && i.Type.TypeFullName == SelectedAddinClassComboBox.Text);
                     LogEvent("Creating instance of legacy '" + selected.Type.TypeFullName + "'...");
                     _addin = new LegacyAddin(instanceId, selected.Type, _addinHost);
                 }
