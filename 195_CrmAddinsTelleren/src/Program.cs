@@ -54,7 +54,8 @@ namespace CrmAddins.Telleren
                 if (_resolvedAssemblies.ContainsKey(args.Name) == false)
                 {
                     var name = new AssemblyName(args.Name).Name + ".dll";
-                    var requestingDir = Path.GetDirectoryName(args.RequestingAssembly?.Location ?? Assembly.GetExecutingAssembly().Location);
+                    var requestingLocation = args.RequestingAssembly?.Location;
+                    var requestingDir = Path.GetDirectoryName(string.IsNullOrEmpty(requestingLocation) ? Assembly.GetExecutingAssembly().Location : requestingLocation);
 
                     var path = Path.Combine(requestingDir, name);
 
