@@ -111,6 +111,7 @@ namespace Telephony
             isLocked_ = false;
             conferenceId_ = 0;
             isConference_ = false;
+            isOnHold_ = false;
             priority_ = 0;
             position_ = 0;
             isVideo_ = false;
