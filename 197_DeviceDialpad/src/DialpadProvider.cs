@@ -34,10 +34,10 @@ namespace Device.Dialpad
         {
             return OAuthFlow.ExecuteWithOAuthTokenFromPreferences(async token =>
                 {
-                    // This client uses the access token stored in the credentials. The lambda's
-                    // token is ignored here, unlike in ProvideCredentials.
+                    // This client uses the token that the OAuth flow supplies, as in
+                    // ProvideCredentials.
                     using var client = new DialpadClient(
-                        credentials.AccessToken,
+                        token,
                         null,
                         ah.bb.R(),
                         null
@@ -65,7 +65,7 @@ namespace Device.Dialpad
             return OAuthFlow.ExecuteWithOAuthTokenFromPreferences(async token =>
                 {
                     using var client = new DialpadClient(
-                        creds.AccessToken,
+                        token,
                         null,
                         ah.bb.R(),
                         null
@@ -76,7 +76,7 @@ namespace Device.Dialpad
                         {
                             Username = creds.Username,
                             Server = creds.Server,
-                            AccessToken = creds.AccessToken,
+                            AccessToken = token,
                             DeviceClass = DeviceClass.SipUa,
                             DeviceType = DeviceType.DialpadPhone,
                             DialingEndpoints = devices.Items.ToEnumerableWithNullCheck()
