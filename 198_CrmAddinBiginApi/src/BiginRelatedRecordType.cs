@@ -24,25 +24,27 @@ namespace CrmAddin.Bigin.Api
     {
       var page = 1;
       var left = limit;
+      // Every page is asked for with the same size, so page numbers address consecutive slices.
+      var perPage = Math.Min(200, limit);
       // Only the first segment of a dotted property is requested, so "from.email" asks for "from".
       var fieldList = string.Join(",", Fields.Select(f => f.Property.Split('.')[0]));
 
-      // Pages hold at most 200 items; a limit of 450 fetches pages of 200, 200 and 50. A limit of
-      // zero or less makes no request.
+      // Pages hold at most 200 items; a limit of 450 fetches three pages of 200 and keeps 450
+      // items. A limit of zero or less makes no request.
       while (left > 0)
       {
-        var response = await ((BiginAddin) Addin).ApiClient.GetRelatedAsync(relatedModule, relatedId, Id, fieldList, page++, Math.Min(200, left)).ConfigureAwait(false);
+        var response = await ((BiginAddin) Addin).ApiClient.GetRelatedAsync(relatedModule, relatedId, Id, fieldList, page++, perPage).ConfigureAwait(false);
         // E-mail responses carry their items in a separate property from every other module.
         var data = Id == "Emails" ? response?.Emails : response?.Data;
 
         // A missing response or payload adds nothing, and paging continues until the limit is used
         // up.
-        foreach (var item in data ?? Array.Empty<JObject>())
+        foreach (var item in (data ?? Array.Empty<JObject>()).Take(left))
         {
           results.Add(GetRelatedDataRecordFromJson(item));
         }
 
-        left -= 200;
+        left -= perPage;
       }
     }
 
