@@ -85,7 +85,7 @@ namespace IXRIRIX.Domain.Managers
             }
 
             var downloadBranding = true;
-            if (cachedBranding != null && cachedDiscoveryResult != null)
+            if (cachedBranding != null && cachedDiscoveryResult != null && !cachedDiscoveryResult.BrandingUrl.IsNullOrEmpty() && !dr.BrandingUrl.IsNullOrEmpty())
             {
                 // we compare two urls, but in-fact that might change quite easily, so only compare the branding filename without the
                 // query part of the url in that case...
