@@ -138,8 +138,21 @@ namespace IXRIRIX.Domain.Managers
 								// alone.
 								if (eventsImported || settingsImported) await _session.UpdateConfiguration(cfg, true);
 							}
-							catch
+							catch (Exception ex)
 							{
+								// Nothing reached the server, so the markers are removed and a later
+								// process imports the settings and events again.
+								Logger.Warning("Failed to push imported configuration: " + ex.Message);
+								try
+								{
+									var v3 = ReadSettings();
+									if (v3 != null && settingsImported) ClearProcessed(v3.FileName, SettingsImportedExt);
+									if (v3 != null && eventsImported) ClearProcessed(v3.FileName, EventsImportedExt);
+								}
+								catch (Exception clearEx)
+								{
+									Logger.Warning("Failed to remove import markers: " + clearEx.Message);
+								}
 							}
 
 							try
@@ -778,6 +791,11 @@ namespace IXRIRIX.Domain.Managers
 		#endregion
 
 		#region Common
+
+		private static void ClearProcessed(string fileName, string ext)
+		{
+			File.Delete(Path.ChangeExtension(fileName, ext));
+		}
 
 		private static void SetProcessed(string fileName, string ext = "imported")
 		{
