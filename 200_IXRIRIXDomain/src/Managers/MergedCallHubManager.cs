@@ -38,8 +38,8 @@ namespace IXRIRIX.Domain.Managers
         public CustomCallActionModel[] GetCustomCallActions(MergedCallModel mergedCall = null)
         {
             // A null call returns every action; otherwise only actions whose call id matches the
-            // given call's Id.
-            return _customActions.Values.Where(w => mergedCall == null || w.MergedCallId == mergedCall.Id).ToArray();
+            // given call's UniqueId.
+            return _customActions.Values.Where(w => mergedCall == null || w.MergedCallId == mergedCall.UniqueId).ToArray();
         }
 
         public void UpdateCustomCallAction(CustomCallActionModel action)
@@ -60,8 +60,8 @@ namespace IXRIRIX.Domain.Managers
             // Iterates a copy of the values so removing entries during the loop is allowed.
             foreach (var action in _customActions.Values.ToArray())
             {
-                // Actions are matched by the hub's unique id here, while GetCustomCallActions
-                // compares against the call's Id.
+                // Actions are matched by the hub's unique id here, as GetCustomCallActions
+                // compares against the call's UniqueId.
                 if (MergedCallHub.GetCallByUniqueId(action.MergedCallId) == null)
                 {
                     _customActions.TryRemove(action.ActionId, out _);
