@@ -31,10 +31,14 @@ namespace IXRIRIX.Domain.Managers
         private void OnCallHistoryChanged()
         {
             var missedCalls = _callHistoryManager.MissedCalls;
-            // With no missed calls the method returns early, so an existing missed-calls
-            // notification stays in place.
+            // With no missed calls an existing missed-calls notification is removed and the
+            // method returns early.
             if (!missedCalls.Any()) 
+            {
+                if (_notifications.TryRemove(MissedCallsId, out _))
+                    NotificationsChanged.Raise(this);
                 return;
+            }
             var id = MissedCallsId;
             _notifications[id] = new NotificationModel(id, new MissedCallsModel(missedCalls));
             NotificationsChanged.Raise(this);
