@@ -28,10 +28,10 @@ namespace IXRIRIX.Domain.Managers
             _peerHub = session.PeerHub;
             _peerHub.LargeModeChanged += (sender, args) =>
                 LargeModeChanged.Raise(this);
-            // The async lambda is async void; an exception thrown by FetchMyAvailability here is
-            // not caught by this handler.
+            // The async lambda is async void; FetchMyAvailability catches its own exceptions, so
+            // none escape this handler.
             _peerHub.MyAvailabilityChanged += async (sender, args) =>
-                Availability = await _peerHub.FetchMyAvailability();
+                await FetchMyAvailability();
             _peerHub.PeerProfileChanged += PeerHubOnPeerProfileChanged;
             _peerHub.MyProfileChanged += OnMyProfileChanged;
             _peerHub.PeerInfoUpdated += 
