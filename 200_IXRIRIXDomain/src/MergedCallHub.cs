@@ -209,25 +209,25 @@ namespace IXRIRIX.Domain
         public Task TransferConsult(MergedCallModel call, string tel)
         {
             var endpoint = GetEndpoint(call);
-            return GetCall(call).TransferConsult(tel, endpoint);
+            return GetCall(call)?.TransferConsult(tel, endpoint) ?? Task.CompletedTask;
         }
 
         public Task TransferComplete(MergedCallModel call)
         {
             var call2 = GetHeldCall(call, out var held);
-            return held?.TransferComplete(call2);
+            return held?.TransferComplete(call2) ?? Task.CompletedTask;
         }
 
         public Task ConferenceStart(MergedCallModel call, string tel)
         {
             var endpoint = GetEndpoint(call);
-            return GetCall(call).ConferenceStart(tel, endpoint);
+            return GetCall(call)?.ConferenceStart(tel, endpoint) ?? Task.CompletedTask;
         }
 
         public Task Conference(MergedCallModel call)
         {
             var call2 = GetHeldCall(call, out var held);
-            return held?.Conference(call2);
+            return held?.Conference(call2) ?? Task.CompletedTask;
         }
 
         public Task PickupCall(string tel)
@@ -253,7 +253,7 @@ namespace IXRIRIX.Domain
                 call2 = GetHeldCall(call, out held);
             }
 
-            return held?.TransferCancel(call2);
+            return held?.TransferCancel(call2) ?? Task.CompletedTask;
         }
 
         public Task Deflect(MergedCallModel call, string tel)
