@@ -80,7 +80,8 @@ namespace IXRIRIX.Domain.Models
       }
     }
 
-    public string Id { get; }
+    [JsonProperty]
+    public string Id { get; private set; }
 
     [JsonApiIgnore]
     public string Mobile { get; set; }
