@@ -2,9 +2,11 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Net;
+using System.Net.Http;
 using CrmAddin.Kustomer;
 using CrmAddin.Kustomer.Api;
 using Domain.Tests;
+using Newtonsoft.Json.Linq;
 using IXRIRIX.Common;
 using IXRIRIX.Common.Core;
 using IXRIRIX.Common.CrmAddin;
@@ -33,6 +35,15 @@ namespace CrmBatch10.Tests
             Crm.Configure(_app, addin, new Dictionary<string, string> { ["Subdomain"] = "acme", ["API key"] = key });
             addin.Load(Crm.Storage(_app, id)).Wait();
             return addin;
+        }
+
+        private static JObject Conversation(string id)
+        {
+            using (var http = new HttpClient())
+            {
+                http.DefaultRequestHeaders.Add("Authorization", "Bearer kustomer-key-1");
+                return JObject.Parse(http.GetStringAsync("https://api.kustomerapp.com/v1/conversations/" + id).Result);
+            }
         }
 
         private static SearchParameters Number(string n) => new SearchParameters { TelephoneNumber = AreaProvider.Default.CreateNumber(n, null), Count = 10 };
@@ -81,6 +92,7 @@ namespace CrmBatch10.Tests
             var found = addin.Search(Number(number)).Result.Single();
 
             Assert.StartsWith("con", conversation.Id);
+            Assert.Equal("+4989765432", (string)Conversation(conversation.Id)["data"]["attributes"]["custom"]["callerStr"]);
             Assert.Equal("https://acme.kustomerapp.com/app/conversations/" + conversation.Id, addin.GetActions(conversation).Single().Url);
             Assert.False(string.IsNullOrEmpty(saved.Id));
             Assert.Equal(saved.Id, found.Id);

@@ -8,7 +8,7 @@ namespace CrmAddin.Kustomer.Api.Types
     /// <summary>
     /// Null strings are left out of the JSON. StartedAt is a value type, so it is always written.
     /// </summary>
-    [JsonObject(ItemNullValueHandling = NullValueHandling.Ignore)]
+    [JsonObject(ItemNullValueHandling = NullValueHandling.Ignore, NamingStrategyType = typeof(CamelCaseNamingStrategy))]
     public class CallCustomParams
     {
         public DateTime StartedAt { get; set; }
