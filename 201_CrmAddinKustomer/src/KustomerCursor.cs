@@ -120,14 +120,16 @@ namespace CrmAddin.Kustomer
             };
 
             var page = await _addin.Client.SearchCustomersAsync(cacheCriteria).ConfigureAwait(false);
+            var syncPointHeld = false;
 
             while (true)
             {
                 foreach (var customer in page.Data)
                 {
                     // Ascending order means the last customer seen holds the newest update time,
-                    // which becomes the next start point.
-                    if (customer.Attributes.UpdatedAt > updatedSince)
+                    // which becomes the next start point unless an earlier customer failed.
+                    var previousUpdate = mostRecentUpdate;
+                    if (!syncPointHeld && customer.Attributes.UpdatedAt > updatedSince)
                     {
                         mostRecentUpdate = (customer.Attributes.UpdatedAt ?? DateTimeOffset.MinValue).UtcDateTime;
                     }
@@ -160,6 +162,8 @@ namespace CrmAddin.Kustomer
                         {
                             // A photo failure drops only this customer from the sync.
                             Logger.Exception(ex);
+                            mostRecentUpdate = previousUpdate;
+                            syncPointHeld = true;
                         }
                     }
                 }
