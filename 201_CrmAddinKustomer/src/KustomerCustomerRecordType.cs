@@ -151,7 +151,7 @@ namespace CrmAddin.Kustomer
             abr.AddRange(GetDynamicFields(c.Attributes.Phones?.Select(o => TypeAndValue.Deserialize(o, "phone")), AddressBookFieldDescriptor.Phone));
             // Only URLs whose type is exactly "Website" are kept, since Deserialize title-cases
             // the type.
-            abr.AddRange(GetDynamicFields(c.Attributes.Urls?.Select(o => TypeAndValue.Deserialize(o, "url"))?.Where(o => o.Type == "website"), AddressBookFieldDescriptor.Website));
+            abr.AddRange(GetDynamicFields(c.Attributes.Urls?.Select(o => TypeAndValue.Deserialize(o, "url"))?.Where(o => o.Type == "Website"), AddressBookFieldDescriptor.Website));
             var locations = from l in c.Attributes.Locations ?? Array.Empty<Location>() where !l.IsEmpty() group l by l.Type;
             foreach (var group in locations)
             {

@@ -62,6 +62,7 @@ namespace CrmBatch10.Tests
             Assert.Equal("Berg Logistik", hanna.CompanyName);
             Assert.Equal(new[] { "Hanna Berg", "Lea Vogel" }, berg.Select(r => r.ContactName).OrderBy(n => n));
             Assert.Equal("Munich", jonas.Fields.Single(f => f.Descriptor.Name == "Home Town").Value);
+            Assert.Contains(hanna.Fields, f => f.Value as string == "https://berg.example");
             Assert.Contains("https://acme.kustomerapp.com/app/customers/cus100", _app.Desktop.Opened);
         }
 
