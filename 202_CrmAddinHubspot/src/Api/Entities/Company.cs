@@ -104,7 +104,7 @@ namespace CrmAddin.Hubspot.Api.Entities
 
                 // We are using contains, so we don't care whether the leading country phone code is omitted.
                 // Check whether we search in the same area (same country phone code).
-                if (search.TelephoneNumber.Area.Country?.PhoneCode == search.TelephoneNumber.FormattingArea.Country?.PhoneCode)
+                if (search.TelephoneNumber.Area.Country != null && search.TelephoneNumber.Area.Country.PhoneCode == search.TelephoneNumber.FormattingArea.Country?.PhoneCode)
                 {
                     // Local tel numbers might have the STD access with a leading zero.
                     string leading = search.TelephoneNumber.Area.Country.StdAccess + search.TelephoneNumber.Area.Code;
