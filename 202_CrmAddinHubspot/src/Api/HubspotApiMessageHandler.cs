@@ -162,7 +162,8 @@ namespace CrmAddin.Hubspot.Api
 
 		private async Task<bool> TryTakeFromBucketAsync(CancellationToken cancellationToken)
 		{
-			if (_burstBucket == null)
+			var bucket = _burstBucket;
+			if (bucket == null)
 			{
 				// No bucket yet, so the request goes out unpaced.
 				return false;
@@ -170,8 +171,9 @@ namespace CrmAddin.Hubspot.Api
 
 			try
 			{
-				await _burstBucket.WaitAsync(cancellationToken).ConfigureAwait(false);
-				return true;
+				await bucket.WaitAsync(cancellationToken).ConfigureAwait(false);
+				// A token from a bucket that has since been replaced is not counted as taken.
+				return bucket == _burstBucket;
 			}
 			catch (ObjectDisposedException)
 			{
@@ -229,12 +231,29 @@ namespace CrmAddin.Hubspot.Api
 		{
 			if (LastRateLimitValues.BurstMaxChanged)
 			{
-				// Waiters on the old bucket get ObjectDisposedException, which the take and refill
-				// paths treat as having no token.
-				_burstBucket?.Dispose();
+				// Waiters on the old bucket are woken by filling it before it is disposed; seeing it
+				// replaced, the take path treats them as having no token.
+				var oldBucket = _burstBucket;
 				// Starts with the server's remaining count, so the new bucket matches what the
 				// server still allows.
 				_burstBucket = new(LastRateLimitValues.BurstRemaining, LastRateLimitValues.BurstMax);
+				if (oldBucket != null)
+				{
+					try
+					{
+						while (true)
+						{
+							oldBucket.Release();
+						}
+					}
+					catch (SemaphoreFullException)
+					{
+					}
+					catch (ObjectDisposedException)
+					{
+					}
+					oldBucket.Dispose();
+				}
 			}
 
 			if (LastRateLimitValues.BurstIntervalChanged)
@@ -270,19 +289,13 @@ namespace CrmAddin.Hubspot.Api
 			BurstRemaining = GetIntHeaderValue(headers, "X-HubSpot-RateLimit-Remaining", BurstRemaining);
 
 			var max = GetIntHeaderValue(headers, "X-HubSpot-RateLimit-Max", BurstMax);
-			// The changed flags are only ever set, never cleared here, so once true the bucket is
-			// rebuilt on every later non-search response.
-			if (BurstMax != max)
-			{
-				BurstMaxChanged = true;
-			}
+			// The changed flags report only a change in this response, so the bucket is rebuilt
+			// only when the values differ.
+			BurstMaxChanged = BurstMax != max;
 			BurstMax = max;
 
 			var interval = GetIntHeaderValue(headers, "X-HubSpot-RateLimit-Interval-Milliseconds", BurstIntervalMs);
-			if (BurstIntervalMs != interval)
-			{
-				BurstIntervalChanged = true;
-			}
+			BurstIntervalChanged = BurstIntervalMs != interval;
 			BurstIntervalMs = interval;
 		}
 
