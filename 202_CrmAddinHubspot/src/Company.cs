@@ -70,7 +70,7 @@ namespace CrmAddin.Hubspot
 
         // When the number is dialled within its own country, the national trunk prefix on the area
         // code is swapped for the country code so internationally stored numbers also match.
-        if( search.TelephoneNumber.Area.Country?.PhoneCode == search.TelephoneNumber.FormattingArea.Country?.PhoneCode )
+        if( search.TelephoneNumber.Area.Country != null && search.TelephoneNumber.Area.Country.PhoneCode == search.TelephoneNumber.FormattingArea.Country?.PhoneCode )
         {
           var stdCodeAndArea = search.TelephoneNumber.Area.Country.StdAccess + search.TelephoneNumber.Area.Code;
           // Only rewritten when the first run is exactly prefix plus area code; e.g. with prefix
