@@ -160,7 +160,7 @@ namespace CrmAddin.Hubspot
                         // the loop.
                         do
                         {
-                            var response = await api.ListOwnersAsync(100, paging, _listOwners.Token).ConfigureAwait(false);
+                            var response = await api.ListOwnersAsync(100, paging, _listOwners.Token).ConfigureAwait(true);
                             foreach (var owner in response.Results)
                             {
                                 // The owner matching the saved OwnerId is preselected as items are
@@ -169,10 +169,12 @@ namespace CrmAddin.Hubspot
                             }
                             paging = response.Paging?.Next?.After;
                         } while (!_listOwners.IsCancellationRequested && !string.IsNullOrEmpty(paging));
+                        _error.Value = "";
                     }
                     catch (UserFriendlyException ufex)
                     {
                         Logger.Exception(ufex);
+                        _error.Value = $"Could not get owners. {ufex.Message}";
                     }
                 }
                 // With no saved owner matching, the first owner is selected so new records always
@@ -181,7 +183,6 @@ namespace CrmAddin.Hubspot
                 {
                     _owners.SelectedIndices = new[] { 0 };
                 }
-                _error.Value = "";
                 _listOwners.Dispose();
                 _listOwners = null;
             }
