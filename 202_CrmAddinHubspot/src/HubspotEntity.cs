@@ -203,10 +203,8 @@ namespace CrmAddin.Hubspot
 
                 foreach (JObject item in (JArray)result["results"])
                 {
-                    // The archivedAt cutoff applies only to "companies". For every other object,
-                    // all archived records are returned whatever their archive time.
-                    if ((DateTimeOffset)item["archivedAt"] >= deletedSince ||
-                        !"companies".Equals(ObjectName, StringComparison.Ordinal))
+                    // Only records archived at or after deletedSince are returned.
+                    if ((DateTimeOffset)item["archivedAt"] >= deletedSince)
                         deleted.Add(item);
                 }
 
