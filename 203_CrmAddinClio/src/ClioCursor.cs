@@ -18,6 +18,7 @@ namespace CrmAddin.Clio
         private BlockingCollection<CursorOperation> _operations;
         private CancellationTokenSource _canceller;
         private readonly ClioAddin _addin;
+        private Exception _error;
 
         public ClioCursor(ClioAddin addin, CursorParameters parameters)
         {
@@ -64,18 +65,30 @@ namespace CrmAddin.Clio
             // service's next-page link is followed until there is none.
             string pageUrl = "";
             var picTasks = new List<Task>();
-            while (pageUrl != null)
+            try
             {
-                var contacts = await _addin.Client.ListContactsAsync(type, pageUrl).ConfigureAwait(false);
-                foreach (var c in contacts.Data)
+                while (pageUrl != null)
                 {
-                    // Pictures load in parallel, so contacts can reach the queue in a different
-                    // order than they were listed.
-                    picTasks.Add(AddOperationAsync(c));
+                    var contacts = await _addin.Client.ListContactsAsync(type, pageUrl).ConfigureAwait(false);
+                    foreach (var c in contacts.Data)
+                    {
+                        // Pictures load in parallel, so contacts can reach the queue in a different
+                        // order than they were listed.
+                        picTasks.Add(AddOperationAsync(c));
+                    }
+                    pageUrl = contacts.Meta?.Paging?.Next;
                 }
-                pageUrl = contacts.Meta?.Paging?.Next;
             }
-            await Task.WhenAll(picTasks).ConfigureAwait(false);
+            catch (Exception ex)
+            {
+                _error = ex;
+                throw;
+            }
+            finally
+            {
+                // Contacts already listed still reach the queue before it is marked complete.
+                await Task.WhenAll(picTasks).ConfigureAwait(false);
+            }
         }
 
         /// <summary>
@@ -106,6 +119,8 @@ namespace CrmAddin.Clio
             cancel.Register(() => _canceller?.Cancel());
             if (_operations.IsCompleted)
             {
+                if (_error != null)
+                    return Task.FromException<CursorOperation[]>(_error);
                 return Task.FromResult(Array.Empty<CursorOperation>());
             }
             var ops = new List<CursorOperation>();
@@ -119,6 +134,9 @@ namespace CrmAddin.Clio
                 catch (OperationCanceledException) { break; }
                 catch (InvalidOperationException) { break; }
             }
+            // The queue can complete while Take waits; a failed fetch must not end as an empty page.
+            if (ops.Count == 0 && _error != null)
+                return Task.FromException<CursorOperation[]>(_error);
             return Task.FromResult(ops.ToArray());
         }
 
