@@ -420,16 +420,16 @@ namespace CrmAddin.MaximizerCrm
             try
             {
                 // Inputs are re-enabled first so the form is usable whichever branch below runs.
-                _authorize.Enabled = _url.Enabled = _usePassword.Enabled = _clientId.Enabled = _clientSecret.Enabled = true;
+                UiContext.Execute(() => { _authorize.Enabled = _url.Enabled = _usePassword.Enabled = _clientId.Enabled = _clientSecret.Enabled = true; });
 
                 var parsed = HttpUtility.ParseQueryString(request.Uri.Query);
                 if (parsed["error"] != null)
                 {
-                    _oauthState.Value = "Error: " + parsed["error_description"] + " (" + parsed["error"] + ")";
+                    UiContext.Execute(() => { _oauthState.Value = "Error: " + parsed["error_description"] + " (" + parsed["error"] + ")"; });
                 }
                 else if (_lastState != parsed["state"])
                 {
-                    _oauthState.Value = "Error on server: state mismatch";
+                    UiContext.Execute(() => { _oauthState.Value = "Error on server: state mismatch"; });
                 }
                 else
                 {
@@ -453,7 +453,7 @@ namespace CrmAddin.MaximizerCrm
             catch (Exception ex)
             {
                 Logger.Exception(ex);
-                _oauthState.Value = "Authorization failed: " + ex.Message;
+                UiContext.Execute(() => { _oauthState.Value = "Authorization failed: " + ex.Message; });
             }
 
             return new PreparedHttpResponse(HttpStatusCode.OK, "text/html",
