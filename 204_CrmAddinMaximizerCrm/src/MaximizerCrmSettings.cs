@@ -76,11 +76,12 @@ namespace CrmAddin.MaximizerCrm
 
         /// <summary>
         /// Writes the whole object as indented JSON under "config.json", replacing the previous
-        /// contents.
+        /// contents; later Save calls write to the same storage.
         /// </summary>
         internal Task SaveTo(IKeyValueStorage storage)
         {
             if (storage == null) throw new ArgumentNullException(nameof(storage));
+            Storage = storage;
 
             var serializer = JsonSerializer.CreateDefault();
             var json = JObject.FromObject(this, serializer);
