@@ -45,7 +45,8 @@ namespace CrmAddin.MaximizerCrm {
 		public MaximizerException(string message, IEnumerable<MaximizerError> errors) : this(message) {
 			// Each error goes into Data under its position as key, 0, 1, 2 and so on; a null
 			// sequence adds nothing.
-			foreach (MaximizerError error in errors ?? Enumerable.Empty<MaximizerError>()) Data.Add(Data.Count, error);
+			Errors = (errors ?? Enumerable.Empty<MaximizerError>()).ToList();
+			foreach (MaximizerError error in Errors) Data.Add(Data.Count, error);
 		}
 
 		protected MaximizerException(SerializationInfo info, StreamingContext context) : base(info, context) { }
