@@ -209,7 +209,7 @@ namespace CrmAddin.MaximizerCrm
 			}
 
 			var appUrl = await _http.GetStringAsync($"{configuredUri}?request=url").ConfigureAwait(false);
-			var appPath = Uri.TryCreate(appUrl, UriKind.Absolute, out var f) ? f.AbsolutePath : "web20/";
+			var appPath = Uri.TryCreate(appUrl, UriKind.Absolute, out var f) ? f.AbsolutePath : "/web20/";
 
 			var result = $"{authority}{appPath}";
 			if (!result.EndsWith("/", StringComparison.Ordinal))
@@ -233,8 +233,8 @@ namespace CrmAddin.MaximizerCrm
 					{
 						errorCode = (int?)m["ErrorCode"];
 					}
-					else if (messages[0].Contains(" Failed to authenticate\r\n") ||
-						messages[0].Contains(" Invalid Token\r\n"))
+					else if (messages[0].ToString().Contains(" Failed to authenticate\r\n") ||
+						messages[0].ToString().Contains(" Invalid Token\r\n"))
 					{
 						errorCode = -20003;
 					}
@@ -527,7 +527,7 @@ namespace CrmAddin.MaximizerCrm
 		{
 			var request = new JObject
 			(
-				new JProperty("Token", _authToken),
+				new JProperty("Token", AuthToken),
 				new JProperty("Schema",
 					new JObject(
 						new JProperty("Scope",
