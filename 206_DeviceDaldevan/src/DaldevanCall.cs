@@ -28,8 +28,8 @@ namespace Device.Daldevan
         {
             // The callee is checked first, so a DTO matching both parties counts as the callee. A
             // match is either the same user id or the same display name and phone number.
-            if (InitialDto.Callee is not null && (dto.UserId == InitialDto.Callee.UserId || (dto.DisplayName == InitialDto.Callee.DisplayName && dto.PhoneNumber == InitialDto.Callee.PhoneNumber))) return 1;
-            if (InitialDto.Caller is not null && (dto.UserId == InitialDto.Caller.UserId || (dto.DisplayName == InitialDto.Caller.DisplayName && dto.PhoneNumber == InitialDto.Caller.PhoneNumber))) return -1;
+            if (InitialDto.Callee is not null && ((dto.UserId is not null && dto.UserId == InitialDto.Callee.UserId) || (dto.DisplayName == InitialDto.Callee.DisplayName && dto.PhoneNumber == InitialDto.Callee.PhoneNumber))) return 1;
+            if (InitialDto.Caller is not null && ((dto.UserId is not null && dto.UserId == InitialDto.Caller.UserId) || (dto.DisplayName == InitialDto.Caller.DisplayName && dto.PhoneNumber == InitialDto.Caller.PhoneNumber))) return -1;
             return 0;
         }
 
