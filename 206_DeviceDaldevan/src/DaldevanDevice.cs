@@ -266,16 +266,16 @@ namespace Device.Daldevan
                 }
                 else
                 {
-                    // Here caller must hold at least one entry, otherwise First throws and the
-                    // update is lost.
-                    var firstCaller = caller.First();
+                    // Here caller may be empty; firstCaller is then null and the stored caller is
+                    // kept.
+                    var firstCaller = caller.FirstOrDefault();
                     thisCall = firstCaller;
                     // With neither caller nor callee in the event, the call is treated as incoming
                     // from the first unmatched participant to the device owner.
                     if (dto.Caller == null && dto.Callee == null)
                     {
                         direction = CallDirection.Incoming;
-                        newCaller = firstCaller.CreateContact(Device);
+                        newCaller = firstCaller?.CreateContact(Device) ?? call.CallerContact;
                         newCalled = Device.OwnerContactExt;
                     }
                     else
@@ -304,8 +304,8 @@ namespace Device.Daldevan
                 if (updateDto != null && acdGroupDto != null)
                 {
                     newCaller = updateDto.CreateContact(Device);
-                    // InitialDto.Caller is dereferenced without a null check on this path.
-                    newCalled = call.InitialDto.Caller.CreateContact(Device);
+                    // Without an initial caller the called party found above is kept.
+                    newCalled = call.InitialDto.Caller?.CreateContact(Device) ?? newCalled;
                     direction = CallDirection.Incoming;
                 }
 
