@@ -100,7 +100,7 @@ namespace Device.Daldevan.Msal
                                       (await Client.GetAccountsAsync()).FirstOrDefault();
                         authTask = account == null
                             ? Client.AcquireTokenInteractive(Scopes).ExecuteAsync(token)
-                            : Client.AcquireTokenSilent(Scopes, account).ExecuteAsync(token);
+                            : Task.FromResult(await Client.AcquireTokenSilent(Scopes, account).ExecuteAsync(token));
                     }
                     catch (MsalUiRequiredException)
                     {
