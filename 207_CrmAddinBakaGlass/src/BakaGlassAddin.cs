@@ -203,7 +203,8 @@ namespace CrmAddin.BakaGlass
                     if (lastStatus != call.LastStatus)
                     {
                         call.LastStatus = lastStatus;
-                        await CallNotifyAsync(lastStatus, mergedCall).ConfigureAwait(false);
+                        if (lastStatus != "")
+                            await CallNotifyAsync(lastStatus, mergedCall).ConfigureAwait(false);
                     }
 
                     // Ended calls are dropped at once so the sweep below never sends a second
