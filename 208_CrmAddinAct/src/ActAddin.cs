@@ -433,8 +433,8 @@ namespace CrmAddin.Act
 
         /// <summary>
         /// Offset and limit apply across all requested types in the given order. Each type is asked
-        /// for at most the number of records still needed, so it can return records that are then
-        /// skipped. With limit 0, the countdown never reaches zero and no limit is applied.
+        /// for the number of records still needed plus those still to be skipped. With limit 0,
+        /// the countdown never reaches zero and no limit is applied.
         /// </summary>
         public Task<AddinRecord[]> GetRelatedData(AddinRecord record, RelatedDataRecordType[] relatedDataTypes, int offset, int limit)
         {
@@ -445,7 +445,7 @@ namespace CrmAddin.Act
 
             foreach (ActRelatedDataRecordType type in relatedDataTypes.Cast<ActRelatedDataRecordType>())
             {
-                foreach (RelatedDataRecord related in type.GetRecords(record.Id, need))
+                foreach (RelatedDataRecord related in type.GetRecords(record.Id, limit > 0 ? need + offset - skipped : need))
                 {
                     if (skipped < offset)
                     {

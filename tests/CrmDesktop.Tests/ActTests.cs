@@ -102,6 +102,21 @@ namespace CrmDesktop.Tests
         }
 
         [Fact]
+        public void ListsALaterPageOfRelatedData()
+        {
+            var tim = Search(new SearchParameters { TelephoneNumber = Number("020 7946 0101") }).Single();
+            var action = _addin.GetActions(tim).Single(a => a.Action == "CreatePhoneActivity");
+            var types = tim.Type.RelatedDataRecordTypes.Where(t => t.Name == "History").ToArray();
+            for (var i = 0; i < 2; i++)
+                _addin.DoActivityAction(action, new CallActivityObject { Caller = new ActivityContact { DisplayName = "Tim Holt", DisplayTel = "020 7946 0101" }, Called = new ActivityContact { DisplayName = "Chris" }, Start = DateTime.UtcNow, Duration = TimeSpan.FromMinutes(1), Direction = CallDirection.Incoming }).Wait();
+
+            var all = _addin.GetRelatedData(tim, types, 0, 50).Result;
+            var second = _addin.GetRelatedData(tim, types, 1, 1).Result;
+
+            Assert.Equal(all[1].Id, Assert.Single(second).Id);
+        }
+
+        [Fact]
         public void AddsAContact()
         {
             var (saved, found, email) = Crm.AddContact(_addin, _addin.CreateEmptyRecord("TBL_CONTACT"), _addin.Save);
