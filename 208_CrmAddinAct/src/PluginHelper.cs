@@ -54,7 +54,7 @@ namespace CrmAddin.Act
     private const string PluginFilename = "Daldevan.Act.Plugin.dll";
 
     /// <summary>
-    /// Handles of the Act! processes that were running at the last successful copy. While any of
+    /// Ids of the Act! processes that were running at the last successful copy. While any of
     /// them is still alive, that process has not loaded the new file yet.
     /// </summary>
     private static nint[] _lastActProcessHandles;
@@ -116,11 +116,11 @@ namespace CrmAddin.Act
     }
 
     /// <summary>
-    /// Process.Handle opens a handle to each Act! process. It can throw for processes this user
-    /// cannot access, and the State getter catches that.
+    /// Yields the process id of each Act! process, which stays the same for the life of that
+    /// process, so values from separate enumerations can be compared.
     /// </summary>
     private static System.Collections.Generic.IEnumerable<nint> ActProcessHandles =>
-      Process.GetProcessesByName("Act!").Select(p => p.Handle);
+      Process.GetProcessesByName("Act!").Select(p => (nint)p.Id);
 
     private static string PluginPath =>
       Path.Combine(Path.GetDirectoryName(Assembly.GetExecutingAssembly().Location), PluginFilename);
