@@ -318,7 +318,7 @@ namespace CrmAddin.BridgeIt
 				CallDestination = _host.OwnerContactInt?.DisplayTel ?? "User",
 				CallId = addinAction.Record.Id,
 				ClientId = Settings.ClientId,
-				CallOrigin = fields[1], // Assumes the search number was just added and the matched number is being used
+				CallOrigin = fields.Length > 1 ? fields[1] : "", // Assumes the search number was just added and the matched number is being used
 				Direction = "INBOUND",
 				External = true,
 				OccurredAt = DateTime.UtcNow,
