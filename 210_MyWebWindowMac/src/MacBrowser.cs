@@ -135,8 +135,11 @@ public class MacBrowser : WKWebView, IBrowser, IWKScriptMessageHandler, IWKUIDel
         else
         {
             decisionHandler(WKNavigationActionPolicy.Allow);
-            // Only navigations in an existing frame update the URL reported through IBrowser.Url.
-            _currentUrl = navigationAction.Request.Url?.ToString();
+            // Only navigations in the main frame update the URL reported through IBrowser.Url.
+            if (navigationAction.TargetFrame.MainFrame)
+            {
+                _currentUrl = navigationAction.Request.Url?.ToString();
+            }
         }
     }
 
@@ -171,7 +174,7 @@ public class MacBrowser : WKWebView, IBrowser, IWKScriptMessageHandler, IWKUIDel
                     {
                         // The clipboard text is embedded in a single-quoted JavaScript literal, so
                         // it must be encoded before concatenation.
-                        var js = "document.activeElement && document.activeElement instanceof HTMLInputElement && document.execCommand('insertHTML', !1, '" +
+                        var js = "document.activeElement && (document.activeElement instanceof HTMLInputElement || document.activeElement instanceof HTMLTextAreaElement || document.activeElement.isContentEditable) && document.execCommand('insertText', !1, '" +
                                  clipText.JavaScriptEncode() + "');";
                         EvaluateJavaScript(js);
                     }
@@ -219,9 +222,9 @@ public class MacBrowser : WKWebView, IBrowser, IWKScriptMessageHandler, IWKUIDel
         // synchronous wait in native code are more clean and responsive than setValue in JS ...
         if (UseAsyncEval)
         {
-            // The continuation may run on a thread-pool thread; it only sets flags that the loop
-            // below polls.
-            EvaluateJavaScriptAsync(func).ContinueWith(c =>
+            // The continuation may run on a thread-pool thread; it hands the result to the main
+            // thread, which wakes the loop below.
+            EvaluateJavaScriptAsync(func).ContinueWith(c => BeginInvokeOnMainThread(() =>
                 {
                     if (c.IsFaulted)
                     {
@@ -232,7 +235,7 @@ public class MacBrowser : WKWebView, IBrowser, IWKScriptMessageHandler, IWKUIDel
                         result = c.Result;
                     }
                     finished = true;
-                });
+                }));
         }
         else
         {
@@ -261,6 +264,11 @@ public class MacBrowser : WKWebView, IBrowser, IWKScriptMessageHandler, IWKUIDel
         if (result is NSError error)
         {
             throw new Exception(error.ToString());
+        }
+
+        if (result is Exception exception)
+        {
+            throw new Exception(exception.GetBaseException().Message, exception);
         }
 
         // A script whose value is undefined or null comes back as NSNull and is returned as null,
