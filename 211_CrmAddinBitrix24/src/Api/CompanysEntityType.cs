@@ -126,9 +126,9 @@ namespace CrmAddin.Bitrix24.Api
       }
       companys.EMAIL = emails.ToArray();
 
-      if (token["PHOTO"] != null)
+      if (token["PHOTO"] is JObject)
       {
-        // Assumes PHOTO is an object; only its downloadUrl is kept.
+        // Only an object PHOTO is read; only its downloadUrl is kept.
         companys.PHOTO = (string)token["PHOTO"]["downloadUrl"];
       }
 
