@@ -422,7 +422,7 @@ namespace CrmAddin.Bitrix24
                     // called party otherwise.
                     VALUE = call.Direction == CallDirection.Incoming ? call.Caller.DisplayTel : call.Called.DisplayTel,
                     ENTITY_ID = secondid,
-                    ENTITY_TYPE_ID = 3,
+                    ENTITY_TYPE_ID = typeName,
                 }},
                 SUBJECT = call.Subject,
                 START_TIME = "",
