@@ -24,6 +24,8 @@ namespace CrmAddin.Bitrix24 {
 
 		CancellationTokenSource _canceller;
 
+		CancellationTokenRegistration _registration;
+
 		Bitrix24Addin _addin;
 
 		int _ApiPagesize = 100;
@@ -80,8 +82,10 @@ namespace CrmAddin.Bitrix24 {
 		}
 
 		public Task<CursorOperation[]> MoveNext(CancellationToken cancel) {
-			// Cancelling the caller's token also stops the background paging.
-			cancel.Register(() => _canceller.Cancel());
+			// Cancelling the caller's token also stops the background paging; only the latest
+			// registration is kept, until Dispose.
+			_registration.Dispose();
+			_registration = cancel.Register(() => _canceller?.Cancel());
 			if (_operations.IsCompleted)
 				return Task.FromResult(Array.Empty<CursorOperation>());
 
@@ -102,6 +106,7 @@ namespace CrmAddin.Bitrix24 {
 		}
 
 		public void Dispose() {
+			_registration.Dispose();
 			_operations?.Dispose();
 			_operations = null;
 			_canceller?.Dispose();
