@@ -345,9 +345,9 @@ namespace CrmAddin.Bravero
                     name = CallSubject(callData),
                     subject = CallSubject(callData),
                     direction = (callData.Direction == CallDirection.Outgoing) ? "O" : "I",
-                    callee = callData.CalledContact.DisplayTel,
-                    caller = callData.CallerContact.DisplayTel,
-                    incoming = (callData.Direction != CallDirection.Internal) ? 1 : 0,
+                    callee = callData.CalledContact?.DisplayTel,
+                    caller = callData.CallerContact?.DisplayTel,
+                    incoming = (callData.Direction == CallDirection.Incoming) ? 1 : 0,
                     missed = (callData.Duration.TotalSeconds == 0) ? 1 : 0
                 };
 
