@@ -76,6 +76,27 @@ namespace CrmBatch07.Tests
         }
 
         [Fact]
+        public void PostsAnOutgoingCallAsNotIncoming()
+        {
+            var addin = Addin("bravero4");
+            try
+            {
+                _app.Session.MergedCallHub.MakeCall("01614960304", null).Wait();
+                App.Until(() => _app.Call("01614960304") != null);
+                var call = _app.Call("01614960304");
+                bool Mine(JToken c) => (string)c["id"] == call.Id;
+                _app.Session.MergedCallHub.Hangup(call).Wait();
+                App.Until(() => Logged().Any(Mine));
+
+                Assert.Equal(new[] { "O|0" }, Logged().Where(Mine).Select(c => $"{c["direction"]}|{c["incoming"]}").Distinct());
+            }
+            finally
+            {
+                addin.Unload().Wait();
+            }
+        }
+
+        [Fact]
         public void ARefusedLoginFailsTheSearchWithItsMessage()
         {
             var addin = Addin("bravero3", "wrong");
