@@ -24,6 +24,7 @@ namespace CrmAddin.Zendesk
         CancellationTokenSource?  _canceller;
         readonly ZendeskAddin     _addin;
         Task?                     _cacheTask;
+        Exception?                _cacheError;
         readonly DateTime         _startUtc;
         public ZendeskCursor(ZendeskAddin      addin,
                              CursorParameters  parameters)
@@ -171,6 +172,7 @@ namespace CrmAddin.Zendesk
             }
             catch (Exception e)
             {
+                _cacheError = e;
                 Logger.Exception(e);
             }
             finally
@@ -229,6 +231,7 @@ namespace CrmAddin.Zendesk
             }
             catch (Exception e)
             {
+                _cacheError = e;
                 Logger.Exception(e);
                 // The end time stamped before fetching is put back, so the next sync fetches
                 // these users again.
@@ -306,6 +309,7 @@ namespace CrmAddin.Zendesk
             }
             catch (Exception e)
             {
+                _cacheError = e;
                 Logger.Exception(e);
                 // The end time stamped before fetching is put back, so the next sync fetches
                 // these users again.
@@ -321,9 +325,12 @@ namespace CrmAddin.Zendesk
             // Cancelling the caller's token also stops the background fetch tasks.
             cancel.Register(() => _canceller!.Cancel());
 
+            // A failed fetch is reported once the queue is drained, so the run counts as failed.
             if (_operations!.IsCompleted)
             {
-                return Task.FromResult(Array.Empty<CursorOperation>());
+                return _cacheError != null
+                    ? Task.FromException<CursorOperation[]>(_cacheError)
+                    : Task.FromResult(Array.Empty<CursorOperation>());
             }
 
             var next = new List<CursorOperation>();
@@ -344,11 +351,23 @@ namespace CrmAddin.Zendesk
                 }
             }
 
+            if (next.Count == 0 && _cacheError != null)
+                return Task.FromException<CursorOperation[]>(_cacheError);
             return Task.FromResult(next.ToArray());
         }
 
         public void Dispose()
         {
+            // The fetch tasks are stopped and awaited first, so neither the queue nor the task is
+            // disposed while they still run.
+            _canceller?.Cancel();
+            try
+            {
+                _cacheTask?.Wait();
+            }
+            catch (AggregateException)
+            {
+            }
             _operations?.Dispose();
             _operations = null;
             _canceller?.Dispose();

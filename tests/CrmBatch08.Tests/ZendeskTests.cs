@@ -94,6 +94,16 @@ namespace CrmBatch08.Tests
             Assert.Subset(ops.Select(o => o.AddressBookRecord?.Id).ToHashSet(), new HashSet<string> { saved.Id, "7001", "7002" });
         }
 
+        // As the cursor keeper does when a sync is stopped: the cursor is disposed while it still fetches.
+        [Fact]
+        public void ACursorDisposedWhileFetchingStopsCleanly()
+        {
+            var addin = Loaded("zendesk6");
+            var cursor = (IDisposable)addin.GetCursor(new CursorParameters { StartFromTheBeginning = true });
+
+            cursor.Dispose();
+        }
+
         [Fact]
         public void AWrongPasswordIsRefusedAtLoad()
         {
