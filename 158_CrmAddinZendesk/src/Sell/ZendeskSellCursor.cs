@@ -23,6 +23,8 @@ namespace CrmAddin.Zendesk.Sell
         private BlockingCollection<CursorOperation> _operations;
         private CancellationTokenSource _canceller;
         private readonly ZendeskSellAddin _addin;
+        private Task _fetchTask;
+        private Task _cacheTask;
 
         public ZendeskSellCursor(ZendeskSellAddin addin, CursorParameters parameters)
         {
@@ -38,12 +40,12 @@ namespace CrmAddin.Zendesk.Sell
         private void StartCacheTasks()
         {
             // Each CacheRecordsAsync call starts running here, before Task.WhenAll is awaited.
-            var tasks = new List<Task>(_addin.RecordTypes.Select(rt => CacheRecordsAsync(rt as ZendeskSellRecordType)));
-            Task.Run(async () =>
+            _fetchTask = Task.WhenAll(_addin.RecordTypes.Select(rt => CacheRecordsAsync(rt as ZendeskSellRecordType)));
+            _cacheTask = Task.Run(async () =>
             {
                 try
                 {
-                    await Task.WhenAll(tasks).ConfigureAwait(false);
+                    await _fetchTask.ConfigureAwait(false);
                     // Settings are saved only after every record type has finished caching without
                     // throwing.
                     await _addin.Settings.Save().ConfigureAwait(false);
@@ -171,8 +173,9 @@ namespace CrmAddin.Zendesk.Sell
         {
             // Cancelling the caller's token also stops the paging loops, not just this wait.
             cancel.Register(() => _canceller?.Cancel());
-            // An empty batch signals the end once the queue is completed and drained.
-            if (_operations.IsCompleted) return Task.FromResult(Array.Empty<CursorOperation>());
+            // An empty batch signals the end once the queue is completed and drained; a failed fetch
+            // is reported then, so the run counts as failed.
+            if (_operations.IsCompleted) return _fetchTask.IsFaulted ? Task.FromException<CursorOperation[]>(_fetchTask.Exception.InnerException) : Task.FromResult(Array.Empty<CursorOperation>());
 
             var results = new List<CursorOperation>();
             // A negative MaxPageSize means batches of one.
@@ -189,11 +192,15 @@ namespace CrmAddin.Zendesk.Sell
                     break;
                 }
             }
+            if (results.Count == 0 && _fetchTask.IsFaulted) return Task.FromException<CursorOperation[]>(_fetchTask.Exception.InnerException);
             return Task.FromResult(results.ToArray());
         }
 
         public void Dispose()
         {
+            // The fetch is stopped and awaited first, so the queue is not disposed while it still runs.
+            _canceller?.Cancel();
+            _cacheTask?.Wait();
             _operations?.Dispose();
             _operations = null;
             _canceller?.Dispose();
