@@ -62,9 +62,10 @@ namespace CrmAddin.Tekmetric
                     try
                     {
                         var times = await Task.WhenAll(tasks).ConfigureAwait(false);
+                        if (_canceller?.IsCancellationRequested != false) return;
                         // The newest update date across both fetches becomes the next sync start.
-                        // It is only saved if both fetches succeed; on failure the next sync
-                        // repeats the same window.
+                        // It is only saved if both fetches succeed and were not cancelled; otherwise
+                        // the next sync repeats the same window.
                         _addin.Settings.LastCacheUtc = times.Max();
                         await _addin.Settings.Save().ConfigureAwait(false);
                     }
@@ -83,7 +84,7 @@ namespace CrmAddin.Tekmetric
                     {
                         // Always marks the queue complete, even on failure, so a consumer blocked
                         // in Take is released.
-                        _operations.CompleteAdding();
+                        _operations?.CompleteAdding();
                     }
                 });
         }
@@ -97,7 +98,7 @@ namespace CrmAddin.Tekmetric
             var date = _addin.Settings.LastCacheUtc.ToString("yyyy-MM-dd'T'HH:mm:ss'Z'", CultureInfo.InvariantCulture);
 
             var page = 0;
-            while (_canceller?.IsCancellationRequested != true)
+            while (_canceller?.IsCancellationRequested == false)
             {
                 // Pages are fetched 100 customers at a time, starting at 0, until the service
                 // flags the last page or cancellation is requested.
@@ -184,6 +185,7 @@ namespace CrmAddin.Tekmetric
         /// </summary>
         public void Dispose()
         {
+            _canceller?.Cancel();
             _operations?.Dispose();
             _operations = null;
             _canceller?.Dispose();
