@@ -142,12 +142,13 @@ namespace IXRIRIX.Addins.Windows
         {
             try
             {
+                var anyActive = false;
                 foreach (var call in callsChanged.Calls)
                 {
 
-                    // Each call in the snapshot updates the lights in turn. The last call whose
-                    // state is handled sets the final light state, so a later idle call can switch
-                    // off the lights set by an earlier ringing call.
+                    // Each call in the snapshot updates the lights in turn. An idle call only
+                    // switches off the lights when no earlier call in the snapshot was ringing or
+                    // active.
                     switch (call.CallState)
                     {
 
@@ -163,7 +164,7 @@ namespace IXRIRIX.Addins.Windows
                         case CallState.Ringing:
                         case CallState.Dialback:
 
-
+                            anyActive = true;
                             device?.SetRing(true);
 
                             continue;
@@ -171,12 +172,14 @@ namespace IXRIRIX.Addins.Windows
                         case CallState.Dialing:
                         case CallState.Conferenced:
 
+                            anyActive = true;
                             device?.SetOffHook(true);
 
                             continue;
 
                         case CallState.Connected:
 
+                            anyActive = true;
                             device?.SetOffhookRing(true, false);
 
                             continue;
@@ -184,14 +187,18 @@ namespace IXRIRIX.Addins.Windows
                         case CallState.Disconnected:
                         case CallState.None:
                             // Only Disconnected and Idle fall through to the shared code after the
-                            // switch, which turns off both the hook and ring lights.
+                            // switch, which turns off both the hook and ring lights unless an
+                            // earlier call is ringing or active.
                             break;
 
                         default:
                             continue;
                     }
 
-                    device?.SetOffhookRing(false, false);
+                    if (!anyActive)
+                    {
+                        device?.SetOffhookRing(false, false);
+                    }
                 }
             }
             catch (Exception ex)
@@ -235,7 +242,12 @@ namespace IXRIRIX.Addins.Windows
             UiContext.Execute(() =>
             {
                 _addinHost.Event -= AddinHostOnEvent;
-                device?.Disconnect();
+                if (device != null)
+                {
+                    device.HeadsetControl -= Device_HeadsetControlEvent;
+                    device.Disconnect();
+                    device = null;
+                }
             });
             return Task.CompletedTask;
         }
