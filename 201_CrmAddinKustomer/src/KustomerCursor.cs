@@ -24,6 +24,7 @@ namespace CrmAddin.Kustomer
         private readonly CursorParameters _parameters;
         private BlockingCollection<CursorOperation> _operations;
         private CancellationTokenSource _canceller;
+        private volatile Exception _fetchError;
         private readonly KustomerAddin _addin;
 
 
@@ -78,6 +79,7 @@ namespace CrmAddin.Kustomer
                 }
                 catch (AggregateException ae)
                 {
+                    _fetchError = ae;
                     foreach (var ex in ae.Flatten().InnerExceptions)
                     {
                         Logger.Exception(ex);
@@ -85,6 +87,7 @@ namespace CrmAddin.Kustomer
                 }
                 catch (Exception ex)
                 {
+                    _fetchError = ex;
                     Logger.Exception(ex);
                 }
                 finally
@@ -192,7 +195,10 @@ namespace CrmAddin.Kustomer
 
             if (_operations.IsCompleted)
             {
-                return Task.FromResult(Array.Empty<CursorOperation>());
+                // A failed sync ends with its error, so the consumer does not take it for a full run.
+                return _fetchError != null
+                    ? Task.FromException<CursorOperation[]>(_fetchError)
+                    : Task.FromResult(Array.Empty<CursorOperation>());
             }
 
             var list = new List<CursorOperation>();
@@ -216,6 +222,11 @@ namespace CrmAddin.Kustomer
                 {
                     break;
                 }
+            }
+
+            if (list.Count == 0 && _fetchError != null)
+            {
+                return Task.FromException<CursorOperation[]>(_fetchError);
             }
 
             return Task.FromResult(list.ToArray());

@@ -18,7 +18,7 @@ using Xunit;
 namespace CrmBatch10.Tests
 {
     // Kustomer (201) against its stand-in (stubs/StubServers/Crm/Kustomer.cs): caller lookup, search, show, a call
-    // conversation with its note, add a customer, cached sync, and a wrong API key (search and save).
+    // conversation with its note, add a customer, cached sync (and one that fails), and a wrong API key (search and save).
     [Collection("App")]
     public class KustomerTests
     {
@@ -113,6 +113,16 @@ namespace CrmBatch10.Tests
             Assert.Contains("Jonas Keller", names);
             Assert.Contains("Lea Vogel", names);
             Assert.DoesNotContain("Old Customer", names);
+        }
+
+        [Fact]
+        public void ASyncThatCannotListCustomersEndsWithTheError()
+        {
+            var addin = Loaded("kus5", "wrong");
+
+            var error = Crm.Error(() => Crm.Sync(addin));
+
+            Assert.Equal(HttpStatusCode.Unauthorized, Assert.IsType<HttpResponseException>(error).StatusCode);
         }
 
         [Fact]
