@@ -23,6 +23,7 @@ namespace CrmAddin.Hubspot
         private readonly CursorParameters _parameters;
         private BlockingCollection<CursorOperation>? _operations;
         private CancellationTokenSource? _canceller;
+        private volatile Exception? _fetchError;
         private readonly HubspotAddin _addin;
 
         public HubspotCursor(HubspotAddin addin, CursorParameters parameters)
@@ -156,12 +157,13 @@ namespace CrmAddin.Hubspot
             {
                 try
                 {
-                    // Any entity failing is only logged; the others still complete and MoveNext
-                    // sees a normal end of data.
+                    // Any entity failing is logged and the others still complete; MoveNext then
+                    // ends with the error instead of a normal end of data.
                     await Task.WhenAll(tasks).ConfigureAwait(false);
                 }
                 catch (AggregateException ae)
                 {
+                    _fetchError = ae;
                     foreach (var x in ae.Flatten().InnerExceptions)
                     {
                         Logger.Exception(x);
@@ -169,6 +171,8 @@ namespace CrmAddin.Hubspot
                 }
                 catch (Exception x)
                 {
+                    if (!(x is OperationCanceledException))
+                        _fetchError = x;
                     Logger.Exception(x);
                 }
                 finally
@@ -195,7 +199,9 @@ namespace CrmAddin.Hubspot
             
             if (_operations!.IsCompleted)
             {
-                return Task.FromResult(Array.Empty<CursorOperation>());
+                return _fetchError != null
+                    ? Task.FromException<CursorOperation[]>(_fetchError)
+                    : Task.FromResult(Array.Empty<CursorOperation>());
             }
 
             var batchOperations = new List<CursorOperation>();
@@ -217,6 +223,8 @@ namespace CrmAddin.Hubspot
                 }
             }
             
+            if (batchOperations.Count == 0 && _fetchError != null)
+                return Task.FromException<CursorOperation[]>(_fetchError);
             return Task.FromResult(batchOperations.ToArray());
         }
 
