@@ -44,11 +44,13 @@ namespace CrmBatch10.Tests
             var maren = addin.Search(ByNumber("07700 900411")).Result;
             var company = addin.Search(ByNumber("+44 161 496 0400")).Result;
             var ada = addin.Search(new SearchParameters { Names = new[] { "Ada" }, Count = 20 }).Result;
+            var noArea = addin.Search(new SearchParameters { TelephoneNumber = AreaProvider.Default.CreateNumber("0161 496 0400", null), Count = 20 }).Result;
 
             Assert.Equal("501", Assert.Single(maren).Id);
             Assert.Equal("Fjellsport", maren[0].CompanyName);
             Assert.Equal("Companies", Assert.Single(company).Type.Id);
             Assert.Equal("Ada Fjell", Assert.Single(ada).ContactName);
+            Assert.NotNull(noArea);
         }
 
         [Fact]

@@ -81,7 +81,7 @@ namespace CrmAddin.Hubspot.Api.Entities
 				tokens[0] = tokens[0].Substring(1);
 			}
 			// or area code escape.
-			else if (tokens[0] == tel.FormattingArea.Country.StdAccess + tel.Area.Code)
+			else if (tokens[0] == tel.FormattingArea?.Country?.StdAccess + tel.Area.Code)
 			{
 				tokens[0] = tel.Area.Code;
 			}
