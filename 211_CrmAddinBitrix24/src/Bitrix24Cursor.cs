@@ -26,6 +26,8 @@ namespace CrmAddin.Bitrix24 {
 
 		CancellationTokenRegistration _registration;
 
+		Exception _error;
+
 		Bitrix24Addin _addin;
 
 		int _ApiPagesize = 100;
@@ -43,15 +45,17 @@ namespace CrmAddin.Bitrix24 {
 			foreach (CrmEntityTypeCursor entityType in _addin.EnabledEntityTypes)
 				tasks.Add(GetOperations(entityType));
 			// When every type has finished or failed, the settings are saved and the queue is
-			// closed, so MoveNext then returns empty.
+			// closed, so MoveNext then returns empty, or throws the error of a failed run.
 			Task.Run(async () => {
 				try {
 					await Task.WhenAll(tasks).ConfigureAwait(false);
 					await _addin.Settings.Save().ConfigureAwait(false);
 				} catch (AggregateException ae) {
+					_error = ae;
 					foreach (var e in ae.Flatten().InnerExceptions)
 						Logger.Exception(e);
 				} catch (Exception e) {
+					_error = e;
 					Logger.Exception(e);
 				} finally {
 					_operations.CompleteAdding();
@@ -87,7 +91,7 @@ namespace CrmAddin.Bitrix24 {
 			_registration.Dispose();
 			_registration = cancel.Register(() => _canceller?.Cancel());
 			if (_operations.IsCompleted)
-				return Task.FromResult(Array.Empty<CursorOperation>());
+				return _error != null ? Task.FromException<CursorOperation[]>(_error) : Task.FromResult(Array.Empty<CursorOperation>());
 
 			var list = new List<CursorOperation>();
 			// A negative MaxPageSize means pages of 100.
@@ -102,6 +106,9 @@ namespace CrmAddin.Bitrix24 {
 					break;
 				}
 
+			// The queue can complete while Take waits; a failed run must not end as an empty page.
+			if (list.Count == 0 && _error != null)
+				return Task.FromException<CursorOperation[]>(_error);
 			return Task.FromResult(list.ToArray());
 		}
 
