@@ -99,7 +99,7 @@ namespace CrmAddin.Bitrix24.Api {
       var phone = new BitrixCommunicationEntity()
       {
         VALUE = record.GetValue<string>(AddressBookFieldDescriptor.Phone.CloneWithNewName("Cell")),
-        VALUE_TYPE = "CELL",
+        VALUE_TYPE = "MOBILE",
         TYPE_ID = "PHONE"
       };
       phones.Add(phone);
