@@ -19,6 +19,7 @@ namespace CrmAddin.BridgeIt
 		private readonly CursorParameters _parameters;
 		private readonly BlockingCollection<CursorOperation> _operations;
 		private readonly CancellationTokenSource _canceller;
+		private Exception _error;
 
 		internal BridgeItCursor(BridgeItAddin addin, CursorParameters p)
 		{
@@ -46,6 +47,7 @@ namespace CrmAddin.BridgeIt
 			}
 			catch (AggregateException ex)
 			{
+				_error = ex;
 				foreach (var iex in ex.Flatten().InnerExceptions)
 				{
 					Logger.Exception(iex);
@@ -53,6 +55,7 @@ namespace CrmAddin.BridgeIt
 			}
 			catch (Exception ex)
 			{
+				_error = ex;
 				Logger.Exception(ex);
 			}
 			finally
@@ -131,7 +134,7 @@ namespace CrmAddin.BridgeIt
 			{
 				// The "completed" on IsCancellationRequested is to avoid creating infinite loop of work. It has the side effect of inhibiting MoveNext from seeing nothing as well.
 				// The static cursor invariant is what guarantees that nothing is seen.
-				return Task.FromResult(Array.Empty<CursorOperation>());
+				return _error != null ? Task.FromException<CursorOperation[]>(_error) : Task.FromResult(Array.Empty<CursorOperation>());
 			}
 
 			var page = new System.Collections.Generic.List<CursorOperation>();
@@ -152,6 +155,9 @@ namespace CrmAddin.BridgeIt
 					break;
 				}
 			}
+			// The queue can complete while Take waits; a failed run must not end as an empty page.
+			if (page.Count == 0 && _error != null)
+				return Task.FromException<CursorOperation[]>(_error);
 			return Task.FromResult(page.ToArray());
 		}
 	}
