@@ -57,9 +57,9 @@ namespace CrmAddin.Clio
         private async Task DoCacheAsync()
         {
             // With one enabled type, only that type is fetched; with two, all contacts are fetched
-            // with no type filter. An empty list throws here and is only logged.
+            // with no type filter (the API's types are Person and Company). An empty list throws here.
             var type = _addin.Settings.EnabledEntityTypeNames.Length < 2
-                ? _addin.Settings.EnabledEntityTypeNames[0]
+                ? (_addin.Settings.EnabledEntityTypeNames[0] == "People" ? "Person" : "Company")
                 : null;
             // The empty string makes the first request build its own query; after that the
             // service's next-page link is followed until there is none.

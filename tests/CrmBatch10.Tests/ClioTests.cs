@@ -26,11 +26,11 @@ namespace CrmBatch10.Tests
             _app = app;
         }
 
-        private ClioAddin Loaded(string id, string refreshToken)
+        private ClioAddin Loaded(string id, string refreshToken, params string[] types)
         {
             var addin = Crm.Create<ClioAddin>(_app, id);
             var tokens = new JObject { ["access_token"] = "clio-at-stale", ["refresh_token"] = refreshToken };
-            Crm.Storage(_app, id).SetString("config.json", new JObject { ["Version"] = 1, ["Url"] = "https://app.clio.com", ["ClientId"] = "clio-client-1", ["ClientSecret"] = "clio-secret-1", ["Tokens"] = tokens.ToString(), ["TelSearchStyle"] = "E.164" }.ToString()).Wait();
+            Crm.Storage(_app, id).SetString("config.json", new JObject { ["Version"] = 1, ["Url"] = "https://app.clio.com", ["ClientId"] = "clio-client-1", ["ClientSecret"] = "clio-secret-1", ["Tokens"] = tokens.ToString(), ["TelSearchStyle"] = "E.164", ["EnabledEntityTypeNames"] = new JArray(types.Length > 0 ? types : new[] { "People", "Companies" }) }.ToString()).Wait();
             addin.Load(Crm.Storage(_app, id)).Wait();
             return addin;
         }
@@ -50,6 +50,17 @@ namespace CrmBatch10.Tests
             Assert.Equal("Brandt & Weiss LLP", hugo.CompanyName);
             Assert.Contains("https://app.clio.com/nc/#/contacts/11", _app.Desktop.Opened);
             Assert.Equal(new[] { "Bill", "Communication", "Matter" }, related.Select(r => r.Type.Name).OrderBy(n => n));
+        }
+
+        [Fact]
+        public void SyncsOnlyThePeopleWhenCompaniesAreOff()
+        {
+            var addin = Loaded("clioc", "clio-rt-signed-in", "People");
+
+            var synced = Crm.Sync(addin).Select(o => o.AddressBookRecord).ToList();
+
+            Assert.Contains(synced, r => r.ContactName == "Hugo Brandt");
+            Assert.All(synced, r => Assert.Equal("Person", r.Type.Id));
         }
 
         [Fact]
