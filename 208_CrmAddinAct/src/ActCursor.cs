@@ -20,6 +20,7 @@ namespace CrmAddin.Act
         private int _cacheEntityIndex;
         private int _cacheIndex;
         private ActEntity _cacheEntity;
+        private Exception _error;
 
         public ActCursor(CursorParameters p, ActAddin addin)
         {
@@ -39,9 +40,19 @@ namespace CrmAddin.Act
         public Task<CursorOperation[]> MoveNext(CancellationToken ct)
         {
             var ops = new List<CursorOperation>();
-            while (!ct.IsCancellationRequested)
+            while (!ct.IsCancellationRequested && _error == null)
             {
-                var rec = CacheRecord();
+                AddressBookRecord rec;
+                try
+                {
+                    rec = CacheRecord();
+                }
+                catch (Exception ex)
+                {
+                    Logger.Exception(ex, nameof(CacheRecord));
+                    _error = ex;
+                    break;
+                }
                 if (rec == null)
                     break;
 
@@ -52,12 +63,18 @@ namespace CrmAddin.Act
                     break;
             }
 
+            // A failed fetch ends the sync as failed, once the records read before it are handed out.
+            if (ops.Count == 0 && _error != null)
+                return Task.FromException<CursorOperation[]>(_error);
             return Task.FromResult(ops.ToArray());
         }
 
+        /// <summary>
+        /// A failed fetch is thrown; a record that fails to convert is logged and skipped.
+        /// </summary>
         public AddressBookRecord CacheRecord()
         {
-            try
+            while (true)
             {
                 // A missing or exhausted list clears the current type, so the loop below moves on
                 // to the next one.
@@ -86,14 +103,15 @@ namespace CrmAddin.Act
                 // Advances the index after reading, so each call hands out the next record of the
                 // current list; once the list is used up, the next call loads the next record
                 // type.
-                return _cacheEntity.GetRecord(_cacheRecs.GetMutableEntity(_cacheIndex++));
-            }
-            catch (Exception ex)
-            {
-                // A read failure is logged and returns null, which MoveNext treats as the end and
-                // uses to finish the page early.
-                Logger.Exception(ex, nameof(CacheRecord));
-                return null;
+                var entity = _cacheRecs.GetMutableEntity(_cacheIndex++);
+                try
+                {
+                    return _cacheEntity.GetRecord(entity);
+                }
+                catch (Exception ex)
+                {
+                    Logger.Exception(ex, nameof(CacheRecord));
+                }
             }
         }
     }
