@@ -64,6 +64,21 @@ namespace CrmBatch05.Tests
         }
 
         [Fact]
+        public void AnAddinIsTakenOutOfCachingAfterASync()
+        {
+            var addin = Loaded("autotask6");
+            using var keeper = new CursorKeeper();
+            var done = new System.Threading.Tasks.TaskCompletionSource<Exception>();
+            keeper.Completed += (s, e) => done.TrySetResult(e.Error);
+
+            keeper.TryRegister(addin, new CursorParameters { StartFromTheBeginning = true }, TimeSpan.FromHours(1));
+            Assert.True(done.Task.Wait(TimeSpan.FromSeconds(60)), "sync still running");
+
+            Assert.Null(done.Task.Result);
+            keeper.Remove(addin);
+        }
+
+        [Fact]
         public void AddsContactUnderANewCompanyAndSyncs()
         {
             var addin = Loaded("autotask3");

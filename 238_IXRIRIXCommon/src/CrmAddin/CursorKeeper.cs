@@ -124,11 +124,14 @@ namespace IXRIRIX.Common.CrmAddin
 
         private async Task DoCaching(ICrmAddin addin, ICursor cursor, System.Threading.CancellationToken ct)
         {
+            // The cursor gets a token of this run only, so what it registers on that token is
+            // dropped with the run and never reaches the disposed cursor when the add-in is removed.
+            using var run = System.Threading.CancellationTokenSource.CreateLinkedTokenSource(ct);
             while (!ct.IsCancellationRequested)
             {
                 // The cursor is drained: MoveNext is called until it returns null or an empty
                 // batch.
-                var operations = await cursor.MoveNext(ct);
+                var operations = await cursor.MoveNext(run.Token);
                 if (operations == null || !operations.Any())
                 {
                     break;
