@@ -27,12 +27,18 @@ namespace CrmAddin.ServiceTitan
             {
                 try
                 {
+                    var next = new Dictionary<string, string>();
                     foreach (var type in addin.RecordTypes.OfType<IServiceTitanCacheable>())
                     {
                         var id = ((AddressBookRecordType)type).Id;
                         var from = parameters.StartFromTheBeginning || !tokens.TryGetValue(id, out var t) ? null : t;
-                        tokens[id] = await type.CacheAsync(from, _operations, _canceller.Token).ConfigureAwait(false);
+                        next[id] = await type.CacheAsync(from, _operations, _canceller.Token).ConfigureAwait(false);
                     }
+                    // A cancelled run keeps the saved tokens: what it queued may never have been taken.
+                    if (_canceller.IsCancellationRequested)
+                        return;
+                    foreach (var token in next)
+                        tokens[token.Key] = token.Value;
                     await addin.Settings.Save().ConfigureAwait(false);
                 }
                 catch (Exception e)
