@@ -24,6 +24,7 @@ namespace CrmAddin.Ldap
         private BlockingCollection<CursorOperation> _operations;
         private CancellationTokenSource _canceller;
         private readonly LdapAddin _addin;
+        private Exception _error;
 
         public LdapCursor(LdapAddin addin, CursorParameters parameters) {
             _addin = addin;
@@ -43,11 +44,13 @@ namespace CrmAddin.Ldap
                     await _addin.Settings.Save().ConfigureAwait(false);
                 }
                 catch(AggregateException ae) {
+                    _error = ae;
                     foreach(Exception ex in ae.Flatten().InnerExceptions) {
                         Logger.Exception(ex);
                     }
                 }
                 catch(Exception ex) {
+                    _error = ex;
                     Logger.Exception(ex);
                 }
                 finally {
@@ -90,13 +93,17 @@ namespace CrmAddin.Ldap
         }
         /// <summary>
         /// Blocks the calling thread until a full batch is ready, loading ends or cancel fires. A
-        /// batch can therefore be short, or empty once the queue is drained.
+        /// batch can therefore be short, or empty once the queue is drained; a failed load then
+        /// throws its error instead.
         /// </summary>
         public Task<CursorOperation[]> MoveNext(CancellationToken cancel) {
             // A new registration is added on every call, and cancelling any of these tokens stops
             // the background load.
             cancel.Register(() => _canceller?.Cancel());
             if(_operations.IsCompleted) {
+                if(_error != null) {
+                    return Task.FromException<CursorOperation[]>(_error);
+                }
                 return Task.FromResult(Array.Empty<CursorOperation>());
             }
 
@@ -111,6 +118,10 @@ namespace CrmAddin.Ldap
                 catch(Exception ex) when (ex is OperationCanceledException || ex is InvalidOperationException)  {
                     break;
                 }
+            }
+            // The queue can complete while Take waits; a failed load must not end as an empty batch.
+            if(ops.Count == 0 && _error != null) {
+                return Task.FromException<CursorOperation[]>(_error);
             }
             return Task.FromResult(ops.ToArray());
         }

@@ -114,6 +114,22 @@ namespace CrmDatabases.Tests
             }
         }
 
+        // A sync of a search base the server doesn't have ends with its error, not as an empty success.
+        [Fact]
+        public void ASyncOfAMissingSearchBaseEndsWithTheError()
+        {
+            var addin = Configured("ldap3", "ou=gone,dc=talradex,dc=test", GenericDBTests.Password, out _);
+            addin.Load(Crm.Storage(_app, "ldap3")).Wait();
+            try
+            {
+                Assert.Contains("No Such Object", Crm.Error(() => Crm.Sync(addin)).Message);
+            }
+            finally
+            {
+                addin.Unload().Wait();
+            }
+        }
+
         [Fact]
         public void AWrongPasswordIsRefusedWithTheServersMessage()
         {
