@@ -18,6 +18,7 @@ namespace CrmAddin.ServiceTitan
         private readonly CursorParameters _parameters;
         private readonly BlockingCollection<CursorOperation> _operations = new BlockingCollection<CursorOperation>();
         private readonly CancellationTokenSource _canceller = new CancellationTokenSource();
+        private Exception _error;
 
         public ServiceTitanCursor(ServiceTitanAddin addin, CursorParameters parameters)
         {
@@ -43,6 +44,7 @@ namespace CrmAddin.ServiceTitan
                 }
                 catch (Exception e)
                 {
+                    _error = e;
                     Logger.Exception(e);
                 }
                 finally
@@ -59,6 +61,9 @@ namespace CrmAddin.ServiceTitan
             var max = _parameters.MaxPageSize > 0 ? _parameters.MaxPageSize : 500;
             while (list.Count < max && _operations.TryTake(out var op, Timeout.Infinite, cancel))
                 list.Add(op);
+            // The queue ends the same way after a failed export; that must not look like a finished sync.
+            if (list.Count == 0 && _error != null)
+                return Task.FromException<CursorOperation[]>(_error);
             return Task.FromResult(list.ToArray());
         }
 

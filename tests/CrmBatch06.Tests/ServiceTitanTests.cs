@@ -26,9 +26,9 @@ namespace CrmBatch06.Tests
             _app = app;
         }
 
-        private ServiceTitanAddin Addin(string id, string secret = "cs.st-secret-1")
+        private ServiceTitanAddin Addin(string id, string secret = "cs.st-secret-1", string tenant = "4201")
         {
-            var addin = Crm.Create<ServiceTitanAddin>(_app, id, ("Tenant ID", "4201"), ("Client ID", "cid.st-app-1"), ("Client secret", secret), ("App key", "ak1.st-appkey"));
+            var addin = Crm.Create<ServiceTitanAddin>(_app, id, ("Tenant ID", tenant), ("Client ID", "cid.st-app-1"), ("Client secret", secret), ("App key", "ak1.st-appkey"));
             addin.Load(Crm.Storage(_app, id)).Wait();
             return addin;
         }
@@ -64,6 +64,15 @@ namespace CrmBatch06.Tests
             Assert.Contains(first, o => o.AddressBookRecord.CompanyName == "HVAC Service");
             Assert.Contains(first, o => o.AddressBookRecord.CompanyName == "Cool Parts Inc" && o.AddressBookRecord.Type.Id == "vendors");
             Assert.DoesNotContain(second, o => o.AddressBookRecord.Id == "customers/1001" || o.AddressBookRecord.CompanyName == "Cool Parts Inc");
+        }
+
+        // A sync the server refuses (a tenant ID it doesn't know) ends with that error, not as an empty success.
+        [Fact]
+        public void ASyncForAnUnknownTenantEndsWithTheError()
+        {
+            var addin = Addin("servicetitan8", tenant: "4299");
+
+            Assert.Equal("Tenant not found", Crm.Error(() => Crm.Sync(addin)).Message);
         }
 
         [Fact]
