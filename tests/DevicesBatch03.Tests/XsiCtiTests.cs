@@ -114,6 +114,26 @@ namespace DevicesBatch03.Tests
             }
         }
 
+        // The server's UTF-8 shows a caller's name with accents as it is.
+        [Fact]
+        public void ShowsTheAccentedNameOfACaller()
+        {
+            var bob = Load("bob", "bob-pw");
+            try
+            {
+                UntilConnected(bob, "bob");
+                var caller = "+49" + DateTime.UtcNow.Ticks % 100000000;
+                Network("/network/calls", "{\"to\":\"bob@xsi.example\",\"from\":\"" + caller + "\",\"name\":\"Jürgen Weiß\"}");
+                App.Until(() => Devices.CallTo(bob, caller) != null);
+                Assert.Equal("Jürgen Weiß", Devices.CallTo(bob, caller).RemoteParty.DisplayName);
+                Devices.CallTo(bob, caller).Hangup().Wait();
+            }
+            finally
+            {
+                Devices.Unload(_app, bob);
+            }
+        }
+
         [Fact]
         public void WrongPasswordIsRefusedAndForgotten()
         {

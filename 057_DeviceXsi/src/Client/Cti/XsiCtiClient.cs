@@ -105,10 +105,10 @@ namespace Device.Xsi.Client.Cti
         public static readonly Regex UrlWithPort = new Regex(@"(https?:\/\/.*):(\d*)\/?(.*)");
         private static readonly XmlSerializerNamespaces Namespaces = new XmlSerializerNamespaces(new []{ new XmlQualifiedName("xsp", "http://schema.broadsoft.com/XspXMLInterface"), });
         /// <summary>
-        /// Inbound bytes are decoded as ISO-8859-1, so each byte maps to one char and a multi-byte
-        /// sequence split across reads still yields whole chars. Outbound XML is encoded as UTF-8.
+        /// Inbound bytes are UTF-8, like outbound XML. The decoder keeps a multi-byte sequence split
+        /// across reads until its last byte arrives, so Reset must run before a new connection.
         /// </summary>
-        private static readonly Encoding PacketEncoding = Encoding.GetEncoding("ISO-8859-1");
+        private readonly Decoder _utf8Decoder = Encoding.UTF8.GetDecoder();
 
         /// <summary>
         /// Keyed by requestId. Entries are removed only when a matching Response arrives, so a
@@ -457,6 +457,7 @@ namespace Device.Xsi.Client.Cti
         public async Task ConnectAsync()
         {
             _continuousXmlReader.Reset();
+            _utf8Decoder.Reset();
             var res = await TcpClientFactory.Default.Connect(Host, Port, TimeSpan.FromMilliseconds(WaitTimeout), Secure);
             TcpClient = res.Item1;
             Stream = res.Item2;
@@ -635,7 +636,8 @@ namespace Device.Xsi.Client.Cti
             if (LogResponsesEnabled)
                 Received?.Invoke(this, new CtiDataEventArgs(buffer));
 
-            var inStr = PacketEncoding.GetString(buffer);
+            var chars = new char[Encoding.UTF8.GetMaxCharCount(bytesRead)];
+            var inStr = new string(chars, 0, _utf8Decoder.GetChars(buffer, 0, bytesRead, chars, 0));
 
             // One read may complete zero, one or several XML documents. Each is dispatched in
             // order.

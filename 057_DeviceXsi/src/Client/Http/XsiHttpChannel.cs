@@ -63,12 +63,15 @@ namespace Device.Xsi.Client.Http
         private async Task ReadLoop(Stream stream, TaskCompletionSource<bool> opened)
         {
             var buffer = new byte[8192];
+            // One decoder for the whole stream keeps a character split across reads whole.
+            var decoder = Encoding.UTF8.GetDecoder();
+            var chars = new char[Encoding.UTF8.GetMaxCharCount(buffer.Length)];
             try
             {
                 int read;
                 while ((read = await stream.ReadAsync(buffer, 0, buffer.Length, _cts.Token)) > 0)
                 {
-                    foreach (var doc in _reader.Append(Encoding.UTF8.GetString(buffer, 0, read)))
+                    foreach (var doc in _reader.Append(new string(chars, 0, decoder.GetChars(buffer, 0, read, chars, 0))))
                     {
                         OnDocument(doc, opened);
                     }
