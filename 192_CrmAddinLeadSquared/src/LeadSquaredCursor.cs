@@ -21,6 +21,7 @@ namespace CrmAddin.LeadSquared
         private BlockingCollection<CursorOperation> _operations;
         private CancellationTokenSource _canceller;
         private readonly LeadSquaredAddin _addin;
+        private Exception _failure;
 
         public LeadSquaredCursor(LeadSquaredAddin addin, CursorParameters parameters)
         {
@@ -82,6 +83,7 @@ namespace CrmAddin.LeadSquared
                          }
                          catch (AggregateException exs)
                          {
+                             _failure = exs;
                              foreach (var ex in exs.Flatten().InnerExceptions)
                              {
                                  Logger.Exception(ex);
@@ -89,12 +91,13 @@ namespace CrmAddin.LeadSquared
                          }
                          catch (Exception ex)
                          {
+                             _failure = ex;
                              Logger.Exception(ex);
                          }
                          finally
                          {
-                             // CompleteAdding runs even on failure so MoveNext stops blocking and
-                             // returns an empty batch instead of waiting forever.
+                             // CompleteAdding runs even on failure so MoveNext stops blocking; a
+                             // recorded failure is then reported instead of an empty batch.
                              _operations.CompleteAdding();
                          }
                      });
@@ -140,6 +143,11 @@ namespace CrmAddin.LeadSquared
 
             if (_operations.IsCompleted)
             {
+                if (_failure != null)
+                {
+                    return Task.FromException<CursorOperation[]>(_failure);
+                }
+
                 return Task.FromResult(Array.Empty<CursorOperation>());
             }
 
@@ -162,6 +170,11 @@ namespace CrmAddin.LeadSquared
                 {
                     break;
                 }
+            }
+
+            if (results.Count == 0 && _failure != null)
+            {
+                return Task.FromException<CursorOperation[]>(_failure);
             }
 
             return Task.FromResult(results.ToArray());
