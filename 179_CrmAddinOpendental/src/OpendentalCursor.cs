@@ -24,6 +24,7 @@ namespace CrmAddin.Opendental
         private BlockingCollection<CursorOperation> _operations;
         private CancellationTokenSource _canceller;
         private readonly OpendentalAddin _addin;
+        private Exception _failure;
 
         public OpendentalCursor(OpendentalAddin addin, CursorParameters parameters)
         {
@@ -90,6 +91,7 @@ namespace CrmAddin.Opendental
                 }
                 catch (AggregateException ex)
                 {
+                    _failure = ex;
                     foreach (var e in ex.Flatten().InnerExceptions)
                     {
                         Logger.Exception(e);
@@ -97,12 +99,13 @@ namespace CrmAddin.Opendental
                 }
                 catch (Exception ex)
                 {
+                    _failure = ex;
                     Logger.Exception(ex);
                 }
                 finally
                 {
-                    // Completing the queue on every path lets MoveNext stop blocking and return an
-                    // empty page once drained, even after a failure.
+                    // Completing the queue on every path lets MoveNext stop blocking once drained;
+                    // a recorded failure is then reported instead of an empty page.
                     _operations.CompleteAdding();
                 }
             });
@@ -116,6 +119,11 @@ namespace CrmAddin.Opendental
 
             if (_operations.IsCompleted)
             {
+                if (_failure != null)
+                {
+                    return Task.FromException<CursorOperation[]>(_failure);
+                }
+
                 return Task.FromResult(Array.Empty<CursorOperation>());
             }
 
@@ -137,6 +145,11 @@ namespace CrmAddin.Opendental
                 {
                     break;
                 }
+            }
+
+            if (results.Count == 0 && _failure != null)
+            {
+                return Task.FromException<CursorOperation[]>(_failure);
             }
 
             return Task.FromResult(results.ToArray());
@@ -166,7 +179,11 @@ namespace CrmAddin.Opendental
                 foreach (var jRecord in records.Cast<JObject>())
                 {
                     var record = rt.GetAddressBookRecordFromJson(jRecord);
-                    var operationType = GetOperationType(jRecord, modifiedSinceUtc);
+                    // Types without delta support are listed in full each time, so every record
+                    // is an upsert.
+                    var operationType = rt.SupportDelta
+                        ? GetOperationType(jRecord, modifiedSinceUtc)
+                        : CursorOperationType.Changed;
                     _operations.Add(new CursorOperation(operationType, record));
                 }
 
