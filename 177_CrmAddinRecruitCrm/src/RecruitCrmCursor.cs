@@ -29,6 +29,7 @@ namespace CrmAddin.RecruitCrm
 		private CancellationTokenSource _canceller;
 		private Task _queuedPictureDownloader;
 		private Task _cacheTask;
+		private Exception _failure;
 
 		public RecruitCrmCursor(RecruitCrmAddin addin, CursorParameters parameters)
 		{
@@ -62,16 +63,18 @@ namespace CrmAddin.RecruitCrm
 				}
 				catch (AggregateException exs)
 				{
+					_failure = exs;
 					foreach (var ex in exs.Flatten().InnerExceptions) Logger.Exception(ex);
 				}
 				catch (Exception ex)
 				{
+					_failure = ex;
 					Logger.Exception(ex);
 				}
 				finally
 				{
-					// Completing operations always, even on failure, lets MoveNext return an empty
-					// batch instead of blocking forever.
+					// Completing operations always, even on failure, lets MoveNext stop blocking;
+					// a recorded failure is then reported instead of an empty batch.
 					_operations.CompleteAdding();
 				}
 			});
@@ -175,7 +178,10 @@ namespace CrmAddin.RecruitCrm
 			cancel.Register(() => _canceller?.Cancel());
 			// Once caching has finished and every operation has been taken, an empty array signals
 			// the end.
-			if (_operations.IsCompleted) return Task.FromResult(Array.Empty<CursorOperation>());
+			if (_operations.IsCompleted)
+				return _failure != null
+					? Task.FromException<CursorOperation[]>(_failure)
+					: Task.FromResult(Array.Empty<CursorOperation>());
 
 			var list = new List<CursorOperation>();
 			while (list.Count <
@@ -192,6 +198,7 @@ namespace CrmAddin.RecruitCrm
 				}
 			}
 
+			if (list.Count == 0 && _failure != null) return Task.FromException<CursorOperation[]>(_failure);
 			return Task.FromResult(list.ToArray());
 		}
 
