@@ -76,6 +76,18 @@ namespace CrmBatch09.Tests
             Assert.Contains(records, r => r.Id == "patients/13" && r.FirstName == "Priya");
         }
 
+        // A later sync lists the clinics again in full (they have no delta support); they stay in the cache.
+        [Fact]
+        public void ALaterSyncKeepsTheClinics()
+        {
+            var addin = Loaded("opendental4", "cust-key-1");
+            Crm.Sync(addin);
+
+            var ops = Crm.Sync(addin, fromTheBeginning: false);
+
+            Assert.Equal(CursorOperationType.Changed, Assert.Single(ops, o => o.AddressBookRecord?.Id == "clinics/1").OperationType);
+        }
+
         [Fact]
         public void AWrongKeyIsRefused()
         {

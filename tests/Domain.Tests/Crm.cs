@@ -38,9 +38,9 @@ namespace Domain.Tests
         public static T Control<T>(BaseControl[] controls, string label) where T : BaseControl => controls.OfType<T>().Single(c => c.Label == label);
 
         // Reads a whole cached sync through the add-in's cursor.
-        public static List<CursorOperation> Sync(ICursorFeature addin)
+        public static List<CursorOperation> Sync(ICursorFeature addin, bool fromTheBeginning = true)
         {
-            var cursor = addin.GetCursor(new CursorParameters { StartFromTheBeginning = true });
+            var cursor = addin.GetCursor(new CursorParameters { StartFromTheBeginning = fromTheBeginning });
             var all = new List<CursorOperation>();
             using (var cts = new CancellationTokenSource(20000))
             {
