@@ -88,6 +88,15 @@ namespace CrmBatch09.Tests
             Assert.Equal(CursorOperationType.Changed, Assert.Single(ops, o => o.AddressBookRecord?.Id == "clinics/1").OperationType);
         }
 
+        // A sync the server refuses ends with that error rather than as an empty success.
+        [Fact]
+        public void ARefusedSyncEndsWithTheError()
+        {
+            var addin = Loaded("opendental5", "wrong");
+            var error = Crm.Error(() => Crm.Sync(addin));
+            Assert.Equal(HttpStatusCode.Unauthorized, Assert.IsType<HttpResponseException>(error).StatusCode);
+        }
+
         [Fact]
         public void AWrongKeyIsRefused()
         {
