@@ -24,8 +24,6 @@ namespace CrmAddin.Bitrix24 {
 
 		CancellationTokenSource _canceller;
 
-		CancellationTokenRegistration _registration;
-
 		Exception _error;
 
 		Bitrix24Addin _addin;
@@ -86,10 +84,8 @@ namespace CrmAddin.Bitrix24 {
 		}
 
 		public Task<CursorOperation[]> MoveNext(CancellationToken cancel) {
-			// Cancelling the caller's token also stops the background paging; only the latest
-			// registration is kept, until Dispose.
-			_registration.Dispose();
-			_registration = cancel.Register(() => _canceller?.Cancel());
+			// Cancelling the caller's token also stops the background paging.
+			cancel.Register(() => _canceller?.Cancel());
 			if (_operations.IsCompleted)
 				return _error != null ? Task.FromException<CursorOperation[]>(_error) : Task.FromResult(Array.Empty<CursorOperation>());
 
@@ -113,7 +109,6 @@ namespace CrmAddin.Bitrix24 {
 		}
 
 		public void Dispose() {
-			_registration.Dispose();
 			_operations?.Dispose();
 			_operations = null;
 			_canceller?.Dispose();
