@@ -77,16 +77,13 @@ namespace Device.Xsi.Client
 			_stream = res.Item2;
 
 			var reader = new ContinuousXmlReader2();
-			var decoder = Encoding.GetDecoder();
-			// Every byte chunk is decoded with Encoding (ISO-8859-1 by default) by one decoder, which
-			// keeps a multi-byte character split across reads, and fed into one shared reader, which
-			// yields zero or more complete documents per chunk, so a reply split across reads is
-			// still parsed whole.
+			// Every byte chunk is decoded with Encoding (ISO-8859-1 by default) and fed into one
+			// shared reader, which yields zero or more complete documents per chunk, so a reply
+			// split across reads is still parsed whole.
 			_task = RunningTask.Start(ct => _stream.ReadForeverAsync(ct, async (bytes, bytesRead) => {
 				var buffer = new byte[bytesRead];
 				Array.Copy(bytes, buffer, bytesRead);
-				var chars = new char[Encoding.GetMaxCharCount(bytesRead)];
-				var receivedString = new string(chars, 0, decoder.GetChars(buffer, 0, bytesRead, chars, 0));
+				var receivedString = Encoding.GetString(buffer);
 
 				// Any exception from parsing one document is dropped so the read loop keeps
 				// running for later replies.
