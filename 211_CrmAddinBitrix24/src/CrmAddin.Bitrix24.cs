@@ -167,7 +167,7 @@ namespace CrmAddin.Bitrix24 {
 				_authTip.Value = "Authorization failed";
 			} finally {
 				_cancelAuth.Visible = false;
-				_cts.Dispose();
+				_cts?.Dispose();
 				_cts = null;
 				_authorize.Visible = true;
 			}
