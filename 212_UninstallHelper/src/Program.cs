@@ -93,7 +93,7 @@ namespace UninstallHelper
                                 // is enumerated.
                                 process.WaitForExit();
                                 Log($"    Uninstall result: {process.ExitCode}");
-                                if (process.ExitCode != 0) index++;
+                                if (process.ExitCode != 0 && process.ExitCode != 3010) index++;
                             }
                         }
                         catch (Exception ex)
