@@ -107,14 +107,14 @@ namespace CrmAddin.Ratio.Api
         };
 
         /// <summary>
-        /// Only Text-typed descriptors are inverted. Two properties mapping to the same descriptor
+        /// Only Text-typed and telephone-typed descriptors are inverted. Two properties mapping to the same descriptor
         /// would throw on ToDictionary.
         /// </summary>
         protected override Dictionary<AddressBookFieldDescriptor, string> DescriptorToPropertyMap =>
-            PropertyToDescriptorMap.Where(p => p.Value.FieldType == FieldType.Text).ToDictionary(p => p.Value, p => p.Key);
+            PropertyToDescriptorMap.Where(p => p.Value.FieldType == FieldType.Text || p.Value.FieldType == FieldType.TelephoneNumber).ToDictionary(p => p.Value, p => p.Key);
 
         /// <summary>
-        /// Columns requested from the API: every mapped text property plus the key column, which is
+        /// Columns requested from the API: every mapped text and phone property plus the key column, which is
         /// always appended because it is not in the map.
         /// </summary>
         public string[] FieldList
@@ -226,9 +226,11 @@ namespace CrmAddin.Ratio.Api
             if (!string.IsNullOrEmpty(searchParameters.Id))
             {
                 // Ids have the form "<type>/<key>" (see IdFormat). An id without '/' throws
-                // IndexOutOfRange, and an empty data array throws when index 0 is read.
+                // IndexOutOfRange, and an empty data array gives no results.
                 var dataJson = await _client.GetAsync(Id, FieldList, searchParameters.Id.Split('/')[1]).ConfigureAwait(false);
-                return new[] { GetAddressBookRecordFromJson((JObject)dataJson["data"][0]) };
+                var data = dataJson["data"];
+                if (data == null || !data.HasValues) return Enumerable.Empty<AddressBookRecord>();
+                return new[] { GetAddressBookRecordFromJson((JObject)data[0]) };
             }
 
             // "Other" terms cannot be expressed as a filter, so no results are returned rather
