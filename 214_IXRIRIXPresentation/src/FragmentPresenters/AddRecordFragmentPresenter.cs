@@ -205,10 +205,6 @@ public class AddRecordFragmentPresenter : FragmentPresenter<IAddRecordFragment>,
             // Completion always fires, with either the record view model or null plus the caught
             // exception.
             OnFragment(f => args.InvokeCompleted(rec.IfNull(()=>null, model=>new AddressBookRecordViewModel(model, this)), ex));
-            if (rec != null)
-            {
-                _eventBusService.Post(new CrmRecordSavedEventBusMessage(rec));
-            }
         }
     }
 
