@@ -80,8 +80,9 @@ public class AddressBookRecordEditFragmentPresenter : FragmentPresenter<IAddress
             else throw new InvalidOperationException("Pass either type or id");
         }
 
-        // This handler is added on every state change without a matching removal, so repeated
-        // state changes subscribe it again.
+        // This handler is removed before it is added, so repeated state changes keep a single
+        // subscription.
+        Fragment.Op -= FragmentOnOp;
         Fragment.Op += FragmentOnOp;
         // The record is loaded off the calling thread. The fragment is touched only inside
         // OnFragment.
