@@ -35,10 +35,15 @@ public class AddressBookRecordTypeListFragmentPresenter : FragmentPresenter<IAdd
     {
         base.OnAttachFragment();
 
-        // This handler is re-subscribed on each attach, and no unsubscription from
-        // LoadedAddinsChanged appears here.
+        // Unsubscribed in OnDetachFragment, so each attach holds one subscription.
         CrmAddinManager.LoadedAddinsChanged += CrmAddinManagerOnLoadedAddinsChanged;
         ReloadTypes(Fragment);
+    }
+
+    protected override void OnDetachFragment()
+    {
+        base.OnDetachFragment();
+        CrmAddinManager.LoadedAddinsChanged -= CrmAddinManagerOnLoadedAddinsChanged;
     }
 
     protected override void OnParentViewStateChanged(StateObject ztate)
