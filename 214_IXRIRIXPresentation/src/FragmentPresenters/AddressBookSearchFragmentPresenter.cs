@@ -199,12 +199,16 @@ namespace IXRIRIX.Presentation.FragmentPresenters
             var model = vm.RecordModel;
             
             Exception exception = null;
+            var linked = false;
             try
             {
                 // The link only runs if the starting handler agrees; the blocking manager call is
                 // moved off the calling thread.
                 if (await e.InvokeStarting().ConfigureAwait(false))
+                {
                     await Task.Run(() => CrmAddinManager.DoDedup(call, model));
+                    linked = true;
+                }
             }
             catch (Exception ex)
             {
@@ -218,7 +222,7 @@ namespace IXRIRIX.Presentation.FragmentPresenters
                 OnFragment(f =>
                 {
                     e.InvokeCompleted(exception); 
-                    if (exception == null) _eventBusService.Post(new CrmDedupEventBusMessage(call, model.Addin.AddinId, _dedupToken));
+                    if (exception == null && linked) _eventBusService.Post(new CrmDedupEventBusMessage(call, model.Addin.AddinId, _dedupToken));
                 });
             }
         }
@@ -277,6 +281,8 @@ namespace IXRIRIX.Presentation.FragmentPresenters
             Fragment.Activate();
             // Results of the previous search are cleared before the new parameters, and so the new
             // Id, are set.
+            _items.OfType<ViewModelWithLifecycle>()
+                .ForEach(f => f.Deactivate(this));
             _items.Clear();
             _currentParams = CreateSearchParameters(0, pageSize ?? DefaultPageSize, searchQuery, what, where);
 
@@ -458,6 +464,17 @@ namespace IXRIRIX.Presentation.FragmentPresenters
                 t2 = PeerHubManager.SearchPeers(query)
                     .ContinueWith(task =>
                 {
+                    if (task.IsFaulted || task.IsCanceled)
+                    {
+                        resultsCallback?.Invoke(new SearchResult()
+                        {
+                            PageSize = query.Count,
+                            SourceName = PeersSourceDescription,
+                            SourceId = PeersSourceId,
+                            Exception = task.Exception?.GetBaseException() ?? new TaskCanceledException(task)
+                        });
+                        return;
+                    }
                     Interlocked.Add(ref records, task.Result.Length);
                     resultsCallback?.Invoke(new SearchResult()
                     {
