@@ -111,6 +111,7 @@ namespace IXRIRIX.Presentation.FragmentPresenters
             base.OnAttachFragment();
             Preferences.Default.StringSet += PrefsOnStringSet;
             LoadFromPreferences(Fragment);
+            _peers.ForEach(f => f.Activate(this));
             OnPeersChanged(Fragment);
 
             var groupByList = EnumViewModel.FromEnum<PresenceGroupBy>(enumValue =>
