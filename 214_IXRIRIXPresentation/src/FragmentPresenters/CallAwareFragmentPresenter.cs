@@ -49,6 +49,7 @@ namespace IXRIRIX.Presentation.FragmentPresenters
 
             MergedCallHubManager.MergedCallHub.MergedCallsChanged += MergedCallHubOnMergedCallsChanged;
             Fragment.Calls = _calls;
+            _calls.ForEach(f => f.ActivateInline(this));
 
             // Fills the list straight away, because the change event only covers later changes.
             OnConnectedCall(Fragment);
