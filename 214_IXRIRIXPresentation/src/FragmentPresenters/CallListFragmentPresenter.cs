@@ -47,6 +47,7 @@ namespace IXRIRIX.Presentation.FragmentPresenters
 			base.OnDetachFragment();
 
 			this._calls.ForEach(f => f.Deactivate(this));
+			this._calls.Clear();
             this._mergedCallHub.MergedCallsChanged -= this.MergedCallHubOnMergedCallsChanged;
 		}
 
