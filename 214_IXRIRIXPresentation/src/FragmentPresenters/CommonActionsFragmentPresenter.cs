@@ -373,10 +373,10 @@ namespace IXRIRIX.Presentation.FragmentPresenters
 			}
 			catch (Exception ex)
 			{
-				// The failure is reported to the fragment from this catch and not rethrown.
-				// FragmentOnAction therefore sees success and calls InvokeCompleted a second time
-				// with a null exception.
-				OnFragment(f => e.InvokeCompleted(ex));
+				// The failure is rethrown, so FragmentOnAction reports it to the fragment through
+				// InvokeCompleted.
+				Logger.Trace($"{nameof(ex)}: {ex.Message}");
+				throw;
 			}
 		}
 
