@@ -248,6 +248,7 @@ namespace IXRIRIX.Presentation.FragmentPresenters
 				(fragment as IDisposable)?.Dispose();
 			}
 			_fragmentPresenters.Clear();
+			_fragments.Clear();
 		}
 
 		private void SelectOne(ConfigMenuItemViewModel viewModel = null)
@@ -556,7 +557,7 @@ namespace IXRIRIX.Presentation.FragmentPresenters
 			}
 		}
 		private readonly ConfigurationBlob _dirtyBlob;
-		private readonly ConfigurationBlob _originalBlob;
+		private ConfigurationBlob _originalBlob;
 
 		private Task DoSave()
 		{
@@ -627,6 +628,7 @@ namespace IXRIRIX.Presentation.FragmentPresenters
 				// Exceptions from the merge or update are handed to InvokeCompleted rather than
 				// rethrown.
 				await DoSave();
+				_originalBlob = _session.GetConfigurationBlob();
 			}
 			catch (Exception exc)
 			{
