@@ -26,8 +26,9 @@ namespace IXRIRIX.Presentation.FragmentPresenters.Configuration
         protected override void OnAttachFragment()
         {
             base.OnAttachFragment();
-            // OnDetachFragment only deactivates and does not clear _modes, so attaching again
-            // appends another full set of modes.
+            // OnDetachFragment only deactivates and does not clear _modes, so the previous set
+            // is cleared here before a full set of modes is built again.
+            _modes.Clear();
             _modes.AddRange(AppBarModeViewModel.FromAppBarModeEnum().Select(s => s.ActivateInline(this)));
             Fragment.AppBarModes = _modes;
         }
