@@ -53,7 +53,7 @@ namespace IXRIRIX.Presentation.FragmentPresenters.Configuration
             var data = _agentManager.OutgoingNumbers.Select(s => new OutgoingNumberViewModel(s).ActivateInline(this)).ToArray();
 
             // The default entry is always first, followed by the manager's numbers in their order.
-            _numbers.Clear();
+            DeactivateNumbers();
             _numbers.Add(OutgoingNumberViewModel.CreateDefault().ActivateInline(this));
             _numbers.AddRange(data);
         }
@@ -63,6 +63,18 @@ namespace IXRIRIX.Presentation.FragmentPresenters.Configuration
             base.OnDetachFragment();
 
             _agentManager.Reloaded -= AgentManagerOnCallCentersChanged;
+
+            DeactivateNumbers();
+        }
+
+        private void DeactivateNumbers()
+        {
+            foreach (var number in _numbers)
+            {
+                number.Deactivate(this);
+            }
+
+            _numbers.Clear();
         }
 
         public Task LoadFrom(ConfigurationBlob cfg)
