@@ -290,8 +290,8 @@ public class EditCrmAddinFragmentPresenter : FragmentPresenter<IEditCrmAddinCfgF
             : AreaProvider.Default.CreateNumber(query, _session.DeviceHub.Area);
         var sp = new SearchParameters { TelephoneNumber = tel, Count = 5 };
         Logger.Trace($"{instance.GetDescription()}#{instance.Id}: {sp.ToLogString()}");
-        var res = await sf.Search(sp);
-        // res may be null here, and callers then call LINQ methods on it.
+        var res = await sf.Search(sp) ?? Array.Empty<AddressBookRecord>();
+        // A null result from the connector is treated as no records.
         Logger.Trace($"{instance.GetDescription()}#{instance.Id} found {res?.Length ?? 0} records: [ {res.ToStringArray()} ]");
         return res;
     }
