@@ -3,6 +3,7 @@ using System.Linq;
 using IXRIRIX.Common.Presentation;
 using IXRIRIX.Domain.Managers;
 using IXRIRIX.Presentation.Fragments.Configuration;
+using IXRIRIX.Presentation.Misc;
 using IXRIRIX.Presentation.ViewModels;
 
 namespace IXRIRIX.Presentation.FragmentPresenters.Configuration
@@ -12,7 +13,7 @@ namespace IXRIRIX.Presentation.FragmentPresenters.Configuration
     /// <summary>
     /// Shows availabilities offered by the peer hub manager and preselects the first one.
     /// </summary>
-    public class MeetingFragmentPresenter : FragmentPresenter<IMeetingCfgFragment>
+    public class MeetingFragmentPresenter : FragmentPresenter<IMeetingCfgFragment>, AvailabilityViewModel.IServices
     {
         private readonly BindingList<AvailabilityViewModel> _availabilities = new BindingList<AvailabilityViewModel>();
         private readonly IPeerHubManager _peerManager;
@@ -29,13 +30,16 @@ namespace IXRIRIX.Presentation.FragmentPresenters.Configuration
             // The list is cleared on every attach so that reattaching the fragment does not
             // duplicate entries.
             _availabilities.Clear();
-            // The loop body is empty, so the list stays empty and the selected availability is
-            // null.
+            // Each supported availability is wrapped in a view model and added to the list.
             foreach (var availability in _peerManager.SupportedAvailabilities)
-            {}
+            {
+                _availabilities.Add(new AvailabilityViewModel(availability, this));
+            }
 
             this.Fragment.Availabilities = _availabilities;
             this.Fragment.SelectedAvailability = _availabilities.FirstOrDefault();
         }
+
+        public IAvailabilityImageProfileProvider AvailabilityImageProfileProvider => null;
     }
 }
