@@ -41,10 +41,11 @@ namespace IXRIRIX.Presentation.FragmentPresenters.Configuration
         private async void FragmentOnInstall(object sender, AsyncEventArgs e)
         {
             Exception ex = null;
+            var reenableInstall = false;
             try
             {
                 // The Starting callback can veto the action. Returning at this point still runs
-                // the finally block, which re-enables install.
+                // the finally block, which leaves install as it was.
                 if (!await e.InvokeStarting())
                 {
                     return;
@@ -55,6 +56,7 @@ namespace IXRIRIX.Presentation.FragmentPresenters.Configuration
                 }
                 // Disabled while running so a second click cannot start another install.
                 Fragment.UpdateState.CanInstall = false;
+                reenableInstall = true;
                 // ConfigureAwait(false) means the code after this may run off the UI thread, so
                 // fragment updates go through OnFragment.
                 await Task.Run(() => _productUpdateManager.InstallLastVersion()).ConfigureAwait(false);
@@ -66,10 +68,13 @@ namespace IXRIRIX.Presentation.FragmentPresenters.Configuration
             finally
             {
                 // This runs on every path, including an early return, and sets CanInstall back to
-                // true.
+                // true only if this call disabled it.
                 OnFragment(f =>
                 {
-                    f.UpdateState.CanInstall = true;
+                    if (reenableInstall)
+                    {
+                        f.UpdateState.CanInstall = true;
+                    }
                     e.InvokeCompleted(ex);
                 });
             }
