@@ -67,11 +67,16 @@ namespace IXRIRIX.Presentation.FragmentPresenters
         {
             Logger.Trace();
             Exception ex = null;
+            var declined = false;
             var productCode = e.ProductCode;
 
             try
             {
-                if (!await e.InvokeStarting()) return;
+                if (!await e.InvokeStarting())
+                {
+                    declined = true;
+                    return;
+                }
 
                 if (productCode.IsNullOrEmpty()) throw new UserFriendlyException("Access code is missing or invalid!");
 
@@ -89,7 +94,7 @@ namespace IXRIRIX.Presentation.FragmentPresenters
                     // declined.
                     var res = DiscoveryEventArgs.DiscoveryResult.Unknown;
 
-                    if (ex == null)
+                    if (ex == null && !declined)
                     {
                         if (!UcEnvironment.ProductCodeSelectorMode)
                             res = DiscoveryEventArgs.DiscoveryResult.ReadyToLogin;
