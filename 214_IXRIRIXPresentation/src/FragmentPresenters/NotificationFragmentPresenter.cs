@@ -39,7 +39,7 @@ namespace IXRIRIX.Presentation.FragmentPresenters
         readonly INotificationManager _notificationManager;
         readonly Services.IEventBusService _eventBusService;
         readonly ObservableCollectionEx<NotificationViewModel> _notifications = new ObservableCollectionEx<NotificationViewModel>();
-        readonly Scheduler _scheduler = Scheduler.FromCurrentContext();
+        Scheduler _scheduler;
 
         #endregion
 
@@ -86,6 +86,8 @@ namespace IXRIRIX.Presentation.FragmentPresenters
         protected override void OnAttachFragment()
         {
             base.OnAttachFragment();
+
+            _scheduler = Scheduler.FromCurrentContext();
 
             _notificationManager.NotificationsChanged += NotificationManagerOnNotificationsChanged;
             _eventBusService.EventPosted += EventBusServiceOnEventPosted;
