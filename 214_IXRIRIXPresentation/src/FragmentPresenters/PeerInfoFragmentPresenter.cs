@@ -177,6 +177,8 @@ namespace IXRIRIX.Presentation.FragmentPresenters
                 }
             }
 
+            if (peer is null) { _unmonitorPeer = null; return; }
+
             // Asks the manager to monitor the peer and fetch its profile. The peer is remembered
             // so it can be unmonitored on detach.
             PeerHubManager.EnqueueMonitorPeer(new[] { peer }, true);
