@@ -93,9 +93,9 @@ namespace IXRIRIX.Presentation.Services
 
         public RawImage CreateCompoundThumbnailWithHookState(HookStateThumbnailImageProfile profile, RawImage[] avatars,string initials, HookState hookState, Availability availability, bool isRinging)
         {
-            // Hashes are joined with no separator, and a null avatar in the array is not handled
+            // Hashes are joined with no separator, and a null avatar in the array is keyed as "?"
             // as it is in the single-avatar overloads.
-            string avatarHash = string.Join(string.Empty, avatars.Select(s => HashUtils.Sha1(s.Buffer)));            
+            string avatarHash = string.Join(string.Empty, avatars.Select(s => s == null ? "?" : HashUtils.Sha1(s.Buffer)));            
             string key = $"CreateCompoundThumbnailWithHookState_{profile}_{avatarHash}_{initials}_{hookState}_{availability}_{isRinging}";
             return _cache.GetOrAdd(key, s => _imageService.CreateCompoundThumbnailWithHookState(profile, avatars, initials, hookState, availability, isRinging));
         }
