@@ -255,8 +255,10 @@ namespace IXRIRIX.Presentation.Services
 
                     if (image1 != null)
                     {
-                        // This resized image is never disposed here.
-                        var resized = image1.CreateImage().ResizeToFit((Int32)(size.Width / 2), (Int32)(size.Height / 2), UcColor.Transparent);
+                        // The source and resized images are disposed once drawn.
+                        using (var source = image1.CreateImage())
+                        using (var resized = source.ResizeToFit((Int32)(size.Width / 2), (Int32)(size.Height / 2), UcColor.Transparent))
+                        {
                         var center = thumbRect.Center;
                         if (isMulti)
                         {
@@ -270,6 +272,7 @@ namespace IXRIRIX.Presentation.Services
                         else
                         {
                             paint.DrawWholeImage(resized, new UcRectF(center.X - resized.Width / 2, center.Y - resized.Height / 2, resized.Width, resized.Height));
+                        }
                         }
                     }
                     // The border is skipped when it matches the fill or has no width. It is inset
