@@ -6,9 +6,9 @@ namespace IXRIRIX.Presentation.Services.EventBusMessages
     public abstract class EventBusMessage : IEventBusMessage
     {
         /// <summary>
-        /// Expression-bodied, so every read yields a fresh identifier; two reads of the same
-        /// message never compare equal.
+        /// Assigned once when the message is created, so every read of the same
+        /// message yields the same identifier.
         /// </summary>
-        public string Id => Guid.NewGuid().ToString("N");
+        public string Id { get; } = Guid.NewGuid().ToString("N");
     }
 }
