@@ -263,7 +263,7 @@ namespace IXRIRIX.Presentation.ViewModels
 				// Only the first record of each add-in result is asked for related data. Entries
 				// are keyed by UniqueId, so a duplicate from another add-in overwrites the earlier
 				// one.
-				foreach (CrmAddressBookRecordModel record in info.OriginalResults.Select(s => s.Records.FirstOrDefault()).Where(w => w != null))
+				foreach (CrmAddressBookRecordModel record in info.OriginalResults.Select(s => s.Records?.FirstOrDefault()).Where(w => w != null))
 				{
 					foreach (CrmAddressBookRelatedDataRecordModel model in await _services.CrmAddinManager.FetchRelatedData(record, force, ignoreRelatedDataTypes).ConfigureAwait(false))
 					{
