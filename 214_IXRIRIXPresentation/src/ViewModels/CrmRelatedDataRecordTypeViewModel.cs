@@ -13,7 +13,7 @@ namespace IXRIRIX.Presentation.ViewModels
         public bool OriginalEnabled { get; }
 
         /// <summary>
-        /// Enabled starts as true regardless of originalEnabled until it is set or reset.
+        /// Enabled starts as originalEnabled until it is set or reset.
         /// </summary>
         private bool _enabled = true;
         public CrmRelatedDataRecordTypeViewModel(CrmRelatedDataRecordTypeModel relatedDataRecordTypeModel, bool originalEnabled)
@@ -21,6 +21,7 @@ namespace IXRIRIX.Presentation.ViewModels
             RelatedDataRecordType = relatedDataRecordTypeModel;
             Id = RelatedDataRecordType.UniqueId;
             OriginalEnabled = originalEnabled;
+            _enabled = originalEnabled;
         }
         public bool Enabled { get => _enabled; set => SetField(ref _enabled, value); }
 
