@@ -209,6 +209,7 @@ namespace IXRIRIX.Presentation.ViewModels
             {
                 // When there is no caller contact, a fresh Unknown view model is created on every
                 // Update. The Caller setter does not deactivate the instance it replaces.
+                Caller?.Deactivate(this);
                 Caller = ContactViewModel.Unknown("Unknown caller", _services, mergedCall).ActivateInline(this);
             }
 
@@ -275,10 +276,10 @@ namespace IXRIRIX.Presentation.ViewModels
         public DateTime Start { get => _start; private set { SetField(ref _start, value); UpdateDuration(); } }
         public string TranslatedDuration { get => _translatedDuration; private set { SetField(ref _translatedDuration, value); } }
         /// <summary>
-        /// TranslatedDuration is rebuilt only when Duration really changes. "%s" is only the
-        /// seconds component (0–59), so 65 seconds shows as "5".
+        /// TranslatedDuration is rebuilt only when Duration really changes. It shows hours and
+        /// minutes once reached, so 65 seconds shows as "1m 5s".
         /// </summary>
-        public TimeSpan Duration { get => _duration; private set { if (SetField(ref _duration, value)) TranslatedDuration = $"{value:%s}{TranslatedSeconds}"; } }
+        public TimeSpan Duration { get => _duration; private set { if (SetField(ref _duration, value)) TranslatedDuration = TranslateDuration(value); } }
 
         public string CallerStr { get => _callerStr; private set { SetField(ref _callerStr, value); } }
         public string CalledStr { get => _calledStr; private set { SetField(ref _calledStr, value); } }
