@@ -43,8 +43,8 @@ namespace IXRIRIX.Presentation.ViewModels
         protected override void OnPayloadOnPropertyChanged(object sender, PropertyChangedEventArgs e)
         {
             base.OnPayloadOnPropertyChanged(sender, e);
-            // The title is refreshed only when the description text changes.
-            if (e.PropertyName == nameof(Payload.TranslatedDescription)) UpdateTitle();
+            // The title is refreshed when the description text or the same-number flag changes.
+            if (e.PropertyName == nameof(Payload.TranslatedDescription) || e.PropertyName == nameof(Payload.IsAllOfTheSameNumber)) UpdateTitle();
         }
 
         protected override void InnerDeactivate()
