@@ -411,9 +411,10 @@ namespace IXRIRIX.Presentation.ViewModels
                     .ToEnumerableWithNullCheck().FirstOrDefault(f => f.Id == mp.AgentState.BreakReasonId)?.Description;
 
                 var otherParty = mp.OtherParty;
+                ((ViewModelWithLifecycle?) OtherParty)?.Deactivate(this);
                 // A contact view model for the other party is built only when the CRM screen-pop
-                // feature is on. It is activated with this object as owner and deactivated in
-                // InnerDeactivate, and its CRM data is fetched on a background task.
+                // feature is on. It is activated with this object as owner and deactivated when
+                // replaced or in InnerDeactivate, and its CRM data is fetched on a background task.
                 if (_services.Session.CheckFeature(ControlledFeature.CrmAutomaticScreenPopup) && otherParty != null)
                 {
                     var opvm = new ContactViewModel(otherParty, _services).ActivateInline(owner: this);
@@ -434,6 +435,7 @@ namespace IXRIRIX.Presentation.ViewModels
                 AgentState = default(AgentState);
                 ImOnlineStatus = "Unknown";
                 Availability = default(Availability);
+                ((ViewModelWithLifecycle?) OtherParty)?.Deactivate(this);
                 OtherParty = null;
                 BreakReasonDescription = null;
                 DirectionState = CallDirection.None.ToString();
