@@ -209,7 +209,7 @@ namespace IXRIRIX.Presentation.ViewModels
                 {
                     // Without a format string the fields are joined with "|", for example "a|b|c"
                     // for three fields.
-                    StringRepresentation = String.Join("|", ItemArray.Select(s => s.ToString()));
+                    StringRepresentation = String.Join("|", ItemArray.Select(s => s.EditValue?.ToString()));
                     return;
                 }
 
