@@ -17,6 +17,7 @@ namespace CrmAddin.Cliniko
 
 		private BlockingCollection<CursorOperation> _operations = null;
 		private CancellationTokenSource _canceller = null;
+		private volatile Exception _cacheError = null;
 
 		private readonly ClinikoAddin _addin;
 
@@ -43,19 +44,21 @@ namespace CrmAddin.Cliniko
 				try
 				{
 					await Task.WhenAll(tasks).ConfigureAwait(false);
-					// Settings are saved only after every producer finishes. Errors are logged,
-					// not rethrown, and the finally block always completes the queue so MoveNext
-					// can see the end.
+					// Settings are saved only after every producer finishes. Errors are logged and
+					// kept for MoveNext to report, and the finally block always completes the queue
+					// so MoveNext can see the end.
 					await _addin.Settings.Save().ConfigureAwait(false);
 				}
 				catch (AggregateException ex)
 				{
 					foreach (var inner in ex.Flatten().InnerExceptions)
 						Logger.Exception(inner);
+					_cacheError = ex;
 				}
 				catch (Exception ex)
 				{
 					Logger.Exception(ex);
+					_cacheError = ex;
 				}
 				finally
 				{
@@ -92,7 +95,11 @@ namespace CrmAddin.Cliniko
 			// An empty batch is returned only after the producers have finished and the queue is
 			// drained.
 			if (_operations.IsCompleted)
+			{
+				if (_cacheError != null)
+					return Task.FromException<CursorOperation[]>(_cacheError);
 				return Task.FromResult(Array.Empty<CursorOperation>());
+			}
 
 			List<CursorOperation> opList = new List<CursorOperation>();
 			// A negative MaxPageSize means the default of 100. Take blocks until an item arrives,
