@@ -64,24 +64,23 @@ namespace CrmAddin.DealerSocket
 
 		internal DealerSocketSoapRequest WithSearchContactsByFamilyName(string familyName)
 		{
-			// Adding an element that already has a parent clones it, so calling a second With
-			// method adds another SpecifiedPerson copy; each copy holds the criteria present at
-			// that time while later criteria go only to the unparented original.
-			CustomerParty.Add(SpecifiedPerson);
+			// Adding an element that already has a parent clones it, so SpecifiedPerson is added
+			// only once and every With method then writes into that same element.
+			if (SpecifiedPerson.Parent == null) CustomerParty.Add(SpecifiedPerson);
 			SpecifiedPerson.Add(new XElement(DealerSocketNamespaces.StarStandard + "FamilyName", familyName));
 			return this;
 		}
 
 		internal DealerSocketSoapRequest WithSearchContactsByGivenName(string givenName)
 		{
-			CustomerParty.Add(SpecifiedPerson);
+			if (SpecifiedPerson.Parent == null) CustomerParty.Add(SpecifiedPerson);
 			SpecifiedPerson.Add(new XElement(DealerSocketNamespaces.StarStandard + "GivenName", givenName));
 			return this;
 		}
 
 		internal DealerSocketSoapRequest WithSearchContactsByCompanyName(string companyName)
 		{
-			CustomerParty.Add(SpecifiedPerson);
+			if (SpecifiedPerson.Parent == null) CustomerParty.Add(SpecifiedPerson);
 			// starstandard:SpecifiedOccupation/starstandard:Description
 			SpecifiedPerson.Add(new XElement(DealerSocketNamespaces.StarStandard + "SpecifiedOccupation", new XElement(DealerSocketNamespaces.StarStandard + "Description", companyName)));
 			return this;
@@ -93,7 +92,7 @@ namespace CrmAddin.DealerSocket
 		/// </summary>
 		internal DealerSocketSoapRequest WithSearchContactsByAddress(string cityName, string lineOne, string state)
 		{
-			CustomerParty.Add(SpecifiedPerson);
+			if (SpecifiedPerson.Parent == null) CustomerParty.Add(SpecifiedPerson);
 			var postalAddress = new XElement(DealerSocketNamespaces.StarStandard + "PostalAddress");
 			if (!string.IsNullOrEmpty(cityName))
 			{
@@ -113,7 +112,7 @@ namespace CrmAddin.DealerSocket
 
 		internal DealerSocketSoapRequest WithSearchContactsByCityName(string cityName)
 		{
-			CustomerParty.Add(SpecifiedPerson);
+			if (SpecifiedPerson.Parent == null) CustomerParty.Add(SpecifiedPerson);
 			var postalAddress = new XElement(DealerSocketNamespaces.StarStandard + "PostalAddress");
 			if (!string.IsNullOrEmpty(cityName))
 			{
@@ -125,7 +124,7 @@ namespace CrmAddin.DealerSocket
 
 		internal DealerSocketSoapRequest WithSearchContactsByLineOne(string lineOne)
 		{
-			CustomerParty.Add(SpecifiedPerson);
+			if (SpecifiedPerson.Parent == null) CustomerParty.Add(SpecifiedPerson);
 			var postalAddress = new XElement(DealerSocketNamespaces.StarStandard + "PostalAddress");
 			if (!string.IsNullOrEmpty(lineOne))
 			{
@@ -137,7 +136,7 @@ namespace CrmAddin.DealerSocket
 
 		internal DealerSocketSoapRequest WithSearchContactsByState(string state)
 		{
-			CustomerParty.Add(SpecifiedPerson);
+			if (SpecifiedPerson.Parent == null) CustomerParty.Add(SpecifiedPerson);
 			var postalAddress = new XElement(DealerSocketNamespaces.StarStandard + "PostalAddress");
 			if (!string.IsNullOrEmpty(state))
 			{
@@ -149,7 +148,7 @@ namespace CrmAddin.DealerSocket
 
 		internal DealerSocketSoapRequest WithSearchContactsByEmail(string email)
 		{
-			CustomerParty.Add(SpecifiedPerson);
+			if (SpecifiedPerson.Parent == null) CustomerParty.Add(SpecifiedPerson);
 			// ChannelCode marks the URI as an email address.
 			SpecifiedPerson.Add(new XElement(DealerSocketNamespaces.StarStandard + "URICommunication", new XElement(DealerSocketNamespaces.StarStandard + "ChannelCode", "email address"), new XElement(DealerSocketNamespaces.StarStandard + "URIID", email)));
 			return this;
@@ -157,7 +156,7 @@ namespace CrmAddin.DealerSocket
 
 		internal DealerSocketSoapRequest WithSearchContactsByTelephone(string telephone)
 		{
-			CustomerParty.Add(SpecifiedPerson);
+			if (SpecifiedPerson.Parent == null) CustomerParty.Add(SpecifiedPerson);
 			SpecifiedPerson.Add(new XElement(DealerSocketNamespaces.StarStandard + "TelephoneCommunication", new XElement(DealerSocketNamespaces.StarStandard + "CompleteNumber", telephone)));
 			return this;
 		}
@@ -178,9 +177,9 @@ namespace CrmAddin.DealerSocket
 			var hash = HashBody(_doc.ToString(), _keyServerClient.PrivateKey);
 			using (var content = new StringContent(_doc.ToString(), Encoding.UTF8, "text/xml"))
 			{
-				// TryAddWithoutValidation on DefaultRequestHeaders adds to the shared client, so a
-				// reused client keeps every earlier header value alongside this one.
-				client.DefaultRequestHeaders.TryAddWithoutValidation("Authentication", $"{_keyServerClient.PublicKey}:{hash}");
+				// The header is set on this request's content, so the shared client keeps no
+				// earlier value and concurrent posts do not share it.
+				content.Headers.TryAddWithoutValidation("Authentication", $"{_keyServerClient.PublicKey}:{hash}");
 				return new DealerSocketSoapResponse(await client.PostContentForResultAsString("https://api.dealersocket.com/api/DealerSocket/SearchEntity", content, null).ConfigureAwait(true));
 			}
 		}
