@@ -34,8 +34,8 @@ namespace CrmAddin.Selnotor.Api
 
         internal async Task<JArray> SearchAsync(string key, string value)
         {
-            // Key and value are placed directly in the URL path.
-            return await GetAsync<JArray>($"addresses/{key}/{value}").ConfigureAwait(false);
+            // Key is placed directly in the URL path; value is escaped as a single path segment.
+            return await GetAsync<JArray>($"addresses/{key}/{System.Uri.EscapeDataString(value)}").ConfigureAwait(false);
         }
 
         internal async Task<JObject> GetAddressAsync(string id)
