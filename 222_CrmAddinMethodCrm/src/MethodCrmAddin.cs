@@ -150,18 +150,17 @@ namespace CrmAddin.MethodCrm
 
             if (searchParameters.WithPictures)
             {
-                await Task.WhenAll(records.Select(abr =>
+                await Task.WhenAll(records.Select(async abr =>
                 {
                     try
                     {
-                        return AwaitPhotosAsync(abr);
+                        await AwaitPhotosAsync(abr).ConfigureAwait(false);
                     }
                     catch (Exception ex)
                     {
                         // A failing record is logged and left as it is, so the other records still
                         // get their photos.
                         Logger.Exception(ex);
-                        return Task.CompletedTask;
                     }
                 })).ConfigureAwait(false);
             }
