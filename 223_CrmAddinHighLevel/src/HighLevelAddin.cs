@@ -277,7 +277,7 @@ namespace CrmAddin.HighLevel
 
             var o = new
             {
-                hs_note_body = call.Description
+                body = call.Description
             };
             var createActivityJson = await Client.CreateObject($"https://services.leadconnectorhq.com/contacts/{id}/notes/", JObject.FromObject(o)).ConfigureAwait(false);
             // The new note keeps the parent contact's composite id so its pop URL can still
