@@ -49,13 +49,13 @@ namespace CrmAddin.HighLevel
                 var json = JObject.Parse(await storage.GetString("config.json").ConfigureAwait(false));
 
                 // Loaded settings keep their storage so Save can write back to it; new defaults
-                // have none, and Save would throw.
+                // are given it as well.
                 var settings = json.ToObject<HighLevelSettings>();
                 settings.Storage = storage;
                 return settings;
             }
 
-            return new HighLevelSettings();
+            return new HighLevelSettings { Storage = storage };
         }
 
         internal Task Save()
