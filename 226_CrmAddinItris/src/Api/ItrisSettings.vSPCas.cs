@@ -130,7 +130,7 @@ namespace CrmAddin.Itris.Api
         };
 
         protected override IXRIRIX.Common.CrmAddin.AddressBookFieldDescriptor[] RequiredDescriptors { get; } = new IXRIRIX.Common.CrmAddin.AddressBookFieldDescriptor[] {
-            IXRIRIX.Common.CrmAddin.AddressBookFieldDescriptor.FirstName
+            IXRIRIX.Common.CrmAddin.AddressBookFieldDescriptor.CompanyName
         };
 
         public CompanyRecordType(ItrisAddin addin) : base(addin, "Company", "Company", true)
