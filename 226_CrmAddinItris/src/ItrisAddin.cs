@@ -419,10 +419,10 @@ namespace CrmAddin.Itris
             (FindAddressBookRecordTypeById(typeId) as CrmRecordType).GetAddressBookRecordFromJson(new JObject());
 
         /// <summary>
-        /// Async void: the caller gets no task, so Save returns before the address, phones and
-        /// email are posted, and any exception here cannot reach the caller's try or await.
+        /// Posts the address, phones and email in turn; any exception here reaches the caller's
+        /// await.
         /// </summary>
-        private async void CreateAddressAndPhones(ItrisRecordType recType, string EntityId, AddressBookRecord addressBookRecord)
+        private async Task CreateAddressAndPhones(ItrisRecordType recType, string EntityId, AddressBookRecord addressBookRecord)
         {
             // Address
             var jAddress = JObject.FromObject(new
@@ -483,10 +483,10 @@ namespace CrmAddin.Itris
                     // caller carries the server id.
                     jApplicant["id"] = applicantId;
 
-                    // Not awaited, because CreateAddressAndPhones returns void; the returned
-                    // record is built from the name fields only and never includes the address,
-                    // phones or email being created.
-                    CreateAddressAndPhones(recType, applicantId, addressBookRecord);
+                    // Awaited before the record is returned; the returned record is built from
+                    // the name fields only and never includes the address, phones or email
+                    // being created.
+                    await CreateAddressAndPhones(recType, applicantId, addressBookRecord).ConfigureAwait(false);
                     addressBookRecord = recType.GetAddressBookRecordFromJson(jApplicant);
                     break;
 
@@ -503,7 +503,7 @@ namespace CrmAddin.Itris
                     var contactId = await Client.CreateEntity(recType.EntityApiEndPoint, jContact).ConfigureAwait(false);
                     jContact["id"] = contactId;
 
-                    CreateAddressAndPhones(recType, contactId, addressBookRecord);
+                    await CreateAddressAndPhones(recType, contactId, addressBookRecord).ConfigureAwait(false);
                     addressBookRecord = recType.GetAddressBookRecordFromJson(jContact);
                     break;
 
@@ -516,7 +516,7 @@ namespace CrmAddin.Itris
                     var companyId = await Client.CreateEntity(recType.EntityApiEndPoint, jCompany).ConfigureAwait(false);
                     jCompany["id"] = companyId;
 
-                    CreateAddressAndPhones(recType, companyId, addressBookRecord);
+                    await CreateAddressAndPhones(recType, companyId, addressBookRecord).ConfigureAwait(false);
                     addressBookRecord = recType.GetAddressBookRecordFromJson(jCompany);
                     break;
 
