@@ -193,7 +193,7 @@ namespace CrmAddin.CloudContacts
                         ? addressBookRecord.AssignId(result.Data.First().Id) // If it was new - ie we did a POST, then the return value will contain the ID of the created contact
                         : addressBookRecord; // It was an update so don't worry about the ID
                 }
-                catch (HttpResponseException e) when (400<=(int)e.StatusCode && (int)e.StatusCode<=499)
+                catch (HttpResponseException e) when (400<=(int)e.StatusCode && (int)e.StatusCode<=499 && e.StatusCode != System.Net.HttpStatusCode.Unauthorized)
                 {
                     var errors = JsonConvert.DeserializeObject<ErrorsDto>(e.Content);
                     throw new UserFriendlyException(string.Join(Environment.NewLine, errors.Errors.Select(s=>$"{s.Key} : {string.Join(", ", s.Value)}")));
