@@ -1019,7 +1019,7 @@ namespace Device.NewSip
 				var lastVersion = _versions.GetValueOrDefault(e, 0);
 				if (info.version < lastVersion)
 					return;
-                _versions[e] = lastVersion;
+                _versions[e] = info.version;
 				//-Version control
 
 				var peer = GetMonitoredPeerById(sid);
