@@ -84,8 +84,8 @@ namespace Device.Demo
             CallHub.UpdateCall(new CallUpdateInfo(call.HostId, CallState.Connected));
             CallHub.RemoveCallByHostId(call.HostId, true);
             
-            // Returns null instead of the call, so callers must not await and use the result.
-            return null;
+            // Returns the call that was created and removed.
+            return Task.FromResult(call);
         }
 
         public Call SimulateMeeting(string fromTel)
