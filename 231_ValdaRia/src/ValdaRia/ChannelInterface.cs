@@ -461,7 +461,7 @@ namespace ValdaRia {
         [ServiceKnownType(typeof(ChargingPackageList))]
         Task<ValdaRia.AddCallRulesOutGroupResponse> AddCallRulesOutGroupAsync(ValdaRia.AddCallRulesOutGroupRequest request);
 
-        [OperationContract(Action = "http://4psa.com/Channel/5.2.5:getCallOutRulesGroupIn", ReplyAction = "*")]
+        [OperationContract(Action = "http://4psa.com/Channel/5.2.5:getCallRulesOutGroupIn", ReplyAction = "*")]
         [XmlSerializerFormat(SupportFaults=true)]
         [ServiceKnownType(typeof(CommonPL))]
         [ServiceKnownType(typeof(OrganizationInfo))]
