@@ -57,7 +57,7 @@ namespace ValdaRia {
         System.Threading.Tasks.Task<ValdaRia.SetSIPPreferencesResponse1> SetSIPPreferencesAsync(ValdaRia.SetSIPPreferencesRequest request);
         
         // CODEGEN: Generating message contract since the operation SetProvision is neither RPC nor document wrapped.
-        [System.ServiceModel.OperationContractAttribute(Action="http://4psa.com/Extension/5.2.5:setSIPPreferencesIn", ReplyAction="*")]
+        [System.ServiceModel.OperationContractAttribute(Action="http://4psa.com/Extension/5.2.5:setProvisionIn", ReplyAction="*")]
         [System.ServiceModel.XmlSerializerFormatAttribute(SupportFaults=true)]
         [System.ServiceModel.ServiceKnownTypeAttribute(typeof(CommonPL))]
         [System.ServiceModel.ServiceKnownTypeAttribute(typeof(OrganizationInfo))]
@@ -109,7 +109,7 @@ namespace ValdaRia {
         System.Threading.Tasks.Task<ValdaRia.GetSIPPreferencesResponse1> GetSIPPreferencesAsync(ValdaRia.GetSIPPreferencesRequest request);
         
         // CODEGEN: Generating message contract since the operation GetProvision is neither RPC nor document wrapped.
-        [System.ServiceModel.OperationContractAttribute(Action="http://4psa.com/Extension/5.2.5:getSIPPreferencesIn", ReplyAction="*")]
+        [System.ServiceModel.OperationContractAttribute(Action="http://4psa.com/Extension/5.2.5:getProvisionIn", ReplyAction="*")]
         [System.ServiceModel.XmlSerializerFormatAttribute(SupportFaults=true)]
         [System.ServiceModel.ServiceKnownTypeAttribute(typeof(CommonPL))]
         [System.ServiceModel.ServiceKnownTypeAttribute(typeof(OrganizationInfo))]
