@@ -328,7 +328,7 @@ namespace ValdaRia {
         [System.ServiceModel.ServiceKnownTypeAttribute(typeof(ChargingPackageList))]
         System.Threading.Tasks.Task<GetCustomButtonsResponse1> GetCustomButtonsAsync(GetCustomButtonsRequest request);
         
-        [System.ServiceModel.OperationContractAttribute(Action="http://4psa.com/PBX/2.0.0:delCustomButtonIn", ReplyAction="*")]
+        [System.ServiceModel.OperationContractAttribute(Action="http://4psa.com/PBX/5.2.5:delCustomButtonIn", ReplyAction="*")]
         [System.ServiceModel.XmlSerializerFormatAttribute(SupportFaults=true)]
         [System.ServiceModel.ServiceKnownTypeAttribute(typeof(CommonPL))]
         [System.ServiceModel.ServiceKnownTypeAttribute(typeof(OrganizationInfo))]
