@@ -13,6 +13,6 @@ namespace MyWebWindow
         Wheel = 1,
         Right = 2,
         Back = 3,
-        Forward = 5
+        Forward = 4
     }
 }
