@@ -51,8 +51,8 @@ namespace MyWebWindow
             {
                 throw new InvalidOperationException("Url!");
             }
-            // Empty text falls through to the binary branch.
-            if (!string.IsNullOrEmpty(Text))
+            // Text, even when empty, takes the text branch.
+            if (Text != null)
             {
                 return HtmlUtils.ToDataUri(Text, MimeType);
             }
