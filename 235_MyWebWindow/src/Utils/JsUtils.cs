@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Globalization;
 using System.Linq;
 using MyWebWindow.Extensions;
 using Newtonsoft.Json;
@@ -60,9 +61,11 @@ namespace MyWebWindow.Utils
                 // An enum goes out as its name, a quoted string, not as its number.
                 if (s.GetType().IsEnum) s = s.ToString();
                 if (s is string p) return $@"""{p.JavaScriptEncode()}""";
-                // Other value types use ToString, which follows the current culture, so a double
-                // may come out with a comma.
-                if (s.GetType().IsValueType) return s.ToString();
+                // A char or DateTime is serialized to JSON, so it arrives as a quoted string.
+                if (s is char || s is DateTime) return JsonConvert.SerializeObject(s, serializerSettings);
+                // Other value types are formatted with the invariant culture, so a double keeps
+                // its decimal point.
+                if (s.GetType().IsValueType) return Convert.ToString(s, CultureInfo.InvariantCulture);
                 // A reference type is serialized to JSON and then passed as an encoded string to
                 // JSON.parse, so it arrives as an object.
                 return BuildInvokeStr(serializerSettings, "JSON.parse", JsonConvert.SerializeObject(s, serializerSettings));
