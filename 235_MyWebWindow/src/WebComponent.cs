@@ -83,9 +83,9 @@ namespace MyWebWindow
                             switch (z.Key.ValueType)
                             {
                                 case ValueType.Text:
-                                    // Text goes through JavaScriptEncode before it is placed as
+                                    // Text goes through HtmlEncode before it is placed as
                                     // inner HTML.
-                                    element.InnerHtml = z.Value.JavaScriptEncode();
+                                    element.InnerHtml = System.Net.WebUtility.HtmlEncode(z.Value);
                                     break;
                                 case ValueType.Value:
                                     element.SetAttributeValue("value", z.Value);
