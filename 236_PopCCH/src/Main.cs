@@ -46,7 +46,7 @@ namespace PopCCH
       {
         return System.Reflection.Assembly.LoadFile(Path.Combine(Application.StartupPath, "CSS.dll"));
       }
-      throw new TypeLoadException();
+      return null;
     }
   }
 
