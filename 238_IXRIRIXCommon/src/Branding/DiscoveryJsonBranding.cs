@@ -32,7 +32,7 @@ namespace IXRIRIX.Common.Branding
                         type = BrandingFileItemDto.ImageType;
                         break;
                     default:
-                        value = kvp.Value.ToString();
+                        value = kvp.Value?.ToString();
                         break;
                 }
 
