@@ -50,9 +50,8 @@ namespace IXRIRIX.Common.Contacts
                 newInfo.DisplayName = null;
             }
 
-            // ForceExternal is read from the original info, and the forceExternal parameter is not
-            // used here.
-            if (info.ForceExternal)
+            // ForceExternal is read from the original info, or forced by the forceExternal parameter.
+            if (info.ForceExternal || forceExternal)
             {
                 return new ExternalContact(newInfo);
             } else if (newInfo.Tel.StartsWith(SipPrefix))
