@@ -15,7 +15,7 @@ namespace IXRIRIX.Common.Contacts
         internal ExternalContact(ContactInfo info)
             : base(info)
         {
-            Number = AreaProvider.Default.CreateNumber(info.Tel, info.ExternalInfo.FormattingArea);
+            Number = AreaProvider.Default.CreateNumber(info.Tel, info.ExternalInfo?.FormattingArea);
         }
 
         public override string DialString => Number.DialString;
