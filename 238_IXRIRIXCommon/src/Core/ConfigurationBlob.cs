@@ -69,6 +69,7 @@ namespace  IXRIRIX.Common.Core
                 this.DisabledEndpoints.Clear();
                 this.DisabledRelatedRecordTypes.Clear();
                 this.EndpointsNames.Clear();
+                this.Items.Clear();
                 return;
             }
 
