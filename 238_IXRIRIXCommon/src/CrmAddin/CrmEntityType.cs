@@ -32,15 +32,17 @@ namespace IXRIRIX.Common.CrmAddin {
         }
 
         public virtual string Serialize(CrmEntity entity) {
-            // Serialization has no type information, so the result only restores as a concrete
-            // entity if a subclass overrides Deserialize.
+            // Serialization has no type information, so Deserialize restores the result into
+            // the entity type returned by CreateEmptyEntity.
             return JsonConvert.SerializeObject(entity);
         }
 
         public virtual CrmEntity Deserialize(string data) {
-            // DeserializeObject without a target type yields a JSON object rather than a
-            // CrmEntity, so this cast fails unless a subclass overrides it.
-            return (CrmEntity) JsonConvert.DeserializeObject(data);
+            // The data carries no type information, so it is populated into an entity
+            // created by CreateEmptyEntity.
+            var entity = this.CreateEmptyEntity();
+            JsonConvert.PopulateObject(data, entity);
+            return entity;
         }
 
         /// <summary>
