@@ -196,7 +196,8 @@ namespace IXRIRIX.Common.CrmAddin
             // Inverse of GetAbrIdFromJson: removes the literal text of IdFormat around {0} from
             // the id. For IdFormat "acc-{0}", the id "acc-42" gives "42". A null id gives a JSON
             // null value.
-            return new JProperty(IdProperty, abr.Id?.Replace(IdFormat.Replace("{0}", ""), "").NullIfEmpty());
+            var literal = IdFormat.Replace("{0}", "");
+            return new JProperty(IdProperty, literal.Length == 0 ? abr.Id?.NullIfEmpty() : abr.Id?.Replace(literal, "").NullIfEmpty());
         }
 
         /// <summary>
