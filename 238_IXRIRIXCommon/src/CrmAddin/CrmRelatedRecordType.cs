@@ -92,7 +92,7 @@ namespace IXRIRIX.Common.CrmAddin
                 case JTokenType.TimeSpan:
                     return (TimeSpan)json1;
                 case JTokenType.Float:
-                    return (float)json1;
+                    return (double)json1;
                 case JTokenType.Boolean:
                     return (bool)json1;
                 case JTokenType.Bytes:
