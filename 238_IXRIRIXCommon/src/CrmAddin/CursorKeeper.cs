@@ -76,6 +76,7 @@ namespace IXRIRIX.Common.CrmAddin
                 {
                     Exception error = null;
                     ICursor cursor = null;
+                    var runStart = DateTime.Now;
                     try
                     {
                         // Started is raised only after GetCursor returns. If GetCursor throws,
@@ -93,11 +94,11 @@ namespace IXRIRIX.Common.CrmAddin
                     finally
                     {
                         // Only a successful run moves From forward, so a failed run is retried
-                        // from the same point. From becomes the time the run ended.
+                        // from the same point. From becomes the time the run started.
                         if (error == null)
                         {
                             // store the parameters for subsequent runs
-                            parameters.From = DateTime.Now;
+                            parameters.From = runStart;
                             parameters.StartFromTheBeginning = false;
                         }
 
