@@ -24,7 +24,7 @@ namespace IXRIRIX.Common.CrmAddin
                 var jp = (JProperty)token;
                 result = result
                     .Replace("@(name)", jp.Name)
-                    .Replace("@(value)", (string)jp.Value);
+                    .Replace("@(value)", jp.Value is JValue ? (string)jp.Value : jp.Value.ToString());
             }
             else if (token?.Type == JTokenType.String)
                 result = result.Replace("@(value)", (string)token);
