@@ -215,7 +215,7 @@ namespace IXRIRIX.Common.Device
             /// <summary>
             /// XSI refresh token.
             /// </summary>
-            public const string XsiRefreshToken = @"PickupCode";
+            public const string XsiRefreshToken = @"XsiRefreshToken";
         }
     }
 }
