@@ -135,15 +135,22 @@ namespace IXRIRIX.Common.Device.Features
         }
 
         /// <summary>
-        /// async void event handler: an exception from RestoreMonitors is not observed by the
-        /// caller that raised ReadyChanged.
+        /// async void event handler: an exception from RestoreMonitors is logged here, as the
+        /// caller that raised ReadyChanged cannot observe it.
         /// </summary>
         protected override async void OnDeviceReadyChanged(object sender, ReadyChangedEventArgs e)
         {
             base.OnDeviceReadyChanged(sender, e);
             if (e.IsReady)
             {
-                await RestoreMonitors();
+                try
+                {
+                    await RestoreMonitors();
+                }
+                catch (Exception ex)
+                {
+                    Logging.Logger.Exception(ex);
+                }
             }
         }
 
