@@ -40,7 +40,7 @@ namespace IXRIRIX.Common.Device.Features
                         .Where(w=>w.IsUnwanted)
                         .ToArray()
                         .Select(s => TaskUtils.WaitSilent(() => Unmonitor(s.ToPeer(this), UnmonitorKind.Hard))));
-                    _unwantedTimer.Start();
+                    try { _unwantedTimer.Start(); } catch (ObjectDisposedException) { }
                 };
                 _unwantedTimer.Start();
             }
@@ -154,7 +154,7 @@ namespace IXRIRIX.Common.Device.Features
             {
                 var isAdded = false;
 
-                // A detached entry being reattached gains one count here whatever increment says.
+                // A detached entry being reattached gains one count here only when increment is true.
                 if (p == null)
                 {
                     p = CreateMonitoredPeer(peer);
@@ -162,7 +162,7 @@ namespace IXRIRIX.Common.Device.Features
                     // instead of Added.
                     isAdded = _monitoredPeers.TryAdd(peer.Id, p);
                 }
-                else p.Counter++;
+                else if (increment) p.Counter++;
 
                 // Any exception from InnerMonitorPeer leaves the entry detached, and the change
                 // event is still raised.
@@ -246,7 +246,7 @@ namespace IXRIRIX.Common.Device.Features
 
         async Task AttachMonitoredPeers()
         {
-           await Task.WhenAll(GetMonitoredPeers(true).Select(s => s.ToPeer(this).Monitor(true)));
+           await Task.WhenAll(GetMonitoredPeers(true).Select(s => Monitor(s.ToPeer(this), false)));
         }
 
         Task DetachAllMonitoredPeers()
