@@ -80,7 +80,7 @@ namespace IXRIRIX.Common.Device
                         }
 
                         // When neither Id nor a matching Nick exists, id stays null here.
-                        if (_participants.Remove(id))
+                        if (id != null && _participants.Remove(id))
                         {
                             result.Add("Participants");
                         }
