@@ -180,9 +180,9 @@ namespace IXRIRIX.Common.Extensibility.Pipes
                 NamedPipeClientStream client = null;
                 try
                 {
-                    // Without a live helper process there is nothing to connect to, so the loop
-                    // stops and Connect throws.
-                    if(IntegratorProcess == null || IntegratorProcess.HasExited)
+                    // When a helper exe is set but its process is not alive there is nothing to
+                    // connect to, so the loop stops and Connect throws.
+                    if(IntegratorExe != null && (IntegratorProcess == null || IntegratorProcess.HasExited))
                     {
                         break;
                     }
