@@ -30,7 +30,6 @@ namespace IXRIRIX.Common.Extensions
             {
                 var reducedHeader = header
                     .ReplaceIgnoreCase("Set-Cookie:", "")
-                    .Replace(';', ',')
                     .Trim();
                 cookies.SetCookies(m.RequestMessage.RequestUri, reducedHeader);
             }
