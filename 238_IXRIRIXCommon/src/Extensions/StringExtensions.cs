@@ -545,8 +545,8 @@ namespace IXRIRIX.Common.Extensions
 
             // Remove Latins
             A = A.Trim();
-            A = Regex.Replace(A, @"/\([^)]*\)|[\0-\u001F\!-/:-@\[-`\{-\u00BF\u0250-\u036F\uD800-\uFFFF]/g", "");
-            A = Regex.Replace(A, @"/\s+/g", " ").Trim();
+            A = Regex.Replace(A, @"\([^)]*\)|[\0-\u001F\!-/:-@\[-`\{-\u00BF\u0250-\u036F\uD800-\uFFFF]", "");
+            A = Regex.Replace(A, @"\s+", " ").Trim();
 
             var initials = "";
             var a = A.Split(' ');
