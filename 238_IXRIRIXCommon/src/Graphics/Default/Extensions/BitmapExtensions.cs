@@ -97,8 +97,10 @@ namespace IXRIRIX.Common.Graphics.Default.Extensions
             InterpolationMode interpolationMode = InterpolationMode.HighQualityBicubic,
             PixelOffsetMode pixelOffsetMode = PixelOffsetMode.Default)
         {
-            // Keeps the source's pixel format and DPI so that only the pixel size changes.
-            Bitmap absoluteResizedImage = new Bitmap(size.Width, size.Height, bmp.PixelFormat);
+            // Keeps the source's pixel format (indexed formats become 32bpp ARGB, since they cannot
+            // be drawn on) and DPI so that only the pixel size changes.
+            Bitmap absoluteResizedImage = new Bitmap(size.Width, size.Height,
+                (bmp.PixelFormat & PixelFormat.Indexed) != 0 ? PixelFormat.Format32bppArgb : bmp.PixelFormat);
             absoluteResizedImage.SetResolution(bmp.HorizontalResolution, bmp.VerticalResolution);
 
             using (Graphics g = Graphics.FromImage(absoluteResizedImage))
