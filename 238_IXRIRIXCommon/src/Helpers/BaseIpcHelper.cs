@@ -65,10 +65,10 @@ public abstract class BaseIpcHelper
     public static Options MapJsonElementToOptions(JsonElement element)
     {
         // Non-string JSON values fall back to their raw text with quotes trimmed, e.g. 42 becomes
-        // "42"; a missing key yields the attribute default, which may be null.
+        // "42"; a missing key or a null yields the attribute default, which may be null.
         string TryString(OptionAttribute attribute) =>
             element.TryGetProperty(attribute.LongName, out JsonElement v)
-                ? v.ValueKind == JsonValueKind.String ? v.GetString() : v.GetRawText().Trim('"')
+                ? v.ValueKind == JsonValueKind.String ? v.GetString() : v.ValueKind == JsonValueKind.Null ? attribute.Default as string : v.GetRawText().Trim('"')
                 : attribute.Default as string;
 
         // Accepts true/false literals, "true"/"false" strings, and integers where any non-zero
