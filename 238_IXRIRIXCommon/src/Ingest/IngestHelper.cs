@@ -289,8 +289,8 @@ public static class IngestHelper
         if (intelDevices.Count > 0)
         {
             // Every Intel device is enabled only when Intel is chosen and disabled otherwise;
-            // ForEach discards the per-device restart result.
-            intelDevices.ForEach(a => { EnableDeviceByCfgmgr32(a.DeviceId, type == IngestType.Intel); });
+            // a restart reported by any device is kept.
+            restart1 = intelDevices.Select(a => EnableDeviceByCfgmgr32(a.DeviceId, type == IngestType.Intel)).ToList().Any(r => r);
 
             if (type == IngestType.Intel)
             {
