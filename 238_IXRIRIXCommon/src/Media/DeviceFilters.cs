@@ -117,7 +117,7 @@ public static class DeviceFilters
     /// </summary>
     public static readonly IDeviceFilter AudioBlacklistFilter = new BlacklistFilter(
         // VID/PID: 8183/4086, 3468/0020, 8183/3957, 8183/3955, 8183/3972, 8183/3891, 8183/3971
-        [(8183, 4086), (3468, 0020), (8183, 3957), (8183, 3955), (8183, 3972), (8183, 3891), (8183, 3971)],
+        [(0x8183, 0x4086), (0x3468, 0x0020), (0x8183, 0x3957), (0x8183, 0x3955), (0x8183, 0x3972), (0x8183, 0x3891), (0x8183, 0x3971)],
         ["xxxConsolexxxDisplay Audioxxx", "xxxIntelxxxSound TechnologyxxxAudio", "xxxMAXHUB Ultrasonic Speakerxxx", "xxxMAXHUB HDMI Audio Capturexxx", "xxxSharing-Mediaxxx"]);
 
     /// <summary>
