@@ -32,8 +32,10 @@ namespace IXRIRIX.Common.Networking
                     // The handshake gets its own full timeout, so the worst case is about twice
                     // the given timeout.
                     task = Task.Delay(timeout);
-                    if (task == await Task.WhenAny(ssl.AuthenticateAsClientAsync(host), task))
+                    var auth = ssl.AuthenticateAsClientAsync(host);
+                    if (task == await Task.WhenAny(auth, task))
                         throw new IOException("Failed to AuthenticateAsClientAsync.");
+                    await auth;
 
                     return new Tuple<TcpClient, Stream>(tcp, ssl);
                 }
