@@ -21,9 +21,23 @@ namespace IXRIRIX.Common.Presentation
                 var current = c.Getter();
                 if (!current.IsNullOrEmpty())
                 {
+                    Dictionary<String, String> originals;
+                    if (!originalValues.TryGetValue(c, out originals))
+                    {
+                        originals = new Dictionary<String, String>();
+                        originalValues[c] = originals;
+                    }
+
+                    String original;
+                    if (originals.TryGetValue(current, out original))
+                        current = original;
+
                     var translated = current;
 
                     Translator.Default.Translate(ref translated, false, c.Parameters);
+
+                    originals.Clear();
+                    originals[translated] = current;
 
                     c.Setter(translated);
                 }
