@@ -176,8 +176,9 @@ public partial class SytazoCameraHidUtility
                     if (buffer.Span[0] == 0xBB && buffer.Span[1] == 0x04)
                     {
                         // An index outside the map throws KeyNotFoundException. A packet that
-                        // arrives twice makes SetResult throw, which faults the receive task.
+                        // arrives twice is written and counted only once.
                         var (dataOffset, dataLength, tcs) = fileChunks[pi];
+                        if (tcs.Task.IsCompleted) continue;
                         fileStream.Seek(dataOffset, SeekOrigin.Begin);
                         await fileStream.WriteAsync(buffer.Slice(6, dataLength), token);
                         tcs.SetResult();
@@ -1045,8 +1046,7 @@ public partial class SytazoCameraHidUtility
         if (flags.HasFlag(UvcValueFlags.CurrentValue)) values.CurrentValue -= 10;
         if (flags.HasFlag(UvcValueFlags.MinValue)) values.MinValue -= 10;
         if (flags.HasFlag(UvcValueFlags.MaxValue)) values.MaxValue -= 10;
-        // The same -10 shift is applied to Step, so a device step of 1 reads as -9.
-        if (flags.HasFlag(UvcValueFlags.Step)) values.Step -= 10;
+        // Step is an increment, so the -10 shift is not applied to it.
         if (flags.HasFlag(UvcValueFlags.DefaultValue)) values.DefaultValue -= 10;
         return values;
     }
