@@ -13,7 +13,7 @@ public static class Udi
     /// <summary>
     /// 获取设备产品型号接口URL
     /// </summary>
-    public const string DeviceProductModelUrl = "/v1/device/product/model ";
+    public const string DeviceProductModelUrl = "/v1/device/product/model";
     /// <summary>
     /// 获取UPS内置信息
     /// </summary>
