@@ -148,7 +148,7 @@ public static class UsbHelper
         }
 
         // Get producet name
-        string? deviceDescription = await GetHubPortStringDescriptorAsync(
+        string? deviceDescription = deviceDescriptor.ProductStringIndex == 0 ? null : await GetHubPortStringDescriptorAsync(
             hubDevicePath,
             portIndex,
             deviceDescriptor.ProductStringIndex);
