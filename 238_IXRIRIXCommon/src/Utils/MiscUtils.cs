@@ -1,6 +1,7 @@
 using System.Collections.Generic;
 using System.Diagnostics;
 using System.IO;
+using System.Net;
 using System.Text;
 using System.Threading.Tasks;
 
@@ -18,10 +19,10 @@ namespace IXRIRIX.Common.Utils
                     // The page submits the form as soon as it loads, so the browser lands on the
                     // posted address with the hidden fields.
                     writer.WriteLine("<body onload=\"goToLink()\">");
-                    writer.WriteLine($"<form id=\"form\" method=\"POST\" action=\"{url}\">");
+                    writer.WriteLine($"<form id=\"form\" method=\"POST\" action=\"{WebUtility.HtmlEncode(url)}\">");
                     foreach (var parameter in values)
                     {
-                        writer.WriteLine($"<input type=\"hidden\" name=\"{parameter.Key}\" value=\"{parameter.Value}\">");
+                        writer.WriteLine($"<input type=\"hidden\" name=\"{WebUtility.HtmlEncode(parameter.Key)}\" value=\"{WebUtility.HtmlEncode(parameter.Value)}\">");
                     }
                     writer.WriteLine("</form>");
                     writer.WriteLine("<script> function goToLink() { document.getElementById('form').submit(); } </script>");
