@@ -30,10 +30,10 @@ namespace IXRIRIX.Common.Utils
                 }
             };
 
-            // e.Data holds one line without its newline, so lines are joined with no separator. It
-            // is null at end of stream, and appending null adds nothing.
-            process.OutputDataReceived += (sender, e) => { stdOutSb.Append(e.Data); };
-            process.ErrorDataReceived += (sender, e) => { stdErrSb.Append(e.Data); };
+            // e.Data holds one line without its newline, so a newline is appended after each line. It
+            // is null at end of stream, and nothing is appended then.
+            process.OutputDataReceived += (sender, e) => { if (e.Data != null) stdOutSb.AppendLine(e.Data); };
+            process.ErrorDataReceived += (sender, e) => { if (e.Data != null) stdErrSb.AppendLine(e.Data); };
 
             process.Start();
 
