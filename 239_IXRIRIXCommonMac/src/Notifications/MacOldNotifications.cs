@@ -57,6 +57,8 @@ namespace IXRIRIX.Common.Mac.Notifications
 				var firstPair = actions.First();
 				nsnot.ActionButtonTitle = firstPair.Value;
 				nsnot.HasActionButton = true;
+				var userInfo = new Dictionary<string, string>(payload) {[DefaultActionUserInfoId] = firstPair.Key};
+				nsnot.UserInfo = NSDictionary.FromObjectsAndKeys(userInfo.Values.ToArray(), userInfo.Keys.ToArray());
 			}
 
 			_scheduler.UnscheduleAction($"#MacNotifications_{id}");
