@@ -125,6 +125,13 @@ namespace IXRIRIX.Common.Windows.Application
 							if( !destination.StartsWith( crmFolderRoot, StringComparison.OrdinalIgnoreCase ) )
 								throw new InvalidOperationException( "The package contains an entry outside its folder: " + entry.FullName );
 
+							if( string.IsNullOrEmpty( entry.Name ) )
+							{
+								Directory.CreateDirectory( destination );
+								continue;
+							}
+
+							Directory.CreateDirectory( Path.GetDirectoryName( destination ) );
 							entry.ExtractToFile( destination, true );
 						}
 					}
