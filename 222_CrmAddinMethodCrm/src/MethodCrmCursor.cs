@@ -21,6 +21,7 @@ namespace CrmAddin.MethodCrm
 		readonly CursorParameters _parameters;
 		BlockingCollection<CursorOperation> _operations;
 		CancellationTokenSource _canceller;
+		Exception _cacheError;
 		readonly MethodCrmAddin _addin;
 		readonly int apiPageSize = 100;
 
@@ -81,10 +82,12 @@ namespace CrmAddin.MethodCrm
 					{
 						Logger.Exception(inner);
 					}
+					_cacheError = ex;
 				}
 				catch (Exception ex)
 				{
 					Logger.Exception(ex);
+					_cacheError = ex;
 				}
 				finally
 				{
@@ -135,9 +138,10 @@ namespace CrmAddin.MethodCrm
 			// Each call links the caller's token to the fetch loops through _canceller.
 			cancel.Register(() => _canceller?.Cancel());
 
-			// An empty array tells the caller there is nothing more to read.
+			// An empty array tells the caller there is nothing more to read; a failed fetch is
+			// reported instead.
 			if (_operations.IsCompleted)
-				return Task.FromResult(Array.Empty<CursorOperation>());
+				return _cacheError != null ? Task.FromException<CursorOperation[]>(_cacheError) : Task.FromResult(Array.Empty<CursorOperation>());
 
 			var ret = new List<CursorOperation>();
 

@@ -22,6 +22,7 @@ namespace CrmAddin.HighLevel
         private readonly CursorParameters _parameters;
         private          BlockingCollection<CursorOperation> _operations;
         private          CancellationTokenSource _canceller;
+        private          Exception _cacheError;
 
         private readonly HighLevelAddin _addin;
 
@@ -89,10 +90,12 @@ namespace CrmAddin.HighLevel
                     {
                         Logger.Exception(nex);
                     }
+                    _cacheError = ex;
                 }
                 catch (Exception ex)
                 {
                     Logger.Exception(ex);
+                    _cacheError = ex;
                 }
                 finally
                 {
@@ -166,10 +169,11 @@ namespace CrmAddin.HighLevel
             // Register for cancellations so we can stop dequeue threads which may be waiting for data
             cancel.Register(() => { _canceller?.Cancel(); });
 
-            // If the queue has been completed, there is nothing left to return
+            // If the queue has been completed, there is nothing left to return, or the error that
+            // ended the caching
             if (_operations.IsCompleted)
             {
-                return Task.FromResult(new CursorOperation[0]);
+                return _cacheError != null ? Task.FromException<CursorOperation[]>(_cacheError) : Task.FromResult(new CursorOperation[0]);
             }
 
             // Otherwise dequeue results from our cache so we have a page to return
