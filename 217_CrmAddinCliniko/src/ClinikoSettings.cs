@@ -42,8 +42,8 @@ namespace CrmAddin.Cliniko
 
 		internal static async Task<ClinikoSettings> LoadAsync(IKeyValueStorage storage)
 		{
-			// With no stored config, the settings are created without Storage, so Save() later
-			// throws until SaveTo is given a storage.
+			// With no stored config, new settings are created on the same storage, so Save() can
+			// write them there.
 			if (await storage.HasKey("config.json").ConfigureAwait(false))
 			{
 				var json = JObject.Parse(await storage.GetString("config.json").ConfigureAwait(false));
@@ -51,7 +51,7 @@ namespace CrmAddin.Cliniko
 				result.Storage = storage;
 				return result;
 			}
-			return new ClinikoSettings();
+			return new ClinikoSettings { Storage = storage };
 		}
 
 		public string ApiKey

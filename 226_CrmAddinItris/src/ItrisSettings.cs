@@ -28,8 +28,8 @@ namespace CrmAddin.Itris
         public const string DateTimeFormat = "yyyy-MM-ddTHH:mm:ss.fffZ";
 
         /// <summary>
-        /// With no stored config, the new instance has no Storage, so Save throws
-        /// ArgumentNullException until SaveTo is used.
+        /// With no stored config, the new instance keeps the storage too, so Save can write it
+        /// there.
         /// </summary>
         internal static async Task<ItrisSettings> LoadAsync(IKeyValueStorage storage)
         {
@@ -42,7 +42,7 @@ namespace CrmAddin.Itris
             }
             else
             {
-                return new ItrisSettings();
+                return new ItrisSettings { Storage = storage };
             }
         }
 
