@@ -18,8 +18,8 @@ namespace CrmBatch11.Tests
 {
     // itris (226) against its stand-in (stubs/StubServers/Crm/Itris.cs), set up through its settings page (the call
     // categories and phone types come from the API with "Populate options"): caller lookup over applicants and contacts,
-    // search by first and last name, look-up by id, a call comment, a new applicant, cached sync, and a refused password.
-    // Showing a record drives the itris desktop program's window (SendKeys), which has no stand-in here.
+    // search by first and last name, look-up by id, a call comment, a new applicant and company, cached sync, and a
+    // refused password. Showing a record drives the itris desktop program's window (SendKeys), which has no stand-in here.
     [Collection("App")]
     public class ItrisTests
     {
@@ -104,6 +104,20 @@ namespace CrmBatch11.Tests
             Assert.StartsWith("Applicant/", saved.Id);
             Assert.Equal(saved.Id, found.Single().Id);
             Assert.Equal(last, found.Single().LastName);
+        }
+
+        // A company has only a name, which is all that it needs.
+        [Fact]
+        public void AddsACompany()
+        {
+            var addin = Loaded("itr5", "itris-pass-1");
+            var company = addin.CreateEmptyRecord("Company");
+            company.SetValue(FieldWellKnownName.CompanyName, "Severn Tools");
+
+            var saved = addin.Save(company).Result;
+
+            Assert.StartsWith("Company/", saved.Id);
+            Assert.Equal("Severn Tools", saved.CompanyName);
         }
 
         [Fact]
