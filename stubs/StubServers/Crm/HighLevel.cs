@@ -135,7 +135,7 @@ namespace StubServers.Crm
                 {
                     if (!contacts.Any(x => (string)x["id"] == id && (string)x["locationId"] == (string)Caller(ctx)["locationId"]))
                         return Error(400, "Contact not found");
-                    var note = new JsonObject { ["id"] = "n" + ++next, ["contactId"] = id, ["body"] = (string)(body["body"] ?? body["hs_note_body"]) ?? "", ["userId"] = (string)Caller(ctx)["userId"], ["dateAdded"] = DateTime.UtcNow.ToString("o") };
+                    var note = new JsonObject { ["id"] = "n" + ++next, ["contactId"] = id, ["body"] = (string)body["body"] ?? "", ["userId"] = (string)Caller(ctx)["userId"], ["dateAdded"] = DateTime.UtcNow.ToString("o") };
                     data["notes"].AsArray().Add(note);
                     return Results.Json(note.DeepClone(), statusCode: 201);
                 }
