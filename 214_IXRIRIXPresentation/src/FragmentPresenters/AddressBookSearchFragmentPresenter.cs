@@ -92,6 +92,8 @@ namespace IXRIRIX.Presentation.FragmentPresenters
             
             Fragment.Search += FragmentOnSearch;
             Fragment.SearchResults = _items;
+            // Items deactivated on detach are activated again, as a merge only updates them.
+            _items.OfType<ViewModelWithLifecycle>().ForEach(f => f.Activate(this));
             Fragment.MoreResults += FragmentOnMoreResults;
             Fragment.Dedup += FragmentOnDedup;
             Fragment.AddContact += FragmentOnAddContact;

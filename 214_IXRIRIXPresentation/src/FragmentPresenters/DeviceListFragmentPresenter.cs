@@ -105,6 +105,8 @@ namespace IXRIRIX.Presentation.FragmentPresenters
             Fragment.DialingEndpoints = _endpoints;
             Fragment.PreferredDialingEndpointChanged += FragmentOnSelectedDeviceChanged;
 
+            // Endpoints deactivated on detach are activated again, as the reload only renames them.
+            _endpoints.ForEach(f => f.Activate(this));
             ReloadDevices(Fragment);
 
             _session.DeviceHub.DeviceAdded += DeviceHubOnDeviceAdded;

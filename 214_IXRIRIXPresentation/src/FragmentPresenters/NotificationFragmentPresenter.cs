@@ -94,6 +94,8 @@ namespace IXRIRIX.Presentation.FragmentPresenters
             ConfigManager.ConfigUpdated += ConfigManagerOnConfigUpdated;
             Fragment.DismissNotification += FragmentOnDismissNotification;
             Fragment.Notifications = _notifications;
+            // Entries deactivated on detach are activated again, as the consume only updates them.
+            _notifications.ForEach(f => f.Activate(this));
 
             // The first fill of the list goes through the same delayed consume as later changes.
             ScheduleConsumeNotifications();
