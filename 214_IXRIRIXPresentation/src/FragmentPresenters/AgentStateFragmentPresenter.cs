@@ -118,6 +118,7 @@ namespace IXRIRIX.Presentation.FragmentPresenters {
 					);
 				}
 			}
+			Fragment.AgentStates.ToEnumerableWithNullCheck().ForEach(f => f.Deactivate(this));
 			Fragment.AgentStates = tmp.ToArray();
 			// The selection is reapplied because the previous view model instances were replaced.
 			OnAgentStateChange(Fragment);

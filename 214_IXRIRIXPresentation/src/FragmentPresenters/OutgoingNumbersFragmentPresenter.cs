@@ -1,6 +1,7 @@
 using System;
 using System.Diagnostics.CodeAnalysis;
 using System.Linq;
+using IXRIRIX.Common.Extensions;
 using IXRIRIX.Common.Misc;
 using IXRIRIX.Common.Presentation;
 using IXRIRIX.Domain.Managers;
@@ -30,6 +31,7 @@ namespace IXRIRIX.Presentation.FragmentPresenters
 
             _agentManager.Reloaded -= AgentManagerOnCallCentersChanged;
             _agentManager.OutgoingNumberIdChanged -= AgentManagerOnOutgoingNumberIdChanged;
+            _outgoingNumbers.ForEach(f => f.Deactivate(this));
         }
 
         protected override void OnAttachFragment()
@@ -57,6 +59,7 @@ namespace IXRIRIX.Presentation.FragmentPresenters
             // first.
             var items = _agentManager.OutgoingNumbers.Select(s => new OutgoingNumberViewModel(s).ActivateInline(this)).OrderBy(o => o.TranslatedDisplayName).ToArray();
 
+            _outgoingNumbers.ForEach(f => f.Deactivate(this));
             _outgoingNumbers.Clear();
             _outgoingNumbers.Add(OutgoingNumberViewModel.CreateDefault().ActivateInline(this));
             _outgoingNumbers.AddRange(items);
