@@ -56,7 +56,7 @@ namespace CrmAddins.Telleren
           Offset = Convert.ToInt32(textBoxOffset.Text, CultureInfo.CurrentCulture.NumberFormat),
           WithPictures = checkBoxPictures.Checked
         })))
-        .ContinueWith(abrs => abrs.Result.SelectMany(abr => abr).ToArray());
+        .ContinueWith(abrs => abrs.Result.SelectMany(abr => abr.ToEnumerableWithNullCheck()).ToArray());
 
         // Continuations run asynchronously so that Cancel() on the UI thread does not run the rest
         // of this method inline inside the cancel call.
