@@ -14,6 +14,9 @@ using IXRIRIX.Common.Preferences;
 using IXRIRIX.Common.Storage;
 using IXRIRIX.Domain.Managers;
 using IXRIRIX.Domain.Models;
+using IXRIRIX.Presentation.EventArgs;
+using IXRIRIX.Presentation.Services;
+using IXRIRIX.Presentation.Services.EventBusMessages;
 using IXRIRIX.Presentation.X.Fragments;
 using IXRIRIX.Presentation.X.Views;
 using IXRIRIX.Presentation.X.Windows.Views;
@@ -272,16 +275,23 @@ namespace Ui.Tests
             Js(view, "$('cancel').click()");
         }
 
-        // With an Autotask integration added (its stand-in saves), "Save and edit" on a contact saves it in Autotask and
-        // opens the new contact for editing.
-        [Fact]
-        public void AddContactSaveAndEditOpensTheNewRecord()
+        // An Autotask integration (its stand-in saves) added to the configuration, which is returned for taking it out again.
+        private ConfigurationBlob AddAutotask()
         {
             _app.Scope.Resolve<IKeyValueStorageFactory>().GetCrmAddinStorage("autotask").SetString("config.json",
                 "{\"Username\":\"api7@acme.example\",\"Secret\":\"at-secret-1\",\"ImpersonateAs\":\"tom@acme.example\"}").Wait();
             var cfg = _app.Session.GetConfigurationBlob();
             cfg.CrmAddins["autotask"] = new ConfigurationBlob.CrmAddinBlob("CrmAddin.Autotask.AutotaskAddin");
             _app.Session.UpdateConfiguration(cfg).Wait();
+            return cfg;
+        }
+
+        // With an Autotask integration added (its stand-in saves), "Save and edit" on a contact saves it in Autotask and
+        // opens the new contact for editing.
+        [Fact]
+        public void AddContactSaveAndEditOpensTheNewRecord()
+        {
+            var cfg = AddAutotask();
             try
             {
                 var view = AddContact("Autotask: Contact");
@@ -298,6 +308,32 @@ namespace Ui.Tests
             }
             finally
             {
+                cfg.CrmAddins.Remove("autotask");
+                _app.Session.UpdateConfiguration(cfg).Wait();
+            }
+        }
+
+        // A contact saved with the Add contact form's Save is announced once on the event bus, so the screens that follow
+        // saved records (address book, call history, contact cards) refresh once.
+        [Fact]
+        public void AddContactAnnouncesTheSavedContactOnce()
+        {
+            var cfg = AddAutotask();
+            var saved = 0;
+            EventHandler<EventPostedEventArgs> count = (s, e) => { if (e.Message is CrmRecordSavedEventBusMessage) System.Threading.Interlocked.Increment(ref saved); };
+            var bus = _app.Scope.Resolve<IEventBusService>();
+            bus.EventPosted += count;
+            try
+            {
+                var view = AddContact("Autotask: Contact");
+                Js(view, $"$('name').value = 'Ada Saved{Guid.NewGuid():N}'; $('company').value = 'Northwind Traders'; $('save').click()");
+                App.Until(() => Closed(view));
+                System.Threading.Thread.Sleep(1000); // the save's messages go out from the worker that saved
+                Assert.Equal(1, saved);
+            }
+            finally
+            {
+                bus.EventPosted -= count;
                 cfg.CrmAddins.Remove("autotask");
                 _app.Session.UpdateConfiguration(cfg).Wait();
             }
