@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using System.Linq;
 using System.Net.Http;
 using System.Net.Http.Headers;
@@ -88,6 +89,38 @@ namespace CrmBatch03.Tests
             var names = Crm.Sync(addin).Select(r => r.LastName ?? r.CompanyName).ToList();
 
             Assert.Subset(names.ToHashSet(), new[] { "Harbour Freight Ltd", "Kestrel & Sons", "Quinn", "Reyes", "Sutton", "Tate", "Vance" }.ToHashSet());
+        }
+
+        [Fact]
+        public void AContactAddedWhileASyncRunsComesWithTheNextSync()
+        {
+            var addin = Addin("suitecrm6");
+            var runs = new List<List<string>>();
+            var second = new System.Threading.Tasks.TaskCompletionSource<Exception>();
+            string added = null;
+            using var keeper = new CursorKeeper();
+            keeper.Started += (s, e) => runs.Add(new List<string>());
+            keeper.NextResult += (s, e) =>
+            {
+                if (added == null)
+                {
+                    // A second on, as the stand-in keeps date_modified to the second.
+                    System.Threading.Thread.Sleep(1100);
+                    var record = addin.CreateEmptyRecord("Contacts");
+                    record.SetValue(FieldWellKnownName.FirstName, "Ada");
+                    record.SetValue(FieldWellKnownName.LastName, "Moss" + Guid.NewGuid().ToString("N").Substring(0, 6));
+                    added = addin.Save(record).Result.Id;
+                }
+                runs[runs.Count - 1].AddRange(e.Operations.Select(o => o.AddressBookRecord?.Id));
+            };
+            keeper.Completed += (s, e) => { if (runs.Count == 2) second.TrySetResult(e.Error); };
+
+            keeper.TryRegister(addin, new CursorParameters { StartFromTheBeginning = true }, TimeSpan.FromSeconds(1));
+            Assert.True(second.Task.Wait(TimeSpan.FromSeconds(60)), "second sync not done");
+            keeper.Remove(addin);
+
+            Assert.Null(second.Task.Result);
+            Assert.Contains(added, runs[1]);
         }
 
         [Fact]
