@@ -22,8 +22,9 @@ namespace AddinsBatch02.Tests
             _app = app;
         }
 
-        // A pipe of this run's own, as the program's --pipename start option sets it; the client adopts the running program (this process).
-        private SimplePipesClient Connect(ConcurrentQueue<CommandDto> events)
+        // A pipe of this run's own, as the program's --pipename start option sets it; the client adopts the running program (this process),
+        // or, with no helper set, connects to the pipe that is there.
+        private SimplePipesClient Connect(ConcurrentQueue<CommandDto> events, bool adopt = true)
         {
             if (string.IsNullOrEmpty(UcEnvironment.PipeNameOverride))
                 UcEnvironment.PipeNameOverride = "Integrator-" + Guid.NewGuid().ToString("N");
@@ -31,7 +32,7 @@ namespace AddinsBatch02.Tests
             var client = new SimplePipesClient
             {
                 PipeName = UcEnvironment.PipeNameOrOverride,
-                IntegratorExe = Environment.GetCommandLineArgs()[0],
+                IntegratorExe = adopt ? Environment.GetCommandLineArgs()[0] : null,
                 ConnectRetryInterval = TimeSpan.FromMilliseconds(200),
             };
             client.Event += (s, e) => events.Enqueue(e.Command);
@@ -87,6 +88,19 @@ namespace AddinsBatch02.Tests
                 Assert.Null(_app.Call("0800500032"));
                 _app.Session.MergedCallHub.Hangup(_app.Call("0800500033")).Wait();
                 App.Until(() => _app.Call("0800500033") == null);
+            }
+        }
+
+        [Fact]
+        public void AClientWithNoHelperSetConnectsToTheRunningProgram()
+        {
+            using (var client = Connect(new ConcurrentQueue<CommandDto>(), adopt: false))
+            {
+                Send(() => client.MakeCall("0800500034"));
+
+                App.Until(() => _app.Call("0800500034") != null);
+                _app.Session.MergedCallHub.Hangup(_app.Call("0800500034")).Wait();
+                App.Until(() => _app.Call("0800500034") == null);
             }
         }
     }
