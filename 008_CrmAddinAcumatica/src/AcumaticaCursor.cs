@@ -23,6 +23,7 @@ namespace CrmAddin.Acumatica
         private readonly AcumaticaAddin _addin;
         private readonly CursorParameters _parameters;
         private readonly BlockingCollection<CursorOperation> _operations = new BlockingCollection<CursorOperation>();
+        private Exception _error;
 
         public AcumaticaCursor(AcumaticaAddin addin, CursorParameters parameters)
         {
@@ -43,6 +44,7 @@ namespace CrmAddin.Acumatica
                 }
                 catch (Exception x)
                 {
+                    _error = x;
                     Logger.Exception(x);
                 }
                 finally
@@ -76,6 +78,9 @@ namespace CrmAddin.Acumatica
             catch (OperationCanceledException)
             {
             }
+            // A drained queue after a failed read reports the error, so the run does not end as complete.
+            if (list.Count == 0 && _error != null)
+                return Task.FromException<CursorOperation[]>(_error);
             return Task.FromResult(list.ToArray());
         }
 
