@@ -23,6 +23,7 @@ namespace CrmAddin.AgentOs
         private BlockingCollection<CursorOperation> _operations;
         private CancellationTokenSource _canceller;
         private readonly AgentOsAddin _addin;
+        private Exception _error;
 
         public AgentOsCursor(AgentOsAddin addin, CursorParameters parameters)
         {
@@ -51,11 +52,13 @@ namespace CrmAddin.AgentOs
                 }
                 catch (AggregateException agx)
                 {
+                    _error = agx;
                     foreach (var iex in agx.Flatten().InnerExceptions)
                         Logger.Exception(iex, "StartCacheTasks");
                 }
                 catch (Exception ex)
                 {
+                    _error = ex;
                     Logger.Exception(ex, "StartCacheTasks");
                 }
                 finally
@@ -110,6 +113,8 @@ namespace CrmAddin.AgentOs
             }
             catch (Exception ex)
             {
+                // A failed page is kept for MoveNext to report, so the run does not end as complete.
+                _error = ex;
                 Logger.Error($"Failed to cache {recordType.Id} of branch {branchId}: {ex}");
             }
         }
@@ -180,7 +185,7 @@ namespace CrmAddin.AgentOs
             cancel.Register(() => _canceller?.Cancel());
 
             if (_operations.IsCompleted)
-                return Task.FromResult(Array.Empty<CursorOperation>());
+                return _error != null ? Task.FromException<CursorOperation[]>(_error) : Task.FromResult(Array.Empty<CursorOperation>());
 
             var entries = new List<CursorOperation>();
             // A negative MaxPageSize falls back to pages of 40.
@@ -200,6 +205,8 @@ namespace CrmAddin.AgentOs
                 }
             }
 
+            if (entries.Count == 0 && _error != null)
+                return Task.FromException<CursorOperation[]>(_error);
             return Task.FromResult(entries.ToArray());
         }
 
