@@ -18,6 +18,7 @@ namespace CrmAddin.BusinessCentral
         private BlockingCollection<CursorOperation> _operations;
         private CancellationTokenSource _canceller;
         private readonly BusinessCentralAddin _addin;
+        private Exception _error;
 
         public BusinessCentralCursor(BusinessCentralAddin addin, CursorParameters parameters)
         {
@@ -72,6 +73,7 @@ namespace CrmAddin.BusinessCentral
                 }
                 catch (AggregateException ae)
                 {
+                    _error = ae;
                     foreach (Exception unwrapped in ae.Flatten().InnerExceptions)
                     {
                         Logger.Exception(unwrapped);
@@ -79,12 +81,13 @@ namespace CrmAddin.BusinessCentral
                 }
                 catch (Exception ex)
                 {
+                    _error = ex;
                     Logger.Exception(ex);
                 }
                 finally
                 {
-                    // Completing the queue even after failure lets MoveNext return empty instead
-                    // of blocking forever.
+                    // Completing the queue even after failure lets MoveNext stop blocking; a kept
+                    // error is then reported instead of an empty batch.
                     _operations.CompleteAdding();
                 }
             });
@@ -127,7 +130,7 @@ namespace CrmAddin.BusinessCentral
             });
 
             if (_operations.IsCompleted)
-                return Task.FromResult(Array.Empty<CursorOperation>());
+                return _error != null ? Task.FromException<CursorOperation[]>(_error) : Task.FromResult(Array.Empty<CursorOperation>());
 
             var next = new List<CursorOperation>();
 
@@ -148,6 +151,8 @@ namespace CrmAddin.BusinessCentral
                 catch (InvalidOperationException) { break; }
             }
 
+            if (next.Count == 0 && _error != null)
+                return Task.FromException<CursorOperation[]>(_error);
             return Task.FromResult(next.ToArray());
         }
 
