@@ -22,6 +22,7 @@ namespace CrmAddin.Canopy
     private BlockingCollection<CursorOperation> _operations;
     private CancellationTokenSource _canceller;
     private readonly CanopyAddin _addin;
+    private Exception _error;
 
     public CanopyCursor(CanopyAddin addin, CursorParameters parameters)
     {
@@ -65,6 +66,7 @@ namespace CrmAddin.Canopy
         }
         catch(AggregateException ex)
         {
+          _error = ex;
           foreach(var iex in ex.Flatten().InnerExceptions)
           {
             Logger.Exception(iex);
@@ -72,12 +74,13 @@ namespace CrmAddin.Canopy
         }
         catch(Exception ex)
         {
+          _error = ex;
           Logger.Exception(ex);
         }
         finally
         {
           // Adding is marked complete in every case, so MoveNext stops waiting even if a fetch
-          // failed.
+          // failed; it then reports the kept error.
           _operations.CompleteAdding();
         }
       });
@@ -140,7 +143,7 @@ namespace CrmAddin.Canopy
       });
       if(_operations.IsCompleted)
       {
-        return Task.FromResult(Array.Empty<CursorOperation>());
+        return _error != null ? Task.FromException<CursorOperation[]>(_error) : Task.FromResult(Array.Empty<CursorOperation>());
       }
       var result = new List<CursorOperation>();
       // A negative MaxPageSize means the default of 100 is used.
@@ -158,6 +161,10 @@ namespace CrmAddin.Canopy
         {
           break;
         }
+      }
+      if(result.Count == 0 && _error != null)
+      {
+        return Task.FromException<CursorOperation[]>(_error);
       }
       return Task.FromResult(result.ToArray());
     }
