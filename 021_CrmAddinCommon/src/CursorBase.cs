@@ -51,6 +51,11 @@ namespace CrmAddin.Common
 		private readonly CrmAddinBase _addin;
 		private readonly SettingsBase _settings;
 
+		/// <summary>
+		/// Error of a failed caching run, reported by MoveNext once the queue is drained.
+		/// </summary>
+		private Exception _error;
+
 		protected abstract int DefaultPageSize { get; }
 
 		/// <summary>
@@ -70,12 +75,13 @@ namespace CrmAddin.Common
 					try
 					{
 						// Settings are saved only after every cache task succeeds; any failure
-						// skips the save and is only logged.
+						// skips the save, is logged and kept for MoveNext to report.
 						await Task.WhenAll(this.CreateCacheTasks()).ConfigureAwait(false);
 						await this._settings.Save().ConfigureAwait(false);
 					}
 					catch (AggregateException ae)
 					{
+						this._error = ae;
 						foreach (var itemException in ae.Flatten().InnerExceptions)
 						{
 							Logger.Exception(itemException);
@@ -83,6 +89,7 @@ namespace CrmAddin.Common
 					}
 					catch (Exception ex)
 					{
+						this._error = ex;
 						Logger.Exception(ex);
 					}
 					finally
@@ -101,7 +108,7 @@ namespace CrmAddin.Common
 			cancel.Register(() => { this._canceller?.Cancel(); });
 
 			// An empty page signals the end of the cursor.
-			if (this._operations.IsCompleted) { return Task.FromResult(Array.Empty<CursorOperation>()); }
+			if (this._operations.IsCompleted) { return this._error != null ? Task.FromException<CursorOperation[]>(this._error) : Task.FromResult(Array.Empty<CursorOperation>()); }
 
 			var outputList = new List<CursorOperation>();
 			// A negative MaxPageSize selects DefaultPageSize; a zero MaxPageSize yields an empty
@@ -116,6 +123,9 @@ namespace CrmAddin.Common
 				}
 				catch (Exception e) when (e is OperationCanceledException || e is InvalidOperationException) { break; }
 			}
+
+			// The queue can complete while Take waits; a failed run must not end as an empty page.
+			if (outputList.Count == 0 && this._error != null) { return Task.FromException<CursorOperation[]>(this._error); }
 
 			return Task.FromResult(outputList.ToArray());
 		}
