@@ -52,6 +52,7 @@ namespace CrmAddin.Dias
         private BlockingCollection<CursorOperation> _operations;
         private CancellationTokenSource _canceller;
         private readonly DiasAddin _addin;
+        private Exception _error;
 
         private readonly Thread _cacheWriter;
 
@@ -177,6 +178,7 @@ namespace CrmAddin.Dias
             }
             catch (Exception ex)
             {
+                _error = ex;
                 Logger.Exception(ex);
             }
             finally
@@ -196,7 +198,8 @@ namespace CrmAddin.Dias
 
             if (_operations.IsCompleted)
             {
-                return Task.FromResult(Array.Empty<CursorOperation>());
+                // A failed read is reported once the queue is drained, so the run does not end as complete.
+                return _error != null ? Task.FromException<CursorOperation[]>(_error) : Task.FromResult(Array.Empty<CursorOperation>());
             }
 
             var result = new List<CursorOperation>();
@@ -215,6 +218,10 @@ namespace CrmAddin.Dias
                 {
                     break;
                 }
+            }
+            if (result.Count == 0 && _error != null)
+            {
+                return Task.FromException<CursorOperation[]>(_error);
             }
             return Task.FromResult(result.ToArray());
         }
