@@ -26,6 +26,7 @@ namespace CrmAddin.Kommo
 		private readonly KommoAddin _addin;
 		private Task _cacheCompaniesTask;
 		private readonly Dictionary<string, string> _companyNames = new();
+		private Exception _error;
 
 		public KommoCursor(KommoAddin addin, CursorParameters parameters)
 		{
@@ -65,17 +66,19 @@ namespace CrmAddin.Kommo
 				}
 				catch (AggregateException ex)
 				{
+					_error = ex;
 					foreach (var inner in ex.Flatten().InnerExceptions)
 						Logger.Exception(inner, "StartCacheTasks");
 				}
 				catch (Exception ex)
 				{
+					_error = ex;
 					Logger.Exception(ex, "StartCacheTasks");
 				}
 				finally
 				{
-					// Completing in finally lets MoveNext return an empty page and end even when a
-					// load threw.
+					// Completing in finally lets MoveNext end even when a load threw; it then
+					// reports the kept error instead of an empty page.
 					_operations.CompleteAdding();
 				}
 			});
@@ -183,7 +186,7 @@ namespace CrmAddin.Kommo
 			cancel.Register(() => _canceller?.Cancel());
 
 			if (_operations.IsCompleted)
-				return Task.FromResult(Array.Empty<CursorOperation>());
+				return _error != null ? Task.FromException<CursorOperation[]>(_error) : Task.FromResult(Array.Empty<CursorOperation>());
 
 			var list = new List<CursorOperation>();
 			// A negative MaxPageSize means one operation per page.
@@ -203,6 +206,8 @@ namespace CrmAddin.Kommo
 				}
 			}
 
+			if (list.Count == 0 && _error != null)
+				return Task.FromException<CursorOperation[]>(_error);
 			return Task.FromResult(list.ToArray());
 		}
 
