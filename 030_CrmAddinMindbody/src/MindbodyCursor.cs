@@ -17,6 +17,7 @@ namespace CrmAddin.Mindbody
         private readonly CursorParameters _parameters;
         private readonly BlockingCollection<CursorOperation> _operations = new BlockingCollection<CursorOperation>();
         private readonly CancellationTokenSource _canceller = new CancellationTokenSource();
+        private Exception _error;
 
         public MindbodyCursor(MindbodyAddin addin, CursorParameters parameters)
         {
@@ -41,6 +42,7 @@ namespace CrmAddin.Mindbody
             }
             catch (Exception ex)
             {
+                _error = ex;
                 Logger.Exception(ex);
             }
             finally
@@ -62,6 +64,9 @@ namespace CrmAddin.Mindbody
             catch (Exception ex) when (ex is OperationCanceledException || ex is InvalidOperationException)
             {
             }
+            // A drained queue after a failed read reports the error, so the run does not end as complete.
+            if (result.Count == 0 && _error != null)
+                return Task.FromException<CursorOperation[]>(_error);
             return Task.FromResult(result.ToArray());
         }
 
