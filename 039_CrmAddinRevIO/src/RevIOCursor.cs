@@ -19,6 +19,7 @@ namespace CrmAddin.RevIO
         private readonly RevIOAddin _addin;
         private BlockingCollection<CursorOperation> _operations;
         private CancellationTokenSource _canceller;
+        private Exception _error;
 
         public RevIOCursor(RevIOAddin addin, CursorParameters parameters)
         {
@@ -49,6 +50,7 @@ namespace CrmAddin.RevIO
                 }
                 catch (AggregateException ae)
                 {
+                    _error = ae;
                     foreach (var ex in ae.Flatten().InnerExceptions)
                     {
                         Logger.Exception(ex);
@@ -56,6 +58,7 @@ namespace CrmAddin.RevIO
                 }
                 catch (Exception ex)
                 {
+                    _error = ex;
                     Logger.Exception(ex);
                 }
                 finally
@@ -98,8 +101,8 @@ namespace CrmAddin.RevIO
             if (_operations.IsCompleted)
             {
                 // An empty result means the cursor is exhausted: adding has completed and the
-                // queue is drained.
-                return Task.FromResult(Array.Empty<CursorOperation>());
+                // queue is drained. A failed load reports its error instead.
+                return _error != null ? Task.FromException<CursorOperation[]>(_error) : Task.FromResult(Array.Empty<CursorOperation>());
             }
 
             List<CursorOperation> records = new List<CursorOperation>();
@@ -121,6 +124,8 @@ namespace CrmAddin.RevIO
                     break;
                 }
             }
+            if (records.Count == 0 && _error != null)
+                return Task.FromException<CursorOperation[]>(_error);
             return Task.FromResult(records.ToArray());
         }
 
