@@ -23,6 +23,7 @@ namespace CrmAddin.ScholarPack
         private BlockingCollection<CursorOperation> _operations;
         private CancellationTokenSource _canceller;
         private readonly ScholarPackAddin _addin;
+        private Exception _error;
 
 
 
@@ -53,6 +54,8 @@ namespace CrmAddin.ScholarPack
             }
             catch (Exception ex)
             {
+                // Contacts of students not read are skipped, so the run is reported as failed.
+                _error = ex;
                 Logger.Exception(ex);
             }
 
@@ -70,6 +73,7 @@ namespace CrmAddin.ScholarPack
                     }
                     catch (AggregateException aex)
                     {
+                        _error = aex;
                         foreach (var ex in aex.Flatten().InnerExceptions)
                         {
                             Logger.Exception(ex);
@@ -77,12 +81,14 @@ namespace CrmAddin.ScholarPack
                     }
                     catch (Exception ex)
                     {
+                        _error = ex;
                         Logger.Exception(ex);
                     }
                     finally
                     {
                         // Always marks the queue complete, even on failure, so MoveNext stops
-                        // waiting and callers get an empty page instead of blocking forever.
+                        // waiting and callers get the kept error, or an empty page, instead of
+                        // blocking forever.
                         _operations.CompleteAdding();
                     }
                 }).ConfigureAwait(false);
@@ -199,8 +205,8 @@ namespace CrmAddin.ScholarPack
 
             if (_operations.IsCompleted)
             {
-                // No more operations to return.
-                return Task.FromResult(Array.Empty<CursorOperation>());
+                // No more operations to return, or the error of a failed load.
+                return _error != null ? Task.FromException<CursorOperation[]>(_error) : Task.FromResult(Array.Empty<CursorOperation>());
             }
 
             var operations = new List<CursorOperation>();
@@ -223,7 +229,8 @@ namespace CrmAddin.ScholarPack
                 }
             }
 
-            // Return the list of operations.
+            // Return the list of operations; a failed load must not end as an empty page.
+            if (operations.Count == 0 && _error != null) return Task.FromException<CursorOperation[]>(_error);
             return Task.FromResult(operations.ToArray());
         }
 
