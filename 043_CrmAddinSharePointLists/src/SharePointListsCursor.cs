@@ -24,6 +24,7 @@ namespace CrmAddin.SharePointLists
         private CancellationTokenSource _canceller;
         private readonly CursorParameters _parameters;
         private readonly SharePointListsAddin _addin;
+        private Exception _error;
 
         public SharePointListsCursor(SharePointListsAddin addin, CursorParameters parameters)
         {
@@ -49,8 +50,8 @@ namespace CrmAddin.SharePointLists
 
         private void StartCacheTasks()
         {
-            // Runs off the caller's thread; every failure is only logged, so a consumer sees an
-            // early, shorter stream, never an exception.
+            // Runs off the caller's thread; a failure is logged and kept for MoveNext to report,
+            // unless the cursor was cancelled, which stays an early, shorter stream.
             Task.Run(async () =>
             {
                 try
@@ -60,6 +61,7 @@ namespace CrmAddin.SharePointLists
                 }
                 catch (AggregateException ae)
                 {
+                    if (_canceller?.IsCancellationRequested != true) _error = ae;
                     foreach (var e in ae.Flatten().InnerExceptions)
                     {
                         Logger.Exception(e);
@@ -67,6 +69,7 @@ namespace CrmAddin.SharePointLists
                 }
                 catch (Exception ex)
                 {
+                    if (_canceller?.IsCancellationRequested != true) _error = ex;
                     Logger.Exception(ex);
                 }
                 finally
@@ -185,7 +188,7 @@ namespace CrmAddin.SharePointLists
             cancel.Register(() => _canceller?.Cancel());
             if (_operations.IsCompleted)
             {
-                return Task.FromResult(Array.Empty<CursorOperation>());
+                return _error != null ? Task.FromException<CursorOperation[]>(_error) : Task.FromResult(Array.Empty<CursorOperation>());
             }
 
             var list = new List<CursorOperation>();
@@ -209,6 +212,11 @@ namespace CrmAddin.SharePointLists
                     // whatever was gathered so far is still returned.
                     break;
                 }
+            }
+
+            if (list.Count == 0 && _error != null)
+            {
+                return Task.FromException<CursorOperation[]>(_error);
             }
 
             return Task.FromResult(list.ToArray());
