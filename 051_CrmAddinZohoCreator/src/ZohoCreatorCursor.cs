@@ -22,6 +22,7 @@ namespace CrmAddin.ZohoCreator
 		private readonly CursorParameters _parameters;
 		private BlockingCollection<CursorOperation>? _operations;
 		private CancellationTokenSource? _canceller;
+		private Exception? _error;
 
 		private readonly ZohoCreatorAddin _addin;
 
@@ -50,17 +51,19 @@ namespace CrmAddin.ZohoCreator
 					}
 					catch (AggregateException ae)
 					{
+						_error = ae;
 						foreach (var ex in ae.Flatten().InnerExceptions)
 							Logger.Exception(ex);
 					}
 					catch (Exception ex)
 					{
+						_error = ex;
 						Logger.Exception(ex);
 					}
 					finally
 					{
-						// CompleteAdding runs even after a failure, so MoveNext returns an empty
-						// page instead of blocking forever.
+						// CompleteAdding runs even after a failure, so MoveNext stops blocking and
+						// reports the kept error instead of an empty page.
 						_operations!.CompleteAdding();
 					}
 				});
@@ -102,7 +105,7 @@ namespace CrmAddin.ZohoCreator
 			});
 
 			if (_operations!.IsCompleted)
-				return Task.FromResult(Array.Empty<CursorOperation>());
+				return _error != null ? Task.FromException<CursorOperation[]>(_error) : Task.FromResult(Array.Empty<CursorOperation>());
 
 			var pageOps = new List<CursorOperation>();
 			// A negative MaxPageSize means the default of 1000. Take blocks until a record
@@ -120,6 +123,8 @@ namespace CrmAddin.ZohoCreator
 					break;
 				}
 			}
+			if (pageOps.Count == 0 && _error != null)
+				return Task.FromException<CursorOperation[]>(_error);
 			return Task.FromResult(pageOps.ToArray());
 		}
 
