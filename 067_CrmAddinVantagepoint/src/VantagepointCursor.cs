@@ -69,17 +69,20 @@ namespace CrmAddin.Vantagepoint
                 }
                 catch (AggregateException ex)
                 {
+                    // A failed fetch is kept for MoveNext to report; a cancelled one is not.
+                    if (_canceller?.IsCancellationRequested != true) _error = ex;
                     foreach (var e in ex.Flatten().InnerExceptions)
                         Logger.Exception(e);
                 }
                 catch (Exception ex)
                 {
+                    if (_canceller?.IsCancellationRequested != true) _error = ex;
                     Logger.Exception(ex);
                 }
                 finally
                 {
                     // Always completes the queue, even after errors, so MoveNext stops waiting and
-                    // returns an empty page.
+                    // returns an empty page, or the kept error.
                     _operations.CompleteAdding();
                 }
             });
@@ -193,7 +196,7 @@ namespace CrmAddin.Vantagepoint
             // Caller cancellation also stops the background caching and photo downloads.
             cancel.Register(() => _canceller?.Cancel());
             if (_operations.IsCompleted)
-                return Task.FromResult(Array.Empty<CursorOperation>());
+                return _error != null ? Task.FromException<CursorOperation[]>(_error) : Task.FromResult(Array.Empty<CursorOperation>());
 
             var ops = new List<CursorOperation>();
 
@@ -211,6 +214,8 @@ namespace CrmAddin.Vantagepoint
                     break;
                 }
             }
+            if (ops.Count == 0 && _error != null)
+                return Task.FromException<CursorOperation[]>(_error);
             return Task.FromResult(ops.ToArray());
         }
 
@@ -231,5 +236,6 @@ namespace CrmAddin.Vantagepoint
         BlockingCollection<CursorOperation> _needPhotos;
         CancellationTokenSource _canceller;
         readonly VantagepointAddin _addin;
+        Exception _error;
     }
 }
