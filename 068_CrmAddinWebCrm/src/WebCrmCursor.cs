@@ -21,6 +21,7 @@ namespace CrmAddin.WebCrm
 		private readonly WebCrmAddin _addin;
 		private readonly DateTime _startUtc;
 		private readonly DateTime _cacheUtc;
+		private Exception _error;
 
 		public WebCrmCursor(WebCrmAddin addin, CursorParameters parameters)
 		{
@@ -78,6 +79,8 @@ namespace CrmAddin.WebCrm
 				}
 				catch (AggregateException ex)
 				{
+					// A failed fetch is kept for MoveNext to report; a cancelled one is not.
+					if (_canceller?.IsCancellationRequested != true) _error = ex;
 					foreach (var e in ex.Flatten().InnerExceptions)
 					{
 						Logger.Exception(e);
@@ -85,11 +88,13 @@ namespace CrmAddin.WebCrm
 				}
 				catch (Exception ex)
 				{
+					if (_canceller?.IsCancellationRequested != true) _error = ex;
 					Logger.Exception(ex);
 				}
 				finally
 				{
-					// Always completes the feed, even on error, so MoveNext never blocks forever.
+					// Always completes the feed, even on error, so MoveNext never blocks forever; it
+					// then reports the kept error.
 					_operations.CompleteAdding();
 				}
 			});
@@ -132,7 +137,7 @@ namespace CrmAddin.WebCrm
 
 			if (_operations.IsCompleted)
 			{
-				return Task.FromResult(new CursorOperation[] { });
+				return _error != null ? Task.FromException<CursorOperation[]>(_error) : Task.FromResult(new CursorOperation[] { });
 			}
 
 			var result = new List<CursorOperation>();
@@ -150,6 +155,11 @@ namespace CrmAddin.WebCrm
 				{
 					break;
 				}
+			}
+
+			if (result.Count == 0 && _error != null)
+			{
+				return Task.FromException<CursorOperation[]>(_error);
 			}
 
 			return Task.FromResult(result.ToArray());
