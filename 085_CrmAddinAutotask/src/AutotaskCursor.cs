@@ -21,7 +21,7 @@ namespace CrmAddin.Autotask
         private readonly AutotaskAddin _addin;
         private BlockingCollection<CursorOperation> _operations;
         private CancellationTokenSource _canceller;
-
+        private Exception _error;
 
         public AutotaskCursor(AutotaskAddin addin, CursorParameters parameters)
         {
@@ -80,12 +80,15 @@ namespace CrmAddin.Autotask
                 }
                 catch (AggregateException aggEx)
                 {
+                    // A failed query is kept for MoveNext to report; a cancelled one is not.
+                    if (_canceller?.IsCancellationRequested != true) _error = aggEx;
                     foreach (var ex in aggEx.Flatten().InnerExceptions)
                         Logger.Exception(ex, nameof(StartCacheTasks));
                     RestoreFailedCacheDates(tasks, previousCacheDates);
                 }
                 catch (Exception ex)
                 {
+                    if (_canceller?.IsCancellationRequested != true) _error = ex;
                     Logger.Exception(ex, nameof(StartCacheTasks));
                     RestoreFailedCacheDates(tasks, previousCacheDates);
                 }
@@ -222,7 +225,7 @@ namespace CrmAddin.Autotask
             cancel.Register(() => _canceller.Cancel());
 
             if (_operations.IsCompleted)
-                return Task.FromResult(Array.Empty<CursorOperation>());
+                return _error != null ? Task.FromException<CursorOperation[]>(_error) : Task.FromResult(Array.Empty<CursorOperation>());
 
             var batch = new List<CursorOperation>();
             while (batch.Count < (_parameters.MaxPageSize < 0 ? 1 : _parameters.MaxPageSize))
@@ -246,6 +249,8 @@ namespace CrmAddin.Autotask
                 }
             }
 
+            if (batch.Count == 0 && _error != null)
+                return Task.FromException<CursorOperation[]>(_error);
             return Task.FromResult(batch.ToArray());
         }
 
