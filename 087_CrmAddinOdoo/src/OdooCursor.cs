@@ -20,6 +20,7 @@ namespace CrmAddin.Odoo
         private BlockingCollection<CursorOperation> _operations;
         private CancellationTokenSource _canceller;
         private readonly OdooAddin _addin;
+        private Exception _error;
 
         public OdooCursor(OdooAddin addin, CursorParameters parameters)
         {
@@ -49,11 +50,13 @@ namespace CrmAddin.Odoo
                 }
                 catch (AggregateException ae)
                 {
+                    _error = ae;
                     foreach (Exception ex in ae.Flatten().InnerExceptions)
                         Logger.Exception(ex);
                 }
                 catch (Exception ex)
                 {
+                    _error = ex;
                     Logger.Exception(ex);
                 }
                 finally
@@ -87,6 +90,8 @@ namespace CrmAddin.Odoo
             }
             catch (Exception ex)
             {
+                // A failed page is kept for MoveNext to report; a cancelled fetch is not.
+                if (_canceller?.IsCancellationRequested != true) _error = ex;
                 Logger.Exception(ex, $"CacheRecords:{et.ApiResource}");
             }
         }
@@ -96,7 +101,7 @@ namespace CrmAddin.Odoo
             // Cancelling any MoveNext token cancels all background fetching, not only this call.
             cancel.Register(() => { _canceller?.Cancel(); });
             if (_operations.IsCompleted)
-                return Task.FromResult(Array.Empty<CursorOperation>());
+                return _error != null ? Task.FromException<CursorOperation[]>(_error) : Task.FromResult(Array.Empty<CursorOperation>());
 
             var ops = new List<CursorOperation>();
             // With no page limit, each call returns at most one operation.
@@ -115,6 +120,8 @@ namespace CrmAddin.Odoo
                     break;
                 }
             }
+            if (ops.Count == 0 && _error != null)
+                return Task.FromException<CursorOperation[]>(_error);
             return Task.FromResult(ops.ToArray());
         }
 
