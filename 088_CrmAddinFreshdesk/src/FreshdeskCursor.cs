@@ -29,6 +29,7 @@ namespace CrmAddin.Freshdesk
         private CancellationTokenSource _canceller;
         private ConcurrentDictionary<long, String> _companyNames;
         private Task _getCompanyNames;
+        private Exception _error;
 
         public FreshdeskCursor(FreshdeskAddin addin, CursorParameters parameters)
         {
@@ -77,11 +78,14 @@ namespace CrmAddin.Freshdesk
                     }
                     catch (AggregateException ex)
                     {
+                        // A failed listing is kept for MoveNext to report; a cancelled one is not.
+                        if (_canceller?.IsCancellationRequested != true) _error = ex;
                         foreach (var x in ex.Flatten().InnerExceptions)
                             Logger.Exception(x);
                     }
                     catch (Exception ex)
                     {
+                        if (_canceller?.IsCancellationRequested != true) _error = ex;
                         Logger.Exception(ex);
                     }
                     finally
@@ -252,7 +256,7 @@ namespace CrmAddin.Freshdesk
             cancel.Register(() => _canceller?.Cancel());
             if (_operations.IsCompleted)
             {
-                return Array.Empty<CursorOperation>();
+                return _error != null ? throw _error : Array.Empty<CursorOperation>();
             }
 
             var results = new List<CursorOperation>();
@@ -283,6 +287,11 @@ namespace CrmAddin.Freshdesk
                 {
                     break;
                 }
+            }
+
+            if (results.Count == 0 && _error != null)
+            {
+                throw _error;
             }
 
             return results.ToArray();
