@@ -30,6 +30,8 @@ namespace CrmAddin.Street
 
         private DateTime _cacheStartUtc;
 
+        private Exception _error;
+
         public StreetCursor(StreetAddin addin, CursorParameters parameters)
         {
             _addin      = addin;
@@ -94,6 +96,8 @@ namespace CrmAddin.Street
                          catch (AggregateException ae) 
                          {
                             _addin.Settings.LastCacheUtc = fromUtc;
+                            // A failed listing is kept for MoveNext to report; a cancelled one is not.
+                            if (_canceller?.IsCancellationRequested != true) _error = ae;
                             foreach (var ex in ae.Flatten().InnerExceptions)
                             {
                                 Logger.Exception(ex);
@@ -102,6 +106,7 @@ namespace CrmAddin.Street
                          catch (Exception ex)
                          {
                              _addin.Settings.LastCacheUtc = fromUtc;
+                             if (_canceller?.IsCancellationRequested != true) _error = ex;
                              Logger.Exception(ex);
                          }
                          finally
@@ -181,8 +186,8 @@ namespace CrmAddin.Street
             // Register caller to cancel if requested
             cancel.Register(() => _canceller?.Cancel());
 
-            // Exit if no more data to return.
-            if (_operations.IsCompleted) return Task.FromResult(Array.Empty<CursorOperation>());
+            // Exit if no more data to return, or with the error of a failed listing.
+            if (_operations.IsCompleted) return _error != null ? Task.FromException<CursorOperation[]>(_error) : Task.FromResult(Array.Empty<CursorOperation>());
 
             // Collect MaxPageSize
             var ret = new List<CursorOperation>();
@@ -205,7 +210,8 @@ namespace CrmAddin.Street
                 }
             }
 
-            // Return what we've got, it may be zero.
+            // Return what we've got, it may be zero; a failed listing must not end as an empty batch.
+            if (ret.Count == 0 && _error != null) return Task.FromException<CursorOperation[]>(_error);
             return Task.FromResult(ret.ToArray());
         }
 
