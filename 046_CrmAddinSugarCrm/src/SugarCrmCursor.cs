@@ -17,6 +17,7 @@ namespace CrmAddin.SugarCrm {
         private BlockingCollection<CursorOperation> _operations; // FIFO operations ready
         private CancellationTokenSource _canceller;
         private readonly SugarCrmAddin _addin;
+        private Exception _error;
 
         public SugarCrmCursor(SugarCrmAddin addin, CursorParameters parameters) {
             this._parameters = parameters;
@@ -40,8 +41,10 @@ namespace CrmAddin.SugarCrm {
             }
 
             // Completing the queue once every load task ends is what lets MoveNext see IsCompleted
-            // and return an empty page.
+            // and return an empty page, or the error of a failed load (a cancelled one is not).
             Task.WhenAll(tasks).ContinueWith(t => {
+                if (t.IsFaulted)
+                    _error = t.Exception.InnerException;
                 _operations.CompleteAdding();
             }, TaskScheduler.Current);
         }
@@ -54,7 +57,7 @@ namespace CrmAddin.SugarCrm {
             });
 
             if (_operations.IsCompleted)
-                return Task.FromResult(new CursorOperation[0]);
+                return _error != null ? Task.FromException<CursorOperation[]>(_error) : Task.FromResult(new CursorOperation[0]);
 
             // Return next PageSize operations from the cursor
             List<CursorOperation> list = new List<CursorOperation>();
@@ -76,6 +79,8 @@ namespace CrmAddin.SugarCrm {
                 }
             }
 
+            if (list.Count == 0 && _error != null)
+                return Task.FromException<CursorOperation[]>(_error);
             return Task.FromResult(list.ToArray());
         }
 
