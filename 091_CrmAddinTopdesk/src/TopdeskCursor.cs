@@ -67,6 +67,7 @@ namespace CrmAddin.Topdesk
                              }
                              catch (AggregateException ex)
                              {
+                                 _error = ex;
                                  foreach (var innerEx in ex.Flatten().InnerExceptions)
                                  {
                                      Logger.Exception(innerEx);
@@ -74,12 +75,13 @@ namespace CrmAddin.Topdesk
                              }
                              catch (Exception ex)
                              {
+                                 _error = ex;
                                  Logger.Exception(ex);
                              }
                              finally
                              {
                                  // Always completes the queue, even after an error, so MoveNext
-                                 // stops blocking and returns empty pages.
+                                 // stops blocking; a kept error is then thrown instead of an empty page.
                                  _operations.CompleteAdding();
                              }
                          });
@@ -143,6 +145,10 @@ namespace CrmAddin.Topdesk
 
             if (_operations.IsCompleted)
             {
+                if (_error != null)
+                {
+                    return Task.FromException<CursorOperation[]>(_error);
+                }
                 return Task.FromResult(Array.Empty<CursorOperation>());
             }
 
@@ -166,6 +172,11 @@ namespace CrmAddin.Topdesk
                 }
             }
 
+            // The queue can complete while Take waits; a failed fetch must not end as an empty page.
+            if (result.Count == 0 && _error != null)
+            {
+                return Task.FromException<CursorOperation[]>(_error);
+            }
             return Task.FromResult(result.ToArray());
         }
 
@@ -185,5 +196,6 @@ namespace CrmAddin.Topdesk
         private BlockingCollection<CursorOperation> _operations;
         private CancellationTokenSource _canceller;
         private readonly TopdeskAddin _addin;
+        private Exception _error;
     }
 }
