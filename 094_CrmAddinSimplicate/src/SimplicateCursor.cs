@@ -92,6 +92,7 @@ namespace CrmAddin.Simplicate
 				}
 				catch (AggregateException ex)
 				{
+					_error = ex;
 					foreach (var cur in ex.Flatten().InnerExceptions)
 					{
 						Logger.Exception(cur, nameof(StartCacheTasks));
@@ -99,12 +100,13 @@ namespace CrmAddin.Simplicate
 				}
 				catch (Exception ex)
 				{
+					_error = ex;
 					Logger.Exception(ex, nameof(StartCacheTasks));
 				}
 				finally
 				{
 					// CompleteAdding lets a waiting Take end instead of blocking forever once
-					// every task has finished or failed.
+					// every task has finished or failed; MoveNext then throws a kept error.
 					_employeePersonIds.Clear();
 					_operations.CompleteAdding();
 				}
@@ -185,7 +187,7 @@ namespace CrmAddin.Simplicate
 			// If the collection is already done, no use moving
 			// further (otherwise the slowest possible iteration).
 			if (_operations.IsCompleted)
-				return Task.FromResult(Array.Empty<CursorOperation>());
+				return _error != null ? Task.FromException<CursorOperation[]>(_error) : Task.FromResult(Array.Empty<CursorOperation>());
 
 			// Now create the page of results for the UC API.
 			var results = new List<CursorOperation>();
@@ -210,6 +212,9 @@ namespace CrmAddin.Simplicate
 				}
 			}
 
+			// The queue can complete while Take waits; a failed fetch must not end as an empty page.
+			if (results.Count == 0 && _error != null)
+				return Task.FromException<CursorOperation[]>(_error);
 			return Task.FromResult(results.ToArray());
 		}
 
@@ -226,5 +231,6 @@ namespace CrmAddin.Simplicate
 		private CancellationTokenSource _canceller;
 		private readonly SimplicateAddin _addin;
 		private readonly HashSet<string> _employeePersonIds;
+		private Exception _error;
 	}
 }
