@@ -18,6 +18,7 @@ namespace CrmAddin.Gripp
         private readonly CursorParameters _parameters;
         private BlockingCollection<CursorOperation> _operations;
         private CancellationTokenSource _canceller;
+        private Exception _error;
 
         private readonly GrippAddin _addin;
 
@@ -42,17 +43,19 @@ namespace CrmAddin.Gripp
                 }
                 catch (AggregateException aex)
                 {
+                    _error = aex;
                     foreach (var ex in aex.Flatten().InnerExceptions)
                         Logger.Exception(ex);
                 }
                 catch (Exception ex)
                 {
+                    _error = ex;
                     Logger.Exception(ex);
                 }
                 finally
                 {
                     // Completing the queue on every path, including failure, ends MoveNext's
-                    // blocking Take, so a reader never waits forever.
+                    // blocking Take, so a reader never waits forever; a kept error is then thrown.
                     _operations.CompleteAdding();
                 }
             });
@@ -112,7 +115,7 @@ namespace CrmAddin.Gripp
             // Passing caller cancellation to the loader stops caching as well as this read.
             cancel.Register(() => _canceller?.Cancel());
 
-            if (_operations.IsCompleted) return Task.FromResult(new CursorOperation[0]);
+            if (_operations.IsCompleted) return _error != null ? Task.FromException<CursorOperation[]>(_error) : Task.FromResult(new CursorOperation[0]);
 
             var results = new List<CursorOperation>();
 
@@ -128,6 +131,8 @@ namespace CrmAddin.Gripp
                 catch (InvalidOperationException) { break; }
             }
 
+            // The queue can complete while Take waits; a failed load must not end as an empty page.
+            if (results.Count == 0 && _error != null) return Task.FromException<CursorOperation[]>(_error);
             return Task.FromResult(results.ToArray());
         }
 
