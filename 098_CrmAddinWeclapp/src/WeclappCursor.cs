@@ -23,6 +23,7 @@ namespace CrmAddin.Weclapp
         private readonly CursorParameters _parameters;
         private BlockingCollection<CursorOperation> _operations;
         private CancellationTokenSource _canceller;
+        private Exception _error;
 
         #endregion
 
@@ -66,6 +67,7 @@ namespace CrmAddin.Weclapp
                 }
                 catch (AggregateException errs)
                 {
+                    _error = errs;
                     foreach (var err in errs.Flatten().InnerExceptions)
                     {
                         Logger.Exception(err);
@@ -73,11 +75,12 @@ namespace CrmAddin.Weclapp
                 }
                 catch (Exception err)
                 {
+                    _error = err;
                     Logger.Exception(err);
                 }
                 finally
                 {
-                    // Done caching. No new operations will be added.
+                    // Done caching. No new operations will be added; MoveNext throws a kept error.
                     _operations.CompleteAdding();
                 }
             });
@@ -91,6 +94,10 @@ namespace CrmAddin.Weclapp
             // Caching task completed and there are no more operations?
             if (_operations.IsCompleted)
             {
+                if (_error != null)
+                {
+                    return Task.FromException<CursorOperation[]>(_error);
+                }
                 return Task.FromResult(Array.Empty<CursorOperation>());
             }
 
@@ -123,6 +130,11 @@ namespace CrmAddin.Weclapp
                 }
             }
 
+            // The queue can complete while Take waits; a failed fetch must not end as an empty page.
+            if (results.Count == 0 && _error != null)
+            {
+                return Task.FromException<CursorOperation[]>(_error);
+            }
             return Task.FromResult(results.ToArray());
         }
 
