@@ -21,6 +21,7 @@ namespace CrmAddin.GraphContacts
         private BlockingCollection<CursorOperation> _operations;
         private CancellationTokenSource _canceller;
         private readonly GraphContactsAddin _addin;
+        private Exception _error;
 
         public GraphContactsCursor(GraphContactsAddin addin, CursorParameters parameters)
         {
@@ -57,6 +58,7 @@ namespace CrmAddin.GraphContacts
                 }
                 catch (AggregateException aggr)
                 {
+                    _error = aggr;
                     foreach (var ex in aggr.Flatten().InnerExceptions)
                     {
                         Logger.Exception(ex);
@@ -64,12 +66,13 @@ namespace CrmAddin.GraphContacts
                 }
                 catch (Exception ex)
                 {
+                    _error = ex;
                     Logger.Exception(ex);
                 }
                 finally
                 {
                     // Completing the queue in all cases lets MoveNext end instead of blocking
-                    // forever on Take.
+                    // forever on Take; a kept error is then thrown instead of an empty page.
                     _operations.CompleteAdding();
                 }
             });
@@ -123,7 +126,7 @@ namespace CrmAddin.GraphContacts
             // The caller's token also stops the background paging, not just this wait.
             cancel.Register(() => _canceller?.Cancel());
             if (_operations.IsCompleted)
-                return Task.FromResult(Array.Empty<CursorOperation>());
+                return _error != null ? Task.FromException<CursorOperation[]>(_error) : Task.FromResult(Array.Empty<CursorOperation>());
 
             var ops = new List<CursorOperation>();
             // A negative MaxPageSize means no limit was given, so the default of 20 operations per
@@ -143,6 +146,9 @@ namespace CrmAddin.GraphContacts
                     break;
                 }
             }
+            // The queue can complete while Take waits; a failed fetch must not end as an empty page.
+            if (ops.Count == 0 && _error != null)
+                return Task.FromException<CursorOperation[]>(_error);
             return Task.FromResult(ops.ToArray());
         }
 
