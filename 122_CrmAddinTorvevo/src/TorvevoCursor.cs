@@ -23,6 +23,7 @@ namespace CrmAddin.Torvevo
         private BlockingCollection<CursorOperation> _operations;
         private CancellationTokenSource _canceller;
         private readonly TorvevoAddin _addin;
+        private Exception _error;
 
         public TorvevoCursor(TorvevoAddin addin, CursorParameters parameters)
         {
@@ -35,8 +36,8 @@ namespace CrmAddin.Torvevo
 
         private void StartCacheTasks()
         {
-            // The task is not awaited, so errors are only logged. The cursor then ends with
-            // whatever was already queued.
+            // The task is not awaited, so errors are logged and kept. MoveNext throws a kept
+            // error once what was already queued has been taken.
             _ = Task.Run(async () =>
             {
                 try
@@ -76,6 +77,7 @@ namespace CrmAddin.Torvevo
                 }
                 catch (AggregateException ae)
                 {
+                    _error = ae;
                     foreach (var ex in ae.Flatten().InnerExceptions)
                     {
                         Logger.Exception(ex);
@@ -83,6 +85,7 @@ namespace CrmAddin.Torvevo
                 }
                 catch (Exception ex)
                 {
+                    _error = ex;
                     Logger.Exception(ex);
                 }
                 finally
@@ -104,6 +107,10 @@ namespace CrmAddin.Torvevo
 
             if (_operations.IsCompleted)
             {
+                if (_error != null)
+                {
+                    return Task.FromException<CursorOperation[]>(_error);
+                }
                 return Task.FromResult(Array.Empty<CursorOperation>());
             }
 
@@ -130,6 +137,11 @@ namespace CrmAddin.Torvevo
                 }
             }
 
+            // The queue can complete while Take waits; a failed fetch must not end as an empty batch.
+            if (operations.Count == 0 && _error != null)
+            {
+                return Task.FromException<CursorOperation[]>(_error);
+            }
             return Task.FromResult(operations.ToArray());
         }
 
