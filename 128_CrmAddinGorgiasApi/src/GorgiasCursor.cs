@@ -17,6 +17,7 @@ namespace CrmAddin.Gorgias
         private readonly CursorParameters _parameters;
         private readonly BlockingCollection<CursorOperation> _operations = new BlockingCollection<CursorOperation>();
         private readonly CancellationTokenSource _canceller = new CancellationTokenSource();
+        private Exception _error;
 
         public GorgiasCursor(GorgiasAddin addin, CursorParameters parameters)
         {
@@ -38,6 +39,7 @@ namespace CrmAddin.Gorgias
                 }
                 catch (Exception e)
                 {
+                    _error = e;
                     Logger.Exception(e);
                 }
                 finally
@@ -54,6 +56,9 @@ namespace CrmAddin.Gorgias
             var max = _parameters.MaxPageSize < 0 ? ApiPageSize : _parameters.MaxPageSize;
             while (list.Count < max && _operations.TryTake(out var op, Timeout.Infinite, cancel))
                 list.Add(op);
+            // The queue ends the same way after a failed fetch; that must not look like a finished sync.
+            if (list.Count == 0 && _error != null)
+                return Task.FromException<CursorOperation[]>(_error);
             return Task.FromResult(list.ToArray());
         }
 
