@@ -64,6 +64,7 @@ namespace CrmAddin.JobAdder
                 }
                 catch(AggregateException ex)
                 {
+                    _error = ex;
                     foreach (var inner in ex.Flatten().InnerExceptions)
                     {
                         Logger.Exception(inner);
@@ -71,12 +72,13 @@ namespace CrmAddin.JobAdder
                 }
                 catch (Exception ex)
                 {
+                    _error = ex;
                     Logger.Exception(ex);
                 }
                 finally
                 {
                     // Always completes the queue, even after a failure, so MoveNext stops blocking
-                    // and returns an empty batch once drained.
+                    // and returns an empty batch once drained, or throws the kept error.
                     _operations.CompleteAdding();
                 }
             });
@@ -148,6 +150,10 @@ namespace CrmAddin.JobAdder
             });
             if (_operations.IsCompleted)
             {
+                if (_error != null)
+                {
+                    return Task.FromException<CursorOperation[]>(_error);
+                }
                 return Task.FromResult(Array.Empty<CursorOperation>());
             }
 
@@ -174,6 +180,11 @@ namespace CrmAddin.JobAdder
                     break;
                 }
             }
+            // The queue can complete while Take waits; a failed fetch must not end as an empty batch.
+            if (ops.Count == 0 && _error != null)
+            {
+                return Task.FromException<CursorOperation[]>(_error);
+            }
             return Task.FromResult(ops.ToArray());
         }
 
@@ -189,5 +200,6 @@ namespace CrmAddin.JobAdder
         private BlockingCollection<CursorOperation> _operations;
         private CancellationTokenSource _canceller;
         private readonly JobAdderAddin _addin;
+        private Exception _error;
     }
 }
