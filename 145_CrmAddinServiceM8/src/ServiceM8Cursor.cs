@@ -26,6 +26,8 @@ namespace CrmAddin.ServiceM8
 
         private CancellationTokenSource _canceller;
 
+        private Exception _error;
+
         // A cache of client names, keyed by client uuid.
         private Dictionary<string, string> _clientNames;
 
@@ -66,6 +68,7 @@ namespace CrmAddin.ServiceM8
                 }
                 catch (AggregateException ae)
                 {
+                    _error = ae;
                     foreach (var ex in ae.Flatten().InnerExceptions)
                     {
                         Logger.Exception(ex);
@@ -73,12 +76,13 @@ namespace CrmAddin.ServiceM8
                 }
                 catch (Exception ex)
                 {
+                    _error = ex;
                     Logger.Exception(ex);
                 }
                 finally
                 {
                     // CompleteAdding runs even after a failure, so MoveNext stops waiting and
-                    // reports the end instead of blocking forever.
+                    // reports the end, or the kept error, instead of blocking forever.
                     _operations.CompleteAdding();
                     _clientNames.Clear();
                 }
@@ -242,6 +246,10 @@ namespace CrmAddin.ServiceM8
 
             if (_operations.IsCompleted)
             {
+                if (_error != null)
+                {
+                    return Task.FromException<CursorOperation[]>(_error);
+                }
                 // All done. Return an empty array to indicate we have finished.
                 return Task.FromResult(Array.Empty<CursorOperation>());
             }
@@ -275,6 +283,11 @@ namespace CrmAddin.ServiceM8
                 }
             }
 
+            // The queue can complete while Take waits; a failed fetch must not end as an empty page.
+            if (answer.Count == 0 && _error != null)
+            {
+                return Task.FromException<CursorOperation[]>(_error);
+            }
             return Task.FromResult(answer.ToArray());
         }
 
