@@ -20,6 +20,7 @@ namespace CrmAddin.Tekmetric
         private readonly CursorParameters _parameters;
         private BlockingCollection<CursorOperation> _operations;
         private CancellationTokenSource _canceller;
+        private Exception _error;
 
         private readonly TekmetricAddin _addin;
 
@@ -71,6 +72,7 @@ namespace CrmAddin.Tekmetric
                     }
                     catch (AggregateException ex)
                     {
+                        _error = ex;
                         foreach (var innerEx in ex.Flatten().InnerExceptions)
                         {
                             Logger.Exception(innerEx);
@@ -78,12 +80,13 @@ namespace CrmAddin.Tekmetric
                     }
                     catch (Exception ex)
                     {
+                        _error = ex;
                         Logger.Exception(ex);
                     }
                     finally
                     {
                         // Always marks the queue complete, even on failure, so a consumer blocked
-                        // in Take is released.
+                        // in Take is released; MoveNext then throws a kept error.
                         _operations?.CompleteAdding();
                     }
                 });
@@ -160,7 +163,7 @@ namespace CrmAddin.Tekmetric
             // Cancelling the caller's token also stops the background fetching.
             cancel.Register(() => _canceller?.Cancel());
 
-            if (_operations.IsCompleted) return Task.FromResult(Array.Empty<CursorOperation>());
+            if (_operations.IsCompleted) return _error != null ? Task.FromException<CursorOperation[]>(_error) : Task.FromResult(Array.Empty<CursorOperation>());
 
             var results = new List<CursorOperation>();
             // A negative page size means the default of 100.
@@ -177,6 +180,8 @@ namespace CrmAddin.Tekmetric
                 }
             }
 
+            // The queue can complete while Take waits; a failed fetch must not end as an empty page.
+            if (results.Count == 0 && _error != null) return Task.FromException<CursorOperation[]>(_error);
             return Task.FromResult(results.ToArray());
         }
 
