@@ -25,6 +25,7 @@ namespace CrmAddin.Gorilla
         private CancellationTokenSource _canceller;
         private readonly GorillaAddin _addin;
         private readonly int apiPageSize = 100;
+        private Exception _error;
 
         public GorillaCursor(GorillaAddin addin, CursorParameters parameters)
         {
@@ -56,6 +57,7 @@ namespace CrmAddin.Gorilla
                 }
                 catch (AggregateException a)
                 {
+                    _error = a;
                     foreach (var e in a.Flatten().InnerExceptions)
                     {
                         Logger.Exception(e);
@@ -63,12 +65,13 @@ namespace CrmAddin.Gorilla
                 }
                 catch (Exception e)
                 {
+                    _error = e;
                     Logger.Exception(e);
                 }
                 finally
                 {
                     // Completing the queue in every case lets MoveNext stop blocking and report an
-                    // empty batch once it has been drained.
+                    // empty batch, or the kept error, once it has been drained.
                     _operations.CompleteAdding();
                 }
             });
@@ -123,8 +126,9 @@ namespace CrmAddin.Gorilla
                                 catch (Exception Ex)
                                 {
                                     Logger.Exception(Ex, $"Failed to lookup company contacts for id {compId}.");
-                                    // A failure for one company's contacts is logged and skipped,
-                                    // so the remaining companies still load.
+                                    // A failure for one company's contacts is logged, kept and
+                                    // skipped, so the remaining companies still load.
+                                    _error = Ex;
                                     break;
                                 }
                             }
@@ -136,9 +140,11 @@ namespace CrmAddin.Gorilla
                 catch (HttpResponseException hre)
                 {
                     // An authorisation failure is rethrown so it fails the whole load and the
-                    // settings are not saved; any other HTTP error just ends paging for this type.
+                    // settings are not saved; any other HTTP error ends paging for this type and is
+                    // kept, so the run still ends with it.
                     if (hre.StatusCode == System.Net.HttpStatusCode.Unauthorized) throw;
                     Logger.Exception(hre);
+                    _error = hre;
                     break;
                 }
             }                
@@ -151,6 +157,10 @@ namespace CrmAddin.Gorilla
             cancel.Register(() => { _canceller?.Cancel(); });
             if (_operations.IsCompleted)
             {
+                if (_error != null)
+                {
+                    return Task.FromException<CursorOperation[]>(_error);
+                }
                 return Task.FromResult(Array.Empty<CursorOperation>());
             }
 
@@ -171,6 +181,11 @@ namespace CrmAddin.Gorilla
                 }
             }
 
+            // The queue can complete while Take waits; a failed fetch must not end as an empty batch.
+            if (batch.Count == 0 && _error != null)
+            {
+                return Task.FromException<CursorOperation[]>(_error);
+            }
            return Task.FromResult(batch.ToArray());
         }
 
