@@ -25,6 +25,7 @@ namespace CrmAddin.Halo
 
 		private BlockingCollection<CursorOperation> _operations;
 		private CancellationTokenSource _canceller;
+		private Exception _error;
 
 		public HaloCursor(HaloAddinBase addin, CursorParameters parameters)
 		{
@@ -43,7 +44,7 @@ namespace CrmAddin.Halo
 					rt => this.CacheRecordTypeAsync(rt as HaloRecordType)
 				));
 			// CompleteAdding in the finally block makes MoveNext stop waiting once every load has
-			// ended, whether or not it succeeded.
+			// ended, whether or not it succeeded; a kept error is then thrown from MoveNext.
 			Task.Run(async () =>
 			{
 				try
@@ -54,6 +55,7 @@ namespace CrmAddin.Halo
 				}
 				catch (AggregateException ex)
 				{
+					this._error = ex;
 					foreach (var inner in ex.Flatten().InnerExceptions)
 					{
 						Logger.Exception(inner);
@@ -61,6 +63,7 @@ namespace CrmAddin.Halo
 				}
 				catch (Exception ex)
 				{
+					this._error = ex;
 					Logger.Exception(ex);
 				}
 				finally
@@ -95,7 +98,7 @@ namespace CrmAddin.Halo
 			// The caller's cancellation also stops the background loading, not only this wait.
 			cancel.Register(() => this._canceller?.Cancel());
 
-			if (_operations.IsCompleted) return Task.FromResult(new CursorOperation[] { });
+			if (_operations.IsCompleted) return _error != null ? Task.FromException<CursorOperation[]>(_error) : Task.FromResult(new CursorOperation[] { });
 			var ops = new List<CursorOperation>();
 
 			// A negative MaxPageSize means the default of 50.
@@ -111,6 +114,8 @@ namespace CrmAddin.Halo
 					break;
 				}
 			}
+			// The queue can complete while Take waits; a failed load must not end as an empty page.
+			if (ops.Count == 0 && _error != null) return Task.FromException<CursorOperation[]>(_error);
 			return Task.FromResult(ops.ToArray());
 		}
 
