@@ -20,6 +20,7 @@ namespace CrmAddin.Trengo
         private BlockingCollection<CursorOperation> _operations;
         private CancellationTokenSource _canceller;
         private readonly TrengoAddin _addin;
+        private Exception _error;
 
         public TrengoCursor(TrengoAddin addin, CursorParameters parameters)
         {
@@ -54,6 +55,7 @@ namespace CrmAddin.Trengo
                 }
                 catch (AggregateException ae)
                 {
+                    _error = ae;
                     foreach (var inner in ae.Flatten().InnerExceptions)
                     {
                         Logger.Exception(inner);
@@ -61,12 +63,13 @@ namespace CrmAddin.Trengo
                 }
                 catch (Exception ex)
                 {
+                    _error = ex;
                     Logger.Exception(ex);
                 }
                 finally
                 {
                     // Completing in finally lets MoveNext stop blocking whether paging succeeded,
-                    // failed or ended early.
+                    // failed or ended early; a failure is then thrown from MoveNext.
                     _operations.CompleteAdding();
                 }
             });
@@ -79,9 +82,13 @@ namespace CrmAddin.Trengo
             cancel.Register(() => _canceller?.Cancel());
 
             // Once the producer has finished and the queue is drained, an empty batch signals the
-            // end.
+            // end, or the kept error is thrown.
             if (_operations.IsCompleted)
             {
+                if (_error != null)
+                {
+                    return Task.FromException<CursorOperation[]>(_error);
+                }
                 return Task.FromResult(Array.Empty<CursorOperation>());
             }
             var results = new List<CursorOperation>();
@@ -101,6 +108,11 @@ namespace CrmAddin.Trengo
                 }
             }
 
+            // The queue can complete while Take waits; a failed fetch must not end as an empty batch.
+            if (results.Count == 0 && _error != null)
+            {
+                return Task.FromException<CursorOperation[]>(_error);
+            }
             return Task.FromResult(results.ToArray());
         }
 
