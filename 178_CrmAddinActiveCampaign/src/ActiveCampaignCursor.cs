@@ -23,6 +23,7 @@ namespace CrmAddin.ActiveCampaign
     private BlockingCollection<CursorOperation> _operations;
     private CancellationTokenSource _canceller;
     private readonly ActiveCampaignAddin _addin;
+    private Exception _error;
 
     public ActiveCampaignCursor(ActiveCampaignAddin addin, CursorParameters parameters)
     {
@@ -69,6 +70,7 @@ namespace CrmAddin.ActiveCampaign
         }
         catch (AggregateException e)
         {
+          _error = e;
           foreach (var ex in e.Flatten().InnerExceptions)
           {
             Logger.Exception(ex);
@@ -76,12 +78,13 @@ namespace CrmAddin.ActiveCampaign
         }
         catch (Exception e)
         {
+          _error = e;
           Logger.Exception(e);
         }
         finally
         {
           // The queue is always completed, even on failure, so Take in MoveNext ends instead of
-          // blocking forever.
+          // blocking forever; MoveNext then throws a kept error.
           _operations.CompleteAdding();
         }
       });
@@ -127,6 +130,10 @@ namespace CrmAddin.ActiveCampaign
       cancel.Register(() => _canceller?.Cancel());
       if (_operations.IsCompleted)
       {
+        if (_error != null)
+        {
+          return Task.FromException<CursorOperation[]>(_error);
+        }
         // No more to do!
         return Task.FromResult(Array.Empty<CursorOperation>());
       }
@@ -154,6 +161,11 @@ namespace CrmAddin.ActiveCampaign
         {
           break;
         }
+      }
+      // The queue can complete while Take waits; a failed fetch must not end as an empty page.
+      if (results.Count == 0 && _error != null)
+      {
+        return Task.FromException<CursorOperation[]>(_error);
       }
       return Task.FromResult(results.ToArray());
     }
