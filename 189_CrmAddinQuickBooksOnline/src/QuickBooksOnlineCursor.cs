@@ -20,6 +20,7 @@ namespace CrmAddin.QuickBooksOnline
         private BlockingCollection<CursorOperation> _operations;
         private CancellationTokenSource _canceller;
         private readonly QuickBooksOnlineAddin _addin;
+        private Exception _error;
 
         public QuickBooksOnlineCursor(QuickBooksOnlineAddin addin, CursorParameters parameters)
         {
@@ -46,6 +47,7 @@ namespace CrmAddin.QuickBooksOnline
                 }
                 catch (AggregateException aex)
                 {
+                    _error = aex;
                     foreach (var ex in aex.Flatten().InnerExceptions)
                     {
                         Logger.Exception(ex);
@@ -53,12 +55,13 @@ namespace CrmAddin.QuickBooksOnline
                 }
                 catch (Exception ex)
                 {
+                    _error = ex;
                     Logger.Exception(ex);
                 }
                 finally
                 {
                     // Always marks the queue complete, even on failure, so MoveNext stops waiting
-                    // for more.
+                    // for more; a kept error is then thrown instead of an empty page.
                     _operations.CompleteAdding();
                 }
             });
@@ -87,6 +90,10 @@ namespace CrmAddin.QuickBooksOnline
             cancel.Register(() => _canceller?.Cancel());
             if (_operations.IsCompleted)
             {
+                if (_error != null)
+                {
+                    return Task.FromException<CursorOperation[]>(_error);
+                }
                 return Task.FromResult(Array.Empty<CursorOperation>());
             }
             var results = new List<CursorOperation>();
@@ -105,6 +112,11 @@ namespace CrmAddin.QuickBooksOnline
                     // waiting, so the partial page is returned.
                     break;
                 }
+            }
+            // The queue can complete while Take waits; a failed fetch must not end as an empty page.
+            if (results.Count == 0 && _error != null)
+            {
+                return Task.FromException<CursorOperation[]>(_error);
             }
             return Task.FromResult(results.ToArray());
         }
