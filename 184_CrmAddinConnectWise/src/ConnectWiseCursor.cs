@@ -20,6 +20,7 @@ namespace CrmAddin.ConnectWise
         private CancellationTokenSource _canceller;
         private readonly ConnectWiseAddin _addin;
         private int _pagesize;
+        private Exception _error;
 
         public ConnectWiseCursor(ConnectWiseAddin addin, CursorParameters parameters)
         {
@@ -63,8 +64,9 @@ namespace CrmAddin.ConnectWise
             }
 
             // CompleteAdding runs after every fetch finishes, faulted or not, so MoveNext stops
-            // waiting. With no enabled types it completes at once.
-            Task.WhenAll(tasks).ContinueWith(t => { _operations.CompleteAdding(); }, TaskScheduler.Current);
+            // waiting; a fault is kept for MoveNext to throw. With no enabled types it completes
+            // at once.
+            Task.WhenAll(tasks).ContinueWith(t => { _error = t.Exception; _operations.CompleteAdding(); }, TaskScheduler.Current);
         }
 
         public Task<CursorOperation[]> MoveNext(CancellationToken cancel)
@@ -74,6 +76,10 @@ namespace CrmAddin.ConnectWise
             cancel.Register(() => { _canceller.Cancel(); });
             if (_operations.IsCompleted)
             {
+                if (_error != null)
+                {
+                    return Task.FromException<CursorOperation[]>(_error);
+                }
                 return Task.FromResult(Array.Empty<CursorOperation>());
             }
 
@@ -100,6 +106,11 @@ namespace CrmAddin.ConnectWise
                 }
             }
 
+            // The queue can complete while Take waits; a failed fetch must not end as an empty page.
+            if (operations.Count == 0 && _error != null)
+            {
+                return Task.FromException<CursorOperation[]>(_error);
+            }
             return Task.FromResult(operations.ToArray());
         }
 
