@@ -125,7 +125,7 @@ public static class DeviceFilters
     /// </summary>
     public static readonly IDeviceFilter CameraBlacklistFilter = new BlacklistFilter(
         // VID/PID: 8183/3891, 8183/3971
-        [(8183, 3891), (8183, 3971)],
+        [(0x8183, 0x3891), (0x8183, 0x3971)],
         ["xxxSharing-Mediaxxx", "xxxMAXHUB Video Capturexxx", "Roomxxx"]);
 
 }
