@@ -47,6 +47,15 @@ namespace Domain.Tests
             Assert.Empty(hub.MergedCalls);
         }
 
+        // A feature code is dialled, connected and ended at once: the call comes back ended, and none stays in the hub.
+        [Fact]
+        public void AFeatureCallEndsAtOnce()
+        {
+            var call = _app.Session.DeviceHub.TelephonyFeature().FeatureCall("*21", null).Result;
+            Assert.Equal(CallState.Disconnected, call.CallState);
+            Assert.Null(_app.Call("*21"));
+        }
+
         [Fact]
         public void CrmFindsTheCallerAndSearchesByName()
         {
