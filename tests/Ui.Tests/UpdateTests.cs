@@ -2,14 +2,17 @@ using System;
 using System.Collections.Generic;
 using System.Diagnostics;
 using System.IO;
+using System.IO.Compression;
 using System.Linq;
 using System.Security.Cryptography.X509Certificates;
+using System.Threading.Tasks;
 using Autofac;
 using Domain.Tests;
 using IXRIRIX.Common;
 using IXRIRIX.Common.Application;
 using IXRIRIX.Common.Branding;
 using IXRIRIX.Common.Platform;
+using IXRIRIX.Common.Windows.Platform;
 using IXRIRIX.Common.X.Application;
 using IXRIRIX.Common.X.Misc;
 using IXRIRIX.Domain.Managers;
@@ -172,6 +175,34 @@ namespace Ui.Tests
             App.Until(() => Closed(window));
             UiContext.Execute(() => cfg.Close());
             App.Until(() => Closed(cfg));
+        }
+
+        // The add-in's package, as its download leaves it in the temp folder, is unpacked into the add-ins folder with its
+        // subfolders (the package's folder entry and a file inside it).
+        [Fact]
+        public void CrmAddinPackageIsUnpackedWithItsFolders()
+        {
+            var package = Path.Combine(Platform.Current.IntegratorTempFolder, "CrmAddin.Mock.zip");
+            var folder = Path.Combine(Platform.Current.ExtraCrmsFolder, "CrmAddin.Mock");
+            using (var zip = new ZipArchive(File.Create(package), ZipArchiveMode.Create))
+            {
+                zip.CreateEntry("lang/");
+                using (var writer = new StreamWriter(zip.CreateEntry("lang/de.txt").Open()))
+                    writer.Write("Suchen");
+            }
+            try
+            {
+                var version = new VersionResult(VersionUpdateAction.Optional, "9.1.0.0", "https://upgrade.ixririx.com/files/CrmAddin.Mock.zip", "Mock CRM");
+                // A failed install shows its error in a message box, which would hold the test.
+                Assert.True(Task.Run(() => WindowsPlatform.Default.InstallUpdates(version)).Wait(15000));
+                Assert.Equal("Suchen", File.ReadAllText(Path.Combine(folder, "lang", "de.txt")));
+            }
+            finally
+            {
+                File.Delete(package);
+                if (Directory.Exists(folder))
+                    Directory.Delete(folder, true);
+            }
         }
 
         private static bool Closed(MyWebWindow.WebWindow view) => (view.NativeWebWindow as System.Windows.Forms.Form)?.IsDisposed != false;
