@@ -425,6 +425,22 @@ namespace Ui.Tests
             App.Until(() => Closed(popup));
         }
 
+        // A call that the device reports as begun 65 s ago shows its minutes in the popup, not only its seconds (answered
+        // before it ends, so that no missed call stays in the popup).
+        [Fact]
+        public void IncomingCallPopupShowsTheWholeDuration()
+        {
+            Tray();
+            var call = Demo.SimulateIncomingCall("02079460654");
+            ((IXRIRIX.Common.Device.Features.ITelephonyFeature)Demo.GetFeature(FeatureType.Telephony)).CallHub
+                .UpdateCall(new CallUpdateInfo(call.HostId, CallState.Ringing) { StartTimeUtc = DateTime.UtcNow.AddSeconds(-65) });
+            var popup = _app.Loaded<WindowsNotificationView>();
+            App.Until(() => Js(popup, "$('cards').textContent").Contains("1m "));
+            _app.Session.MergedCallHub.Answer(Call("02079460654")).Wait();
+            _app.Session.MergedCallHub.Hangup(Call("02079460654")).Wait();
+            App.Until(() => Closed(popup));
+        }
+
         // A call from a number that two of mock1's records carry ends: the tray brings the dedup view, which lists both;
         // picking one logs the call activity that mock1 asks for on that record.
         [Fact]
