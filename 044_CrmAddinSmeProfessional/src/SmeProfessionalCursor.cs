@@ -21,6 +21,7 @@ namespace CrmAddin.SmeProfessional
         private readonly CursorParameters _parameters;
         private BlockingCollection<CursorOperation>? _operations;
         private CancellationTokenSource? _canceller;
+        private Exception? _error;
 
         private readonly SmeProfessionalAddin _addin;
         private Dictionary<string, JObject> propertyList = new();
@@ -64,10 +65,12 @@ namespace CrmAddin.SmeProfessional
                 }
                 catch (AggregateException ex)
                 {
+                    _error = ex;
                     foreach (var e in ex.Flatten().InnerExceptions) Logger.Exception(e);
                 }
                 catch(Exception ex)
                 {
+                    _error = ex;
                     Logger.Exception(ex);
                 }
                 finally
@@ -129,7 +132,8 @@ namespace CrmAddin.SmeProfessional
             // only that call.
             cancel.Register(() => _canceller?.Cancel());
 
-            if (_operations.IsCompleted) return Task.FromResult(Array.Empty<CursorOperation>());
+            if (_operations.IsCompleted)
+                return _error != null ? Task.FromException<CursorOperation[]>(_error) : Task.FromResult(Array.Empty<CursorOperation>());
 
             var result = new List<CursorOperation>();
 
@@ -152,6 +156,8 @@ namespace CrmAddin.SmeProfessional
                 }
             }
 
+            if (result.Count == 0 && _error != null)
+                return Task.FromException<CursorOperation[]>(_error);
             return Task.FromResult(result.ToArray());
         }
 

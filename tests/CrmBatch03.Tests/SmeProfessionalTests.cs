@@ -31,11 +31,12 @@ namespace CrmBatch03.Tests
         }
 
         [Fact]
-        public void WrongKeySyncsNothing()
+        public void AWrongKeyFailsTheSync()
         {
             var addin = Crm.Create<SmeProfessionalAddin>(_app, "sme2", ("Api Key", "wrong"));
 
-            Assert.Empty(Crm.Sync(addin));
+            var e = Crm.Inner(Assert.ThrowsAny<System.Exception>(() => Crm.Sync(addin)));
+            Assert.StartsWith("Unauthorized", e.Message);
         }
     }
 }
