@@ -23,8 +23,8 @@ namespace CrmAddin.Gripp
         public int Version { get; set; } = CurrentVersion;
 
         /// <summary>
-        /// Without a stored file, defaults are returned with Storage left null, so Save on that
-        /// instance fails; use SaveTo instead.
+        /// Without a stored file, defaults are returned on the same storage, so Save on that
+        /// instance writes there.
         /// </summary>
         internal static async Task<GrippSettings> LoadAsync(IKeyValueStorage storage)
         {
@@ -37,7 +37,7 @@ namespace CrmAddin.Gripp
                 settings.Storage = storage;
                 return settings;
             }
-            return new GrippSettings();
+            return new GrippSettings { Storage = storage };
         }
 
         public string Domain { get; set; }
