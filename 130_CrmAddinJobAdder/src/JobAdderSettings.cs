@@ -32,13 +32,13 @@ namespace CrmAddin.JobAdder
 
         /// <summary>
         /// Settings loaded from storage keep that storage, so Save can write back; a missing key
-        /// gives defaults with no storage.
+        /// gives defaults on the same storage.
         /// </summary>
         internal static async Task<JobAdderSettings> LoadAsync(IKeyValueStorage storage)
         {
             if (! await storage.HasKey(StorageKey).ConfigureAwait(false))
             {
-                return new JobAdderSettings();
+                return new JobAdderSettings { Storage = storage };
             }
 
             var result = JObject.Parse(await storage.GetString(StorageKey).ConfigureAwait(false)).ToObject<JobAdderSettings>();
