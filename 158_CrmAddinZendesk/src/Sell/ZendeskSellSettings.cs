@@ -18,8 +18,8 @@ namespace CrmAddin.Zendesk.Sell
         public const Int32 CurrentVersion = 1;
 
         /// <summary>
-        /// With no stored config.json, defaults are returned and Storage stays null, so Save on
-        /// that instance throws until SaveTo is given a storage.
+        /// With no stored config.json, defaults are returned on the same storage, so Save on
+        /// that instance writes there.
         /// </summary>
         internal static async Task<ZendeskSellSettings> LoadAsync(IKeyValueStorage storage)
         {
@@ -29,7 +29,7 @@ namespace CrmAddin.Zendesk.Sell
                 settings.Storage = storage;
                 return settings;
             }
-            return new ZendeskSellSettings();
+            return new ZendeskSellSettings { Storage = storage };
         }
 
         /// <summary>
