@@ -25,8 +25,8 @@ namespace CrmAddin.Gorilla
             if (await storage.HasKey("config.json").ConfigureAwait(false))
             {
                 var config = JObject.Parse(await storage.GetString("config.json").ConfigureAwait(false));
-                // The stored storage handle is only attached to loaded settings; a fresh instance
-                // has a null Storage, so Save on it throws.
+                // The storage handle is attached so Save can write back; a fresh instance below
+                // gets it as well.
                 var parmesan = config.ToObject<GorillaSettings>();
                 parmesan.Storage = storage;
                 return parmesan;
@@ -34,7 +34,7 @@ namespace CrmAddin.Gorilla
             else
             {
                 // First run: there is no saved config yet, so defaults are returned.
-                return new GorillaSettings();
+                return new GorillaSettings { Storage = storage };
             }
         }
             
