@@ -48,12 +48,12 @@ namespace CrmAddin.RecruitCrm
 			{
 				var settings = JObject.Parse(await storage.GetString("config.json").ConfigureAwait(false))
 					.ToObject<RecruitCrmSettings>();
-				// Storage is set only for loaded settings, so Save works only on them.
+				// Storage is set so Save can write back; new defaults below get it as well.
 				settings.Storage = storage;
 				return settings;
 			}
 
-			return new RecruitCrmSettings();
+			return new RecruitCrmSettings { Storage = storage };
 		}
 	}
 }
