@@ -23,14 +23,13 @@ namespace CrmAddin.ActiveCampaign
       if (await storage.HasKey(@"config.json").ConfigureAwait(false))
       {
         var o =  JObject.Parse(await storage.GetString(@"config.json").ConfigureAwait(false)).ToObject<ActiveCampaignSettings>();
-        // Storage is attached only when loaded from an existing key. Otherwise Save throws
-        // ArgumentNullException and only SaveTo can persist the settings.
+        // Storage is attached so Save can write back; new defaults below get it as well.
         o.Storage = storage;
         return o;
       }
       else
       {
-        return new ActiveCampaignSettings(); 
+        return new ActiveCampaignSettings { Storage = storage };
       }
     }
     public ActiveCampaignSettings()
