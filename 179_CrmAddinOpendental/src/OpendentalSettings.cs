@@ -34,9 +34,8 @@ namespace CrmAddin.Opendental
             // Create a new settings object
             if (!await storage.HasKey("config.json").ConfigureAwait(false))
             {
-                // A fresh instance has no Storage, so Save on it throws until SaveTo is given a
-                // store.
-                return new OpendentalSettings();
+                // A fresh instance keeps the storage too, so Save can write it there.
+                return new OpendentalSettings { Storage = storage };
             }
 
             // Load and deserialize the settings
