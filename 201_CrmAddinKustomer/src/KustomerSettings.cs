@@ -39,7 +39,7 @@ namespace CrmAddin.Kustomer
         
         /// <summary>
         /// A config.json without Version reads as 0 under Populate, not the initializer's 1.
-        /// Storage is set only when config.json exists; without it, Save() throws.
+        /// Storage is set on loaded and on new settings alike, so Save() can write there.
         /// </summary>
         internal static async Task<KustomerSettings> LoadAsync(IKeyValueStorage storage)
         {
@@ -50,7 +50,7 @@ namespace CrmAddin.Kustomer
                 settings.Storage = storage;
                 return settings;
             }
-            return new KustomerSettings();
+            return new KustomerSettings { Storage = storage };
         }
 
         internal Task Save() => SaveTo(Storage);
