@@ -46,8 +46,8 @@ namespace CrmAddin.Hubspot
         internal const int CurrentVersion = 1;
 
         /// <summary>
-        /// Only set when loaded from existing storage; a freshly created instance must use SaveTo,
-        /// since Save passes null and throws.
+        /// Set by LoadAsync, also when nothing is stored yet; an instance created otherwise must
+        /// use SaveTo, since Save passes null and throws.
         /// </summary>
         private IKeyValueStorage? _storage;
         
@@ -62,7 +62,7 @@ namespace CrmAddin.Hubspot
                 return settings;
             }
             
-            return new HubspotSettings();
+            return new HubspotSettings { _storage = storage };
         }
         
         /// <summary>
