@@ -48,9 +48,9 @@ namespace CrmAddin.BusinessCentral
             }
             else
             {
-                // With no file, the settings have no storage and Save throws until SaveTo is given
-                // one.
-                return new BusinessCentralSettings();
+                // With no file, new settings are given the storage as well, so Save can write
+                // there.
+                return new BusinessCentralSettings { Storage = storage };
             }
         }
 
