@@ -23,8 +23,8 @@ namespace CrmAddin.Canopy
 
         internal static async Task<CanopySettings> LoadAsync(IKeyValueStorage storage)
         {
-            // With no saved config a fresh instance is returned whose Storage stays null, so
-            // Save() throws until SaveTo is given a store.
+            // With no saved config a fresh instance is returned on the same storage, so Save()
+            // can write it there.
             if (await storage.HasKey("config.json").ConfigureAwait(false))
             {
                 var precomputedSettings = JObject.Parse(await storage.GetString("config.json").ConfigureAwait(false)).ToObject<CanopySettings>();
@@ -36,7 +36,7 @@ namespace CrmAddin.Canopy
                 return precomputedSettings;
             }
 
-            return new CanopySettings();
+            return new CanopySettings { Storage = storage };
         }
 
         /// <summary>
