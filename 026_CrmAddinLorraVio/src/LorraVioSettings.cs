@@ -54,8 +54,7 @@ namespace CrmAddin.LorraVio
         #region Static load from Storage
 
         /// <summary>
-        /// A fresh instance has no Storage, so Save on it throws ArgumentNullException until SaveTo
-        /// is given a store.
+        /// A fresh instance keeps the storage too, so Save can write it there.
         /// </summary>
         internal static async Task<LorraVioSettings> LoadAsync(IKeyValueStorage storage)
         {
@@ -68,7 +67,7 @@ namespace CrmAddin.LorraVio
                 return settings;
             }
 
-            return new LorraVioSettings();
+            return new LorraVioSettings { Storage = storage };
         }
         #endregion
 
