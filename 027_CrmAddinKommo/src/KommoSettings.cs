@@ -17,15 +17,14 @@ namespace CrmAddin.Kommo
 		{
 			if (await storage.HasKey("config.json").ConfigureAwait(false))
 			{
-				// Storage is set only on the loaded path; a fresh instance has no Storage, so Save
-				// throws until SaveTo gives one.
+				// Storage is kept so Save can write back; a fresh instance below is given it too.
 				var result = JObject.Parse(await storage.GetString("config.json").ConfigureAwait(false)).ToObject<KommoSettings>();
 				result.Storage = storage;
 				return result;
 			}
 			else
 			{
-				return new KommoSettings();
+				return new KommoSettings { Storage = storage };
 			}
 		}
 
