@@ -81,9 +81,8 @@ namespace CrmAddin.ModMed
                 return settings;
             }
 
-            // New settings have no Storage, so Save on them throws ArgumentNullException until
-            // SaveTo is used.
-            return new ModMedSettings();
+            // New settings are given the storage as well, so Save can write them there.
+            return new ModMedSettings { Storage = storage };
         }
 
         /// <summary>
