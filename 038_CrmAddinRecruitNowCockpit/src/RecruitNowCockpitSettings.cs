@@ -61,9 +61,8 @@ namespace CrmAddin.RecruitNowCockpit
                 return settings;
             }
 
-            // Settings returned here have no Storage, so a later Save throws
-            // ArgumentNullException.
-            return new RecruitNowCockpitSettings();
+            // Settings returned here keep the storage too, so a later Save writes there.
+            return new RecruitNowCockpitSettings { Storage = storage };
         }
 
         internal Task Save() => SaveTo(Storage);
