@@ -37,8 +37,8 @@ namespace CrmAddin.RevIO
 
         internal static async Task<RevIOSettings> LoadAsync(IKeyValueStorage storage)
         {
-            // When nothing is stored yet, the returned settings have no Storage, so calling Save
-            // on them throws.
+            // When nothing is stored yet, the returned settings keep the storage too, so Save
+            // can write them there.
             if (await storage.HasKey(StorageKey).ConfigureAwait(false))
             {
                 var json = JObject.Parse(await storage.GetString(StorageKey).ConfigureAwait(false));
@@ -48,7 +48,7 @@ namespace CrmAddin.RevIO
                 settings.Storage = storage;
                 return settings;
             }
-            return new RevIOSettings();
+            return new RevIOSettings { Storage = storage };
         }
 
         internal Task Save()
