@@ -42,8 +42,8 @@ namespace CrmAddin.ScholarPack
         public int Version { get; set; } = CurrentVersion;
 
         /// <summary>
-        /// With no stored config, returns defaults whose Storage is null, so Save() on that
-        /// instance throws; use SaveTo with a store instead.
+        /// With no stored config, returns defaults on the same storage, so Save() can write them
+        /// there.
         /// </summary>
         internal static async Task<ScholarPackSettings> LoadAsync(IKeyValueStorage storage)
         {
@@ -58,7 +58,7 @@ namespace CrmAddin.ScholarPack
             }
             else
             {
-                return new ScholarPackSettings();
+                return new ScholarPackSettings { Storage = storage };
             }
         }
 
