@@ -29,7 +29,7 @@ namespace CrmAddin.SharePointLists
                 return s;
             }
 
-            return new SharePointListsSettings();
+            return new SharePointListsSettings { Storage = storage };
         }
 
         /// <summary>
