@@ -32,9 +32,9 @@ namespace CrmAddin.Street
                 return settings;
             }
 
-            // A fresh instance has no Storage, so Save throws until SaveTo is given a storage; its
+            // A fresh instance keeps the storage too, so Save can write it there; its
             // dates are MinValue, which makes the first cursor run a resync.
-            return new StreetSettings();
+            return new StreetSettings { Storage = storage };
         }
         
         /// <summary>
