@@ -23,13 +23,13 @@ namespace CrmAddin.Vantagepoint
             {
                 var json = JObject.Parse(await storage.GetString("config.json").ConfigureAwait(false));
                 var settings = json.ToObject<VantagepointSettings>();
-                // Only settings loaded from storage can use Save; new instances have no Storage
-                // and Save throws.
+                // Storage is not serialized, so it is set again here; new instances below are
+                // given it too.
                 settings.Storage = storage;
                 return settings;
             }
 
-            return new VantagepointSettings();
+            return new VantagepointSettings { Storage = storage };
         }
 
 
