@@ -11,8 +11,8 @@ namespace CrmAddin.WebCrm
         public const int CurrentVersion = 1;
 
         /// <summary>
-        /// Returns a settings object with Storage set only when config.json exists; the default
-        /// instance has no Storage, so Save on it throws until SaveTo is given a store.
+        /// Returns a settings object with Storage set, whether or not config.json exists, so Save
+        /// can write back to it.
         /// </summary>
         internal static async Task<WebCrmSettings> LoadAsync(IKeyValueStorage storage)
         {
@@ -24,7 +24,7 @@ namespace CrmAddin.WebCrm
             }
 
             // Return default
-            return new WebCrmSettings();
+            return new WebCrmSettings { Storage = storage };
         }
 
         /// <summary>
