@@ -50,8 +50,7 @@ namespace CrmAddin.Workbooks
         internal static readonly string[] IdOnly = new string[] { "id" };
 
         /// <summary>
-        /// A missing config.json gives defaults with no Storage set, so Save will throw until
-        /// SaveTo is given a store.
+        /// A missing config.json gives defaults on the same storage, so Save can write them there.
         /// </summary>
         internal static async Task<WorkbooksSettings> LoadAsync(IKeyValueStorage storage)
         {
@@ -65,7 +64,7 @@ namespace CrmAddin.Workbooks
             }
             else
             {
-                return new WorkbooksSettings();
+                return new WorkbooksSettings { Storage = storage };
             }
         }
 
