@@ -66,8 +66,8 @@ namespace CrmAddin.SmartOffice
 		public DateTime LastCacheResetUtc { get; set; }
 
 		/// <summary>
-		/// With no stored config a fresh default object is returned and its Storage stays null, so
-		/// Save then throws until SaveTo is used.
+		/// With no stored config a fresh default object is returned on the same storage, so Save
+		/// can write it there.
 		/// </summary>
 		internal static async Task<SmartOfficeSettings> LoadAsync( IKeyValueStorage storage )
 		{
@@ -79,7 +79,7 @@ namespace CrmAddin.SmartOffice
 			}
 			else
 			{
-				return new SmartOfficeSettings();
+				return new SmartOfficeSettings { Storage = storage };
 			}
 		}
 
