@@ -25,8 +25,8 @@ namespace CrmAddin.Autotask
 				return settings;
 			}
 
-			// The default settings have no storage, so Save needs SaveTo with an explicit store.
-			return new AutotaskSettings();
+			// The default settings keep the storage too, so Save can write them there.
+			return new AutotaskSettings { _storage = storage };
 		}
 
 		public string Username { get; set; }
