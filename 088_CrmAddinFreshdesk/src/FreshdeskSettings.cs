@@ -30,8 +30,7 @@ namespace CrmAddin.Freshdesk
         /// </summary>
         internal String ContactState => CrmAddin.Freshdesk.Api.ContactState.FromInt(ContactType);
         /// <summary>
-        /// Set only when loaded from an existing key. For defaults it stays null, and Save then
-        /// throws ArgumentNullException.
+        /// Set by LoadAsync, for loaded settings and defaults alike.
         /// </summary>
         internal IKeyValueStorage Storage { get; private set; }
 
@@ -45,8 +44,8 @@ namespace CrmAddin.Freshdesk
                 return settings;
             }
 
-            // With no stored config, defaults are returned and Storage is left null.
-            return new FreshdeskSettings();
+            // With no stored config, defaults are returned on the same storage.
+            return new FreshdeskSettings { Storage = storage };
         }
 
         internal Task Save()
