@@ -37,14 +37,14 @@ namespace CrmAddin.TempWorks
             {
                 var json = await storage.GetString("config.json").ConfigureAwait(false);
                 var settings = JObject.Parse(json).ToObject<TempWorksSettings>();
-                // Storage is set only for loaded settings. A fresh instance has null Storage, so
-                // Save throws ArgumentNullException until SaveTo has been given a store.
+                // Storage is not serialized, so it is set again here; a fresh instance below is
+                // given it too.
                 settings.Storage = storage;
                 return settings;
             }
             else
             {
-                return new TempWorksSettings();
+                return new TempWorksSettings { Storage = storage };
             }
         }
 
