@@ -35,7 +35,7 @@ namespace StubServers.Crm
             api.MapGet("/search/{term}", (string term) =>
             {
                 var found = contacts.Where(c => new[] { "first_name", "last_name", "display_name", "company" }.Any(f => ((string)c[f] ?? "").Contains(term, StringComparison.OrdinalIgnoreCase))
-                    || (Digits(term).Length > 0 && c["numbers"].AsArray().Any(n => Digits((string)n["number"]) is var d && d.Length > 0 && (d.EndsWith(Digits(term)) || Digits(term).EndsWith(d)))));
+                    || (!term.Any(char.IsLetter) && Digits(term).Length > 0 && c["numbers"].AsArray().Any(n => Digits((string)n["number"]) is var d && d.Length > 0 && (d.EndsWith(Digits(term)) || Digits(term).EndsWith(d)))));
                 return Results.Json(new JsonObject { ["data"] = new JsonObject { ["contacts"] = new JsonArray(found.Select(c => c.DeepClone()).ToArray()) } });
             });
 
