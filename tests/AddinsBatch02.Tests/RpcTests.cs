@@ -94,10 +94,17 @@ namespace AddinsBatch02.Tests
         [Fact]
         public void AClientWithNoHelperSetConnectsToTheRunningProgram()
         {
-            using (var client = Connect(new ConcurrentQueue<CommandDto>(), adopt: false))
+            // A client that meets the pipe while the program still closes the previous test's connection is dropped: its one
+            // attempt is made again until the call goes through.
+            SimplePipesClient client = null;
+            App.Until(() =>
             {
-                Send(() => client.MakeCall("0800500034"));
-
+                client?.Dispose();
+                client = null;
+                return Record.Exception(() => Send(() => (client = Connect(new ConcurrentQueue<CommandDto>(), adopt: false)).MakeCall("0800500034"))) == null;
+            });
+            using (client)
+            {
                 App.Until(() => _app.Call("0800500034") != null);
                 _app.Session.MergedCallHub.Hangup(_app.Call("0800500034")).Wait();
                 App.Until(() => _app.Call("0800500034") == null);
