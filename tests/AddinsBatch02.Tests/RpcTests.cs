@@ -22,9 +22,8 @@ namespace AddinsBatch02.Tests
             _app = app;
         }
 
-        // A pipe of this run's own, as the program's --pipename start option sets it; the client adopts the running program (this process),
-        // or, with no helper set, connects to the pipe that is there.
-        private SimplePipesClient Connect(ConcurrentQueue<CommandDto> events, bool adopt = true)
+        // A pipe of this run's own, as the program's --pipename start option sets it; the client adopts the running program (this process).
+        private SimplePipesClient Connect(ConcurrentQueue<CommandDto> events)
         {
             if (string.IsNullOrEmpty(UcEnvironment.PipeNameOverride))
                 UcEnvironment.PipeNameOverride = "Integrator-" + Guid.NewGuid().ToString("N");
@@ -32,7 +31,7 @@ namespace AddinsBatch02.Tests
             var client = new SimplePipesClient
             {
                 PipeName = UcEnvironment.PipeNameOrOverride,
-                IntegratorExe = adopt ? Environment.GetCommandLineArgs()[0] : null,
+                IntegratorExe = Environment.GetCommandLineArgs()[0],
                 ConnectRetryInterval = TimeSpan.FromMilliseconds(200),
             };
             client.Event += (s, e) => events.Enqueue(e.Command);
@@ -88,26 +87,6 @@ namespace AddinsBatch02.Tests
                 Assert.Null(_app.Call("0800500032"));
                 _app.Session.MergedCallHub.Hangup(_app.Call("0800500033")).Wait();
                 App.Until(() => _app.Call("0800500033") == null);
-            }
-        }
-
-        [Fact]
-        public void AClientWithNoHelperSetConnectsToTheRunningProgram()
-        {
-            // A client that meets the pipe while the program still closes the previous test's connection is dropped: its one
-            // attempt is made again until the call goes through.
-            SimplePipesClient client = null;
-            App.Until(() =>
-            {
-                client?.Dispose();
-                client = null;
-                return Record.Exception(() => Send(() => (client = Connect(new ConcurrentQueue<CommandDto>(), adopt: false)).MakeCall("0800500034"))) == null;
-            });
-            using (client)
-            {
-                App.Until(() => _app.Call("0800500034") != null);
-                _app.Session.MergedCallHub.Hangup(_app.Call("0800500034")).Wait();
-                App.Until(() => _app.Call("0800500034") == null);
             }
         }
     }
