@@ -157,7 +157,7 @@ namespace StubServers.Crm
                 Expect(")");
                 return c =>
                 {
-                    var v = path.Aggregate((JsonNode)c, (n, p) => n?[p]);
+                    var v = path.Aggregate(c, (n, p) => n?[p]);
                     var value = v == null ? "" : (string)v;
                     return (upper ? value.ToUpperInvariant() : value).Contains(text);
                 };

@@ -49,7 +49,7 @@ namespace StubServers.Crm
                 var since = DateTime.TryParse(q["DateTStamp"], out var s) ? s : DateTime.MinValue;
                 lock (gate)
                     return Results.Json(new JsonArray(data[list].AsArray()
-                        .Where(r => (string.IsNullOrEmpty(q["PatNum"]) || (string)r["PatNum"].ToString() == q["PatNum"]) && DateTime.Parse((string)r["DateTStamp"]) > since)
+                        .Where(r => (string.IsNullOrEmpty(q["PatNum"]) || r["PatNum"].ToString() == q["PatNum"]) && DateTime.Parse((string)r["DateTStamp"]) > since)
                         .Skip(int.TryParse(q["Offset"], out var o) ? o : 0).Take(int.TryParse(q["Limit"], out var l) ? l : 100).Select(r => r.DeepClone()).ToArray()));
             });
 

@@ -45,7 +45,7 @@ namespace StubServers.Crm
 
             api.MapGet("/shops", (HttpContext ctx) => Results.Json(new JsonArray(shops.Where(s => Mine(ctx, (long)s["id"])).Select(s => s.DeepClone()).ToArray())));
             api.MapGet("/shops/{id}", (HttpContext ctx, string id) =>
-                shops.FirstOrDefault(s => (string)s["id"].ToString() == id && Mine(ctx, (long)s["id"])) is JsonObject s ? Results.Json(s) : Error("Access to shop " + id + " is denied", 403));
+                shops.FirstOrDefault(s => s["id"].ToString() == id && Mine(ctx, (long)s["id"])) is JsonObject s ? Results.Json(s) : Error("Access to shop " + id + " is denied", 403));
             api.MapGet("/customers", (HttpContext ctx, long shop, string search, string updatedDateStart, string deletedDateStart, int page, int size) =>
             {
                 if (!Mine(ctx, shop))
