@@ -22,7 +22,7 @@ namespace StubServers.Crm
             var stamp = (long)store["nextTimestamp"];
             IResult Json(JsonNode d) => Results.Text(new JsonObject { ["d"] = d }.ToJsonString(), "application/json");
             IResult Error(int status, string message) => Results.Text(new JsonObject { ["error"] = new JsonObject { ["code"] = "", ["message"] = new JsonObject { ["lang"] = "", ["value"] = message } } }.ToJsonString(), "application/json", statusCode: status);
-            JsonArray Results_(IEnumerable<JsonNode> nodes) => new JsonArray(nodes.Select(n => n.DeepClone()).ToArray());
+            JsonArray Copies(IEnumerable<JsonNode> nodes) => new JsonArray(nodes.Select(n => n.DeepClone()).ToArray());
             // Lists the add-in reads, by the path after the division (lower case).
             JsonArray List(string path) => path switch
             {
@@ -66,18 +66,18 @@ namespace StubServers.Crm
                 lock (gate)
                 {
                     if (path == "system/divisions")
-                        return Json(new JsonObject { ["results"] = Results_(store["divisions"].AsArray().Where(d => Matches(d, r.Query["$filter"]))) });
+                        return Json(new JsonObject { ["results"] = Copies(store["divisions"].AsArray().Where(d => Matches(d, r.Query["$filter"]))) });
                     var list = List(path);
                     if (list == null)
                         return Error(404, "Unknown resource " + path);
                     var found = list.Where(x => (int?)x["Division"] == division && Matches(x, r.Query["$filter"]));
                     if (path.StartsWith("sync/"))
-                        return Json(new JsonObject { ["results"] = Results_(found.OrderBy(x => (long)x["Timestamp"]).Take(PageSize)) });
+                        return Json(new JsonObject { ["results"] = Copies(found.OrderBy(x => (long)x["Timestamp"]).Take(PageSize)) });
                     if (path == "crm/accounts" && r.Query["$top"].Count == 0)
-                        return Json(new JsonObject { ["results"] = Results_(found) });
+                        return Json(new JsonObject { ["results"] = Copies(found) });
                     // Related lists: d is the array itself, at most $top rows.
                     var top = int.TryParse(r.Query["$top"], out var t) ? t : 100;
-                    return Json(Results_(found.Take(top)));
+                    return Json(Copies(found.Take(top)));
                 }
             });
 
