@@ -106,8 +106,7 @@ namespace Addins.Sample
         private static dbPacket Contact(string[] c)
         {
             var contact = new dbPacket("Contact", $"Id={c[0]};ContactName={c[1]};CompanyName={c[2]}");
-            var telephone = new dbPacket("Telephone", "Business=" + c[3]);
-            contact.Append(telephone);
+            contact.Append(new dbPacket("Telephone", "Business=" + c[3]));
             return contact;
         }
     }
