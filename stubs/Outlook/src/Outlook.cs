@@ -23,7 +23,7 @@ namespace Microsoft.Office.Interop.Outlook
     // The mailbox as outlook.json holds it.
     public class Mailbox
     {
-        private const int MAPI_E_NOT_FOUND = unchecked((int)0x8004010F);
+        internal const int MAPI_E_NOT_FOUND = unchecked((int)0x8004010F);
         private static readonly Lazy<Mailbox> Loaded = new Lazy<Mailbox>(() =>
         {
             var mailbox = JsonConvert.DeserializeObject<Mailbox>(File.ReadAllText(Path.Combine(Path.GetDirectoryName(typeof(Mailbox).Assembly.Location), "outlook.json")));
@@ -63,7 +63,7 @@ namespace Microsoft.Office.Interop.Outlook
             var name = profile as string;
             if (string.IsNullOrEmpty(name)) name = Mailbox.Current.DefaultProfile;
             if (!Mailbox.Current.Profiles.Contains(name, StringComparer.OrdinalIgnoreCase))
-                throw new COMException($"The profile '{name}' is not valid. Enter a valid profile name.", unchecked((int)0x8004010F));
+                throw new COMException($"The profile '{name}' is not valid. Enter a valid profile name.", Mailbox.MAPI_E_NOT_FOUND);
             CurrentProfileName = name;
         }
 
