@@ -32,7 +32,7 @@ namespace UCClient
 
         public object this[string name] => get_Value(name, "");
 
-        public object get_Value(string name, object defaultValue) => (object)XmlElement[name]?.InnerText ?? defaultValue;
+        public object get_Value(string name, object defaultValue) => XmlElement[name]?.InnerText ?? defaultValue;
 
         public void set_Value(string name, object index, object value)
         {
