@@ -28,7 +28,7 @@ namespace Domain.Tests
             {
                 File.WriteAllText(Path.Combine(dir, "Settings.xml"), "<Settings><Dialing><ClipboardOn>1</ClipboardOn></Dialing></Settings>");
                 _app.Scope.Resolve<IDiscoveryManager>().PerformDiscovery("DEMO").Wait();
-                Assert.Null(Preferences.Default.GetString((PreferencesKey)"Login.Server"));
+                Assert.Null(Preferences.Default.GetString("Login.Server"));
                 Assert.Single(Directory.GetFiles(dir));
             }
             finally

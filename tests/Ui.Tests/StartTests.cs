@@ -73,8 +73,8 @@ namespace Ui.Tests
                 Assert.Contains("{Call.RemoteTel}", cfg.Addins["EventsAddin"].Configuration);
 
                 _app.Scope.Resolve<IDiscoveryManager>().PerformDiscovery("DEMO").Wait();
-                Assert.Equal("bob", Preferences.Default.GetEncryptedOrLegacyStringOrDie((PreferencesKey)"Login.Username", false));
-                Assert.Equal("pbx.example.com", Preferences.Default.GetString((PreferencesKey)"Login.Server"));
+                Assert.Equal("bob", Preferences.Default.GetEncryptedOrLegacyStringOrDie("Login.Username", false));
+                Assert.Equal("pbx.example.com", Preferences.Default.GetString("Login.Server"));
                 App.Until(() => new[] { "creds", "settings", "events", "crms" }.All(p => File.Exists(Path.Combine(dir, "Settings." + p + ".imported"))));
             }
             finally
