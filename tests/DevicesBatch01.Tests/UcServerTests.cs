@@ -28,7 +28,7 @@ namespace DevicesBatch01.Tests
             CustomData = new Dictionary<string, string> { { "UcServerLicense", "UCC" } }
         });
 
-        private static void Network_(string json) => Devices.Post(Network, json);
+        private static void PostToNetwork(string json) => Devices.Post(Network, json);
 
         [Fact]
         public void LogsIn_ListsPeers_MakesHoldsTransfersAndAnswersCalls_ListsCallHistory()
@@ -52,7 +52,7 @@ namespace DevicesBatch01.Tests
                 var dest = "+4420" + DateTime.UtcNow.Ticks % 100000000;
                 var call = phone.MakeCall(dest).Result;
                 App.Until(() => call.CallState == CallState.Ringback);
-                Network_("{\"id\":\"" + call.HostId + "\",\"state\":\"CONNECTED\"}");
+                PostToNetwork("{\"id\":\"" + call.HostId + "\",\"state\":\"CONNECTED\"}");
                 App.Until(() => call.CallState == CallState.Connected);
                 call.Hold().Wait();
                 App.Until(() => call.CallState == CallState.Held);
@@ -62,14 +62,14 @@ namespace DevicesBatch01.Tests
                 var consult = call.TransferConsult("202").Result;
                 App.Until(() => consult?.CallState == CallState.Ringback);
                 Assert.Equal(CallState.HeldXfer, call.CallState);
-                Network_("{\"id\":\"" + consult.HostId + "\",\"state\":\"CONNECTED\"}");
+                PostToNetwork("{\"id\":\"" + consult.HostId + "\",\"state\":\"CONNECTED\"}");
                 App.Until(() => consult.CallState == CallState.Connected);
                 call.TransferComplete(consult).Wait();
                 App.Until(() => phone.Calls.Length == 0);
 
                 // An incoming call is answered and hung up.
                 var caller = "+4477" + DateTime.UtcNow.Ticks % 100000000;
-                Network_("{\"extension\":\"201\",\"from\":\"" + caller + "\",\"name\":\"Eve Evans\"}");
+                PostToNetwork("{\"extension\":\"201\",\"from\":\"" + caller + "\",\"name\":\"Eve Evans\"}");
                 App.Until(() => Devices.CallTo(uc, caller)?.CallState == CallState.Ringing);
                 var incoming = Devices.CallTo(uc, caller);
                 Assert.Equal(CallDirection.Incoming, incoming.Direction);
