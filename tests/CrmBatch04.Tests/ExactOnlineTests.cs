@@ -37,14 +37,14 @@ namespace CrmBatch04.Tests
             var division = config.Controls.OfType<OptionList>().Single(c => c.Label == "Division");
             // A refused sign-in leaves the page at "Not authorized", so that case is read after a few seconds.
             var watch = System.Diagnostics.Stopwatch.StartNew();
-            while (!(((string)state.Value).StartsWith("Connected") && division.SelectedValues.Length > 0) && watch.Elapsed < TimeSpan.FromSeconds(4))
+            while (!(state.Value.StartsWith("Connected") && division.SelectedValues.Length > 0) && watch.Elapsed < TimeSpan.FromSeconds(4))
                 Thread.Sleep(50);
-            if (((string)state.Value).StartsWith("Connected"))
+            if (state.Value.StartsWith("Connected"))
             {
                 config.SaveConfig(storage).Wait();
                 addin.Load(storage).Wait();
             }
-            return (addin, (string)state.Value);
+            return (addin, state.Value);
         }
 
         private static List<CursorOperation> Sync(ExactOnlineAddin addin, bool fromStart)

@@ -41,10 +41,10 @@ namespace CrmBatch04.Tests
             Control("Password").Value = password;
             ((Button)Control("Get token")).OnClick();
             var tip = config.Controls.OfType<Tip>().Single();
-            Until(() => ((string)tip.Value).StartsWith("Ready") || ((string)tip.Value).Contains("Error"));
+            Until(() => tip.Value.StartsWith("Ready") || tip.Value.Contains("Error"));
             config.SaveConfig(storage).Wait();
             addin.Load(storage).Wait();
-            return (addin, (string)tip.Value);
+            return (addin, tip.Value);
         }
 
         private static void Until(Func<bool> done)

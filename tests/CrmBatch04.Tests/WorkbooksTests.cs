@@ -41,7 +41,7 @@ namespace CrmBatch04.Tests
                 config.SaveConfig(storage).Wait();
                 addin.Load(storage).Wait();
             }
-            return (addin, (string)error.Value);
+            return (addin, error.Value);
         }
 
         [Fact]

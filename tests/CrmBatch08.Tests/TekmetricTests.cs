@@ -34,7 +34,7 @@ namespace CrmBatch08.Tests
             Crm.Configure(_app, addin, new Dictionary<string, string> { ["Client id"] = "tm-client", ["Client secret"] = "tm-secret" }, c =>
             {
                 Crm.Control<Button>(c, "Authorize...").OnClick();
-                App.Until(() => c.OfType<Tip>().Single().Value as string == "Authorized");
+                App.Until(() => c.OfType<Tip>().Single().Value == "Authorized");
                 Crm.Control<OptionList>(c, "Shop").Text = shop;
             });
             addin.Load(Crm.Storage(_app, id)).Wait();
@@ -102,7 +102,7 @@ namespace CrmBatch08.Tests
             Crm.Control<Button>(config.Controls, "Authorize...").OnClick();
             var state = config.Controls.OfType<Tip>().Single();
 
-            App.Until(() => state.Value as string != "Not authorized" && Crm.Control<Button>(config.Controls, "Authorize...").Enabled);
+            App.Until(() => state.Value != "Not authorized" && Crm.Control<Button>(config.Controls, "Authorize...").Enabled);
             Assert.Equal("Not authorized. Check your settings and try again.", state.Value);
             Assert.Empty(Crm.Control<OptionList>(config.Controls, "Shop").Items);
         }
