@@ -45,7 +45,7 @@ namespace CrmBatch07.Tests
         {
             var addin = Addin("fusemetrix2", "wrong");
             var error = Crm.Error(() => addin.Search(Crm.ByName("Marsh")).Wait());
-            Assert.Equal(401, (int)Assert.IsType<HttpResponseException>(error).StatusCode);
+            Assert.Equal(System.Net.HttpStatusCode.Unauthorized, Assert.IsType<HttpResponseException>(error).StatusCode);
         }
     }
 }

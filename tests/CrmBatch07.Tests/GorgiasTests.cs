@@ -98,7 +98,7 @@ namespace CrmBatch07.Tests
             var error = Crm.Error(() => Addin("gorgias4", "wrong"));
             var addin = Addin("gorgias5");
 
-            Assert.Equal(401, (int)Assert.IsType<HttpResponseException>(error).StatusCode);
+            Assert.Equal(System.Net.HttpStatusCode.Unauthorized, Assert.IsType<HttpResponseException>(error).StatusCode);
             Assert.Equal("No valid search term provided", Crm.Error(() => addin.Search(new IXRIRIX.Common.Core.SearchParameters { Count = 5 }).Wait()).Message);
         }
 
