@@ -148,10 +148,8 @@ namespace SidePrograms.Tests
         private static string UntilStored(string id)
         {
             var storage = new IXRIRIX.Common.Storage.FileKeyValueStorageFactory(Path.Combine(Path.GetTempPath(), "Integrator")).GetCrmAddinStorage(id);
-            string value = null;
             App.Until(() => storage.GetAllKeys().Result.Length > 0);
-            value = string.Join("\n", storage.GetAllKeys().Result.Select(k => storage.GetString(k).Result));
-            return value;
+            return string.Join("\n", storage.GetAllKeys().Result.Select(k => storage.GetString(k).Result));
         }
 
         // A search by name finds the Mock's matching records and logs them.
