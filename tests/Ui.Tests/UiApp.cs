@@ -109,7 +109,7 @@ namespace Ui.Tests
                 ready.Set();
                 Scope.Resolve<WinApp>().Run();
                 // A send that comes after the loop (a CRM search's late answer to the tray's call history) runs where it comes:
-                // under Mono it would wait for ever on the ended loop (seen in CI), and the test domain never unloaded.
+                // under Mono it would wait for ever on the ended loop, and the test domain never unloaded.
                 // One that came while the loop ended is answered here.
                 SynchronizationContext.SetSynchronizationContext(null);
                 UiContext.Initialize();
