@@ -54,7 +54,7 @@ namespace Integrator.Tests
             var bin = AppDomain.CurrentDomain.BaseDirectory;
             var resources = _resources = new[] { "Windows.", "" }.Select(s => (IBranding)new OptimizedResourceBranding(Path.Combine(bin, $"UC.Static.{s}Resources.resources"))).ToArray();
             ProgramBranding = new BrandingHub(resources);
-            SignedInBranding = Signing(App.BrandingValues);
+            SignedInBranding = SignedInBrandingWith(App.BrandingValues);
             Branding.Load(ProgramBranding);
             AreaProvider.Initialize(new SqliteAreaProvider(Path.Combine(bin, "Areas.db")));
             Translator.Initialize(new SqliteTranslatorProvider(Path.Combine(bin, "Languages.db")));
@@ -89,7 +89,7 @@ namespace Integrator.Tests
         }
 
         // The signed-in branding with these values (e.g. the profile providers that the login asks).
-        public BrandingHub Signing(IDictionary<string, object> values) => new BrandingHub(new IBranding[] { new DictionaryBranding(values) }.Concat(_resources));
+        public BrandingHub SignedInBrandingWith(IDictionary<string, object> values) => new BrandingHub(new IBranding[] { new DictionaryBranding(values) }.Concat(_resources));
 
         public Device.Demo.DemoDevice Demo => Session.DeviceHub.AllDevices.OfType<Device.Demo.DemoDevice>().FirstOrDefault();
 

@@ -155,7 +155,7 @@ namespace Integrator.Tests
         public void F_SignInLoadsTheProfilesXsiDevice()
         {
             _app.Session.Logout().Wait();
-            Branding.Load(_app.Signing(new Dictionary<string, object>(App.BrandingValues)
+            Branding.Load(_app.SignedInBrandingWith(new Dictionary<string, object>(App.BrandingValues)
                 { ["ProviderProfileStringArray"] = "HttpXsiProvider", ["XsiUserAgentString"] = "TalraDex" }));
             try
             {
