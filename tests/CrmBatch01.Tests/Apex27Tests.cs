@@ -81,12 +81,12 @@ namespace CrmBatch01.Tests
 
             Assert.Equal(saved.Id, Assert.Single(byEmail).Id);
             Assert.Equal(name, (string)Contact(saved.Id.Split('/')[1])["lastName"]);
-            var names = synced.Select(o => o.AddressBookRecord.Id).ToList();
-            Assert.Contains("Contact/101", names);
-            Assert.Contains("Contact/103", names);
-            Assert.Contains(saved.Id, names);
-            Assert.Contains("Branch/1", names);
-            Assert.Contains("Branch/2", names);
+            var ids = synced.Select(o => o.AddressBookRecord.Id).ToList();
+            Assert.Contains("Contact/101", ids);
+            Assert.Contains("Contact/103", ids);
+            Assert.Contains(saved.Id, ids);
+            Assert.Contains("Branch/1", ids);
+            Assert.Contains("Branch/2", ids);
             Assert.All(synced, o => Assert.Equal(CursorOperationType.Added, o.OperationType));
             Assert.Throws<AggregateException>(() => addin.Save(addin.CreateEmptyRecord("Contact")).Wait());
         }
