@@ -52,8 +52,7 @@ namespace DevicesBatch03.Tests
             int hdLine;
             Assert.Equal(0, TspDriver.TSPI_lineOpen(0, 7, &hdLine, 0x20001, LineEvent));
             uint hdCall;
-            var rc = TspDriver.TSPI_lineMakeCall(5, (uint*)hdLine, (uint*)42, &hdCall, "T+44 20 7100 2101", 0, null);
-            Assert.Equal(0, rc);
+            Assert.Equal(0, TspDriver.TSPI_lineMakeCall(5, (uint*)hdLine, (uint*)42, &hdCall, "T+44 20 7100 2101", 0, null));
             Assert.Contains("ui Dial:+442071002101", Events);
             Assert.Contains("done 5 0", Events);
             App.Until(() => Events.Contains("call 42 IDLE"));
