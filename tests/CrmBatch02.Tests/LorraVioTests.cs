@@ -80,7 +80,7 @@ namespace CrmBatch02.Tests
         [Fact]
         public void TheSettingsPageListsOwnersAndShowsARefusedSignIn()
         {
-            var addin = (LorraVioAddin)Crm(_app);
+            var addin = (LorraVioAddin)Created(_app);
             var config = addin.CreateConfiguration();
             config.LoadConfig(null).Wait();
             var owners = config.Controls.OfType<OptionList>().Single(o => o.Label == "Owner for created items");
@@ -98,6 +98,6 @@ namespace CrmBatch02.Tests
             Assert.Equal("Invalid username, password or company name.", error.Value);
         }
 
-        private static ICrmAddin Crm(App app) => Autofac.ResolutionExtensions.Resolve<ICrmAddinFactory>(app.Scope).CreateCrmAddin(typeof(LorraVioAddin), "lorravio-settings");
+        private static ICrmAddin Created(App app) => Autofac.ResolutionExtensions.Resolve<ICrmAddinFactory>(app.Scope).CreateCrmAddin(typeof(LorraVioAddin), "lorravio-settings");
     }
 }
