@@ -84,34 +84,34 @@ namespace IXRIRIX.Common.CrmAddin
 
         public virtual object GetFieldValue(CrmRelatedRecordFieldDescriptor descriptor, JObject json)
         {
-            var json1 = json.SelectToken(descriptor.Property);
-            switch (json1?.Type)
+            var token = json.SelectToken(descriptor.Property);
+            switch (token?.Type)
             {
                 case JTokenType.String:
-                    return (string)json1;
+                    return (string)token;
                 case JTokenType.TimeSpan:
-                    return (TimeSpan)json1;
+                    return (TimeSpan)token;
                 case JTokenType.Float:
-                    return (double)json1;
+                    return (double)token;
                 case JTokenType.Boolean:
-                    return (bool)json1;
+                    return (bool)token;
                 case JTokenType.Bytes:
-                    return (byte[])json1;
+                    return (byte[])token;
                 case JTokenType.Date:
-                    return (DateTime)json1;
+                    return (DateTime)token;
                 case JTokenType.Guid:
-                    return (Guid)json1;
+                    return (Guid)token;
                 case JTokenType.Integer:
-                    return (long)json1;
+                    return (long)token;
                 case JTokenType.Null:
                     return null;
                 case JTokenType.Uri:
-                    return (Uri)json1;
+                    return (Uri)token;
             }
 
             // Objects, arrays and other token types are returned as the raw JToken. A missing path
             // returns null.
-            return json1;
+            return token;
         }
     }
 }
