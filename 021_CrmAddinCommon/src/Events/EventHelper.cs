@@ -111,8 +111,8 @@ namespace CrmAddin.Common.Events
 		/// <returns>True if the call matches the addin's event settings, false if not.</returns>
 		public static bool PassesEventConfig(EventSettings settings, MergedCallModel call)
 		{
-			// The cast requires CallTypes to be a string array; a null CallTypes throws here.
-			if (!EventHelper.StateWanted(call, (string[])settings.CallTypes)) { return false; }
+			// A null CallTypes throws here.
+			if (!EventHelper.StateWanted(call, settings.CallTypes)) { return false; }
 
 			if (!EventHelper.DirectionWanted(call.Direction, settings.Direction)) { return false; }
 

@@ -147,7 +147,7 @@ namespace CrmAddin.Common.Events
 			if (!ignoreCallType)
 			{
 				// Skipped when ignoreCallType is set, so the stored CallTypes stay unchanged.
-				settings.CallTypes = ((object[])this._callTypes.SelectedValues).Select(v => v as string).ToArray();
+				settings.CallTypes = this._callTypes.SelectedValues.Select(v => v as string).ToArray();
 			}
 		}
 

@@ -27,12 +27,12 @@ namespace IXRIRIX.Common.Device
 
         public Task KickPeers(IEnumerable<string> peers)
         {
-            return ((IChatFeature)Parent).KickPeers(this, peers);
+            return Parent.KickPeers(this, peers);
         }
 
         public Task InvitePeers(IEnumerable<string> peers)
         {
-            return ((IChatFeature)Parent).InvitePeers(this, peers);
+            return Parent.InvitePeers(this, peers);
         }
 
         /// <summary>
@@ -94,7 +94,7 @@ namespace IXRIRIX.Common.Device
 
         public Task ChangeSubject(string subject)
         {
-            return ((IChatFeature)Parent).ChangeSubject(this, subject);
+            return Parent.ChangeSubject(this, subject);
         }
 
         /// <summary>

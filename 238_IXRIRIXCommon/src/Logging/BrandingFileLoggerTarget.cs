@@ -17,7 +17,7 @@ namespace IXRIRIX.Common.Logging
                 return true;
 
             // Entries pass only when their level is at or below the branding setting's value.
-            return e.Level <= (LogLevel)Branding.Branding.General.LogLevel.Value;
+            return e.Level <= Branding.Branding.General.LogLevel.Value;
         }
     }
 }
