@@ -80,7 +80,7 @@ namespace IXRIRIX.Common
 
         public static string Server => BrandingString("ProfileServerString");
 
-        public static int? Port => int.TryParse(BrandingString("XsiCtiPortInteger"), out var port) ? port : (int?)null;
+        public static int? Port => int.TryParse(BrandingString("XsiCtiPortInteger"), out var port) ? port : null;
 
         public static string CaCerts => BrandingString("CaCertsString");
 

@@ -34,7 +34,7 @@ namespace IXRIRIX.Common.Networking
                     {
                         await output.WriteAsync(buffer, 0, read, cancellationToken).ConfigureAwait(false);
                         done += read;
-                        onProgress?.Invoke(total, done, total > 0 ? Math.Round(100.0 * done / total.Value, 2) : (double?)null);
+                        onProgress?.Invoke(total, done, total > 0 ? Math.Round(100.0 * done / total.Value, 2) : null);
                     }
                 }
             }

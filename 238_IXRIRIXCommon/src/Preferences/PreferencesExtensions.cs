@@ -41,7 +41,7 @@ namespace IXRIRIX.Common.Preferences
         public static DateTime? GetDateTime(this IPreferences prefs, string key, string tag = null)
         {
             var s = prefs.GetString(PreferencesKey.Tagged(key, tag));
-            return DateTime.TryParse(s, CultureInfo.InvariantCulture, DateTimeStyles.RoundtripKind, out var d) ? d : (DateTime?)null;
+            return DateTime.TryParse(s, CultureInfo.InvariantCulture, DateTimeStyles.RoundtripKind, out var d) ? d : null;
         }
 
         public static void SetDateTime(this IPreferences prefs, string key, DateTime value, string tag = null) =>

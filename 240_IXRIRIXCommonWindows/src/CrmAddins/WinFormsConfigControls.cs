@@ -44,7 +44,7 @@ namespace IXRIRIX.Common.Windows.CrmAddins
                 case OptionButton ob:
                     ButtonBase check = ob.Type == OptionButton.OptionButtonType.Radio
                         ? new RadioButton { Text = ob.Label, Checked = ob.Selected, AutoSize = true }
-                        : (ButtonBase)new CheckBox { Text = ob.Label, Checked = ob.Selected, AutoSize = true };
+                        : new CheckBox { Text = ob.Label, Checked = ob.Selected, AutoSize = true };
                     EventHandler changed = (s, e) => ob.Selected = check is RadioButton r ? r.Checked : ((CheckBox)check).Checked;
                     if (check is RadioButton rb) rb.CheckedChanged += changed; else ((CheckBox)check).CheckedChanged += changed;
                     Bind(ob, nameof(OptionButton.Selected), () =>

@@ -92,7 +92,7 @@ namespace IXRIRIX.Common.Core.Providers
                     var error = new HttpResponseException(response.Headers, response.StatusCode, response.ReasonPhrase);
                     // Refused credentials are the server's answer, not a missing one.
                     throw response.StatusCode == System.Net.HttpStatusCode.Unauthorized
-                        ? new AuthoritiveFailureException(AuthoritiveFailureException.FailureType.Unauthorized, error) : (Exception)error;
+                        ? new AuthoritiveFailureException(AuthoritiveFailureException.FailureType.Unauthorized, error) : error;
                 }
             }
 
