@@ -65,8 +65,7 @@ namespace IXRIRIX.Domain.Models
 
         public override int GetHashCode()
         {
-            int hashCode = (UniqueId != null ? UniqueId.GetHashCode() : 0);
-            return hashCode;
+            return (UniqueId != null ? UniqueId.GetHashCode() : 0);
         }
 
         public bool HasEmail { get; }

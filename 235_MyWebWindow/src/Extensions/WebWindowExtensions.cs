@@ -118,8 +118,7 @@ namespace MyWebWindow.Extensions
             var js =
                 JsUtils.MultilineEvalFunction(
                     methods.Select(s => JsUtils.BuildInvokeStrWithSemicolon(w.SerializerSettingsOrDefault, s.Key, s.Value)));
-            var ret = w.EvaluateJavaScript(js);
-            return ret;
+            return w.EvaluateJavaScript(js);
         }
 
         public static JToken EvaluateJavaScriptAsJson(this WebWindow w, string js)

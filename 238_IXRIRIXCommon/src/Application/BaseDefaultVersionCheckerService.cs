@@ -89,8 +89,7 @@ namespace IXRIRIX.Common.Application
         public virtual string GetInstallerFileName(VersionResult v)
         {
             var fileName = Path.GetFileName(v.DownloadUrl);
-            var filePath = Path.Combine(Platform.Platform.Current.IntegratorTempFolder, fileName);
-            return filePath;
+            return Path.Combine(Platform.Platform.Current.IntegratorTempFolder, fileName);
         }
 
         public virtual async Task DownloadWithProgress(string outputFile, VersionResult version, CancellationToken ctToken, Action<double> onProgress = null)

@@ -74,8 +74,7 @@ namespace IXRIRIX.Common.Branding
                 return arrInstance;
             }
 
-            var value = Convert.ChangeType(strValue, propertyType);
-            return value;
+            return Convert.ChangeType(strValue, propertyType);
         }
     }
 }
