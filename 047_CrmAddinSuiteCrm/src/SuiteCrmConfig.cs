@@ -33,9 +33,9 @@ namespace CrmAddin.SuiteCrm
 
         public override Task SaveConfig(IKeyValueStorage storage)
         {
-            _currentSettings.Url = (string)_url.Value;
-            _currentSettings.ClientId = (string)_clientId.Value;
-            _currentSettings.ClientSecret = (string)_clientSecret.Value;
+            _currentSettings.Url = _url.Value;
+            _currentSettings.ClientId = _clientId.Value;
+            _currentSettings.ClientSecret = _clientSecret.Value;
             _currentSettings.EnabledModuleIds = _modules.SelectedValues.Select(v => SuiteCrmAddin.GetModuleId((string)v)).ToArray();
             return _currentSettings.SaveTo(storage);
         }
