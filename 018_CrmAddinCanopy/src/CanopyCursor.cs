@@ -93,7 +93,7 @@ namespace CrmAddin.Canopy
       string nextCursor = "";
       while (_canceller?.IsCancellationRequested != true)
       {
-        var response = await _addin.Client.ListAsync(modifiedSinceUtc, 100, nextCursor).ConfigureAwait(false);
+        var response = await _addin.Client.ListAsync(modifiedSinceUtc, CanopySettings.ApiPageSize, nextCursor).ConfigureAwait(false);
         nextCursor = (string)response["next_cursor"];
         var page = response["clients"] as JArray;
         foreach(JObject record in page.Cast<JObject>())
@@ -113,7 +113,7 @@ namespace CrmAddin.Canopy
           _operations.Add(new CursorOperation(opType, rec));
         }
         // A page shorter than 100 items, or an empty or null cursor, marks the last page.
-        if(page.Count < 100 || string.IsNullOrEmpty(nextCursor))
+        if(page.Count < CanopySettings.ApiPageSize || string.IsNullOrEmpty(nextCursor))
         {
           break;
         }
