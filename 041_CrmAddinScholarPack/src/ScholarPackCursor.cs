@@ -109,7 +109,7 @@ namespace CrmAddin.ScholarPack
             // 3.
             while (_canceller?.IsCancellationRequested != true)
             {
-                var studentsData = (JArray)(await _addin.Client.ListAsync("students/student_id", ++pageNum, 100).ConfigureAwait(false))["data"] ?? new JArray();
+                var studentsData = (JArray)(await _addin.Client.ListAsync("students/student_id", ++pageNum, ScholarPackSettings.ApiPageSize).ConfigureAwait(false))["data"] ?? new JArray();
                 foreach (JObject student in studentsData)
                 {
                     // Dictionary.Add throws on a duplicate uuid, which aborts the whole cache. The
@@ -117,7 +117,7 @@ namespace CrmAddin.ScholarPack
                     // with a partial cache.
                     studentIdsList.Add((string)student["student_uuid"], (string)student["student_id"]);
                 }
-                if (studentsData.Count < 100)
+                if (studentsData.Count < ScholarPackSettings.ApiPageSize)
                     break;
             }
 
@@ -147,7 +147,7 @@ namespace CrmAddin.ScholarPack
             int pageNum = 0;
             while (_canceller?.IsCancellationRequested != true)
             {
-                var data = (JArray)(await _addin.Client.ListAsync(rt.EntityApiEndPoint, ++pageNum, 100).ConfigureAwait(false))["data"] ?? new JArray();
+                var data = (JArray)(await _addin.Client.ListAsync(rt.EntityApiEndPoint, ++pageNum, ScholarPackSettings.ApiPageSize).ConfigureAwait(false))["data"] ?? new JArray();
                 foreach (JObject val in data.Cast<JObject>())
                 {
                     if (rt.Id == "Contact")
@@ -193,7 +193,7 @@ namespace CrmAddin.ScholarPack
                         _operations.Add(new CursorOperation(CursorOperationType.Added, rec));
                     }
                 }
-                if (data.Count() < 100) break;
+                if (data.Count() < ScholarPackSettings.ApiPageSize) break;
             }
         }
 
