@@ -125,7 +125,7 @@ namespace CrmAddin.Teamleader
 			int pageNumber = 1;
 			while (!_canceller.IsCancellationRequested)
 			{
-				var companies = await _addin.Client.ListCompanies(null, null, pageNumber: pageNumber++, pageSize: 50).ConfigureAwait(false);
+				var companies = await _addin.Client.ListCompanies(null, null, pageNumber: pageNumber++, pageSize: ApiClient.MAX_PAGE_SIZE).ConfigureAwait(false);
 
 				foreach (var company in companies)
 				{
@@ -137,7 +137,7 @@ namespace CrmAddin.Teamleader
 
 				// A short page is the last page; for example 50 items request page 2, which
 				// returns 0 and ends the loop.
-				if ((companies?.Length ?? 0) < 50)
+				if ((companies?.Length ?? 0) < ApiClient.MAX_PAGE_SIZE)
 					break;
 			}
 		}
@@ -195,7 +195,7 @@ namespace CrmAddin.Teamleader
 			int pageNumber = 1;
 			while (_canceller?.IsCancellationRequested != true)
 			{
-				var contacts = await _addin.Client.ListContacts(null, null, pageNumber: pageNumber++, pageSize: 50).ConfigureAwait(false);
+				var contacts = await _addin.Client.ListContacts(null, null, pageNumber: pageNumber++, pageSize: ApiClient.MAX_PAGE_SIZE).ConfigureAwait(false);
 
 				foreach (var contact in contacts)
 				{
@@ -205,7 +205,7 @@ namespace CrmAddin.Teamleader
 					gotContactCallback(contact);
 				}
 
-				if ((contacts?.Length ?? 0) < 50)
+				if ((contacts?.Length ?? 0) < ApiClient.MAX_PAGE_SIZE)
 					break;
 			}
 		}

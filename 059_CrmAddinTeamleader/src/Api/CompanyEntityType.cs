@@ -60,12 +60,12 @@ namespace CrmAddin.Teamleader.Api
 			// local filter can drop rows from each page.
 			while (results.Count < searchParameters.Offset + searchParameters.Count)
 			{
-				var result = await ((TeamleaderAddin)addin).Client.ListCompanies(searchParameters.Others, searchTerm, page++, 50).ConfigureAwait(false);
+				var result = await ((TeamleaderAddin)addin).Client.ListCompanies(searchParameters.Others, searchTerm, page++, ApiClient.MAX_PAGE_SIZE).ConfigureAwait(false);
 				results.AddRange(result.Where(r => r.MatchesSearchParameters(searchParameters)));
 
 				// A short page means the last page was reached; without this the loop would never
 				// end when too few rows match.
-				if (result.Length < 50)
+				if (result.Length < ApiClient.MAX_PAGE_SIZE)
 					break;
 			}
 

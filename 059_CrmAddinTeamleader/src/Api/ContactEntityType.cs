@@ -53,12 +53,12 @@ namespace CrmAddin.Teamleader.Api
 			// the loop.
 			while (results.Count < (searchParameters.Offset + searchParameters.Count))
 			{
-                var found = await ((TeamleaderAddin)addin).Client.ListContacts(searchParameters.Others, searchTerm, page++, 50).ConfigureAwait(false);
+                var found = await ((TeamleaderAddin)addin).Client.ListContacts(searchParameters.Others, searchTerm, page++, ApiClient.MAX_PAGE_SIZE).ConfigureAwait(false);
 
                 // The service search is broad, so each row is re-checked locally against the full
                 // search parameters before it counts.
                 results.AddRange(found.Where(r => r.MatchesSearchParameters(searchParameters)));
-                if (found.Length < 50) break;
+                if (found.Length < ApiClient.MAX_PAGE_SIZE) break;
             }
             return results.Skip(searchParameters.Offset).Take(searchParameters.Count).ToArray();
         }
