@@ -154,7 +154,7 @@ namespace CrmAddin.Topdesk
 
             List<CursorOperation> result = new List<CursorOperation>();
             // A MaxPageSize of 0 makes every call return an empty page.
-            while (result.Count < ((_parameters.MaxPageSize < 0) ? 100 : _parameters.MaxPageSize))
+            while (result.Count < ((_parameters.MaxPageSize < 0) ? TopdeskSettings.CursorPageSize : _parameters.MaxPageSize))
             {
                 try
                 {
