@@ -128,7 +128,7 @@ namespace CrmAddin.Simplicate
 				var response = await _addin.Client.ListRecordsAsync(
 					recordType.Module,
 					recordType.Id,
-					start, 100,
+					start, SimplicateSettings.MaxLimit,
 					recordType.Fields,
 					"updated_at",
 					filter).ConfigureAwait(false);

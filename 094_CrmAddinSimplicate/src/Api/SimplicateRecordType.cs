@@ -89,7 +89,7 @@ namespace CrmAddin.Simplicate.Api
       // Metadata.Count is reached.
       while (results.Count < (searchParameters.Offset + searchParameters.Count))
       {
-        var response = await simplicate.ListRecordsAsync(Module, Id, start, 100, Fields, null, filters).ConfigureAwait(false);
+        var response = await simplicate.ListRecordsAsync(Module, Id, start, SimplicateSettings.MaxLimit, Fields, null, filters).ConfigureAwait(false);
         foreach (var json in response.Data)
         {
           // People already found elsewhere are skipped, to avoid duplicates across record types.
