@@ -73,7 +73,7 @@ namespace CrmAddin.Gripp
                 // its record kind.
                 requests[i] = new Api.GetRequest(i, recordTypes[i].Id, _addin.Settings.IncludeInactive ? new Api.Filter[0]
                     : new[] { new Api.Filter($"{recordTypes[i].Id}.active", "equals", true) },
-                    new Api.Options(0, 250, $"{recordTypes[i].Id}.id"));
+                    new Api.Options(0, GrippSettings.MaxCachePageSize, $"{recordTypes[i].Id}.id"));
             }
 
             // All kinds that still have pages are sent in one batch. Each kind leaves the batch
@@ -105,7 +105,7 @@ namespace CrmAddin.Gripp
                         requests.Remove(response.Id);
                     }
                     else
-                        requests[response.Id].Options = new Api.Options(response.Result.NextStart, 250, $"{recordType.Id}.id");
+                        requests[response.Id].Options = new Api.Options(response.Result.NextStart, GrippSettings.MaxCachePageSize, $"{recordType.Id}.id");
                 }
             }
         }
