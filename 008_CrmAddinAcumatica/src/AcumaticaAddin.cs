@@ -398,8 +398,7 @@ namespace CrmAddin.Acumatica
             if (p == null)
                 throw new ArgumentNullException(nameof(p));
 
-            var cursor = new AcumaticaCursor(this, p);
-            return cursor;
+            return new AcumaticaCursor(this, p);
         }
     }
 }
