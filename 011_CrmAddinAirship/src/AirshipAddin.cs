@@ -245,8 +245,7 @@ namespace CrmAddin.Airship
 			var entity = eet.CreateEmptyEntity();
 
 			// The internal CRM Entity type should never be exposed. Consumers should only interact with AddressBookRecord and/or subsequent AddressBookFields. Use the ABR to instantiate the required CRM Entity, and Fill it with values.
-			var rec = eet.CreateAbrFromEntity(this, entity);
-			return rec;
+			return eet.CreateAbrFromEntity(this, entity);
 		}
 
 		/// <summary>
