@@ -338,8 +338,7 @@ namespace CrmAddin.BusinessCentral
         {
 			// An unknown type id makes rt null, so the next line throws NullReferenceException.
 			var rt = FindAddressBookRecordTypeById(typeId) as CrmRecordType;
-            var records = rt.GetAddressBookRecordFromJson(new JObject());
-            return records;
+            return rt.GetAddressBookRecordFromJson(new JObject());
         }
 
         public async Task<AddressBookRecord> Save(AddressBookRecord addressBookRecord)
