@@ -493,8 +493,7 @@ namespace CrmAddin.QuabeRex
                 if (records.Count >= offset + limit) break;
             }
 
-            var ret = records.Skip(offset).Take(limit).ToArray();
-            return ret;
+            return records.Skip(offset).Take(limit).ToArray();
         }
 
         public Task<AddinRecord[]> GetRelatedDataBySearchParameters(RelatedSearchParameters search, RelatedDataRecordType[] relatedDataTypes)

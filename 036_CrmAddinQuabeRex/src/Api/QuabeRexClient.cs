@@ -21,8 +21,7 @@ namespace CrmAddin.QuabeRex.Api
         /// </summary>
         internal async Task<JArray> RelationshipSearch(JObject searchObj)
         {
-            var result = await PostAsync<JArray>("relationships/search", searchObj).ConfigureAwait(false);
-            return result;
+            return await PostAsync<JArray>("relationships/search", searchObj).ConfigureAwait(false);
         }
 
         internal async Task<JArray> GetRelationshipRelated(string id, string entity)
@@ -39,20 +38,17 @@ namespace CrmAddin.QuabeRex.Api
         /// </summary>
         internal async Task<JObject> Get(string url)
         {
-            var result = await GetAsync<JObject>(url).ConfigureAwait(false);
-            return result;
+            return await GetAsync<JObject>(url).ConfigureAwait(false);
         }
 
         internal async Task<JObject> CreateCall(JObject call)
         {
-            var result = await PostAsync<JObject>("telephone_calls/", call).ConfigureAwait(false);
-            return result;
+            return await PostAsync<JObject>("telephone_calls/", call).ConfigureAwait(false);
         }
 
         internal async Task<JObject> CreateEntity(string endpoint, JObject call)
         {
-            var result = await PostAsync<JObject>(endpoint, call).ConfigureAwait(false);
-            return result;
+            return await PostAsync<JObject>(endpoint, call).ConfigureAwait(false);
         }
     }
 
