@@ -349,8 +349,7 @@ namespace CrmAddin.RecruitNowCockpit
             await Task.WhenAll(tasks).ConfigureAwait(false);
             // The sort by type id and then record id gives a stable order, so the offset and limit
             // pick the same slice across calls even though the results were gathered concurrently.
-            var result = records.OrderBy(rdr => rdr.Type.Id).ThenBy(rdr => rdr.Id).Skip(offset).Take(limit).ToArray();
-            return result;
+            return records.OrderBy(rdr => rdr.Type.Id).ThenBy(rdr => rdr.Id).Skip(offset).Take(limit).ToArray();
         }
 
         public Task<AddinRecord[]> GetRelatedDataBySearchParameters(RelatedSearchParameters search, RelatedDataRecordType[] relatedDataTypes)
