@@ -336,8 +336,7 @@ namespace CrmAddin.RevIO
         {
             // If typeId does not resolve to a CrmRecordType, rt is null and the next line throws.
             var rt = FindAddressBookRecordTypeById(typeId) as CrmRecordType;
-            var rec = rt.GetAddressBookRecordFromJson(new JObject());
-            return rec;
+            return rt.GetAddressBookRecordFromJson(new JObject());
         }
 
         public async Task<AddressBookRecord> Save(AddressBookRecord addressBookRecord)
