@@ -195,8 +195,7 @@ namespace CrmAddin.Street
 			// Paging is applied after all record types have been merged and sorted by id, so every
 			// type's search runs in full for each page. For example, Offset 20 and Count 10 over
 			// 35 merged hits return hits 21 to 30.
-			var result = searchResults.SelectMany(rec => rec).OrderBy(abr => abr.Id).Skip(searchParameters.Offset).Take(searchParameters.Count).ToArray();
-			return result;
+			return searchResults.SelectMany(rec => rec).OrderBy(abr => abr.Id).Skip(searchParameters.Offset).Take(searchParameters.Count).ToArray();
 		}
 
 		/// <inheritdoc />
