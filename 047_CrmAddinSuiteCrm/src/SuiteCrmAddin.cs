@@ -311,8 +311,7 @@ namespace CrmAddin.SuiteCrm
 		{
 			// The type id must match a loaded SuiteCRM record type; otherwise t is null.
 			var t = FindAddressBookRecordTypeById(typeId) as SuiteCrmRecordTypeBase;
-			var abr = t.GetAddressBookRecordFromJson(new JObject());
-			return abr;
+			return t.GetAddressBookRecordFromJson(new JObject());
 		}
 		public async Task<AddressBookRecord> Save(AddressBookRecord addressBookRecord)
 		{

@@ -96,8 +96,7 @@ namespace CrmAddin.SuiteCrm.Api
 
         internal async Task<SuiteCrmRecordsResponse> GetRecordsAsync(string url)
         {
-            var response = await GetAsync<SuiteCrmRecordsResponse>(url).ConfigureAwait(false);
-            return response;
+            return await GetAsync<SuiteCrmRecordsResponse>(url).ConfigureAwait(false);
         }
 
         protected override bool TryGetApiSpecificException(HttpResponseException hrx, out Exception apiException)
