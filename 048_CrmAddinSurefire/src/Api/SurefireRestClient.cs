@@ -86,8 +86,7 @@ namespace CrmAddin.Surefire.Api
 			using (var sr = new StreamReader(resp))
 			using (JsonReader reader = new JsonTextReader(sr))
 			{
-				var records = JArray.Load(reader);
-				return records;
+				return JArray.Load(reader);
 			}
 		}
 	}
