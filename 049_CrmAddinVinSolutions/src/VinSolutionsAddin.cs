@@ -461,8 +461,7 @@ namespace CrmAddin.VinSolutions {
         public AddressBookRecord CreateEmptyRecord(string typeId) {
             var cet = EnabledEntityTypes.FirstOrDefault(et => et.ApiResource == typeId);
             var entity = cet.CreateEmptyEntity();
-            var abr = cet.CreateAbrFromEntity(this, entity);
-            return abr;
+            return cet.CreateAbrFromEntity(this, entity);
         }
 
         public async Task<AddressBookRecord> Save(AddressBookRecord addressBookRecord) {
