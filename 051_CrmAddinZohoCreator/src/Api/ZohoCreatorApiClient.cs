@@ -115,8 +115,7 @@ namespace CrmAddin.ZohoCreator.Api
                 // The report path uses the ReportLinkName, AccountOwnerName and AppLinkName
                 // properties, which must be set beforehand because this method does not check
                 // them.
-                var result = await GetListResponseAsync($"{AccountOwnerName}/{AppLinkName}/report/{ReportLinkName}?{q.XamarinSafeQueryToString()}", headers).ConfigureAwait(false);
-                return result;
+                return await GetListResponseAsync($"{AccountOwnerName}/{AppLinkName}/report/{ReportLinkName}?{q.XamarinSafeQueryToString()}", headers).ConfigureAwait(false);
             }
             catch (ZCApiException zcx) when (zcx.StatusCode == HttpStatusCode.NotFound && zcx.ErrorCode == 3100)
             {
