@@ -347,8 +347,7 @@ namespace CrmAddin.Vantagepoint
             var query = HttpUtility.ParseQueryString("");
             query["nonce"] = nonce;
             // The url already holds "#!", so the nonce query ends up inside the fragment.
-            var result = $"{url}?{query}";
-            return result;
+            return $"{url}?{query}";
         }
 
         private string GetAnonymousPopUrl(AddinRecord addinRecord)
@@ -361,8 +360,7 @@ namespace CrmAddin.Vantagepoint
             var tableName = fields[0];
             var uid = fields[1];
             var baseUrl = Settings.Url.TrimEnd('/');
-            var result = baseUrl + "/app/#!" + tableName + "/view/0/0/" + uid + "/hybrid";
-            return result;
+            return baseUrl + "/app/#!" + tableName + "/view/0/0/" + uid + "/hybrid";
         }
 
         public bool SupportsDelta { get { return true; } }
