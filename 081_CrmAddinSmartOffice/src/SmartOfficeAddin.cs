@@ -400,8 +400,7 @@ namespace CrmAddin.SmartOffice
 
         public ICursor GetCursor(CursorParameters p)
         {
-            var cursor = new SmartOfficeCursor(this, p ?? throw new ArgumentNullException(nameof(p)));
-            return cursor;
+            return new SmartOfficeCursor(this, p ?? throw new ArgumentNullException(nameof(p)));
         }
 
         #endregion ICursorFeature
