@@ -64,8 +64,7 @@ namespace CrmAddin.Freshdesk.Api
 
 		internal async Task<PaginatedResponse> ListAllCompaniesAsync(CancellationToken cancellationToken)
 		{
-			var res = await GetPaginated("companies", cancellationToken).ConfigureAwait(false);
-			return res;
+			return await GetPaginated("companies", cancellationToken).ConfigureAwait(false);
 		}
 
 		internal async Task<PaginatedResponse> GetPaginated(string uri, CancellationToken cancellationToken)
