@@ -445,8 +445,7 @@ namespace CrmAddin.Gripp
 
             // Sorting by type and then id gives a stable order across the parallel results before
             // the requested page is taken.
-            var returns = records.OrderBy(rdr => rdr.Type.Id).ThenBy(rdr => rdr.Id).Skip(offset).Take(limit).ToArray();
-            return returns;
+            return records.OrderBy(rdr => rdr.Type.Id).ThenBy(rdr => rdr.Id).Skip(offset).Take(limit).ToArray();
         }
 
         /// <summary>

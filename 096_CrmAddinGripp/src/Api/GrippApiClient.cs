@@ -23,8 +23,7 @@ namespace CrmAddin.Gripp.Api
         /// </summary>
         internal async Task<JsonRpcResponse<T>[]> PostRequestsAsync<T>(JsonRpcRequest[] requests)
         {
-            var response = await PostAsync<JsonRpcResponse<T>[]>("", requests).ConfigureAwait(false);
-            return response;
+            return await PostAsync<JsonRpcResponse<T>[]>("", requests).ConfigureAwait(false);
         }
 
         /// <summary>
@@ -43,14 +42,12 @@ namespace CrmAddin.Gripp.Api
         {
             // A null filter array is sent as an empty list, since the service expects the filter
             // argument to be present.
-            var response = await PostRequestAsync<ListResult>(entity + ".get", filters ?? Array.Empty<Filter>(), new Options(first, max, orderBy)).ConfigureAwait(false);
-            return response;
+            return await PostRequestAsync<ListResult>(entity + ".get", filters ?? Array.Empty<Filter>(), new Options(first, max, orderBy)).ConfigureAwait(false);
         }
 
         internal async Task<CreateResult> CreateAsync(string entity, JObject data)
         {
-            var result = await PostRequestAsync<CreateResult>(entity + ".create", data).ConfigureAwait(false);
-            return result;
+            return await PostRequestAsync<CreateResult>(entity + ".create", data).ConfigureAwait(false);
         }
 
         internal async Task<ListResult> ListRelatedAsync(string typeId, string filterField, int filterValue, int maxResults, string sortField)
@@ -59,8 +56,7 @@ namespace CrmAddin.Gripp.Api
             var filter = new Filter(typeId + "." + filterField, "equals", filterValue);
             // A null sort field leaves the order to the service.
             var sortFieldEntityPrefixed = sortField != null ? typeId + "." + sortField : null;
-            var response = await PostRequestAsync<ListResult>(typeId + ".get", new[] { filter }, new Options(0, maxResults, sortFieldEntityPrefixed)).ConfigureAwait(false);
-            return response;
+            return await PostRequestAsync<ListResult>(typeId + ".get", new[] { filter }, new Options(0, maxResults, sortFieldEntityPrefixed)).ConfigureAwait(false);
         }
     }
 
