@@ -274,8 +274,7 @@ namespace CrmAddin.GraphContacts
 
       // Results from all related types are merged, sorted newest first, and only then paged by
       // offset and limit.
-      var rslt = results.OrderByDescending(r => r.DateTimeUtc).Skip(offset).Take(limit).ToArray();
-      return rslt;
+      return results.OrderByDescending(r => r.DateTimeUtc).Skip(offset).Take(limit).ToArray();
     }
 
     public async Task<AddinRecord[]> GetRelatedDataBySearchParameters(RelatedSearchParameters search, RelatedDataRecordType[] relatedDataTypes)
@@ -284,8 +283,7 @@ namespace CrmAddin.GraphContacts
       await Task.WhenAll(relatedDataTypes.Select(dt => ((GraphRelatedActivityRecordType)dt).SearchAsync(results, search, new[] { search.EmailAddress }))).ConfigureAwait(false);
       // Ordering by Id gives a repeatable order across the concurrent searches before paging is
       // applied.
-      var rslt = results.OrderBy(r => r.Id).Skip(search.Offset).Take(search.Count).ToArray();
-      return rslt;
+      return results.OrderBy(r => r.Id).Skip(search.Offset).Take(search.Count).ToArray();
     }
   }
 }
