@@ -289,15 +289,15 @@ namespace CrmAddin.RevIO
             }
             if (nameof(CreatePhoneActivity).Equals(addinAction?.Action, StringComparison.Ordinal))
             {
-                return (AddinRecord)await CreatePhoneActivity(abr, cac).ConfigureAwait(false);
+                return await CreatePhoneActivity(abr, cac).ConfigureAwait(false);
             }
             else if ($"{nameof(CreatePhoneActivity)}AndShow".Equals(addinAction?.Action, StringComparison.Ordinal))
             {
-                return (AddinRecord)await CreatePhoneActivity(abr, cac, true).ConfigureAwait(false);
+                return await CreatePhoneActivity(abr, cac, true).ConfigureAwait(false);
             }
             else if ($"{nameof(CreatePhoneActivity)}AndEdit".Equals(addinAction?.Action, StringComparison.Ordinal))
             {
-                return (AddinRecord)await CreatePhoneActivity(abr, cac, true, true).ConfigureAwait(false);
+                return await CreatePhoneActivity(abr, cac, true, true).ConfigureAwait(false);
             }
             else
             {
