@@ -33,7 +33,7 @@ namespace CrmAddin.Surefire
 			this._currentSettings.ApiKey = this._ApiKey.Value;
 			// SelectedValues is cast to object[], so the list must hand back an array; entries
 			// that are not strings become null.
-			this._currentSettings.EnabledEntityTypeNames = ((object[])this._enabledEntityNames.SelectedValues).Select(v => v as string).ToArray();
+			this._currentSettings.EnabledEntityTypeNames = this._enabledEntityNames.SelectedValues.Select(v => v as string).ToArray();
 			this._currentSettings.TestMode = this._TestMode.Selected;
 			return this._currentSettings.SaveTo(storage);
 		}
