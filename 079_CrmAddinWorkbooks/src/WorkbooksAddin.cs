@@ -332,7 +332,7 @@ namespace CrmAddin.Workbooks
 			var recordInfo = new
 			{
 				start_date = call.Start.ToString("ddd MMM dd HH:mm:ss UTC yyyy", CultureInfo.InvariantCulture),
-				end_date = call.Completed ? (call.Start + call.Duration).ToString("ddd MMM dd HH:mm:ss UTC yyyy", CultureInfo.InvariantCulture) : (string)null,
+				end_date = call.Completed ? (call.Start + call.Duration).ToString("ddd MMM dd HH:mm:ss UTC yyyy", CultureInfo.InvariantCulture) : null,
 				object_manager = parentRecType.Metadata.ClassName,
 				description = call.Description.Replace(Environment.NewLine, "<br/>" + Environment.NewLine),
 				duration = (long)call.Duration.TotalSeconds,

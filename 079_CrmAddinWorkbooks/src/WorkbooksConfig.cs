@@ -39,7 +39,7 @@ namespace CrmAddin.Workbooks
             _currentSettings.ApiKey = _apiKey.Value;
             _currentSettings.PhoneSearchMode = (string)_phoneSearchMode.Value;
             _currentSettings.EnabledRecordTypeNames =
-                ((object[])_enabledEntityNames.SelectedValues).Select(v => v as string).ToArray();
+                _enabledEntityNames.SelectedValues.Select(v => v as string).ToArray();
             return _currentSettings.SaveTo(storage);
         }
 
@@ -90,7 +90,7 @@ namespace CrmAddin.Workbooks
 
         async void ListRecordTypes_Clicked(object sender, EventArgs e)
         {
-            await ListRecordTypesAsync((object[])(_enabledEntityNames.SelectedValues)).ConfigureAwait(true);
+            await ListRecordTypesAsync(_enabledEntityNames.SelectedValues).ConfigureAwait(true);
         }
 
         /// <summary>
