@@ -37,13 +37,13 @@ namespace CrmAddin.ZohoCrm
 			var image = ZohoCrmAddin.GetImage (Name);
 			// A missing or empty date field leaves the date null, which becomes the default
 			// DateTime in the record.
-			var date = string.IsNullOrEmpty (DateField) ? null : (DateTime?)((JToken)json).SelectToken (DateField);
-			var title = string.IsNullOrEmpty (TitleField) ? null : (string)((JToken)json).SelectToken (TitleField);
-			var description = string.IsNullOrEmpty (DescriptionField) ? null : (string)((JToken)json).SelectToken (DescriptionField);
+			var date = string.IsNullOrEmpty (DateField) ? null : (DateTime?)json.SelectToken (DateField);
+			var title = string.IsNullOrEmpty (TitleField) ? null : (string)json.SelectToken (TitleField);
+			var description = string.IsNullOrEmpty (DescriptionField) ? null : (string)json.SelectToken (DescriptionField);
 			// A listed field may be absent from the JSON; a missing path gives a null token
 			// here, which leaves that field empty.
-			var fields = Fields.Select (f => new KeyValuePair<string, object> (f, ((JToken)json).SelectToken (f)?.Value<object> ())).ToDictionary (kvp => kvp.Key, kvp => kvp.Value);
-			var activityType = ((string)((JToken)json).SelectToken ("Activity_Type")).OrDefaultIfNullOrEmpty (PopTab);
+			var fields = Fields.Select (f => new KeyValuePair<string, object> (f, json.SelectToken (f)?.Value<object> ())).ToDictionary (kvp => kvp.Key, kvp => kvp.Value);
+			var activityType = ((string)json.SelectToken ("Activity_Type")).OrDefaultIfNullOrEmpty (PopTab);
 			if (!string.IsNullOrEmpty (activityType))
 				activityType += "/";
 			// The id is prefixed with the activity type (or PopTab) and a slash, and falls back to
