@@ -37,7 +37,7 @@ namespace CrmAddin.Gripp
         public override object GetFieldValue(CrmRelatedRecordFieldDescriptor descriptor, JObject json)
         {
             if (descriptor.WellKnownName == RelatedFieldWellKnownName.Title)
-                return $"{((JObject)json).SelectToken("firstname")} {((JObject)json).SelectToken("lastname")}".Trim();
+                return $"{json.SelectToken("firstname")} {json.SelectToken("lastname")}".Trim();
             return base.GetFieldValue(descriptor, json);
         }
     }
