@@ -159,16 +159,16 @@ namespace CrmAddin.ReAmaze.Api
                     for (var i = 0; i < phones.Count; i++)
                     {
                         if (i == 0)
-                            fields.Add(new AddressBookField(AddressBookFieldDescriptor.Phone, (string)phones[i]));
+                            fields.Add(new AddressBookField(AddressBookFieldDescriptor.Phone, phones[i]));
                         else
-                            fields.Add(new AddressBookField(AddressBookFieldDescriptor.Phone.CloneWithNewName("Phone" + i), (string)phones[i]));
+                            fields.Add(new AddressBookField(AddressBookFieldDescriptor.Phone.CloneWithNewName("Phone" + i), phones[i]));
                     }
                     for (var i = 0; i < emails.Count; i++)
                     {
                         if (i == 0)
-                            fields.Add(new AddressBookField(AddressBookFieldDescriptor.Email, (string)emails[i]));
+                            fields.Add(new AddressBookField(AddressBookFieldDescriptor.Email, emails[i]));
                         else
-                            fields.Add(new AddressBookField(AddressBookFieldDescriptor.Email.CloneWithNewName("Email" + i), (string)emails[i]));
+                            fields.Add(new AddressBookField(AddressBookFieldDescriptor.Email.CloneWithNewName("Email" + i), emails[i]));
                     }
 
                 }
