@@ -361,7 +361,7 @@ namespace CrmAddin.NetSuite
 				body = call.basic.message?.FirstOrDefault()?.searchValue;
 				// A missing date becomes default(DateTime), DateTime.MinValue, rather than null.
 				// Customer and Contact rows never set a date, so they keep this value.
-				date = ((DateTime?)call.basic.startDate?.FirstOrDefault()?.searchValue).GetValueOrDefault();
+				date = (call.basic.startDate?.FirstOrDefault()?.searchValue).GetValueOrDefault();
 			}
 
 			// Tasks
@@ -371,7 +371,7 @@ namespace CrmAddin.NetSuite
 				image = NetSuiteAddin.GetImage("Task");
 				subject = task.basic.title?.FirstOrDefault()?.searchValue;
 				body = task.basic.message?.FirstOrDefault()?.searchValue;
-				date = ((DateTime?)task.basic.startDate?.FirstOrDefault()?.searchValue).GetValueOrDefault();
+				date = (task.basic.startDate?.FirstOrDefault()?.searchValue).GetValueOrDefault();
 			}
 
 			// Events
@@ -384,7 +384,7 @@ namespace CrmAddin.NetSuite
 				// The result overwrites body through the out parameter, so what body holds when
 				// the conversion fails depends on HtmlHelper.
 				HtmlHelper.TryGetTextFromHtml(body, out body);
-				date = ((DateTime?)evt.basic.instanceStart?.FirstOrDefault()?.searchValue).GetValueOrDefault();
+				date = (evt.basic.instanceStart?.FirstOrDefault()?.searchValue).GetValueOrDefault();
 			}
 
 			// Customers
@@ -436,7 +436,7 @@ namespace CrmAddin.NetSuite
 			{
 				entityStamp = "Opportunity:" + opp.basic.internalId?.FirstOrDefault()?.searchValue?.internalId;
 				image = NetSuiteAddin.GetImage("Opportunity");
-				date = ((DateTime?)opp.basic.expectedCloseDate?.FirstOrDefault()?.searchValue).GetValueOrDefault();
+				date = (opp.basic.expectedCloseDate?.FirstOrDefault()?.searchValue).GetValueOrDefault();
 				subject = opp.basic.title?.FirstOrDefault()?.searchValue;
 				body = opp.basic.memo?.FirstOrDefault()?.searchValue;
 			}
@@ -447,7 +447,7 @@ namespace CrmAddin.NetSuite
 				entityStamp = "Case:" + scase.basic.internalId?.FirstOrDefault()?.searchValue?.internalId;
 				// The image key differs from the type id "Case".
 				image = NetSuiteAddin.GetImage("SupportCase");
-				date = ((DateTime?)scase.basic.startDate?.FirstOrDefault()?.searchValue).GetValueOrDefault();
+				date = (scase.basic.startDate?.FirstOrDefault()?.searchValue).GetValueOrDefault();
 				subject = scase.basic.title?.FirstOrDefault()?.searchValue;
 				// The case number is shown as the body text.
 				body = scase.basic.caseNumber?.FirstOrDefault()?.searchValue;
@@ -463,7 +463,7 @@ namespace CrmAddin.NetSuite
 			{
 				entityStamp = "Message:" + message.basic.internalId?.FirstOrDefault()?.searchValue?.internalId;
 				image = NetSuiteAddin.GetImage("Message");
-				date = ((DateTime?)message.basic.messageDate?.FirstOrDefault()?.searchValue).GetValueOrDefault();
+				date = (message.basic.messageDate?.FirstOrDefault()?.searchValue).GetValueOrDefault();
 				string authorEmail = message.basic.authorEmail?.FirstOrDefault()?.searchValue;
 				string recipientEmail = message.basic.recipientEmail?.FirstOrDefault()?.searchValue;
 				subject = message.basic.subject?.FirstOrDefault()?.searchValue;
@@ -505,7 +505,7 @@ namespace CrmAddin.NetSuite
 			{
 				entityStamp = "Note:" + note.basic.internalId?.FirstOrDefault()?.searchValue?.internalId;
 				image = NetSuiteAddin.GetImage("Note");
-				date = ((DateTime?)note.basic.noteDate?.FirstOrDefault()?.searchValue).GetValueOrDefault();
+				date = (note.basic.noteDate?.FirstOrDefault()?.searchValue).GetValueOrDefault();
 				subject = note.basic.title?.FirstOrDefault()?.searchValue;
 				body = note.basic.note?.FirstOrDefault()?.searchValue;
 				extraInfo = new Dictionary<string, object>
