@@ -178,14 +178,14 @@ namespace CrmAddin.UtilityPowerNet
                         // Inbound calls fill callingnumber and outbound calls fill collectedphone.
                         // The other element stays empty, as both do when RemoteParty is null.
                         var CallInbound = callData.Direction == CallDirection.Incoming ? callData?.RemoteParty?.DialString : "";
-                        var CallDdentNo = callData.Direction == CallDirection.Outgoing ? callData?.RemoteParty?.DialString : "";
+                        var CallOutbound = callData.Direction == CallDirection.Outgoing ? callData?.RemoteParty?.DialString : "";
 
 
                         var sCallEvent = $@"<calldata event=""alerting"">
                                                 <accountnumber></accountnumber>
                                                 <membernumber></membernumber>
                                                 <socialsecuritynumber></socialsecuritynumber>
-                                                <collectedphone>{CallDdentNo}</collectedphone>
+                                                <collectedphone>{CallOutbound}</collectedphone>
                                                 <callingnumber>{CallInbound}</callingnumber>
                                               </calldata>";
 
