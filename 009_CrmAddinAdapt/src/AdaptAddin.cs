@@ -246,9 +246,7 @@ namespace CrmAddin.Adapt
 				if (results.Count >= offset + limit) break;
 			}
 			// Paging is applied across all types together, in the order the types were passed.
-			AddinRecord[] ret = results.Skip(offset).Take(limit).ToArray();
-			
-			return ret;
+			return results.Skip(offset).Take(limit).ToArray();
 		}
 		
 		public Task<AddinRecord[]> GetRelatedDataBySearchParameters(RelatedSearchParameters search,
