@@ -31,9 +31,7 @@ namespace CrmAddin.Arthur.Api
 				new KeyValuePair<string, string>("X-EntityID", CompanyEntityId),
 			};
 			// A null path is sent as an empty string, so the request goes to the base address.
-			var result = await GetAsync<JObject>(entity ?? "", headers).ConfigureAwait(false);
-
-			return result;
+			return await GetAsync<JObject>(entity ?? "", headers).ConfigureAwait(false);
 
 		}
 
@@ -60,9 +58,7 @@ namespace CrmAddin.Arthur.Api
 			}
 
 			// With no parameters the URL ends in a bare "?", e.g. "tenants?".
-			var result = await GetAsync<JObject>($"{path}?{queryParams}", headers).ConfigureAwait(false);
-
-			return result;
+			return await GetAsync<JObject>($"{path}?{queryParams}", headers).ConfigureAwait(false);
 		}
 
 		/// <summary>
