@@ -152,9 +152,7 @@ namespace CrmAddin.GraphContacts.Api
 
             await UpdateGraphAccessTokenAsync(cancel).ConfigureAwait(false);
 
-            var response = await PostAsync<JObject>(url + "?" + q.XamarinSafeQueryToString(), json, null, cancel).ConfigureAwait(false);
-
-            return response;
+            return await PostAsync<JObject>(url + "?" + q.XamarinSafeQueryToString(), json, null, cancel).ConfigureAwait(false);
         }
 
         // https://docs.microsoft.com/en-us/graph/api/user-list-calendars
