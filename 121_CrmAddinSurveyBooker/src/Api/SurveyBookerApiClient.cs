@@ -51,8 +51,7 @@ namespace CrmAddin.SurveyBooker.Api
         internal async Task<JObject> CreateContactAsync(JObject contact)
         {
             var response = await PostAsync<JObject>("createContact", contact).ConfigureAwait(false);
-            var newContact = (JObject)response["data"];
-            return newContact;
+            return (JObject)response["data"];
         }
 
         internal async Task LogCallAsync(object call)
