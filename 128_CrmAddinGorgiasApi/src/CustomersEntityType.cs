@@ -26,8 +26,7 @@ namespace CrmAddin.Gorgias.Api {
 			// Search returns only ids from "data"; each hit is fetched again in full, in parallel,
 			// so results carry channels and integrations.
 			var searchResult = (JArray)(await (addin as GorgiasAddin).Client.SearchAsync(searchParameters).ConfigureAwait(false))[@"data"];
-			var list = (await Task.WhenAll(searchResult.Select(x => LookupCustomerAndDeserialize(addin, (string)x[@"id"]))).ConfigureAwait(false));
-			return list;
+			return (await Task.WhenAll(searchResult.Select(x => LookupCustomerAndDeserialize(addin, (string)x[@"id"]))).ConfigureAwait(false));
 		}
 
 		private static async Task<IEnumerable<CrmEntity>> SearchByIdAsync(ICrmAddin addin, string id) {

@@ -22,8 +22,7 @@ namespace CrmAddin.Gorgias.Api {
 		internal async Task<JObject> ListAsync(string cursor, int limit, CancellationToken cancellationToken) {
 			// The cursor is escaped for the query string; the cancellation token is not forwarded to the
 			// request.
-			var result = await GetAsync<JObject>($"customers?cursor={Uri.EscapeDataString(cursor ?? "")}&limit={limit}").ConfigureAwait(false);
-			return result;
+			return await GetAsync<JObject>($"customers?cursor={Uri.EscapeDataString(cursor ?? "")}&limit={limit}").ConfigureAwait(false);
 		}
 		/// <summary>
 		/// Later criteria overwrite earlier ones, so priority is e-mail, then phone, then places,
@@ -45,19 +44,16 @@ namespace CrmAddin.Gorgias.Api {
 			var request = new { search_limit = 10, 
 								object_type = "customer_profile",
 								search = search };
-			var result = await PostAsync<JObject>($"search", request).ConfigureAwait(false);
-			return result;
+			return await PostAsync<JObject>($"search", request).ConfigureAwait(false);
 		}
 		internal async Task<JObject> CreateTicket(JObject ticket) {
 			var uri = $"tickets";
-			var result = await PostAsync<JObject>(uri, ticket).ConfigureAwait(false);
-			return result;
+			return await PostAsync<JObject>(uri, ticket).ConfigureAwait(false);
 		}
 
 		internal async Task<JObject> CreateCustomer(JObject Customer) {
 			var uri = $"customers";
-			var result = await PostAsync<JObject>(uri, Customer).ConfigureAwait(false);
-			return result;
+			return await PostAsync<JObject>(uri, Customer).ConfigureAwait(false);
 		}
 	}
 }
