@@ -121,8 +121,7 @@ namespace CrmAddin.Zendesk.Sell.Api
         {
             // The NameValueCollection came from HttpUtility.ParseQueryString, so its ToString()
             // yields an encoded "a=b&c=d" string.
-            var response = await GetAsync<CollectionResponse>($"{resource}?{query}").ConfigureAwait(false);
-            return response;
+            return await GetAsync<CollectionResponse>($"{resource}?{query}").ConfigureAwait(false);
         }
 
         /// <summary>
