@@ -32,8 +32,7 @@ namespace CrmAddin.Elead.Api
       internal async Task<EleadSubscription[]> GetSubscriptionsAsync()
       {
          var obj = await DoRequestAsync<JObject>(EleadSettings.FortellisSubscriptionsEndpoint, reqIdPrefix: "Subs-").ConfigureAwait(false);
-         var subscriptions = obj.GetValue("subscriptions").ToObject<EleadSubscription[]>();
-         return subscriptions;
+         return obj.GetValue("subscriptions").ToObject<EleadSubscription[]>();
       }
 
       /// <summary>
@@ -57,15 +56,13 @@ namespace CrmAddin.Elead.Api
 
       internal async Task<JObject> GetCustomerAsync(string customerId)
       {
-         var customerJson = await DoRequestAsync<JObject>($"{BaseAddress}/{customerId}", reqIdPrefix: "Get-").ConfigureAwait(false);
-         return customerJson;
+         return await DoRequestAsync<JObject>($"{BaseAddress}/{customerId}", reqIdPrefix: "Get-").ConfigureAwait(false);
       }
 
       internal async Task<JObject> CreateCustomerAsync(JObject customer)
       {
          var content = customer;
-         var customerJson = await DoRequestAsync<JObject>($"{BaseAddress}/", content, reqIdPrefix: "Create-").ConfigureAwait(false);
-         return customerJson;
+         return await DoRequestAsync<JObject>($"{BaseAddress}/", content, reqIdPrefix: "Create-").ConfigureAwait(false);
       }
 
       /// <summary>
