@@ -173,8 +173,7 @@ namespace CrmAddin.Halo.Api
 		{
 			var addin = (HaloAddin)Addin;
 			var publicDataJson = await addin.Client.GetSingle(resourceSlashId).ConfigureAwait(false);
-			var record = GetAddressBookRecordFromJson(publicDataJson);
-			return record;
+			return GetAddressBookRecordFromJson(publicDataJson);
 		}
 
 		protected override AddressBookField GetAddressBookField(AddressBookFieldDescriptor descriptor, object value)
