@@ -376,8 +376,7 @@ namespace CrmAddin.Opendental
 
             // The results are sorted by type id and then record id, because the parallel bag has
             // no stable order. This keeps offset and limit consistent between calls.
-            var result = records.OrderBy(rdr => rdr.Type.Id).ThenBy(rdr => rdr.Id).Skip(offset).Take(limit).ToArray();
-            return result;
+            return records.OrderBy(rdr => rdr.Type.Id).ThenBy(rdr => rdr.Id).Skip(offset).Take(limit).ToArray();
         }
 
         public Task<AddinRecord[]> GetRelatedDataBySearchParameters(RelatedSearchParameters search, RelatedDataRecordType[] relatedDataTypes)
