@@ -114,8 +114,7 @@ namespace CrmAddin.LeadSquared.Api
 
         internal async Task<JObject> CreateEntity(string entity, JToken entityObj)
         {
-            var res = await PostAsync<JObject>(entity, entityObj).ConfigureAwait(false);
-            return res;
+            return await PostAsync<JObject>(entity, entityObj).ConfigureAwait(false);
         }
 
         #endregion
