@@ -405,8 +405,7 @@ namespace CrmAddin.Kustomer
             var createdCustomer = await Client.CreateCustomerAsync(customer).ConfigureAwait(false);
             // The returned record is rebuilt from the server response, so it carries the newly
             // assigned id.
-            var abr = Customers.GetAbrFromCustomer(false, createdCustomer);
-            return abr;
+            return Customers.GetAbrFromCustomer(false, createdCustomer);
         }
 
         public Task Delete(AddressBookRecord addressBookRecord)

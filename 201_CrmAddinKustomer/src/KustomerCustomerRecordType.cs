@@ -199,8 +199,7 @@ namespace CrmAddin.Kustomer
                 // while the record is being built.
                 abr.Add(new AddressBookField(AddressBookFieldDescriptor.Picture, _client.DownloadAvatarAsync(uri)));
             }
-            var abRecord = new AddressBookRecord(this, c.Id, abr.ToArray());
-            return abRecord;
+            return new AddressBookRecord(this, c.Id, abr.ToArray());
         }
 
         /// <summary>
