@@ -118,8 +118,7 @@ namespace CrmAddin.Hubspot.Api.Entities
 				.Where(f => f != null)
 				.ToArray();
 
-			var ab = new AddressBookRecord(RecordType, (string)json?["id"], fields);
-			return ab;
+			return new AddressBookRecord(RecordType, (string)json?["id"], fields);
 		}
 
 		internal async Task<AddressBookRecord> Insert(AddressBookRecord record)
