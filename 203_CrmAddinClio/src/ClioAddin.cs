@@ -693,8 +693,7 @@ namespace CrmAddin.Clio
 
 			// Skipping and taking happen after collation, so the offset and limit apply to the
 			// combined list, not to each type.
-			AddinRecord[] viaResults = results.Skip(offset).Take(limit).ToArray();
-			return viaResults;
+			return results.Skip(offset).Take(limit).ToArray();
 		}
 
 		/// <summary>

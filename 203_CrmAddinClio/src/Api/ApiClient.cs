@@ -82,8 +82,7 @@ namespace CrmAddin.Clio.Api
                 if (!string.IsNullOrEmpty(type)) pars["type"] = type;
                 url = new Uri($"contacts.json?{pars}", UriKind.Relative);
             }
-            var results = await GetAsync<MultiResult<ContactEntity>>(url.ToString()).ConfigureAwait(false);
-            return results;
+            return await GetAsync<MultiResult<ContactEntity>>(url.ToString()).ConfigureAwait(false);
         }
 
         internal async Task<ContactEntity> GetContactAsync(string id, bool withPictures)
@@ -143,8 +142,7 @@ namespace CrmAddin.Clio.Api
 
         internal async Task<MultiResult<JObject>> ListAsJObjectsAsync(string url)
         {
-            var results = await GetAsync<MultiResult<JObject>>(url).ConfigureAwait(false);
-            return results;
+            return await GetAsync<MultiResult<JObject>>(url).ConfigureAwait(false);
         }
     }
 
