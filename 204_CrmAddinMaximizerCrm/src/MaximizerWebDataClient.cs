@@ -829,8 +829,7 @@ namespace CrmAddin.MaximizerCrm
 				}
 			}
 
-			var result = new JObject(new JProperty("$AND", and));
-			return result;
+			return new JObject(new JProperty("$AND", and));
 		}
 
 		internal async Task<JObject> AbEntryReadAsync(SearchParameters search)
