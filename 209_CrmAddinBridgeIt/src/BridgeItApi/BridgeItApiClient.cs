@@ -44,8 +44,7 @@ namespace CrmAddin.BridgeIt.BridgeItApi
                 // An empty filter still produces a request, with no $filter parameter.
                 request = $"contactinformation?{qsc.XamarinSafeQueryToString()}";
             }
-            var result = await this.GetAsync<SearchResponse>(request).ConfigureAwait(false);
-            return result;
+            return await this.GetAsync<SearchResponse>(request).ConfigureAwait(false);
         }
 
         /// <summary>
