@@ -61,24 +61,21 @@ namespace CrmAddin.Bitrix24.Api
     {
       string endpoint = "crm.company.add";
       var result = await PostAsync<JObject>(endpoint, company).ConfigureAwait(false);
-      var id = (string)result["result"];
-      return id;
+      return (string)result["result"];
     }
 
     internal async Task<string> CreateContact(JObject contact)
     {
       string endpoint = "crm.contact.add";
       var result = await PostAsync<JObject>(endpoint, contact).ConfigureAwait(false);
-      var id = (string)result["result"];
-      return id;
+      return (string)result["result"];
     }
 
     internal async Task<string> CreateActivity(JObject activity)
     {
       string endpoint = "crm.activity.add";
       var result = await PostAsync<JObject>(endpoint, activity).ConfigureAwait(false);
-      var id = (string)result["result"];
-      return id;
+      return (string)result["result"];
     }
   }
 }
