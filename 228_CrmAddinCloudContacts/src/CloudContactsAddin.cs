@@ -211,8 +211,7 @@ namespace CrmAddin.CloudContacts
             return ExecuteWithAccessTokenWithRetry(accessToken =>
             {
                 var url = UriUtils.CombineUri(ContactsUrl, addressBookRecord.Id);
-                var response = HttpClient.Value.ExecuteWithHeaders(url, HttpMethod.Delete, new Dictionary<string, string> { { "Authorization", $"Bearer {accessToken}" } });
-                return response;
+                return HttpClient.Value.ExecuteWithHeaders(url, HttpMethod.Delete, new Dictionary<string, string> { { "Authorization", $"Bearer {accessToken}" } });
             });
         }
 
