@@ -60,7 +60,7 @@ namespace CrmAddin.SimPro
 
             // Checkbox selections come back as object[]; any entry that is not a string becomes
             // null.
-            this._currentSettings.EnabledRecordTypeNames = ((object[])this._enabledEntityNames.SelectedValues)
+            this._currentSettings.EnabledRecordTypeNames = this._enabledEntityNames.SelectedValues
                 .Select(v => v as string)
                 .ToArray();
 
