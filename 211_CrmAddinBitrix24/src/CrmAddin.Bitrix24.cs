@@ -64,7 +64,7 @@ namespace CrmAddin.Bitrix24 {
 			_currentSettings.Domain = _Domain.Value;
 			_currentSettings.AppId = _AppId.Value;
 			_currentSettings.AppSecret = _AppSecret.Value;
-			_currentSettings.EnabledEntityTypeNames = ((object[])_enabledEntityNames.SelectedValues).Select(v => v as string).ToArray();
+			_currentSettings.EnabledEntityTypeNames = _enabledEntityNames.SelectedValues.Select(v => v as string).ToArray();
 			// Tokens are kept as their raw JSON text, and stay null when no sign-in has happened.
 			_currentSettings.Tokens = _tokens?.Json?.ToString();
 			return _currentSettings.SaveTo(storage);
