@@ -40,7 +40,7 @@ namespace CrmAddin.RecruitCrm
 		{
 			// A user list that was never populated or has no selection saves as user id 0, which
 			// LoadConfig treats as "no user chosen".
-			_currentSettings.UserId = (long) (_user.Value as long? ?? 0L);
+			_currentSettings.UserId = _user.Value as long? ?? 0L;
 			_currentSettings.E164TelSearch = _e164TelSearch.Selected;
 			_currentSettings.ApiToken = _apiToken.Value;
 			_currentSettings.EnabledRecordTypeNames =
