@@ -199,7 +199,7 @@ namespace CrmAddin.Clio.Api
         {
             switch (descriptor.WellKnownName)
             {
-                    case RelatedFieldWellKnownName.Description: return ((JToken)json).SelectToken("last_message.body"); // The paginated request returns last_message as an object, so its body is read here
+                    case RelatedFieldWellKnownName.Description: return json.SelectToken("last_message.body"); // The paginated request returns last_message as an object, so its body is read here
                     default: return base.GetFieldValue(descriptor, json);
             }
         }
