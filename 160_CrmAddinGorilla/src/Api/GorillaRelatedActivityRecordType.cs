@@ -4,7 +4,7 @@ using IXRIRIX.Common.CrmAddin;
 
 namespace CrmAddin.Gorilla.Api
 {
-    internal class JobAdderRelatedActivityRecordType : GorillaRelatedDataType
+    internal class GorillaRelatedActivityRecordType : GorillaRelatedDataType
     {
         public override bool SupportsShow => false;
 
@@ -24,7 +24,7 @@ namespace CrmAddin.Gorilla.Api
         /// The id "call-activity" and the name "Call Activity" feed the image lookup through the
         /// name, so renaming it changes which image is found.
         /// </summary>
-        internal JobAdderRelatedActivityRecordType(GorillaAddin addin) : base(addin, "call-activity", "Call Activity", RelatedDataKind.Child)
+        internal GorillaRelatedActivityRecordType(GorillaAddin addin) : base(addin, "call-activity", "Call Activity", RelatedDataKind.Child)
         {
         }
     }
