@@ -87,9 +87,9 @@ namespace CrmAddin.LeadSquared
                     // Only activity types with EventType "2" are offered.
                     if ((string)item["EventType"] == "2")
                     {
-                        string text = (string)item["ActivityEvent"];
-                        string text2 = (string)item["ActivityEventName"];
-                        _NewActivityType.Items.Add(new OptionList.ListItem(text, text2, false, _NewActivityType));
+                        string activityEvent = (string)item["ActivityEvent"];
+                        string activityEventName = (string)item["ActivityEventName"];
+                        _NewActivityType.Items.Add(new OptionList.ListItem(activityEvent, activityEventName, false, _NewActivityType));
                     }
                 }
                 _NewActivityType.Enabled = true;
