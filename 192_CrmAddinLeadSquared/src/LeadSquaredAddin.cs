@@ -98,9 +98,9 @@ namespace CrmAddin.LeadSquared
             {
                 customPhoneFields.Add((string)item["SchemaName"], (string)item["DisplayName"]);
             }
-            foreach (JToken item2 in fields.Where((JToken x) => (string)x["DataType"] == "Email"))
+            foreach (JToken item in fields.Where((JToken x) => (string)x["DataType"] == "Email"))
             {
-                customEmailFields.Add((string)item2["SchemaName"], (string)item2["DisplayName"]);
+                customEmailFields.Add((string)item["SchemaName"], (string)item["DisplayName"]);
             }
             RecordTypes = new AddressBookRecordType[1]
             {
