@@ -177,8 +177,8 @@ namespace CrmAddin.LeadSquared.Api
                     // "Leads/abc" gives "abc"; an id without a slash throws and ends in an empty
                     // result.
                     JArray response = await addin.Client .GetLeadAsync(searchParameters.Id.Split('/')[1]).ConfigureAwait(false);
-                    var abr2 = GetAddressBookRecordFromJson((JObject) response[0]);
-                    return  new[] {abr2};
+                    var abr = GetAddressBookRecordFromJson((JObject) response[0]);
+                    return  new[] {abr};
                 }
 
                 // A concurrent collection, because several quick searches add to it in parallel.
