@@ -209,7 +209,7 @@ namespace CrmAddin.Xero.Accounting.Api
                     var abr = GetAddressBookRecordFromJson(c);
                     // The service filter is only a coarse substring match, so each record is
                     // checked again locally against the full search parameters.
-                    if (abr.MatchesSearchParameters(searchParameters, AddressBookRecordExtensions.NameMatchFlags.Contains | AddressBookRecordExtensions.NameMatchFlags.Contains))
+                    if (abr.MatchesSearchParameters(searchParameters, AddressBookRecordExtensions.NameMatchFlags.Contains))
                     {
                         results.Add(abr);
                         if (results.Count >= maxResults)
