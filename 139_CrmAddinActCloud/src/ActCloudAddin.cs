@@ -166,7 +166,7 @@ namespace CrmAddin.ActCloud
                             return ret.ToArray();
 
                         ret.Add(new AddinAction(record, ActionShowRecord,
-                            crmRecordType.SupportsShowRecord ? AddinActionKind.Default : AddinActionKind.Default,
+                            AddinActionKind.Default,
                             crmRecordType.SupportsShowRecord ? GetPopUrl(record) : null)
                         {
                             DisplayText = $"Show {crmRecordType.Name}",
