@@ -246,8 +246,7 @@ namespace CrmAddin.Act
 
         public Task<AddressBookRecord[]> Search(SearchParameters search)
         {
-            const AddressBookRecordExtensions.NameMatchFlags contactFlags = AddressBookRecordExtensions.NameMatchFlags.PersonName |
-                                                                            AddressBookRecordExtensions.NameMatchFlags.PersonName;
+            const AddressBookRecordExtensions.NameMatchFlags contactFlags = AddressBookRecordExtensions.NameMatchFlags.PersonName;
             const AddressBookRecordExtensions.NameMatchFlags companyFlags = AddressBookRecordExtensions.NameMatchFlags.CompanyName;
 
             var records = new List<AddressBookRecord>();
