@@ -342,9 +342,9 @@ namespace Device.XmppSimple
 
                 var come = myId.Equals(me, StringComparison.OrdinalIgnoreCase);
 
-                if (Hack.DecodeString(e.Status.Message, out var d1, out var d2))
+                if (Hack.DecodeString(e.Status.Message, out var code, out var absenceText))
                 {
-                    if (d1 == 20)
+                    if (code == 20)
                     {
                         try
                         {
@@ -381,11 +381,11 @@ namespace Device.XmppSimple
                         return;
                     }
 
-                    var availability = (IXRIRIX.Common.Availability)d1;
+                    var availability = (IXRIRIX.Common.Availability)code;
 
-                    var pair = new AvailabilityPair(availability, d2);
+                    var pair = new AvailabilityPair(availability, absenceText);
 
-                    if (come && (_currentAvailability.Availability != availability || _currentAvailability.AbsenceText != d2))
+                    if (come && (_currentAvailability.Availability != availability || _currentAvailability.AbsenceText != absenceText))
                     {
                         OnMyAvailabilityChanged(pair);
 
