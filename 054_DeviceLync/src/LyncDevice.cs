@@ -444,15 +444,13 @@ namespace Device.Lync
         private static bool IsVersion2010Running()
         {
             var processes = Process.GetProcessesByName("communicator");
-            var result = processes.Any();
-            return result;
+            return processes.Any();
         }
 
         private static bool IsVersion2013Running()
         {
             var processes = Process.GetProcessesByName("lync");
-            var result = processes.Any();
-            return result;
+            return processes.Any();
         }
 
         private static string NewId() => Guid.NewGuid().ToString();

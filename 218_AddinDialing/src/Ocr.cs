@@ -174,8 +174,7 @@ public class Ocr : IDisposable
     /// </summary>
     public static Bitmap PrepareBitmap(Bitmap bmp)
     {
-        var result = ResizeImage(bmp, 500, 125);
-        return result;
+        return ResizeImage(bmp, 500, 125);
     }
 
     /// <summary>

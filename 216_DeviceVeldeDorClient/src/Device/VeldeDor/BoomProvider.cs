@@ -54,8 +54,7 @@ namespace Device.VeldeDor
             var url = new UriBuilder(new Uri(OAuthParams.FromBranding().TokenUri).GetLeftPart());
             url.Path = "/oauth/userinfo";
 
-            var res = await _httpClient.GetForResultAs<UserInfoDto>(url.ToString(), new Dictionary<string, string> {{ "Authorization", $"Bearer {accessToken}" }});
-            return res;
+            return await _httpClient.GetForResultAs<UserInfoDto>(url.ToString(), new Dictionary<string, string> {{ "Authorization", $"Bearer {accessToken}" }});
         }
         /// <summary>
         /// Always throws, since these credentials are issued by the service and cannot be changed
