@@ -1,5 +1,5 @@
 #!/usr/bin/env bash
-# Starts the real servers of the database and directory add-ins (105 GenericDB, 107 LDAP, 194 Merlin) on loopback:
+# Starts the real servers of the database and directory add-ins (CrmAddin.Generic.GenericDB, CrmAddin.Ldap, CrmAddin.Merlin) on loopback:
 # MariaDB and PostgreSQL with a user "talradex" (database "talradex" / "phone"), slapd with the suffix
 # dc=talradex,dc=test (admin cn=admin,dc=talradex,dc=test). The tests make their own tables and entries. Safe to run again.
 set -euo pipefail

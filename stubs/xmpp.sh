@@ -1,5 +1,5 @@
 #!/usr/bin/env bash
-# Starts the real XMPP server of 110 Device.XmppSimple (Debian's prosody) on 127.0.0.1:5222 for the domain xmpp.example,
+# Starts the real XMPP server of Device.XmppSimple (Debian's prosody) on 127.0.0.1:5222 for the domain xmpp.example,
 # users alice/bob/carol (password <name>-pw) in one shared roster group (data/xmpp-groups.txt). Safe to run again.
 set -euo pipefail
 run="$(cd "$(dirname "$0")" && pwd)/.run/xmpp"
