@@ -1,4 +1,4 @@
-/* Stand-in for the Windows Installer's msi.dll (MsiEnumRelatedProducts only), for 212 UninstallHelper under Mono.
+/* Stand-in for the Windows Installer's msi.dll (MsiEnumRelatedProducts only), for UninstallHelper under Mono.
    The installed products are the lines "<upgrade code> <product code>" of the file named by MSI_PRODUCTS. */
 #include <stdio.h>
 #include <stdlib.h>

@@ -10,7 +10,7 @@ using Xunit;
 
 namespace DevicesBatch03.Tests
 {
-    // 060 UcTapiDriver, the TAPI service provider, driven as Windows' telephony service drives it (stubs/Tapi holds the
+    // UcTapiDriver, the TAPI service provider, driven as Windows' telephony service drives it (stubs/Tapi holds the
     // TAPI structures and callbacks): it describes its line and hands a dialled number on to the program's UI DLL.
     public class TapiTests
     {

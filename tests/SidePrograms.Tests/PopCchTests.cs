@@ -9,7 +9,7 @@ using Xunit;
 
 namespace SidePrograms.Tests
 {
-    // 236 PopCCH's pop ("<type>:<id>" as its command line gives it) against the CCH client stand-in (stubs/CCH).
+    // PopCCH's pop ("<type>:<id>" as its command line gives it) against the CCH client stand-in (stubs/CCH).
     [Collection("App")]
     public class PopCchTests
     {

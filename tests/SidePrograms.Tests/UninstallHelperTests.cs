@@ -6,7 +6,7 @@ using Xunit;
 
 namespace SidePrograms.Tests
 {
-    // 212 UninstallHelper as a program, against the Windows Installer stand-in (stubs/Msi: msi.dll and msiexec.exe over a
+    // UninstallHelper as a program, against the Windows Installer stand-in (stubs/Msi: msi.dll and msiexec.exe over a
     // file of installed products).
     public class UninstallHelperTests
     {

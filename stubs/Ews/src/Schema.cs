@@ -1,5 +1,5 @@
 // Stand-in for the EWS Managed API property schema (Microsoft.Exchange.WebServices.Data): the property definitions that
-// 024 CrmAddin.Exchange names, each knowing its EWS path (FieldURI, IndexedFieldURI or ExtendedFieldURI).
+// CrmAddin.Exchange names, each knowing its EWS path (FieldURI, IndexedFieldURI or ExtendedFieldURI).
 using System.Linq;
 using System.Xml.Linq;
 

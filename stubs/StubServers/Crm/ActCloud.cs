@@ -1,4 +1,4 @@
-// Stands in for an Act! Premium Cloud site's Web API (139 CrmAddin.ActCloud) at https://actcloud.example/act.web.api/:
+// Stands in for an Act! Premium Cloud site's Web API (CrmAddin.ActCloud) at https://actcloud.example/act.web.api/:
 // GET authorize (Basic user and password, the database in Act-Database-Name) issues a bearer token; with it,
 // GET api/contacts and api/companies ($filter with contains/eq/ge/le joined by and/or, $skip, $top), a record's lists
 // GET api/<contacts|companies>/<id>/<history|notes|groups|opportunities|...>, and POST api/contacts, api/companies and

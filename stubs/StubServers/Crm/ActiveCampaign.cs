@@ -1,4 +1,4 @@
-// Stands in for the ActiveCampaign API v3 (178 CrmAddin.ActiveCampaign) at an account's API address:
+// Stands in for the ActiveCampaign API v3 (CrmAddin.ActiveCampaign) at an account's API address:
 // GET /api/3/contacts?search=&contactIDs=&filters[updated_after]=&filters[created_after]=&limit=&offset= with the
 // Api-Token header; the search is a LIKE pattern (% wildcards) over name, e-mail, phone and organisation. Contacts come
 // from stubs/data/activecampaign.json.

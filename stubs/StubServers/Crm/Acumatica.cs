@@ -1,4 +1,4 @@
-// Stands in for an Acumatica ERP instance (008 CrmAddin.Acumatica) at its instance URL: the OAuth token endpoint
+// Stands in for an Acumatica ERP instance (CrmAddin.Acumatica) at its instance URL: the OAuth token endpoint
 // (POST /identity/connect/token, password and refresh grants) and the contract-based REST API
 // (/entity/Default/20.200.001/): lists of Customer, Vendor and Contact with $top/$skip and the OData $filter forms the
 // add-in sends (substringof, eq, LastModifiedDateTime gt), and PUT Activity. Users and records come from

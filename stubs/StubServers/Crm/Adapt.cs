@@ -1,4 +1,4 @@
-// Stands in for an Adapt server (009 CrmAddin.Adapt) at adapt.acme.example/api: POST domains/{domain}/logon gives a
+// Stands in for an Adapt server (CrmAddin.Adapt) at adapt.acme.example/api: POST domains/{domain}/logon gives a
 // session id (x-adapt-sid) for a known user of that domain; with it, GET v1/contacts (by firstName, lastName, contactId,
 // email, telephone: digits as written), GET v1/candidates (by Fullname, Pid, Pcode, Email, Tel: a pattern with %
 // wildcards), GET v1/companies/{id}, a candidate's assignments (v1/assignments?candid=), references, education and

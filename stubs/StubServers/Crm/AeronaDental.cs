@@ -1,4 +1,4 @@
-// Stands in for the Aerona Dental practice API that 156 CrmAddin.AeronaDental calls at the API URL its settings give
+// Stands in for the Aerona Dental practice API that CrmAddin.AeronaDental calls at the API URL its settings give
 // (here http://127.0.0.1/aerona): POST login (username, password, company PIN) answering an AERONA-AUTH-TOKEN header
 // whose first dot-separated part is base64 JSON {"expires": unix ms}; with that header, the practice list, patient
 // search (phone as a LIKE pattern "%0%1%...%", email, forename, surname, address) and patient details.

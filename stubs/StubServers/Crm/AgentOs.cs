@@ -1,4 +1,4 @@
-// Stands in for the agentOS contacts API (010 CrmAddin.AgentOs), at the server address its settings give (here 127.0.0.1):
+// Stands in for the agentOS contacts API (CrmAddin.AgentOs), at the server address its settings give (here 127.0.0.1):
 // GET {ApiUrl}/v4/contacts/{company}/company/branches/{offset}/{count}, .../{type}/{offset}/{count}?branchID= (a page of
 // people of one branch and the total), .../person/{oid}/personcontacts. The api_key header must match; the store of
 // branches and people comes from stubs/data/agentos.json.

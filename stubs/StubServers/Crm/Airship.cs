@@ -1,4 +1,4 @@
-// Stands in for Airship (011 CrmAddin.Airship) at api.airship.co.uk/v1: with a known account's Bearer token, GET units,
+// Stands in for Airship (CrmAddin.Airship) at api.airship.co.uk/v1: with a known account's Bearer token, GET units,
 // GET contacts (paged along a page token, or filtered by mobile_number, email and name), GET contacts/{id} and POST
 // contacts (into one of the account's units, with its group). A token sees only its own account's contacts. The
 // accounts, units and contacts come from stubs/data/airship.json.

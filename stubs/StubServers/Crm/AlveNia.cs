@@ -1,4 +1,4 @@
-// Stands in for the AlveNia API (016 CrmAddin.AlveNia) at the API URL its settings give (here http://127.0.0.1/alvenia/api):
+// Stands in for the AlveNia API (CrmAddin.AlveNia) at the API URL its settings give (here http://127.0.0.1/alvenia/api):
 // GET get_contacts (all, ?id= or a broad ?search= over name, email and numbers) as {data:[...]}, POST storeContact (form)
 // and POST storeActivity (JSON), which add to the store from stubs/data/alvenia.json. A bearer token must match.
 using System.Text.Json.Nodes;

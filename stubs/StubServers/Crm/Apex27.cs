@@ -1,4 +1,4 @@
-// Stands in for the Apex27 API (012 CrmAddin.Apex27) at api.apex27.co.uk: GET /users (key check), GET /contacts (by
+// Stands in for the Apex27 API (CrmAddin.Apex27) at api.apex27.co.uk: GET /users (key check), GET /contacts (by
 // email/e164, or all changed since minDtsUpdated, 25 a page), GET /contacts/{id}, POST /contacts, POST
 // /contacts/{id}/call-logs, GET /branches. The X-Api-Key header must match; the store comes from stubs/data/apex27.json.
 using System.Text.Json.Nodes;

@@ -1,4 +1,4 @@
-// Stands in for the Aptify screen pop service (014 CrmAddin.Aptify) at the instance URL its settings give (here
+// Stands in for the Aptify screen pop service (CrmAddin.Aptify) at the instance URL its settings give (here
 // http://127.0.0.1/aptify/ScreenPop): POST {KeyValueList:"provider|number|user||||"} queues a screen pop for a known
 // provider and user (an empty answer is success, else the error text); GET lists the pops queued so far. Providers and
 // users come from stubs/data/aptify.json.

@@ -1,4 +1,4 @@
-// Stands in for Arthur Online (015 CrmAddin.Arthur): auth.arthuronline.co.uk/oauth/token renews the tokens of a known
+// Stands in for Arthur Online (CrmAddin.Arthur): auth.arthuronline.co.uk/oauth/token renews the tokens of a known
 // sign-in for the app's client (id and secret in the form); with such a bearer token and an X-EntityID header naming an
 // account of that sign-in, api.arthuronline.co.uk/v2 serves that account's lists (GET {list}?page=&limit=, paged, in
 // the {data, pagination} envelope), a record's child lists (GET {list}/{id}/{child}), a new record (POST {list}) and a

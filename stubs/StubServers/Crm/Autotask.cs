@@ -1,4 +1,4 @@
-// Stands in for the Autotask REST API (atservicesrest/v1.0) that 085 CrmAddin.Autotask calls: GET zoneInformation?user=
+// Stands in for the Autotask REST API (atservicesrest/v1.0) that CrmAddin.Autotask calls: GET zoneInformation?user=
 // on webservices.autotask.net (its zone's API and web addresses), then on the zone host, signed in with the UserName,
 // Secret and ApiIntegrationCode headers: {Entity}/query (POST {filter:[...]} with eq/noteq/gt/gte/lt/lte/beginsWith/
 // endsWith/contains/exist/notExist/in/notIn and and/or groups) for Companies, Contacts, Resources, Countries;

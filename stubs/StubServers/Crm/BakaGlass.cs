@@ -1,4 +1,4 @@
-// Stands in for the Baka Glass phone API (207 CrmAddin.BakaGlass) at a customer's subdomain (acme.bakaglass.nl): POST
+// Stands in for the Baka Glass phone API (CrmAddin.BakaGlass) at a customer's subdomain (acme.bakaglass.nl): POST
 // /api/phone/call takes a call's state (created, in-progress, ended), direction and number and keeps it; GET lists the
 // calls received, for checking. Only subdomains listed in stubs/data/bakaglass.json answer.
 using System.Text.Json.Nodes;

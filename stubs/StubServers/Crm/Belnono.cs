@@ -1,4 +1,4 @@
-// Stands in for the Belnono API (187 CrmAddin.Belnono) at a tenant's API address: GET /user/me (the sign-in check),
+// Stands in for the Belnono API (CrmAddin.Belnono) at a tenant's API address: GET /user/me (the sign-in check),
 // GET /search?query=&mask=&limit=&offset= ({hits:[...]}: organizations for mask bit 1, contacts for bit 2, matched by
 // the digits of their numbers or by every word of their names), GET /contact/{id}/thumbnail. Either the
 // x-belnono-username/x-belnono-password headers or a bearer token must match; errors are {message, code}.

@@ -1,5 +1,5 @@
 // Stands in for the Bigin v1 API (www.zohoapis.eu/bigin/v1, the EU data centre of Zoho's sign-in stand-in in ZohoCrm.cs,
-// whose access tokens it accepts) that 198 CrmAddin.Bigin calls: users?type=CurrentUser, settings/fields?module=,
+// whose access tokens it accepts) that CrmAddin.Bigin calls: users?type=CurrentUser, settings/fields?module=,
 // {Module}/search?phone= (numbers ending in those digits)|email=|word= (every word in some field; 204 when nothing
 // matches), {Module} pages, {Module}/{id}, {Module}/{id}/{RelatedList}, POST {Module} (a call also lists under its
 // contact's Calls). Records come from stubs/data/bigin.json; inserts are added to it.

@@ -1,4 +1,4 @@
-// Stands in for a Bitrix24 portal (211 CrmAddin.Bitrix24) at acme.bitrix24.example: GET /oauth/token/ issues tokens for
+// Stands in for a Bitrix24 portal (CrmAddin.Bitrix24) at acme.bitrix24.example: GET /oauth/token/ issues tokens for
 // the app (client id with its secret as a query value or Basic header) against a known refresh token or one it issued;
 // with such a bearer token the REST methods under /rest/: crm.contact.list and crm.company.list (paged by start/next),
 // crm.contact.add, crm.company.add, crm.activity.add, and the owner's related lists (crm.activity.list, crm.deal.list ...

@@ -1,4 +1,4 @@
-// Stands in for the Bravero cloud API (https://cloud.bravero.com/{tenant}/api/v1/) that 141 CrmAddin.Bravero calls with
+// Stands in for the Bravero cloud API (https://cloud.bravero.com/{tenant}/api/v1/) that CrmAddin.Bravero calls with
 // Basic auth: GET calling/{number} -> [contacts having that number as phone, mobile or company phone], POST searchcontact
 // (form field txt) -> [contacts whose name, company or e-mail contain it], POST phonelog (call events, kept; GET phonelog
 // lists them for checking). Data: stubs/data/bravero.json.

@@ -1,4 +1,4 @@
-// Stands in for the Bridge-IT API (209 CrmAddin.BridgeIt) at a configured address (https://api.bridgeit.example/api):
+// Stands in for the Bridge-IT API (CrmAddin.BridgeIt) at a configured address (https://api.bridgeit.example/api):
 // GET contactinformation with an OData $filter (contains(), toupper(), and/or, brackets) paged by @odata.nextLink,
 // the whole list ending in an @odata.deltaLink ($deltatoken: contacts changed or deleted since), GET
 // contactinformation/{id} ({value}), POST calls / PATCH calls/{id} (the call events it is sent;

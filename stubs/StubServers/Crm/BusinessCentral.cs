@@ -1,4 +1,4 @@
-// Stands in for an on-premises Business Central server's API v2.0 (017 CrmAddin.BusinessCentral) at bc.acme.example
+// Stands in for an on-premises Business Central server's API v2.0 (CrmAddin.BusinessCentral) at bc.acme.example
 // (API URL https://bc.acme.example/BC): GET /BC/api/v2.0/companies, GET .../companies({id})/{entity} ($filter with
 // contains(), eq, gt, and, or and parentheses; $top and $skip), GET .../companies({id})/{entity}({id}) and POST
 // .../companies({id})/{entity} (a new record with its id, number and time). Basic sign-in with a user's web service

@@ -1,4 +1,4 @@
-// Stands in for a CalneTo phone system (056 Device.CalneTo) on the configured server https://calneto.acme.example: the REST
+// Stands in for a CalneTo phone system (Device.CalneTo) on the configured server https://calneto.acme.example: the REST
 // API /api/1 (auth/verify with the api_key, users/profile, contacts, calls; every request carries api_key) and the
 // socket.io channel (/socket.io, Engine.IO 4 over a websocket, signed in with the verify token) that takes the call commands
 // make_call, answer, hangup, transfer_blind, transfer_complete and pushes "call" events ({event, call}).

@@ -1,4 +1,4 @@
-// Stands in for the Caltetix cloud phone API that stubs/ConnectSDK (the vendor's ConnectSDK) calls for 116 Device.Caltetix
+// Stands in for the Caltetix cloud phone API that stubs/ConnectSDK (the vendor's ConnectSDK) calls for Device.Caltetix
 // (https://api.caltetix.example, Bearer token of the signed-in user): the user (addressbook/v3/me), the directory, the
 // user's click-to-call devices, call control (make, terminate, transfer, merge) and call event subscriptions delivered
 // through a websocket. POST /voice/v2/calls/events hands the service a call event for a user (a call that reaches or

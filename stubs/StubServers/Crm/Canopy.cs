@@ -1,4 +1,4 @@
-// Stands in for the Canopy public API (018 CrmAddin.Canopy) at api.canopytax.com: POST /public/v2/token issues tokens for the
+// Stands in for the Canopy public API (CrmAddin.Canopy) at api.canopytax.com: POST /public/v2/token issues tokens for the
 // app's client id and secret against a known refresh token (or one it issued); with such a bearer token GET
 // /public/v2/clients?updated_at=&next_cursor=&limit= (changed since, paged by cursor), /public/v2/clients/search?q=&query_field=
 // (name, phone or email) and /public/v2/clients/{id}. The store comes from stubs/data/canopy.json.

@@ -1,5 +1,5 @@
 // Stands in for the Carerix REST API (https://api.carerix.com/, Basic auth "<system name>:<access token>", XML bodies)
-// that 083 CrmAddin.Carerix calls: GET /{Entity}?qualifier=...&start&count&show...[&norestrict=true] filters a store
+// that CrmAddin.Carerix calls: GET /{Entity}?qualifier=...&start&count&show...[&norestrict=true] filters a store
 // with the qualifier language the add-in writes (and/or, parentheses, like with * wildcards, ==, =, >, (NSCalendarDate)
 // dates; a path such as toContact.userID walks into the linked record) -> <array>; GET /{Entity}/{id}; GET
 // /CRDataNode/list-by?type=; POST /{Entity} stores a record -> the record with its new id; PUT /CRCompany/{id} links

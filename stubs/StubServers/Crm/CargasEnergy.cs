@@ -1,4 +1,4 @@
-// Stands in for the Cargas Energy API (020 CrmAddin.CargasEnergy) at its instance host: POST /cargasenergy/API/{call}
+// Stands in for the Cargas Energy API (CrmAddin.CargasEnergy) at its instance host: POST /cargasenergy/API/{call}
 // with a JSON body and the ApiKey header; answers {DataSet:{Table:[...]}} for lookups and lists, {ResponseValues:{...}}
 // for creations. Customers, their phones, types and divisions come from stubs/data/cargasenergy.json; notes and new
 // customers are added to that store.

@@ -1,4 +1,4 @@
-// Stands in for the Cliniko REST API (217 CrmAddin.Cliniko) at api.au1.cliniko.com, the shard named by the API key's
+// Stands in for the Cliniko REST API (CrmAddin.Cliniko) at api.au1.cliniko.com, the shard named by the API key's
 // suffix: GET /v1/settings/public (the account's subdomain), GET /v1/{patients|contacts|users}?per_page=&page= (a page
 // under a key named after the endpoint), POST /v1/{patients|contacts} (a new record), POST /v1/communications (a call
 // logged for a patient). Basic auth with the API key as user name; records come from stubs/data/cliniko.json.

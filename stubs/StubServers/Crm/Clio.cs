@@ -1,4 +1,4 @@
-// Stands in for Clio (203 CrmAddin.Clio) at app.clio.com: POST /oauth/token issues tokens for the app's client id and
+// Stands in for Clio (CrmAddin.Clio) at app.clio.com: POST /oauth/token issues tokens for the app's client id and
 // secret against a known refresh token or one it issued; with such a bearer token under /api/v4: users/who_am_i.json,
 // contacts.json (search by query and type, or listing by id with a next-page link), contacts/{id}.json, POST contacts.json,
 // POST communications.json and activities.json, and a contact's related lists (matters, communications, notes,

@@ -1,4 +1,4 @@
-// Stands in for the Cloud Contacts service (228 CrmAddin.CloudContacts) at the branded addresses https://cloudcontacts.acme.example:
+// Stands in for the Cloud Contacts service (CrmAddin.CloudContacts) at the branded addresses https://cloudcontacts.acme.example:
 // POST /login ({Username, Password, Partner, Token} -> {AccessToken}), and with "Authorization: Bearer <token>":
 // GET /contacts (skip, limit, number, who, where, other filter the store), GET /contacts/{id}, POST /contacts (create),
 // POST /contacts/{id} (update), DELETE /contacts/{id}. Shared (IsPublic) contacts are seen by every user of a partner,

@@ -1,4 +1,4 @@
-// Stands in for a CODAS server's Galnotec API (https://{server}/api/galnotec/) that 127 CrmAddin.Codas calls with a
+// Stands in for a CODAS server's Galnotec API (https://{server}/api/galnotec/) that CrmAddin.Codas calls with a
 // UserToken header: POST search?limit=n (body: the number's digits) -> [{Id, ContactType}] of contacts with a phone
 // ending in them, GET contact/{Customer|Prospect|Lead}/{id} -> the contact. Data: stubs/data/codas.json.
 using System.Text.Json.Nodes;

@@ -1,5 +1,5 @@
 // Stands in for ConnectWise Manage's REST API (https://api-na.myconnectwise.net/v4_6_release/apis/3.0/, Basic
-// "company+publickey:privatekey" with a clientId header) that 184 CrmAddin.ConnectWise calls: system/members,
+// "company+publickey:privatekey" with a clientId header) that CrmAddin.ConnectWise calls: system/members,
 // sales/activities/types and /statuses, company/contacts and company/companies (?conditions= and ?childConditions= in the
 // API's query language: field like "a%b" or field="x" or nested/id=5, joined by and/or; page/pageSize), a contact or company
 // by id, POST sales/activities, and the related lists (service/tickets, project/projects, sales/opportunities,

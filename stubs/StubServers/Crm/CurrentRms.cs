@@ -1,5 +1,5 @@
 // Stands in for the Current RMS REST API (https://api.current-rms.com/api/v1/, headers X-SUBDOMAIN and X-AUTH-TOKEN) that
-// 101 CrmAddin.CurrentRms calls: GET custom_fields; GET members?per_page&page with the ransack groups the add-in writes
+// CrmAddin.CurrentRms calls: GET custom_fields; GET members?per_page&page with the ransack groups the add-in writes
 // (q[g][i][m]=or with conditions q[g][i][c][j][a][0][name]/[p]=cont/[v][0][value], q[g][i][phones_number_in][],
 // q[g][i][name_cont], q[g][i][description_cont]; groups must all hold) -> {members, meta}; GET members/{id}; POST members
 // and POST activities store a member or an activity. Systems (subdomain, key), custom fields and members come from

@@ -1,4 +1,4 @@
-// Stands in for the Daldevan Teams contact centre (206 Device.Daldevan): the REST API of the branding's
+// Stands in for the Daldevan Teams contact centre (Device.Daldevan): the REST API of the branding's
 // DaldevanApiBaseURLString (https://api.daldevan.example/CCS/API/v1: login with the Teams (MSAL) access token, currentUser,
 // the telephony system's partition devices by type range) and the call events websocket of DaldevanEventProxyUrlString
 // (wss://events.daldevan.example/events, Authorization: the session id). POST /calls on the events host hands a call event

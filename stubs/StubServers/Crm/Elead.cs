@@ -1,4 +1,4 @@
-// Stands in for Fortellis and its Elead customers API (167 CrmAddin.Elead): the client-credentials token endpoint
+// Stands in for Fortellis and its Elead customers API (CrmAddin.Elead): the client-credentials token endpoint
 // (identity.fortellis.io, issues a bearer token for the registered client), the solution's subscriptions
 // (subscriptions.fortellis.io) and the customers API of the test environment (api.fortellis.io/cdk-test/sales/v1/elead/
 // customers: POST search?page=&pageSize= with {firstName,lastName,phoneNumber,emailAddress}, GET {id}, POST / to add).

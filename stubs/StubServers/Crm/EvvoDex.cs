@@ -1,4 +1,4 @@
-// Stands in for a Catch (EvvoDex, 035 CrmAddin.EvvoDex) CTI server at the server URL its settings give (here
+// Stands in for a Catch (EvvoDex, CrmAddin.EvvoDex) CTI server at the server URL its settings give (here
 // http://127.0.0.1/evvodex): GET /?id=&phone=&cti_line=&connection_status= notes each state change of a call;
 // GET /evvodex/received?id= reads back what was noted for a call.
 using System.Text.Json.Nodes;

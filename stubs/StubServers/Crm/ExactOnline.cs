@@ -1,4 +1,4 @@
-// Stands in for Exact Online (start.exactonline.nl) as 075 CrmAddin.ExactOnline uses it: the OAuth token endpoint
+// Stands in for Exact Online (start.exactonline.nl) as CrmAddin.ExactOnline uses it: the OAuth token endpoint
 // (refresh grant; issues bearer tokens for the registered client), current/Me, system/Divisions, the sync endpoints for
 // CRM accounts/contacts and deleted records (Timestamp gt N, a page at a time), account search and creation, contact and
 // communication-note creation, and the related lists (tasks, notes, documents, opportunities, quotations, contacts,

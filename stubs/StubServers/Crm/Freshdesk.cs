@@ -1,5 +1,5 @@
 // Stands in for the Freshdesk API v2 (https://{domain}.freshdesk.com/api/v2/, Basic auth with the API key as user name)
-// that 088 CrmAddin.Freshdesk calls: agents/me, contacts/autocomplete?term=, search/contacts?query="(f:"v" OR ...) AND
+// that CrmAddin.Freshdesk calls: agents/me, contacts/autocomplete?term=, search/contacts?query="(f:"v" OR ...) AND
 // ..."&page= (phone/mobile by digits, email, active), contacts/{id}, companies/{id}, tickets?requester_id=|email=,
 // GET contacts?_updated_since=&state= (the sync's list), POST contacts, tickets and tickets/{id}/notes. Keys and records come from stubs/data/freshdesk.json; new tickets are added to it.
 using System.Text;

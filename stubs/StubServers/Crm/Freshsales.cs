@@ -1,5 +1,5 @@
 // Stands in for the Freshsales REST API (https://<bundle alias>.freshsales.io/api/, header "Authorization: Token
-// token=<API key>") that 086 CrmAddin.Freshsales calls: GET selector/{name}; POST filtered_search/{contact|sales_account}
+// token=<API key>") that CrmAddin.Freshsales calls: GET selector/{name}; POST filtered_search/{contact|sales_account}
 // ?page= (rules starts_with/contains_any/is_in, all must hold; 25 a page) -> {contacts|sales_accounts, meta}; GET
 // {contacts|sales_accounts}/{id} -> {contact|sales_account}; POST {contacts|sales_accounts} stores a record (a contact's
 // sales_accounts ids become its accounts) and POST phone_calls stores a call. Keys and records come from

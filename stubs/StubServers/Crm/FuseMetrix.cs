@@ -1,4 +1,4 @@
-// Stands in for the FuseMetrix web service (https://{subdomain}.fusemetrix.com/ws/) that 125 CrmAddin.FuseMetrix calls with
+// Stands in for the FuseMetrix web service (https://{subdomain}.fusemetrix.com/ws/) that CrmAddin.FuseMetrix calls with
 // Basic auth: GET phone_lookup.php?phone={E.164}&q={text} -> {"matches":[contacts whose number is that phone, or whose name,
 // company or e-mail contain every word of q]}; neither given -> no matches. Data: stubs/data/fusemetrix.json.
 using System.Text;

@@ -1,4 +1,4 @@
-// Stands in for the Gorgias REST API (128 CrmAddin.Gorgias) at https://acme.gorgias.com/api/, signed with HTTP Basic
+// Stands in for the Gorgias REST API (CrmAddin.Gorgias) at https://acme.gorgias.com/api/, signed with HTTP Basic
 // (account e-mail and API key): GET customers/{id}/, GET customers?cursor=&limit= (pages as { data, meta.next_cursor }),
 // POST search (customer profiles whose name, e-mail or channel address holds the term), POST customers and POST tickets.
 // Customers and tickets come from stubs/data/gorgias.json.

@@ -1,4 +1,4 @@
-// Stands in for the Gorilla CRM telephone API (160 CrmAddin.Gorilla) at https://demo.gorillacrm.cc/api/telephone/:
+// Stands in for the Gorilla CRM telephone API (CrmAddin.Gorilla) at https://demo.gorillacrm.cc/api/telephone/:
 // GET leads, companies and company/{id}/contacts, each paged by ?per_page=&page= (1-based) as
 // { data, current_page, last_page, total }. The bearer token must match; the store comes from stubs/data/gorilla.json.
 using System.Text.Json.Nodes;

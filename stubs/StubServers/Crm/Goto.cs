@@ -1,4 +1,4 @@
-// Stands in for GoTo Connect (053 Device.Goto), Bearer token checked: the identity API (iam.servers.getgo.com
+// Stands in for GoTo Connect (Device.Goto), Bearer token checked: the identity API (iam.servers.getgo.com
 // identity/v1/Users/me), the API at https://api.jive.com (jif/v4 user data, users/v1/lines, calls/v2/calls to start a call
 // from a line, call-history/v1/calls) and the realtime notifications (realtime.jive.com: v2/session, its subscriptions and
 // its websocket that pushes the subscribed lines' call events). POST /network/calls on the realtime host stands for the

@@ -1,5 +1,5 @@
 // Stands in for the Microsoft Graph contacts API (https://graph.microsoft.com/v1.0/, Bearer token from the MSAL sign-in)
-// that 102 CrmAddin.GraphContacts calls: GET me; GET me/contacts with an OData $filter of the forms the add-in writes
+// that CrmAddin.GraphContacts calls: GET me; GET me/contacts with an OData $filter of the forms the add-in writes
 // (contains(p,'x'), list/any(t: contains(t,'x')), emailAddresses/any(e: e/address eq 'x'), joined with "or");
 // GET me/contacts/{id}; GET me/contacts/{id}/photo/$value (none: 404); GET me/contacts/delta (all contacts, then those
 // changed after the $deltatoken); POST me/contacts. Users (token -> name) and contacts come from stubs/data/graph.json.

@@ -1,4 +1,4 @@
-// Stands in for the Gravatar avatar service (063 Addin.Avatar's GravatarClient): GET https://www.gravatar.com/avatar/{md5 of
+// Stands in for the Gravatar avatar service (Addin.Avatar's GravatarClient): GET https://www.gravatar.com/avatar/{md5 of
 // the e-mail}?d=404 -> that address's picture (PNG), or 404 when it has none. The pictures come from stubs/data/gravatar.json.
 using System.Security.Cryptography;
 using System.Text;

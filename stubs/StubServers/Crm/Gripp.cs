@@ -1,4 +1,4 @@
-// Stands in for the Gripp API v3 (POST https://api.gripp.com/public/api3.php, Bearer API token) that 096 CrmAddin.Gripp
+// Stands in for the Gripp API v3 (POST https://api.gripp.com/public/api3.php, Bearer API token) that CrmAddin.Gripp
 // calls: a JSON-RPC batch [{method:"{entity}.get"|"{entity}.create", params, id}] answered in order. get takes
 // [filters, {paging:{firstresult,maxresults}, orderings}] with equals/notequals/like (% wildcards)/in/greater(equals)/
 // less(equals)/isnull/isnotnull on "{entity}.{path}" (a linked record matches by its id) -> {count, rows, next_start,

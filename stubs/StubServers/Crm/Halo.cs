@@ -1,4 +1,4 @@
-// Stands in for a HaloPSA/HaloITSM/HaloCRM tenant (acme.halopsa.com) that 172 CrmAddin.Halo calls: the authorization
+// Stands in for a HaloPSA/HaloITSM/HaloCRM tenant (acme.halopsa.com) that CrmAddin.Halo calls: the authorization
 // server's POST /auth/token (refresh_token grant for a known client and refresh token, issuing a new access token) and the
 // resource server's API under /api (Bearer token): Agent/me, and any list resource (Users, Client, Site, Supplier, Tickets,
 // asset, CRMNote, Item, ClientContract, users) filtered by ?search= (words, or % between digits for phone numbers) and by

@@ -1,4 +1,4 @@
-// Stands in for HighLevel (223 CrmAddin.HighLevel) at services.leadconnectorhq.com: POST /oauth/token refreshes the
+// Stands in for HighLevel (CrmAddin.HighLevel) at services.leadconnectorhq.com: POST /oauth/token refreshes the
 // tokens of a known sign-in for the app's client (Basic auth) and names its company and location; with such a bearer
 // token and a Version header: POST contacts/search (filters and groups on the store, paged), GET contacts/{id},
 // POST contacts, a contact's tasks, appointments and notes, and POST a note. A token only sees its own location.

@@ -1,4 +1,4 @@
-// Stands in for the Housecall Pro public API (api.housecallpro.com) that 064 CrmAddin.HousecallPro calls with
+// Stands in for the Housecall Pro public API (api.housecallpro.com) that CrmAddin.HousecallPro calls with
 // "Authorization: Token <api key>": company, customers (search, get, create, addresses), employees, and jobs,
 // leads and estimates listed by customer or employee; new jobs from calls. Records come from stubs/data/housecallpro.json.
 using System.Text.Json.Nodes;

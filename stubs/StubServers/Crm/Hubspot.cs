@@ -1,4 +1,4 @@
-// Stands in for the HubSpot CRM API (api.hubapi.com, private-app Bearer tokens) that 202 CrmAddin.Hubspot calls:
+// Stands in for the HubSpot CRM API (api.hubapi.com, private-app Bearer tokens) that CrmAddin.Hubspot calls:
 // account-info/v3/details, crm/v3/owners, crm/v3/pipelines/tickets, crm/v3/objects/{object} (list, archived=true lists
 // nothing here, create), crm/v3/objects/{object}/search (filter groups OR-ed, filters AND-ed: CONTAINS_TOKEN with * wildcards,
 // EQ, GT/GTE/LTE on numbers or dates as Unix ms, HAS_PROPERTY), crm/v3/objects/{object}/batch/read, PUT

@@ -1,4 +1,4 @@
-// Stands in for the itris recruitment REST API v2 (226 CrmAddin.Itris) at acme.itris.co.uk/api/v2 (Basic sign-in):
+// Stands in for the itris recruitment REST API v2 (CrmAddin.Itris) at acme.itris.co.uk/api/v2 (Basic sign-in):
 // GET {kind}/lastmodified?page=&from= (company, applicant, contact), GET person/duplicates (applicants and contacts by
 // first/last name, telephone, e-mail; "*" = any), GET {kind}/{id}, GET {kind}/{id}/attachments, GET attachment/{id},
 // POST {kind} (new id as text), POST {kind}/{id}/address|communication|comment, GET comment/categories and

@@ -1,4 +1,4 @@
-// Stands in for a Jaldelor server's call-event receiver (https://{server}/api/panas_events) that 117 CrmAddin.Jaldelor
+// Stands in for a Jaldelor server's call-event receiver (https://{server}/api/panas_events) that CrmAddin.Jaldelor
 // calls on each call change: GET panas_events?callId=&status=&internal=&token=&callerNumber=&calledNumber=&direction=
 // &timestamp= -> kept when the token is the account's (else 401); GET panas_events with no callId lists those kept, for
 // checking. Data: stubs/data/jaldelor.json.

@@ -1,4 +1,4 @@
-// Stands in for JobAdder (130 CrmAddin.JobAdder): id.jobadder.com/connect/token renews tokens against a known refresh token
+// Stands in for JobAdder (CrmAddin.JobAdder): id.jobadder.com/connect/token renews tokens against a known refresh token
 // (or one it issued) and names the account's instance; with such a bearer token, api.jobadder.com/v2 serves candidates,
 // contacts and companies: GET {kind}?Name=&Phone=&Email=&Location= (search), GET {kind}?updatedAt=&Offset=&Limit= (list
 // changed since), GET {kind}/{id}, POST {kind}, POST {kind}/{id}/notes and GET {kind}/{id}/notes|activities|applications|jobs.

@@ -1,4 +1,4 @@
-// Stands in for a Kommo account (027 CrmAddin.Kommo) at acme.kommo.com: POST /oauth2/access_token issues tokens for the
+// Stands in for a Kommo account (CrmAddin.Kommo) at acme.kommo.com: POST /oauth2/access_token issues tokens for the
 // integration's client id and secret against a known authorization code or an issued refresh token; with such a bearer
 // token GET /api/v4/contacts/custom_fields, /api/v4/{contacts|companies}[?query=] (paged, 204 when nothing matches)
 // and /api/v4/{resource}/{id}. The store comes from stubs/data/kommo.json.

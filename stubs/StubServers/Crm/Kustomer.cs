@@ -1,4 +1,4 @@
-// Stands in for the Kustomer REST API v1 (201 CrmAddin.Kustomer) at api.kustomerapp.com and api.prod2.kustomerapp.com:
+// Stands in for the Kustomer REST API v1 (CrmAddin.Kustomer) at api.kustomerapp.com and api.prod2.kustomerapp.com:
 // GET customers/{id}, POST customers/search (and/or criteria on phone, e-mail, name, company, address, urls, updated_at;
 // sort, includeDeleted, page links), POST customers, POST customers/{id}/conversations, POST conversations/{id}/notes.
 // Every call needs "Authorization: Bearer <apiKey>"; customers come from stubs/data/kustomer.json.

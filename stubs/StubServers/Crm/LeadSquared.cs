@@ -1,4 +1,4 @@
-// Stands in for the LeadSquared v2 API (192 CrmAddin.LeadSquared) at api-us11.leadsquared.com: sign-in by access and
+// Stands in for the LeadSquared v2 API (CrmAddin.LeadSquared) at api-us11.leadsquared.com: sign-in by access and
 // secret key (Authentication.svc/UserByAccessKey.Get), lead fields, lead look-ups by phone, e-mail, quick search and id,
 // the paged lead list (Leads.Get), lead creation, a lead's activities and activity creation. Every other call needs the
 // x-LSQ-AccessKey/x-LSQ-SecretKey headers. Leads and activities come from stubs/data/leadsquared.json.

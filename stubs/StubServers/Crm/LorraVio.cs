@@ -1,4 +1,4 @@
-// Stands in for the LorraVio API (026 CrmAddin.LorraVio) at api.{server}/v2/: the password sign-in
+// Stands in for the LorraVio API (CrmAddin.LorraVio) at api.{server}/v2/: the password sign-in
 // (POST security/authenticate, tokens under "result"), contacts and accounts (crm/contacts/summary, crm/accounts/summary:
 // filtered lists with paging and Filter.ModifiedOnFrom, one by id, creation) and the lookups of its settings page.
 // Users, contacts, accounts and lookups come from stubs/data/lorravio.json; created records are added to that store.

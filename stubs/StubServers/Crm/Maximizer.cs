@@ -1,4 +1,4 @@
-// Stands in for an on-premise Maximizer CRM server (204 CrmAddin.MaximizerCrm) at maximizer.acme.example: POST
+// Stands in for an on-premise Maximizer CRM server (CrmAddin.MaximizerCrm) at maximizer.acme.example: POST
 // /MaximizerWebAuthentication/OAuth2/Token issues tokens for the app's client id and secret against a known refresh token
 // or one it issued; POST /MaximizerWebData/Data.svc/json/{method} answers GetSystemInfo, TokenValid, SchemaRead,
 // AbEntryRead (its SearchQuery of $AND/$OR/$EQ/$LIKE/$PHRASE evaluated on the store), AbEntryCreate and NoteCreate

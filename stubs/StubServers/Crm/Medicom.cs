@@ -1,4 +1,4 @@
-// Stands in for the Medicom / Pharmacom call-notification service (029 CrmAddin.Medicom) at the endpoint URL its settings
+// Stands in for the Medicom / Pharmacom call-notification service (CrmAddin.Medicom) at the endpoint URL its settings
 // give (here http://127.0.0.1/medicom) and for the address the program's branding names for its client certificate:
 // GET /medicom/cert.pfx hands out the certificate (stubs/data/medicom.pfx, password in medicom.json), POST /medicom/incoming
 // notes a connected call for the configured API key, GET /medicom/received?ucId= reads back what was noted for a call.

@@ -1,4 +1,4 @@
-// Stands in for the MelleNix telephony webhooks (193 CrmAddin.MelleNix) at api.example/webhooks/telephony: POST search
+// Stands in for the MelleNix telephony webhooks (CrmAddin.MelleNix) at api.example/webhooks/telephony: POST search
 // (candidates and contacts whose phone numbers match, per asked type, limit/offset), GET retrieve/{type}/{id} and POST
 // register-call (an incoming call on a record whose number matches; 404 otherwise). Every call needs the api-token header.
 // Candidates and contacts come from stubs/data/mellenix.json.

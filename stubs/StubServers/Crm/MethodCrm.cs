@@ -1,4 +1,4 @@
-// Stands in for the Method:CRM REST API (222 CrmAddin.MethodCrm) at rest.method.me/api/v1/tables: GET {table}?skip=&top=
+// Stands in for the Method:CRM REST API (CrmAddin.MethodCrm) at rest.method.me/api/v1/tables: GET {table}?skip=&top=
 // &filter= (Contacts and Users; the filter's contains()/eq/ge clauses joined by and/or are evaluated on the store),
 // GET Contacts/{id}, POST Customer and POST Activity (a new row, answered with its RecordID; a customer also gets its
 // contact row). "Authorization: APIKey <key>"; rows come from stubs/data/methodcrm.json.

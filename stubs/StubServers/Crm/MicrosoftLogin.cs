@@ -1,5 +1,5 @@
 // Stands in for the Microsoft identity platform's token endpoint (login.microsoftonline.com/{tenant}/oauth2/v2.0/token) for
-// the client-credentials grant that 151 Device.Graph asks for to publish "In a call": it issues an app-only Graph token
+// the client-credentials grant that Device.Graph asks for to publish "In a call": it issues an app-only Graph token
 // (scope https://graph.microsoft.com/.default) to an app registered in that tenant. Apps come from stubs/data/microsoftlogin.json.
 using System.Text.Json.Nodes;
 

@@ -1,4 +1,4 @@
-// Stands in for the Mindbody public API v6 (030 CrmAddin.Mindbody) at api.mindbodyonline.com: POST
+// Stands in for the Mindbody public API v6 (CrmAddin.Mindbody) at api.mindbodyonline.com: POST
 // /public/v6/usertoken/issue gives a staff token for the site's username and password; with the Api-Key and SiteId
 // headers and that token: GET client/requiredclientfields, GET client/clients?request.searchText=|request.clientIds=
 // &request.offset=&request.limit= (paged), POST client/addclient and POST client/addcontactlog. Store: stubs/data/mindbody.json.

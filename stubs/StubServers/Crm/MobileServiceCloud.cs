@@ -1,5 +1,5 @@
 // Stands in for the Mobile Service Cloud (Robin HQ) VoIP event API (api.robinhq.com/voip/registerevent/<api key>) that
-// 074 CrmAddin.MobileServiceCloud posts Answered/Disconnected call events to. Keys and earlier events come from
+// CrmAddin.MobileServiceCloud posts Answered/Disconnected call events to. Keys and earlier events come from
 // stubs/data/mobileservicecloud.json; GET on the same address lists a key's events (for the tests).
 using System.Text.Json.Nodes;
 

@@ -1,4 +1,4 @@
-// Stands in for ModMed EMA (031 CrmAddin.ModMed), staging system at stage.ema.ema.md, firm "acme": POST
+// Stands in for ModMed EMA (CrmAddin.ModMed), staging system at stage.ema.ema.md, firm "acme": POST
 // /firm/acme/ema/ws/oauth2/grant (password grant with the x-api-key header) issues a bearer token; with it and the key,
 // FHIR v2 GET Patient?_count=&page=&_lastUpdated=ge.. (paged bundle), Patient?phone=|given=|family=|address-postalcode=|email=,
 // Patient/{id} and Appointment?patient=&_lastUpdated=ge.. The store comes from stubs/data/modmed.json.

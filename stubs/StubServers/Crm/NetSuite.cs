@@ -1,4 +1,4 @@
-// Stands in for the NetSuite SuiteTalk SOAP web services (2024.2) that 033 CrmAddin.NetSuite calls at
+// Stands in for the NetSuite SuiteTalk SOAP web services (2024.2) that CrmAddin.NetSuite calls at
 // {account}.suitetalk.api.netsuite.com/services/NetSuitePort_2024_2: every call carries a token passport header whose
 // HMAC-SHA256 signature is checked against the account, consumer and token secrets of stubs/data/netsuite.xml
 // (a wrong one gives the SOAP fault "Invalid login attempt."). "search" filters the stored customers, contacts,

@@ -1,4 +1,4 @@
-// Stands in for an Odoo server's JSON-RPC endpoint (POST {Url}/jsonrpc) that 087 CrmAddin.Odoo calls: service "common"
+// Stands in for an Odoo server's JSON-RPC endpoint (POST {Url}/jsonrpc) that CrmAddin.Odoo calls: service "common"
 // (version, login -> uid or false) and service "object" method "execute" with db/uid/password first and then
 // fields_get, search_read (a domain in Odoo's prefix form: "|", "&", "!" and [field, op, value] triples) and create.
 // Users, field definitions and the records of each model come from stubs/data/odoo.json; create adds to that store.

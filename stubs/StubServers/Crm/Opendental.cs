@@ -1,4 +1,4 @@
-// Stands in for the Open Dental API v1 (179 CrmAddin.Opendental) at api.opendental.com: GET /api/v1/patients?Phone=|
+// Stands in for the Open Dental API v1 (CrmAddin.Opendental) at api.opendental.com: GET /api/v1/patients?Phone=|
 // FName=|LName=|Address=|City=|State=|Email= (filters the patients), GET /api/v1/patients/{num}, GET
 // /api/v1/patients/Simple and /api/v1/{commlogs,appointments,allergies}?PatNum=&DateTStamp=&Offset=&Limit= (pages of
 // records stamped since), GET /api/v1/clinics, POST /api/v1/patients and /api/v1/commlogs (added to the store). The

@@ -1,4 +1,4 @@
-// Stands in for the OptifiNow web service (api.optifinow.com/{account}/webservice/) that 100 CrmAddin.OptifiNow calls,
+// Stands in for the OptifiNow web service (api.optifinow.com/{account}/webservice/) that CrmAddin.OptifiNow calls,
 // signed in with "Authorization: APIAuth user:password" (one pair for look-ups, one for completed calls):
 // POST callerlookup.php {"Caller":digits} -> the lead with that number ({"Status":"Success",...}) or {"Status":"Failure"},
 // POST completedcall.php {call data} -> kept with its lead, {"Status":"Success"}. Data: stubs/data/optifinow.json.

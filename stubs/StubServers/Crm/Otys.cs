@@ -1,4 +1,4 @@
-// Stands in for the OTYS JSON-RPC web service (ows.otys.nl/jservice.php) that 072 CrmAddin.Otys calls: loginByUid
+// Stands in for the OTYS JSON-RPC web service (ows.otys.nl/jservice.php) that CrmAddin.Otys calls: loginByUid
 // (API key -> session token), <Kind>Service.getListEx (the fields asked in "what", filtered by the AND/OR/COND condition
 // tree with EQ/LIKE), <Kind>Service.add for candidates, relations and relation contacts, and ActivitiesService.add.
 // Records come from stubs/data/otys.json.

@@ -1,4 +1,4 @@
-// Stands in for the Pipedrive API v1 (126 CrmAddin.Pipedrive) at https://api.pipedrive.com/v1/, keyed by ?api_token=:
+// Stands in for the Pipedrive API v1 (CrmAddin.Pipedrive) at https://api.pipedrive.com/v1/, keyed by ?api_token=:
 // users/me, persons/search (by phone, e-mail or name), persons/{id}, persons (paged by start/limit), POST persons,
 // organizations/search and POST organizations, POST activities, and a person's activities, deals, files, leads and notes.
 // Answers are { success, data[, additional_data] } or { success: false, error }. The store comes from stubs/data/pipedrive.json.

@@ -1,4 +1,4 @@
-// Stands in for the Property CRM call API (169 CrmAddin.PropertyCrm) at its API address: POST /api/index.php?r=callapi/
+// Stands in for the Property CRM call API (CrmAddin.PropertyCrm) at its API address: POST /api/index.php?r=callapi/
 // {gettoken, search, getcontact, addcontact} with {Token, Data}; a token is issued for the right firm code and every
 // other call needs it. Answers {AcknowledgeType, Message, TechnicalMessage, Data:{IsSuccess, Token, Records}}. Clients
 // come from stubs/data/propertycrm.json; added clients join that store.

@@ -1,4 +1,4 @@
-// Stands in for Quotevine Accelerate (036 CrmAddin.QuabeRex) at acme.quotevineapp.com, API v2 under /qvine/quotevine/api/v2
+// Stands in for Quotevine Accelerate (CrmAddin.QuabeRex) at acme.quotevineapp.com, API v2 under /qvine/quotevine/api/v2
 // with the api-key header: GET ping, POST relationships/search (by mobile_number digits, relationship_name or email_address)
 // GET relationships/{relationship_id}/{contacts|drivers|notes|opportunities|quotes}/, and POST relationships/ and
 // relationships/{relationship_id}/contacts/ (create, added to the store). Store: stubs/data/quaberex.json.

@@ -1,4 +1,4 @@
-// Stands in for QuickBooks Online (189 CrmAddin.QuickBooksOnline): Intuit's token endpoint at oauth.platform.intuit.com
+// Stands in for QuickBooks Online (CrmAddin.QuickBooksOnline): Intuit's token endpoint at oauth.platform.intuit.com
 // issues tokens for the app's client id and secret against a known refresh token or one it issued; with such a bearer
 // token the accounting API at quickbooks.api.intuit.com answers /v3/company/{id}/companyinfo/{id}, the query
 // "SELECT * FROM Customer|Vendor STARTPOSITION n MAXRESULTS m" and POST customer/vendor (DisplayName unique, as the API

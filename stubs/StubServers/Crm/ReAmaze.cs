@@ -1,5 +1,5 @@
 // Stands in for the Re:amaze REST API (https://<subdomain>.reamaze.io/api/v1/, Basic auth login e-mail and API token)
-// that 104 CrmAddin.ReAmaze calls: GET channels (the sign-in check); GET contacts?q= (name, e-mail or number; numbers
+// that CrmAddin.ReAmaze calls: GET channels (the sign-in check); GET contacts?q= (name, e-mail or number; numbers
 // match on their digits) or contacts?page= (30 a page); GET contacts/{email|mobile|name}/identities; POST contacts
 // stores a contact. Accounts and contacts come from stubs/data/reamaze.json; a wrong token answers 403.
 using System.Text;

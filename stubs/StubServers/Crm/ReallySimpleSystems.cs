@@ -1,4 +1,4 @@
-// Stands in for the Really Simple Systems REST API v3 (199 CrmAddin.ReallySimpleSystems) at api.reallysimplesystems.com:
+// Stands in for the Really Simple Systems REST API v3 (CrmAddin.ReallySimpleSystems) at api.reallysimplesystems.com:
 // GET /v3/{users|accounts|contacts}?page=&limit= (a page of {record, metadata} items under "list") and
 // POST /v3/{accounts|contacts|activities} (a new record: a contact or activity names an existing account). Bearer token;
 // users, accounts and contacts come from stubs/data/reallysimplesystems.json.

@@ -1,4 +1,4 @@
-// Stands in for Realworks' PBX call signalling (037 CrmAddin.Realworks) at crm.realworks.nl: GET
+// Stands in for Realworks' PBX call signalling (CrmAddin.Realworks) at crm.realworks.nl: GET
 // /webservices/rest/ippbx/signaleergesprek/{owner}/{systemId}/{authKey}/{callId}/{tel}/{secondTel}/{status}/{outbound}/{timestamp}
 // notes a call state (0 incoming ringing, 1 outgoing ringing, 2 connected, 3 disconnected) for a known owner, system and key
 // and answers the call id; GET /_stub/realworks/received?tel= reads back what was noted for a number.

@@ -1,4 +1,4 @@
-// Stands in for the Recruit CRM API v1 (177 CrmAddin.RecruitCrm) at api.recruitcrm.io: GET /v1/sales-pipeline,
+// Stands in for the Recruit CRM API v1 (CrmAddin.RecruitCrm) at api.recruitcrm.io: GET /v1/sales-pipeline,
 // /v1/users, /v1/{candidates|contacts|companies}?limit=&page= (a page with next_page_url), /v1/{...}/search?email=&
 // first_name=&last_name=&company_name=&contact_number=&{type}_slug= (an array of the matches), POST /v1/{...} and
 // /v1/call-logs (added to the store). The bearer token must match. The store comes from stubs/data/recruitcrm.json.

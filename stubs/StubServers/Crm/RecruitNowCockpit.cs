@@ -1,4 +1,4 @@
-// Stands in for a RecruitNow Cockpit (HoneyComb) server (038 CrmAddin.RecruitNowCockpit) at the URL its settings give (here
+// Stands in for a RecruitNow Cockpit (HoneyComb) server (CrmAddin.RecruitNowCockpit) at the URL its settings give (here
 // http://127.0.0.1/rnc-acme), REST API v2 under /rest/api/v2 with the X-Api-Key header: GET users|departments|Candidates|
 // Companies|CompanyContacts?limit=&start=&filter= (paged id/name results), GET {type}/{id}, GET contactmoments/categories?type=,
 // POST Companies|Candidates and Companies/{id}/companycontacts (create; a taken email address is refused as Cockpit does) and

@@ -1,4 +1,4 @@
-// Stands in for the Red Spot Interactive call API that 111 CrmAddin.RedSpotInteractive posts call events to
+// Stands in for the Red Spot Interactive call API that CrmAddin.RedSpotInteractive posts call events to
 // (POST https://portal[-qa|-staging].redspotinteractive.com/api/mongado/call, JSON body, x-rsi-api-token and
 // X-RSI-CLIENT-ID headers checked against stubs/data/redspotinteractive.json); GET /api/mongado/received?callId= reads
 // back the events that arrived for a call.

@@ -1,4 +1,4 @@
-// Stands in for Redtail's public CRM API v1 (149 CrmAddin.Redtail) at crm.redtailtechnology.com/api/public/v1:
+// Stands in for Redtail's public CRM API v1 (CrmAddin.Redtail) at crm.redtailtechnology.com/api/public/v1:
 // GET /authentication (Basic apiKey:username:password, gives the user key), GET /authentication/sso (the page of a
 // contact or of its activities), GET /contacts/search (by phone_number, name or email), GET /contacts?page= (a page and
 // meta.total_pages), POST /contacts, POST /contacts/{id}/{phones|emails|addresses}, GET and POST /contacts/{id}/photo,

@@ -1,4 +1,4 @@
-// Stands in for the Rev.io REST API (restapi.rev.io/v1) that 039 CrmAddin.RevIO calls, with Basic sign-in:
+// Stands in for the Rev.io REST API (restapi.rev.io/v1) that CrmAddin.RevIO calls, with Basic sign-in:
 // GET /v1/Contacts?search.<field>=<value> (search) or ?search.page_size=&search.page= (paged list) -> {"records":[...]},
 // GET /v1/Contacts/{id} -> one contact, POST /v1/Notes -> a note kept with its customer ({"id":...}).
 // Users and contacts come from stubs/data/revio.json; a wrong user name or password gets 401.

@@ -1,4 +1,4 @@
-// Stands in for the Rezi (Dezrez) estate-agency API (146 CrmAddin.Rezi): auth.dezrez.com issues bearer tokens for the
+// Stands in for the Rezi (Dezrez) estate-agency API (CrmAddin.Rezi): auth.dezrez.com issues bearer tokens for the
 // registered client (client credentials); api.dezrez.com/api/, with such a token and a Rezi-Api-Version header, serves
 // people/{id}, globalsearch/people and globalsearch/groups (term in names, e-mails, numbers or address; paged, as
 // { Collection, CurrentCount, TotalCount }), group/addgroup, group/{id}/addgroupmember, list/groupinterests and

@@ -1,4 +1,4 @@
-// Stands in for the ScholarPack API (services.scholarpack.co.uk) that 041 CrmAddin.ScholarPack reads: POST /oauth2/token/
+// Stands in for the ScholarPack API (services.scholarpack.co.uk) that CrmAddin.ScholarPack reads: POST /oauth2/token/
 // issues a bearer token against a refresh token it knows (the add-in's stored sign-in); GET /api/v1/{staff|students|
 // students/student_id|students/contacts}?per_page=&page= lists that store as {"data":[...]}, the student id list and the
 // contacts (with their students' uuids) made from stubs/data/scholarpack.json.

@@ -1,4 +1,4 @@
-// Stands in for a selnoTor server's REST interface (220 CrmAddin.Selnotor), at the address its settings give (here
+// Stands in for a selnoTor server's REST interface (CrmAddin.Selnotor), at the address its settings give (here
 // http://127.0.0.1/selnotor): POST rest/auth (form Username/Password; a refused login answers a page that is not JSON),
 // GET rest/addresses/{phone|name64|keyword64}/{value} (values ending in 64 are Base64), GET rest/addresses/address/{id},
 // POST rest/calls/call (the call states the add-in reports). Basic auth on every request; addresses come from

@@ -1,4 +1,4 @@
-// Stands in for the ServiceM8 REST API (api.servicem8.com/api_1.0) that 145 CrmAddin.ServiceM8 calls with Basic
+// Stands in for the ServiceM8 REST API (api.servicem8.com/api_1.0) that CrmAddin.ServiceM8 calls with Basic
 // authentication: lists of company, job, companycontact, jobcontact and staff records paged by ?cursor= and the
 // x-next-cursor header, with an optional $filter "field eq 'value'"; new records and notes by POST, whose uuid comes
 // back in the x-record-uuid header. The store is seeded from stubs/data/servicem8.json.

@@ -1,4 +1,4 @@
-// Stands in for the ServiceTitan API (113 CrmAddin.ServiceTitan): auth.servicetitan.io/connect/token issues bearer tokens
+// Stands in for the ServiceTitan API (CrmAddin.ServiceTitan): auth.servicetitan.io/connect/token issues bearer tokens
 // for the registered client (client credentials); api.servicetitan.io, with such a token and the app key (ST-App-Key),
 // serves one tenant: crm/v2 customers and locations (search by ids/name/street/phone, their contacts, export, create,
 // notes), settings/v2 exports (technicians, employees, business-units) and inventory/v2 vendors (list, get, create).

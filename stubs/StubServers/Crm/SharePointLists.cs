@@ -1,4 +1,4 @@
-// Stands in for the Microsoft Graph SharePoint API (https://graph.microsoft.com/v1.0/) that 043 CrmAddin.SharePointLists
+// Stands in for the Microsoft Graph SharePoint API (https://graph.microsoft.com/v1.0/) that CrmAddin.SharePointLists
 // calls with its Microsoft sign-in (the MSAL token of 102's stand-in, GraphContacts.cs, whose users stubs/data/graph.json
 // keeps): GET sites?search= (sites whose name holds the words), GET sites/{site}/lists, GET sites/{site}/lists/{list},
 // GET sites/{site}/lists/{list}/columns and GET sites/{site}/lists/{list}/items/delta (every item, then those changed

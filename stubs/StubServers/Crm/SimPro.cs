@@ -1,5 +1,5 @@
 // Stands in for the simPRO REST API v1.0 of a build (https://acme.simprosuite.com/api/v1.0/, Bearer access token) that
-// 154 CrmAddin.SimPro calls: companies/, and under companies/{id}/ the record lists (contacts, contractors,
+// CrmAddin.SimPro calls: companies/, and under companies/{id}/ the record lists (contacts, contractors,
 // customers/companies, customers/individuals, employees, sites, staff, vendors) filtered by field (?Field=%value% or
 // ?Nested.Field=..., all must match, any with search=any) and paged by page/pageSize, one record by its ID, POST of a new
 // record, and POST of a note on a record ({endpoint}/{id}/notes/). Store: stubs/data/simpro.json; new records and notes

@@ -1,5 +1,5 @@
 // Stands in for the Simplicate API v2 (https://<company>.simplicate.nl/api/v2/, headers Authentication-Key and
-// Authentication-Secret) that 094 CrmAddin.Simplicate calls: GET {module}/{resource} lists a store with offset, limit,
+// Authentication-Secret) that CrmAddin.Simplicate calls: GET {module}/{resource} lists a store with offset, limit,
 // select (top-level properties), sort and q[path]=value / q[or][path]=value / q[path][ge]=value filters ("*" wildcards;
 // conditions joined left to right, q[or] with OR) -> {data, metadata:{count}}; GET {module}/{resource}/{id} -> {data};
 // POST {module}/{resource} stores the record (new relations are active) -> {data:{id}}. Keys and records come from stubs/data/simplicate.json.

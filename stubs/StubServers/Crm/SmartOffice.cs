@@ -1,5 +1,5 @@
 // Stands in for the SmartOffice XML API (POST {ApiUrl}/v1/send, https://corp2.smartoffice.net/SmartOfficeWeb) that
-// 081 CrmAddin.SmartOffice calls: a <request> whose <header> carries office, user and password (checked, with the
+// CrmAddin.SmartOffice calls: a <request> whose <header> carries office, user and password (checked, with the
 // sitename/username headers, against stubs/data/smartoffice.xml), then either <search pagesize= searchid=><object>
 // <{Type}/></object><condition>expr (prop, op contains/ends/starts/eq/gt, <v>) joined by and/or, read left to right
 // </condition></search> -> <response><search more= searchid=><{Type} id=>...</search>, where a <Phone> object returns

@@ -1,4 +1,4 @@
-// Stands in for the SME Professional API (home.smelogin.co.uk/api/v1.7.0/) that 044 CrmAddin.SmeProfessional reads:
+// Stands in for the SME Professional API (home.smelogin.co.uk/api/v1.7.0/) that CrmAddin.SmeProfessional reads:
 // GET /api/v1.7.0/{list}?page=&page_size= with the X-API-KEY header -> {"value":{"<records>":[one page]}}.
 // The lists (tenants, owners, buyers, contractors, properties ...) and the API key come from stubs/data/smeprofessional.json;
 // a wrong key gets 401.

@@ -1,4 +1,4 @@
-// Stands in for the Street open API (045 CrmAddin.Street) at street.co.uk: GET /open-api/v1/{resource} (JSON:API pages
+// Stands in for the Street open API (CrmAddin.Street) at street.co.uk: GET /open-api/v1/{resource} (JSON:API pages
 // by page[number]/page[size], filtered by filter[email_address], filter[telephone_number] or filter[updated_from]) and
 // GET /open-api/v1/{resource}/{id}, POST /open-api/v1/{resource} (a note or enquiry, added to the store). The Bearer token must match; the records come from stubs/data/street.json.
 using System.Text.Json.Nodes;

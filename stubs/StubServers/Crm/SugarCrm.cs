@@ -1,4 +1,4 @@
-// Stands in for a SugarCRM site's REST API v11 (046 CrmAddin.SugarCrm) at acme.sugarondemand.com: POST
+// Stands in for a SugarCRM site's REST API v11 (CrmAddin.SugarCrm) at acme.sugarondemand.com: POST
 // /rest/v11/oauth2/token (password and refresh_token grants, client "sugar"), GET ping, me (the user, its module list
 // and ACLs), metadata?module_filter= (the modules' fields), lang/{language}, GET /{module} (filter= as Sugar's filter
 // JSON: an AND of objects, $or/$and, $contains as LIKE with % wildcards, $dateBetween, equality; fields=, offset=,

@@ -1,4 +1,4 @@
-// Stands in for a SuiteCRM 7/8 server's V8 JSON:API (047 CrmAddin.SuiteCrm) at suitecrm.example: POST /Api/access_token
+// Stands in for a SuiteCRM 7/8 server's V8 JSON:API (CrmAddin.SuiteCrm) at suitecrm.example: POST /Api/access_token
 // (client-credentials grant, client id and secret in a Basic header; issues a token), GET /Api/V8/meta/fields/{module},
 // GET /Api/V8/module/{module} (filter[attr][LIKE] with % wildcards, filter[date_modified][GT], filter[operator]=and|or,
 // page[size]/page[number] with a links.next), GET /Api/V8/module/{module}/{id} and POST /Api/V8/module (adds the record).

@@ -1,4 +1,4 @@
-// Stands in for the Surefire CRM API that 048 CrmAddin.Surefire calls (test and live hosts):
+// Stands in for the Surefire CRM API that CrmAddin.Surefire calls (test and live hosts):
 // GET /Galnotec/Search?key=&id=&searchTerm= -> the tenant's contacts matching the term, as a JSON array.
 // Tenants (id -> API key) and contacts come from stubs/data/surefire.json; a wrong key or tenant gets 401.
 using System.Text.Json;

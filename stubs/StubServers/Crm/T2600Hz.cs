@@ -1,4 +1,4 @@
-// Stands in for a 2600Hz Kazoo platform (142 Device.T2600Hz) on the configured server https://kazoo.acme.example/: the
+// Stands in for a 2600Hz Kazoo platform (Device.T2600Hz) on the configured server https://kazoo.acme.example/: the
 // Crossbar v2 API (PUT v2/user_auth with md5(user:password) gives an auth token; with X-Auth-Token: account users, a user's
 // devices, a user's cdrs, a device's quickcall, and channel hangup/transfer) and the Blackhole websocket
 // (wss://kazoo.acme.example/blackhole, the branding's WebsocketServerString) that pushes call.* events to the bindings a

@@ -1,5 +1,5 @@
 // Stands in for Microsoft Graph's users and presence API (https://graph.microsoft.com/v1.0/, Bearer token from the
-// Teams MSAL sign-in) that 151 Device.Graph calls: GET me/presence, users, users/{id or mail}, users/{id}/presence,
+// Teams MSAL sign-in) that Device.Graph calls: GET me/presence, users, users/{id or mail}, users/{id}/presence,
 // users/{id}/photo/$value (none: 404), POST users/{id}/presence/setPresence (changes the user's presence; also with an
 // app-only token of MicrosoftLogin.cs); and for the Teams recording bot's call events websocket of
 // WebsocketServerString (wss://recordingbot.example/events, Authorization: "bearer <token>"): POST /calls on that host

@@ -1,4 +1,4 @@
-// Stands in for the Tekmetric API (https://shop.tekmetric.com/api/v1/) that 165 CrmAddin.Tekmetric calls: POST
+// Stands in for the Tekmetric API (https://shop.tekmetric.com/api/v1/) that CrmAddin.Tekmetric calls: POST
 // oauth/token (client-credentials form) -> bearer token; GET shops, shops/{id} (the client's shops); GET customers
 // (shop, search | updatedDateStart | deletedDateStart, page, size) -> {content, last}, customers/{id}, POST customers
 // -> {data: customer}; POST appointments -> {data: id}, GET appointments/{id} for checking. Errors: {message}.

@@ -1,4 +1,4 @@
-// Stands in for Telepo (123 Device.Telepo): the web API on the configured server (https://api.telepo.com: tickets sign-in,
+// Stands in for Telepo (Device.Telepo): the web API on the configured server (https://api.telepo.com: tickets sign-in,
 // contacts info/list, remote call control list/call/hangup, communication log; signed with the ticket token "t") and the
 // websocket proxy of the branding's WebsocketServerString (wss://wsproxy.galnotec.com/telepo: Auth, then call events).
 // POST /telepo/calls on the proxy host stands for the network: {"user","call_id","state","direction","remote_number"} starts or

@@ -1,4 +1,4 @@
-// Stands in for the TempWorks REST API (api.ontempworks.com) that 090 CrmAddin.TempWorks calls, signed in with the
+// Stands in for the TempWorks REST API (api.ontempworks.com) that CrmAddin.TempWorks calls, signed in with the
 // x-tw-token header (base64 "AccountSID:AuthToken"): GET /Search/{originTypeId}/Columns -> {data:[{columnName,columnId}]},
 // GET /Search/Universal?searchString= -> {contacts|customers|employees:{results:{result:[...]}}} filtered by the string
 // (any field containing it; numbers by their digits), POST /Search/{originTypeId} (the advanced search: rules

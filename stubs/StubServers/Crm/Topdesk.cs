@@ -1,4 +1,4 @@
-// Stands in for the TOPdesk REST API ({Url}/tas/api/) that 091 CrmAddin.Topdesk calls, signed in with Basic auth
+// Stands in for the TOPdesk REST API ({Url}/tas/api/) that CrmAddin.Topdesk calls, signed in with Basic auth
 // (operator login name and application password): GET operators/current, GET persons|operators|branches?start=&page_size=
 // &$fields=&query=modificationDate=ge=... (a page of the store; branches are not paged), GET avatars/{entity}/{id}, GET incidents?query=caller.id==
 // or caller.email==, POST incidents (new incident, returned with its id). Operators, people, branches and incidents come

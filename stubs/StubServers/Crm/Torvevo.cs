@@ -1,4 +1,4 @@
-// Stands in for a Torvevo CRM site's XML API (https://{site}/api/) that 122 CrmAddin.Torvevo posts <data> documents to,
+// Stands in for a Torvevo CRM site's XML API (https://{site}/api/) that CrmAddin.Torvevo posts <data> documents to,
 // each carrying the access key: APILead.php request=search (search word(s) in name, company, e-mail, town, or a number
 // matching phone1/phone2; paged) or request=read (one lead), APILeadCreateUpdate.php (new lead), APIActivity.php
 // request=create (kept; GET APIActivity.php lists them for checking). A wrong key gives code 1 and a message.

@@ -1,4 +1,4 @@
-// Stands in for the Trengo REST API v2 (174 CrmAddin.Trengo) at app.trengo.com/api/v2: GET contacts?page=&term= (pages of
+// Stands in for the Trengo REST API v2 (CrmAddin.Trengo) at app.trengo.com/api/v2: GET contacts?page=&term= (pages of
 // three, term matched against name, e-mail and phone digits without leading zeros), GET contacts/{id}, POST contacts,
 // POST contacts/{id}/notes and POST voip/sip/callback (call events, kept and listed per channel token by GET).
 // Every call needs "Authorization: Bearer <apiKey>"; contacts come from stubs/data/trengo.json.

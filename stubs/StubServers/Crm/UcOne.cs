@@ -1,4 +1,4 @@
-// Stands in for the UC-One desktop app's local CTI interface that 055 Device.UcOne drives on http://localhost:5505:
+// Stands in for the UC-One desktop app's local CTI interface that Device.UcOne drives on http://localhost:5505:
 // POST /connect (registers the CTI client, gives a session id), GET /api?cmd=...&session_id= (SubscribeEvents,
 // RequestContacts, RequestGroups, StartCommunication, CallAnswer, CallHangup, CallHold, CallSendDtmf; the app acts on its
 // current call) and the notification websocket /channel?session_id= (registration, ContactProperties, NewCall, CallState).

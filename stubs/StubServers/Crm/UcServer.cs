@@ -1,4 +1,4 @@
-// Stands in for the UC server that 115 Device.UcServer talks to: XML <Packet> requests over TCP port 21050 (on the configured
+// Stands in for the UC server that Device.UcServer talks to: XML <Packet> requests over TCP port 21050 (on the configured
 // server, ucserver.acme.example), each answered with its RequestId and a Result: Login (hashed password), RequestResource,
 // Get (User, Device, Equipment, ConnectionHistory), Monitor/MonitorEnd (device, its connections, peers), Ping, and the call
 // commands MakeCall, Answer, Hangup, Hold, Unhold, SendDtmf, Deflect, TransferComplete, ConferenceComplete. Monitored

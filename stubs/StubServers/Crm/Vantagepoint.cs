@@ -1,4 +1,4 @@
-// Stands in for a Deltek Vantagepoint server (https://acme.deltekfirst.com/vantagepoint) that 067 CrmAddin.Vantagepoint
+// Stands in for a Deltek Vantagepoint server (https://acme.deltekfirst.com/vantagepoint) that CrmAddin.Vantagepoint
 // calls: LoginConfig (databases), the password-grant token endpoint (client id/secret as Basic auth), security/self and
 // security/nonce, and firm/contact/employee lists filtered by filterHash (LIKE, =, >; AND/OR) and paged, or one by id.
 // Records come from stubs/data/vantagepoint.json. No photos are served, so the one record marked HasPhoto (E001) has a

@@ -1,4 +1,4 @@
-// Stands in for the VeldeDor hosted PBX (216 Device.VeldeDor) at the server the device is set to (veldedor.example):
+// Stands in for the VeldeDor hosted PBX (Device.VeldeDor) at the server the device is set to (veldedor.example):
 // the REST JSON API (POST /rest/{service}/{method}, form fields params and auth_info): Session/login,
 // Account/get_account_info, Account/get_peers_contact_list, Account/get_xdr_list; and the call control websocket (/ws):
 // subscribe, get_calls_list, originate_advanced_call (click to dial), answer_call, hangup_call, transfer_call, join_calls,

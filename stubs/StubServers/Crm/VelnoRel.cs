@@ -1,4 +1,4 @@
-// Stands in for a VelnoRel hosted phone system (155 Device.VelnoRel: VelnoRelProvider and VelnoRelDevice) at the server
+// Stands in for a VelnoRel hosted phone system (Device.VelnoRel: VelnoRelProvider and VelnoRelDevice) at the server
 // the login names (velnorel.example): ns-api/oauth2/token (password and refresh_token grants) and the ns-api endpoint
 // POST /ns-api/?object=..&action=.. with a Bearer token: subscriber read, device read/create, uiconfig read/update,
 // ndpserver read, cdr2 read, and call call/answer/disconnect/hold_orig/hold_term/unhold/xfer; plus the socket.io event

@@ -1,4 +1,4 @@
-// Stands in for the VinSolutions public API (049 CrmAddin.VinSolutions): the client-credentials token at
+// Stands in for the VinSolutions public API (CrmAddin.VinSolutions): the client-credentials token at
 // authentication.vinsolutions.com/connect/token, and on api.vinsolutions.com / sandbox.api.vinsolutions.com the gateway
 // routes GET organization/dealers, GET tenant/user?dealerId=, GET contact?dealerId=&userId=&phone=|email=|fullName=
 // (filters the dealer's contacts), GET contact/{id}, POST contact (adds it) and POST callDetail (kept when its dealer

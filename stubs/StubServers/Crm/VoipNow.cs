@@ -1,4 +1,4 @@
-// Stands in for a 4PSA VoipNow 5.2.5 server (231 Device.FenreRix) on http://voipnow.example: the unified API
+// Stands in for a 4PSA VoipNow 5.2.5 server (Device.FenreRix) on http://voipnow.example: the unified API
 // (/uapi: own presence, phone calls list/make/end, call records), the SOAP user agent (/soap2/user_agent.php
 // GetUserDetails) and the supplementary extensions service of the branding (/api/GetExtensions). Requests carry a user's
 // access token (Bearer, or the SOAP userCredentials header); users and their first call records come from

@@ -1,4 +1,4 @@
-// Stands in for the webCRM REST API (api.webcrm.com) that 068 CrmAddin.WebCrm calls: Auth/ApiLogin (app token -> bearer
+// Stands in for the webCRM REST API (api.webcrm.com) that CrmAddin.WebCrm calls: Auth/ApiLogin (app token -> bearer
 // token), Auth/ApiRefresh, Queries?script= (the SQL-like SELECT the add-in sends: columns, FROM Organisation or Person with
 // INNER JOIN Organisation, and a WHERE of LIKE / = / > comparisons joined by AND/OR in parentheses; Page/Size), and adding
 // Organisations, Persons and Activities (returns the new id). Records come from stubs/data/webcrm.json.

@@ -1,4 +1,4 @@
-// Stands in for the weclapp REST API (https://{tenant}.weclapp.com/webapp/api/v1/) that 098 CrmAddin.Weclapp calls,
+// Stands in for the weclapp REST API (https://{tenant}.weclapp.com/webapp/api/v1/) that CrmAddin.Weclapp calls,
 // signed in with Basic auth "*:{API token}": GET party|user?{field}-{like|ilike|eq|gt}=...&sort=&page=&pageSize=
 // (filters on nested properties such as addresses.phoneNumber match any element; % is the wildcard) -> {result:[...]},
 // GET {resource}/id/{id}, POST party|crmEvent (stored with a new id and dates, returned). Tokens and records come from

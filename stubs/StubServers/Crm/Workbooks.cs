@@ -1,4 +1,4 @@
-// Stands in for the Workbooks API (secure.workbooks.com) that 079 CrmAddin.Workbooks calls, all as form posts: login.api
+// Stands in for the Workbooks API (secure.workbooks.com) that CrmAddin.Workbooks calls, all as form posts: login.api
 // (API key -> session), logout, metadata/types.api, admin/custom_fields.api and custom_record_types.api, searches of
 // <controller>.api with _filter_json / _fm ("1 AND (2 OR 3)"), _sort, _start/_limit and _select_columns[], and record
 // creation (PUT, fields as name[]); a new task is listed as the parent's activity. Data: stubs/data/workbooks.json.

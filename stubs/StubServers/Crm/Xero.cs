@@ -1,4 +1,4 @@
-// Stands in for Xero (112 CrmAddin.Xero): identity.xero.com/connect/token issues bearer tokens for a custom connection
+// Stands in for Xero (CrmAddin.Xero): identity.xero.com/connect/token issues bearer tokens for a custom connection
 // (client credentials); api.xero.com/api.xro/2.0/ serves that organisation's Contacts: pages of 100 filtered by the
 // "where" expression the add-in writes (paths, != null, .ToUpper().Contains("…"), .EndsWith("…"), && and || with
 // parentheses), one contact, creation (Name required and unique, as Xero checks) and the History of a contact.

@@ -1,4 +1,4 @@
-// Stands in for a BroadWorks Xtended Services Interface server (057 Device.Xsi, XSI-HTTP) on http://xsi.broadworks.example:
+// Stands in for a BroadWorks Xtended Services Interface server (Device.Xsi, XSI-HTTP) on http://xsi.broadworks.example:
 // XSI-Actions (profile with access devices and portal password, group/enterprise directory, call logs, busy lamp field, user services, call control) and
 // XSI-Events (a streaming event channel answered with heartbeats, subscriptions to a user's calls, event responses).
 // Users sign in with Basic auth; users, their call logs and services come from stubs/data/xsi.json and live in memory.

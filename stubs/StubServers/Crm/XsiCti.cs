@@ -1,4 +1,4 @@
-// Stands in for the CTI interface of the BroadWorks server (057 Device.Xsi, XSI-CTI): XML documents over TCP port 8011 on
+// Stands in for the CTI interface of the BroadWorks server (Device.Xsi, XSI-CTI): XML documents over TCP port 8011 on
 // xsi.broadworks.example. Each <request> carries the user's credentials and an XSI call (uri, method, payload), which is put
 // to Xsi.cs's server (the same users, calls and subscriptions) and answered with a <response> of its status and body. A channel
 // added here is an Xsi.cs event channel whose events come over this connection as <event>s; a <keepalive> goes out every 15 s.

@@ -1,4 +1,4 @@
-// Stands in for a ZalraTor CLI server (https://{host}/) that 143 CrmAddin.ZalraTor signs in to and posts call events to:
+// Stands in for a ZalraTor CLI server (https://{host}/) that CrmAddin.ZalraTor signs in to and posts call events to:
 // POST api/oauth2/token (client-credentials form, Basic {OAuth key}) -> token pair, POST api/oauth2/token/refresh
 // (Bearer {refresh token}) -> new pair; errors come as text with "(Err:...)", as the add-in expects. POST
 // cli-server/api/v2/event_receiver (Bearer token, the client headers) keeps the event; GET lists those kept, for

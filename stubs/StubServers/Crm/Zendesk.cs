@@ -1,5 +1,5 @@
 // Stands in for the Zendesk Support API v2 (https://acme.zendesk.com/api/v2/, Basic auth "email:password" or
-// "email/token:apitoken") that 158 CrmAddin.Zendesk (ZendeskAddin) calls: users/me.json (an anonymous user, id null, for
+// "email/token:apitoken") that CrmAddin.Zendesk (ZendeskAddin) calls: users/me.json (an anonymous user, id null, for
 // credentials it does not know), help_center/locales.json, search.json?query= (type:user with name:/email:/phone:/tags:/
 // notes: terms, all of which must match), users/{id}.json, organizations/{id}.json, users.json (GET: one cursor page with
 // organizations; POST: a new user, its organization found or made by name), deleted_users.json, POST tickets.json, and a

@@ -1,4 +1,4 @@
-// Stands in for the Zendesk Sell API v2 (https://api.getbase.com/v2/, Bearer access token) that 158 CrmAddin.Zendesk
+// Stands in for the Zendesk Sell API v2 (https://api.getbase.com/v2/, Bearer access token) that CrmAddin.Zendesk
 // (ZendeskSellAddin) calls: {contact|lead}/custom_fields, contacts and leads filtered by the query's fields (name,
 // first_name, last_name, organization_name, email, phone, mobile, address[...], is_organization, ids; all must match,
 // or any with inclusive=false), paged by page/per_page with a next_page link, {contacts|leads}/{id}, and POST contacts,

@@ -1,4 +1,4 @@
-// Stands in for Zoho Creator (API v2.1 at creator.zoho.com, sign-in at accounts.zoho.com) as 051 CrmAddin.ZohoCreator
+// Stands in for Zoho Creator (API v2.1 at creator.zoho.com, sign-in at accounts.zoho.com) as CrmAddin.ZohoCreator
 // calls it: POST /oauth/v2/token issues a bearer token against a refresh token it knows (the add-in's stored sign-in);
 // for the account's application, GET forms, form/{form}/fields, report/{report}?criteria= (records filtered by the
 // criteria: groups joined by && of alternatives joined by ||, each field="value" or field.contains("value")),

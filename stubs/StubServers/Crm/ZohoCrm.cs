@@ -1,7 +1,7 @@
 // Stands in for Zoho's sign-in (GET accounts.zoho.com/oauth/serverinfo -> the data centres' account servers; on the EU
 // one, accounts.zoho.eu, where the test account lives: GET /oauth/v2/auth -> redirect with a code, POST /oauth/v2/token
 // for authorization_code and refresh_token grants, issuing tokens for the client that asked) and the
-// Zoho CRM v2 API (www.zohoapis.eu, Bearer token) that 089 CrmAddin.ZohoCrm calls: crm/v2/org, crm/v2/settings/fields
+// Zoho CRM v2 API (www.zohoapis.eu, Bearer token) that CrmAddin.ZohoCrm calls: crm/v2/org, crm/v2/settings/fields
 // ?module=, crm/v2/{Module}[/{id}] (pages sorted by id), crm/v2/{Module}/search?phone=|email=|word=|criteria=
 // ((Field:starts_with|equals:value) joined by and/or; 204 when nothing matches), POST crm/v2/{Module} and crm/v2/Calls
 // (a logged call also lists under its record's Activities_History), crm/v2/{Module}/{id}/{relation}. Clients, refresh

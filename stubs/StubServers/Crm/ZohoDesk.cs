@@ -1,5 +1,5 @@
 // Stands in for the Zoho Desk v1 API (desk.zoho.eu, the EU data centre of Zoho's sign-in stand-in in ZohoCrm.cs, whose
-// access tokens it accepts) that 159 CrmAddin.ZohoDesk calls: myinfo, organizationFields?module=, contacts/search and
+// access tokens it accepts) that CrmAddin.ZohoDesk calls: myinfo, organizationFields?module=, contacts/search and
 // accounts/search (id, email, phone/mobile "*digits" = ends with, fullName "a*,b*" = a name starts with, accountName
 // "a*", _all = any field contains), {module} lists newest change first (from, limit), {module}/{id}/{relation}, POST
 // contacts|accounts|calls (a logged call also lists under its contact's "calls" relation).

@@ -1,4 +1,4 @@
-// Stands in for Zoho PhoneBridge (071 CrmAddin.ZohoPhoneBridge) in Zoho's "in" data centre: the refresh-token grant at
+// Stands in for Zoho PhoneBridge (CrmAddin.ZohoPhoneBridge) in Zoho's "in" data centre: the refresh-token grant at
 // accounts.zoho.in/oauth/v2/token (issues an access token), and at www.zohoapis.in/phonebridge/v3 the POST integrate,
 // clicktodial, callcontrol (the add-in's callback addresses, kept per token's client), callnotify and clicktodialerror
 // (kept as that client's call log), and DELETE clicktodial / callcontrol. A Bearer token it issued must come with each

@@ -1,5 +1,5 @@
 // Stands in for the Zoho Recruit v2 API (recruit.zoho.eu, the EU data centre that the sign-in stand-in's api_domain names)
-// that 166 CrmAddin.ZohoRecruit calls, with the access tokens that the Zoho sign-in stand-in (ZohoCrm.cs) issues: org,
+// that CrmAddin.ZohoRecruit calls, with the access tokens that the Zoho sign-in stand-in (ZohoCrm.cs) issues: org,
 // settings/fields?module=, {Module}[/{id}] (pages sorted by id), {Module}/search?phone=|email=|word=|criteria= ((Field:
 // contains:value) terms; 204 when nothing matches), POST {Module} and Calls (a logged call also lists under its record's
 // To_Dos), {Module}/{id}/{relation} (a record's photo: 204, none stored). Records come from stubs/data/zohorecruit.json.

@@ -1,4 +1,4 @@
-// Stands in for Zoom Phone (147 Device.Zoom): the REST API at https://api.zoom.us/v2 (users/{u}, phone/users,
+// Stands in for Zoom Phone (Device.Zoom): the REST API at https://api.zoom.us/v2 (users/{u}, phone/users,
 // phone/users/{u}/call_logs; Bearer token checked) and the event websocket of the branding's WebsocketServerString
 // (wss://wsproxy.galnotec.com/zoom) that pushes phone.caller_*/phone.callee_* events. POST /zoom/events on the
 // websocket host starts or moves on a call (the body is the event JSON); ended calls go into the call log.
