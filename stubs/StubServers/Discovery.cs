@@ -1,4 +1,4 @@
-// Stands in for the discovery server (238 DefaultDiscoveryService, EncryptedDefaultDiscoveryServiceWithFallback):
+// Stands in for the discovery server (IXRIRIX.Common's DefaultDiscoveryService, EncryptedDefaultDiscoveryServiceWithFallback):
 // POST DiscoveryUrlString {lookup, product, version} -> {ok, data:{brand_url}}, then GET brand_url -> the code's branding.
 // Access codes and their branding come from stubs/data/discovery.json. Branding is served as plain JSON (the code's fallback).
 using System.Text.Json;

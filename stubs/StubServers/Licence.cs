@@ -1,4 +1,4 @@
-// Stands in for the licence server (LicenceServerString) that 057 OciProvider asks over OCI (XML over TLS, port 2209).
+// Stands in for the licence server (LicenceServerString) that Device.Xsi's OciProvider asks over OCI (XML over TLS, port 2209).
 // It always refuses: every request gets an OCI ErrorResponse, so no licence is ever issued.
 using System.Buffers;
 using System.Security.Cryptography.X509Certificates;

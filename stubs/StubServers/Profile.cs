@@ -1,4 +1,4 @@
-// Stands in for the profile server (ProfileServerString) that 238 PagerProvider reads:
+// Stands in for the profile server (ProfileServerString) that IXRIRIX.Common's PagerProvider reads:
 // GET {ProfileServerString}v2.0/user/{user}/profile with Basic credentials -> that user's profile (XSI JSON, "$" values).
 // Users come from stubs/data/profile-users.json. The profile never carries pager (licence) codes: licences stay refused.
 using System.Text;

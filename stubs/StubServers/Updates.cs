@@ -1,4 +1,4 @@
-// Stands in for the update server (238 BaseDefaultVersionCheckerService, used by 124 XVersionCheckerService / 240):
+// Stands in for the update server (IXRIRIX.Common's BaseDefaultVersionCheckerService, used by IXRIRIX.Common.X's XVersionCheckerService / IXRIRIX.Common.Windows):
 // GET UpgradeUrlString?ProductId&ProductCode&Major&Minor&Revision -> the product's newest release as version XML (its
 // rules say which running revisions get it, and how); GET CrmInfoUrlString -> the CRM add-in list (JSON);
 // GET /files/{name} -> an installer. Releases, the add-in list and the installers come from stubs/data/updates.json and

@@ -1,6 +1,6 @@
-/* Stand-in for user32.dll's GetLastInputInfo (the inactivity add-in of 173) under Mono: the last input is the X server's
+/* Stand-in for user32.dll's GetLastInputInfo (the inactivity add-in of IXRIRIX.Addins.Windows) under Mono: the last input is the X server's
    (DISPLAY) last keyboard or mouse event, from its screen-saver extension's idle time, on Mono's Environment.TickCount clock.
-   Also the window calls that bring Act! to the front (007's plug-in, 208): every window is shown normally, not minimised. */
+   Also the window calls that bring Act! to the front (Daldevan.Act.Plugin, CrmAddin.Act): every window is shown normally, not minimised. */
 #include <time.h>
 #include <X11/Xlib.h>
 #include <X11/extensions/scrnsaver.h>

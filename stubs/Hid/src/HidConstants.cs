@@ -1,4 +1,4 @@
-// Stand-in for the HID usage tables' constants that 173's headset add-in reads.
+// Stand-in for the HID usage tables' constants that IXRIRIX.Addins.Windows's headset add-in reads.
 namespace IXRIRIX.Addins.Windows.Hid
 {
     public static class HidConstants

@@ -1,4 +1,4 @@
-// Stands in for the shared address book of a CalneTo phone system (CrmAddin.X2Contacts, through 056's RestClient), on the
+// Stands in for the shared address book of a CalneTo phone system (CrmAddin.X2Contacts, through Device.CalneTo's RestClient), on the
 // same server as CalneTo.cs: /api/1/contacts/search/{term} (name, company or number), POST /contacts and PUT /contacts/{id}/
 // (form fields), DELETE /contacts/{id}, and a contact's numbers, emails and addresses (GET/POST, PUT/DELETE by index).
 // Every request carries a user's api_key (stubs/data/calneto.json); a contact with no name is refused with

@@ -1,4 +1,4 @@
-// Stands in for a Digitaal Kantoor office's phone-system web service (023 DigitaalKantoorAddin):
+// Stands in for a Digitaal Kantoor office's phone-system web service (CrmAddin.DigitaalKantoor's DigitaalKantoorAddin):
 // GET https://{subdomain}.digitaalkantoor.net/acceptatie/webservice/external/relaties/telefooncentrale/telefooncentrale.php?cli={digits}&status=invite
 // -> the relation with that number (displayname, companyname, url), or for an unknown number the number itself with an
 // "add relation" url (SITE=SITE%3D...). Relations come from stubs/data/digitaalkantoor.json (subdomain "demo").

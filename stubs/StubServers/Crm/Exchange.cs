@@ -1,4 +1,4 @@
-// Stands in for Exchange Web Services (https://outlook.office365.com/EWS/Exchange.asmx, Basic auth) that 024
+// Stands in for Exchange Web Services (https://outlook.office365.com/EWS/Exchange.asmx, Basic auth) that
 // CrmAddin.Exchange calls through the EWS Managed API stand-in (stubs/Ews): SOAP FindItem (Restriction with
 // And/Or/IsEqualTo/Contains, IndexedPageItemView paging), GetItem, CreateItem, UpdateItem (SetItemField/DeleteItemField),
 // DeleteItem, CreateAttachment, GetAttachment, DeleteAttachment on a store of contacts in EWS shape. Users and contacts

@@ -1,4 +1,4 @@
-// Stands in for the Sellelio client-authentication SOAP service (057 SellelioProvider, WelneTo.ClientAuthenticationClient)
+// Stands in for the Sellelio client-authentication SOAP service (Device.Xsi's SellelioProvider, WelneTo.ClientAuthenticationClient)
 // at https://auth.sellelio.example/ClientAuthentication.svc: processRequest(username, password) answers the subscriber's
 // SIP account (subscriberId, licenseType and the SIP password, encrypted as the provider decrypts it: PBKDF2-derived AES key
 // and IV, UTF-16 text, base64, each character as two hex digits); a wrong user name or password is a SOAP fault.

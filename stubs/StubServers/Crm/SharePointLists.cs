@@ -1,5 +1,5 @@
 // Stands in for the Microsoft Graph SharePoint API (https://graph.microsoft.com/v1.0/) that CrmAddin.SharePointLists
-// calls with its Microsoft sign-in (the MSAL token of 102's stand-in, GraphContacts.cs, whose users stubs/data/graph.json
+// calls with its Microsoft sign-in (the MSAL token of CrmAddin.GraphContacts's stand-in, GraphContacts.cs, whose users stubs/data/graph.json
 // keeps): GET sites?search= (sites whose name holds the words), GET sites/{site}/lists, GET sites/{site}/lists/{list},
 // GET sites/{site}/lists/{list}/columns and GET sites/{site}/lists/{list}/items/delta (every item, then those changed
 // after the token of the @odata.deltaLink). Sites, lists, columns and items come from stubs/data/sharepointlists.json.

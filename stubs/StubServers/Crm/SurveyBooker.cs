@@ -1,4 +1,4 @@
-// Stands in for the Survey Booker call-software API (api.surveybooker.co.uk/api/callSoftware/) that 121
+// Stands in for the Survey Booker call-software API (api.surveybooker.co.uk/api/callSoftware/) that
 // CrmAddin.SurveyBooker calls with the header x-surveybooker-api-key and the account's host (here acme.surveybooker.co.uk)
 // as the Host header: GET checkContact?search=&searchBy=phone|email|name -> {"data":[contacts]} or 404, POST createContact
 // -> {"data":new contact}, POST postCallLog -> kept. Errors are {"error":{"message":...}}. Data: stubs/data/surveybooker.json.

@@ -1,4 +1,4 @@
-// Stands in for the shared contacts directory of the UC server (CrmAddin.UcServerContacts, through 115's UcClient), on the
+// Stands in for the shared contacts directory of the UC server (CrmAddin.UcServerContacts, through Device.UcServer's UcClient), on the
 // TCP packet channel of UcServer.cs: Entity "Company" with Get (Filter\Id, or Filter\CompanyWord\Who: a word of the contact or
 // company name, or the digits of a phone number), Create and Set (Values\...; Create answers the new "id"), Delete (Filter\Id).
 // The entries come from stubs/data/ucserverdirectory.json.

@@ -5,7 +5,7 @@
 // each answered by the reply with the request's cseq, while the account's calls move on through pushed call_info events.
 // POST /calls (a test standing in for the network) starts or moves on a call of an account. An ended call is added to
 // the account's xdr list. Accounts, extensions and earlier xdrs come from stubs/data/veldedor.json.
-// Its OAuth sign-in (216 BoomProvider): the sign-in page's form (POST /oauth/authorize, the account's login and password)
+// Its OAuth sign-in (Device.VeldeDor's BoomProvider): the sign-in page's form (POST /oauth/authorize, the account's login and password)
 // sends the browser on to the redirect URI with a code (or error=access_denied), POST /oauth/token exchanges the code for
 // a signed JWT naming the account, and GET /oauth/userinfo answers the token's account and its web login and password.
 using System.Collections.Concurrent;

@@ -1,4 +1,4 @@
-// Stands in for the contacts of a VelnoRel phone system (CrmAddin.NsContacts, through 155's RestClient): the ns-api object
+// Stands in for the contacts of a VelnoRel phone system (CrmAddin.NsContacts, through Device.VelnoRel's RestClient): the ns-api object
 // "contact" on VelnoRel.cs's server (served through VelnoRel.Objects), actions read (the user's own contacts, and with
 // includeDomain=yes the domain's shared ones, tagged shared_domain), create, update and delete (by contact_id), each for the
 // signed-in subscriber only. The entries come from stubs/data/velnoreldirectory.json.

@@ -1,4 +1,4 @@
-// Stands in for a Vtiger CRM's webservice API (webservice.php, here at acme.od2.vtiger.com, Vtiger 7.5) that 097
+// Stands in for a Vtiger CRM's webservice API (webservice.php, here at acme.od2.vtiger.com, Vtiger 7.5) that
 // CrmAddin.Vtiger calls: getchallenge + login (accessKey = md5(token + the user's access key)), listTypes, describe,
 // relatedtypes, query (SELECT *|fields FROM Module [WHERE field =|LIKE|>= 'value' joined by OR/AND] [LIMIT [offset,] count];),
 // retrieve, retrieve_related, create (an event linked to a record also lists under its Calendar). Every other call needs

@@ -1,4 +1,4 @@
-// Stands in for the phone-list directories of the BroadWorks XSI server (CrmAddin.XsiContacts, through 057's XsiHttpClient), on
+// Stands in for the phone-list directories of the BroadWorks XSI server (CrmAddin.XsiContacts, through Device.Xsi's XsiHttpClient), on
 // Xsi.cs's server: XSI-Actions user/{user}/directories/personal (GET a page: start is 1-based, results the page size; POST adds
 // the <Personal> entries; DELETE personal/{name} removes one), and GET groupcommon and enterprisecommon (the phone lists of the
 // user's group and enterprise). Users sign in with Basic auth (stubs/data/xsi.json); the lists come from

@@ -1,4 +1,4 @@
-// Stand-in for the TesseractOCR library (the Tesseract 5 OCR engine, not served) with only what 218's Ocr calls: an
+// Stand-in for the TesseractOCR library (the Tesseract 5 OCR engine, not served) with only what Addin.Dialing's Ocr calls: an
 // engine on a language-data folder, an image loaded from encoded bytes, and a page whose layout lists the text blocks
 // found. It recognizes nothing: every page's layout is empty, so the screen-read form runs and finds no number.
 using System;

@@ -1,5 +1,5 @@
 // Stand-in for the vendor's Torderel.Sdd.Data.ClientInterfaces: the request handler and exception factory contracts, the
-// base request and response, and the small helpers the client plug-in (052) calls.
+// base request and response, and the small helpers the client plug-in (Torderel.Sdd) calls.
 using System;
 using System.Collections.Generic;
 using System.Diagnostics;

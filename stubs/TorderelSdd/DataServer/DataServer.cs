@@ -1,4 +1,4 @@
-// Stands in for the vendor's SDD data server (Torderel.Sdd.DataServer.exe) that 052's client plug-in starts or attaches to.
+// Stands in for the vendor's SDD data server (Torderel.Sdd.DataServer.exe) that Torderel.Sdd's client plug-in starts or attaches to.
 // It serves IRequestHandlerTransfer over .NET Remoting IPC and writes its URL where the client looks for it (HKCU
 // Software\CynoTro\Components\K0005003\Versions\1.0\Settings, value SddServerUrl.<session>); it signals the client's
 // -waithandle(name) event when that can be opened, answers Ping and ByeBye, and ends after its last client's ByeBye, after

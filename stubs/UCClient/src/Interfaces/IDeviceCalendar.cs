@@ -1,4 +1,4 @@
-// Stand-in for UCClient's IDeviceCalendar (an add-in feature that 119 only detects).
+// Stand-in for UCClient's IDeviceCalendar (an add-in feature that CrmAddin.Legacy.Server only detects).
 namespace UCClient.Interfaces
 {
     public interface IDeviceCalendar

@@ -1,4 +1,4 @@
-// Stand-in for UCClient's IDeviceContacts: the contacts side of an old CRM add-in, as 119 drives it.
+// Stand-in for UCClient's IDeviceContacts: the contacts side of an old CRM add-in, as CrmAddin.Legacy.Server drives it.
 using System.Drawing;
 
 namespace UCClient.Interfaces
