@@ -316,8 +316,7 @@ namespace Torderel.Sdd.Data.ClientPlugIn
             // The path resolves to LocalApplicationData\torderel\log\sdd\LogDataClient.txt.
             string tracedir = Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.LocalApplicationData), "torderel\\log\\sdd");
             string filename = "LogDataClient.txt";
-            string path = Path.Combine(tracedir, filename);
-            return path;
+            return Path.Combine(tracedir, filename);
         }
 
         /// <summary>
@@ -342,8 +341,7 @@ namespace Torderel.Sdd.Data.ClientPlugIn
             // Argument {1} is the start time and {0} the process id, giving
             // "Data.Client.yyyy-MM-dd HH.mm.ss.p1234.log". Each process gets its own file.
             string filename = string.Format(CultureInfo.InvariantCulture, "Data.Client.{1}.p{0}.log", Process.GetCurrentProcess().Id, dateTimeString);
-            string path = Path.Combine(tracedir, filename);
-            return path;
+            return Path.Combine(tracedir, filename);
         }
 
         /// <summary>

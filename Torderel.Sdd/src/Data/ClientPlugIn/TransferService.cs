@@ -381,9 +381,7 @@ namespace Torderel.Sdd.Data.ClientPlugIn
          int currentThreadId = Thread.CurrentThread.ManagedThreadId;
          Tracer.Verbose("Torderel.Sdd.Data.ClientPlugIn", "TransferService GetUrlFromConfigDb {0} ms. (T{1})", ClientPlugInStartup.Time, currentThreadId);
 
-         string url = this.TryGetServerUrl();
-
-         return url;
+         return this.TryGetServerUrl();
       }
 
       private byte[] GetPingRequest()
