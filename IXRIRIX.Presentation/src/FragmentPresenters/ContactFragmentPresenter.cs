@@ -127,8 +127,7 @@ namespace IXRIRIX.Presentation.FragmentPresenters
                     // A record type is enabled unless its unique id is in the stored disabled
                     // list, so new types start enabled.
                     bool enabled = !cfg.Contains(s.UniqueId);
-                    var st = new CrmRelatedDataRecordTypeViewModel(s, enabled) { Enabled = enabled };
-                    return st;
+                    return new CrmRelatedDataRecordTypeViewModel(s, enabled) { Enabled = enabled };
                 })
                 .ToArray();
         }

@@ -269,7 +269,7 @@ namespace IXRIRIX.Presentation.ViewModels
 
         public IList<PeerInfoViewModel> CreateInfos()
         {
-            var infos = new List<PeerInfoViewModel>
+            return new List<PeerInfoViewModel>
             {
                new PeerInfoViewModel(this, nameof(Name)) { Category = "Name" },
                new PeerInfoViewModel(this, nameof(DialString))
@@ -291,8 +291,6 @@ namespace IXRIRIX.Presentation.ViewModels
                },
                new PeerInfoViewModel(this, nameof(ImAddress)) { Category = "IM Address" }
             };
-
-            return infos;
         }
 
         #endregion
