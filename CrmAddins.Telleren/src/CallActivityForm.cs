@@ -47,7 +47,7 @@ namespace CrmAddins.Telleren
                 // else gives zero. The picker's clock value is taken as UTC as it stands. Answered
                 // is false when indeterminate, because a three-state box reports Checked as true
                 // in that state.
-                CallActivityObject2 rv = new CallActivityObject2
+                return new CallActivityObject2
                 {
                     Called = new ActivityContact
                     {
@@ -96,8 +96,6 @@ namespace CrmAddins.Telleren
                     CustomData = new Dictionary<string, string> { { "ExtraData", ExtraDataTextBox.Text } },
                     Answered = AnsweredCheckBox.CheckState != CheckState.Indeterminate && AnsweredCheckBox.Checked
             };
-
-                return rv;
             }
             // Called and Caller must be non-null. Each assignment fires ValueChanged, so the sync
             // rules run along the way. The combo is written after the checkboxes, so for a listed
