@@ -100,26 +100,26 @@ namespace IXRIRIX.Presentation.FragmentPresenters {
 		/// followed by one entry per break reason, but only when break reasons exist.
 		/// </summary>
 		private void ReloadAgentStates() {
-			var tmp = new List<AgentStateViewModel>();
+			var agentStates = new List<AgentStateViewModel>();
 			foreach (var agentState in _agentManager.SupportedAgentStates) {
 				var icon = ImageService.Default.GetImageForAgentState(agentState.State);
 				if (agentState.State == AgentState.NotReady && _agentManager.SupportedBreakReasons.Any()) {
-					tmp.Add(
+					agentStates.Add(
 						new AgentStateViewModel(agentState, null, "(Default)") { Icon = icon }
 							.ActivateInline(this)
 					);
-					tmp.AddRange(_agentManager.SupportedBreakReasons.Select(
+					agentStates.AddRange(_agentManager.SupportedBreakReasons.Select(
 						s => new UnavailableAgentStateViewModel(agentState, new BreakReasonViewModel(s)) { Icon = icon }
 							.ActivateInline(this)
 					));
 				} else {
-					tmp.Add(
+					agentStates.Add(
 						new AgentStateViewModel(agentState, null) { Icon = icon }.ActivateInline(this)
 					);
 				}
 			}
 			Fragment.AgentStates.ToEnumerableWithNullCheck().ForEach(f => f.Deactivate(this));
-			Fragment.AgentStates = tmp.ToArray();
+			Fragment.AgentStates = agentStates.ToArray();
 			// The selection is reapplied because the previous view model instances were replaced.
 			OnAgentStateChange(Fragment);
 		}
