@@ -424,7 +424,7 @@ namespace IXRIRIX.Presentation.FragmentPresenters
         {
             var records = 0;
             var res = new ConcurrentBag<CrmAddinSearchResultModel>();
-            var t1 = CrmAddinManager.Search(query, sourceId, p =>
+            var addinsSearch = CrmAddinManager.Search(query, sourceId, p =>
             {
                 // Callbacks from different add-ins may run at the same time, so the running total
                 // is added with Interlocked and results are collected in a ConcurrentBag.
@@ -449,9 +449,9 @@ namespace IXRIRIX.Presentation.FragmentPresenters
                 });
             });
 
-            Task t2;
+            Task peersSearch;
             // The user directory is searched only when no source is chosen ("(all)" was mapped to
-            // null) or the users source itself is chosen; otherwise t2 is an already completed
+            // null) or the users source itself is chosen; otherwise peersSearch is an already completed
             // task so WhenAll still works.
             if (string.IsNullOrEmpty(sourceId) || PeersSourceId.Equals(sourceId))
             {
@@ -463,7 +463,7 @@ namespace IXRIRIX.Presentation.FragmentPresenters
                     SourceId = PeersSourceId,
                     PageSize = query.Count
                 });
-                t2 = PeerHubManager.SearchPeers(query)
+                peersSearch = PeerHubManager.SearchPeers(query)
                     .ContinueWith(task =>
                 {
                     if (task.IsFaulted || task.IsCanceled)
@@ -489,13 +489,13 @@ namespace IXRIRIX.Presentation.FragmentPresenters
             }
             else
             {
-                t2 = Task.CompletedTask;                
+                peersSearch = Task.CompletedTask;                
             }
 
             // Both sources must finish before the result is known: records counts every record
             // from CRM add-ins and from users, so true means at least one source returned
             // something. _lastSearch is replaced only after both complete.
-            await Task.WhenAll(t1, t2);
+            await Task.WhenAll(addinsSearch, peersSearch);
             _lastSearch = res.ToArray();
             return records > 0;
         }
