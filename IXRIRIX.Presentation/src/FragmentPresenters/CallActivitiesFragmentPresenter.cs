@@ -54,9 +54,9 @@ namespace IXRIRIX.Presentation.FragmentPresenters
                 // chosen contact is acted on. Null contacts are dropped first.
                 case CrmDedupEventBusMessage m when m.Call is MergedCallModel c:
                 {
-                    _crmAddinManager.GetMergedCallContactInfo(c, out var c1, out var c2, out var outbound,
+                    _crmAddinManager.GetMergedCallContactInfo(c, out var caller, out var called, out var outbound,
                         m.AddinId);
-                    var contacts = new List<CrmContactInfoModel>() {c1, c2};
+                    var contacts = new List<CrmContactInfoModel>() {caller, called};
                     contacts.AddRange(outbound);
                     var array = contacts.Where(w => w != null).ToArray();
 
