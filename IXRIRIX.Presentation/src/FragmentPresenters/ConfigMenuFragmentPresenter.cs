@@ -147,7 +147,7 @@ namespace IXRIRIX.Presentation.FragmentPresenters
 			}
 			var crmAddins = _fragmentPresenters.OfType<EditCrmAddinFragmentPresenter>().Select(s => s.ViewModel).OrderBy(o => o.Priority).ToList();
 			var curIndex = crmAddins.FindIndex(f => f.AddinModel.AddinId == e.ViewModel.Payload.Cast<CrmAddinModel>().AddinId);
-			var val1 = crmAddins[curIndex];
+			var curItem = crmAddins[curIndex];
 			// The target index is clamped and the two entries swap. Example: 3 addins, curIndex 2,
 			// Direction +1 gives 3, clamped to 2, so the entry swaps with itself and the order is
 			// unchanged.
@@ -158,9 +158,9 @@ namespace IXRIRIX.Presentation.FragmentPresenters
 			else if (newIndex >= crmAddins.Count)
 				newIndex = crmAddins.Count - 1;
 
-			var val2 = crmAddins[newIndex];
-			crmAddins[newIndex] = val1;
-			crmAddins[curIndex] = val2;
+			var newItem = crmAddins[newIndex];
+			crmAddins[newIndex] = curItem;
+			crmAddins[curIndex] = newItem;
 
 			var integrationsViewModels = IntegrationsMenuItem?.Items.ToDictionary(d => d.Id);
 			// Priorities are renumbered 0..n-1 after the swap, and the matching menu ordinals
