@@ -26,8 +26,8 @@ namespace IXRIRIX.Presentation.Misc
             // stored the result is null.
             for (var i = index - 1; i >= 0; i--)
             {
-                if (this.TryGetValue(sizes[i], out var res1))
-                    return res1;
+                if (this.TryGetValue(sizes[i], out var smaller))
+                    return smaller;
             }
 
             return null;
