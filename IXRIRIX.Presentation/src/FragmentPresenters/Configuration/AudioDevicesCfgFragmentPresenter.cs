@@ -73,7 +73,7 @@ namespace IXRIRIX.Presentation.FragmentPresenters.Configuration
             base.Fragment.SelectedMicrophones = Common.Preferences.Preferences.Audio.Microphones;
             // With no stored interface the all-zero GUID is selected; it is kept as the selection
             // even if no listed interface carries that id.
-            base.Fragment.SelectedNetworkInterface = p.GetString((PreferencesKey)"Network.Interface") ?? "{00000000-0000-0000-0000-000000000000}";
+            base.Fragment.SelectedNetworkInterface = p.GetString("Network.Interface") ?? "{00000000-0000-0000-0000-000000000000}";
 
             return Task.CompletedTask;
         }
@@ -85,7 +85,7 @@ namespace IXRIRIX.Presentation.FragmentPresenters.Configuration
             Common.Preferences.Preferences.Audio.Microphones = base.Fragment.SelectedMicrophones;
 
             var p = Common.Preferences.Preferences.Default;
-            p.SetString((PreferencesKey)"Network.Interface", base.Fragment.SelectedNetworkInterface);
+            p.SetString("Network.Interface", base.Fragment.SelectedNetworkInterface);
 
             return Task.CompletedTask;
         }

@@ -36,9 +36,9 @@ namespace IXRIRIX.Presentation.FragmentPresenters.Configuration
 
             // ToSafeEnum falls back to the enum's Default member when the stored string is missing
             // or unparsable, so the fragment always gets a valid name.
-            base.Fragment.SelectedAutoGain = p.GetString((PreferencesKey)"Audio.AutoGain").ToSafeEnum(AutoGain.Default).ToString();
-            base.Fragment.SelectedEchoCancellation = p.GetString((PreferencesKey)"Audio.EchoCancellation").ToSafeEnum(EchoCancellation.Default).ToString();
-            base.Fragment.SelectedNoiseReduction = p.GetString((PreferencesKey)"Audio.NoiseReduction").ToSafeEnum(NoiseReduction.None).ToString();
+            base.Fragment.SelectedAutoGain = p.GetString("Audio.AutoGain").ToSafeEnum(AutoGain.Default).ToString();
+            base.Fragment.SelectedEchoCancellation = p.GetString("Audio.EchoCancellation").ToSafeEnum(EchoCancellation.Default).ToString();
+            base.Fragment.SelectedNoiseReduction = p.GetString("Audio.NoiseReduction").ToSafeEnum(NoiseReduction.None).ToString();
 
             return Task.CompletedTask;
         }
@@ -49,9 +49,9 @@ namespace IXRIRIX.Presentation.FragmentPresenters.Configuration
 
             // Values are written as the selected names unchanged; LoadFrom tolerates any string
             // they may hold.
-            p.SetString((PreferencesKey)"Audio.AutoGain", base.Fragment.SelectedAutoGain);
-            p.SetString((PreferencesKey)"Audio.EchoCancellation", base.Fragment.SelectedEchoCancellation);
-            p.SetString((PreferencesKey)"Audio.NoiseReduction", base.Fragment.SelectedNoiseReduction);
+            p.SetString("Audio.AutoGain", base.Fragment.SelectedAutoGain);
+            p.SetString("Audio.EchoCancellation", base.Fragment.SelectedEchoCancellation);
+            p.SetString("Audio.NoiseReduction", base.Fragment.SelectedNoiseReduction);
 
             return Task.CompletedTask;
         }

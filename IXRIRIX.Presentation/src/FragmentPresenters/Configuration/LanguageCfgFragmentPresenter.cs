@@ -28,7 +28,7 @@ public class LanguageCfgFragmentPresenter : FragmentPresenter<ILanguageCfgFragme
     {
         base.OnAttachFragment();
 
-        var lang = Preferences.Default.GetString((PreferencesKey)"Misc.Language").ToSafeEnum(Language.AutoDetect);
+        var lang = Preferences.Default.GetString("Misc.Language").ToSafeEnum(Language.AutoDetect);
 
         // The sorted list holds only the available languages.
         var langs = EnumViewModel.FromEnum<Language>(language => AvailableLanguages.Contains(language))
@@ -59,7 +59,7 @@ public class LanguageCfgFragmentPresenter : FragmentPresenter<ILanguageCfgFragme
     public Task SaveTo(ConfigurationBlob cfg)
     {
         // An unparsable selection is saved as Auto.
-        Preferences.Default.SetString((PreferencesKey)"Misc.Language",
+        Preferences.Default.SetString("Misc.Language",
             Fragment.SelectedLanguage.ToSafeEnum(Language.AutoDetect).ToString());
 
         return Task.CompletedTask;
