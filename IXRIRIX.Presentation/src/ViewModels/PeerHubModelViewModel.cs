@@ -334,7 +334,7 @@ namespace IXRIRIX.Presentation.ViewModels
 
             _services.Session.ConfigurationUpdated -= SessionOnConfigurationUpdated;
 
-            ((ViewModelWithLifecycle?) OtherParty)?.Deactivate(this);
+            OtherParty?.Deactivate(this);
 
             // Removes timer subscriptions so a deactivated item stops receiving flash ticks even
             // while it is still ringing.
@@ -409,7 +409,7 @@ namespace IXRIRIX.Presentation.ViewModels
                     .ToEnumerableWithNullCheck().FirstOrDefault(f => f.Id == mp.AgentState.BreakReasonId)?.Description;
 
                 var otherParty = mp.OtherParty;
-                ((ViewModelWithLifecycle?) OtherParty)?.Deactivate(this);
+                OtherParty?.Deactivate(this);
                 // A contact view model for the other party is built only when the CRM screen-pop
                 // feature is on. It is activated with this object as owner and deactivated when
                 // replaced or in InnerDeactivate, and its CRM data is fetched on a background task.
@@ -433,7 +433,7 @@ namespace IXRIRIX.Presentation.ViewModels
                 AgentState = default(AgentState);
                 ImOnlineStatus = "Unknown";
                 Availability = default(Availability);
-                ((ViewModelWithLifecycle?) OtherParty)?.Deactivate(this);
+                OtherParty?.Deactivate(this);
                 OtherParty = null;
                 BreakReasonDescription = null;
                 DirectionState = CallDirection.None.ToString();
