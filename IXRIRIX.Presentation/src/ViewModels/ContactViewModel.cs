@@ -593,7 +593,7 @@ namespace IXRIRIX.Presentation.ViewModels
 		{
 			// Activities are prepared only when no call is attached; with a call they are left
 			// out.
-			ViewModelUtils.UpdateActions(Actions.ToArray(), _services.ConfigManager.Cast<IConfigManager>(), Call != null ? CrmActionUtils.IncludeActivitesKind.DoNotInclude : CrmActionUtils.IncludeActivitesKind.IncludeButCheckConfig);
+			ViewModelUtils.UpdateActions(Actions.ToArray(), _services.ConfigManager, Call != null ? CrmActionUtils.IncludeActivitesKind.DoNotInclude : CrmActionUtils.IncludeActivitesKind.IncludeButCheckConfig);
 			foreach (CrmRelatedDataRecordViewModel model in RelatedData.ToEnumerableWithNullCheck())
 			{
 				model.UpdateActions(Call);

@@ -106,7 +106,7 @@ namespace IXRIRIX.Presentation.ViewModels
 
             // With a call, only non-tracked activity actions are included; without one, no
             // activity actions are included.
-            if (Actions.Any()) ViewModelUtils.UpdateActions(Actions.ToArray(), _services.ConfigManager.Cast<IConfigManager>(), call != null ? CrmActionUtils.IncludeActivitesKind.IncludeButCheckConfig : CrmActionUtils.IncludeActivitesKind.DoNotInclude);
+            if (Actions.Any()) ViewModelUtils.UpdateActions(Actions.ToArray(), _services.ConfigManager, call != null ? CrmActionUtils.IncludeActivitesKind.IncludeButCheckConfig : CrmActionUtils.IncludeActivitesKind.DoNotInclude);
 
             // Pairs with BeginUpdate so listeners see a single change after the rebuild.
             Actions.EndUpdate();
