@@ -268,8 +268,7 @@ namespace UcTapiDriver {
 
 			int offset = 0;
 			int size = 0;
-			var UCNameTemp = Microsoft.Win32.Registry.GetValue(@"HKEY_LOCAL_MACHINE\SOFTWARE\UC", "DisplayName", "") as string;
-			string lineName = (UCNameTemp);
+			string lineName = Microsoft.Win32.Registry.GetValue(@"HKEY_LOCAL_MACHINE\SOFTWARE\UC", "DisplayName", "") as string;
 			string providerInfo = ("");
 			string switchInfo = ("");
 
