@@ -298,8 +298,7 @@ namespace IXRIRIX.Presentation.FragmentPresenters
                 var id = _currentParams.Id;
 
                 // Wait for the results
-                var ok = await DoSearch(_currentParams, source);
-                bool notEmpty = ok;
+                bool notEmpty = await DoSearch(_currentParams, source);
 
                 OnFragment(f =>
                 {
