@@ -53,7 +53,7 @@ public class AddRecordFragmentPresenter : FragmentPresenter<IAddRecordFragment>,
     private ICallSourceModel StateCall => (ICallSourceModel)ParentViewState["#CallSourceModel"];
     private string StateDedupToken => (string)ParentViewState["#DedupToken"];
 
-    protected override void OnParentViewStateChanged(StateObject ztate)
+    protected override void OnParentViewStateChanged(StateObject state)
     {
         // Prefill needs both the CRM contact info and the call. Until the parent state holds both,
         // the form is left untouched.

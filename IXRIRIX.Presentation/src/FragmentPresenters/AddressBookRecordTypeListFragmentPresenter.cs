@@ -46,16 +46,16 @@ public class AddressBookRecordTypeListFragmentPresenter : FragmentPresenter<IAdd
         CrmAddinManager.LoadedAddinsChanged -= CrmAddinManagerOnLoadedAddinsChanged;
     }
 
-    protected override void OnParentViewStateChanged(StateObject ztate)
+    protected override void OnParentViewStateChanged(StateObject state)
     {
-        if (ztate == null)
+        if (state == null)
             return;
         // When the contact info is present, its CanAddRecordTypes list replaces the manager's full
         // type list.
-        if (!ztate.Items.TryGetValue("#CrmContactInfoModel", out var oState))
+        if (!state.Items.TryGetValue("#CrmContactInfoModel", out var oState))
             return;
-        var state = (CrmContactInfoModel)oState;
-        OnFragment(f => ReloadTypes(f, state.CanAddRecordTypes));
+        var contactInfo = (CrmContactInfoModel)oState;
+        OnFragment(f => ReloadTypes(f, contactInfo.CanAddRecordTypes));
     }
 
     #region CrmAddinManager events
