@@ -287,11 +287,11 @@ namespace IXRIRIX.Presentation.X.Views
             Translate();
         }
 
-        void OnContentWanted(ConfigMenuItemViewModel zender)
+        void OnContentWanted(ConfigMenuItemViewModel menuItem)
         {
             ContentWanted.Raise(
                 this,
-                new FragmentsConfigMenuItemViewModelEventArgs(zender)
+                new FragmentsConfigMenuItemViewModelEventArgs(menuItem)
                 {
                     Completed = (fragments, exception) =>
                     {
@@ -303,7 +303,7 @@ namespace IXRIRIX.Presentation.X.Views
                             return;
                         }
 
-                        LoadContent(zender.Id, zender.TranslatedDisplayText, fragments);
+                        LoadContent(menuItem.Id, menuItem.TranslatedDisplayText, fragments);
                     }
                 }
             );
