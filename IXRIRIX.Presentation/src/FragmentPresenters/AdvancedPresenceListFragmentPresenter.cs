@@ -201,7 +201,7 @@ namespace IXRIRIX.Presentation.FragmentPresenters
         private void LoadFromPreferences(IAdvancedPresenceListFragment fragment)
         {
             // With no stored preference, or a value that does not parse, grouping falls back to
-            // Department and sorting to DnName.
+            // Department and sorting to Name.
             var groupBy = Preferences.Default.GetStringOrDefault("Presence.GroupBy", null,
                 null, 0).ToSafeEnum<PresenceGroupBy>(PresenceGroupBy.Department);
             var sortBy = Preferences.Default.GetStringOrDefault("Presence.SortBy",
@@ -276,7 +276,7 @@ namespace IXRIRIX.Presentation.FragmentPresenters
         }
 
         /// <summary>
-        /// Only DnName sorts by Name; every other value sorts by DialString. The direction is
+        /// Only Name sorts by Name; every other value sorts by DialString. The direction is
         /// always ascending.
         /// </summary>
         private static string GetSortField(PresenceSortBy presenceSortBy, out bool isAsc)

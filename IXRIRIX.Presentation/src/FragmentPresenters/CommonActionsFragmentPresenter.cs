@@ -433,8 +433,8 @@ namespace IXRIRIX.Presentation.FragmentPresenters
 					var r = await _profileSettingsManager.FetchSetting(typeof(RemoteOfficeProfileSetting));
 					var setting = (RemoteOfficeProfileSetting)r.Setting;
 
-					// Default is resolved from the server profile setting and then re-dispatched,
-					// so this recursion always ends in Frassyl or Local.
+					// Automatic is resolved from the server profile setting and then re-dispatched,
+					// so this recursion always ends in Always or Never.
 					var rm = setting.Enabled ? RemoteMode.Always : RemoteMode.Never;
 
 					await MakeCall(e, rm);
@@ -446,7 +446,7 @@ namespace IXRIRIX.Presentation.FragmentPresenters
 					if (!await e.InvokeStarting())
 						return;
 
-					// No caller number is passed, so the Frassyl path always sends a null own
+					// No caller number is passed, so the Always path always sends a null own
 					// number.
 					string myNumber = null;
 					await _mergedCallHubManager.MakeCall(tel, myNumber);
