@@ -62,7 +62,7 @@ namespace IXRIRIX.Presentation.Windows.Fragments
             {
                 if (_contact != null)
                 {
-                    ((INotifyPropertyChanged)_contact).PropertyChanged -= ContactOnChanged;
+                    _contact.PropertyChanged -= ContactOnChanged;
                     _contact.Actions.CollectionChanged -= ContactOnChanged;
                     _contact.Actions.ItemPropertyChanged -= ContactOnChanged;
                 }
@@ -71,7 +71,7 @@ namespace IXRIRIX.Presentation.Windows.Fragments
 
                 if (_contact != null)
                 {
-                    ((INotifyPropertyChanged)_contact).PropertyChanged += ContactOnChanged;
+                    _contact.PropertyChanged += ContactOnChanged;
                     _contact.Actions.CollectionChanged += ContactOnChanged;
                     _contact.Actions.ItemPropertyChanged += ContactOnChanged;
                 }
