@@ -10,7 +10,7 @@ namespace CrmAddin.Outlook.Common
     /// <summary>
     /// The add-in's way to Outlook. A session of type Outlook logs on to a profile and reads and writes its mailbox
     /// (contacts folder and global address list, mail and calendar folders); an OutOfProcess session starts the server
-    /// (157) through its RPC client and hands every call to a session of type Outlook there.
+    /// (CrmAddin.Outlook.Server) through its RPC client and hands every call to a session of type Outlook there.
     /// </summary>
     public class OutlookSession : IDisposable
     {

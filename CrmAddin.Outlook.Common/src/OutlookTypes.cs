@@ -5,7 +5,7 @@ namespace CrmAddin.Outlook.Common
 {
     /// <summary>
     /// Where a session does its work: OutOfProcess sessions hand every call to a session of type Outlook in the server
-    /// (157), which talks to Outlook.
+    /// (CrmAddin.Outlook.Server), which talks to Outlook.
     /// </summary>
     public enum SessionType
     {

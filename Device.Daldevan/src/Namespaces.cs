@@ -1,2 +1,2 @@
-// Namespaces that the files import and that 238 declares empty (empty namespaces don't cross assemblies).
+// Namespaces that the files import and that IXRIRIX.Common declares empty (empty namespaces don't cross assemblies).
 namespace IXRIRIX.Common.Telephony { }

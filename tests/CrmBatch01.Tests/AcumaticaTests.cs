@@ -13,7 +13,7 @@ using Xunit;
 
 namespace CrmBatch01.Tests
 {
-    // Acumatica (008) against its stand-in (stubs/StubServers/Crm/Acumatica.cs): password sign-in, lookups over customers,
+    // Acumatica (CrmAddin.Acumatica) against its stand-in (stubs/StubServers/Crm/Acumatica.cs): password sign-in, lookups over customers,
     // vendors and contacts, show, call activity, cached sync.
     [Collection("App")]
     public class AcumaticaTests

@@ -9,7 +9,7 @@ using Xunit;
 
 namespace CrmBatch01.Tests
 {
-    // agentOS (010) against its stand-in (stubs/StubServers/Crm/AgentOs.cs): cached sync of the chosen branches, screen pop.
+    // agentOS (CrmAddin.AgentOs) against its stand-in (stubs/StubServers/Crm/AgentOs.cs): cached sync of the chosen branches, screen pop.
     [Collection("App")]
     public class AgentOsTests
     {

@@ -13,7 +13,7 @@ using Xunit;
 
 namespace CrmBatch01.Tests
 {
-    // AlveNia (016) against its stand-in (stubs/StubServers/Crm/AlveNia.cs): lookups, show, call activity, new contact, sync.
+    // AlveNia (CrmAddin.AlveNia) against its stand-in (stubs/StubServers/Crm/AlveNia.cs): lookups, show, call activity, new contact, sync.
     [Collection("App")]
     public class AlveNiaTests
     {

@@ -15,7 +15,7 @@ using Xunit;
 
 namespace CrmBatch01.Tests
 {
-    // Apex27 (012) against its stand-in (stubs/StubServers/Crm/Apex27.cs): caller lookup, show, call log, new contact, cached sync.
+    // Apex27 (CrmAddin.Apex27) against its stand-in (stubs/StubServers/Crm/Apex27.cs): caller lookup, show, call log, new contact, cached sync.
     [Collection("App")]
     public class Apex27Tests
     {

@@ -13,7 +13,7 @@ using Xunit;
 
 namespace CrmBatch01.Tests
 {
-    // Aptify (014) against its stand-in (stubs/StubServers/Crm/Aptify.cs): an answered call (its default) of the chosen direction posts a screen pop.
+    // Aptify (CrmAddin.Aptify) against its stand-in (stubs/StubServers/Crm/Aptify.cs): an answered call (its default) of the chosen direction posts a screen pop.
     [Collection("App")]
     public class AptifyTests
     {

@@ -11,7 +11,7 @@ using Xunit;
 
 namespace CrmBatch01.Tests
 {
-    // Canopy (018) against its stand-in (stubs/StubServers/Crm/Canopy.cs). The browser sign-in needs an HTTPS address of the
+    // Canopy (CrmAddin.Canopy) against its stand-in (stubs/StubServers/Crm/Canopy.cs). The browser sign-in needs an HTTPS address of the
     // program's web server, which the harness has not, so the tokens of an earlier sign-in are in the storage: the settings
     // page checks them (the stale access token is refreshed), then caller lookup, name search and cached sync.
     [Collection("App")]

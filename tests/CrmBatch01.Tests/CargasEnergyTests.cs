@@ -13,7 +13,7 @@ using Xunit;
 
 namespace CrmBatch01.Tests
 {
-    // Cargas Energy (020) against its stand-in (stubs/StubServers/Crm/CargasEnergy.cs): caller lookup with the customer's
+    // Cargas Energy (CrmAddin.CargasEnergy) against its stand-in (stubs/StubServers/Crm/CargasEnergy.cs): caller lookup with the customer's
     // phones, name search, a call note, a new customer.
     [Collection("App")]
     public class CargasEnergyTests

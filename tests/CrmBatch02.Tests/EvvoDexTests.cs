@@ -11,7 +11,7 @@ using Xunit;
 
 namespace CrmBatch02.Tests
 {
-    // Catch/EvvoDex (035) against its stand-in (stubs/StubServers/Crm/EvvoDex.cs): each state change of a chosen call is
+    // Catch/EvvoDex (CrmAddin.EvvoDex) against its stand-in (stubs/StubServers/Crm/EvvoDex.cs): each state change of a chosen call is
     // sent to the configured server.
     [Collection("App")]
     public class EvvoDexTests

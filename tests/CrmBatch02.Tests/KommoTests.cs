@@ -10,7 +10,7 @@ using Xunit;
 
 namespace CrmBatch02.Tests
 {
-    // Kommo (027) against its stand-in (stubs/StubServers/Crm/Kommo.cs): sign-in with an authorization code on the settings
+    // Kommo (CrmAddin.Kommo) against its stand-in (stubs/StubServers/Crm/Kommo.cs): sign-in with an authorization code on the settings
     // page, then caller lookup, name search over contacts and companies, show, cached sync.
     [Collection("App")]
     public class KommoTests

@@ -10,7 +10,7 @@ using Xunit;
 
 namespace CrmBatch02.Tests
 {
-    // LorraVio (026) against its stand-in (stubs/StubServers/Crm/LorraVio.cs): password sign-in and lookups on the settings
+    // LorraVio (CrmAddin.LorraVio) against its stand-in (stubs/StubServers/Crm/LorraVio.cs): password sign-in and lookups on the settings
     // page, caller lookup, name search over contacts and accounts, cached sync, adding a contact.
     [Collection("App")]
     public class LorraVioTests

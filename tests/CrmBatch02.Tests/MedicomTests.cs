@@ -13,7 +13,7 @@ using Xunit;
 
 namespace CrmBatch02.Tests
 {
-    // Medicom (029) against its stand-in (stubs/StubServers/Crm/Medicom.cs): the program branded with the address of Medicom's
+    // Medicom (CrmAddin.Medicom) against its stand-in (stubs/StubServers/Crm/Medicom.cs): the program branded with the address of Medicom's
     // client certificate, which the add-in fetches at Load; an answered inbound call is then sent once to the configured
     // endpoint, a call that is never answered not at all.
     [Collection("App")]

@@ -14,7 +14,7 @@ using Xunit;
 
 namespace CrmBatch02.Tests
 {
-    // Mindbody (030) against its stand-in (stubs/StubServers/Crm/Mindbody.cs): staff sign-in, caller lookup with the employer
+    // Mindbody (CrmAddin.Mindbody) against its stand-in (stubs/StubServers/Crm/Mindbody.cs): staff sign-in, caller lookup with the employer
     // read from the related company client, name search, show, a call logged as a contact log, a client added, cached sync.
     [Collection("App")]
     public class MindbodyTests

@@ -11,7 +11,7 @@ using Xunit;
 
 namespace CrmBatch02.Tests
 {
-    // ModMed EMA (031) against its stand-in (stubs/StubServers/Crm/ModMed.cs), staging system: password sign-in with the API
+    // ModMed EMA (CrmAddin.ModMed) against its stand-in (stubs/StubServers/Crm/ModMed.cs), staging system: password sign-in with the API
     // key, caller lookup and name search over FHIR patients, show, the last year's appointments as related data, cached sync.
     [Collection("App")]
     public class ModMedTests

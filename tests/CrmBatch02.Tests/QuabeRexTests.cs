@@ -11,7 +11,7 @@ using Xunit;
 
 namespace CrmBatch02.Tests
 {
-    // Quotevine Accelerate (036) against its stand-in (stubs/StubServers/Crm/QuabeRex.cs): caller lookup and name search
+    // Quotevine Accelerate (CrmAddin.QuabeRex) against its stand-in (stubs/StubServers/Crm/QuabeRex.cs): caller lookup and name search
     // over relationships with their contacts, show, and the relationship's drivers, notes, opportunities and quotes.
     [Collection("App")]
     public class QuabeRexTests

@@ -12,7 +12,7 @@ using Xunit;
 
 namespace CrmBatch02.Tests
 {
-    // Realworks (037) against its stand-in (stubs/StubServers/Crm/Realworks.cs): each state of an inbound call is signalled
+    // Realworks (CrmAddin.Realworks) against its stand-in (stubs/StubServers/Crm/Realworks.cs): each state of an inbound call is signalled
     // to Realworks under one call id (ringing, connected, disconnected).
     [Collection("App")]
     public class RealworksTests

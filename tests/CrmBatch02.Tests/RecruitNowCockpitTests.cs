@@ -14,7 +14,7 @@ using Xunit;
 
 namespace CrmBatch02.Tests
 {
-    // RecruitNow Cockpit (038) against its stand-in (stubs/StubServers/Crm/RecruitNowCockpit.cs): settings page with owner and
+    // RecruitNow Cockpit (CrmAddin.RecruitNowCockpit) against its stand-in (stubs/StubServers/Crm/RecruitNowCockpit.cs): settings page with owner and
     // department from the server, caller lookup and name search over contacts, companies and candidates, show, a call logged
     // as a contact moment, a contact added under its company, cached sync.
     [Collection("App")]

@@ -8,7 +8,7 @@ using Xunit;
 
 namespace CrmBatch03.Tests
 {
-    // ScholarPack (041) against its stand-in (stubs/StubServers/Crm/ScholarPack.cs, data stubs/data/scholarpack.json): an
+    // ScholarPack (CrmAddin.ScholarPack) against its stand-in (stubs/StubServers/Crm/ScholarPack.cs, data stubs/data/scholarpack.json): an
     // install signed in before (its tokens in the add-in's storage, the access token expired) is checked on the settings
     // page, saved and loaded; then the cached sync of staff and student contacts and showing a record.
     [Collection("App")]

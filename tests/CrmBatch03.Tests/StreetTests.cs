@@ -8,7 +8,7 @@ using Xunit;
 
 namespace CrmBatch03.Tests
 {
-    // Street (045) against its stand-in (stubs/StubServers/Crm/Street.cs, data stubs/data/street.json): looking up a
+    // Street (CrmAddin.Street) against its stand-in (stubs/StubServers/Crm/Street.cs, data stubs/data/street.json): looking up a
     // caller by number across the searchable types and showing the record, the cached sync of every type, and a refused
     // access token.
     [Collection("App")]

@@ -15,7 +15,7 @@ using Xunit;
 
 namespace CrmBatch03.Tests
 {
-    // SuiteCRM (047) against its stand-in (stubs/StubServers/Crm/SuiteCrm.cs, data stubs/data/suitecrm.json): looking up
+    // SuiteCRM (CrmAddin.SuiteCrm) against its stand-in (stubs/StubServers/Crm/SuiteCrm.cs, data stubs/data/suitecrm.json): looking up
     // a caller by number and name across the modules and showing the record, logging a call, adding a contact linked to
     // its account, the cached sync of every module, and a refused client secret.
     [Collection("App")]

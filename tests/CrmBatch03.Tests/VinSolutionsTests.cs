@@ -11,7 +11,7 @@ using Xunit;
 
 namespace CrmBatch03.Tests
 {
-    // VinSolutions (049) against its stand-in (stubs/StubServers/Crm/VinSolutions.cs, data stubs/data/vinsolutions.json):
+    // VinSolutions (CrmAddin.VinSolutions) against its stand-in (stubs/StubServers/Crm/VinSolutions.cs, data stubs/data/vinsolutions.json):
     // looking up a caller by number or name in the dealer's contacts and showing them, logging a call detail, adding a
     // contact, and a refused client secret.
     [Collection("App")]

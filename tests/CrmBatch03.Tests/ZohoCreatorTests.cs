@@ -10,7 +10,7 @@ using Xunit;
 
 namespace CrmBatch03.Tests
 {
-    // Zoho Creator (051) against its stand-in (stubs/StubServers/Crm/ZohoCreator.cs, data stubs/data/zohocreator.json):
+    // Zoho Creator (CrmAddin.ZohoCreator) against its stand-in (stubs/StubServers/Crm/ZohoCreator.cs, data stubs/data/zohocreator.json):
     // an install whose settings page has signed in and picked application, form and report (as it saves them to the
     // add-in's storage, the access token expired), loaded; caller lookup, name search, show, a new record, cached sync.
     [Collection("App")]

@@ -12,7 +12,7 @@ using Xunit;
 
 namespace CrmBatch04.Tests
 {
-    // Exact Online (075) against its stand-in (stubs/StubServers/Crm/ExactOnline.cs, data stubs/data/exactonline.json).
+    // Exact Online (CrmAddin.ExactOnline) against its stand-in (stubs/StubServers/Crm/ExactOnline.cs, data stubs/data/exactonline.json).
     // The sign-in is stored (an expired access token and a refresh token); the settings page renews it and lists divisions.
     [Collection("App")]
     public class ExactOnlineTests

@@ -9,7 +9,7 @@ using Xunit;
 
 namespace CrmBatch04.Tests
 {
-    // Housecall Pro (064) against its stand-in (stubs/StubServers/Crm/HousecallPro.cs, data stubs/data/housecallpro.json).
+    // Housecall Pro (CrmAddin.HousecallPro) against its stand-in (stubs/StubServers/Crm/HousecallPro.cs, data stubs/data/housecallpro.json).
     [Collection("App")]
     public class HousecallProTests
     {

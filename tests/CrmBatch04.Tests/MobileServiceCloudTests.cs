@@ -12,7 +12,7 @@ using Xunit;
 
 namespace CrmBatch04.Tests
 {
-    // Mobile Service Cloud (074) posts call events of the user's extension to its stand-in
+    // Mobile Service Cloud (CrmAddin.MobileServiceCloud) posts call events of the user's extension to its stand-in
     // (stubs/StubServers/Crm/MobileServiceCloud.cs, data stubs/data/mobileservicecloud.json).
     [Collection("App")]
     public class MobileServiceCloudTests

@@ -13,7 +13,7 @@ using Xunit;
 
 namespace CrmBatch04.Tests
 {
-    // OTYS (072) against its JSON-RPC stand-in (stubs/StubServers/Crm/Otys.cs, data stubs/data/otys.json).
+    // OTYS (CrmAddin.Otys) against its JSON-RPC stand-in (stubs/StubServers/Crm/Otys.cs, data stubs/data/otys.json).
     [Collection("App")]
     public class OtysTests
     {

@@ -5,7 +5,7 @@ using Xunit;
 
 namespace CrmBatch04.Tests
 {
-    // Teamleader (059) signs in through the program's web server, which must serve https for its redirect: with the web
+    // Teamleader (CrmAddin.Teamleader) signs in through the program's web server, which must serve https for its redirect: with the web
     // server on plain http (as the test program's branding sets it), loading stops with the add-in's own message.
     [Collection("App")]
     public class TeamleaderTests

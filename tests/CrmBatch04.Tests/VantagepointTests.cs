@@ -11,7 +11,7 @@ using Xunit;
 
 namespace CrmBatch04.Tests
 {
-    // Deltek Vantagepoint (067) against its stand-in (stubs/StubServers/Crm/Vantagepoint.cs, data stubs/data/vantagepoint.json).
+    // Deltek Vantagepoint (CrmAddin.Vantagepoint) against its stand-in (stubs/StubServers/Crm/Vantagepoint.cs, data stubs/data/vantagepoint.json).
     [Collection("App")]
     public class VantagepointTests
     {

@@ -12,7 +12,7 @@ using Xunit;
 
 namespace CrmBatch04.Tests
 {
-    // webCRM (068) against its stand-in (stubs/StubServers/Crm/WebCrm.cs, data stubs/data/webcrm.json), which answers the
+    // webCRM (CrmAddin.WebCrm) against its stand-in (stubs/StubServers/Crm/WebCrm.cs, data stubs/data/webcrm.json), which answers the
     // add-in's SQL-like queries.
     [Collection("App")]
     public class WebCrmTests

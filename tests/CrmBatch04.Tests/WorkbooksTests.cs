@@ -11,7 +11,7 @@ using Xunit;
 
 namespace CrmBatch04.Tests
 {
-    // Workbooks (079) against its stand-in (stubs/StubServers/Crm/Workbooks.cs, data stubs/data/workbooks.json).
+    // Workbooks (CrmAddin.Workbooks) against its stand-in (stubs/StubServers/Crm/Workbooks.cs, data stubs/data/workbooks.json).
     [Collection("App")]
     public class WorkbooksTests
     {

@@ -6,7 +6,7 @@ using Xunit;
 
 namespace CrmBatch04.Tests
 {
-    // Zalnelor (062) hands each ringing incoming call's number to the practice program through a file, phone_call.txt in
+    // Zalnelor (CrmAddin.Zalnelor) hands each ringing incoming call's number to the practice program through a file, phone_call.txt in
     // the local application data folder, which that program reads: the test reads it in its place.
     [Collection("App")]
     public class ZalnelorTests

@@ -10,7 +10,7 @@ using Xunit;
 
 namespace CrmBatch04.Tests
 {
-    // Zoho PhoneBridge (071) against its stand-in (stubs/StubServers/Crm/ZohoPhoneBridge.cs, data
+    // Zoho PhoneBridge (CrmAddin.ZohoPhoneBridge) against its stand-in (stubs/StubServers/Crm/ZohoPhoneBridge.cs, data
     // stubs/data/zohophonebridge.json): Load refreshes the stored token and registers the add-in's callbacks on the
     // program's web server (http://localhost:10080/ in the harness's branding); Zoho's click-to-dial request then dials
     // on the demo device. Its settings page only signs in through the browser, so the test stores the signed-in settings.

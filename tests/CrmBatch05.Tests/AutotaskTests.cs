@@ -10,7 +10,7 @@ using Xunit;
 
 namespace CrmBatch05.Tests
 {
-    // Autotask (085) against its stand-in (stubs/StubServers/Crm/Autotask.cs, data stubs/data/autotask.json): zone lookup,
+    // Autotask (CrmAddin.Autotask) against its stand-in (stubs/StubServers/Crm/Autotask.cs, data stubs/data/autotask.json): zone lookup,
     // search of companies/contacts/resources, screen pop, call logged as a company note (impersonating), new contact, sync.
     [Collection("App")]
     public class AutotaskTests

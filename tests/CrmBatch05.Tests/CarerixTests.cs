@@ -10,7 +10,7 @@ using Xunit;
 
 namespace CrmBatch05.Tests
 {
-    // Carerix (083) against its stand-in (stubs/StubServers/Crm/Carerix.cs, data stubs/data/carerix.xml): contacts,
+    // Carerix (CrmAddin.Carerix) against its stand-in (stubs/StubServers/Crm/Carerix.cs, data stubs/data/carerix.xml): contacts,
     // companies and candidates by number and name, screen pop, to-dos/vacancies/jobs as related data, call logged as a
     // to-do, new contact tied to its company, cached sync, and the settings page's option lists.
     [Collection("App")]

@@ -10,7 +10,7 @@ using Xunit;
 
 namespace CrmBatch05.Tests
 {
-    // Freshdesk (088) against its stand-in (stubs/StubServers/Crm/Freshdesk.cs, data stubs/data/freshdesk.json): contact
+    // Freshdesk (CrmAddin.Freshdesk) against its stand-in (stubs/StubServers/Crm/Freshdesk.cs, data stubs/data/freshdesk.json): contact
     // search by number (filter query) and by name (autocomplete), screen pop, a contact's tickets, a call logged as a ticket.
     [Collection("App")]
     public class FreshdeskTests

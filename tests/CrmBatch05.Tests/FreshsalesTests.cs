@@ -9,7 +9,7 @@ using Xunit;
 
 namespace CrmBatch05.Tests
 {
-    // Freshsales (086) against its stand-in (stubs/StubServers/Crm/Freshsales.cs, data stubs/data/freshsales.json):
+    // Freshsales (CrmAddin.Freshsales) against its stand-in (stubs/StubServers/Crm/Freshsales.cs, data stubs/data/freshsales.json):
     // contacts and accounts by number and name, screen pop, call logged (and shown), new contact tied to its account, sync.
     [Collection("App")]
     public class FreshsalesTests

@@ -9,7 +9,7 @@ using Xunit;
 
 namespace CrmBatch05.Tests
 {
-    // Odoo (087) against its stand-in (stubs/StubServers/Crm/Odoo.cs, data stubs/data/odoo.json): JSON-RPC login, search of
+    // Odoo (CrmAddin.Odoo) against its stand-in (stubs/StubServers/Crm/Odoo.cs, data stubs/data/odoo.json): JSON-RPC login, search of
     // partners/leads/employees/applicants, screen pop, activities, call logged as a message, new partner, cached sync.
     [Collection("App")]
     public class OdooTests

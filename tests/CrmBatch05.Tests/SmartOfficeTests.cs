@@ -9,7 +9,7 @@ using Xunit;
 
 namespace CrmBatch05.Tests
 {
-    // SmartOffice (081) against its stand-in (stubs/StubServers/Crm/SmartOffice.cs, data stubs/data/smartoffice.xml): XML
+    // SmartOffice (CrmAddin.SmartOffice) against its stand-in (stubs/StubServers/Crm/SmartOffice.cs, data stubs/data/smartoffice.xml): XML
     // search of contacts by phone and name, screen pop, call logged as an activity, new contact, paged cached sync.
     [Collection("App")]
     public class SmartOfficeTests

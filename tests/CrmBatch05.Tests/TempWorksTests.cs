@@ -14,7 +14,7 @@ using Xunit;
 
 namespace CrmBatch05.Tests
 {
-    // TempWorks (090) against its stand-in (stubs/StubServers/Crm/TempWorks.cs): universal search by name and number, screen pop,
+    // TempWorks (CrmAddin.TempWorks) against its stand-in (stubs/StubServers/Crm/TempWorks.cs): universal search by name and number, screen pop,
     // the default (advanced) search for a caller and a call logged on them, the sync of every type.
     [Collection("App")]
     public class TempWorksTests

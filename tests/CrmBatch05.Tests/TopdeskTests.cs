@@ -9,7 +9,7 @@ using Xunit;
 
 namespace CrmBatch05.Tests
 {
-    // TOPdesk (091) against its stand-in (stubs/StubServers/Crm/Topdesk.cs, data stubs/data/topdesk.json): cached sync of
+    // TOPdesk (CrmAddin.Topdesk) against its stand-in (stubs/StubServers/Crm/Topdesk.cs, data stubs/data/topdesk.json): cached sync of
     // people, operators and branches, a person's incidents, a call logged as a new incident, screen pop.
     [Collection("App")]
     public class TopdeskTests

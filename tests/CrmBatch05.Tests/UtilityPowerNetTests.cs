@@ -10,7 +10,7 @@ using Xunit;
 
 namespace CrmBatch05.Tests
 {
-    // UtilityPOWERNet (082) sends an "alerting" call packet over TCP to the call handler at Host:Port for every call that
+    // UtilityPOWERNet (CrmAddin.UtilityPowerNet) sends an "alerting" call packet over TCP to the call handler at Host:Port for every call that
     // starts ringing; a TcpListener on 127.0.0.1 stands in for the call handler and reads what arrives.
     [Collection("App")]
     public class UtilityPowerNetTests

@@ -9,7 +9,7 @@ using Xunit;
 
 namespace CrmBatch05.Tests
 {
-    // Zoho CRM (089) against its stand-ins (stubs/StubServers/Crm/ZohoCrm.cs, data stubs/data/zohocrm.json). The add-in's
+    // Zoho CRM (CrmAddin.ZohoCrm) against its stand-ins (stubs/StubServers/Crm/ZohoCrm.cs, data stubs/data/zohocrm.json). The add-in's
     // storage holds what an earlier sign-in left (EU account, client, refresh token, a lapsed access token), so Load refreshes the
     // token at the sign-in stand-in; then search, screen pop, related data, call logging, new contact, cached sync.
     [Collection("App")]

@@ -8,7 +8,7 @@ using Xunit;
 
 namespace CrmBatch06.Tests
 {
-    // Current RMS (101) against its stand-in (stubs/StubServers/Crm/CurrentRms.cs, data stubs/data/current-rms.json):
+    // Current RMS (CrmAddin.CurrentRms) against its stand-in (stubs/StubServers/Crm/CurrentRms.cs, data stubs/data/current-rms.json):
     // members by number and name (custom telephone fields shown as phones), screen pop, call logged as an activity,
     // new contact and organisation.
     [Collection("App")]

@@ -13,7 +13,7 @@ using Xunit;
 
 namespace CrmBatch06.Tests
 {
-    // Microsoft Outlook People (102) against the Graph stand-in (stubs/StubServers/Crm/GraphContacts.cs, data
+    // Microsoft Outlook People (CrmAddin.GraphContacts) against the Graph stand-in (stubs/StubServers/Crm/GraphContacts.cs, data
     // stubs/data/graph.json). The Microsoft sign-in is the MSAL token cache that the add-in keeps in its settings: the
     // test puts a signed-in account there, then the user ticks the contact folder on the settings page and saves.
     [Collection("App")]

@@ -8,7 +8,7 @@ using Xunit;
 
 namespace CrmBatch06.Tests
 {
-    // Gripp (096) against its stand-in (stubs/StubServers/Crm/Gripp.cs, data stubs/data/gripp.json): search of companies,
+    // Gripp (CrmAddin.Gripp) against its stand-in (stubs/StubServers/Crm/Gripp.cs, data stubs/data/gripp.json): search of companies,
     // contacts and employees, screen pop, timeline as related data, call logged as a timeline entry, new company, sync.
     [Collection("App")]
     public class GrippTests

@@ -10,7 +10,7 @@ using Xunit;
 
 namespace CrmBatch06.Tests
 {
-    // OptifiNow (100) against its stand-in (stubs/StubServers/Crm/OptifiNow.cs, data stubs/data/optifinow.json).
+    // OptifiNow (CrmAddin.OptifiNow) against its stand-in (stubs/StubServers/Crm/OptifiNow.cs, data stubs/data/optifinow.json).
     [Collection("App")]
     public class OptifiNowTests
     {

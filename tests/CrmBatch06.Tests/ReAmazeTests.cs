@@ -8,7 +8,7 @@ using Xunit;
 
 namespace CrmBatch06.Tests
 {
-    // Re:amaze (104) against its stand-in (stubs/StubServers/Crm/ReAmaze.cs, data stubs/data/reamaze.json): contacts by
+    // Re:amaze (CrmAddin.ReAmaze) against its stand-in (stubs/StubServers/Crm/ReAmaze.cs, data stubs/data/reamaze.json): contacts by
     // number (also through their other identities) and name, new contact, sync.
     [Collection("App")]
     public class ReAmazeTests

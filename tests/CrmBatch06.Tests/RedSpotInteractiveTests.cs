@@ -9,7 +9,7 @@ using Xunit;
 
 namespace CrmBatch06.Tests
 {
-    // Red Spot Interactive (111) posts each state change of an inbound call to its call API; the stand-in
+    // Red Spot Interactive (CrmAddin.RedSpotInteractive) posts each state change of an inbound call to its call API; the stand-in
     // (stubs/StubServers/Crm/RedSpotInteractive.cs) keeps what arrived and reads it back.
     [Collection("App")]
     public class RedSpotInteractiveTests

@@ -15,7 +15,7 @@ using Xunit;
 
 namespace CrmBatch06.Tests
 {
-    // ServiceTitan (113) against its stand-in (stubs/StubServers/Crm/ServiceTitan.cs, data stubs/data/servicetitan.json).
+    // ServiceTitan (CrmAddin.ServiceTitan) against its stand-in (stubs/StubServers/Crm/ServiceTitan.cs, data stubs/data/servicetitan.json).
     [Collection("App")]
     public class ServiceTitanTests
     {

@@ -9,7 +9,7 @@ using Xunit;
 
 namespace CrmBatch06.Tests
 {
-    // Simplicate (094) against its stand-in (stubs/StubServers/Crm/Simplicate.cs, data stubs/data/simplicate.json):
+    // Simplicate (CrmAddin.Simplicate) against its stand-in (stubs/StubServers/Crm/Simplicate.cs, data stubs/data/simplicate.json):
     // organizations, persons and employees by number and name, screen pop, projects/contacts/invoices/sales as related
     // data, call logged as a timeline message, new organization, cached sync.
     [Collection("App")]

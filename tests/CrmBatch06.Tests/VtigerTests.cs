@@ -9,7 +9,7 @@ using Xunit;
 
 namespace CrmBatch06.Tests
 {
-    // Vtiger (097) against its stand-in (stubs/StubServers/Crm/Vtiger.cs, data stubs/data/vtiger.json): the settings page
+    // Vtiger (CrmAddin.Vtiger) against its stand-in (stubs/StubServers/Crm/Vtiger.cs, data stubs/data/vtiger.json): the settings page
     // takes the CRM's address, the user and the access key; Load logs in and describes Contacts, Accounts and Leads.
     [Collection("App")]
     public class VtigerTests

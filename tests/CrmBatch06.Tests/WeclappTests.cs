@@ -9,7 +9,7 @@ using Xunit;
 
 namespace CrmBatch06.Tests
 {
-    // weclapp (098) against its stand-in (stubs/StubServers/Crm/Weclapp.cs, data stubs/data/weclapp.json): party search by
+    // weclapp (CrmAddin.Weclapp) against its stand-in (stubs/StubServers/Crm/Weclapp.cs, data stubs/data/weclapp.json): party search by
     // number and name, screen pop, call logged as a CRM event, new contact, cached sync of parties and users.
     [Collection("App")]
     public class WeclappTests

@@ -14,7 +14,7 @@ using Xunit;
 
 namespace CrmBatch06.Tests
 {
-    // Xero Accounting (112) against its stand-in (stubs/StubServers/Crm/Xero.cs, data stubs/data/xero.json).
+    // Xero Accounting (CrmAddin.Xero) against its stand-in (stubs/StubServers/Crm/Xero.cs, data stubs/data/xero.json).
     [Collection("App")]
     public class XeroTests
     {

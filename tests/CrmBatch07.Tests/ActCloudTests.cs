@@ -12,7 +12,7 @@ using Xunit;
 
 namespace CrmBatch07.Tests
 {
-    // Act! Premium Cloud (139) against its stand-in (stubs/StubServers/Crm/ActCloud.cs, data stubs/data/actcloud.json).
+    // Act! Premium Cloud (CrmAddin.ActCloud) against its stand-in (stubs/StubServers/Crm/ActCloud.cs, data stubs/data/actcloud.json).
     [Collection("App")]
     public class ActCloudTests
     {

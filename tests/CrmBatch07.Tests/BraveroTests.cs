@@ -11,7 +11,7 @@ using Xunit;
 
 namespace CrmBatch07.Tests
 {
-    // Bravero (141) against its stand-in (stubs/StubServers/Crm/Bravero.cs, data stubs/data/bravero.json).
+    // Bravero (CrmAddin.Bravero) against its stand-in (stubs/StubServers/Crm/Bravero.cs, data stubs/data/bravero.json).
     [Collection("App")]
     public class BraveroTests
     {

@@ -10,7 +10,7 @@ using Xunit;
 
 namespace CrmBatch07.Tests
 {
-    // CODAS (127) against its stand-in (stubs/StubServers/Crm/Codas.cs, data stubs/data/codas.json) for caller lookup, and
+    // CODAS (CrmAddin.Codas) against its stand-in (stubs/StubServers/Crm/Codas.cs, data stubs/data/codas.json) for caller lookup, and
     // with a script standing in for its event reporter (cticmd.exe), which it starts on each call change.
     [Collection("App")]
     public class CodasTests

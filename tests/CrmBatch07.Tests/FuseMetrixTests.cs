@@ -6,7 +6,7 @@ using Xunit;
 
 namespace CrmBatch07.Tests
 {
-    // FuseMetrix (125) against its stand-in (stubs/StubServers/Crm/FuseMetrix.cs, data stubs/data/fusemetrix.json).
+    // FuseMetrix (CrmAddin.FuseMetrix) against its stand-in (stubs/StubServers/Crm/FuseMetrix.cs, data stubs/data/fusemetrix.json).
     [Collection("App")]
     public class FuseMetrixTests
     {

@@ -16,7 +16,7 @@ using Xunit;
 
 namespace CrmBatch07.Tests
 {
-    // Gorgias (128) against its stand-in (stubs/StubServers/Crm/Gorgias.cs, data stubs/data/gorgias.json).
+    // Gorgias (CrmAddin.Gorgias) against its stand-in (stubs/StubServers/Crm/Gorgias.cs, data stubs/data/gorgias.json).
     [Collection("App")]
     public class GorgiasTests
     {

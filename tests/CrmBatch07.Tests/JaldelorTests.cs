@@ -8,7 +8,7 @@ using Xunit;
 
 namespace CrmBatch07.Tests
 {
-    // Jaldelor (117) sends each call change to its stand-in (stubs/StubServers/Crm/Jaldelor.cs), which keeps them.
+    // Jaldelor (CrmAddin.Jaldelor) sends each call change to its stand-in (stubs/StubServers/Crm/Jaldelor.cs), which keeps them.
     [Collection("App")]
     public class JaldelorTests
     {

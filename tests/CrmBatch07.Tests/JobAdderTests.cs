@@ -16,7 +16,7 @@ using Xunit;
 
 namespace CrmBatch07.Tests
 {
-    // JobAdder (130) against its stand-in (stubs/StubServers/Crm/JobAdder.cs). The browser sign-in goes through a fixed
+    // JobAdder (CrmAddin.JobAdder) against its stand-in (stubs/StubServers/Crm/JobAdder.cs). The browser sign-in goes through a fixed
     // callback address the harness has not, so the tokens of an earlier sign-in are in the storage (the stale access token
     // is renewed): caller lookup, name search, show, related notes and jobs, a call note, a new contact, cached sync, and a
     // refused renewal.

@@ -7,7 +7,7 @@ using Xunit;
 
 namespace CrmBatch07.Tests
 {
-    // KeyStone Launcher (118) starts a program (its "Pop app") with the CRM page of each ringing caller: the test's stand-in
+    // KeyStone Launcher (CrmAddin.KeyStone) starts a program (its "Pop app") with the CRM page of each ringing caller: the test's stand-in
     // for that program is a script that writes down the arguments it was started with.
     [Collection("App")]
     public class KeyStoneTests

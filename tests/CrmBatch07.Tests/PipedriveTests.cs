@@ -12,7 +12,7 @@ using Xunit;
 
 namespace CrmBatch07.Tests
 {
-    // Pipedrive (126) against its stand-in (stubs/StubServers/Crm/Pipedrive.cs, data stubs/data/pipedrive.json).
+    // Pipedrive (CrmAddin.Pipedrive) against its stand-in (stubs/StubServers/Crm/Pipedrive.cs, data stubs/data/pipedrive.json).
     [Collection("App")]
     public class PipedriveTests
     {

@@ -10,7 +10,7 @@ using Xunit;
 
 namespace CrmBatch07.Tests
 {
-    // Survey Booker (121) against its stand-in (stubs/StubServers/Crm/SurveyBooker.cs, data stubs/data/surveybooker.json).
+    // Survey Booker (CrmAddin.SurveyBooker) against its stand-in (stubs/StubServers/Crm/SurveyBooker.cs, data stubs/data/surveybooker.json).
     [Collection("App")]
     public class SurveyBookerTests
     {

@@ -10,7 +10,7 @@ using Xunit;
 
 namespace CrmBatch07.Tests
 {
-    // Torvevo (122) against its stand-in (stubs/StubServers/Crm/Torvevo.cs, data stubs/data/torvevo.json).
+    // Torvevo (CrmAddin.Torvevo) against its stand-in (stubs/StubServers/Crm/Torvevo.cs, data stubs/data/torvevo.json).
     [Collection("App")]
     public class TorvevoTests
     {

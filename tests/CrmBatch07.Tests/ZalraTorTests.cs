@@ -9,7 +9,7 @@ using Xunit;
 
 namespace CrmBatch07.Tests
 {
-    // ZalraTor (143) against its stand-in (stubs/StubServers/Crm/ZalraTor.cs, data stubs/data/zalrator.json): it signs in
+    // ZalraTor (CrmAddin.ZalraTor) against its stand-in (stubs/StubServers/Crm/ZalraTor.cs, data stubs/data/zalrator.json): it signs in
     // with its client's credentials and posts each call's state changes.
     [Collection("App")]
     public class ZalraTorTests

@@ -9,7 +9,7 @@ using Xunit;
 
 namespace CrmBatch08.Tests
 {
-    // Aerona Dental (156) against its stand-in (stubs/StubServers/Crm/AeronaDental.cs): caller lookup, name search,
+    // Aerona Dental (CrmAddin.AeronaDental) against its stand-in (stubs/StubServers/Crm/AeronaDental.cs): caller lookup, name search,
     // a refused login.
     [Collection("App")]
     public class AeronaDentalTests

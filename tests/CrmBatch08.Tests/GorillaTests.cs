@@ -8,7 +8,7 @@ using Xunit;
 
 namespace CrmBatch08.Tests
 {
-    // Gorilla (160) against its stand-in (stubs/StubServers/Crm/Gorilla.cs): cached sync of leads, companies and each
+    // Gorilla (CrmAddin.Gorilla) against its stand-in (stubs/StubServers/Crm/Gorilla.cs): cached sync of leads, companies and each
     // company's contacts; a wrong API token refused at load. It has no settings page, so its settings are written as saved.
     [Collection("App")]
     public class GorillaTests

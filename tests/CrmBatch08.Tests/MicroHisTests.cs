@@ -8,7 +8,7 @@ using Xunit;
 
 namespace CrmBatch08.Tests
 {
-    // MicroHIS (152) drives a desktop program, MHCallHandler.exe, on each ringing call: the test's stand-in for it is a
+    // MicroHIS (CrmAddin.MicroHis) drives a desktop program, MHCallHandler.exe, on each ringing call: the test's stand-in for it is a
     // script that writes down the arguments it was started with.
     [Collection("App")]
     public class MicroHisTests

@@ -10,7 +10,7 @@ using Xunit;
 
 namespace CrmBatch08.Tests
 {
-    // Rezi (146) against its stand-in (stubs/StubServers/Crm/Rezi.cs, data stubs/data/rezi.json).
+    // Rezi (CrmAddin.Rezi) against its stand-in (stubs/StubServers/Crm/Rezi.cs, data stubs/data/rezi.json).
     [Collection("App")]
     public class ReziTests
     {

@@ -14,7 +14,7 @@ using Xunit;
 
 namespace CrmBatch08.Tests
 {
-    // ServiceM8 (145) against its stand-in (stubs/StubServers/Crm/ServiceM8.cs): cached sync of client, job and staff
+    // ServiceM8 (CrmAddin.ServiceM8) against its stand-in (stubs/StubServers/Crm/ServiceM8.cs): cached sync of client, job and staff
     // contacts with their company names, a call note, a new client contact, a refused login.
     [Collection("App")]
     public class ServiceM8Tests

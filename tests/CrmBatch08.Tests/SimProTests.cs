@@ -13,7 +13,7 @@ using Xunit;
 
 namespace CrmBatch08.Tests
 {
-    // simPRO (154) against its stand-in (stubs/StubServers/Crm/SimPro.cs, data stubs/data/simpro.json): set up through its
+    // simPRO (CrmAddin.SimPro) against its stand-in (stubs/StubServers/Crm/SimPro.cs, data stubs/data/simpro.json): set up through its
     // settings page (access token and build subdomain fill the company list; the first company is chosen), then caller
     // lookup, name search, a call noted on a contact and the contact shown, a new contact, cached sync of every entity.
     [Collection("App")]

@@ -15,7 +15,7 @@ using Xunit;
 
 namespace CrmBatch08.Tests
 {
-    // Tekmetric (165) against its stand-in (stubs/StubServers/Crm/Tekmetric.cs, data stubs/data/tekmetric.json): the
+    // Tekmetric (CrmAddin.Tekmetric) against its stand-in (stubs/StubServers/Crm/Tekmetric.cs, data stubs/data/tekmetric.json): the
     // settings page signs in with the client's credentials and lists its shops; then lookup, show, call log as an
     // appointment, new customer and cached sync in the chosen shop.
     [Collection("App")]

@@ -11,7 +11,7 @@ using Xunit;
 
 namespace CrmBatch08.Tests
 {
-    // Zendesk Sell (158 ZendeskSellAddin) against its stand-in (stubs/StubServers/Crm/ZendeskSell.cs, data
+    // Zendesk Sell (CrmAddin.Zendesk's ZendeskSellAddin) against its stand-in (stubs/StubServers/Crm/ZendeskSell.cs, data
     // stubs/data/zendesksell.json): set up through its settings page (access token), then caller lookup, name search, screen
     // pop and a logged call, a new contact with a new organization, cached sync.
     [Collection("App")]

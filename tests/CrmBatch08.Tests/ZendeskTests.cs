@@ -11,7 +11,7 @@ using Xunit;
 
 namespace CrmBatch08.Tests
 {
-    // Zendesk Support (158 ZendeskAddin) against its stand-in (stubs/StubServers/Crm/Zendesk.cs, data stubs/data/zendesk.json):
+    // Zendesk Support (CrmAddin.Zendesk's ZendeskAddin) against its stand-in (stubs/StubServers/Crm/Zendesk.cs, data stubs/data/zendesk.json):
     // set up through its settings page (subdomain, agent e-mail, password), then caller lookup, name search, screen pop,
     // a call logged as a ticket and listed among the user's tickets, a new user with a new organization, cached sync.
     [Collection("App")]

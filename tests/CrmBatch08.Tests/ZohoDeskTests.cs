@@ -12,7 +12,7 @@ using Xunit;
 
 namespace CrmBatch08.Tests
 {
-    // Zoho Desk (159) against its stand-in (stubs/StubServers/Crm/ZohoDesk.cs, data stubs/data/zohodesk.json) and Zoho's
+    // Zoho Desk (CrmAddin.ZohoDesk) against its stand-in (stubs/StubServers/Crm/ZohoDesk.cs, data stubs/data/zohodesk.json) and Zoho's
     // sign-in stand-in (ZohoCrm.cs). The storage holds what an earlier sign-in left (EU account, a lapsed access token);
     // the settings page takes the client and the call-log department, then Load refreshes the token.
     [Collection("App")]

@@ -11,7 +11,7 @@ using Xunit;
 
 namespace CrmBatch08.Tests
 {
-    // Zoho Recruit (166) against its stand-in (stubs/StubServers/Crm/ZohoRecruit.cs, data stubs/data/zohorecruit.json) and
+    // Zoho Recruit (CrmAddin.ZohoRecruit) against its stand-in (stubs/StubServers/Crm/ZohoRecruit.cs, data stubs/data/zohorecruit.json) and
     // Zoho's sign-in stand-in (ZohoCrm.cs). The storage holds what an earlier sign-in left (EU account, client, refresh token,
     // a lapsed access token), so Load refreshes the token; then search, screen pop, related data, call logging, new candidate, sync.
     [Collection("App")]

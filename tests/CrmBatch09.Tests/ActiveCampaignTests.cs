@@ -12,7 +12,7 @@ using Xunit;
 
 namespace CrmBatch09.Tests
 {
-    // ActiveCampaign (178) against its stand-in (stubs/StubServers/Crm/ActiveCampaign.cs): caller lookup, name search,
+    // ActiveCampaign (CrmAddin.ActiveCampaign) against its stand-in (stubs/StubServers/Crm/ActiveCampaign.cs): caller lookup, name search,
     // screen pop, cached sync; a refused API token.
     [Collection("App")]
     public class ActiveCampaignTests

@@ -12,7 +12,7 @@ using Xunit;
 
 namespace CrmBatch09.Tests
 {
-    // Belnono (187) against its stand-in (stubs/StubServers/Crm/Belnono.cs): caller lookup with the contact's photo,
+    // Belnono (CrmAddin.Belnono) against its stand-in (stubs/StubServers/Crm/Belnono.cs): caller lookup with the contact's photo,
     // organisation search, screen pop; a refused app password at Load, an empty search.
     [Collection("App")]
     public class BelnonoTests

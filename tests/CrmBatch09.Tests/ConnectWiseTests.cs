@@ -12,7 +12,7 @@ using Xunit;
 
 namespace CrmBatch09.Tests
 {
-    // ConnectWise Manage (184) against its stand-in (stubs/StubServers/Crm/ConnectWise.cs, data stubs/data/connectwise.json):
+    // ConnectWise Manage (CrmAddin.ConnectWise) against its stand-in (stubs/StubServers/Crm/ConnectWise.cs, data stubs/data/connectwise.json):
     // set up through its settings page (site, company id and keys; "List members" fills the member, status and activity
     // type lists to choose from), then caller lookup, name search, related data, a call logged as a sales activity, cached sync.
     [Collection("App")]

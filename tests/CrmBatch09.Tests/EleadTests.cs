@@ -12,7 +12,7 @@ using Xunit;
 
 namespace CrmBatch09.Tests
 {
-    // Elead (167) against its Fortellis stand-in (stubs/StubServers/Crm/Elead.cs): client-credentials sign-in from the
+    // Elead (CrmAddin.Elead) against its Fortellis stand-in (stubs/StubServers/Crm/Elead.cs): client-credentials sign-in from the
     // settings page, subscription choice, caller lookup, name search, a new customer; a refused secret, an inactive
     // subscription.
     [Collection("App")]

@@ -11,7 +11,7 @@ using Xunit;
 
 namespace CrmBatch09.Tests
 {
-    // Halo (172: HaloITSM, HaloPSA and HaloCRM on one base) against its stand-in (stubs/StubServers/Crm/Halo.cs, data
+    // Halo (CrmAddin.Halo: HaloITSM, HaloPSA and HaloCRM on one base) against its stand-in (stubs/StubServers/Crm/Halo.cs, data
     // stubs/data/halo.json). The storage holds what an earlier sign-in left (servers, client, refresh token, a lapsed access
     // token), so Load refreshes the token first; then caller lookup, name search, a user's tickets and notes shown in the
     // portal, cached sync.

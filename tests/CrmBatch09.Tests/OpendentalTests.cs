@@ -14,7 +14,7 @@ using Xunit;
 
 namespace CrmBatch09.Tests
 {
-    // Open Dental (179) against its stand-in (stubs/StubServers/Crm/Opendental.cs): caller lookup, name search, a call
+    // Open Dental (CrmAddin.Opendental) against its stand-in (stubs/StubServers/Crm/Opendental.cs): caller lookup, name search, a call
     // comm log, a new patient, cached sync; a wrong API key.
     [Collection("App")]
     public class OpendentalTests

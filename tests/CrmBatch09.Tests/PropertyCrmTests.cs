@@ -11,7 +11,7 @@ using Xunit;
 
 namespace CrmBatch09.Tests
 {
-    // Property CRM (169) against its stand-in (stubs/StubServers/Crm/PropertyCrm.cs): caller lookup, name search,
+    // Property CRM (CrmAddin.PropertyCrm) against its stand-in (stubs/StubServers/Crm/PropertyCrm.cs): caller lookup, name search,
     // screen pop in edit mode, a new client; a wrong firm code at Load.
     [Collection("App")]
     public class PropertyCrmTests

@@ -10,7 +10,7 @@ using Xunit;
 
 namespace CrmBatch09.Tests
 {
-    // QuickBooks Online (189) against its stand-in (stubs/StubServers/Crm/QuickBooksOnline.cs). The sign-in goes through
+    // QuickBooks Online (CrmAddin.QuickBooksOnline) against its stand-in (stubs/StubServers/Crm/QuickBooksOnline.cs). The sign-in goes through
     // Intuit's page and a fixed callback, so the tokens of an earlier sign-in are in the storage (the stale access token is
     // refreshed): cached sync of customers and vendors, show, a new customer, a refused duplicate name.
     [Collection("App")]

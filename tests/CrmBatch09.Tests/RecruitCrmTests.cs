@@ -12,7 +12,7 @@ using Xunit;
 
 namespace CrmBatch09.Tests
 {
-    // Recruit CRM (177) against its stand-in (stubs/StubServers/Crm/RecruitCrm.cs): the user chosen on the settings page,
+    // Recruit CRM (CrmAddin.RecruitCrm) against its stand-in (stubs/StubServers/Crm/RecruitCrm.cs): the user chosen on the settings page,
     // caller lookup, name search, a call log, a new candidate, cached sync; a wrong API token.
     [Collection("App")]
     public class RecruitCrmTests

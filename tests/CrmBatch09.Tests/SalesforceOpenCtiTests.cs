@@ -13,7 +13,7 @@ using Xunit;
 
 namespace CrmBatch09.Tests
 {
-    // Salesforce Open CTI (185): the org's page (stubs/SalesforceOpenCti) on the add-in's WebSocket route of the program's web
+    // Salesforce Open CTI (CrmAddin.Salesforce.OpenCti): the org's page (stubs/SalesforceOpenCti) on the add-in's WebSocket route of the program's web
     // server: caller lookup, name search, show (new tab or by the page), a call activity, add a contact, click-to-dial, a bad id.
     [Collection("App")]
     public class SalesforceOpenCtiTests

@@ -9,7 +9,7 @@ using Xunit;
 
 namespace CrmBatch09.Tests
 {
-    // .SOLVITO (183): on a ringing call the add-in starts the event reporter (stand-in stubs/Solvito/SOLVITO_TEL, which
+    // .SOLVITO (CrmAddin.Solvito): on a ringing call the add-in starts the event reporter (stand-in stubs/Solvito/SOLVITO_TEL, which
     // writes down the number it is given) once per call.
     [Collection("App")]
     public class SolvitoTests

@@ -17,7 +17,7 @@ using Xunit;
 
 namespace CrmBatch09.Tests
 {
-    // Trengo (174) against its stand-in (stubs/StubServers/Crm/Trengo.cs): caller lookup, name search over pages, show,
+    // Trengo (CrmAddin.Trengo) against its stand-in (stubs/StubServers/Crm/Trengo.cs): caller lookup, name search over pages, show,
     // a call note, add a contact, cached sync, call events posted to the SIP channel, and a wrong API key.
     [Collection("App")]
     public class TrengoTests

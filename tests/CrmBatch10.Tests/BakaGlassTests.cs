@@ -9,7 +9,7 @@ using Xunit;
 
 namespace CrmBatch10.Tests
 {
-    // Baka Glass (207) against its stand-in (stubs/StubServers/Crm/BakaGlass.cs): an incoming call on the demo phone is
+    // Baka Glass (CrmAddin.BakaGlass) against its stand-in (stubs/StubServers/Crm/BakaGlass.cs): an incoming call on the demo phone is
     // posted as created when it rings and as ended when it is hung up (a new number each run: the stand-in keeps calls).
     [Collection("App")]
     public class BakaGlassTests

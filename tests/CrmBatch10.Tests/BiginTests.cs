@@ -12,7 +12,7 @@ using Xunit;
 
 namespace CrmBatch10.Tests
 {
-    // Bigin (198) against its stand-in (stubs/StubServers/Crm/Bigin.cs, data stubs/data/bigin.json) and Zoho's sign-in
+    // Bigin (CrmAddin.Bigin) against its stand-in (stubs/StubServers/Crm/Bigin.cs, data stubs/data/bigin.json) and Zoho's sign-in
     // stand-in (ZohoCrm.cs). The storage holds what an earlier sign-in left (EU account, a lapsed access token); the
     // settings page takes the client, and Load refreshes the token.
     [Collection("App")]

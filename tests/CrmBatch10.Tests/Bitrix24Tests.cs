@@ -10,7 +10,7 @@ using Xunit;
 
 namespace CrmBatch10.Tests
 {
-    // Bitrix24 (211) against its stand-in (stubs/StubServers/Crm/Bitrix24.cs). The browser sign-in goes through a fixed
+    // Bitrix24 (CrmAddin.Bitrix24) against its stand-in (stubs/StubServers/Crm/Bitrix24.cs). The browser sign-in goes through a fixed
     // callback address the harness has not, so the tokens of an earlier sign-in are in the storage (the stale access
     // token is refreshed): cached sync of contacts and companies, show, related activities, a logged call, a new contact.
     [Collection("App")]

@@ -14,7 +14,7 @@ using Xunit;
 
 namespace CrmBatch10.Tests
 {
-    // Bridge-IT (209) against its stand-in (stubs/StubServers/Crm/BridgeIt.cs) in live mode (no call events): caller and
+    // Bridge-IT (CrmAddin.BridgeIt) against its stand-in (stubs/StubServers/Crm/BridgeIt.cs) in live mode (no call events): caller and
     // name look-ups through its OData filters, patients apart from contacts, look-up by id, "Send to Bridge-IT", the
     // cached sync with its delta link, a refused key.
     [Collection("App")]

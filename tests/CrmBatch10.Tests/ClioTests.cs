@@ -12,7 +12,7 @@ using Xunit;
 
 namespace CrmBatch10.Tests
 {
-    // Clio (203) against its stand-in (stubs/StubServers/Crm/Clio.cs). The sign-in redirect goes to the program's web
+    // Clio (CrmAddin.Clio) against its stand-in (stubs/StubServers/Crm/Clio.cs). The sign-in redirect goes to the program's web
     // server and a browser, so the tokens of an earlier sign-in are in the storage (the stale access token is refreshed):
     // cached sync, search by number, show, related matters/communications/bills, a logged call, a new contact, a user
     // without API access.

@@ -12,7 +12,7 @@ using Xunit;
 
 namespace CrmBatch10.Tests
 {
-    // HubSpot (202) against its stand-in (stubs/StubServers/Crm/Hubspot.cs, data stubs/data/hubspot.json): the settings
+    // HubSpot (CrmAddin.Hubspot) against its stand-in (stubs/StubServers/Crm/Hubspot.cs, data stubs/data/hubspot.json): the settings
     // page takes a private app's access token; contacts and companies are on by default.
     [Collection("App")]
     public class HubspotTests

@@ -17,7 +17,7 @@ using Xunit;
 
 namespace CrmBatch10.Tests
 {
-    // Kustomer (201) against its stand-in (stubs/StubServers/Crm/Kustomer.cs): caller lookup, search, show, a call
+    // Kustomer (CrmAddin.Kustomer) against its stand-in (stubs/StubServers/Crm/Kustomer.cs): caller lookup, search, show, a call
     // conversation with its note, add a customer, cached sync (and one that fails), and a wrong API key (search and save).
     [Collection("App")]
     public class KustomerTests

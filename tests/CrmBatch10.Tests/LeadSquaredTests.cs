@@ -14,7 +14,7 @@ using Xunit;
 
 namespace CrmBatch10.Tests
 {
-    // LeadSquared (192) against its stand-in (stubs/StubServers/Crm/LeadSquared.cs): lookups, show, related activities,
+    // LeadSquared (CrmAddin.LeadSquared) against its stand-in (stubs/StubServers/Crm/LeadSquared.cs): lookups, show, related activities,
     // call activity, new lead, cached sync, refused keys.
     [Collection("App")]
     public class LeadSquaredTests

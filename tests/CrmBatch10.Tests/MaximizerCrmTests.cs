@@ -12,7 +12,7 @@ using Xunit;
 
 namespace CrmBatch10.Tests
 {
-    // Maximizer CRM (204) against its stand-in for an on-premise server (stubs/StubServers/Crm/Maximizer.cs). The sign-in
+    // Maximizer CRM (CrmAddin.MaximizerCrm) against its stand-in for an on-premise server (stubs/StubServers/Crm/Maximizer.cs). The sign-in
     // form posts back to the program, so the tokens of an earlier sign-in are in the storage (the stale access token is
     // refreshed): search by number and name, show, a logged call note, a new contact under a known company.
     [Collection("App")]

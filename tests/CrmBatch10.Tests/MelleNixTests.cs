@@ -14,7 +14,7 @@ using Xunit;
 
 namespace CrmBatch10.Tests
 {
-    // MelleNix (193) against its stand-in (stubs/StubServers/Crm/MelleNix.cs): caller lookup over candidates and contacts,
+    // MelleNix (CrmAddin.MelleNix) against its stand-in (stubs/StubServers/Crm/MelleNix.cs): caller lookup over candidates and contacts,
     // show, look-up by id, incoming call registration (and its refusal when the number is not the record's), bad key.
     [Collection("App")]
     public class MelleNixTests

@@ -8,7 +8,7 @@ using Xunit;
 
 namespace CrmBatch11.Tests
 {
-    // Beldaro (225) hands the number of a ringing external inbound call to the Beldaro program through phone_call.txt in
+    // Beldaro (CrmAddin.Beldaro) hands the number of a ringing external inbound call to the Beldaro program through phone_call.txt in
     // the LocalLow application data folder; outgoing calls are left out by its default direction filter.
     [Collection("App")]
     public class BeldaroTests

@@ -10,7 +10,7 @@ using Xunit;
 
 namespace CrmBatch11.Tests
 {
-    // Cliniko (217) against its stand-in (stubs/StubServers/Crm/Cliniko.cs): cached sync of patients, contacts and users,
+    // Cliniko (CrmAddin.Cliniko) against its stand-in (stubs/StubServers/Crm/Cliniko.cs): cached sync of patients, contacts and users,
     // screen pop, a call logged for a patient, a new patient, a refused key.
     [Collection("App")]
     public class ClinikoTests

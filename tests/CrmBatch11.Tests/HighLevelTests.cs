@@ -12,7 +12,7 @@ using Xunit;
 
 namespace CrmBatch11.Tests
 {
-    // HighLevel (223) against its stand-in (stubs/StubServers/Crm/HighLevel.cs). The sign-in redirect goes to the
+    // HighLevel (CrmAddin.HighLevel) against its stand-in (stubs/StubServers/Crm/HighLevel.cs). The sign-in redirect goes to the
     // program's web server and a browser, so the tokens of an earlier sign-in are in the storage (the stale access token
     // is refreshed): cached sync, search by number and name, show, related tasks/appointments/notes, a logged call, a
     // new contact, and the checks on a contact without phone or e-mail and on a revoked sign-in.

@@ -16,7 +16,7 @@ using Xunit;
 
 namespace CrmBatch11.Tests
 {
-    // itris (226) against its stand-in (stubs/StubServers/Crm/Itris.cs), set up through its settings page (the call
+    // itris (CrmAddin.Itris) against its stand-in (stubs/StubServers/Crm/Itris.cs), set up through its settings page (the call
     // categories and phone types come from the API with "Populate options"): caller lookup over applicants and contacts,
     // search by first and last name, look-up by id, a call comment, a new applicant and company, cached sync, and a
     // refused password. Showing a record drives the itris desktop program's window (SendKeys), which has no stand-in here.

@@ -12,7 +12,7 @@ using Xunit;
 
 namespace CrmBatch11.Tests
 {
-    // Method:CRM (222) against its stand-in (stubs/StubServers/Crm/MethodCrm.cs): cached sync, caller lookup and name
+    // Method:CRM (CrmAddin.MethodCrm) against its stand-in (stubs/StubServers/Crm/MethodCrm.cs): cached sync, caller lookup and name
     // search, a call activity for the chosen user, a new customer (found afterwards as a contact), a wrong key on the
     // settings page.
     [Collection("App")]

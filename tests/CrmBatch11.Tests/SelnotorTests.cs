@@ -11,7 +11,7 @@ using Xunit;
 
 namespace CrmBatch11.Tests
 {
-    // selnoTor (220) against its stand-in (stubs/StubServers/Crm/Selnotor.cs) at http://127.0.0.1/selnotor: caller lookup,
+    // selnoTor (CrmAddin.Selnotor) against its stand-in (stubs/StubServers/Crm/Selnotor.cs) at http://127.0.0.1/selnotor: caller lookup,
     // name search, screen pop, a refused login.
     [Collection("App")]
     public class SelnotorTests

@@ -10,7 +10,7 @@ using Xunit;
 
 namespace CrmBatch12.Tests
 {
-    // Adapt (009) against its stand-in (stubs/StubServers/Crm/Adapt.cs, data stubs/data/adapt.json), set up through its
+    // Adapt (CrmAddin.Adapt) against its stand-in (stubs/StubServers/Crm/Adapt.cs, data stubs/data/adapt.json), set up through its
     // settings page: a candidate found by number (a wildcard pattern) and a contact by number (the forms of the number
     // are tried in turn) with its company's name, contacts by name, screen pop, a candidate's related records, and a wrong
     // password.

@@ -11,7 +11,7 @@ using Xunit;
 
 namespace CrmBatch12.Tests
 {
-    // Airship (011) against its stand-in (stubs/StubServers/Crm/Airship.cs, data stubs/data/airship.json): a caller by
+    // Airship (CrmAddin.Airship) against its stand-in (stubs/StubServers/Crm/Airship.cs, data stubs/data/airship.json): a caller by
     // number and contacts by name within the token's account, screen pop, a new contact in the configured unit (found by
     // e-mail and in the cached sync), and a wrong token.
     [Collection("App")]

@@ -11,7 +11,7 @@ using Xunit;
 
 namespace CrmBatch12.Tests
 {
-    // Arthur Online (015) against its stand-in (stubs/StubServers/Crm/Arthur.cs, data stubs/data/arthur.json). The
+    // Arthur Online (CrmAddin.Arthur) against its stand-in (stubs/StubServers/Crm/Arthur.cs, data stubs/data/arthur.json). The
     // sign-in goes through a browser, so the tokens of an earlier sign-in are in the storage (the stale access token is
     // renewed); the settings page takes the app's id and secret and the company: cached sync of every list, a caller
     // found by number and by name, screen pop, related notes and viewings, a call logged as a note, a new applicant and

@@ -11,7 +11,7 @@ using Xunit;
 
 namespace CrmBatch13.Tests
 {
-    // Business Central (017) on premises against its stand-in (stubs/StubServers/Crm/BusinessCentral.cs, data
+    // Business Central (CrmAddin.BusinessCentral) on premises against its stand-in (stubs/StubServers/Crm/BusinessCentral.cs, data
     // stubs/data/businesscentral.json): the settings page lists the companies with the user's access key, then caller
     // lookup by number, search by name and a record link, a customer's sales orders, a new customer, the cached sync and
     // a wrong access key (refused on the settings page too).

@@ -10,8 +10,8 @@ using Xunit;
 
 namespace CrmBatch13.Tests
 {
-    // Microsoft Lists (043) against the Graph stand-in (stubs/StubServers/Crm/SharePointLists.cs, data
-    // stubs/data/sharepointlists.json). The Microsoft sign-in is the MSAL token cache in the settings, as for 102: the
+    // Microsoft Lists (CrmAddin.SharePointLists) against the Graph stand-in (stubs/StubServers/Crm/SharePointLists.cs, data
+    // stubs/data/sharepointlists.json). The Microsoft sign-in is the MSAL token cache in the settings, as for CrmAddin.GraphContacts: the
     // settings page then lists the sites, the site's lists and the list's columns, and the user maps the columns to fields.
     [Collection("App")]
     public class SharePointListsTests

@@ -11,7 +11,7 @@ using Xunit;
 
 namespace CrmBatch13.Tests
 {
-    // SugarCRM (046) against its stand-in (stubs/StubServers/Crm/SugarCrm.cs, data stubs/data/sugarcrm.json): the settings
+    // SugarCRM (CrmAddin.SugarCrm) against its stand-in (stubs/StubServers/Crm/SugarCrm.cs, data stubs/data/sugarcrm.json): the settings
     // page signs in with the user's password and lists the modules the user may see, then caller lookup by number, search
     // by name and screen pop, a call logged and listed with the caller, a new contact, the cached sync and a wrong password.
     [Collection("App")]

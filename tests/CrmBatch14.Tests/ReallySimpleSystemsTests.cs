@@ -12,7 +12,7 @@ using Xunit;
 
 namespace CrmBatch14.Tests
 {
-    // Really Simple Systems (199) against its stand-in (stubs/StubServers/Crm/ReallySimpleSystems.cs): cached sync of
+    // Really Simple Systems (CrmAddin.ReallySimpleSystems) against its stand-in (stubs/StubServers/Crm/ReallySimpleSystems.cs): cached sync of
     // accounts and contacts, screen pop, a call logged on a contact's account, a new contact with its new account (the
     // settings page lists the users who may own it), a wrong token.
     [Collection("App")]

@@ -14,7 +14,7 @@ using Xunit;
 
 namespace CrmBatch14.Tests
 {
-    // Redtail (149) against its stand-in (stubs/StubServers/Crm/Redtail.cs), signed in with the product's API key from the
+    // Redtail (CrmAddin.Redtail) against its stand-in (stubs/StubServers/Crm/Redtail.cs), signed in with the product's API key from the
     // branding (here the stand-in's) and the user's name and password: caller lookup by number and name, cached sync,
     // screen pop, a call logged for a contact, a new contact with its phone, e-mail, address and photo, a wrong password.
     [Collection("App")]

@@ -12,7 +12,7 @@ using Xunit;
 
 namespace CrmDatabases.Tests
 {
-    // Generic database (105) on the real MariaDB and PostgreSQL servers (stubs/databases.sh) through the ODBC provider, the
+    // Generic database (CrmAddin.Generic.GenericDB) on the real MariaDB and PostgreSQL servers (stubs/databases.sh) through the ODBC provider, the
     // one of its providers that works under Mono (unixODBC with Debian's MariaDB and PostgreSQL drivers). The settings page
     // lists the query's fields and guesses the field mapping, then caller lookup, name and e-mail search, the record's
     // action and cached sync.

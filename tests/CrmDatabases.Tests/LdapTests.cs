@@ -12,7 +12,7 @@ using Xunit;
 
 namespace CrmDatabases.Tests
 {
-    // LDAP (107) on the real slapd (stubs/databases.sh), through the stand-in of Novell.Directory.Ldap (stubs/NovellLdap).
+    // LDAP (CrmAddin.Ldap) on the real slapd (stubs/databases.sh), through the stand-in of Novell.Directory.Ldap (stubs/NovellLdap).
     // The test adds its own branch of people; the settings page's test lists their attributes and guesses the mapping (the
     // user maps "mail" to Email), then caller lookup, name and e-mail search with paged results, and cached sync.
     [Collection("App")]

@@ -13,7 +13,7 @@ using Xunit;
 
 namespace CrmDatabases.Tests
 {
-    // Merlin (194) on the real PostgreSQL server (stubs/databases.sh), table phone.contacts as Merlin keeps it; the test adds
+    // Merlin (CrmAddin.Merlin) on the real PostgreSQL server (stubs/databases.sh), table phone.contacts as Merlin keeps it; the test adds
     // its own contacts under keys of its own. Caller lookup, name search, cached sync, the record's action (the record id
     // handed to Merlin in the registry) and dialling from Merlin (a number Merlin writes to the registry is called).
     [Collection("App")]

@@ -22,8 +22,8 @@ using Xunit;
 
 namespace CrmDesktop.Tests
 {
-    // Act! (208) through the Act! SDK stand-in (stubs/Act) on a database the test fills: caller lookup, search, a call
-    // logged as a history and listed in the related data, a new contact, and the pop through the Act! plug-in (007).
+    // Act! (CrmAddin.Act) through the Act! SDK stand-in (stubs/Act) on a database the test fills: caller lookup, search, a call
+    // logged as a history and listed in the related data, a new contact, and the pop through the Act! plug-in (Daldevan.Act.Plugin).
     [Collection("App")]
     public class ActTests
     {

@@ -12,7 +12,7 @@ using Xunit;
 
 namespace CrmDesktop.Tests
 {
-    // Exchange (024) through the EWS stand-in (stubs/Ews) against stubs/StubServers/Crm/Exchange.cs, Basic auth: caller
+    // Exchange (CrmAddin.Exchange) through the EWS stand-in (stubs/Ews) against stubs/StubServers/Crm/Exchange.cs, Basic auth: caller
     // lookup, name search with the record's fields, the cached sync, a contact added, edited and deleted.
     [Collection("App")]
     public class ExchangeTests

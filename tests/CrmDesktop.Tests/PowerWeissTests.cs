@@ -10,7 +10,7 @@ using Xunit;
 
 namespace CrmDesktop.Tests
 {
-    // PowerWeiss (181) logs each call for the PowerWeiss program in a file whose path it leaves in the registry
+    // PowerWeiss (CrmAddin.PowerWeiss) logs each call for the PowerWeiss program in a file whose path it leaves in the registry
     // (HKCU\software\Galnotec\UC PowerweissLogFile), one "id,time,number,direction" line per call.
     [Collection("App")]
     public class PowerWeissTests

@@ -14,7 +14,7 @@ using Xunit;
 
 namespace CrmDesktop.Tests
 {
-    // Sage 50 Accounts (168) reads the sales and purchase ledgers through its ODBC data source "Addins.Sage50" (here a
+    // Sage 50 Accounts (CrmAddin.Sage50Accounts) reads the sales and purchase ledgers through its ODBC data source "Addins.Sage50" (here a
     // user DSN on MariaDB, see stubs/databases.sh, with ledger tables the test makes) and opens a record window through
     // the Sage 50 application objects (stand-in stubs/SDOAPPLib).
     [Collection("App")]

@@ -12,7 +12,7 @@ using Xunit;
 
 namespace CrmDirectories.Tests
 {
-    // 228 Cloud Contacts against stubs/StubServers/Crm/CloudContacts.cs: set up through its settings page, then Load signs in.
+    // CrmAddin.CloudContacts against stubs/StubServers/Crm/CloudContacts.cs: set up through its settings page, then Load signs in.
     [Collection("App")]
     public class CloudContactsTests
     {

@@ -11,7 +11,7 @@ using Xunit;
 
 namespace CrmDirectories.Tests
 {
-    // 093 VelnoRel contacts, read through 155's client, against stubs/StubServers/Crm/VelnoRelDirectory.cs: the user signs in through
+    // CrmAddin.NsContacts (VelnoRel contacts), read through Device.VelnoRel's client, against stubs/StubServers/Crm/VelnoRelDirectory.cs: the user signs in through
     // VelnoRelProvider (which keeps the tokens), then the add-in is loaded as the add-in manager loads a permanent add-in.
     [Collection("App")]
     public class NsContactsTests

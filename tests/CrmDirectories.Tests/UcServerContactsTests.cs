@@ -10,7 +10,7 @@ using Xunit;
 
 namespace CrmDirectories.Tests
 {
-    // 190 UcServer's shared contacts, read through 115's client, against stubs/StubServers/Crm/UcServerDirectory.cs (on the UC
+    // CrmAddin.UcServerContacts (UcServer's shared contacts), read through Device.UcServer's client, against stubs/StubServers/Crm/UcServerDirectory.cs (on the UC
     // server's packet channel): loaded as the add-in manager loads a permanent add-in, with the signed-in user's credentials.
     [Collection("App")]
     public class UcServerContactsTests

@@ -11,7 +11,7 @@ using Xunit;
 
 namespace CrmDirectories.Tests
 {
-    // 050 X2 Contacts, the CalneTo phone system's shared address book, against stubs/StubServers/Crm/CalneToDirectory.cs: loaded as the
+    // CrmAddin.X2Contacts, the CalneTo phone system's shared address book, against stubs/StubServers/Crm/CalneToDirectory.cs: loaded as the
     // add-in manager loads a permanent add-in, with the signed-in user's credentials (the API key and the CalneTo server).
     [Collection("App")]
     public class X2ContactsTests

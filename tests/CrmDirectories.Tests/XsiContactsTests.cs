@@ -10,7 +10,7 @@ using Xunit;
 
 namespace CrmDirectories.Tests
 {
-    // 191 XSI directories (BroadWorks phone lists), read through 057's XSI-HTTP client, against stubs/StubServers/Crm/XsiDirectory.cs:
+    // CrmAddin.XsiContacts, the XSI directories (BroadWorks phone lists), read through Device.Xsi's XSI-HTTP client, against stubs/StubServers/Crm/XsiDirectory.cs:
     // loaded as the add-in manager loads a permanent add-in, with the signed-in user's credentials.
     [Collection("App")]
     public class XsiContactsTests

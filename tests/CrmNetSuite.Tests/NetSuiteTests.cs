@@ -11,7 +11,7 @@ using Xunit;
 
 namespace CrmNetSuite.Tests
 {
-    // NetSuite (033) over SuiteTalk SOAP against its stand-in (stubs/StubServers/Crm/NetSuite.cs): caller lookup, name
+    // NetSuite (CrmAddin.NetSuite) over SuiteTalk SOAP against its stand-in (stubs/StubServers/Crm/NetSuite.cs): caller lookup, name
     // search, a record by id, related calls and contacts, a new customer, a refused token.
     [Collection("App")]
     public class NetSuiteTests

@@ -13,7 +13,7 @@ using Xunit;
 
 namespace CrmOutlook.Tests
 {
-    // Outlook (034) through its session library, out of process in the server (157, started by the RPC client over named
+    // Outlook (CrmAddin.Outlook) through its session library, out of process in the server (CrmAddin.Outlook.Server, started by the RPC client over named
     // pipes), on the Outlook stand-in (stubs/Outlook, mailbox from stubs/data/outlook.json). The settings page picks the
     // default profile and store, and the test adds Inbox, Sent Items and Calendar as related data folders.
     [Collection("App")]

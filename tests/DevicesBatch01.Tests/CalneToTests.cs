@@ -14,7 +14,7 @@ using Xunit;
 
 namespace DevicesBatch01.Tests
 {
-    // 056 CalneTo against stubs/StubServers/Crm/CalneTo.cs (REST /api/1 and the socket.io channel on the configured server).
+    // Device.CalneTo against stubs/StubServers/Crm/CalneTo.cs (REST /api/1 and the socket.io channel on the configured server).
     [Collection("App")]
     public class CalneToTests
     {

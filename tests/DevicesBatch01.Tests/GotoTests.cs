@@ -10,7 +10,7 @@ using Xunit;
 
 namespace DevicesBatch01.Tests
 {
-    // 053 Goto against stubs/StubServers/Crm/Goto.cs (api.jive.com, realtime.jive.com, iam.servers.getgo.com).
+    // Device.Goto against stubs/StubServers/Crm/Goto.cs (api.jive.com, realtime.jive.com, iam.servers.getgo.com).
     [Collection("App")]
     public class GotoTests
     {

@@ -14,7 +14,7 @@ using Xunit;
 
 namespace DevicesBatch01.Tests
 {
-    // 142 T2600Hz against stubs/StubServers/Crm/T2600Hz.cs (Kazoo Crossbar API and Blackhole websocket on the configured server).
+    // Device.T2600Hz against stubs/StubServers/Crm/T2600Hz.cs (Kazoo Crossbar API and Blackhole websocket on the configured server).
     [Collection("App")]
     public class T2600HzTests
     {

@@ -8,7 +8,7 @@ using Xunit;
 
 namespace DevicesBatch01.Tests
 {
-    // 123 Telepo against stubs/StubServers/Crm/Telepo.cs (web API on the configured server, websocket proxy of WebsocketServerString).
+    // Device.Telepo against stubs/StubServers/Crm/Telepo.cs (web API on the configured server, websocket proxy of WebsocketServerString).
     [Collection("App")]
     public class TelepoTests
     {

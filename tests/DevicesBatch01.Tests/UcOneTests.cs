@@ -9,7 +9,7 @@ using Xunit;
 
 namespace DevicesBatch01.Tests
 {
-    // 055 UcOne against stubs/StubServers/Crm/UcOne.cs (the UC-One desktop app's CTI interface on localhost:5505).
+    // Device.UcOne against stubs/StubServers/Crm/UcOne.cs (the UC-One desktop app's CTI interface on localhost:5505).
     [Collection("App")]
     public class UcOneTests
     {

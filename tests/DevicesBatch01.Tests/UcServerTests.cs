@@ -9,7 +9,7 @@ using Xunit;
 
 namespace DevicesBatch01.Tests
 {
-    // 115 UcServer against stubs/StubServers/Crm/UcServer.cs (XML packets over TCP 21050 on the configured server).
+    // Device.UcServer against stubs/StubServers/Crm/UcServer.cs (XML packets over TCP 21050 on the configured server).
     [Collection("App")]
     public class UcServerTests
     {

@@ -9,7 +9,7 @@ using Xunit;
 
 namespace DevicesBatch01.Tests
 {
-    // 147 Zoom against stubs/StubServers/Crm/Zoom.cs (api.zoom.us REST, events websocket of WebsocketServerString).
+    // Device.Zoom against stubs/StubServers/Crm/Zoom.cs (api.zoom.us REST, events websocket of WebsocketServerString).
     [Collection("App")]
     public class ZoomTests
     {

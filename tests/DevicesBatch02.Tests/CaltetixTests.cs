@@ -11,7 +11,7 @@ using Xunit;
 
 namespace DevicesBatch02.Tests
 {
-    // 116 Caltetix through stubs/ConnectSDK against stubs/StubServers/Crm/Caltetix.cs. The OAuth sign-in is the token that
+    // Device.Caltetix through stubs/ConnectSDK against stubs/StubServers/Crm/Caltetix.cs. The OAuth sign-in is the token that
     // the device keeps in the preferences for its client id: the test puts the signed-in user's token there.
     [Collection("App")]
     public class CaltetixTests

@@ -11,7 +11,7 @@ using Xunit;
 
 namespace DevicesBatch02.Tests
 {
-    // 206 Daldevan against stubs/StubServers/Crm/Daldevan.cs (CCS REST API and call events websocket). The Teams sign-in
+    // Device.Daldevan against stubs/StubServers/Crm/Daldevan.cs (CCS REST API and call events websocket). The Teams sign-in
     // is the MSAL token cache that the device keeps in its storage: the test puts a signed-in account there.
     [Collection("App")]
     public class DaldevanTests

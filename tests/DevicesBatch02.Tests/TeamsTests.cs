@@ -13,7 +13,7 @@ using Xunit;
 
 namespace DevicesBatch02.Tests
 {
-    // 151 Microsoft Teams (Graph) against stubs/StubServers/Crm/Teams.cs (Graph users and presence, the recording bot's
+    // Device.Graph (Microsoft Teams) against stubs/StubServers/Crm/Teams.cs (Graph users and presence, the recording bot's
     // call events websocket). The Teams sign-in is the MSAL token cache that the device keeps in its storage.
     [Collection("App")]
     public class TeamsTests

@@ -8,7 +8,7 @@ using Xunit;
 
 namespace DevicesBatch02.Tests
 {
-    // 216 VeldeDor against stubs/StubServers/Crm/VeldeDor.cs (REST JSON API and call control websocket at the server the
+    // Device.VeldeDor against stubs/StubServers/Crm/VeldeDor.cs (REST JSON API and call control websocket at the server the
     // device is set to). POST /calls on the stand-in moves a call on as the network would.
     [Collection("App")]
     public class VeldeDorTests

@@ -13,7 +13,7 @@ using Xunit;
 
 namespace DevicesBatch02.Tests
 {
-    // 155 VelnoRel against stubs/StubServers/Crm/VelnoRel.cs (ns-api and its socket.io call events at the login server):
+    // Device.VelnoRel against stubs/StubServers/Crm/VelnoRel.cs (ns-api and its socket.io call events at the login server):
     // the login and device profiles through VelnoRelProvider, then the web portal device loaded from its profile.
     // POST /network/calls on the stand-in rings the user or lets the far end answer or hang up.
     [Collection("App")]

@@ -10,7 +10,7 @@ using Xunit;
 
 namespace DevicesBatch02.Tests
 {
-    // 110 XMPP through stubs/Xmpp (the XMPP client library) against Debian's prosody started by stubs/xmpp.sh:
+    // Device.XmppSimple through stubs/Xmpp (the XMPP client library) against Debian's prosody started by stubs/xmpp.sh:
     // domain xmpp.example, users alice, bob and carol in one shared roster group.
     [Collection("App")]
     public class XmppTests

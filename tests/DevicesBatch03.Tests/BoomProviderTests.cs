@@ -8,7 +8,7 @@ using Xunit;
 
 namespace DevicesBatch03.Tests
 {
-    // 216's BoomProvider as the login reaches it: the session's ProviderHub asks the credentials provider that branding's
+    // Device.VeldeDor's BoomProvider as the login reaches it: the session's ProviderHub asks the credentials provider that branding's
     // ProviderCredentialsString names; it opens the OAuth sign-in in the browser (the test App keeps the page it was asked to
     // open) and swaps the token for the account's web login at stubs/StubServers/Crm/VeldeDor.cs (/oauth).
     [Collection("App")]

@@ -11,7 +11,7 @@ using Xunit;
 
 namespace DevicesBatch03.Tests
 {
-    // 231 FenreRix (4PSA VoipNow) against stubs/StubServers/Crm/VoipNow.cs on voipnow.example: the unified API, the SOAP
+    // Device.FenreRix (4PSA VoipNow) against stubs/StubServers/Crm/VoipNow.cs on voipnow.example: the unified API, the SOAP
     // user agent and the branding's supplementary extensions service; the device polls the calls on each keep-alive.
     [Collection("App")]
     public class FenreRixTests

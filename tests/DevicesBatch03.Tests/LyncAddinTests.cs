@@ -6,7 +6,7 @@ using Xunit;
 
 namespace DevicesBatch03.Tests
 {
-    // 006 Lync add-in against stubs/LyncSdk: while a call of the program is up, the Lync user shows as busy, on the phone.
+    // Addin.Lync against stubs/LyncSdk: while a call of the program is up, the Lync user shows as busy, on the phone.
     [Collection("App")]
     public class LyncAddinTests
     {

@@ -13,7 +13,7 @@ using Xunit;
 
 namespace DevicesBatch03.Tests
 {
-    // 054 Lync against stubs/LyncSdk (the Lync client SDK): the desktop client is a process named "lync" and the SDK's
+    // Device.Lync against stubs/LyncSdk (the Lync client SDK): the desktop client is a process named "lync" and the SDK's
     // client signed in as Alice; LyncStandIn lets calls come in and the far end answer.
     [Collection("App")]
     public class LyncTests

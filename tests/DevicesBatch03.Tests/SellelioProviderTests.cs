@@ -7,7 +7,7 @@ using Xunit;
 
 namespace DevicesBatch03.Tests
 {
-    // 057's SellelioProvider as the login reaches it: the session's ProviderHub asks the credentials provider that branding's
+    // Device.Xsi's SellelioProvider as the login reaches it: the session's ProviderHub asks the credentials provider that branding's
     // ProviderCredentialsString names; it swaps the user's Sellelio login for the subscriber's XSI account at the SOAP
     // service's stand-in (stubs/StubServers/Crm/Sellelio.cs), and the XSI profile provider signs in with it.
     [Collection("App")]

@@ -9,7 +9,7 @@ using Xunit;
 
 namespace DevicesBatch03.Tests
 {
-    // 229 SIP against stubs/ValteRel (the native SIP engine): the engine registers alice with the registrar pbx.sip.example,
+    // Device.NewSip against stubs/ValteRel (the native SIP engine): the engine registers alice with the registrar pbx.sip.example,
     // plays the far end of her calls (WindowsValteRelLib.Answer) and rings her line (WindowsValteRelLib.Ring).
     [Collection("App")]
     public class SipTests

@@ -9,7 +9,7 @@ using Xunit;
 
 namespace DevicesBatch03.Tests
 {
-    // 057 XSI-CTI against stubs/StubServers/Crm/XsiCti.cs (the CTI port 8011 of the BroadWorks server on xsi.broadworks.example,
+    // Device.Xsi's XSI-CTI against stubs/StubServers/Crm/XsiCti.cs (the CTI port 8011 of the BroadWorks server on xsi.broadworks.example,
     // whose users and calls are those of Crm/Xsi.cs); /network on that server stands for the far end.
     [Collection("App")]
     public class XsiCtiTests

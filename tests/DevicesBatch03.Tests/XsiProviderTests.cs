@@ -10,7 +10,7 @@ using Xunit;
 
 namespace DevicesBatch03.Tests
 {
-    // 057's XSI profile providers as the program reaches them: the session's ProviderHub asks the providers that branding's
+    // Device.Xsi's XSI profile providers as the program reaches them: the session's ProviderHub asks the providers that branding's
     // ProviderProfileStringArray names, against stubs/StubServers/Crm/Xsi.cs (HttpXsiProvider) and Crm/XsiCti.cs (CtiXsiProvider).
     // User dave is theirs alone.
     [Collection("App")]

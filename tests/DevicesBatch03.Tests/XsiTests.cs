@@ -12,7 +12,7 @@ using Xunit;
 
 namespace DevicesBatch03.Tests
 {
-    // 057 XSI-HTTP against stubs/StubServers/Crm/Xsi.cs (a BroadWorks XSI server on xsi.broadworks.example): users alice,
+    // Device.Xsi's XSI-HTTP against stubs/StubServers/Crm/Xsi.cs (a BroadWorks XSI server on xsi.broadworks.example): users alice,
     // bob and carol of one group; /network stands for calls from and answers by the far end.
     [Collection("App")]
     public class XsiTests

@@ -149,7 +149,7 @@ namespace Integrator.Tests
                 && Find<LinkLabel>(c).Any(l => l.Text.StartsWith("Joe Bloggs")))));
         }
 
-        // A profile's device: with 057's HTTP XSI provider giving the profile (the licences still the test's), the sign-in loads
+        // A profile's device: with Device.Xsi's HTTP XSI provider giving the profile (the licences still the test's), the sign-in loads
         // the user's XSI device (stubs/StubServers/Crm/Xsi.cs) beside the demo device.
         [Fact]
         public void F_SignInLoadsTheProfilesXsiDevice()

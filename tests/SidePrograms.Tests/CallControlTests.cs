@@ -13,7 +13,7 @@ using Xunit;
 
 namespace SidePrograms.Tests
 {
-    // 076's CallControl on a form, driving the demo device of the program as it joins it.
+    // DeviceTestCommon.Controls's CallControl on a form, driving the demo device of the program as it joins it.
     [Collection("App")]
     public class CallControlTests : IDisposable
     {

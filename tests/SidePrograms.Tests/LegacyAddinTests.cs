@@ -6,7 +6,7 @@ using Xunit;
 
 namespace SidePrograms.Tests
 {
-    // 028's legacy add-ins through 119's server (CrmAddin.Legacy.Server.exe next to the program, here LegacyHost, which
+    // CrmAddin.Legacy's legacy add-ins through CrmAddin.Legacy.Server's server (CrmAddin.Legacy.Server.exe next to the program, here LegacyHost, which
     // joins them as the Telleren bench does) on the old add-in stand-in (stubs/LegacyAddins): "Legacy Addins" holds it
     // signed with a test certificate, an unsigned copy and a signed copy changed after signing.
     public class LegacyAddinTests

@@ -15,7 +15,7 @@ using TextBox = System.Windows.Forms.TextBox;
 
 namespace SidePrograms.Tests
 {
-    // 195's bench form on the Mock CRM add-in (061): its own handlers list the add-in classes of an assembly, create and
+    // CrmAddins.Telleren's bench form on the Mock CRM add-in (CrmAddin.Mock): its own handlers list the add-in classes of an assembly, create and
     // configure an instance, load it, search, run an action and read its cursor; results are read from its log tree.
     [Collection("App")]
     public class TellerenTests : IDisposable

@@ -10,7 +10,7 @@ using Request = Torderel.Sdd.Data.TransferObjects.Request;
 
 namespace SidePrograms.Tests
 {
-    // 052, the client plug-in for the SDD data server, as a plug-in uses it: a request handler from ClientRequestHandlerFactory
+    // Torderel.Sdd, the client plug-in for the SDD data server, as a plug-in uses it: a request handler from ClientRequestHandlerFactory
     // sends requests through its transfer service over .NET Remoting IPC to the data server's stand-in
     // (stubs/TorderelSdd/DataServer, copied beside the tests), which it finds by the URL the server leaves in the registry, or
     // starts from the program folder that the registry names.

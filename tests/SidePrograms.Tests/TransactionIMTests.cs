@@ -9,7 +9,7 @@ using Xunit;
 
 namespace SidePrograms.Tests
 {
-    // 058's client side of TransactionIM (key exchange, 3DES requests) against the server stand-in (stubs/TransactionIM),
+    // Altatec.TransactionIM.Client.Common's client side of TransactionIM (key exchange, 3DES requests) against the server stand-in (stubs/TransactionIM),
     // as the README example does it.
     public class TransactionIMTests
     {

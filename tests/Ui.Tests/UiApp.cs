@@ -196,7 +196,7 @@ namespace Ui.Tests
         }
     }
 
-    // The program's views platform (215) that keeps each web window it makes a window for.
+    // The program's views platform (IXRIRIX.Presentation.X.Windows) that keeps each web window it makes a window for.
     public class Engine : XWindowsPlatform
     {
         public readonly List<WebWindow> Views = new List<WebWindow>();
