@@ -141,10 +141,12 @@ namespace IXRIRIX.Common.CrmAddin.Persistence
                             db.Clear();
                         }
                     }
-                }
-                finally
-                {
                     db.Connection.Commit();
+                }
+                catch
+                {
+                    db.Connection.Rollback();
+                    throw;
                 }
 
                 return db.GetRecordCount();

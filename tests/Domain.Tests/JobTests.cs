@@ -4,6 +4,7 @@ using System.Collections.Generic;
 using System.Linq;
 using Autofac;
 using IXRIRIX.Common;
+using IXRIRIX.Common.CrmAddin;
 using IXRIRIX.Common.Device;
 using IXRIRIX.Common.Presentation;
 using IXRIRIX.Domain.Managers;
@@ -129,6 +130,33 @@ namespace Domain.Tests
             // mock2 found the same record, but its setting does not ask for activities.
             var url = Assert.Single(_app.Desktop.Opened, u => u.Contains("called=0800500005"));
             Assert.Equal("http://httpbin.org/get?dir=Outgoing&caller=2222&called=0800500005", url);
+        }
+
+        // The CRM cache on disk stores a synced page whole or not at all: a record without an id fails the page, and the
+        // record before it in that page is not kept.
+        [Fact]
+        public void ACachePageThatFailsLeavesTheCacheAsItWas()
+        {
+            KeyValuePair<CursorOperationType, CacheItem> Added(string id) => new KeyValuePair<CursorOperationType, CacheItem>(CursorOperationType.Added,
+                new CacheItem(new AddressBookRecord(null, id, new AddressBookField(AddressBookFieldDescriptor.ContactName, "Nina Marsh"))));
+            // The cache file lies under the access code's folder, as after a sign-in with one.
+            UcEnvironment.ProductCodeOverride = "DEMO";
+            try
+            {
+                using (var cache = new IXRIRIX.Common.CrmAddin.Persistence.SqliteCrmCachePersistence(_app.Home))
+                {
+                    cache.Initialize("alice").Wait();
+                    Assert.Equal(1, cache.UpdateItems("sqlite1", new[] { Added("201") }).Result);
+
+                    Assert.ThrowsAny<Exception>(() => cache.UpdateItems("sqlite1", new[] { Added("202"), Added(null) }).Wait());
+
+                    Assert.Equal(1, cache.GetRecordsCount("sqlite1").Result);
+                }
+            }
+            finally
+            {
+                UcEnvironment.ProductCodeOverride = null;
+            }
         }
 
         private class TrayStandIn : IView, ICallActivitiesFragment
