@@ -264,7 +264,8 @@ namespace CrmAddin.NetSuite
             }
 
             var firstname = SuiteTalkClient.Contains(search.Names?.FirstOrDefault());
-            var lastname = SuiteTalkClient.Contains(search.Names?.LastOrDefault());
+            // A single name gives no last name, so it is still matched as a first name alone.
+            var lastname = SuiteTalkClient.Contains(search.Names?.Skip(1).LastOrDefault());
             var fullname = SuiteTalkClient.Contains(string.Join(" ", search.Names?.Where(n => !string.IsNullOrWhiteSpace(n)) ?? Enumerable.Empty<string>()));
             // Everything below runs for every search built so far, including the phone clones, so
             // the count triples. With one base search and 3 custom fields there are 4 searches,
@@ -272,7 +273,10 @@ namespace CrmAddin.NetSuite
             if (firstname != null)
             {
                 foreach (var s in searches)
+                {
                     s.basic.firstName = firstname;
+                    s.basic.lastName = lastname;
+                }
 
                 // The search "Joe Doe" is presumably "Joe" as the first name and "Doe" as the last name.
                 // Sometimes it could be "Joe Doe" as the last name and no first name at all.
@@ -291,9 +295,10 @@ namespace CrmAddin.NetSuite
                 var second = searches.Select(s =>
                 {
                     // Variant that matches the joined non-blank names against the entity ID, with
-                    // no first-name criterion.
+                    // no first-name or last-name criterion.
                     var search = CloneSearch(s);
                     search.basic.firstName = null;
+                    search.basic.lastName = null;
                     search.basic.entityId = fullname;
                     return search;
                 }).ToArray();

@@ -12,7 +12,8 @@ using Xunit;
 namespace CrmNetSuite.Tests
 {
     // NetSuite (CrmAddin.NetSuite) over SuiteTalk SOAP against its stand-in (stubs/StubServers/Crm/NetSuite.cs): caller lookup, name
-    // search, a record by id, related calls and contacts, a new customer, a refused token.
+    // search (an employee by first and last name), a record by id, related calls and contacts, a new customer, a refused
+    // token.
     [Collection("App")]
     public class NetSuiteTests
     {
@@ -69,6 +70,14 @@ namespace CrmNetSuite.Tests
             Assert.Equal("Contact:201", osei.Id);
             Assert.Equal("Harbour Freight Ltd", osei.CompanyName);
             Assert.Equal("Bright Paper Supplies", byId.CompanyName);
+        }
+
+        [Fact]
+        public void SearchesAnEmployeeByFirstAndLastName()
+        {
+            Assert.Equal("Employee:501", Assert.Single(Search(new SearchParameters { Names = new[] { "Sam", "Reyes" } })).Id);
+            Assert.Equal("Employee:501", Assert.Single(Search(new SearchParameters { Names = new[] { "Sam" } })).Id);
+            Assert.Empty(Search(new SearchParameters { Names = new[] { "Sam", "Smith" } }));
         }
 
         [Fact]
