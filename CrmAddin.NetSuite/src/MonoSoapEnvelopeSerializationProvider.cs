@@ -161,13 +161,13 @@ namespace CrmAddin.NetSuite
 	public class MonoSoapEnvelope
 	{
 		/// <summary>
-		/// XmlSerializer writes elements in declaration order, so reordering these properties
-		/// changes the output.
+		/// Order puts Header ahead of Body, as SOAP requires, whatever the order of these
+		/// properties.
 		/// </summary>
-		[XmlElement("Body")]
+		[XmlElement("Body", Order = 2)]
 		public MonoSoapEnvelopeBody Body { get; set; }
 
-		[XmlElement("Header")]
+		[XmlElement("Header", Order = 1)]
 		public MonoSoapEnvelopeHeader Header { get; set; }
 	}
 

@@ -1,19 +1,21 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
+using System.Xml.Linq;
 using CrmAddin.NetSuite;
 using Domain.Tests;
 using IXRIRIX.Common.Core;
 using IXRIRIX.Common.CrmAddin;
 using IXRIRIX.Common.Extensions;
 using IXRIRIX.Common.Localization;
+using SimpleSOAPClient.Models;
 using Xunit;
 
 namespace CrmNetSuite.Tests
 {
     // NetSuite (CrmAddin.NetSuite) over SuiteTalk SOAP against its stand-in (stubs/StubServers/Crm/NetSuite.cs): caller lookup, name
     // search (an employee by first and last name), a record by id, related calls and contacts, a new customer, a refused
-    // token.
+    // token, and the envelope's header written ahead of its body.
     [Collection("App")]
     public class NetSuiteTests
     {
@@ -78,6 +80,18 @@ namespace CrmNetSuite.Tests
             Assert.Equal("Employee:501", Assert.Single(Search(new SearchParameters { Names = new[] { "Sam", "Reyes" } })).Id);
             Assert.Equal("Employee:501", Assert.Single(Search(new SearchParameters { Names = new[] { "Sam" } })).Id);
             Assert.Empty(Search(new SearchParameters { Names = new[] { "Sam", "Smith" } }));
+        }
+
+        [Fact]
+        public void WritesTheSoapHeaderBeforeTheBody()
+        {
+            var xml = MonoSoapEnvelopeSerializationProvider.Instance.ToXmlString(new SoapEnvelope
+            {
+                Header = new SoapEnvelopeHeader { Headers = new[] { new XElement("tokenPassport") } },
+                Body = new SoapEnvelopeBody { Value = new XElement("search") }
+            });
+
+            Assert.Equal(new[] { "Header", "Body" }, XElement.Parse(xml).Elements().Select(e => e.Name.LocalName));
         }
 
         [Fact]
