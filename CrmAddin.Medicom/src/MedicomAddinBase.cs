@@ -119,6 +119,8 @@ namespace CrmAddin.Medicom
                 {
                     using (var response = await client.GetAsync(pfxUrl))
                     {
+                        // An error answer is not a certificate: nothing is saved, and the next Load downloads again.
+                        response.EnsureSuccessStatusCode();
                         using (var stream = await response.Content.ReadAsStreamAsync())
                         {
                             using (FileStream fs = new FileStream(_certificateFile, FileMode.CreateNew))

@@ -8,6 +8,7 @@ using CrmAddin.Medicom;
 using Domain.Tests;
 using IXRIRIX.Common;
 using IXRIRIX.Common.Branding;
+using IXRIRIX.Common.CrmAddin;
 using Newtonsoft.Json.Linq;
 using Xunit;
 
@@ -29,6 +30,9 @@ namespace CrmBatch02.Tests
                 {
                     ["CrmMedicomCertUrlString"] = "http://127.0.0.1/medicom/cert.pfx",
                     ["CrmMedicomCertPassString"] = "medicom-pfx-1",
+                    // Pharmacom's certificate is not handed out here: its download answers 404 Not Found.
+                    ["CrmPharmacomCertUrlString"] = "http://127.0.0.1/pharmacom/cert.pfx",
+                    ["CrmPharmacomCertPassString"] = "pharmacom-pfx-1",
                 }));
         }
 
@@ -70,6 +74,26 @@ namespace CrmBatch02.Tests
             {
                 await addin.Unload();
             }
+        }
+
+        [Fact]
+        public async Task ACertificateDownloadThatFailsLeavesNoFileAndTheNextLoadStillWorks()
+        {
+            var file = Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.LocalApplicationData), "Pharmacom", "Pharmacom.pfx");
+            if (File.Exists(file))
+                File.Delete(file);
+            Action<BaseControl[]> settings = c =>
+            {
+                c.Set("URL", "http://127.0.0.1/medicom");
+                c.Set("API key", "medicom-key-1");
+                c.Set("User Id", "desk-5");
+            };
+
+            await (await Addins.Create<PharmacomAddin>(_app, settings)).Unload();
+            var kept = File.Exists(file);
+            await (await Addins.Create<PharmacomAddin>(_app, settings)).Unload();
+
+            Assert.False(kept);
         }
 
         [Fact]
