@@ -18,7 +18,7 @@ using IXRIRIX.Common.Storage;
 namespace CrmAddin.Sage50Accounts
 {
     [CrmAddinDescription(Author = "Addin Author", Description = AddinDescription)]
-    [CrmAddinActionFeatureParameters(CanCreateActivity = true, CanShowActivity = true, CanShowRecord = true)]
+    [CrmAddinActionFeatureParameters(CanCreateActivity = false, CanShowActivity = true, CanShowRecord = true)]
     public sealed class Sage50AccountsAddin : CrmAddinBase, IActionFeature, ICursorFeature, ISearchFeature
     {
         private const string AddinDescription = "Sage50Accounts";
@@ -240,9 +240,8 @@ namespace CrmAddin.Sage50Accounts
 
         public Task DoAction(AddinAction addinAction)
         {
-            // Only the two show-record actions are handled here. Every other action name,
-            // including the phone-activity ones offered above, and a null action throw
-            // NotSupportedException.
+            // Only the two show-record actions are handled here, the only ones offered above. Every
+            // other action name and a null action throw NotSupportedException.
             if (nameof(ShowRecord).Equals(addinAction?.Action, StringComparison.Ordinal))
                 return ShowRecord(addinAction.Record);            
             if ("ShowRecordInEditMode".Equals(addinAction?.Action, StringComparison.Ordinal))

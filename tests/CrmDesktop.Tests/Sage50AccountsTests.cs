@@ -75,6 +75,17 @@ namespace CrmDesktop.Tests
         }
 
         [Fact]
+        public void RunsEveryActionItOffersForAnAccount()
+        {
+            var customer = Search(new SearchParameters { Names = new[] { "abbey" } }).Single();
+
+            foreach (var action in _addin.GetActions(customer))
+                _addin.DoAction(action).Wait();
+
+            Assert.Equal("A001", Dialog.Shown.Last().Controls.Item(Dialog.Shown.Last().Controls.AccountNo).Text);
+        }
+
+        [Fact]
         public void ShowsNothingQuietlyWhenSage50IsNotRunning()
         {
             var customer = Search(new SearchParameters { Names = new[] { "abbey" } }).Single();

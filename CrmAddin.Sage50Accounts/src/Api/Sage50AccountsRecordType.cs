@@ -107,5 +107,13 @@ namespace CrmAddin.Sage50Accounts.Api
         public Sage50AccountsRecordType(ICrmAddin addin, string id, string name, bool canCreate) : base(addin, id, name, canCreate, false, null, false)
         {
         }
+
+        /// <summary>
+        /// The ledgers are only read, and Sage 50 is only asked to show an account, so no phone
+        /// activity can be created for a record.
+        /// </summary>
+        public override bool SupportsCreatePhoneActivity => false;
+
+        public override bool SupportsCreatePhoneActivityAndShow => false;
     }
 }
