@@ -140,8 +140,8 @@ namespace CrmAddin.Bitrix24 {
 				// Continuations stay on the caller's context because they update controls.
 				var res = await _oauthClient.AuthorizeAsync(_cts.Token).ConfigureAwait(true);
 				_tokens = res;
-				// The redirect query may name the server that issues tokens, and the code exchange
-				// is then sent there.
+				// The redirect query, which the client has matched to this sign-in by its state, may
+				// name the server that issues tokens, and the code exchange is then sent there.
 				var query = HttpUtility.ParseQueryString(_tokens.Uri.Query);
 				if (!string.IsNullOrEmpty(query["server_domain"]))
 					_oauthClient.TokenEndpoint = new Uri($"https://{query["server_domain"]}/oauth/token/");

@@ -252,7 +252,8 @@ namespace CrmAddin.QuickBooksOnline
             var oauth = new OAuthClient(AddinDescription, GetImage("Addin"),
                 needsNewAuthorization: (hrm, t) => Task.FromResult(hrm.StatusCode == HttpStatusCode.Unauthorized))
             {
-                AuthorizationEndpoint = new Uri("https://appcenter.intuit.com/connect/oauth2?client_id={0}&response_type=code&scope=com.intuit.quickbooks.accounting&redirect_uri={1}&state=test"),
+                // The client adds client id, response type, scope, redirect address and a new random state to each sign-in.
+                AuthorizationEndpoint = new Uri("https://appcenter.intuit.com/connect/oauth2"),
                 ClientId = settings.Sandbox ? "YOUR_SANDBOX_CLIENT_ID" : ProductionSettings.CLIENT_ID,
                 ClientSecret = settings.Sandbox ? "YOUR_SANDBOX_CLIENT_SECRET" : ProductionSettings.CLIENT_SECRET,
                 GrantType = "authorization_code",

@@ -122,6 +122,9 @@ namespace IXRIRIX.Common.OAuth
             cancellationToken.ThrowIfCancellationRequested();
             if (result?.Uri == null)
                 throw new OperationCanceledException("Authorization was cancelled.");
+            // A code is taken only from the redirect that answers this sign-in, which carries back its state.
+            if (!string.IsNullOrEmpty(result.Code) && System.Web.HttpUtility.ParseQueryString(result.Uri.Query)["state"] != p.State)
+                throw new OAuthException("Incorrect state.");
             if (TokenEndpoint == null || string.IsNullOrEmpty(result.Code))
                 return result;
             return Tokens = await RequestTokens(p.CreateExchangeTokenParameters(result.Code), result.FormResult).ConfigureAwait(false);

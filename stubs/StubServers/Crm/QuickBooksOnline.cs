@@ -1,8 +1,8 @@
 // Stands in for QuickBooks Online (CrmAddin.QuickBooksOnline): Intuit's token endpoint at oauth.platform.intuit.com
-// issues tokens for the app's client id and secret against a known refresh token or one it issued; with such a bearer
-// token the accounting API at quickbooks.api.intuit.com answers /v3/company/{id}/companyinfo/{id}, the query
-// "SELECT * FROM Customer|Vendor STARTPOSITION n MAXRESULTS m" and POST customer/vendor (DisplayName unique, as the API
-// demands). Companies, customers and vendors come from stubs/data/quickbooks.json.
+// issues tokens for the app's client id and secret against a sign-in's code (the codes in the data), a known refresh
+// token or one it issued; with such a bearer token the accounting API at quickbooks.api.intuit.com answers
+// /v3/company/{id}/companyinfo/{id}, the query "SELECT * FROM Customer|Vendor STARTPOSITION n MAXRESULTS m" and POST
+// customer/vendor (DisplayName unique, as the API demands). Companies, customers and vendors come from stubs/data/quickbooks.json.
 using System.Text.Json.Nodes;
 using System.Text.RegularExpressions;
 
@@ -18,6 +18,7 @@ namespace StubServers.Crm
             var data = JsonNode.Parse(File.ReadAllText(Path.Combine(dataDir, "quickbooks.json"))).AsObject();
             var accessTokens = new HashSet<string>();
             var refreshTokens = new HashSet<string>(data["refreshTokens"].AsArray().Select(t => (string)t));
+            var codes = new HashSet<string>(data["codes"].AsArray().Select(t => (string)t));
             var gate = new object();
             var next = 1000;
             IResult Fault(int status, string message, string detail, string code) => Results.Json(new JsonObject { ["Fault"] = new JsonObject { ["Error"] = new JsonArray(new JsonObject { ["Message"] = message, ["Detail"] = detail, ["code"] = code }), ["type"] = "ValidationFault" } }, statusCode: status);
@@ -29,7 +30,7 @@ namespace StubServers.Crm
                     return Results.Json(new JsonObject { ["error"] = "invalid_client" }, statusCode: 401);
                 lock (gate)
                 {
-                    if (form["grant_type"] != "refresh_token" || !refreshTokens.Contains((string)form["refresh_token"]))
+                    if (form["grant_type"] == "authorization_code" ? !codes.Contains((string)form["code"]) : form["grant_type"] != "refresh_token" || !refreshTokens.Contains((string)form["refresh_token"]))
                         return Results.Json(new JsonObject { ["error"] = "invalid_grant" }, statusCode: 400);
                     var access = "qbo-at-" + Guid.NewGuid().ToString("N");
                     var refresh = "qbo-rt-" + Guid.NewGuid().ToString("N");
