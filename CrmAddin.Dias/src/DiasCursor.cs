@@ -90,6 +90,7 @@ namespace CrmAddin.Dias
                 var recordType = _addin.RecordTypes.First();
 
                 var firstIteration = false;
+                var cacheStartUtc = DateTime.UtcNow;
                 string currentRecordId = null;
                 string currentRecord = null;
                 var fields = new List<AddressBookField>();
@@ -101,8 +102,8 @@ namespace CrmAddin.Dias
                         break;
                     }
 
-                    // The first line read always emits StartFromTheBeginning and stores the cache
-                    // time, so any state from an earlier cursor is discarded.
+                    // The first line read always emits StartFromTheBeginning, so any state from an
+                    // earlier cursor is discarded.
                     if (!firstIteration)
                     {
                         // This is to skip the header line. We can only skip the header line after reading the first one, to trigger delta processing logic.
@@ -110,8 +111,6 @@ namespace CrmAddin.Dias
 
                         // We need to always start from the beginning on first iteration, because it could have been from an old cursor
                         _operations.Add(new CursorOperation(CursorOperationType.Reset, null));
-                        _addin.Settings.LastCacheUtc = DateTime.UtcNow;
-                        _addin.Settings.Save();
                     }
                     else
                     {
@@ -174,7 +173,13 @@ namespace CrmAddin.Dias
                     _operations.Add(new CursorOperation(CursorOperationType.Added, new AddressBookRecord(recordType, currentRecord, fields.ToArray())));
                 }
 
-                
+                // The cache time is stored only once the whole file has been read, so a cancelled or
+                // failed run leaves the unread records to the next delta run.
+                if (firstIteration && !(_canceller?.IsCancellationRequested ?? true))
+                {
+                    _addin.Settings.LastCacheUtc = cacheStartUtc;
+                    _addin.Settings.Save();
+                }
             }
             catch (Exception ex)
             {

@@ -67,6 +67,22 @@ namespace CrmBatch02.Tests
         }
 
         [Fact]
+        public async Task ACancelledRunLeavesTheUnreadRelationsToTheNextDelta()
+        {
+            var csv = Path.Combine(_app.Home, "dias3.csv");
+            File.WriteAllLines(csv, new[] { "header" }.Concat(Enumerable.Range(1, 200000).Select(i => $"{i};1;;Relatie {i};Weg 1;1111AA;Ede;Ede;;0318{i:D6};;;;;;")));
+            File.SetLastWriteTimeUtc(csv, DateTime.UtcNow.AddMinutes(-1));
+            var addin = await Load(csv);
+
+            var cursor = addin.GetCursor(new CursorParameters { StartFromTheBeginning = true, MaxPageSize = 1 });
+            Assert.Equal(CursorOperationType.Reset, (await cursor.MoveNext(CancellationToken.None)).Single().OperationType);
+            await cursor.MoveNext(new CancellationToken(true));
+            var delta = await Sync(addin, false);
+
+            Assert.Equal(200001, delta.Count);
+        }
+
+        [Fact]
         public async Task OffersNoPopWithoutToeDia()
         {
             var csv = Path.Combine(_app.Home, "dias2.csv");
