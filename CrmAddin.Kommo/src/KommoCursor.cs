@@ -120,7 +120,7 @@ namespace CrmAddin.Kommo
 					_operations.Add(new CursorOperation(CursorOperationType.Added, record));
 				}
 
-				var href = (string)result.SelectToken("_links.next.href", false);
+				var href = (string)result?.SelectToken("_links.next.href", false);
 				if (string.IsNullOrEmpty(href))
 					break;
 
@@ -171,7 +171,7 @@ namespace CrmAddin.Kommo
 					_companyNames[record.Id] = record.CompanyName;
 				}
 
-				var href = (string)result.SelectToken("_links.next.href", false);
+				var href = (string)result?.SelectToken("_links.next.href", false);
 				if (string.IsNullOrEmpty(href))
 					break;
 

@@ -22,11 +22,11 @@ namespace CrmBatch02.Tests
             _app = app;
         }
 
-        private static string Authorize(BaseControl[] c, string code)
+        private static string Authorize(BaseControl[] c, string code, string integration = "1")
         {
             c.Set("URL", "https://acme.kommo.com/");
-            c.Set("Integration ID", "kommo-integration-1");
-            c.Set("Secret key", "kommo-secret-1");
+            c.Set("Integration ID", "kommo-integration-" + integration);
+            c.Set("Secret key", "kommo-secret-" + integration);
             c.Set("Authorization code", code);
             var state = c.OfType<Tip>().Single();
             c.OfType<Button>().Single(b => b.Label == "Authorize...").OnClick();
@@ -64,6 +64,14 @@ namespace CrmBatch02.Tests
             Assert.Equal("Ferris Wheels Ltd", records.Single(r => r.Id == "contacts:3003").Field(FieldWellKnownName.CompanyName));
             Assert.Null(records.Single(r => r.Id == "contacts:3002").Field(FieldWellKnownName.CompanyName));
             Assert.Contains(records, r => r.Id == "companies:4001" && r.Field(FieldWellKnownName.CompanyName) == "Ferreira Imports");
+        }
+
+        [Fact]
+        public async Task SyncsAnAccountWithNoRecordsYet()
+        {
+            var addin = await Addins.Create<KommoAddin>(_app, c => Assert.Equal("Authorized", Authorize(c, "kommo-code-3", "2")));
+
+            Assert.Empty(Addins.Sync(addin));
         }
 
         [Fact]
