@@ -112,9 +112,9 @@ namespace CrmAddin.ExactOnline
                 if (entity.StartDate <= DateTime.UtcNow)
                 {
                     CursorOperationType type;
-                    // An end date earlier than now maps to InsertOrUpdate and anything else maps
-                    // to Delete; delete records carry no fields.
-                    if (entity.EndDate < DateTime.UtcNow)
+                    // No end date (a null leaves the default) or one still ahead maps to
+                    // InsertOrUpdate, an end date that has passed to Delete; delete records carry no fields.
+                    if (entity.EndDate == default(DateTime) || entity.EndDate > DateTime.UtcNow)
                     {
                         type = CursorOperationType.Changed;
                     }

@@ -73,6 +73,9 @@ namespace CrmBatch04.Tests
             Assert.Equal("Tulip Trading", ops.First(o => o.AddressBookRecord.Id == "c0000000-0000-0000-0000-000000000003").AddressBookRecord.CompanyName);
             Assert.Contains(ops, o => o.OperationType == CursorOperationType.Deleted && o.AddressBookRecord.Id == "c0000000-0000-0000-0000-000000000099");
             Assert.DoesNotContain(ops, o => o.AddressBookRecord.Id == "a0000000-0000-0000-0000-000000000009");
+            // A contact whose end date has passed leaves the address book; one whose end date lies ahead stays in it.
+            Assert.Equal(CursorOperationType.Deleted, ops.Single(o => o.AddressBookRecord.Id == "c0000000-0000-0000-0000-000000000004").OperationType);
+            Assert.Equal("Contacts", TypeOf("c0000000-0000-0000-0000-000000000005"));
         }
 
         [Fact]
