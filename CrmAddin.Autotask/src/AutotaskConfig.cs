@@ -33,8 +33,10 @@ namespace CrmAddin.Autotask
             _currentSettings.Username = UsernameTextBox.Value;
             _currentSettings.Secret = SecretTextBox.Value;
             _currentSettings.ImpersonateAs = ImpersonateAsTextBox.Value;
-            // Only ticked entities are stored, so an unticked entity is never synced.
-            _currentSettings.Entities = EntitiesOptionList.SelectedValues.Cast<AutotaskSettings.Entity>().ToArray();
+            // Only ticked entities are stored, so an unticked entity is never synced. A ticked entity
+            // keeps its loaded cache dates; a newly ticked one starts without any.
+            _currentSettings.Entities = EntitiesOptionList.SelectedValues.Cast<AutotaskSettings.Entity>()
+                .Select(ent => _currentSettings.Entities?.FirstOrDefault(loaded => loaded.Name == ent.Name) ?? new AutotaskSettings.Entity { Name = ent.Name }).ToArray();
             return _currentSettings.SaveTo(storage);
         }
 

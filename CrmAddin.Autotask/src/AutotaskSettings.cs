@@ -2,6 +2,7 @@ using IXRIRIX.Common.Storage;
 using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;
 using System;
+using System.Linq;
 using System.Threading.Tasks;
 
 namespace CrmAddin.Autotask
@@ -61,9 +62,10 @@ namespace CrmAddin.Autotask
 		}
 
 		/// <summary>
-		/// Defaults to every supported entity.
+		/// Defaults to every supported entity, as copies of its own, so the cache dates of one
+		/// settings object never reach another.
 		/// </summary>
-		public Entity[] Entities { get; set; } = SupportedEntities;
+		public Entity[] Entities { get; set; } = SupportedEntities.Select(ent => new Entity { Name = ent.Name }).ToArray();
 
 		internal static Entity[] SupportedEntities = {
 			new Entity {Name = "Companies"},

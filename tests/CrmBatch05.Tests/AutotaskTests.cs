@@ -97,6 +97,53 @@ namespace CrmBatch05.Tests
             Assert.Subset(ids.ToHashSet(), new[] { "Companies:501", "Companies:502", "Contacts:601:501", "Resources:29682886" }.ToHashSet());
         }
 
+        // The settings page saved again after a sync keeps the entities' cache dates, so the next sync goes on from them
+        // instead of starting over.
+        [Fact]
+        public void SavingTheSettingsPageAfterASyncKeepsItsCacheDates()
+        {
+            var addin = Loaded("autotask5");
+            Crm.Sync(addin);
+
+            Crm.Configure(_app, addin, new Dictionary<string, string>());
+            addin.Load(Crm.Storage(_app, "autotask5")).Wait();
+            var next = NextSync(addin);
+
+            Assert.DoesNotContain(next, o => o.OperationType == IXRIRIX.Common.CursorOperationType.Reset);
+            Assert.DoesNotContain(next, o => o.AddressBookRecord?.Id == "Companies:501");
+        }
+
+        // Two integrations whose stored settings name no entities (so both sync every one) keep cache dates of their own:
+        // the one never synced still starts from the beginning after the other's sync.
+        [Fact]
+        public void IntegrationsWithoutStoredEntitiesKeepTheirOwnCacheDates()
+        {
+            AutotaskAddin Stored(string id)
+            {
+                var addin = Crm.Create<AutotaskAddin>(_app, id);
+                Crm.Storage(_app, id).SetString("config.json", "{\"Username\":\"api7@acme.example\",\"Secret\":\"at-secret-1\",\"ImpersonateAs\":\"tom@acme.example\"}").Wait();
+                addin.Load(Crm.Storage(_app, id)).Wait();
+                return addin;
+            }
+            var synced = Stored("autotask7");
+            var never = Stored("autotask8");
+
+            Crm.Sync(synced);
+
+            Assert.Equal(IXRIRIX.Common.CursorOperationType.Reset, NextSync(never).First().OperationType);
+        }
+
+        // Reads a whole sync that goes on from the stored cache dates.
+        private static List<CursorOperation> NextSync(AutotaskAddin addin)
+        {
+            var cursor = addin.GetCursor(new CursorParameters { StartFromTheBeginning = false });
+            var next = new List<CursorOperation>();
+            CursorOperation[] page;
+            while ((page = cursor.MoveNext(System.Threading.CancellationToken.None).Result).Length > 0)
+                next.AddRange(page);
+            return next;
+        }
+
         [Fact]
         public void AWrongSecretIsRefusedAtLoad()
         {
