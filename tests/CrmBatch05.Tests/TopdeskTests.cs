@@ -54,6 +54,9 @@ namespace CrmBatch05.Tests
             addin.DoAction(addin.GetActions(anna).Single(a => a.Action == "ShowRecord")).Wait();
 
             Assert.Contains(before, t => t.Id.EndsWith("inc-1"));
+            var printer = (RelatedDataRecord)before.Single(t => t.Id.EndsWith("inc-1"));
+            Assert.Equal("Telephone", printer.Fields["entryType"]);
+            Assert.Equal("PRN-0042", printer.Fields["object"]);
             Assert.Equal(before.Length + 1, after.Length);
             Assert.Contains(after, t => t.Id.EndsWith(incident.Id.Split('/').Last()));
             Assert.Contains("https://acme.topdesk.net/tas/secure/person?action=show&unid=p-1", _app.Desktop.Opened);

@@ -39,7 +39,7 @@ namespace CrmAddin.Topdesk.Api
                 new(RelatedFieldWellKnownName.Other, "subcategory", "subcategory.name"),
                 new(RelatedFieldWellKnownName.Other, "callType", "callType.name"),
                 new(RelatedFieldWellKnownName.Other, "entryType", "entryType.name"),
-                new(RelatedFieldWellKnownName.Other, "object", "entryType.name"),
+                new(RelatedFieldWellKnownName.Other, "object", "object.name"),
             };
 
         public IncidentRelatedDataRecordType(TopdeskAddin addin)
