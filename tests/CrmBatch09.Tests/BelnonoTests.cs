@@ -52,6 +52,7 @@ namespace CrmBatch09.Tests
             Assert.Equal("image/png", Assert.IsType<RawImage>(caller[0].GetFields(FieldWellKnownName.Picture).Single().Value).MimeType);
             Assert.Equal(new[] { "organization/32", "organization/32/organization-contact/8" }, orgs.Select(r => r.Id));
             Assert.Equal("MAAN", orgs[1].CompanyName);
+            Assert.Equal("NL, 2801 AB, Gouda", orgs[0].Address);
             Assert.Contains("https://app.belnono.example/#!/organization/31/organization-contact/7", _app.Desktop.Opened);
         }
 

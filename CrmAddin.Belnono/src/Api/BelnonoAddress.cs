@@ -12,11 +12,11 @@ namespace CrmAddin.Belnono.Api
 
         /// <summary>
         /// Lines are yielded in this order: street lines, then country, postal code, city and
-        /// state. Null entries are yielded as they are. Address itself must not be null.
+        /// state. Null entries are yielded as they are. A missing Address gives no street lines.
         /// </summary>
         internal IEnumerable<string> Lines()
         {
-            foreach (var l in Address) yield return l;
+            foreach (var l in Address ?? new string[0]) yield return l;
             yield return Country;
             yield return PostalCode;
             yield return City;
