@@ -21,8 +21,8 @@ namespace CrmAddin.JobAdder.Api
 
 
     /// <summary>
-    /// Unlike the other related types, this one is declared OneToOne. Name "Jobs" becomes the id
-    /// prefix and image name.
+    /// Unlike the other related types, which are activities, this one is declared Child, so its
+    /// jobs are listed under the type name. Name "Jobs" becomes the id prefix and image name.
     /// </summary>
     internal JobAdderRelatedJobRecordType(JobAdderAddin addin) :
       base(addin, ":id/jobs", "Jobs", RelatedDataKind.Child)
