@@ -130,6 +130,21 @@ namespace CrmDatabases.Tests
             }
         }
 
+        // Each add-in's page has its own mappings: a column mapped and saved on one LDAP add-in's page is not shown on a
+        // second LDAP add-in's page that has none stored.
+        [Fact]
+        public void ASecondAddinsPageDoesNotShowTheFirstOnesMapping()
+        {
+            var first = Crm.Create<LdapAddin>(_app, "ldap4");
+            Crm.Configure(_app, first, new Dictionary<string, string>(), c =>
+                c.OfType<FieldMap>().Single().Mappings.Single(m => m.DescriptorName == "Company Name").ColumnName = "o");
+            var second = Crm.Create<LdapAddin>(_app, "ldap5");
+            var page = second.CreateConfiguration();
+            page.LoadConfig(Crm.Storage(_app, second.Id)).Wait();
+
+            Assert.Null(page.Controls.OfType<FieldMap>().Single().Mappings.Single(m => m.DescriptorName == "Company Name").ColumnName);
+        }
+
         [Fact]
         public void AWrongPasswordIsRefusedWithTheServersMessage()
         {

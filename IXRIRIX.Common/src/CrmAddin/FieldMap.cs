@@ -32,8 +32,9 @@ namespace IXRIRIX.Common.CrmAddin
 
         public FieldMap(IEnumerable<Mapping> mappings, IEnumerable<string> databaseColumns)
         {
+            // Copies, so the page's edits never change the given (often shared static) mappings.
             foreach (var m in mappings ?? Enumerable.Empty<Mapping>())
-                Mappings.Add(m);
+                Mappings.Add(new Mapping { ColumnName = m.ColumnName, DescriptorName = m.DescriptorName, DescriptorTypeName = m.DescriptorTypeName, Custom = m.Custom });
             foreach (var c in databaseColumns ?? Enumerable.Empty<string>())
                 DatabaseColumns.Add(c);
         }
