@@ -329,14 +329,14 @@ namespace IXRIRIX.Graphics.Skia
 
 				switch (hAlign)
 				{
-					// The paint draws text centred on x, so Near moves it left by half the
-					// measured width and Far moves it right by half; for a width of 40, Near puts
-					// it at x - 20.
+					// The paint draws text centred on x, so Near moves it right by half the
+					// measured width and Far moves it left by half; for a width of 40, Near puts
+					// its centre at x + 20, so the text starts at x.
 					case GraphicsAlignment.Near:
-						x -= (bounds.Width / 2);
+						x += (bounds.Width / 2);
 						break;
 					case GraphicsAlignment.Far:
-						x += (bounds.Width / 2);
+						x -= (bounds.Width / 2);
 						break;
 					case GraphicsAlignment.Center:
 						break;
