@@ -33,13 +33,8 @@ namespace Device.T2600Hz
             // Aor never replace it. Aor must not be null, since Dictionary rejects null keys.
             if (!ConnectionIds.ContainsKey(data.Aor))
                 ConnectionIds.Add(data.Aor, data.ConnectionId);
-            // CurrentState holds the first reported state only; later states are still recorded in
-            // ConnectionIds but never replace it.
-            if (CurrentState == null)
-            {
-                CurrentState = data;
-                return res;
-            }
+            // CurrentState holds the latest reported state.
+            CurrentState = data;
             return res;
         }
     }

@@ -103,6 +103,11 @@ namespace DevicesBatch01.Tests
                 App.Until(() => call.CallState == CallState.Connected);
                 Assert.Equal(CallAction.Hangup | CallAction.TransferBlind, call.Actions & (CallAction.Hangup | CallAction.TransferBlind));
 
+                // A later update with new state data for the call becomes its current state.
+                var kazooCall = (T2600HzCall)call;
+                kazooCall.Update(new CallUpdateInfo(call.HostId, CallState.Update) { Data = new T2600HzCall.StateObject { Aor = kazooCall.CurrentState.Aor, ConnectionId = "second-leg" } });
+                Assert.Equal("second-leg", kazooCall.CurrentState.ConnectionId);
+
                 call.TransferBlind("203").Wait();
                 App.Until(() => phone.Calls.Length == 0);
             }
