@@ -308,7 +308,7 @@ namespace Addin.Events.X
             { "Call/Direction", "{Call.Direction}" },
             { "Call/Remote tel", "{Call.RemoteTel}" },
             { "Call/Remote name", "{Call.RemoteName}" },
-            { "Call/Remote location", "{Call.RemoteName}" },
+            { "Call/Remote location", "{Call.RemoteLocation}" },
             { "Call/Local tel", "{Call.LocalTel}" },
             { "Call/Local name", "{Call.LocalName}" },
 

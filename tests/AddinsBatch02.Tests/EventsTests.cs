@@ -80,6 +80,17 @@ namespace AddinsBatch02.Tests
             Assert.Equal(new[] { "http://crm.example/completed?tel=01632960501", "http://crm.example/missed?tel=01632960502" }, _app.Desktop.Opened);
         }
 
+        // The rule editor's insert menu puts each entry's own placeholder into the field.
+        [Fact]
+        public void InsertMenuOffersTheRemoteLocationPlaceholder()
+        {
+            var menu = (System.Collections.Generic.Dictionary<string, string>)typeof(EditEventWindow)
+                .GetField("MenuItems", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Static).GetValue(null);
+
+            Assert.Equal("{Call.RemoteName}", menu["Call/Remote name"]);
+            Assert.Equal("{Call.RemoteLocation}", menu["Call/Remote location"]);
+        }
+
         [Fact]
         public void RuleWithAMalformedAddressOpensNothing()
         {
