@@ -261,7 +261,7 @@ namespace IXRIRIX.Presentation.Windows.Controls
         }
 
         private bool _canMakeCall = true;
-        [System.ComponentModel.DefaultValue(false)]
+        [System.ComponentModel.DefaultValue(true)]
         public bool CanMakeCall
         {
             get
@@ -275,7 +275,7 @@ namespace IXRIRIX.Presentation.Windows.Controls
         }
 
         private bool _canCallbackEmail;
-        [System.ComponentModel.DefaultValue(true)]
+        [System.ComponentModel.DefaultValue(false)]
         public bool CanCallbackEmail
         {
             get
