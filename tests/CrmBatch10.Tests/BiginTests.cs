@@ -33,7 +33,8 @@ namespace CrmBatch10.Tests
                 ["access_token"] = "lapsed", ["refresh_token"] = "zoho-refresh-1", ["api_domain"] = "https://www.zohoapis.eu",
                 ["token_type"] = "Bearer", ["expires_at"] = DateTimeOffset.UtcNow.AddHours(-1).ToUnixTimeSeconds()
             };
-            Crm.Storage(_app, id).SetString("config.json", new JObject { ["Location"] = "eu", ["Tokens"] = tokens.ToString() }.ToString()).Wait();
+            // As after a sign-in on the settings page, which stores the client with the tokens (the page checks them in the background).
+            Crm.Storage(_app, id).SetString("config.json", new JObject { ["Location"] = "eu", ["ClientId"] = "zoho-client-1", ["ClientSecret"] = "zoho-secret-1", ["Tokens"] = tokens.ToString() }.ToString()).Wait();
             Crm.Configure(_app, addin, new Dictionary<string, string> { ["Client id"] = "zoho-client-1", ["Client secret"] = "zoho-secret-1" });
             addin.Load(Crm.Storage(_app, id)).Wait();
             return addin;
