@@ -40,6 +40,7 @@ namespace Integrator.Tests
         public readonly UcSession Session;
         public BrandingHub ProgramBranding, SignedInBranding;
         private readonly IBranding[] _resources;
+        private readonly Thread _ui;
 
         public IntegratorApp()
         {
@@ -61,7 +62,7 @@ namespace Integrator.Tests
             TypeEnumerator2.Initialize();
 
             var ready = new ManualResetEventSlim();
-            var ui = new Thread(() =>
+            _ui = new Thread(() =>
             {
                 WindowsFormsSynchronizationContext.AutoInstall = false;
                 SynchronizationContext.SetSynchronizationContext(new WindowsFormsSynchronizationContext());
@@ -72,8 +73,8 @@ namespace Integrator.Tests
                 ready.Set();
                 Scope.Resolve<IWindowsApp>().Run();
             }) { IsBackground = true };
-            ui.SetApartmentState(ApartmentState.STA);
-            ui.Start();
+            _ui.SetApartmentState(ApartmentState.STA);
+            _ui.Start();
             ready.Wait();
             Session = Scope.Resolve<UcSession>();
         }
@@ -119,6 +120,9 @@ namespace Integrator.Tests
         public void Dispose()
         {
             UiContext.Execute(() => Scope.Resolve<WindowsApp>().End());
+            // The UI thread leaves its loop (closing the forms) before the container disposes them here: GDI+ on two threads at
+            // once can corrupt Mono's native heap.
+            _ui.Join(TimeSpan.FromSeconds(10));
             Scope.Dispose();
             Root.Dispose();
             Directory.Delete(Home, true);
