@@ -107,7 +107,7 @@ namespace CrmBatch05.Tests
 
             Crm.Configure(_app, addin, new Dictionary<string, string>());
             addin.Load(Crm.Storage(_app, "autotask5")).Wait();
-            var next = NextSync(addin);
+            var next = Crm.Sync(addin, false);
 
             Assert.DoesNotContain(next, o => o.OperationType == IXRIRIX.Common.CursorOperationType.Reset);
             Assert.DoesNotContain(next, o => o.AddressBookRecord?.Id == "Companies:501");
@@ -130,18 +130,7 @@ namespace CrmBatch05.Tests
 
             Crm.Sync(synced);
 
-            Assert.Equal(IXRIRIX.Common.CursorOperationType.Reset, NextSync(never).First().OperationType);
-        }
-
-        // Reads a whole sync that goes on from the stored cache dates.
-        private static List<CursorOperation> NextSync(AutotaskAddin addin)
-        {
-            var cursor = addin.GetCursor(new CursorParameters { StartFromTheBeginning = false });
-            var next = new List<CursorOperation>();
-            CursorOperation[] page;
-            while ((page = cursor.MoveNext(System.Threading.CancellationToken.None).Result).Length > 0)
-                next.AddRange(page);
-            return next;
+            Assert.Equal(IXRIRIX.Common.CursorOperationType.Reset, Crm.Sync(never, false).First().OperationType);
         }
 
         [Fact]

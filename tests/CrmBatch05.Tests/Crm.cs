@@ -40,9 +40,9 @@ namespace CrmBatch05.Tests
         public static T Control<T>(BaseControl[] controls, string label) where T : BaseControl => controls.OfType<T>().Single(c => c.Label == label);
 
         // Reads a whole cached sync through the add-in's cursor.
-        public static List<CursorOperation> Sync(ICursorFeature addin)
+        public static List<CursorOperation> Sync(ICursorFeature addin, bool startFromTheBeginning = true)
         {
-            var cursor = addin.GetCursor(new CursorParameters { StartFromTheBeginning = true });
+            var cursor = addin.GetCursor(new CursorParameters { StartFromTheBeginning = startFromTheBeginning });
             var all = new List<CursorOperation>();
             using (var cts = new CancellationTokenSource(20000))
             {
