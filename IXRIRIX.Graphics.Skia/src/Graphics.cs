@@ -342,17 +342,18 @@ namespace IXRIRIX.Graphics.Skia
 						break;
 				}
 
-				// y is the baseline, so Center moves it down by half the measured height and Far
-				// by the full height; for a height of 12, Center adds 6.
+				// y is the baseline, so Center moves it down by half the measured height and Near
+				// by the full height, so near-aligned text starts at y and far-aligned text ends
+				// there; for a height of 12, Center adds 6.
 				switch (vAlign)
 				{
 					case GraphicsAlignment.Center:
 						y += (bounds.Height / 2);
 						break;
 					case GraphicsAlignment.Far:
-						y += bounds.Height;
 						break;
 					case GraphicsAlignment.Near:
+						y += bounds.Height;
 						break;
 				}
 
