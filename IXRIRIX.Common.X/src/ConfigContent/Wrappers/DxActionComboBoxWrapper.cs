@@ -18,10 +18,10 @@ namespace IXRIRIX.Common.X.ConfigContent.Wrappers
 
         public string ButtonText
         {
-            // Once attached, the text is read from the button's value option.
-            get => ButtonElement.IfNull(() => _buttonText, e => e.GetValue<string>());
+            // Once attached, the text is read from the button's text option.
+            get => ButtonElement.IfNull(() => _buttonText, e => e.Text);
             set => ButtonElement.IfNull(() => _buttonText = value.Translate(IsButtonTextTranslated),
-                e => e.SetValue(value.Translate(IsButtonTextTranslated)));
+                e => e.Text = value.Translate(IsButtonTextTranslated));
         }
 
         public Action OnClick { get; set; }
