@@ -2,6 +2,7 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Reflection;
 using System.Windows.Forms;
+using Autofac;
 using Domain.Tests;
 using IXRIRIX.Common;
 using IXRIRIX.Common.Branding;
@@ -9,6 +10,7 @@ using IXRIRIX.Common.Core;
 using IXRIRIX.Common.Device;
 using IXRIRIX.Common.Platform;
 using IXRIRIX.Common.Preferences;
+using IXRIRIX.Common.Presentation;
 using IXRIRIX.Presentation.Services;
 using IXRIRIX.Presentation.ViewModels;
 using IXRIRIX.Presentation.Windows.Controls;
@@ -69,6 +71,29 @@ namespace Integrator.Tests
 
             App.Until(() => Ui(() => login.Controls["login"].Enabled));
             Assert.Equal("Could not login: Unauthorized", Ui(() => login.Status));
+        }
+
+        // A branding that lists no connection method the login knows: the login's data fails to load, yet its Login button
+        // still answers, ending with the failure on the status line rather than staying disabled.
+        [Fact]
+        public void A4_ALoginWhoseDataFailedToLoadStillAnswersItsButton()
+        {
+            var discovered = Branding.Current;
+            Branding.Load(new BrandingHub(new IBranding[] { new DictionaryBranding(new Dictionary<string, object> { ["LoginConnectionMethodStringArray"] = "Carrier pigeon" }), discovered }));
+            try
+            {
+                UiContext.Execute(() => _app.Scope.Resolve<IViewService>().NavigateTo(new NavigateOptions("ViewRole.Login", null) { State = StateObject.New() }));
+                var login = _app.Opened<LoginView>();
+                UiContext.Execute(() => { login.Username = "alice@ixririx.com"; login.Password = "alice-secret"; login.Login(); });
+
+                App.Until(() => Ui(() => login.Controls["login"].Enabled));
+                Assert.NotEqual("", Ui(() => login.Status));
+                Assert.False(_app.Session.IsLoggedIn);
+            }
+            finally
+            {
+                Branding.Load(discovered);
+            }
         }
 
         // Contact lookup: the address book view searches the Mock CRM add-in.

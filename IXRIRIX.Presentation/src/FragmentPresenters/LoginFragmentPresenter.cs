@@ -7,6 +7,7 @@ using IXRIRIX.Common.Branding;
 using IXRIRIX.Common.Core;
 using IXRIRIX.Common.Extensions;
 using IXRIRIX.Common.Localization;
+using IXRIRIX.Common.Logging;
 using IXRIRIX.Common.Platform;
 using IXRIRIX.Common.Preferences;
 using IXRIRIX.Common.Presentation;
@@ -54,15 +55,16 @@ namespace IXRIRIX.Presentation.FragmentPresenters {
 		public string[] DirectoryModes { get; set; }
 
 		protected override void OnAttachFragment() {
-			// Load failures are swallowed, which also skips the PerformLogin subscription below.
+			// Load failures are logged; the PerformLogin subscription below is made either way.
 			base.OnAttachFragment();
 			
 			try {
 				LoadLoginData( Fragment );
-	            Fragment.PerformLogin += ViewOnPerformLogin;
 			}
-			catch {
+			catch( Exception ex ) {
+				Logger.Exception( ex );
 			}
+			Fragment.PerformLogin += ViewOnPerformLogin;
 		}
 
 		protected override void OnDetachFragment() {
@@ -129,8 +131,7 @@ namespace IXRIRIX.Presentation.FragmentPresenters {
 
 			f.ConnectionMethods = fCs;
 			// connectionMethods.First() throws when no branded connection method parses; the
-			// exception reaches the catch in OnAttachFragment, which swallows it, so PerformLogin
-			// is then never subscribed.
+			// exception reaches the catch in OnAttachFragment, which logs it.
 			f.SelectedConnectionMethod = (connectionMethods.Contains( cMethod ) ? cMethod : connectionMethods.First()).ToString();
 
 			var directoryModes = new System.Collections.Generic.HashSet<DirectoryMode>();
@@ -140,8 +141,7 @@ namespace IXRIRIX.Presentation.FragmentPresenters {
 				Preferences.Default.GetStringOrDefault( "Login.DirectoryMode" ).ToSafeEnum( DirectoryMode.AutoDetect );
 
 			f.DirectoryModes = fMs;
-			// Same rule for directory modes: an empty or unparseable branding list throws here and
-			// leaves the fragment without a login handler.
+			// Same rule for directory modes: an empty or unparseable branding list throws here.
 			f.SelectedDirectoryMode = (directoryModes.Contains( mode ) ? mode : directoryModes.First()).ToString();
 
 		}
