@@ -85,7 +85,7 @@ public class AddressBookRecordEditFragmentPresenter : FragmentPresenter<IAddress
         Fragment.Op -= FragmentOnOp;
         Fragment.Op += FragmentOnOp;
         // The record is loaded off the calling thread. The fragment is touched only inside
-        // OnFragment.
+        // OnFragment; a failed load is logged.
         Task.Run(async () =>
         {
             if (record == null)
@@ -102,7 +102,7 @@ public class AddressBookRecordEditFragmentPresenter : FragmentPresenter<IAddress
                 f.RecordViewModel =
                     new AddressBookRecordViewModel((CrmAddressBookRecordModel)record, this).ActivateInline(this);
             });
-        });
+        }).ContinueWith(t => Logger.Exception(t.Exception), TaskContinuationOptions.OnlyOnFaulted);
     }
 
     private void ViewOnStateChanged(object sender, System.EventArgs e)
