@@ -170,8 +170,8 @@ namespace IXRIRIX.Presentation.FragmentPresenters {
 			Enum.GetValues(typeof(AppCap)).Cast<AppCap>().ForEach(f => caps.Add(f));
 			_forbiddenBrandingCaps.ForEach(f => caps.Remove(f));
 			_dynamicForbiddenCaps.ForEach(f => caps.Remove(f));
-			// MyAvailability is kept only while the state has the Syncing flag, and Peervoice only
-			// while both the availability and profile states have the Disabled flag.
+			// MyAvailability is kept only while the availability state has the Write flag, and
+			// Peervoice only while both the availability and profile states have the Read flag.
 			if (!_peerHubManager.MyAvailabilityState.HasFlag(MyState.Write))
 				caps.Remove(AppCap.MyAvailability);
 			if (!_peerHubManager.MyAvailabilityState.HasFlag(MyState.Read))
