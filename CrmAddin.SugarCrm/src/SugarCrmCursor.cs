@@ -41,10 +41,13 @@ namespace CrmAddin.SugarCrm {
             }
 
             // Completing the queue once every load task ends is what lets MoveNext see IsCompleted
-            // and return an empty page, or the error of a failed load (a cancelled one is not).
+            // and return an empty page, or the error of a failed load; a load cancelled by a page's
+            // token is not one, but one that ended cancelled by itself (a request timeout) is.
             Task.WhenAll(tasks).ContinueWith(t => {
                 if (t.IsFaulted)
                     _error = t.Exception.InnerException;
+                else if (t.IsCanceled && !_canceller.IsCancellationRequested)
+                    _error = new TaskCanceledException(t);
                 _operations.CompleteAdding();
             }, TaskScheduler.Current);
         }
