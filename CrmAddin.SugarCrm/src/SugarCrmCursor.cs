@@ -18,6 +18,7 @@ namespace CrmAddin.SugarCrm {
         private CancellationTokenSource _canceller;
         private readonly SugarCrmAddin _addin;
         private Exception _error;
+        private Task _loading;
 
         public SugarCrmCursor(SugarCrmAddin addin, CursorParameters parameters) {
             this._parameters = parameters;
@@ -43,7 +44,7 @@ namespace CrmAddin.SugarCrm {
             // Completing the queue once every load task ends is what lets MoveNext see IsCompleted
             // and return an empty page, or the error of a failed load; a load cancelled by a page's
             // token is not one, but one that ended cancelled by itself (a request timeout) is.
-            Task.WhenAll(tasks).ContinueWith(t => {
+            _loading = Task.WhenAll(tasks).ContinueWith(t => {
                 if (t.IsFaulted)
                     _error = t.Exception.InnerException;
                 else if (t.IsCanceled && !_canceller.IsCancellationRequested)
@@ -56,7 +57,7 @@ namespace CrmAddin.SugarCrm {
             // Cancelling a page also cancels the module loads, so later pages only drain records
             // already queued.
             cancel.Register(() => {
-                _canceller.Cancel();
+                _canceller?.Cancel();
             });
 
             if (_operations.IsCompleted)
@@ -88,6 +89,10 @@ namespace CrmAddin.SugarCrm {
         }
 
         public void Dispose() {
+            // The loads are cancelled and their completion awaited first, so neither touches the
+            // queue or the canceller after they are disposed.
+            _canceller?.Cancel();
+            _loading?.Wait();
             _operations?.Dispose();
             _operations = null;
             _canceller?.Dispose();
