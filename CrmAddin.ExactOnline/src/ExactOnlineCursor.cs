@@ -94,21 +94,20 @@ namespace CrmAddin.ExactOnline
         }
 
         /// <summary>
-        /// Returns the timestamp of the last entity whose start date has passed, which becomes the
-        /// next sync position; it is 0 if none qualified, so the caller's position falls back to
-        /// zero.
+        /// Returns the timestamp of the last entity handled, which becomes the next sync position;
+        /// it is the given position if none was handled, so the position never falls back.
         /// </summary>
-        private long AddOperations(Entity[] entities)
+        private long AddOperations(Entity[] entities, long position)
         {
-            long max = 0;
+            long max = position;
             foreach (var entity in entities)
             {
                 if (_canceller.IsCancellationRequested)
                 {
                     break;
                 }
-                // Entities whose start date lies in the future produce no operation and do not
-                // move the position forward.
+                // Entities whose start date lies in the future produce no operation but still move
+                // the position forward, so the next page follows them.
                 if (entity.StartDate <= DateTime.UtcNow)
                 {
                     CursorOperationType type;
@@ -128,10 +127,10 @@ namespace CrmAddin.ExactOnline
                         var operation = new CursorOperation(type, new AddressBookRecord(rt, entity.ID, type == CursorOperationType.Deleted ? new AddressBookField[0] : entity.GetABFields()));
                         _operations.Add(operation);
                     }
-                    // The position is taken from the last qualifying entity, not the largest, so
-                    // it assumes each page arrives in timestamp order.
-                    max = entity.Timestamp;
                 }
+                // The position is taken from the last entity, not the largest, so it assumes each
+                // page arrives in timestamp order.
+                max = entity.Timestamp;
             }
             return max;
         }
@@ -147,7 +146,7 @@ namespace CrmAddin.ExactOnline
                 {
                     break;
                 }
-                _addin.Settings.AccountsTimestamp = AddOperations(accounts);
+                _addin.Settings.AccountsTimestamp = AddOperations(accounts, _addin.Settings.AccountsTimestamp);
             }
             await _addin.Settings.Save().ConfigureAwait(false);
         }
@@ -166,7 +165,7 @@ namespace CrmAddin.ExactOnline
                 // contact already carries its photo.
                 await Task.WhenAll(contacts.Select(c => DownloadContactPictureAsync(c))).ConfigureAwait(false);
 
-                _addin.Settings.ContactsTimestamp = AddOperations(contacts);
+                _addin.Settings.ContactsTimestamp = AddOperations(contacts, _addin.Settings.ContactsTimestamp);
             }
             await _addin.Settings.Save().ConfigureAwait(false);
         }

@@ -78,6 +78,18 @@ namespace CrmBatch04.Tests
             Assert.Equal("Contacts", TypeOf("c0000000-0000-0000-0000-000000000005"));
         }
 
+        // The last page of contacts holds only contacts that start in the future: the sync still ends, without them.
+        [Fact]
+        public void ASyncEndsWhenTheLastContactsStartInTheFuture()
+        {
+            var (addin, _) = SignedIn("exact6");
+
+            var sync = System.Threading.Tasks.Task.Run(() => Sync(addin, true));
+
+            Assert.True(sync.Wait(TimeSpan.FromSeconds(60)), "sync still running");
+            Assert.DoesNotContain(sync.Result, o => o.AddressBookRecord.Id == "c0000000-0000-0000-0000-000000000006" || o.AddressBookRecord.Id == "c0000000-0000-0000-0000-000000000007");
+        }
+
         [Fact]
         public void ShowsRelatedDataAndLogsACommunicationNote()
         {
