@@ -36,7 +36,7 @@ namespace CrmBatch11.Tests
             return addin;
         }
 
-        private MethodCrmAddin Loaded(string id)
+        private MethodCrmAddin Loaded(string id, DateTime? lastSyncUtc = null)
         {
             var addin = Configured(id, "method-key-1", c =>
             {
@@ -44,6 +44,14 @@ namespace CrmBatch11.Tests
                 App.Until(() => users.Items.Count == 2);
                 users.Value = "8";
             });
+            if (lastSyncUtc != null)
+            {
+                // The stored settings as an earlier sync left them: its start time, after a cache reset today.
+                var config = Newtonsoft.Json.Linq.JObject.Parse(Crm.Storage(_app, id).GetString("config.json").Result);
+                config["LastCacheUtc"] = lastSyncUtc.Value;
+                config["LastCacheResetUtc"] = DateTime.UtcNow;
+                Crm.Storage(_app, id).SetString("config.json", config.ToString()).Wait();
+            }
             addin.Load(Crm.Storage(_app, id)).Wait();
             return addin;
         }
@@ -59,6 +67,18 @@ namespace CrmBatch11.Tests
             Assert.Subset(synced.Select(r => r.FirstName + " " + r.LastName).ToHashSet(), new[] { "Carl Contact", "Mary Method", "Mona Method" }.ToHashSet());
             Assert.Equal("Contact Cars", Assert.Single(caller).CompanyName);
             Assert.Equal(new[] { "Mary", "Mona" }, methods.Select(r => r.FirstName).OrderBy(n => n));
+        }
+
+        // Mona was created before the last sync and edited after it; Carl has not changed since.
+        [Fact]
+        public void ASyncFromTheLastOneBringsAContactEditedSince()
+        {
+            var addin = Loaded("method4", new DateTime(2024, 6, 1, 0, 0, 0, DateTimeKind.Utc));
+
+            var synced = Crm.Sync(addin, false);
+
+            Assert.Equal(CursorOperationType.Changed, Assert.Single(synced, o => o.AddressBookRecord.FirstName == "Mona").OperationType);
+            Assert.DoesNotContain(synced, o => o.AddressBookRecord.FirstName == "Carl");
         }
 
         [Fact]

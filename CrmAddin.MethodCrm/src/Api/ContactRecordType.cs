@@ -304,9 +304,9 @@ namespace CrmAddin.MethodCrm.Api
             // The default DateTime means no date filter.
             if (modifiedSince != default(DateTime))
             {
-                // Only records whose EntityCreatedDate is on or after the given time are returned.
+                // Only records whose LastModifiedDate is on or after the given time are returned.
                 // The time is written without a zone suffix.
-                query["filter"] = string.Format(System.Globalization.CultureInfo.InvariantCulture, "EntityCreatedDate ge '{0:yyyy-MM-ddTHH:mm:ss}'", modifiedSince);
+                query["filter"] = string.Format(System.Globalization.CultureInfo.InvariantCulture, "LastModifiedDate ge '{0:yyyy-MM-ddTHH:mm:ss}'", modifiedSince);
             }
             return await GetAsync<JObject>($"{tableName}?{query}")
                        .ConfigureAwait(false);

@@ -48,7 +48,7 @@ namespace StubServers.Crm
                     // A new customer gets its contact row too, with the same names, company, phone and e-mail.
                     if (table == "Customer")
                     {
-                        var contact = new JsonObject { ["RecordID"] = (++next).ToString(), ["EntityCreatedDate"] = DateTime.UtcNow.ToString("s") };
+                        var contact = new JsonObject { ["RecordID"] = (++next).ToString(), ["EntityCreatedDate"] = DateTime.UtcNow.ToString("s"), ["LastModifiedDate"] = DateTime.UtcNow.ToString("s") };
                         foreach (var field in new[] { "FirstName", "LastName", "CompanyName", "Phone", "Email" }.Where(row.ContainsKey))
                             contact[field] = row[field].DeepClone();
                         store["Contacts"].AsArray().Add(contact);
