@@ -24,6 +24,7 @@ namespace CrmAddin.ExactOnline
         private BlockingCollection<CursorOperation> _operations;
         private CancellationTokenSource _canceller;
         private Exception _syncError;
+        private Task _syncing;
 
         public ExactOnlineCursor(ExactOnlineAddin addin, CursorParameters parameters)
         {
@@ -71,7 +72,7 @@ namespace CrmAddin.ExactOnline
 
             // Failures in any sync loop are logged and then reported by MoveNext; CompleteAdding in
             // finally always runs so MoveNext never waits forever on an abandoned queue.
-            Task.Run(async () =>
+            _syncing = Task.Run(async () =>
             {
                 var whenAll = Task.WhenAll(tasks);
                 try
@@ -293,6 +294,17 @@ namespace CrmAddin.ExactOnline
 
         public void Dispose()
         {
+            // The sync loops are cancelled and awaited first, so none of them touches the queue or
+            // the canceller after they are disposed.
+            _canceller?.Cancel();
+            try
+            {
+                _syncing?.Wait();
+            }
+            catch (AggregateException)
+            {
+                // Cancelled before it started.
+            }
             _operations?.Dispose();
             _operations = null;
 
