@@ -91,6 +91,17 @@ namespace CrmBatch06.Tests
             Assert.Equal("PERSON|party/id/3102", Assert.Single(addin.Search(Crm.ByNumber("+49 170 5550199")).Result).Id);
         }
 
+        // A record is found again by the id that a search gave it, party type prefix and all.
+        [Fact]
+        public void FindsAPartyByItsId()
+        {
+            var addin = Addin("weclapp6");
+
+            var found = addin.Search(new IXRIRIX.Common.Core.SearchParameters { Id = "PERSON|party/id/3103", Count = 1 }).Result;
+
+            Assert.Equal("Lars", Assert.Single(found).FirstName);
+        }
+
         [Fact]
         public void AWrongTokenIsRefused()
         {

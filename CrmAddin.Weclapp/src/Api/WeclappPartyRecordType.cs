@@ -186,11 +186,12 @@ namespace CrmAddin.Weclapp.Api
 		{
 			if (!string.IsNullOrEmpty(searchParameters.Id))
 			{
-				// A direct id lookup only succeeds for ids in this type's "party/..." form; any
-				// other id returns an empty result without a request.
-				if (searchParameters.Id.StartsWith(Id + "/"))
+				// The party type prefix up to '|' is dropped; a direct id lookup only succeeds for
+				// ids of this type's "party/..." form, any other id returns an empty result without a request.
+				var path = searchParameters.Id.Substring(searchParameters.Id.IndexOf('|') + 1);
+				if (path.StartsWith(Id + "/"))
 				{
-					var json = await Weclapp.Client.GetOrDefaultAsync(searchParameters.Id).ConfigureAwait(false);
+					var json = await Weclapp.Client.GetOrDefaultAsync(path).ConfigureAwait(false);
 					if (json != null)
 					{
 						return new[] { GetAddressBookRecordFromJson(json) };
