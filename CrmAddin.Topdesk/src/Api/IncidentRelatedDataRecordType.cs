@@ -24,9 +24,9 @@ namespace CrmAddin.Topdesk.Api
                 new(RelatedFieldWellKnownName.DateTime, "Created At", "creationDate"),
                 new(RelatedFieldWellKnownName.DateTime, "Call Date", "callDate"),
                 new(RelatedFieldWellKnownName.Other, "Updated At", "modificationDate"),
-                new(RelatedFieldWellKnownName.DateTime, "Closed At", "closedDate"),
-                new(RelatedFieldWellKnownName.DateTime, "Completed At", "completedDate"),
-                new(RelatedFieldWellKnownName.DateTime, "Target Date", "targetDate"),
+                new(RelatedFieldWellKnownName.Other, "Closed At", "closedDate"),
+                new(RelatedFieldWellKnownName.Other, "Completed At", "completedDate"),
+                new(RelatedFieldWellKnownName.Other, "Target Date", "targetDate"),
 
                 // dynamic fields
                 new(RelatedFieldWellKnownName.Other, "Status", "status"),
