@@ -472,9 +472,9 @@ namespace CrmAddin.Freshdesk
 			if (relatedDataTypes == null || relatedDataTypes.Length != 1 || relatedDataTypes[0].Id != "Tickets")
 				throw new NotSupportedException("The only related data type supported is Tickets.");
 
-			var json = await Client.GetTicketsByEmailAddressAsync(search.EmailAddress, search.Offset + search.Count, includeDescription: true).ConfigureAwait(false);
+			var json = await Client.GetTicketsByEmailAddressAsync(search.EmailAddress, int.MaxValue, includeDescription: true).ConfigureAwait(false);
 			var tkts = json.Select(j => _ticketType.GetRelatedDataRecordFromJson(j));
-			// Tickets are filtered to the inclusive date range before Skip and Take are applied.
+			// All fetched tickets are filtered to the inclusive date range before Skip and Take are applied.
 			tkts = tkts.Where(t => t.DateTimeUtc >= search.StartDate && t.DateTimeUtc <= search.EndDate).Skip(search.Offset).Take(search.Count);
 			return tkts.ToArray();
 		}

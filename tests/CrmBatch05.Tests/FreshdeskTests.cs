@@ -63,6 +63,23 @@ namespace CrmBatch05.Tests
             Assert.Contains(_app.Desktop.Opened, u => u.StartsWith("https://acme.freshdesk.com/") && u.Contains("801"));
         }
 
+        // The tickets within the dates asked are paged after the date filter, so a newer ticket does not take the page's place.
+        [Fact]
+        public void ListsTheTicketsOfAnAddressWithinTheDates()
+        {
+            var addin = Loaded("freshdesk5");
+            var anna = addin.Search(Crm.ByName("anna")).Result.Single();
+            var call = new CallActivityObject { Start = DateTime.UtcNow.AddMinutes(-2), Duration = TimeSpan.FromMinutes(2), Direction = IXRIRIX.Common.CallDirection.Incoming };
+            addin.DoActivityAction(addin.GetActions(anna).Single(a => a.Action == "CreatePhoneActivity"), call).Wait();
+
+            var november = addin.GetRelatedDataBySearchParameters(new IXRIRIX.Common.Core.RelatedSearchParameters
+            {
+                EmailAddress = "anna@northwind.example", StartDate = new DateTime(2026, 11, 1, 0, 0, 0, DateTimeKind.Utc), EndDate = new DateTime(2026, 11, 30, 0, 0, 0, DateTimeKind.Utc), Count = 1
+            }, anna.Type.RelatedDataRecordTypes.ToArray()).Result;
+
+            Assert.Equal("tickets/11", Assert.Single(november).Id);
+        }
+
         // A contact saved through the add-in is created and comes with the seed contacts in the sync.
         [Fact]
         public void AddsAContactAndSyncs()
