@@ -516,7 +516,7 @@ namespace CrmAddin.Topdesk
                 throw new NotSupportedException("The only related data type supported is Tickets.");
             }
 
-            var incidents = await Client.GetIncidentsByEmailAddressAsync(search.EmailAddress, search.Offset + search.Count).ConfigureAwait(false);
+            var incidents = await Client.GetIncidentsByEmailAddressAsync(search.EmailAddress, int.MaxValue).ConfigureAwait(false);
             AddinRecord[] tickets = incidents.Select(
                 (JObject j) => _incidentRelatedDataType.GetRelatedDataRecordFromJson(j))
                 .Where((RelatedDataRecord t) => t.DateTimeUtc >= search.StartDate && t.DateTimeUtc <= search.EndDate)

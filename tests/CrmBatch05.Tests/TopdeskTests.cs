@@ -62,6 +62,24 @@ namespace CrmBatch05.Tests
             Assert.Contains("https://acme.topdesk.net/tas/secure/person?action=show&unid=p-1", _app.Desktop.Opened);
         }
 
+        // The incidents within the dates asked are paged after the date filter, so an older incident does not take the page's place.
+        [Fact]
+        public void ListsTheIncidentsOfAnAddressWithinTheDates()
+        {
+            var addin = Loaded("topdesk4");
+            var anna = Crm.Sync(addin).Select(o => o.AddressBookRecord).Single(r => r?.Id == "Person/p-1");
+            var since = DateTime.UtcNow.AddSeconds(-1);
+            var call = new CallActivityObject { Start = DateTime.UtcNow.AddMinutes(-2), Duration = TimeSpan.FromMinutes(2), Direction = IXRIRIX.Common.CallDirection.Incoming };
+            addin.DoActivityAction(addin.GetActions(anna).Single(a => a.Action == "CreatePhoneActivity"), call).Wait();
+
+            var recent = addin.GetRelatedDataBySearchParameters(new IXRIRIX.Common.Core.RelatedSearchParameters
+            {
+                EmailAddress = "anna@northwind.example", StartDate = since, EndDate = DateTime.UtcNow.AddMinutes(1), Count = 1
+            }, anna.Type.RelatedDataRecordTypes.ToArray()).Result;
+
+            Assert.True(((RelatedDataRecord)Assert.Single(recent)).DateTimeUtc >= since);
+        }
+
         [Fact]
         public void AWrongApplicationPasswordIsRefusedAtLoad()
         {
