@@ -173,13 +173,6 @@ namespace CrmAddin.XsiContacts
             if (addressBookRecord.TelephoneNumbers.FirstOrDefault().IsNullOrEmpty())
                 throw new UserFriendlyException("Please enter all mandatory fields");
 
-            // An edit is done as delete then save, because the entry name is also its id. If the
-            // save below fails, the old entry is already gone.
-            if (!String.IsNullOrEmpty(addressBookRecord.Id))
-            {
-                await Delete(addressBookRecord);
-            }
-
             // The stored name is "contact; company", so semicolons typed by the user are turned
             // into commas to keep that single separator. For example contact "A;B" with company
             // "C" is stored as "A,B; C".
@@ -188,6 +181,16 @@ namespace CrmAddin.XsiContacts
             {
                 var company = addressBookRecord.CompanyName.Replace(';', ',');
                 id = id + "; " + company;
+            }
+
+            // The entry name is also its id and the service refuses a second entry of the same
+            // name, so an edit that keeps the name is done as delete then save. An edit that
+            // renames deletes the old entry only after the new one is saved, so a failed save
+            // leaves the old entry in place.
+            var renamed = !String.IsNullOrEmpty(addressBookRecord.Id) && !String.Equals(UnhackId(addressBookRecord.Id), id, StringComparison.OrdinalIgnoreCase);
+            if (!String.IsNullOrEmpty(addressBookRecord.Id) && !renamed)
+            {
+                await Delete(addressBookRecord);
             }
 
             var xsiPersonal = new Personal()
@@ -212,6 +215,11 @@ namespace CrmAddin.XsiContacts
             else
             {
                 await HttpClient.SavePersonalRecord(xsiPersonal);
+            }
+
+            if (renamed)
+            {
+                await Delete(addressBookRecord);
             }
 
             // The returned id is built from the name just saved, so a later delete can find the

@@ -62,6 +62,29 @@ namespace CrmDirectories.Tests
             }
         }
 
+        // A rename is saved before the old entry is deleted: a name the list already holds is refused, and the entry stays as it was.
+        [Fact]
+        public void ARenameTheServerRefusesKeepsTheEntry_AndARenameThatIsSavedReplacesIt()
+        {
+            using (var addin = Load("alice-pw"))
+            {
+                var name = "Lena Lark " + Guid.NewGuid().ToString("N").Substring(0, 6);
+                var record = addin.CreateEmptyRecord("#Xsi_Personal");
+                Set(record, "Name", name);
+                Set(record, "Telephone", "+441134960555");
+                var saved = addin.Save(record).Result;
+
+                Set(saved, "Name", "Henry Hill");
+                Crm.Error(() => addin.Save(saved).Wait());
+                var lena = Crm.Sync(addin).Select(o => o.AddressBookRecord).Single(r => r.ContactName == name);
+                Assert.Equal((saved.Id, "+441134960555"), (lena.Id, lena.TelephoneNumbers.Single()));
+
+                Set(lena, "Name", name + " Lee");
+                addin.Delete(addin.Save(lena).Result).Wait();
+                Assert.DoesNotContain(Crm.Sync(addin), o => o.AddressBookRecord.ContactName.StartsWith(name));
+            }
+        }
+
         [Fact]
         public void AnEntryWithNoNumberIsRefusedBeforeAnythingIsSent_AndAWrongPasswordFailsTheLoad()
         {

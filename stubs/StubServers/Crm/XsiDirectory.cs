@@ -1,8 +1,8 @@
 // Stands in for the phone-list directories of the BroadWorks XSI server (CrmAddin.XsiContacts, through Device.Xsi's XsiHttpClient), on
 // Xsi.cs's server: XSI-Actions user/{user}/directories/personal (GET a page: start is 1-based, results the page size; POST adds
-// the <Personal> entries; DELETE personal/{name} removes one), and GET groupcommon and enterprisecommon (the phone lists of the
-// user's group and enterprise). Users sign in with Basic auth (stubs/data/xsi.json); the lists come from
-// stubs/data/xsidirectory.json.
+// the <Personal> entries, refused with a 400 ErrorInfo when the list already holds one of their names; DELETE personal/{name}
+// removes one), and GET groupcommon and enterprisecommon (the phone lists of the user's group and enterprise). Users sign in with
+// Basic auth (stubs/data/xsi.json); the lists come from stubs/data/xsidirectory.json.
 using System.Text;
 using System.Text.Json.Nodes;
 using System.Xml.Linq;
@@ -47,13 +47,12 @@ namespace StubServers.Crm
             {
                 var body = XElement.Parse(await new StreamReader(rq.Body).ReadToEndAsync());
                 var list = Personal(user);
-                foreach (var e in body.Elements(Ns + "entry"))
-                {
-                    var name = (string)e.Element(Ns + "name");
-                    foreach (var same in list.Where(x => (string)x["name"] == name).ToArray())
-                        list.Remove(same);
-                    list.Add(new JsonObject { ["name"] = name, ["number"] = (string)e.Element(Ns + "number") });
-                }
+                var entries = body.Elements(Ns + "entry").ToList();
+                if (entries.Any(e => list.Any(x => (string)x["name"] == (string)e.Element(Ns + "name"))))
+                    return Results.Text(new XElement(Ns + "ErrorInfo", new XElement(Ns + "summary", "An entry with this name already exists."),
+                        new XElement(Ns + "summaryEnglish", "An entry with this name already exists."), new XElement(Ns + "errorCode", 4302)).ToString(), "application/xml", statusCode: 400);
+                foreach (var e in entries)
+                    list.Add(new JsonObject { ["name"] = (string)e.Element(Ns + "name"), ["number"] = (string)e.Element(Ns + "number") });
                 return Results.Ok();
             });
             actions.MapDelete("/personal/{name}", (string user, string name) =>
