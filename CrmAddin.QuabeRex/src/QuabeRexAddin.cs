@@ -468,7 +468,8 @@ namespace CrmAddin.QuabeRex
                 var newContact = await Client.CreateEntity($"relationships/{newJson["relationship_id"]}/contacts/", json).ConfigureAwait(false); // create contact
             }
 
-            return addressBookRecord;
+            // The created relationship is returned, so the caller gets its id to show or link it.
+            return rRt.GetAddressBookRecordFromJson(newJson);
         }
         public Task Delete(AddressBookRecord addressBookRecord)
         {

@@ -48,9 +48,10 @@ namespace CrmBatch02.Tests
             Assert.Equal(new[] { "Drivers/d1", "Notes/n1", "Opportunities/o1", "Quotes/q1", "Quotes/q2" }, related.Select(r => r.Id).OrderBy(i => i));
         }
 
-        // A saved private individual is created as a relationship and found by its name.
+        // A saved private individual is created as a relationship and found by its name; the saved record that comes back is that
+        // relationship, so it can be shown.
         [Fact]
-        public async Task SavesAPrivateIndividualAndFindsIt()
+        public async Task SavesAPrivateIndividualAndFindsIt_AndShowsTheSavedRecord()
         {
             var addin = await Load("qv-key-1");
             var last = "Oakes" + System.Guid.NewGuid().ToString("N").Substring(0, 6);
@@ -58,9 +59,12 @@ namespace CrmBatch02.Tests
             record.FirstName = "Tilly";
             record.LastName = last;
 
-            await addin.Save(record);
+            var saved = await addin.Save(record);
+            await addin.DoAction(addin.GetActions(saved).Single(a => a.Action == "ShowRecord"));
 
-            Assert.Equal("Tilly " + last, (await addin.Search(new SearchParametersModel(last).ToSearchParameters(_app.Session.DeviceHub.Area))).Single(r => r.Id.StartsWith("relationship/")).ContactName);
+            var found = (await addin.Search(new SearchParametersModel(last).ToSearchParameters(_app.Session.DeviceHub.Area))).Single(r => r.Id.StartsWith("relationship/"));
+            Assert.Equal(("Tilly " + last, found.Id), (found.ContactName, saved.Id));
+            Assert.Contains(_app.Desktop.Opened, u => u.EndsWith("," + found.Id.Split('/')[1]));
         }
 
         [Fact]
