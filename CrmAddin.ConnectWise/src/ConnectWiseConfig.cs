@@ -67,11 +67,11 @@ namespace CrmAddin.ConnectWise
             _currentSettings.CompanyId = _CompanyId.Value;
             _currentSettings.PublicKey = _PublicKey.Value;
             _currentSettings.PrivateKey = _PrivateKey.Value;
-            // Convert.ToInt32 turns a null value into 0 but throws FormatException on empty or
-            // non-numeric text, so saving fails if a list holds such a value.
-            _currentSettings.ActivityUserId = Convert.ToInt32(_members.Value, CultureInfo.InvariantCulture);
-            _currentSettings.ActivityStatusId = Convert.ToInt32(_statusTypes.Value, CultureInfo.InvariantCulture);
-            _currentSettings.ActivityTypeId = Convert.ToInt32(_activityTypes.Value, CultureInfo.InvariantCulture);
+            // A list with no selection (still loading) keeps the stored id. Convert.ToInt32 throws
+            // FormatException on empty or non-numeric text, so saving fails if a list holds such a value.
+            _currentSettings.ActivityUserId = Convert.ToInt32(_members.Value ?? _currentSettings.ActivityUserId, CultureInfo.InvariantCulture);
+            _currentSettings.ActivityStatusId = Convert.ToInt32(_statusTypes.Value ?? _currentSettings.ActivityStatusId, CultureInfo.InvariantCulture);
+            _currentSettings.ActivityTypeId = Convert.ToInt32(_activityTypes.Value ?? _currentSettings.ActivityTypeId, CultureInfo.InvariantCulture);
 
             // Selected values that are not strings become null entries through the "as" cast.
             _currentSettings.EnabledEntityTypeNames = _enabledEntityNames.SelectedValues.Select(v => v as string).ToArray();

@@ -1,6 +1,9 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
+using System.Net.Http;
+using System.Net.Http.Headers;
+using System.Text;
 using System.Threading;
 using CrmAddin.ConnectWise;
 using Domain.Tests;
@@ -8,6 +11,7 @@ using IXRIRIX.Common;
 using IXRIRIX.Common.Core;
 using IXRIRIX.Common.CrmAddin;
 using IXRIRIX.Common.Localization;
+using Newtonsoft.Json.Linq;
 using Xunit;
 
 namespace CrmBatch09.Tests
@@ -88,6 +92,35 @@ namespace CrmBatch09.Tests
             var ids = Crm.Sync(addin).Select(o => o.AddressBookRecord.Id).ToList();
 
             Assert.Subset(ids.ToHashSet(), new HashSet<string> { "contacts/31", "contacts/32", "companies/250", "companies/251" });
+        }
+
+        // Opening the settings page again refreshes its lists in the background; saving it before they are back keeps the
+        // member, status and type chosen before, so a call logged afterwards still carries them.
+        [Fact]
+        public void SavingThePageBeforeItsListsAreBackKeepsTheChosenMemberStatusAndType()
+        {
+            var addin = Loaded("cw5");
+            Crm.Configure(_app, addin, new Dictionary<string, string>());
+            addin.Load(Crm.Storage(_app, "cw5")).Wait();
+            var maya = addin.Search(new SearchParameters { Id = "contacts/31" }).Result.Single();
+
+            var activity = addin.DoActivityAction(addin.GetActions(maya).First(a => a.Action == "CreatePhoneActivityAndShow"), new CallActivityObject { Start = DateTime.UtcNow, Duration = TimeSpan.FromMinutes(1), Direction = CallDirection.Outgoing }).Result;
+            var stored = (JObject)Get("sales/activities?conditions=id=" + activity.Id.Substring(9)).Single();
+
+            Assert.Equal(7, (int)stored["assignTo"]["id"]);
+            Assert.Equal(1, (int)stored["status"]["id"]);
+            Assert.Equal(3, (int)stored["type"]["id"]);
+        }
+
+        // Reads the stand-in's store with the same keys.
+        private static JArray Get(string path)
+        {
+            using (var http = new HttpClient())
+            {
+                http.DefaultRequestHeaders.Authorization = new AuthenticationHeaderValue("Basic", Convert.ToBase64String(Encoding.UTF8.GetBytes("acme+pub-key-1:priv-key-1")));
+                http.DefaultRequestHeaders.Add("clientId", "test");
+                return JArray.Parse(http.GetStringAsync("https://api-na.myconnectwise.net/v4_6_release/apis/3.0/" + path).Result);
+            }
         }
 
         [Fact]
