@@ -243,8 +243,9 @@ namespace CrmAddin.Act
       }
 
       // The final clause must not carry a trailing operator. If no criteria were produced at all,
-      // the list is empty and this line throws.
-      criteria[criteria.Count - 1].LogicalOperator = LogicalOperator.None;
+      // the list stays empty and the search leaves this type out.
+      if (criteria.Count != 0)
+        criteria[criteria.Count - 1].LogicalOperator = LogicalOperator.None;
       return criteria.ToArray();
     }
 

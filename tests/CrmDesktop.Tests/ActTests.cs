@@ -86,6 +86,15 @@ namespace CrmDesktop.Tests
             Assert.StartsWith("c{", brook[0].Id);
         }
 
+        // Companies map no e-mail field, so an e-mail search builds no criteria for them: it finds the contact alone.
+        [Fact]
+        public void SearchesByEmail()
+        {
+            var found = Search(new SearchParameters { EmailAddress = "tim@brook.example" });
+
+            Assert.Equal("Tim Holt", Assert.Single(found).ContactName);
+        }
+
         [Fact]
         public void LogsACallAsHistoryAndListsItAsRelatedData()
         {
