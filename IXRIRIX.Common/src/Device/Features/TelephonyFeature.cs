@@ -271,6 +271,7 @@ namespace IXRIRIX.Common.Device.Features
         protected async Task HandleTransferBlind(Call call, bool isRemoved)
         {
             bool complete, failed;
+            TransferCallObject obj = null;
             using (await _blindTransferObjectLock.LockAsync())
             {
                 if (_blindTransferObject == null)
@@ -288,15 +289,20 @@ namespace IXRIRIX.Common.Device.Features
                              call.CallState != CallState.Dialing &&
                              call.CallState != CallState.Ringback;
                 }
+
+                // The record is taken and cleared under the lock, so only one update completes
+                // or cancels the transfer.
+                if (complete || failed)
+                {
+                    obj = _blindTransferObject;
+                    _blindTransferObject = null;
+                }
             }
 
             // Dialtone, Dialing and Ringback leave the transfer pending, and the next update is
             // evaluated again.
-            if (complete || failed)
+            if (obj != null)
             {
-                var obj = _blindTransferObject;
-                _blindTransferObject = null;
-
                 if (complete)
                     await TransferComplete(obj.InitialCall, obj.ConsultCall);
                 else
