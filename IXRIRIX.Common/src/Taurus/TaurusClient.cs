@@ -77,6 +77,9 @@ public class TaurusClient
 
     IntPtr m_pTaurusController = IntPtr.Zero;
     System.Collections.Concurrent.ConcurrentDictionary<string, TaurusDevice> m_devices = new();
+    // Chains the add and remove handlers, so a quick remove cannot run before the add it follows.
+    readonly object m_deviceEventLock = new();
+    Task m_deviceEvents = Task.CompletedTask;
 
     TaurusClient()
     {
@@ -364,10 +367,10 @@ public class TaurusClient
     void OnTaurusDeviceAdd(IntPtr state, string uuid, string address, string secureAddress, string version, TaurusDeviceAbilityType abilityType,
         string name, string os, string cpu, string describe)
     {
-        // Handlers run on the thread pool so the native callback thread returns at once; the
-        // device is stored after OnDeviceAdd runs, so a handler calling GetDeviceList may not see
-        // it yet.
-        Task.Run(() =>
+        // Handlers run on the thread pool so the native callback thread returns at once, one after
+        // another in the order the callbacks came; the device is stored after OnDeviceAdd runs, so a
+        // handler calling GetDeviceList may not see it yet.
+        lock (m_deviceEventLock) m_deviceEvents = m_deviceEvents.ContinueWith(_ =>
         {
             var deviceEventArgs = new TaurusDevice(state, uuid, address, secureAddress, version, abilityType, name, os, cpu, describe);
             OnDeviceAdd?.Invoke(this, deviceEventArgs);
@@ -380,7 +383,7 @@ public class TaurusClient
         string name, string os, string cpu, string describe)
     {
         // A remove for an unknown uuid still raises OnDeviceRemove; TryRemove then does nothing.
-        Task.Run(() =>
+        lock (m_deviceEventLock) m_deviceEvents = m_deviceEvents.ContinueWith(_ =>
         {
             OnDeviceRemove?.Invoke(this, new TaurusDevice(state, uuid, address, secureAddress, version, abilityType, name, os, cpu, describe));
             m_devices.TryRemove(uuid, out var _);
