@@ -180,7 +180,7 @@ public class GraphDevice : DeviceBase, IDisposable
                         {
                             // Reads Email through dynamic because the member is typed as the base
                             // conversation member; this binds only when the runtime type has an
-                            // Email property and throws otherwise, which the catch below swallows.
+                            // Email property and throws otherwise, which the catch below logs.
                             var participant = Device.CreateContact(new ContactInfo($"sip:{((dynamic)member).Email}", member.DisplayName, member.Id));
                             displayName += " / " + member.DisplayName;
                             participants.Add(participant);
@@ -264,6 +264,7 @@ public class GraphDevice : DeviceBase, IDisposable
                 }
                 catch (Exception ex)
                 {
+                    Logger.Exception(ex);
                 }
             }
         }

@@ -111,6 +111,27 @@ namespace DevicesBatch02.Tests
             }
         }
 
+        // A call update that the device cannot process (here one that carries no participants list) is logged as an error.
+        [Fact]
+        public void CallUpdateThatFailsIsLogged()
+        {
+            var log = new IXRIRIX.Common.Logging.ListLoggerTarget();
+            IXRIRIX.Common.Logging.Logger.AddTarget(log);
+            var dev = Load("u-alice", "msal-teams-alice");
+            try
+            {
+                App.Until(() => dev.IsReady);
+                Devices.Post(Bot, "{\"users\":[\"u-alice\"],\"eventName\":\"CallUpdated\",\"call\":{\"id\":\"tc2\",\"resource\":{\"state\":\"established\",\"source\":{\"endpointType\":\"default\"}},"
+                    + "\"botData\":{\"user\":{\"participationMethod\":\"Callee\"},\"otherSideUser\":{\"id\":\"4:+447700900124\"}}}}");
+                App.Until(() => log.Entries.Any(e => e.Level == LogLevel.Error && e.MemberName == "OnCallUpdated"));
+            }
+            finally
+            {
+                lock (IXRIRIX.Common.Logging.Logger.Targets) IXRIRIX.Common.Logging.Logger.Targets.Remove(log);
+                Devices.Unload(_app, dev);
+            }
+        }
+
         [Fact]
         public void TokenGraphRefusesLeavesTheDeviceNotReady()
         {
