@@ -186,7 +186,8 @@ namespace CrmAddin.Legacy
             DateTimeOffset now = DateTimeOffset.UtcNow;
 
             foreach (MergedCallModel call in callsChanged.Calls) {
-                if (!_knownCalls.ContainsKey(call.Id)) {
+                bool known = _knownCalls.ContainsKey(call.Id);
+                if (!known) {
                     // The first sighting records LastState as Invalid, so the first update shows a
                     // transition from Invalid.
                     _knownCalls.Add(call.Id, new LegacyCallInfo {
@@ -198,9 +199,10 @@ namespace CrmAddin.Legacy
 
                 // LastState is read from the call stored on the previous event, before Call is
                 // replaced below. So LastState ends up as the previous state and State carries the
-                // new one, which lets the plug-in see the transition.
+                // new one, which lets the plug-in see the transition. A call seen for the first
+                // time has no previous event and keeps Invalid.
                 CallState state = _knownCalls[call.Id].Call?.CallState ?? CallState.None;
-                if (state != _knownCalls[call.Id].LastState) {
+                if (known && state != _knownCalls[call.Id].LastState) {
                     _knownCalls[call.Id].LastState = state;
                 }
 
