@@ -80,33 +80,42 @@ namespace Addin.Dialing.Engine.Windows
             OcrForm ocrForm = null;
             if (cfg.OcrDialing)
                 {
-                    // Language data must exist before OcrForm starts capturing.
-                    ExtractOcrData();
-
-                    UiContext.Execute(() =>
+                    try
                     {
-                        ocrForm = new OcrForm();
-                        ocrForm.MakeCall += (sender, args) =>
-                        {
-                            var w = (OcrForm)sender;
-                            if (w.Number != null)
-                            {
-                                Analyst.Current.TrackEvent("Dialing.ScreenRead.Dialed");
+                        // Language data must exist before OcrForm starts capturing.
+                        ExtractOcrData();
 
-                                try
+                        UiContext.Execute(() =>
+                        {
+                            ocrForm = new OcrForm();
+                            ocrForm.MakeCall += (sender, args) =>
+                            {
+                                var w = (OcrForm)sender;
+                                if (w.Number != null)
                                 {
-                                    host.MakeCall(w.Number.DialString);
+                                    Analyst.Current.TrackEvent("Dialing.ScreenRead.Dialed");
+
+                                    try
+                                    {
+                                        host.MakeCall(w.Number.DialString);
+                                    }
+                                    catch (Exception e)
+                                    {
+                                        Logger.Exception(e);
+                                    }
                                 }
-                                catch (Exception e)
-                                {
-                                    Logger.Exception(e);
-                                }
-                            }
-                        };
-                        // Capture uses the same token as the engine, so cancelling the engine also
-                        // stops screen reading.
-                        ocrForm.StartCapture(token);
-                    });
+                            };
+                            // Capture uses the same token as the engine, so cancelling the engine also
+                            // stops screen reading.
+                            ocrForm.StartCapture(token);
+                        });
+                    }
+                    catch (Exception e)
+                    {
+                        // Screen reading that cannot start (no language data, or data the engine cannot load)
+                        // is logged, and the other sources still run.
+                        Logger.Exception(e);
+                    }
                 }
 
             var backgroudTask = RunningTask.Start(async ztoken =>

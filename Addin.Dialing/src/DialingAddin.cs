@@ -156,14 +156,23 @@ namespace Addin.Dialing
 
             if (cfg.OcrDialing)
             {
-                // The OCR language data must be on disk before the OCR form starts capturing.
-                ExtractOcrData();
-                UiContext.Execute(() =>
+                try
                 {
-                    _ocrForm = new OcrForm();
-                    _ocrForm.MakeCall += OcrFormOnMakeCall;
-                    _ocrForm.StartCapture();
-                });
+                    // The OCR language data must be on disk before the OCR form starts capturing.
+                    ExtractOcrData();
+                    UiContext.Execute(() =>
+                    {
+                        _ocrForm = new OcrForm();
+                        _ocrForm.MakeCall += OcrFormOnMakeCall;
+                        _ocrForm.StartCapture();
+                    });
+                }
+                catch (Exception e)
+                {
+                    // Screen reading that cannot start (no language data, or data the engine cannot load)
+                    // is logged, and the other sources still run.
+                    Logger.Exception(e);
+                }
             }
 
             // The background loop serves only the focus, app and clipboard sources. OCR runs on

@@ -52,6 +52,7 @@ public class Ocr : IDisposable
         catch (Exception e)
         {
             e.Exception();
+            throw;
         }
     }
     public class InterimResult

@@ -1,4 +1,6 @@
 extern alias desktop;
+using System.Drawing;
+using System.IO;
 using System.Linq;
 using System.Threading;
 using System.Windows.Forms;
@@ -12,6 +14,7 @@ using IXRIRIX.Common.Platform;
 using IXRIRIX.Common.X.Extensions;
 using IXRIRIX.Domain.Managers;
 using IXRIRIX.Domain.Models;
+using TesseractOCR.Exceptions;
 using Xunit;
 using Window = desktop::IXRIRIX.Common.Windows.Native.Window;
 
@@ -139,6 +142,42 @@ namespace AddinsBatch01.Tests
             finally
             {
                 Addins.Disable(_app, addin);
+            }
+        }
+
+        // A language-data folder for the screen-read form's reader, holding these data files.
+        private string TessData(params string[] files)
+        {
+            var folder = Directory.CreateDirectory(Path.Combine(_app.Home, "tessdata" + System.Guid.NewGuid().ToString("N"))).FullName;
+            foreach (var f in files)
+                File.WriteAllText(Path.Combine(folder, f), "");
+            return folder;
+        }
+
+        // With no English data in the folder the reader fails as it is made, as with no folder, instead of being made
+        // without an engine and failing on the first screen read.
+        [Fact]
+        public void ScreenReadWithoutLanguageDataFailsAsItStarts()
+        {
+            Assert.Throws<TesseractException>(() => new Ocr(TessData()));
+        }
+
+        // Screen reading that cannot start (the language-data folder beside the program holds no data) leaves the
+        // other sources on: a copied number is still offered.
+        [Fact]
+        public void ScreenReadThatCannotStartLeavesClipboardDialingOn()
+        {
+            Directory.CreateDirectory(BaseDialingAddin.TessDataFolder);
+            var addin = Enable(new Configuration { ClipboardDialing = true, OcrDialing = true });
+            try
+            {
+                Platform.Current.CopyToClipboard("+44 20 7946 0556");
+                App.Until(() => Offered().Contains("+442079460556"));
+            }
+            finally
+            {
+                Addins.Disable(_app, addin);
+                Directory.Delete(BaseDialingAddin.TessDataFolder, true);
             }
         }
     }
