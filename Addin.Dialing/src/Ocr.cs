@@ -47,7 +47,7 @@ public class Ocr : IDisposable
 
         try
         {
-            _tessEngine = new Engine(tessDataFolder, "enm", EngineMode.Default);
+            _tessEngine = new Engine(tessDataFolder, "eng", EngineMode.Default);
         }
         catch (Exception e)
         {

@@ -162,6 +162,19 @@ namespace AddinsBatch01.Tests
             Assert.Throws<TesseractException>(() => new Ocr(TessData()));
         }
 
+        // The English data that the add-in extracts (eng.traineddata) starts the reader, which reads a capture: a blank
+        // one (96 dpi, as a Windows screenshot) holds no number.
+        [Fact]
+        public void ScreenReadReadsWithTheEnglishLanguageData()
+        {
+            using (var ocr = new Ocr(TessData("eng.traineddata")))
+            using (var capture = new Bitmap(200, 50))
+            {
+                capture.SetResolution(96, 96);
+                Assert.Null(ocr.ExtractNumber(capture));
+            }
+        }
+
         // Screen reading that cannot start (the language-data folder beside the program holds no data) leaves the
         // other sources on: a copied number is still offered.
         [Fact]
