@@ -207,10 +207,10 @@ namespace IXRIRIX.Presentation.X.Misc
         private static Dictionary<string, string[]> ParseFilter(string filter)
         {
             Dictionary<string, string[]> res = new Dictionary<string, string[]>();
-            // The filter is alternating name|patterns pairs. With an odd number of parts, ff[i +
-            // 1] runs past the end, so callers must pass complete pairs.
-            string[] ff = filter.Split('|');
-            for (int i = 0; i < ff.Length; i += 2)
+            // The filter is alternating name|patterns pairs. A last name without patterns (an odd
+            // number of parts) is skipped, so no filter or an empty one gives no entries.
+            string[] ff = (filter ?? string.Empty).Split('|');
+            for (int i = 0; i + 1 < ff.Length; i += 2)
             {
                 string name = ff[i];
                 string[] patterns = ff[i + 1].Split(';');
