@@ -141,7 +141,7 @@ public class GraphDevice : DeviceBase, IDisposable
 
                     // Takes the phone id of the first call route's original target; when absent,
                     // the device owner stands in as the local side.
-                    var localIp = callDto.Resource.CallRoutes?.FirstOrDefault().Original?.Phone?.Id ?? "";
+                    var localIp = callDto.Resource.CallRoutes?.FirstOrDefault()?.Original?.Phone?.Id ?? "";
                     var participationMethod = botData?.User.ParticipationMethod ?? "";
                     var other = botData?.OtherSideUser?.Id ?? "";
                     var threadId = callDto.Resource.ChatInfo?.ThreadId;

@@ -132,6 +132,24 @@ namespace DevicesBatch02.Tests
             }
         }
 
+        // A call update whose call-route list is present but empty still brings the call to the hub.
+        [Fact]
+        public void CallUpdateWithEmptyCallRoutesShowsTheCall()
+        {
+            var dev = Load("u-alice", "msal-teams-alice");
+            try
+            {
+                App.Until(() => dev.IsReady);
+                Devices.Post(Bot, "{\"users\":[\"u-alice\"],\"eventName\":\"CallUpdated\",\"call\":{\"id\":\"tc3\",\"resource\":{\"state\":\"established\",\"source\":{\"endpointType\":\"default\"},\"callRoutes\":[]},"
+                    + "\"botData\":{\"user\":{\"participationMethod\":\"Callee\"},\"otherSideUser\":{\"id\":\"4:+447700900125\"}},\"participants\":[{\"phone\":{\"id\":\"+447700900125\",\"displayName\":\"Eve Eames\"}}]}}");
+                App.Until(() => Devices.CallTo(dev, "+447700900125")?.CallState == CallState.Connected);
+            }
+            finally
+            {
+                Devices.Unload(_app, dev);
+            }
+        }
+
         [Fact]
         public void TokenGraphRefusesLeavesTheDeviceNotReady()
         {
