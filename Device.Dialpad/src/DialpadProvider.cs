@@ -43,9 +43,9 @@ namespace Device.Dialpad
                         null
                     );
                     var user = await client.GetUser(ah.bb.r());
-                    // PhoneNumbers[0] fails when the user has no phone number; the first number is
-                    // used as both the external and the internal number.
-                    var phone = user.PhoneNumbers[0];
+                    // The first number is used as both the external and the internal number; a user
+                    // with no phone number gets no number instead of failing the profile.
+                    var phone = user.PhoneNumbers.ToEnumerableWithNullCheck().FirstOrDefault();
                     return new UserProfile
                     {
                         UserId = user.Id,
