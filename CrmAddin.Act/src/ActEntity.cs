@@ -155,16 +155,17 @@ namespace CrmAddin.Act
         ? _act.Contacts.CreateMutableEntity()
         : (MutableEntity)_act.Companies.CreateMutableEntity();
 
-      // Only the first Mobile field is rewritten into a prefixed form before saving. Other phone
-      // fields are stored exactly as entered.
+      // Only the first Mobile field is rewritten into a prefixed form before saving, and only when
+      // it reads as a valid number. Other phone fields are stored exactly as entered.
       if (record.GetFields(FieldWellKnownName.Mobile).FirstOrDefault() is AddressBookField mobile
         && mobile.Value is string mobileS 
         && !string.IsNullOrEmpty(mobileS))
       {
         var pn = AreaProvider.Default.CreateNumber(mobileS, ((ActAddin)Addin).MyArea);
         // An international number is stored as "+{phone code} {area}{remainder}". A local number
-        // is stored as the trunk prefix, then the area code, then the remainder.
-        mobile.Value = pn.International
+        // is stored as the trunk prefix, then the area code, then the remainder. A value that reads
+        // as no valid number has no such parts and is stored as entered.
+        mobile.Value = !pn.IsValid ? mobileS : pn.International
           ? $"+{pn.Area?.Country?.PhoneCode} {pn?.Area?.Code}{pn.Remainder}"
           : pn.Area?.Country?.StdAccess + pn.Area?.Code + pn.Remainder;
       }

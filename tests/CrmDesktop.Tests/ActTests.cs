@@ -28,6 +28,7 @@ namespace CrmDesktop.Tests
     public class ActTests
     {
         private const string Db = "/tmp/act/Contacts.pad";
+        private readonly App _app;
         private readonly ActAddin _addin;
         private readonly ActFramework _act;
 
@@ -49,6 +50,7 @@ namespace CrmDesktop.Tests
             }
             _act = new ActFramework();
             _act.LogOn(Db, "Chris", "act-pw");
+            _app = app;
             _addin = Crm.Create<ActAddin>(app, "act1");
             Crm.Configure(app, _addin, new Dictionary<string, string> { ["Username"] = "Chris", ["Password"] = "act-pw" },
                 c => Crm.Control<FilePicker>(c, "Database").Value = Db);
@@ -162,6 +164,27 @@ namespace CrmDesktop.Tests
                 act.Kill();
                 plugin.OnUnLoad();
             }
+        }
+
+        // With the mobile column mapped as Mobile, a mobile that reads as no number (one with an extension) is saved as typed.
+        [Fact]
+        public void SavesAMobileThatIsNoPlainNumberAsTyped()
+        {
+            var addin = Crm.Create<ActAddin>(_app, "act2");
+            Crm.Configure(_app, addin, new Dictionary<string, string> { ["Username"] = "Chris", ["Password"] = "act-pw" }, c =>
+            {
+                Crm.Control<FilePicker>(c, "Database").Value = Db;
+                Crm.Control<OptionButton>(c, "Customize fields (advanced)").Selected = true;
+                Crm.Control<FieldMap>(c, "Contact fields").Mappings.Single(m => m.ColumnName == "Mobile_Phone").DescriptorTypeName = "Mobile";
+            });
+            addin.Load(Crm.Storage(_app, "act2")).Wait();
+            var record = addin.CreateEmptyRecord("TBL_CONTACT");
+            record.SetValue(FieldWellKnownName.ContactName, "Ann Reed");
+            record.SetValue(FieldWellKnownName.Mobile, "07700 900123 ext 5");
+
+            var saved = addin.Save(record).Result;
+
+            Assert.Equal("07700 900123 ext 5", _act.Contacts.GetContactsByID(null, Guid.Parse(saved.Id.Substring(1)))[0].Fields["TBL_CONTACT.MOBILE_PHONE", true]);
         }
 
         [Fact]
