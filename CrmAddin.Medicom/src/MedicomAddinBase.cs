@@ -198,7 +198,13 @@ namespace CrmAddin.Medicom
 
         public override SystemTask Unload()
         {
-            // Stops the call events, so an unloaded add-in sends nothing more.
+            // Takes the handlers off the events still queued (the shutdown hands them on), then stops
+            // the call events, so an unloaded add-in sends nothing more.
+            if (_eventHandler != null)
+            {
+                _eventHandler.CallChanged -= CallChanged;
+                _eventHandler.CallRemoved -= CallRemoved;
+            }
             _eventHandler?.Shutdown();
             return SystemTask.CompletedTask;
         }

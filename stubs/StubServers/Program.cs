@@ -24,11 +24,12 @@ namespace StubServers
 
             var app = builder.Build();
             // The stores are JsonNode trees, which are not safe to use from two threads at once: one request at a time,
-            // but for the WebSocket connections and the XSI event channels (/com.broadsoft.async), which stay open.
+            // but for the WebSocket connections and the XSI event channels (/com.broadsoft.async), which stay open, and
+            // Medicom's routes, which lock their own store and may hold an answer back.
             var gate = new SemaphoreSlim(1);
             app.Use(async (http, next) =>
             {
-                if (http.Request.Headers.Upgrade == "websocket" || http.Request.Path.StartsWithSegments("/com.broadsoft.async")) { await next(); return; }
+                if (http.Request.Headers.Upgrade == "websocket" || http.Request.Path.StartsWithSegments("/com.broadsoft.async") || http.Request.Path.StartsWithSegments("/medicom")) { await next(); return; }
                 await gate.WaitAsync();
                 try { await next(); } finally { gate.Release(); }
             });

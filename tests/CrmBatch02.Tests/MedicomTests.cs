@@ -4,11 +4,15 @@ using System.IO;
 using System.Linq;
 using System.Net.Http;
 using System.Threading.Tasks;
+using Autofac;
 using CrmAddin.Medicom;
 using Domain.Tests;
+using IXRIRIX.AddinHost;
+using IXRIRIX.AddinHost.Models;
 using IXRIRIX.Common;
 using IXRIRIX.Common.Branding;
 using IXRIRIX.Common.CrmAddin;
+using IXRIRIX.Domain.Models;
 using Newtonsoft.Json.Linq;
 using Xunit;
 
@@ -40,6 +44,13 @@ namespace CrmBatch02.Tests
         {
             using (var http = new HttpClient())
                 return JArray.Parse(http.GetStringAsync("http://127.0.0.1/medicom/received?ucId=" + Uri.EscapeDataString(id)).Result);
+        }
+
+        // Holds the service's answers to the calls it is sent ("hold") or lets them go ("release").
+        private static void Service(string what)
+        {
+            using (var http = new HttpClient())
+                http.PostAsync("http://127.0.0.1/medicom/" + what, null).Result.EnsureSuccessStatusCode();
         }
 
         private Task<MedicomAddin> Load() => Addins.Create<MedicomAddin>(_app, c =>
@@ -74,6 +85,49 @@ namespace CrmBatch02.Tests
             {
                 await addin.Unload();
             }
+        }
+
+        // While the service is slow to answer one call, a second call answered meanwhile waits in the add-in's event queue;
+        // an Unload then drops it: the unloaded add-in sends it not at all.
+        [Fact]
+        public async Task SendsNoCallOnceItIsUnloaded()
+        {
+            var addin = await Load();
+            var host = _app.Scope.Resolve<IAddinHost>();
+            var first = "01632964" + new Random().Next(100, 999);
+            var second = "01632965" + new Random().Next(100, 999);
+            MergedCallModel call = null;
+            var queued = new TaskCompletionSource<bool>();
+            EventHandler<AddinHostEventEventArgs> seen = (s, e) =>
+            {
+                if ((e.Event.Payload as CallsChangedEventModel.CallsChangedModel)?.Calls.Any(c => c.Id == call?.Id && c.CallState == CallState.Connected) == true)
+                    queued.TrySetResult(true);
+            };
+            Service("hold");
+            try
+            {
+                _app.Demo.SimulateIncomingCall(first);
+                App.Until(() => _app.Call(first)?.CallState == CallState.Ringing);
+                await _app.Session.MergedCallHub.Answer(_app.Call(first));
+                App.Until(() => Received(_app.Call(first).Id).Count == 1);
+                await _app.Session.MergedCallHub.Hangup(_app.Call(first));
+                host.Event += seen;
+                _app.Demo.SimulateIncomingCall(second);
+                App.Until(() => _app.Call(second)?.CallState == CallState.Ringing);
+                call = _app.Call(second);
+                await _app.Session.MergedCallHub.Answer(call);
+                App.Until(() => queued.Task.IsCompleted);
+            }
+            finally
+            {
+                host.Event -= seen;
+                await addin.Unload();
+                Service("release");
+            }
+            await Task.Delay(1000);
+            await _app.Session.MergedCallHub.Hangup(_app.Call(second));
+
+            Assert.Empty(Received(call.Id));
         }
 
         [Fact]

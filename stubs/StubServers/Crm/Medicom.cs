@@ -2,6 +2,7 @@
 // give (here http://127.0.0.1/medicom) and for the address the program's branding names for its client certificate:
 // GET /medicom/cert.pfx hands out the certificate (stubs/data/medicom.pfx, password in medicom.json), POST /medicom/incoming
 // notes a connected call for the configured API key, GET /medicom/received?ucId= reads back what was noted for a call.
+// POST /medicom/hold makes the service slow: a call is still noted when it comes, but answered only after POST /medicom/release.
 using System.Text.Json.Nodes;
 
 namespace StubServers.Crm
@@ -16,6 +17,7 @@ namespace StubServers.Crm
             var certificate = File.ReadAllBytes(Path.Combine(dataDir, (string)data["certificateFile"]));
             var received = new JsonArray();
             var gate = new object();
+            var answering = new ManualResetEventSlim(true);
 
             app.MapGet("/medicom/cert.pfx", () => Results.Bytes(certificate, "application/x-pkcs12")).RequireHost(Host);
             app.MapPost("/medicom/incoming", (JsonObject call) =>
@@ -26,8 +28,11 @@ namespace StubServers.Crm
                     return Results.Json(new JsonObject { ["error"] = "UcId and CallerNumber are required" }, statusCode: 400);
                 lock (gate)
                     received.Add(call.DeepClone());
+                answering.Wait(TimeSpan.FromSeconds(30));
                 return Results.Json(new JsonObject { ["result"] = "ok" });
             }).RequireHost(Host);
+            app.MapPost("/medicom/hold", () => { answering.Reset(); return Results.Ok(); }).RequireHost(Host);
+            app.MapPost("/medicom/release", () => { answering.Set(); return Results.Ok(); }).RequireHost(Host);
             app.MapGet("/medicom/received", (string ucId) =>
             {
                 lock (gate)
