@@ -102,6 +102,18 @@ namespace CrmBatch06.Tests
             Assert.Equal("Lars", Assert.Single(found).FirstName);
         }
 
+        // A user whose thumbnail download fails (the stand-in keeps no images) is synced without a picture, and the sync ends.
+        [Fact]
+        public void SyncsAUserWhoseThumbnailFailsWithoutAPicture()
+        {
+            var addin = Addin("weclapp7");
+
+            var mia = Crm.Sync(addin).Single(o => o.AddressBookRecord?.Id == "|user/id/12").AddressBookRecord;
+
+            Assert.Equal("Stone", mia.LastName);
+            Assert.Null(mia.GetValue<object>(AddressBookFieldDescriptor.Picture));
+        }
+
         [Fact]
         public void AWrongTokenIsRefused()
         {

@@ -90,7 +90,8 @@ namespace CrmAddin.Weclapp.Api
             byte[] bytes = await GetBytes($"user/id/{userId}/userImageThumbnail", cancel)
                 .ConfigureAwait(false);
 
-            return new RawImage(bytes);
+            // GetBytes gives null for a failed download, which leaves the record without a picture.
+            return bytes != null ? new RawImage(bytes) : null;
         }
     }
 }

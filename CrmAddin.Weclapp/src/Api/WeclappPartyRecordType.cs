@@ -396,8 +396,8 @@ namespace CrmAddin.Weclapp.Api
 						if (picture?.Value != null)
 						{
 							// The field temporarily holds the pending download task, which
-							// AwaitPictureThenAddOp replaces with the image before queuing the
-							// operation.
+							// AwaitPictureThenAddOp replaces with the image (null when the download
+							// failed) before queuing the operation.
 							picture.Value = Weclapp.Client.GetUserImageThumbnailAsync((string)item[IdProperty], cancel);
 							pictureTasks.Add(AwaitPictureThenAddOp(picture, operations, op, cancel));
 						}

@@ -2,7 +2,7 @@
 // signed in with Basic auth "*:{API token}": GET party|user?{field}-{like|ilike|eq|gt}=...&sort=&page=&pageSize=
 // (filters on nested properties such as addresses.phoneNumber match any element; % is the wildcard) -> {result:[...]},
 // GET {resource}/id/{id}, POST party|crmEvent (stored with a new id and dates, returned). Tokens and records come from
-// stubs/data/weclapp.json; posted records are added to it.
+// stubs/data/weclapp.json; posted records are added to it. It keeps no user images: user/id/{id}/userImageThumbnail is 404.
 using System.Text;
 using System.Text.Json;
 using System.Text.Json.Nodes;
