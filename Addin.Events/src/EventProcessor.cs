@@ -11,13 +11,13 @@ namespace Addin.Events
     using IXRIRIX.Domain.Models;
 
     /// <summary>
-    /// Static trigger matchers. A trigger field set to Ignore always passes; every other field must
+    /// Static trigger matchers. A trigger field set to All always passes; every other field must
     /// match for the trigger to fire.
     /// </summary>
     public static class EventProcessor
     {
         /// <summary>
-        /// Hook states missing from this map never match a non-Ignore hook-state trigger.
+        /// Hook states missing from this map never match a hook-state trigger other than All.
         /// </summary>
         private static readonly Dictionary<HookState, HookStateMatch> HookStateMap = new Dictionary<HookState, HookStateMatch>
         {
@@ -29,7 +29,7 @@ namespace Addin.Events
         };
 
         /// <summary>
-        /// Accepted and CallInitiated both count as Ringing, so one Ringing trigger fires on
+        /// Ringback and Dialing both count as Ringing, so one Ringing trigger fires on
         /// incoming and outgoing setup alike. Other states match nothing.
         /// </summary>
         public static readonly Dictionary<CallState, CallStateMatch> CallStateMap = new Dictionary<CallState, CallStateMatch>
@@ -54,7 +54,7 @@ namespace Addin.Events
             bool hsCheck = false,
                 dndCheck = false;
 
-            // Ignore passes straight away; otherwise an unmapped hook state leaves this false.
+            // All passes straight away; otherwise an unmapped hook state leaves this false.
             hsCheck = t.HookState == HookStateMatch.All;
 
             if (!hsCheck && HookStateMap.TryGetValue(hookState, out var hs))
@@ -62,7 +62,7 @@ namespace Addin.Events
 
             dndCheck = t.Dnd == DndMatch.All;
 
-            // An active DND flag matches only Active and an inactive one only Inactive.
+            // An active DND flag matches only On and an inactive one only Off.
             if (!dndCheck)
                 dndCheck = (dnd && t.Dnd == DndMatch.On) || (!dnd && t.Dnd == DndMatch.Off);
 
@@ -71,7 +71,7 @@ namespace Addin.Events
 
         /// <summary>
         /// Builds the key that stops a call firing twice. The state is part of it, so the same call
-        /// can fire again after each state change. Example: "7 | Ringing | In | 555".
+        /// can fire again after each state change. Example: "7 | Ringing | Incoming | 555".
         /// </summary>
         public static string CalcCallHash(ICallSourceModel call)
         {
@@ -118,7 +118,7 @@ namespace Addin.Events
                         var isInternal = false;
 
                         // Picks the remote contact the opposite way round from CalcCallHash: here
-                        // only Out selects the called contact.
+                        // only Outgoing selects the called contact.
                         var contact = call.Direction == CallDirection.Outgoing ? call.CalledContact : call.CallerContact;
 
                         if (contact != null)
@@ -167,8 +167,8 @@ namespace Addin.Events
             if (match)
                 return true;
 
-            // NotConnected and Connected are judged only on completed calls: the whole state
-            // history of every merged call, checked for InCall. An active call fails both.
+            // Missed and Completed are judged only on completed calls: the whole state
+            // history of every merged call, checked for Connected. An active call fails both.
             if (cs == CallStateMatch.Missed)
             {
                 if (c.Completed)
@@ -221,12 +221,12 @@ namespace Addin.Events
                 return false;
 
             var crmResult = clem.Payload.Result;
-            var entriesFound = crmResult.OriginalResults.Length;
+            var entriesFound = crmResult.Records.Length;
 
             // If the entries found criteria isn't met, then skip
             if (t.EntriesFound == ContactEntriesFoundMatch.None && entriesFound > 0
                 || t.EntriesFound == ContactEntriesFoundMatch.One && entriesFound != 1
-                || t.EntriesFound == ContactEntriesFoundMatch.Multiple && crmResult.Name != "(Multiple matches)")
+                || t.EntriesFound == ContactEntriesFoundMatch.Multiple && entriesFound < 2)
                 return false;
 
             // collect the matched CRM addins

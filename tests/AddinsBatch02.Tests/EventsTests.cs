@@ -1,8 +1,10 @@
 using System.Linq;
 using Addin.Events.X;
+using Autofac;
 using Domain.Tests;
 using IXRIRIX.Common;
 using IXRIRIX.Common.Addin.Events;
+using IXRIRIX.Domain.Managers;
 using Xunit;
 
 namespace AddinsBatch02.Tests
@@ -78,6 +80,38 @@ namespace AddinsBatch02.Tests
 
             App.Until(() => _app.Desktop.Opened.Contains("http://crm.example/missed?tel=01632960502"));
             Assert.Equal(new[] { "http://crm.example/completed?tel=01632960501", "http://crm.example/missed?tel=01632960502" }, _app.Desktop.Opened);
+        }
+
+        // A rule on a call's CRM lookup fires on the entries found: none for a number no add-in knows (every add-in still
+        // answers, with no records), several for a number two contacts share.
+        [Fact]
+        public void RulesOnEntriesFoundFireForTheLookup()
+        {
+            var crm = _app.Scope.Resolve<ICrmAddinManager>();
+            App.Until(() => crm.FindAddinById(App.MockAddinId)?.IsReady == true);
+            var addin = Addins.Get<XEventsAddin>(_app, "EventsAddin");
+            Addins.Enable(_app, addin, new Configuration
+            {
+                Items =
+                {
+                    new Configuration.Item(new ContactTrigger { CallDirection = CallDirectionMatch.All, EntriesFound = ContactEntriesFoundMatch.None },
+                        new OpenWebPageActionInfo { Url = "http://crm.example/none?tel={Call.RemoteTel}" }),
+                    new Configuration.Item(new ContactTrigger { CallDirection = CallDirectionMatch.All, EntriesFound = ContactEntriesFoundMatch.Multiple },
+                        new OpenWebPageActionInfo { Url = "http://crm.example/multiple?tel={Call.RemoteTel}" })
+                }
+            }.Save());
+            while (_app.Desktop.Opened.TryDequeue(out _)) { }
+
+            foreach (var (tel, url) in new[] { ("01632960777", "http://crm.example/none?tel=01632960777"), ("0800223344", "http://crm.example/multiple?tel=0800223344") })
+            {
+                _app.Demo.SimulateIncomingCall(tel);
+                App.Until(() => _app.Desktop.Opened.Contains(url));
+                _app.Session.MergedCallHub.Hangup(_app.Call(tel)).Wait();
+                App.Until(() => _app.Call(tel) == null);
+            }
+
+            Assert.DoesNotContain("http://crm.example/multiple?tel=01632960777", _app.Desktop.Opened);
+            Assert.DoesNotContain("http://crm.example/none?tel=0800223344", _app.Desktop.Opened);
         }
 
         // The rule editor's insert menu puts each entry's own placeholder into the field.
